@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset whose Content holds the EmotionElement rows.
+/// </summary>
+public class EmotionScriptable : ScriptableBase<EmotionElement>
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses GrowElement rows, the same row type as the other Grow tables.
+/// </summary>
+public class GrowCostScriptable : ScriptableBase<GrowElement>
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset whose Content holds the TacticsBattleScoreElement rows.
+/// </summary>
+public class TacticsBattleScoreScriptable : ScriptableBase<TacticsBattleScoreElement>
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset whose Content holds the TacticsTerrainElement rows.
+/// </summary>
+public class TacticsTerrainScriptable : ScriptableBase<TacticsTerrainElement> 
+{
+}
