@@ -1,6 +1,6 @@
 using UnityEngine;
-using Mission;
 using UnityEngine.UI;
+using Ixvirex.Tank.UI.V3;
 
 public class AchievementLink : MonoBehaviour
 {
@@ -45,6 +45,8 @@ public class AchievementLink : MonoBehaviour
 		MutliMode             = 902, //902 多人戰
 		BeginnerFirstStoreReward = 903, //903 開通菜鳥一階段商城彈窗
 		ExperienceMode        = 904, //904 體驗戰
+		TacticModeDirectGO    = 905, //905 tactic mode opened directly (MainMode)
+		LootMode              = 906, //906 loot game (MainMode)
 	}
 
 	public static void OpenLink(Link link)
@@ -92,7 +94,7 @@ public class AchievementLink : MonoBehaviour
 			Lobby.Instance.MainMenu.RankingBtn_Click();
 			break;
 		case (int)Link.Magnet:
-			SupplementUI.OpenUI(SupplementUI.SupplementType.Magnet);
+			Ixvirex.Tank.UI.V3.SupplementUI.OpenUI(Ixvirex.Tank.UI.V3.SupplementUI.SupplementType.Magnet);
 			break;
 		case (int)Link.Iap:
 			IapManagerUGUI.Open();
@@ -136,13 +138,13 @@ public class AchievementLink : MonoBehaviour
 			SingleModeUI.DirectOpenTacticMode();
 			break;
 		case (int)Link.Inbox: //郵件
-			InboxLogic.OpenUI();
+			Ixvirex.Tank.UI.V3.InboxLogic.OpenUI();
 			break;
 		case (int)Link.LegionChatChannel: //公會聊天泡泡
 			U_ChatManager.Open(U_ChatManager.SendChannel.Legion);
 			break;
 		case (int)Link.ContentUnlock: //內容解鎖
-			ContentUnlockUI.OpenUI();
+			Ixvirex.Tank.UI.V3.ContentUnlockUI.OpenUI();
 			break;
 		case (int)Link.MissionAchievement: //每日基地成就
 			U_Mission.Open(1);

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// Pop-up panel that merges up to MAX_SELECT_NUMBER material drivers into one target driver,
     /// previewing gained experience and coin cost before sending the request.

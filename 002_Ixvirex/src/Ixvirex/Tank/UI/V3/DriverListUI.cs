@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// Crew list panel: shows the filtered crew in rows of four with a detail pane for the selected
     /// member. One instance at a time, reached through Instance.

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// Combine mode: picks one driver that is not yet at final level and hands it to the combine
     /// screen.

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// Dismiss mode: locked drivers are never listed. Up to ten can be selected, and their refund
     /// is summed per currency before confirmation.

@@ -4,6 +4,7 @@ using Ixvirex.Tank;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// One selectable crew cell on the manager screen. Its state is read from
     /// DriverManagerUI.Instance, so that panel must exist while cells are filled.

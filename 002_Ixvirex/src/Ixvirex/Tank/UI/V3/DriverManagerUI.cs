@@ -6,6 +6,7 @@ using Ixvirex.Tank;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// Crew management panel for score upgrade, combine or dismiss. The current ProcessType picks
     /// an IDriverManager strategy, which sets the selection limit, the eligible drivers, the title

@@ -5,6 +5,7 @@ using Ixvirex.Tank.Loot.Handler;
 
 namespace Ixvirex.Tank.UI.V3
 {
+	using Driver = global::Driver;
 	/// <summary>
 	/// Friend picker used for attack (list type 1) or defense (list type 2). It also previews the
 	/// skills the friend adds to the current tank's drivers.

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// 這個介面有兩種個情況一個是進入自己的詳細資料畫面
     /// 另一個是查看別人的詳細資料

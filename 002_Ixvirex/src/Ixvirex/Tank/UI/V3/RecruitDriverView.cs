@@ -4,6 +4,7 @@ using System.Collections;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
   /// <summary>
   /// Detail popup for one driver, created on demand under the recruit flow's detail container.
   /// </summary>

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace Ixvirex.Tank.UI.V3
 {
+    using Driver = global::Driver;
     /// <summary>
     /// One driver cell in the tank driver picker. It shows equipped, selected and disabled states
     /// from SelectTankDriversUI.
