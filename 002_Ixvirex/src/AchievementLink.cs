@@ -47,6 +47,7 @@ public class AchievementLink : MonoBehaviour
 		ExperienceMode        = 904, //904 體驗戰
 		TacticModeDirectGO    = 905, //905 tactic mode opened directly (MainMode)
 		LootMode              = 906, //906 loot game (MainMode)
+		Skin                  = 907, //907 skin painting (Lobby2 unlock check)
 	}
 
 	public static void OpenLink(Link link)

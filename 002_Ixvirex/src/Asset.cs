@@ -1,6 +1,4 @@
 using UnityEngine;
-using Ixvirex.Phone.Common;
-using Ixvirex.Phone.Tank.Json;
 
 //TankData
 [System.Serializable]

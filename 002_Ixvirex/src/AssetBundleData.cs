@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Modules.Log;
 
 /// <summary>
 /// One entry of the downloadable content list; Type names the group, and a "Map/" prefix marks map

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Item;
 
 /// <summary>
 /// Damage receiver for a team base, forwarding hits to the Base and throttling the hurt sound.

@@ -5,7 +5,6 @@ using Ixvirex.Networking;
 using Ixvirex.Tank.UI.Driver;
 
 using UnityEngine;
-using UserInfo;
 
 /// <summary>
 /// Runs the lobby tutorial prompts in a fixed order and shows at most one prompt per run.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Tank;
+using static Tank;
 
 /// <summary>
 /// Plain class, not a MonoBehaviour: it borrows CameraMgr to run its coroutines and toggles its own

@@ -1,6 +1,5 @@
 using Ixvirex.Networking;
 using Ixvirex.Tank.UI.FriendRoom;
-using MissionVO;
 using UnityEngine;
 
 /// <summary>

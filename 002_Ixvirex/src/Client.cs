@@ -299,7 +299,7 @@ public class Client
         mSocketDispatcher.Add("tankUpgrade_checkCanUse", Socket_ItemCheckCanUse);
 
         mSocketDispatcher.Add("get_teach_step", Socket_GetTeachStep); // C893.26
-        mSocketDispatcher.Add("finish_teach_step ", Socket_FinishTeachStep); // C893.26
+        mSocketDispatcher.Add("finish_teach_step", Socket_FinishTeachStep); // C893.26
 
         mSocketDispatcher.Add("new_role_lv_gift_info", Socket_NewRoleLvGiftInfo); // 893.75
         mSocketDispatcher.Add("new_role_lv_gift_get", Socket_NewRoleLvGiftGet); // 893.75

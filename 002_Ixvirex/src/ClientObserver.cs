@@ -143,7 +143,7 @@ public class ClientObserver : MonoBehaviour
 		// handler because their signatures match.
 		if(success && Client.Instance.IsTrialLogin)
 		{
-			Login.SaveTrialNickName(nickName);
+			Ixvirex.Tank.UI.V3.Login.SaveTrialNickName(nickName);
 		}
 	}
 
@@ -187,17 +187,17 @@ public class ClientObserver : MonoBehaviour
     /// </summary>
     void getFBString(string token)
     {
-        if (Login.Instance != null)
+        if (Ixvirex.Tank.UI.V3.Login.Instance != null)
         {
-            Login.Instance.GetFBToken(token);
+            Ixvirex.Tank.UI.V3.Login.Instance.GetFBToken(token);
         }
     }
 
     void getTwitterString(string twitter)
     {
-        if (Login.Instance != null)
+        if (Ixvirex.Tank.UI.V3.Login.Instance != null)
         { 
-            Login.Instance.GetTwitterString(twitter);
+            Ixvirex.Tank.UI.V3.Login.Instance.GetTwitterString(twitter);
         }
     }
 

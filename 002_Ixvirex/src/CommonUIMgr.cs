@@ -114,7 +114,7 @@ public class CommonUIMgr : MonoBehaviour
 	public static void Logout()
 	{
 		NetworkManager.Instance.Disconnect();
-		Login.Logout();
+		Ixvirex.Tank.UI.V3.Login.Logout();
 		SceneMgr.LoadLevel("NewLoad");
 	}
 }

@@ -11,7 +11,7 @@ public class DebugControl : MonoBehaviour
 	{
 		// With no Login instance the window sits on the left half of the screen, otherwise on the
 		// right half.
-		if(MonoSingleton<Login>.Instance == null)
+		if(MonoSingleton<Ixvirex.Tank.UI.V3.Login>.Instance == null)
         {
             windowRect = new Rect(0, 0, Screen.width / 2, 30);
 		}

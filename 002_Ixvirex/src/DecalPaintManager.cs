@@ -1,5 +1,4 @@
 using UnityEngine;
-using TankMaker;
 
 public class DecalPaintManager : DecorationManager
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ixvirex.Phone.Game.EffectTest;
 
 public class DemoCode : MonoBehaviour 
 {

@@ -6,6 +6,7 @@ using UnityEngine;
 using Ixvirex.Tank.UI.V3;
 using Ixvirex.Tank.UI;
 using Ixvirex.Tank.UI.Driver;
+using DriverFilterBtn = Ixvirex.Tank.UI.Driver.Filter.DriverFilterBtn;
 
 /// <summary>
 /// Driver roster screen. List mode shows the current tank's crew. Pick mode lets the player choose

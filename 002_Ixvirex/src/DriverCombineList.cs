@@ -1,23 +1,7 @@
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Ixvirex.AssetBundles;
-using Ixvirex.Tank.Data;
 using System.Collections.Generic;
-using Ixvirex.Protos;
 using Ixvirex.Networking;
-using Ixvirex.Networking.Misc;
-using Ixvirex.Networking.Protocols.Driver;
-using Ixvirex.Networking.Protocols.Tank;
-using Ixvirex.Networking.Serialization;
-using Ixvirex.UI.Common;
-using Ixvirex.Tank.Specs;
-using Ixvirex.Specs;
-using Ixvirex.Elements;
-using Ixvirex.Paging;
-using Ixvirex.PopUp;
-using Ixvirex.Serialization;
-using Ixvirex.Tank.UI.Tank;
-using Ixvirex.Misc;
 using Ixvirex.Tank.UI.Driver;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using Ixvirex.Phone.Tank.Udnbnh;
-using Ixvirex.Phone.Tank.Service;
 using UnityEngine;
 using System.Collections;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Ixvirex.Analytics;
 
 /// <summary>
 /// Free-currency panel. The ad progress and the cooldown are static, so they survive when the panel

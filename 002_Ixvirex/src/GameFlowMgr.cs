@@ -138,7 +138,7 @@ public class GameFlowMgr : MonoBehaviour
                         UGUISingleton<U_AlertUI>.Instance.AlertI18n("cnt011", "btn001", () =>
                             {
                                 Ixvirex.Networking.NetworkManager.Instance.Disconnect();
-                                Login.Logout();
+                                Ixvirex.Tank.UI.V3.Login.Logout();
                                 SceneMgr.LoadLevel("NewLoad");
                             });
                     }

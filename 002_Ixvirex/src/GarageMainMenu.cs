@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Ixvirex.RPGApi;
 
 /// <summary>
 /// GarageMainMenu is used to control button state and item box open/close.

@@ -2,7 +2,6 @@
 
 
 using System;
-using Engine.Utility;
 using Ixvirex;
 using Ixvirex.Networking;
 using JsonFx.Json;

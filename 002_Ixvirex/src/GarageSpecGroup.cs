@@ -1,5 +1,4 @@
 using UnityEngine;
-using Lorsaria.Scream;
 
 /// <summary>
 /// Panel showing one tank's stats, rename button and on-duty toggle; duty changes go through the

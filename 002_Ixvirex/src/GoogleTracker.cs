@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Ixvirex.Tank.UI.V3.AchievementLink;
+using static AchievementLink;
 using System.Diagnostics;
 
 public static class GoogleTracker {

@@ -594,7 +594,7 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
         int unlockLevel;
         // A real button click passes a control and opens decals. Calls with a null control open
         // painting with the skin unlock check instead. View is not changed here.
-        var decor = control != null ? Ixvirex.Tank.UI.V3.AchievementLink.Link.Decal : Ixvirex.Tank.UI.V3.AchievementLink.Link.Skin;
+        var decor = control != null ? AchievementLink.Link.Decal : AchievementLink.Link.Skin;
         if (Ixvirex.Tank.UI.V3.CheckUIUnlock.CheckUnlock(decor, out unlockLevel, true))
         {
             var type = control != null ? DecorationType.Image : DecorationType.Skin;
@@ -831,27 +831,27 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
     {
         // Runs the pending achievement link once. The value is reset to 0 afterwards, so the next
         // garage opening does not repeat it.
-        switch ((Ixvirex.Tank.UI.V3.AchievementLink.Link)MonoSingleton<Ixvirex.Tank.UI.V3.Lobby>.Instance.ActionWhenOpenGarage)
+        switch ((AchievementLink.Link)MonoSingleton<Ixvirex.Tank.UI.V3.Lobby>.Instance.ActionWhenOpenGarage)
         {
-            case Ixvirex.Tank.UI.V3.AchievementLink.Link.Garage:
+            case AchievementLink.Link.Garage:
                 GarageBtn_Click(null, null);
                 break;
 
-            case Ixvirex.Tank.UI.V3.AchievementLink.Link.TankUpgrade:
+            case AchievementLink.Link.TankUpgrade:
                 UpgradeBtn_Click(null, null);
                 break;
 
-            case Ixvirex.Tank.UI.V3.AchievementLink.Link.Weapon:
+            case AchievementLink.Link.Weapon:
                 WeaponBtn_Click(null, null);
                 break;
 
-            case Ixvirex.Tank.UI.V3.AchievementLink.Link.DriverList:
+            case AchievementLink.Link.DriverList:
                 DriverBtn_Click(null, null);
                 // The flag is set after the driver portal has been opened.
                 Ixvirex.Tank.UI.Driver.DriverPortal.OpenDriverList = true;
                 break;
 
-            case Ixvirex.Tank.UI.V3.AchievementLink.Link.DriverUpgrade:
+            case AchievementLink.Link.DriverUpgrade:
                 DriverBtn_Click(null, null);
                 Ixvirex.Tank.UI.Driver.DriverPortal.OpenDriverUpgrade = true;
                 break;

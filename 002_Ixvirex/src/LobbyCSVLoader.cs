@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Script.Common;
 using Ixvirex;
 
 #region csv fields

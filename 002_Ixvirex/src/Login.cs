@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using Ixvirex;
-using Ixvirex.Common;
-using Ixvirex.Magician2;
 using JsonFx.Json;
 using Ixvirex.Networking;
 using System.Text;

@@ -12,7 +12,7 @@ public class LogoutDialog : MonoBehaviour, IPopBackClickHandler {
 			// The connection is dropped before login state is cleared and the loading scene is
 			// loaded.
 			Ixvirex.Networking.NetworkManager.Instance.Disconnect();
-			Login.Logout();
+			Ixvirex.Tank.UI.V3.Login.Logout();
 			SceneMgr.LoadLevel("NewLoad");
 		};
 		NoBtn.Click += delegate(dfControl c, dfMouseEventArgs args) {

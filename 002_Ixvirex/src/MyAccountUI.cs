@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dfTools;
 using Ixvirex.Networking;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using dfTools;
-using Ixvirex.GloryTanks;
 using Ixvirex.Networking;
 using UnityEngine;
 using System.Collections.Generic;

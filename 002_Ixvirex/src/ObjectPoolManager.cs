@@ -1,6 +1,5 @@
 using UnityEngine;
 using Ixvirex;
-using Ixvirex.Network;
 
 public class ObjectPoolManager : MonoBehaviour {
 	static ObjectPoolManager mInstance = null;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Ixvirex;
-using Ixvirex.Network;
 using System.Diagnostics;
 
 public static class RecoveryTools

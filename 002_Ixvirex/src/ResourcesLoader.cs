@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ixvirex.Phone.Game.Util;
 
 public class ResourcesLoader : EffectLoader
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System;
 using UnityEngine;
 using Ixvirex;
-using cs = LWComponent.LWTween.Settings;
 
 /// <summary>
 /// Respawn screen: minimap of tanks, spawn points and power-ups, tank picker with stats and 3D

@@ -1,5 +1,4 @@
 using UnityEngine;
-using cs = LWComponent.LWTween.Settings;
 
 public class RespawnUITankCheckBox : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Marlin;
 
 /// <summary>
 /// ### Judge攻擊, 有BulletHitMask的設計, 流程在函式 OnTriggerEnter中檢查

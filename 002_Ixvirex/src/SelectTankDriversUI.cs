@@ -1,5 +1,4 @@
 using CsvHelper;
-using dfScriptLite;
 using Ixvirex.Networking;
 using Ixvirex.Tank.UI;
 using Ixvirex.Tank.UI.Driver;
@@ -9,6 +8,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using DriverFilterBtn = Ixvirex.Tank.UI.Driver.Filter.DriverFilterBtn;
 
 /// <summary>
 /// Crew assignment screen for the lobby's current tank. It implements the csv interfaces so

@@ -1,4 +1,3 @@
-using CombatSystem;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using dfTools.extend;
 using JsonFx.Json;
 
 using Ixvirex;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Ixvirex;
 
-using ND = NullDateTime;
 
 [AddComponentMenu("Tactics/Tactics")]
 public class Tactics : MonoSingleton<Tactics>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Ixvirex;
-using ND = NullDateTime;
 
 /// <summary>
 /// 유저의 전략 게임 데이터

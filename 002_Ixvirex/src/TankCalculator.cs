@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using BuffSystem;
+using static BuffSystem;
 
 /// <summary>
 /// Holds the result of the last GetTank call. Every stat property reflects that call until the next

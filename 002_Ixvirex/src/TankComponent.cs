@@ -1,5 +1,4 @@
 using UnityEngine;
-using Protocol.DataModel.UIServer;
 
 // TankComponent值對照BundleType
 public enum TankComponent

@@ -3,14 +3,6 @@ using PigeonCoopToolkit.Effects.Trails;
 
 
 /// <summary>
-/// 탱크 이펙트에 대한 추상화 인터페이스
-/// </summary>
-public interface ITankEffect
-{
-	void SetEnabled( bool _enabled );
-}
-
-/// <summary>
 /// 구현 Base
 /// </summary> 
 public abstract class TankEffectBase<T> : ITankEffect

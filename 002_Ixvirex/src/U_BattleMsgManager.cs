@@ -1,6 +1,5 @@
 using DaikonForge.Tween.Components;
 using Ixvirex;
-using Ixvirex.Tank.BattleFeed.Message;
 using Ixvirex.Tank.UI.V3;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Ixvirex.Protocol.Game;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Ixvirex.Protocol.Game;
 
 /// <summary>
 /// Holds references for one SP icon, name and attack display.

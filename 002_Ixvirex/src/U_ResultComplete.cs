@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using System;
 using Ixvirex;
 using UnityEngine.UI;
-using Rentaro.Common;
 using JsonFx.Json;
-using Starts;
 
 /// <summary>
 /// 離開/過關 結算畫面
@@ -21,7 +19,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
     /// Chosen by the static open methods before the instance is shown. It is static so the type is
     /// set even while the singleton is not yet shown.
     /// </summary>
-    private enum ResultType
+    public enum ResultType
     {
         None,
         TeamResult,

@@ -1,4 +1,3 @@
-using Ixvirex.UI;
 using UnityEngine;
 using System.Collections.Generic;
 

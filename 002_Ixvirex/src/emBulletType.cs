@@ -1,4 +1,3 @@
-using Ixvirex.DataModel;
 using UnityEngine;
 
 

@@ -94,7 +94,7 @@ namespace GameServer
 			string text = null;
 			switch (file)
 			{
-				case "server.inc.php": text = "127.0.0.1:" + SocketPort; break;
+				case "server.inc.php": text = "{\"host\":\"127.0.0.1\",\"port\":" + SocketPort + ",\"drt\":0}"; break;
 				case "machine.php": text = Lobby.MachineUsers(query["machineid"]); break;
 				case "check_version.php": text = "[1,\"\",\"\",\"\"]"; break;
 				case "last_play_userid.php": text = Lobby.MachineUsers(query["machineid"]); break;

@@ -6,7 +6,7 @@ namespace UnityThreading
 {
 	public class Task
 	{
-		private readonly Action<Task> action;
+		protected Action<Task> action;
 		private readonly ManualResetEvent finished = new ManualResetEvent(false);
 		private int started;
 
@@ -66,6 +66,7 @@ namespace UnityThreading
 
 		internal Task(Func<Task, T> function) : base(null)
 		{
+			action = t => result = function(t);
 		}
 
 		public T Result

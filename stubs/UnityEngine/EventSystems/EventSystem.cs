@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public bool sendNavigationEvents = true;
-		public int pixelDragThreshold = 5;
 		GameObject m_CurrentSelected;
 		bool m_SelectionGuard;
 

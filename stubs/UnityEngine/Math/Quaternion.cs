@@ -177,7 +177,7 @@ namespace UnityEngine
 			}
 			return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
 		}
-		static float Wrap(float angle) { angle = angle % 360f; if (angle < 0f) angle += 360f; return angle; }
+		static float Wrap(float angle) { angle = angle % 360f; if (angle < 0f) angle += 360f; return angle == 0f || angle >= 360f ? 0f : angle; }
 
 		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
 		{

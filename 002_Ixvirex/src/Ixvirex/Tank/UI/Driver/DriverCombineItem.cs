@@ -1,21 +1,8 @@
-using Ixvirex.Specs;
 using NGUI.LowMemory;
 using System;
 using UnityEngine;
-using Ixvirex.Serialization;
-using Ixvirex.UI.Common;
-using Ixvirex.AssetBundles;
 using Newtonsoft.Json.Linq;
 using Ixvirex.Networking;
-using Ixvirex.Networking.Serialization;
-using Ixvirex.Networking.Protocols.Driver;
-using Ixvirex.Networking.Protocols.Tank;
-using Ixvirex.Networking.Misc;
-using Ixvirex.Tank.Data;
-using Ixvirex.PopUp;
-using Ixvirex.Tank.UI.Tank;
-using Ixvirex.Misc;
-using Ixvirex.Paging;
 
 namespace Ixvirex.Tank.UI.Driver
 {

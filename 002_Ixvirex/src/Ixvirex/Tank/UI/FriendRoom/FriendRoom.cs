@@ -5,7 +5,6 @@ namespace Ixvirex.Tank.UI.FriendRoom
   using System.Collections.Generic;
   using UnityEngine;
   using Ixvirex.Networking;
-  using ChatPlus.Scripts;
 
   /// <summary>
   /// Entry screen for friend rooms. From here a player opens a room for a mode or joins one by

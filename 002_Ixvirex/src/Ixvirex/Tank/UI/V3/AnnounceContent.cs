@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Ixvirex.Protocol.Command;
 using System;
 using System.Collections;
 using System.Collections.Generic;

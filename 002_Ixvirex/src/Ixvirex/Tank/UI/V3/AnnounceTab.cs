@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Ixvirex.Protocol.Command;
 
 namespace Ixvirex.Tank.UI.V3
 {

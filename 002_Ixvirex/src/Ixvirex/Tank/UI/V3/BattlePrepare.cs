@@ -1,6 +1,4 @@
 using Ixvirex.Networking;
-using Ixvirex.Tank.Network;
-using Ixvirex.Tank.Network.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tank;
 
 namespace Ixvirex.Tank.UI.V3
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tank;
 
 namespace Ixvirex.Tank.UI.V3
 {
@@ -69,7 +68,7 @@ namespace Ixvirex.Tank.UI.V3
             MenuAnimator.SetTrigger(show ? mStartHash : mEndHash);
         }
 
-        private void Instance_OnExclamationPrompt()
+        private void Instance_OnExclamationPrompt(string[] exclamationPrompts)
         {
             // The community dot covers both mail and friend invitations.
             CommunityNotify.enabled =

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tank;
 
 namespace Ixvirex.Tank.UI.V3
 {
@@ -224,7 +223,7 @@ namespace Ixvirex.Tank.UI.V3
             SendMailUI.OpenUI(type, receiver, title);
         }
 
-        private void Instance_OnExclamationPrompt()
+        private void Instance_OnExclamationPrompt(string[] exclamationPrompts)
         {
             SetNotify();
         }

@@ -1,5 +1,4 @@
 using Ixvirex.Networking;
-using Ixvirex.Tank.UI.TankDetailUI;
 using MarchingBytes;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DeepSpace;
 using Ixvirex.Tank.UI.V3;
 
 namespace Ixvirex.Tank.UI.V3

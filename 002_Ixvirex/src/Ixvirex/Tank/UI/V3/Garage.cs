@@ -1,7 +1,5 @@
 using System;
 using Ixvirex.Networking;
-using Ixvirex.Extension;
-using Ixvirex.SimpleFramework;
 using UnityEngine;
 using UnityEngine.UI;
 

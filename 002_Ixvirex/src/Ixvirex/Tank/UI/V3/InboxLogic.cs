@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using Ixvirex.Networking;
 
 namespace Ixvirex.Tank.UI.V3

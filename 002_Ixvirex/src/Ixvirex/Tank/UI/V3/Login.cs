@@ -229,7 +229,7 @@ namespace Ixvirex.Tank.UI.V3
 		private void StartLogin()
 		{
 			UILoadingMsg("cnt001");
-			string url = "http://game-server.example/tank/server.inc.php";
+			string url = SwitchServer.LINK;
             NetworkManager.Instance.Connect(url);
 		}
 		
@@ -267,6 +267,17 @@ namespace Ixvirex.Tank.UI.V3
 		public static void Logout()
 		{
 			PlayerPrefs.SetInt(LOGIN_TYPE, -1);
+		}
+
+		/// <summary>
+		/// Full logout: drops the connection, clears the login type and goes back to "NewLoad";
+		/// a button caller also gets the click sound.
+		/// </summary>
+		public static void Logout(bool fromButtonClick)
+		{
+			if (fromButtonClick)
+				SoundMgr.ClickSound();
+			CommonUIMgr.Logout();
 		}
 		#endregion
 		

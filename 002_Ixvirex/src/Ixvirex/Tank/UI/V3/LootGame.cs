@@ -269,7 +269,7 @@ namespace Ixvirex.Tank.UI.V3
             if (success)
                 Utility.SetActive(TankRepair, false);
         }
-        private void Instance_OnExclamationPrompt()
+        private void Instance_OnExclamationPrompt(string[] exclamationPrompts)
         {
             SetNotify();
         }
@@ -313,7 +313,7 @@ namespace Ixvirex.Tank.UI.V3
         {
             SoundMgr.ClickSound();
             HideTips();
-            BattlePrepare.Initial(Lobby.Instance.UIRoot, GameModeUI.GameMode.LootMode);
+            BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.LootMode);
         }
         private void FriendBtn_Click()
         {

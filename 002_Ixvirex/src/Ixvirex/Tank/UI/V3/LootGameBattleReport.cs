@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ixvirex.Tank.Loot.Handler;
 using UnityEngine.UI;
 
 namespace Ixvirex.Tank.UI.V3
@@ -143,7 +142,7 @@ namespace Ixvirex.Tank.UI.V3
 		/// A server prompt can arrive while the panel is open, so the defense badge is updated
 		/// live.
 		/// </summary>
-		void Instance_OnExclamationPrompt()
+		void Instance_OnExclamationPrompt(string[] exclamationPrompts)
 		{
 			SetNotify();
 		}

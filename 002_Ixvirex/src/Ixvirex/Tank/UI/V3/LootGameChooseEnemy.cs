@@ -1,4 +1,3 @@
-using Ixvirex.Tank.Loot.Handler;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Ixvirex.Tank.Loot.Handler;
 
 namespace Ixvirex.Tank.UI.V3
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Ixvirex.Common;
 
 namespace Ixvirex.Tank.UI.V3
 {

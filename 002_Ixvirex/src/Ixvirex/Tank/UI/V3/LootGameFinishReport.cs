@@ -1,4 +1,3 @@
-using Ixvirex.Tank.Loot.Handler;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ namespace Ixvirex.Tank.UI.V3
     using UnityEngine;
     using System.Collections.Generic;
     using UnityEngine.UI;
-    using UnityStandardAssets.ImageEffects;
 
 
     /// <summary>

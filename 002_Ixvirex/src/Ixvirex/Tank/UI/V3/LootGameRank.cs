@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Ixvirex.Common;
-using Ixvirex.UI;
 
 namespace Ixvirex.Tank.UI.V3
 {

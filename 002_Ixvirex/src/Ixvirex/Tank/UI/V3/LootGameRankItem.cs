@@ -1,5 +1,4 @@
 using Ixvirex.Tank.UI.V3;
-using Snaguya;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ namespace Ixvirex.Tank.UI.V3
 {
     using UnityEngine;
     using System.Collections.Generic;
-    using UnityStandardAssets.ImageEffects;
 
     public class LootGameRankPage : MonoBehaviour
     {

@@ -4,7 +4,6 @@ namespace Ixvirex.Tank.UI.V3
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine.UI;
-    using UnityStandardAssets.ImageEffects;
 
     /// <summary>
     /// Crystal shop; its list and balance are refreshed only from loot_store_info replies.

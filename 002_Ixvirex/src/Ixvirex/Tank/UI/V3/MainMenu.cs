@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Daikon.TweenOAnimation;
 using Ixvirex.Networking;
 using Ixvirex.Tank.UI.V3.Leaderboard;
 using UnityEngine;

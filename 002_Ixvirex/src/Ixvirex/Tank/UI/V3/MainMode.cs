@@ -1,6 +1,5 @@
 using DaikonForge.Tween.Components;
 using Ixvirex.Tank.UI.V3;
-using Ixvirex.Tank.UI.V3.Social;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

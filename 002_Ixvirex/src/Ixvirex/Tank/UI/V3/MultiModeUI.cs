@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Ixvirex.Networking;
 using Ixvirex.Tank.UI.FriendRoom;
-using Ixvirex.Tank.UI.Lobby;
 
 namespace Ixvirex.Tank.UI.V3
 {

@@ -1,5 +1,4 @@
 using Ixvirex.Networking;
-using Ixvirex.Networking.Models;
 using Ixvirex.Tank;
 using Ixvirex.Tank.UI.FriendRoom;
 using System;

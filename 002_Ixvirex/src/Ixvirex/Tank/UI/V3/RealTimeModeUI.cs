@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Ixvirex.Tank.UI.V3;
-using Ixvirex.Tank.UI.V3.Social;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -99,7 +98,7 @@ namespace Ixvirex.Tank.UI.V3
             }
 
             NeedRefresh3DCamera = true;
-            BattlePrepare.Initial(Lobby.Instance.UIRoot, targetMode);
+            BattlePrepare.Initial(Lobby.Instance.UIRoot, (SingleModeUI.GameMode)System.Enum.Parse(typeof(SingleModeUI.GameMode), targetMode.ToString()));
             // Locks panel switching for 1.2 seconds after starting battle preparation, so a second
             // tap cannot open another panel during the transition.
             UIPanelManager.Lock();

@@ -1,7 +1,6 @@
 using DaikonForge.Tween;
 using DaikonForge.Tween.Components;
 using Ixvirex.Networking;
-using Ixvirex.Tank.UI.DyKey;
 using Ixvirex.Tank.UI.FriendRoom;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Ixvirex.Tank.UI.Driver;
 using Ixvirex.Networking;
 using System.Collections.Generic;
-using Ixvirex.Tank.Resource;
 
 namespace Ixvirex.Tank.UI.V3
 {

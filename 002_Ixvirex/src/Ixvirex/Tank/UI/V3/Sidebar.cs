@@ -16,7 +16,7 @@ namespace Ixvirex.Tank.UI.V3 {
 		public TweenRectTransformAnchoredPosition SidebarPanelTween;
 		public Lobby2TweenRotation SidebarArrowTween;
 
-		private void Start() {
+		protected virtual void Start() {
 			SideBtn.onClick.AddListener(SideBtn_Click);
 			InviteCodeBtn.onClick.AddListener(InviteCodeBtn_Click);
 			ProfileBtn.onClick.AddListener(ProfileBtn_Click);
@@ -33,7 +33,7 @@ namespace Ixvirex.Tank.UI.V3 {
 				});
 		}
 
-		private void SideBtn_Click() {
+		protected void SideBtn_Click() {
 			if (SidebarPanelTween.CurrentStateIsShow) {
 				SidebarPanelTween.Hide();
 				SidebarArrowTween.Hide();
@@ -43,7 +43,7 @@ namespace Ixvirex.Tank.UI.V3 {
 			}
 		}
 
-		private void InviteCodeBtn_Click() {
+		protected void InviteCodeBtn_Click() {
 			// Each link first closes the panel and arrow, then opens its target.
 			SoundMgr.ClickSound();
 			SidebarPanelTween.Hide();
@@ -51,28 +51,28 @@ namespace Ixvirex.Tank.UI.V3 {
 			InviteUI.OpenUI();
 		}
 
-		private void ProfileBtn_Click() {
+		protected void ProfileBtn_Click() {
 			SoundMgr.ClickSound();
 			SidebarPanelTween.Hide();
 			SidebarArrowTween.Hide();
 			U_PersonalInfoUI.Open(U_PersonalInfoUI.PageType.Mystate);
 		}
 
-		private void SettingBtn_Click() {
+		protected void SettingBtn_Click() {
 			SoundMgr.ClickSound();
 			SidebarPanelTween.Hide();
 			SidebarArrowTween.Hide();
 			LobbyOptionUI.OpenUI();
 		}
 
-		private void ContactBtn_Click() {
+		protected void ContactBtn_Click() {
 			SoundMgr.ClickSound();
 			SidebarPanelTween.Hide();
 			SidebarArrowTween.Hide();
 			Platform.showServicePage(Client.Instance.SessionKey);
 		}
 
-		private void FBBtn_Click() {
+		protected void FBBtn_Click() {
 			SoundMgr.ClickSound();
 			SidebarPanelTween.Hide();
 			SidebarArrowTween.Hide();

@@ -2,7 +2,6 @@ using System;
 using DaikonForge.Tween;
 using DaikonForge.Tween.Components;
 using Ixvirex.Networking;
-using Ixvirex.Tank.UI.Battle;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

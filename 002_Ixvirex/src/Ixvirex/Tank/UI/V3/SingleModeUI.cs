@@ -981,7 +981,8 @@ namespace Ixvirex.Tank.UI.V3
             BloodyBattleMode,
             MutliMode,
             ExperienceMode,
-            TutorialMode
+            TutorialMode,
+            LootMode
         }
 
         #endregion

@@ -7,8 +7,8 @@ namespace Ixvirex.Tank.UI.V3
 {
     public class SubWeaponActionButton : MonoBehaviour
     {
-        private const emMoneyType UPGRADE_MONEY_TYPE = emMoneyType.GMoney;
-        private const emMoneyType FINISH_MONEY_TYPE = emMoneyType.Cash;
+        private const emMoneyType UPGRADE_MONEY_TYPE = emMoneyType.TankCoin;
+        private const emMoneyType FINISH_MONEY_TYPE = emMoneyType.Gold;
 
         private const string LV_TO_UPGRADE = "wpn005";
 

@@ -1,4 +1,3 @@
-using Ixvirex.Tank.UI.V3.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Diagnostics;
-using UIEnum;
 
 namespace Ixvirex.Tank.UI.V3
 {
+	using UI = global::UIEnum.UI;
 	/// <summary>
 	/// Keeps the open pop-ups as a stack where the last item is the top; each UI id appears at most
 	/// once because OpenPanel ignores ids already in the list.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Ixvirex.UI;
 namespace Ixvirex.Tank.UI.V3
 {
     public class U_DailyActGiftItem : MonoBehaviour

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Ixvirex.Networking;
-using Ixvirex.Protocol.Common;
 
 namespace Ixvirex.Tank.UI.V3
 {

@@ -132,7 +132,9 @@ namespace Ixvirex.Tank.UI.V3
         {
             Mystate,
             Account,
-            OtherState
+            OtherState,
+            // A loot-game opponent's profile, filled into SessionInfoUI and shown as another player's state.
+            LootPlayerDetail = OtherState
         }
 
 

@@ -1,4 +1,3 @@
-using Ixvirex.ComponentModel;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

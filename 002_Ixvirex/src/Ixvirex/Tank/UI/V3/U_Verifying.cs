@@ -1,4 +1,3 @@
-using Ixvirex.ComponentModel;
 using Ixvirex.Networking;
 using UnityEngine;
 using UnityEngine.Events;

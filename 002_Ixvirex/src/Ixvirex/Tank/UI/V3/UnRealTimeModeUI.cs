@@ -1,6 +1,4 @@
 using Ixvirex.Tank.UI.V3;
-using Ixvirex.Tank.UI.V3.MiniGame;
-using Ixvirex.Tank.UI.V3.Social;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

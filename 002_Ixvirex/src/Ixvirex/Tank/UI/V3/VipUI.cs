@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Lobby3PacketDefinition;
 
 namespace Ixvirex.Tank.UI.V3
 {

@@ -1,0 +1,9 @@
+namespace Ixvirex.Networking
+{
+	public enum ConnectionState
+	{
+		Disconnected,
+		Connecting,
+		Connected,
+	}
+}

@@ -1,0 +1,384 @@
+// Stand-in for Unity: Engine, the player loop the Unity player runs (frames, scenes, object registry, trace) and the hooks the stand-in's player calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		static readonly List<GameObject> sceneObjects = new List<GameObject>();
+		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		static readonly List<string> sceneNames = new List<string>();
+		static readonly List<Component> deferred = new List<Component>();
+		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static int deferDepth;
+		static int placeholderDepth;
+		static bool quitSent;
+		static string pendingScene;
+		static bool pendingAdditive;
+		static AsyncOperation pendingSceneOperation;
+		static string dataPath;
+		static string playerDataPath;
+
+		// ---- hooks for the player ----
+
+		public static bool TraceEnabled { get; set; } = Environment.GetEnvironmentVariable("UNITY_TRACE") == "1";
+
+		/// <summary>Set by Application.Quit; the player stops its loop when it sees it.</summary>
+		public static bool QuitRequested { get; internal set; }
+
+		public static void Trace(string line)
+		{
+			if (TraceEnabled) Console.WriteLine(line);
+		}
+
+		public static void TraceText(Component c, string text)
+		{
+			if (TraceEnabled && c != null) Console.WriteLine("text " + PathOf(c.gameObject) + ": " + text);
+		}
+
+		public static string PathOf(GameObject go)
+		{
+			if ((object)go == null) return "";
+			string path = go.name;
+			for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+			return path;
+		}
+
+		public static GameObject FindByPath(string path)
+		{
+			string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+			foreach (GameObject root in SceneObjects().Where(go => go.transform.parent == null && go.name == parts[0]).ToArray())
+			{
+				Transform found = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+				if (found != null) return found.gameObject;
+			}
+			return null;
+		}
+
+		/// <summary>The game's data/ folder: env IXVIREX_DATA, else the nearest data/ up from the current directory or the app's folder.</summary>
+		public static string DataPath
+		{
+			get { return dataPath ?? (dataPath = Environment.GetEnvironmentVariable("IXVIREX_DATA") ?? FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory) ?? Path.GetFullPath("data")); }
+			set { dataPath = value; }
+		}
+
+		/// <summary>The player's own files (PlayerPrefs, persistentDataPath, cache): env UNITY_PLAYER_DATA, else unity-player/ in the temp folder.</summary>
+		public static string PlayerDataPath
+		{
+			get { return playerDataPath ?? (playerDataPath = Environment.GetEnvironmentVariable("UNITY_PLAYER_DATA") ?? Path.Combine(Path.GetTempPath(), "unity-player")); }
+			set { playerDataPath = value; }
+		}
+
+		static string FindUp(string directory)
+		{
+			for (DirectoryInfo d = new DirectoryInfo(directory); d != null; d = d.Parent)
+				if (Directory.Exists(Path.Combine(d.FullName, "data"))) return Path.Combine(d.FullName, "data");
+			return null;
+		}
+
+		/// <summary>Adds a scene to the table Application.LoadLevel reads; build makes its root objects.</summary>
+		public static void RegisterScene(string name, Action build)
+		{
+			if (!scenes.ContainsKey(name)) sceneNames.Add(name);
+			scenes[name] = build;
+		}
+
+		/// <summary>Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, destroys, scene loads.</summary>
+		public static void Tick(float deltaTime)
+		{
+			LoadPendingScene();
+			Time.BeginFrame(deltaTime);
+			CallStarts();
+			while (Time.StepFixed())
+			{
+				ForEachRunning("FixedUpdate");
+				Physics.Simulate(Time.fixedDeltaTime);
+				Coroutines.Resume(Coroutines.Phase.Fixed);
+			}
+			Time.EndFixed();
+			ForEachRunning("Update");
+			MonoBehaviour.RunInvokes();
+			Coroutines.Resume(Coroutines.Phase.Update);
+			ForEachRunning("LateUpdate");
+			Input.EndFrame();
+			Coroutines.Resume(Coroutines.Phase.EndOfFrame);
+			RunDestroys();
+			LoadPendingScene();
+			if (QuitRequested && !quitSent) { quitSent = true; SendToAll("OnApplicationQuit"); }
+		}
+
+		// ---- scenes ----
+
+		internal static IList<string> SceneNames { get { return sceneNames; } }
+
+		internal static void RequestScene(string name, bool additive, AsyncOperation operation)
+		{
+			if (!scenes.ContainsKey(name))
+			{
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return;
+			}
+			pendingScene = name;
+			pendingAdditive = additive;
+			pendingSceneOperation = operation;
+		}
+
+		static void LoadPendingScene()
+		{
+			if (pendingScene == null) return;
+			if (pendingSceneOperation != null && !pendingSceneOperation.allowSceneActivation) { pendingSceneOperation.progress = 0.9f; return; }
+			string name = pendingScene;
+			AsyncOperation operation = pendingSceneOperation;
+			pendingScene = null;
+			pendingSceneOperation = null;
+			Trace("scene " + name);
+			if (!pendingAdditive)
+			{
+				foreach (GameObject root in sceneObjects.Where(go => go.transform.parent == null && !go.dontDestroyOnLoad).ToArray())
+					DestroyNow(root);
+				Application.loadedLevelName = name;
+				Application.loadedLevel = sceneNames.IndexOf(name);
+				Time.LevelLoaded();
+			}
+			BeginDefer();
+			try { scenes[name](); }
+			catch (Exception e) { Debug.LogException(e); }
+			EndDefer();
+			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+				if (!behaviour.destroyed && behaviour.isActiveAndEnabled) Call(behaviour, "OnLevelWasLoaded", Application.loadedLevel);
+			if (operation != null) { operation.progress = 1f; operation.isDone = true; }
+		}
+
+		// ---- objects and their callbacks ----
+
+		internal static IEnumerable<GameObject> SceneObjects() { return sceneObjects.ToArray().Where(go => !go.destroyed); }
+
+		internal static int RootIndex(Transform t) { return sceneObjects.Where(go => go.transform.parent == null).ToList().IndexOf(t.gameObject); }
+
+		internal static void Register(GameObject go) { sceneObjects.Add(go); }
+
+		// While a scene is built or a copy made, Awake waits until every field is set, as when Unity loads serialized objects.
+		internal static void BeginDefer() { deferDepth++; }
+
+		internal static void EndDefer()
+		{
+			if (--deferDepth > 0) return;
+			Component[] added = deferred.ToArray();
+			deferred.Clear();
+			foreach (Component c in added)
+				if (!c.destroyed) Serialization.FillSerializedFields(c);
+			foreach (Component c in added)
+			{
+				MonoBehaviour behaviour = c as MonoBehaviour;
+				if (behaviour != null && !behaviour.destroyed && !behaviour.awoken && behaviour.gameObject.activeInHierarchy) Awake(behaviour);
+			}
+		}
+
+		internal static void ComponentAdded(Component c)
+		{
+			if (deferDepth > 0) { deferred.Add(c); return; }
+			Serialization.FillSerializedFields(c);
+			MonoBehaviour behaviour = c as MonoBehaviour;
+			if (behaviour != null && c.gameObject.activeInHierarchy) Awake(behaviour);
+		}
+
+		/// <summary>Gives an empty serialized reference field a blank child holding the component, as a scene with blank art would (depth-limited).</summary>
+		internal static Object MakePlaceholder(Component owner, string name, Type type)
+		{
+			if (placeholderDepth >= 2) return null;
+			placeholderDepth++;
+			try
+			{
+				GameObject child = new GameObject(name);
+				child.transform.SetParent(owner.transform, false);
+				if (type == typeof(GameObject)) return child;
+				return child.GetComponent(type) ?? child.AddComponent(type);
+			}
+			finally { placeholderDepth--; }
+		}
+
+		internal static IEnumerable<Type> RequiredComponents(Type type)
+		{
+			foreach (RequireComponent attribute in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (FieldInfo f in typeof(RequireComponent).GetFields())
+					if (f.FieldType == typeof(Type) && f.GetValue(attribute) != null) yield return (Type)f.GetValue(attribute);
+		}
+
+		static void Awake(MonoBehaviour behaviour)
+		{
+			behaviour.awoken = true;
+			behaviours.Add(behaviour);
+			Call(behaviour, "Awake");
+			if (!behaviour.destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy) behaviour.CallEnable();
+		}
+
+		// A GameObject's activeInHierarchy changed: wake, enable or disable the behaviours below it.
+		internal static void ActivationChanged(GameObject go, bool active)
+		{
+			foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+			{
+				if (t.gameObject.activeInHierarchy != active) continue;
+				foreach (MonoBehaviour behaviour in t.gameObject.GetComponents<MonoBehaviour>())
+				{
+					if (!active)
+					{
+						if (behaviour.awoken && behaviour.enabled) behaviour.CallDisable();
+						behaviour.StopAllCoroutines();
+					}
+					else if (!behaviour.awoken)
+					{
+						if (deferDepth > 0) deferred.Add(behaviour); else Awake(behaviour);
+					}
+					else if (behaviour.enabled) behaviour.CallEnable();
+				}
+			}
+		}
+
+		static void CallStarts()
+		{
+			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+			{
+				if (behaviour.started || behaviour.destroyed || !behaviour.isActiveAndEnabled) continue;
+				behaviour.started = true;
+				Coroutines.StartIfRoutine(behaviour, Call(behaviour, "Start"), "Start");
+			}
+		}
+
+		static void ForEachRunning(string method)
+		{
+			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+				if (behaviour.started && !behaviour.destroyed && behaviour.isActiveAndEnabled) Call(behaviour, method);
+		}
+
+		/// <summary>Sends OnApplicationPause(paused) or OnApplicationQuit to every behaviour, as the player does on those events.</summary>
+		public static void SendToAll(string method, params object[] args)
+		{
+			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+				if (!behaviour.destroyed && behaviour.isActiveAndEnabled) Call(behaviour, method, args);
+		}
+
+		// Finds a method of the behaviour's class by name and count of arguments, public or not, in the class or its bases.
+		internal static MethodInfo FindMethod(Type type, string name, int argumentCount)
+		{
+			string key = type.FullName + "/" + name + "/" + argumentCount;
+			MethodInfo found;
+			lock (methodCache)
+			{
+				if (methodCache.TryGetValue(key, out found)) return found;
+				for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argumentCount && !m.IsGenericMethodDefinition);
+				methodCache[key] = found;
+				return found;
+			}
+		}
+
+		// Calls a message method if the class has one; an exception is logged, as Unity does, and the frame goes on.
+		internal static object Call(object target, string method, params object[] args)
+		{
+			MethodInfo m = FindMethod(target.GetType(), method, args.Length);
+			if (m == null) return null;
+			return Invoke(target, m, args);
+		}
+
+		internal static object Invoke(object target, MethodInfo m, object[] args)
+		{
+			try { return m.Invoke(target, args); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			catch (ArgumentException e) { Debug.LogException(e); }
+			return null;
+		}
+
+		internal static void SendMessage(GameObject[] targets, string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (GameObject go in targets)
+			{
+				if (go.destroyed || !go.activeInHierarchy) continue;
+				foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
+				{
+					MethodInfo m = FindMethod(behaviour.GetType(), methodName, 1);
+					object[] args = new[] { value };
+					if (m == null || (value != null && !m.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
+					{
+						m = FindMethod(behaviour.GetType(), methodName, 0);
+						args = new object[0];
+					}
+					if (m == null) continue;
+					received = true;
+					Coroutines.StartIfRoutine(behaviour, Invoke(behaviour, m, args), methodName);
+				}
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		// ---- destroying ----
+
+		internal static void QueueDestroy(Object obj, float time) { destroyQueue.Add(new KeyValuePair<Object, float>(obj, time)); }
+
+		static void RunDestroys()
+		{
+			KeyValuePair<Object, float>[] due = destroyQueue.Where(entry => entry.Value <= Time.time).ToArray();
+			foreach (KeyValuePair<Object, float> entry in due) destroyQueue.Remove(entry);
+			foreach (KeyValuePair<Object, float> entry in due)
+				if (!entry.Key.destroyed) DestroyNow(entry.Key);
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			GameObject go = obj as GameObject;
+			Component component = obj as Component;
+			if (component is Transform) go = component.gameObject;
+			if (go != null)
+			{
+				Transform[] all = go.GetComponentsInChildren<Transform>(true);
+				if (!go.isAsset)
+				{
+					if (go.activeInHierarchy)
+						foreach (Transform t in all)
+							foreach (MonoBehaviour behaviour in t.GetComponents<MonoBehaviour>())
+								if (behaviour.awoken && behaviour.enabled && t.gameObject.activeInHierarchy) behaviour.CallDisable();
+					foreach (Transform t in all)
+						foreach (MonoBehaviour behaviour in t.GetComponents<MonoBehaviour>())
+							if (behaviour.awoken) Call(behaviour, "OnDestroy");
+				}
+				go.transform.Detach();
+				foreach (Transform t in all)
+				{
+					foreach (Component c in t.gameObject.components) Forget(c);
+					t.gameObject.destroyed = true;
+					sceneObjects.Remove(t.gameObject);
+				}
+			}
+			else if (component != null)
+			{
+				MonoBehaviour behaviour = component as MonoBehaviour;
+				if (behaviour != null && behaviour.awoken)
+				{
+					if (behaviour.isActiveAndEnabled) behaviour.CallDisable();
+					Call(behaviour, "OnDestroy");
+				}
+				Forget(component);
+				component.gameObject.components.Remove(component);
+			}
+			else obj.destroyed = true;
+		}
+
+		static void Forget(Component c)
+		{
+			c.destroyed = true;
+			MonoBehaviour behaviour = c as MonoBehaviour;
+			if (behaviour == null) return;
+			behaviours.Remove(behaviour);
+			behaviour.StopAllCoroutines();
+			behaviour.CancelInvoke();
+		}
+	}
+}
