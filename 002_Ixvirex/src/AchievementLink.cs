@@ -142,7 +142,7 @@ public class AchievementLink : MonoBehaviour
 			Ixvirex.Tank.UI.V3.InboxLogic.OpenUI();
 			break;
 		case (int)Link.LegionChatChannel: //公會聊天泡泡
-			U_ChatManager.Open(U_ChatManager.SendChannel.Legion);
+			ChatManager.Open((int)Channel.Legion);
 			break;
 		case (int)Link.ContentUnlock: //內容解鎖
 			Ixvirex.Tank.UI.V3.ContentUnlockUI.OpenUI();

@@ -6,6 +6,7 @@ using UnityEngine;
 public class BaseDamage : DamageBehaviour
 {
     public Base BaseBehaviour;
+    public GameObject[] AnimationPrefabs;
 
 	private const float SoundIntervalTime = 3f;
 
@@ -24,13 +25,13 @@ public class BaseDamage : DamageBehaviour
 		}));
     }
 
-    public override void TakeDamage(DamageType type, int damage, IFire fireObj, Vector3 firePoint, string collider)
+    public override int TakeDamage(DamageType type, int damage, IFire fireObj, Vector3 firePoint)
     {
         // Hits from the base's own team are ignored completely: no report, no damage, no sound.
         if (fireObj.TeamID != BaseBehaviour.TeamID)
         {
             FillReport(damage, fireObj);
-            BaseBehaviour.TakeDamage(damage, firePoint, fireObj, collider);
+            BaseBehaviour.TakeDamage(damage, firePoint, fireObj, string.Empty);
 
             // The hurt sound plays at most once every 3 seconds, with a different clip for the
             // local team's base.
@@ -46,8 +47,13 @@ public class BaseDamage : DamageBehaviour
                     SoundEffectManager.Play("Sound/Effect/base_hurt2", Vector3.zero);
                 }
             }
+            return damage;
         }
+        return 0;
     }
+
+    // A base is never healed.
+    public override void TakeRecovery(DamageType type, int recovery, IFire fireObj, Vector3 firePoint) { }
 
     public override string guid { get { return BaseBehaviour.guid; } }
 

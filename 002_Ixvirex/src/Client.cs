@@ -311,6 +311,50 @@ public class Client
 
         mSocketDispatcher.Add("lobby_battle_open", Socket_LobbyBattleOpen); //C893.81
         mSocketDispatcher.Add("exp_battle_info", Socket_ExpBattleInfo); //C893.82
+
+        // Community: friends, blacklist, player mail.
+        mSocketDispatcher.Add("friend_list", Socket_FriendList);
+        mSocketDispatcher.Add("invite_friend_list", Socket_InviteFriendList);
+        mSocketDispatcher.Add("ignore_list", Socket_IgnoreList);
+        mSocketDispatcher.Add("mail_list", Socket_MailList);
+        mSocketDispatcher.Add("accept_invite_friend", Socket_AcceptInviteFriend);
+        mSocketDispatcher.Add("reject_invite_friend", Socket_RejectInviteFriend);
+        mSocketDispatcher.Add("delete_friend", Socket_DeleteFriend);
+        mSocketDispatcher.Add("del_ignore", Socket_DeleteIgnore);
+        mSocketDispatcher.Add("del_mail", Socket_DeleteMail);
+        mSocketDispatcher.Add("search_player", Socket_SearchPlayer);
+        mSocketDispatcher.Add("invite_friend", Socket_InviteFriend);
+        mSocketDispatcher.Add("add_ignore", Socket_AddIgnore);
+        mSocketDispatcher.Add("new_mail", Socket_NewMail);
+        mSocketDispatcher.Add("legion_new_mail", Socket_LegionNewMail);
+        mSocketDispatcher.Add("set_msg", Socket_SetMsg);
+        mSocketDispatcher.Add("mail_content", Socket_MailContent);
+
+        // Guest account binding.
+        mSocketDispatcher.Add("do_guestID_info", Socket_DoGuestIdInfo);
+        mSocketDispatcher.Add("do_guestID_bind", Socket_DoGuestIdBind);
+        mSocketDispatcher.Add("do_guestID_switch", Socket_DoGuestIdSwitch);
+        mSocketDispatcher.Add("do_guestID_unbind", Socket_DoGuestIdUnbind);
+
+        // Loot game.
+        mSocketDispatcher.Add("loot_game_status", Socket_LootGameStatus);
+        mSocketDispatcher.Add("loot_driver", Socket_LootDriver);
+        mSocketDispatcher.Add("loot_player_detail", Socket_LootPlayerDetail);
+        mSocketDispatcher.Add("loot_enemy_list", Socket_LootEnemyList);
+        mSocketDispatcher.Add("loot_friend_list", Socket_LootFriendList);
+        mSocketDispatcher.Add("loot_def_friend", Socket_LootDefFriend);
+        mSocketDispatcher.Add("loot_buy_ap", Socket_LootBuyAP);
+        mSocketDispatcher.Add("loot_buy_friend_cd", Socket_LootBuyFriendCD);
+        mSocketDispatcher.Add("loot_log", Socket_LootLog);
+        mSocketDispatcher.Add("loot_log_del", Socket_LootLogDel);
+        mSocketDispatcher.Add("loot_log_clear", Socket_LootLogClear);
+        mSocketDispatcher.Add("loot_rank", Socket_LootRank);
+        mSocketDispatcher.Add("loot_gift", Socket_LootGift);
+        mSocketDispatcher.Add("loot_last_score", Socket_LootLastScore);
+        mSocketDispatcher.Add("loot_store_info", Socket_LootStoreInfo);
+        mSocketDispatcher.Add("loot_exchange_item", Socket_LootExchangeItem);
+
+        mSocketDispatcher.Add("lottery_content", Socket_LotteryContent);
     }
 
     //------------------------------------------------
@@ -582,6 +626,62 @@ public class Client
 
     public event System.Action<bool, Dictionary<string, object>> OnExpBattleInfo;
     public event System.Action<string[]> OnLobbyBattleOpen;
+
+    // Community replies. The Pre* events update CommunityData before the pages hear the On* ones.
+    public event System.Action<List<object>> PreFriendList;
+    public event System.Action<List<object>> OnFriendList;
+    public event System.Action<List<object>> PreInviteFriendList;
+    public event System.Action<List<object>> OnInviteFriendList;
+    public event System.Action<List<object>> PreIgnoreList;
+    public event System.Action<List<object>> OnIgnoreList;
+    public event System.Action<List<object>> PreMailList;
+    public event System.Action<List<object>> OnMailList;
+    public event System.Action<string> PreAcceptInviteFriend;
+    public event System.Action<int, string, string> OnAcceptInviteFriend;
+    public event System.Action<string> PreRejectInviteFriend;
+    public event System.Action<int, string, string> OnRejectInviteFriend;
+    public event System.Action<string> PreDeleteFriend;
+    public event System.Action<int, string, string> OnDeleteFriend;
+    public event System.Action<string> PreDeleteIgnore;
+    public event System.Action<int, string, string> OnDeleteIgnore;
+    public event System.Action<string> PreDeleteMail;
+    public event System.Action<int, string, string> OnDeleteMail;
+    public event System.Action<Dictionary<string, object>> OnSearchPlayer;
+    public event System.Action<int, string> OnInviteFriend;
+    public event System.Action<int, string> OnAddIgnore;
+    public event System.Action<int, string> OnNewMail;
+    public event System.Action<int, string> OnLegionNewMail;
+    public event System.Action<int, string> OnSetMsg;
+    public event System.Action<int, Dictionary<string, object>, string> OnMailContent;
+
+    // Guest account binding: (result, google, facebook, vk, message) and (result, type, user id, message).
+    public event System.Action<int, string, string, string, string> OnDoGuestIdInfo;
+    public event System.Action<int, string, string, string> OnDoGuestIdBind;
+    public event System.Action<int, string, string, string> OnDoGuestIdSwitch;
+    public event System.Action<int, string, string> OnDoGuestIdUnbind;
+
+    // Loot game replies; the last string is the server's message on failure.
+    public event System.Action<int, Dictionary<string, object>, string> OnLootGameStatus;
+    public event System.Action<int, string> OnLootDriver;
+    public event System.Action<int, Dictionary<string, object>, string> OnLootPlayerDetail;
+    public event System.Action<int, int, List<object>, string> OnLootEnemyList;
+    public event System.Action<int, int, List<object>, string> OnLootFriendList;
+    public event System.Action<int, string, int, string> OnLootDefFriend;
+    public event System.Action<int, int, string> OnLootBuyAP;
+    public event System.Action<int, string, string> OnLootBuyFriendCD;
+    public event System.Action<int, int, List<object>, string> OnLootLog;
+    public event System.Action<int, string, string> OnLootLogDel;
+    public event System.Action<int, int, string> OnLootLogClear;
+    public event System.Action<int, List<object>, int, string> OnGetLootGameRank;
+    public event System.Action<Dictionary<string, object>, int, int> OnGetLootGameGift;
+    public event System.Action<bool, int, int, int, int, string, int, string> OnLootGameLastScore;
+    public event System.Action<int, int, List<object>, string> OnLootStoreInfo;
+    public event System.Action<int, string, int, string> OnLootExchangeItem;
+
+    // The recruit preview's driver list, pushed by the server.
+    public event System.Action<List<string>> OnLotteryContent;
+    // input_invite_code's reply, for the screens that read it as a result and message.
+    public event EventNotify OnInviteReceive;
 
     //------------------------------------------------
     //是否顯示我的遊戲戰績
@@ -2762,12 +2862,20 @@ public class Client
     private void Socket_OnInputInviteCodeResult(string value)
     {
         object[] objs = ReadArray(value);
-        if (objs == null || OnInputInviteCodeResult == null)
+        if (objs == null)
         {
             return;
         }
         bool success = Utility.ConvertToInt32(objs[0], 0) == 1;
         string errMsg = success ? string.Empty : Utility.ConvertToString(objs[1], string.Empty);
+        if (OnInviteReceive != null)
+        {
+            OnInviteReceive(Utility.ConvertToInt32(objs[0], 0), errMsg);
+        }
+        if (OnInputInviteCodeResult == null)
+        {
+            return;
+        }
         OnInputInviteCodeResult(success, errMsg);
     }
 
@@ -4186,4 +4294,327 @@ public class Client
             OnLobbyBattleOpen(objs[0] as string[]);
         }
     }
+
+    #region Community, guest binding, loot game
+
+    // Community list replies are [1, [entries]] or [0, "message"]; a failure hands out null, which
+    // keeps CommunityData's list.
+    private static List<object> ReadResultList(string value)
+    {
+        object[] objs = ReadArray(value);
+        return Utility.GetIntValue(objs, 0, 0) == 1 ? Utility.GetListValue(objs, 1, new List<object>()) : null;
+    }
+
+    private void Socket_FriendList(string value)
+    {
+        List<object> list = ReadResultList(value);
+        if (PreFriendList != null) PreFriendList(list);
+        if (OnFriendList != null) OnFriendList(list);
+    }
+
+    private void Socket_InviteFriendList(string value)
+    {
+        List<object> list = ReadResultList(value);
+        if (PreInviteFriendList != null) PreInviteFriendList(list);
+        if (OnInviteFriendList != null) OnInviteFriendList(list);
+    }
+
+    private void Socket_IgnoreList(string value)
+    {
+        List<object> list = ReadResultList(value);
+        if (PreIgnoreList != null) PreIgnoreList(list);
+        if (OnIgnoreList != null) OnIgnoreList(list);
+    }
+
+    private void Socket_MailList(string value)
+    {
+        List<object> list = ReadResultList(value);
+        if (PreMailList != null) PreMailList(list);
+        if (OnMailList != null) OnMailList(list);
+    }
+
+    // Replies about one player or mail: [1, "id"] or [0, "id", "message"]. The Pre event runs only
+    // on success.
+    private static void RaiseIdResult(string value, System.Action<string> pre, System.Action<int, string, string> on)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        string id = Utility.GetStringValue(objs, 1, string.Empty);
+        if (result == 1 && pre != null)
+        {
+            pre(id);
+        }
+        if (on != null)
+        {
+            on(result, id, Utility.GetStringValue(objs, 2, string.Empty));
+        }
+    }
+
+    private void Socket_AcceptInviteFriend(string value) { RaiseIdResult(value, PreAcceptInviteFriend, OnAcceptInviteFriend); }
+    private void Socket_RejectInviteFriend(string value) { RaiseIdResult(value, PreRejectInviteFriend, OnRejectInviteFriend); }
+    private void Socket_DeleteFriend(string value) { RaiseIdResult(value, PreDeleteFriend, OnDeleteFriend); }
+    private void Socket_DeleteIgnore(string value) { RaiseIdResult(value, PreDeleteIgnore, OnDeleteIgnore); }
+    private void Socket_DeleteMail(string value) { RaiseIdResult(value, PreDeleteMail, OnDeleteMail); }
+
+    // Replies of [result, "message"]: the message is the error text, or for set_msg the stored text.
+    private static void RaiseResultMessage(string value, System.Action<int, string> on)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || on == null)
+        {
+            return;
+        }
+        on(Utility.GetIntValue(objs, 0, 0), Utility.GetStringValue(objs, 1, string.Empty));
+    }
+
+    private void Socket_InviteFriend(string value) { RaiseResultMessage(value, OnInviteFriend); }
+    private void Socket_AddIgnore(string value) { RaiseResultMessage(value, OnAddIgnore); }
+    private void Socket_NewMail(string value) { RaiseResultMessage(value, OnNewMail); }
+    private void Socket_LegionNewMail(string value) { RaiseResultMessage(value, OnLegionNewMail); }
+    private void Socket_SetMsg(string value) { RaiseResultMessage(value, OnSetMsg); }
+
+    /// <summary>
+    /// [1, {player}] or [1, {}] when nobody has that name. A failure also reaches the page as an
+    /// empty dictionary, which it shows as "no player found".
+    /// </summary>
+    private void Socket_SearchPlayer(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (OnSearchPlayer != null)
+        {
+            OnSearchPlayer(Utility.GetIntValue(objs, 0, 0) == 1 ? Utility.GetDictionaryValue(objs, 1, new Dictionary<string, object>()) : new Dictionary<string, object>());
+        }
+    }
+
+    // Replies of [1, {data}] or [0, "message"].
+    private static void RaiseResultDictionary(string value, System.Action<int, Dictionary<string, object>, string> on)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || on == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        if (result == 1)
+        {
+            on(result, Utility.GetDictionaryValue(objs, 1, new Dictionary<string, object>()), string.Empty);
+        }
+        else
+        {
+            on(result, null, Utility.GetStringValue(objs, 1, string.Empty));
+        }
+    }
+
+    private void Socket_MailContent(string value) { RaiseResultDictionary(value, OnMailContent); }
+    private void Socket_LootGameStatus(string value) { RaiseResultDictionary(value, OnLootGameStatus); }
+    private void Socket_LootPlayerDetail(string value) { RaiseResultDictionary(value, OnLootPlayerDetail); }
+
+    /// <summary>[1, {"google": id, "facebook": id, "vk": id}] (an empty id is not linked) or [0, "message"].</summary>
+    private void Socket_DoGuestIdInfo(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnDoGuestIdInfo == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        Dictionary<string, object> ids = result == 1 ? Utility.GetDictionaryValue(objs, 1) : null;
+        OnDoGuestIdInfo(result, ids.GetStringValue("google", string.Empty), ids.GetStringValue("facebook", string.Empty),
+            ids.GetStringValue("vk", string.Empty), result == 1 ? string.Empty : Utility.GetStringValue(objs, 1, string.Empty));
+    }
+
+    // [1, "type", "user id"] or [0, "type", "message"].
+    private static void RaiseGuestIdResult(string value, System.Action<int, string, string, string> on)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || on == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        string third = Utility.GetStringValue(objs, 2, string.Empty);
+        on(result, Utility.GetStringValue(objs, 1, string.Empty), result == 1 ? third : string.Empty, result == 1 ? string.Empty : third);
+    }
+
+    private void Socket_DoGuestIdBind(string value) { RaiseGuestIdResult(value, OnDoGuestIdBind); }
+    private void Socket_DoGuestIdSwitch(string value) { RaiseGuestIdResult(value, OnDoGuestIdSwitch); }
+
+    /// <summary>[1, "type"] or [0, "type", "message"].</summary>
+    private void Socket_DoGuestIdUnbind(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnDoGuestIdUnbind == null)
+        {
+            return;
+        }
+        OnDoGuestIdUnbind(Utility.GetIntValue(objs, 0, 0), Utility.GetStringValue(objs, 1, string.Empty), Utility.GetStringValue(objs, 2, string.Empty));
+    }
+
+    // Replies of [1, "id"] or [0, "message"]: the id or the message in one string.
+    private void Socket_LootDriver(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnLootDriver == null)
+        {
+            return;
+        }
+        OnLootDriver(Utility.GetIntValue(objs, 0, 0), Utility.GetStringValue(objs, 1, string.Empty));
+    }
+
+    // Replies of [1, type, [entries]] or [0, "message"].
+    private static void RaiseTypedList(string value, System.Action<int, int, List<object>, string> on)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || on == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        if (result == 1)
+        {
+            on(result, Utility.GetIntValue(objs, 1, 0), Utility.GetListValue(objs, 2, new List<object>()), string.Empty);
+        }
+        else
+        {
+            on(result, 0, null, Utility.GetStringValue(objs, 1, string.Empty));
+        }
+    }
+
+    private void Socket_LootEnemyList(string value) { RaiseTypedList(value, OnLootEnemyList); }
+    private void Socket_LootFriendList(string value) { RaiseTypedList(value, OnLootFriendList); }
+    private void Socket_LootLog(string value) { RaiseTypedList(value, OnLootLog); }
+    /// <summary>[1, crystal, [items]] or [0, "message"].</summary>
+    private void Socket_LootStoreInfo(string value) { RaiseTypedList(value, OnLootStoreInfo); }
+
+    /// <summary>[1, "friend muid" ("" = the system defender), defence seconds, "tank id"] or [0, "message"].</summary>
+    private void Socket_LootDefFriend(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnLootDefFriend == null)
+        {
+            return;
+        }
+        OnLootDefFriend(Utility.GetIntValue(objs, 0, 0), Utility.GetStringValue(objs, 1, string.Empty),
+            Utility.GetIntValue(objs, 2, 0), Utility.GetStringValue(objs, 3, string.Empty));
+    }
+
+    /// <summary>[1, current AP] or [0, "message"].</summary>
+    private void Socket_LootBuyAP(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnLootBuyAP == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        OnLootBuyAP(result, result == 1 ? Utility.GetIntValue(objs, 1, 0) : 0, result == 1 ? string.Empty : Utility.GetStringValue(objs, 1, string.Empty));
+    }
+
+    // Replies of [1, "id"] or [0, "message"], raised as (result, id, message).
+    private static void RaiseIdOrMessage(string value, System.Action<int, string, string> on)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || on == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        string text = Utility.GetStringValue(objs, 1, string.Empty);
+        on(result, result == 1 ? text : string.Empty, result == 1 ? string.Empty : text);
+    }
+
+    private void Socket_LootBuyFriendCD(string value) { RaiseIdOrMessage(value, OnLootBuyFriendCD); }
+    private void Socket_LootLogDel(string value) { RaiseIdOrMessage(value, OnLootLogDel); }
+
+    /// <summary>[1, report type] or [0, "message"].</summary>
+    private void Socket_LootLogClear(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnLootLogClear == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        OnLootLogClear(result, result == 1 ? Utility.GetIntValue(objs, 1, 0) : 0, result == 1 ? string.Empty : Utility.GetStringValue(objs, 1, string.Empty));
+    }
+
+    /// <summary>[1, [rows], seconds until the next update (0 = none)] or [0, "message"].</summary>
+    private void Socket_LootRank(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnGetLootGameRank == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        if (result == 1)
+        {
+            OnGetLootGameRank(result, Utility.GetListValue(objs, 1, new List<object>()), Utility.GetIntValue(objs, 2, 0), string.Empty);
+        }
+        else
+        {
+            OnGetLootGameRank(result, null, 0, Utility.GetStringValue(objs, 1, string.Empty));
+        }
+    }
+
+    /// <summary>[1, {gift type: gifts}, rank reward seconds, percent reward seconds]; a failure raises nothing.</summary>
+    private void Socket_LootGift(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (Utility.GetIntValue(objs, 0, 0) == 1 && OnGetLootGameGift != null)
+        {
+            OnGetLootGameGift(Utility.GetDictionaryValue(objs, 1, new Dictionary<string, object>()), Utility.GetIntValue(objs, 2, 0), Utility.GetIntValue(objs, 3, 0));
+        }
+    }
+
+    /// <summary>
+    /// [1, start seconds, end seconds (both from now), score, rank, "range", percent] or
+    /// [0, "message"].
+    /// </summary>
+    private void Socket_LootLastScore(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnLootGameLastScore == null)
+        {
+            return;
+        }
+        if (Utility.GetIntValue(objs, 0, 0) == 1)
+        {
+            OnLootGameLastScore(true, Utility.GetIntValue(objs, 1, 0), Utility.GetIntValue(objs, 2, 0), Utility.GetIntValue(objs, 3, 0),
+                Utility.GetIntValue(objs, 4, 0), Utility.GetStringValue(objs, 5, string.Empty), Utility.GetIntValue(objs, 6, 0), string.Empty);
+        }
+        else
+        {
+            OnLootGameLastScore(false, 0, 0, 0, 0, string.Empty, 0, Utility.GetStringValue(objs, 1, string.Empty));
+        }
+    }
+
+    /// <summary>[1, "item id", crystals left] or [0, "message", crystals left].</summary>
+    private void Socket_LootExchangeItem(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (objs == null || objs.Length == 0 || OnLootExchangeItem == null)
+        {
+            return;
+        }
+        int result = Utility.GetIntValue(objs, 0, 0);
+        string text = Utility.GetStringValue(objs, 1, string.Empty);
+        OnLootExchangeItem(result, result == 1 ? text : string.Empty, Utility.GetIntValue(objs, 2, 0), result == 1 ? string.Empty : text);
+    }
+
+    /// <summary>[1, ["driver id", ...]]; a failure raises nothing.</summary>
+    private void Socket_LotteryContent(string value)
+    {
+        object[] objs = ReadArray(value);
+        if (Utility.GetIntValue(objs, 0, 0) == 1 && OnLotteryContent != null)
+        {
+            OnLotteryContent(Utility.GetListValue(objs, 1, new List<object>()).ConvertAll(o => Utility.ConvertToString(o, string.Empty)));
+        }
+    }
+
+    #endregion
 }

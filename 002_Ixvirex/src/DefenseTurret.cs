@@ -96,7 +96,7 @@ public class DefenseTurret : AIObject, IFire
         GameFlowMgr.Instance.SendNetworkMessage(this.guid, "S2C_RefreshLife", this.Life.ToString() + "_" + damage.ToString()+"_"+ fireObj.guid);
     }
 
-    public void KilledSomeone(Tank tank)
+    public void KilledSomeone(Tank tank, DamageBehaviour.DamageType type = DamageBehaviour.DamageType.Bullet)
     {
 
     }

@@ -70,11 +70,11 @@ public class GameFlowMgr : MonoBehaviour
     {
         if (MainGame.RefTank == null)
         {
-            if (UGUISingleton<U_RespawnUI>.Instance != null)
+            if (DfRespawnUI.Instance != null)
             {
                 mNetworkFooBehaviour.SendRequestCreatePlayer(
-                    UGUISingleton<U_RespawnUI>.Instance.SubId,
-                    UGUISingleton<U_RespawnUI>.Instance.RespawnIndex);
+                    DfRespawnUI.Instance.SubId,
+                    DfRespawnUI.Instance.RespawnIndex);
             }
         }
         else

@@ -316,7 +316,7 @@ public class GameInfoUI : TankUIBase {
 
 		if(ml == null)
 		{
-			GameObject go = MsgLabelLocate.AddPrefab((MsgLabel.gameObject));
+			GameObject go = MsgLabelLocate.AddPrefab((MsgLabel.gameObject)).gameObject;
 			ml = go.GetComponent<MyMsgLabel>();
 			MsgLabelList.Add(ml);
 		}

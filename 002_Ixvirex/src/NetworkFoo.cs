@@ -586,14 +586,14 @@ public class NetworkFoo : MonoBehaviour
 		Client.Instance.RefreshTankInfo(Encoding.UTF8.GetString(raw));
 
 		MainGame.TeamID = teamID;
-		if (U_RespawnUI.Instance != null)
+		if (DfRespawnUI.Instance != null)
 		{
-			U_RespawnUI.Instance.InitRespawnItems();
+			DfRespawnUI.Instance.InitRespawnItems();
 
 			SubWeaponInfo2[] subws = Client.Instance.PlayerInfo.SubWeapons;
 			for (int i = 0; i < subws.Length; i++)
 			{
-				U_RespawnUI.Instance.SetCurrentAmount(subws[i].Id, subws[i].RestAmount);
+				DfRespawnUI.Instance.SetCurrentAmount(subws[i].Id, subws[i].RestAmount);
 			}
 
 			//新手直接跳過
@@ -611,7 +611,7 @@ public class NetworkFoo : MonoBehaviour
 			}
 			else
 			{
-				U_RespawnUI.Instance.OpenRespawnUI();
+				DfRespawnUI.Instance.OpenRespawnUI();
 			}
 		}
 		else

@@ -15,7 +15,7 @@ public class ResultComplete : MonoSingleton<ResultComplete>, IPopBackClickHandle
     public dfButton WatchBtn;
     #endregion
 
-    public BattleKOShow BattleKOShowControl;
+    public U_BattleKOShow BattleKOShowControl;
 
     //前置路徑
     private const string RESULT_SCOREBOX_PATH = "Prefab/ResultComplete/Result_Complete";
@@ -429,8 +429,8 @@ public class ResultComplete : MonoSingleton<ResultComplete>, IPopBackClickHandle
                 if (GameInfoUI.Instance && (GameInfoUI.Instance.TeamUI.EnemyTeamHP<=0 || GameInfoUI.Instance.TeamUI.MyTeamHP<=0))
                 {
                     ResultComplete.Instance.RootPanel.Hide();
-                    ResultComplete.Instance.BattleKOShowControl.Play();
-                    ResultComplete.Instance.BattleKOShowControl.Tween.TweenCompleted += ResultComplete.Instance.BattleKO_TweenCompleted;
+                    ResultComplete.Instance.BattleKOShowControl.PlayKOAnimation();
+                    ResultComplete.Instance.BattleKOShowControl.OnComplete += () => ResultComplete.Instance.BattleKO_TweenCompleted(null);
                 }
                 else
                 {
@@ -593,7 +593,7 @@ public class ResultComplete : MonoSingleton<ResultComplete>, IPopBackClickHandle
     private void BattleKO_TweenCompleted(dfTweenPlayableBase sender)    
     {
         // Unsubscribed first, so a later completion of the same tween does not rebuild the screen.
-        BattleKOShowControl.Tween.TweenCompleted -= BattleKO_TweenCompleted;
+        BattleKOShowControl.OnComplete = null;
 
         ShowTeamGameStat();        
     }

@@ -204,4 +204,15 @@ public class SessionInfoUI
             }
         }
     }
+
+    /// <summary>
+    /// A loot opponent's profile (the loot_player_detail reply, same fields as Refresh); a recent
+    /// tank the tank table does not know is not shown.
+    /// </summary>
+    public void RefreshByLootPlayerDetail(Dictionary<string, System.Object> dict, Dictionary<string, TankDataElement> tankData, TankCalculator calculator)
+    {
+        Refresh(dict);
+        if (tankData == null || !tankData.ContainsKey(mRecentTankId))
+            mRecentTankId = string.Empty;
+    }
 }

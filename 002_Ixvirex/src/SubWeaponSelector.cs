@@ -153,7 +153,7 @@ public class SubWeaponSelector : MonoBehaviour, IBackClickHandler
             }
             else
             {
-                GameObject go = Container.AddPrefab(Prefab);
+                GameObject go = Container.AddPrefab(Prefab).gameObject;
                 item = go.GetComponent<SubWeaponSelectorItem>();
 
                 mAllItems.Add(item);

@@ -358,10 +358,10 @@ public class Tank : ManagedObject, IFire
 				// with no mission.
 				if (Client.Instance.SessionInfo.Level <= 3 && UGUISingleton<U_TankUIManager>.Instance != null)
 				{
-					U_BeginnerInstruction.Open();
+					BeginnerInstruction.Open();
 				}
 				else
-					UGUISingleton<U_TankInput>.Instance.ShowBeginnerTip(U_BeginnerInstruction.MissionType.None);
+					UGUISingleton<U_TankInput>.Instance.ShowBeginnerTip(BeginnerInstruction.MissionType.None);
 			}
 			UpdateHpState();
 		}
@@ -679,8 +679,8 @@ public class Tank : ManagedObject, IFire
 	public void Revival()
 	{
 		var account = Client.Instance.SessionInfo.Account;
-		var idx = UGUISingleton<U_RespawnUI>.Instance.RespawnIndex;
-		var subId = UGUISingleton<U_RespawnUI>.Instance.SubId;
+		var idx = DfRespawnUI.Instance.RespawnIndex;
+		var subId = DfRespawnUI.Instance.SubId;
 		// A host calls the handler directly, a client sends it to the server, and with no
 		// connection nothing happens.
 		if (Network.isServer)

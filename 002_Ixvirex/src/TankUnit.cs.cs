@@ -191,7 +191,7 @@ public class TankUnit : MonoBehaviour
 
     private void CreateBullet( Vector3 shotPos, Vector3 dest )
     {
-        TacticsBullet bullet = MonoSingleton<TacticBulletFactory>.Instance.Obtain();
+        TacticBullet bullet = MonoSingleton<TacticBulletFactory>.Instance.Obtain();
         bullet.SetDest( shotPos, dest );
     }
     #endregion

@@ -160,9 +160,9 @@ public class U_HPUICtrl : UGUIContainer
     private void RemoveChildren()
     {
         // Damage HUDs attached under the bar are hidden when the bar is destroyed.
-        U_DamageHUD[] hudArry = RectTrans.GetComponentsInChildren<U_DamageHUD>();
+        DamageHUD[] hudArry = RectTrans.GetComponentsInChildren<DamageHUD>();
 
-        foreach (U_DamageHUD hud in hudArry)
+        foreach (DamageHUD hud in hudArry)
         {
             hud.Hide();
         }

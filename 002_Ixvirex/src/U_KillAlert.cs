@@ -46,7 +46,7 @@ public class U_KillAlert : UGUIContainer
         }
         ObjectEnable = false;
         // Respawn opens only after the alert closes, and only if the respawn UI exists.
-        if (UGUISingleton<U_RespawnUI>.Instance != null)
-           UGUISingleton<U_RespawnUI>.Instance.OpenRespawnUI();
+        if (DfRespawnUI.Instance != null)
+           DfRespawnUI.Instance.OpenRespawnUI();
     }
 }

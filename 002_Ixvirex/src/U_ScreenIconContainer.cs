@@ -24,9 +24,9 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
 
     Dictionary<DamageBehaviour, GameObject> mHpDict = new Dictionary<DamageBehaviour, GameObject>();
     Dictionary<string, int> mPlayerPingTime = new Dictionary<string, int>();
-    List<U_DamageHUD> mDamages = new List<U_DamageHUD>();
-    List<U_RecoveryHUD> mRecovery = new List<U_RecoveryHUD>();
-    List<U_CountdownHUD> mCountdown = new List<U_CountdownHUD>();
+    List<DamageHUD> mDamages = new List<DamageHUD>();
+    List<RecoveryHUD> mRecovery = new List<RecoveryHUD>();
+    List<CountdownHUD> mCountdown = new List<CountdownHUD>();
 
     protected override void Awake()
     {
@@ -165,16 +165,16 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
     {
         // Reuse a finished label first; a new one is made only when every pooled label is still
         // playing, so the pool grows to the peak number shown at once.
-        U_DamageHUD damageHUD = GetDamageHUD();
+        DamageHUD damageHUD = GetDamageHUD();
         if (damageHUD == null)
         {
-            damageHUD = uGUITools.AddPrefab(UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer, DamagePrefab).GetComponent<U_DamageHUD>();
+            damageHUD = uGUITools.AddPrefab(UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer, DamagePrefab).GetComponent<DamageHUD>();
             mDamages.Add(damageHUD);
         }
 
         if (damageHUD != null && UGUISingleton<U_ScreenIconContainer>.Instance != null && UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer != null)
         {
-            damageHUD.IsVisible = false;
+            damageHUD.SelfPanel.IsVisible = false;
         }
 
         float timer;
@@ -196,16 +196,16 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
 
     public void OnRecoveryLabelShow(Vector3 targetPos, string msg)
     {
-        U_RecoveryHUD recoveryHUD = GetRecoveryHUD();
+        RecoveryHUD recoveryHUD = GetRecoveryHUD();
         if (recoveryHUD == null)
         {
-            recoveryHUD = uGUITools.AddPrefab(UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer, RecoveryPrefab).GetComponent<U_RecoveryHUD>();
+            recoveryHUD = uGUITools.AddPrefab(UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer, RecoveryPrefab).GetComponent<RecoveryHUD>();
             mRecovery.Add(recoveryHUD);
         }
 
         if (recoveryHUD != null && UGUISingleton<U_ScreenIconContainer>.Instance != null && UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer != null)
         {
-            recoveryHUD.IsVisible = false;
+            recoveryHUD.SelfPanel.IsVisible = false;
         }
 
         float timer;
@@ -225,20 +225,20 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
         recoveryHUD.AttachShow(targetPos, msg, timer);
     }
 
-    public U_CountdownHUD GetCountdownHUD(string fireTank)
+    public CountdownHUD GetCountdownHUD(string fireTank)
     {
         // Same pooling as the damage labels; the caller starts the countdown on the returned
         // object.
-        U_CountdownHUD countdownHUD = GetCountdownHUD();
+        CountdownHUD countdownHUD = GetCountdownHUD();
         if (countdownHUD == null)
         {
-            countdownHUD = uGUITools.AddPrefab(UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer, CountdownPrefab).GetComponent<U_CountdownHUD>();
+            countdownHUD = uGUITools.AddPrefab(UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer, CountdownPrefab).GetComponent<CountdownHUD>();
             mCountdown.Add(countdownHUD);
         }
 
         if (countdownHUD != null && UGUISingleton<U_ScreenIconContainer>.Instance != null && UGUISingleton<U_ScreenIconContainer>.Instance.DamageContainer != null)
         {
-            countdownHUD.IsVisible = false;
+            countdownHUD.SelfPanel.IsVisible = false;
         }
 
         countdownHUD.name = string.Format("countdownHUD:[{0}]", fireTank);
@@ -276,7 +276,7 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
     /// <summary>
     /// Returns the first finished label, or null if none is free or the pool is empty.
     /// </summary>
-    U_DamageHUD GetDamageHUD()
+    DamageHUD GetDamageHUD()
     {
         for (int i = 0; i < mDamages.Count; ++i)
         {
@@ -286,7 +286,7 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
         return null;
     }
 
-    U_RecoveryHUD GetRecoveryHUD()
+    RecoveryHUD GetRecoveryHUD()
     {
         for (int i = 0; i < mRecovery.Count; ++i)
         {
@@ -296,7 +296,7 @@ public class U_ScreenIconContainer : UGUISingleton<U_ScreenIconContainer>, I_Bat
         return null;
     }
 
-    U_CountdownHUD GetCountdownHUD()
+    CountdownHUD GetCountdownHUD()
     {
         for (int i = 0; i < mCountdown.Count; ++i)
         {

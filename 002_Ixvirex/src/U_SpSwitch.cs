@@ -50,8 +50,8 @@ public class U_SpSwitch : UGUIContainer, I_BattleUIBase {
 
 			// The tutorial step counts only while the session is in battle.
 			if (Client.Instance.SessionStatusCode == (int)Client.SessionStatus.SSCode.InBattle) {
-				if (UGUISingleton<U_BeginnerInstruction>.Instance != null) {
-					UGUISingleton<U_BeginnerInstruction>.Instance.OnMissionComplete(U_BeginnerInstruction.MissionType.ChangeSP);
+				if (BeginnerInstruction.Instance != null) {
+					BeginnerInstruction.Instance.OnMissionComplete(BeginnerInstruction.MissionType.ChangeSP);
 				}
 			}
 		}

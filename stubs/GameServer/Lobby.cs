@@ -15,10 +15,32 @@ namespace GameServer
 {
 	public class Account
 	{
-		public string Id, Password, Nick = "", Machine;
-		public int Flag, Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10;
+		public string Id, Password, Nick = "", Flag = "", Machine, TankNo = "9001", LegionId = "0";
+		public int Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
+		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, NextSerial = 1, Battles;
 		public bool Trial;
+		public Dictionary<string, Tank> Tanks = new Dictionary<string, Tank> { { "9001", new Tank { Id = "9001" } } };
+		public Dictionary<string, int> Gun2 = new Dictionary<string, int> { { "4001", 0 } };
+		public string[] Gun2Designate = { "4001", "0", "0" };
+		public HashSet<string> Decorations = new HashSet<string> { "5001", "7001" };
+		public Dictionary<string, Driver> Drivers = new Dictionary<string, Driver>();
+		public Strengthen TankStrengthen, Gun2Strengthen;
+		public Dictionary<string, int> Items = new Dictionary<string, int>();
+		public List<Gift> Inbox = new List<Gift>();
+		public HashSet<string> Friends = new HashSet<string>(), Invites = new HashSet<string>(), Ignores = new HashSet<string>();
+		public List<Mail> Mails = new List<Mail>();
+		public HashSet<string> DoneMissions = new HashSet<string>(), GuestBindings = new HashSet<string>();
+		public int LoginDays, LoginGiftDays;
+		public DateTime LastLoginReward = DateTime.MinValue;
+		public string Message = "";
+		public Loot Loot = new Loot();
 	}
+
+	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
+	public class Driver { public string Serial, ItemId; public int Level = 1, Exp; public bool Locked; }
+	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
+	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
+	public class Mail { public string MailId, From, Title, Content; public bool Read; public DateTime Time = DateTime.Now; }
 
 	public class Connection
 	{
@@ -31,6 +53,11 @@ namespace GameServer
 			lock (writer)
 				writer.WriteLine(value == null ? key : key + " " + JsonConvert.SerializeObject(value));
 		}
+		public void SendRaw(string line)
+		{
+			lock (writer) writer.WriteLine(line);
+		}
+		public void Close() => writer.BaseStream.Close();
 	}
 
 	public partial class Lobby
@@ -38,6 +65,7 @@ namespace GameServer
 		readonly ConcurrentDictionary<string, Account> accounts = new ConcurrentDictionary<string, Account>();
 		readonly Dictionary<string, Action<Connection, JArray>> commands;
 		readonly string dataPath;
+		readonly ConcurrentDictionary<string, Connection> online = new ConcurrentDictionary<string, Connection>();
 		int trialCount;
 
 		public Lobby(string dataPath)
@@ -51,7 +79,14 @@ namespace GameServer
 				{ "login", Login },
 				{ "trial_login", TrialLogin },
 				{ "session_status", SessionStatus },
+				{ "fb_connect", (c, a) => c.Send("fb_connect", new object[] { 0, "Facebook sign-in is not available." }) },
+				{ "twitter_connect", (c, a) => c.Send("twitter_connect", new object[] { 0, "Twitter sign-in is not available." }) },
 			};
+			AddHome();
+			AddGarage();
+			AddDrivers();
+			AddCommunity();
+			AddBattle();
 		}
 
 		public void Add(string account, string password, string nick = "")
@@ -72,8 +107,12 @@ namespace GameServer
 			var reader = new StreamReader(stream, Encoding.UTF8);
 			connection.Send("lobby501connected", null);
 			string line;
-			while ((line = reader.ReadLine()) != null)
-				Handle(connection, line);
+			try
+			{
+				while ((line = reader.ReadLine()) != null)
+					Handle(connection, line);
+			}
+			finally { lock (this) Disconnected(connection); }
 		}
 
 		public void Handle(Connection c, string line)
@@ -84,12 +123,17 @@ namespace GameServer
 			try { args = space < 0 ? new JArray() : JToken.Parse(line.Substring(space + 1)) as JArray ?? new JArray(); }
 			catch (JsonException) { args = new JArray(); }
 			if (commands.TryGetValue(command, out var handler))
-				handler(c, args);
+				lock (this)
+				{
+					if (c.Account != null) FinishStrengthens(c);
+					handler(c, args);
+				}
 			else
 				Console.WriteLine("game server stand-in: no answer for " + command);
 		}
 
-		static string Arg(JArray args, int index) => index < args.Count ? (string)args[index] : "";
+		static string Arg(JArray args, int index) => index < args.Count && args[index].Type != JTokenType.Null && args[index].Type != JTokenType.Array ? (string)args[index] : "";
+		static int IntArg(JArray args, int index) => int.TryParse(Arg(args, index), out var n) ? n : 0;
 
 		void ConnectInfo(Connection c, JArray args)
 		{
@@ -123,6 +167,7 @@ namespace GameServer
 		{
 			account.Machine = c.Machine;
 			c.Account = account;
+			online[account.Id] = c;
 			c.SessionKey = Guid.NewGuid().ToString("N");
 			c.Send(reply, new object[] { 1, c.SessionKey });
 		}
@@ -135,19 +180,61 @@ namespace GameServer
 				c.Send("session_status", new object[] { 0, "Not logged in." });
 				return;
 			}
-			// Code 3 asks a player without a nickname for one (new_role); 1 is a known player.
-			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : 1, SessionInfo(a) });
+			// Code 3 asks a player without a nickname for one (new_role); 2 sends a new player to the tutorial battle; 1 is a known player.
+			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : a.Battles == 0 && a.Level == 1 && a.TeachStep == 0 ? 2 : 1, SessionInfo(a) });
 			c.Send("reconnect", new object[] { 0 });
 		}
 
 		Dictionary<string, object> SessionInfo(Account a)
 		{
+			var tank = a.Tanks[a.TankNo];
 			return new Dictionary<string, object>
 			{
 				{ "userid", a.Id }, { "muid", a.Id }, { "nick", a.Nick }, { "flag", a.Flag }, { "lv", a.Level }, { "exp", a.Exp },
-				{ "lv_exp_start_end", new[] { 0, 1000 } }, { "cash", a.Cash }, { "gmoney", a.GMoney }, { "fuel", a.Fuel },
-				{ "rob", 0 }, { "rob_max", 10 }, { "vip_expire", 0 }, { "tank", new object[0] }, { "tank_no", 0 }, { "gun2", new object[0] },
+				{ "lv_exp_start_end", new[] { a.Exp, a.Level * 1000 } }, { "cash", a.Cash }, { "gmoney", a.GMoney }, { "fuel", a.Fuel },
+				{ "rob", a.Rob }, { "rob_max", a.RobMax }, { "rob_recover_time", 150 }, { "vip_expire", a.VipExpire },
+				{ "tank", a.Tanks.Keys.ToArray() }, { "tank_no", a.TankNo }, { "designate_gun2_ids", a.Gun2Designate },
+				{ "strengthen_data", StrengthenData(a) }, { "invite_code", a.Id }, { "invite_code_used", 0 }, { "input_times", new[] { 0, 5 } },
+				{ "career_info", new[] { a.Battles * 300, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
+				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, 0 } },
+				{ "recruitment", a.Recruitment }, { "driver_score", a.Drivers.Values.Sum(d => d.Level) }, { "driver_space", a.DriverSpace },
+				{ "own_driver_num", a.Drivers.Count }, { "legion", a.LegionId }, { "legion_position", a.LegionId == "0" ? 0 : legions[a.LegionId].Position(a.Id) },
+				{ "legion_tag", a.LegionId == "0" ? "" : legions[a.LegionId].Tag },
+				{ "designate_driver", tank.Drivers.Select(s => new Dictionary<string, object> { { "id", a.Drivers[s].ItemId }, { "lv", a.Drivers[s].Level } }).ToArray() },
 			};
 		}
+
+		void Disconnected(Connection c)
+		{
+			if (c.Account != null && online.TryGetValue(c.Account.Id, out var current) && current == c)
+			{
+				online.TryRemove(c.Account.Id, out _);
+				LeaveRooms(c.Account);
+			}
+			if (judges.Remove(c)) Console.WriteLine("game server stand-in: a judge left");
+		}
+
+		// Pushes to an account's live connection, if it is online.
+		void Push(string account, string key, object value)
+		{
+			if (account != null && online.TryGetValue(account, out var c)) c.Send(key, value);
+		}
+
+		static void Money(Connection c)
+		{
+			c.Send("current_money", new object[] { 1, c.Account.Cash });
+			c.Send("current_money", new object[] { 2, c.Account.GMoney });
+		}
+
+		// Takes a price in the table's money type (1 cash, 2 gmoney); false when the account cannot pay.
+		static bool Pay(Account a, int moneyType, int price)
+		{
+			if (moneyType == 1 && a.Cash >= price) a.Cash -= price;
+			else if (moneyType != 1 && a.GMoney >= price) a.GMoney -= price;
+			else return false;
+			return true;
+		}
+
+		const string NoMoney = "Not enough money.";
 	}
 }

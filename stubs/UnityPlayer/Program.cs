@@ -13,16 +13,28 @@ public static class UnityPlayer
 {
 	const float FrameSeconds = 1f / 30f;
 
+	static readonly (string, bool, string[]) EventSystemRoot =
+		("EventSystem", false, new[] { "UnityEngine.EventSystems.EventSystem", "UnityEngine.EventSystems.StandaloneInputModule" });
+
 	// Scene name -> its root objects, each with its components (game types named as the scene would hold them).
 	static readonly (string scene, (string root, bool persistent, string[] components)[] roots)[] Scenes =
 	{
 		("NewLoad", new[] {
 			("Socket", true, new[] { "Ixvirex.Networking.NetworkManager", "ClientObserver" }),
+			EventSystemRoot,
 			("Load", false, new[] { "Ixvirex.Tank.UI.V3.Load" }) }),
-		("NewLogin", new[] { ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
-		("NewLobby", new[] { ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby" }) }),
+		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
+		("NewLobby", new[] { EventSystemRoot, ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
 		("Menu", new[] { ("Menu", false, new[] { "MenuUI" }) }),
+	};
+
+	// The assets that the scenes' serialized fields name: "Type.field" -> a path under data/Resources.
+	static readonly System.Collections.Generic.Dictionary<string, string> SceneAssets = new System.Collections.Generic.Dictionary<string, string>
+	{
+		{ "Job.PromptCsv", "Csv/Prompt" },
+		{ "U_NationSelector.textAsset", "Csv/Nation" },
+		{ "MyAccountUI.m_NationTextAsset", "Csv/Nation" },
 	};
 
 	static readonly ConcurrentQueue<string> Commands = new ConcurrentQueue<string>();
@@ -30,6 +42,8 @@ public static class UnityPlayer
 
 	public static int Main(string[] args)
 	{
+		Engine.SceneAsset = (type, field, fieldType) =>
+			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
 		foreach (var (scene, roots) in Scenes)
 			Engine.RegisterScene(scene, () => Build(roots));
 		// The map scenes (S010, ...) hold the level loader.
@@ -66,7 +80,7 @@ public static class UnityPlayer
 				UnityEngine.Object.DontDestroyOnLoad(go);
 			foreach (var typeName in components)
 			{
-				var type = Type.GetType(typeName + ", Ixvirex");
+				var type = Type.GetType(typeName + ", Ixvirex") ?? Type.GetType(typeName + ", UnityEngine");
 				if (type == null)
 					Console.WriteLine("player: " + typeName + " is not in the build");
 				else

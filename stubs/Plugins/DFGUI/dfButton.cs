@@ -20,10 +20,4 @@ public class dfButton : dfControl
 
 	public Color32 TextColor { get; set; } = new Color32(255, 255, 255, 255);
 	public string BackgroundSprite { get; set; }
-
-	/// <summary>Clicks the button from code, as the player would.</summary>
-	public void DoClick()
-	{
-		OnClick(new dfMouseEventArgs(this, dfMouseButtons.Left, 1, Vector2.zero, 0f));
-	}
 }

@@ -310,6 +310,9 @@ public class dfControl : MonoBehaviour, IDFControlHost, IPointerClickHandler
 		target.OnClick(new dfMouseEventArgs(target, dfMouseButtons.Left, 1, position, 0));
 	}
 
+	/// <summary>Clicks the control from code: raises Click as the player's click would.</summary>
+	public void DoClick() { OnClick(new dfMouseEventArgs(this, dfMouseButtons.Left, 1, Vector2.zero, 0f)); }
+
 	protected internal virtual void OnClick(dfMouseEventArgs args) { if (RaiseMouse(Click, "OnClick", args)) Parent.OnClick(args); }
 	protected internal virtual void OnDoubleClick(dfMouseEventArgs args) { if (RaiseMouse(DoubleClick, "OnDoubleClick", args)) Parent.OnDoubleClick(args); }
 	protected internal virtual void OnMouseDown(dfMouseEventArgs args) { if (RaiseMouse(MouseDown, "OnMouseDown", args)) Parent.OnMouseDown(args); }

@@ -90,10 +90,9 @@ public class dfPanelFlowLayout : MonoBehaviour
 	}
 }
 
-/// <summary>A row of tab buttons (its child controls); clicking one selects it and shows the page of the same index in TabPages.</summary>
+/// <summary>A row of tab buttons (its child controls); clicking one selects it.</summary>
 public class dfTabstrip : dfControl
 {
-	public dfTabContainer TabPages;
 	int selectedIndex;
 
 	public event PropertyChangedEventHandler<int> SelectedIndexChanged;
@@ -105,7 +104,6 @@ public class dfTabstrip : dfControl
 		{
 			if (value == selectedIndex) return;
 			selectedIndex = value;
-			if (TabPages != null) TabPages.ShowPage(value);
 			if (SelectedIndexChanged != null) SelectedIndexChanged(this, value);
 			Signal("OnSelectedIndexChanged", this, value);
 		}
@@ -120,13 +118,7 @@ public class dfTabstrip : dfControl
 	}
 }
 
-/// <summary>Holds a tabstrip's pages (its child controls); one shows at a time.</summary>
+/// <summary>Holds a tabstrip's pages (its child controls).</summary>
 public class dfTabContainer : dfControl
 {
-	public void ShowPage(int index)
-	{
-		List<dfControl> pages = Controls;
-		for (int i = 0; i < pages.Count; i++)
-			pages[i].IsVisible = i == index;
-	}
 }

@@ -147,6 +147,8 @@ namespace DaikonForge.Tween
 			return new TweenWait(seconds);
 		}
 
+		public TweenWait OnCompleted(TweenCallback callback) { TweenCompleted += callback; return this; }
+
 		public override void Play()
 		{
 			elapsed = 0;

@@ -54,7 +54,7 @@ namespace UnityThreading
 		/// <summary>Blocks until the task ran. On the main thread the dispatcher cannot run it meanwhile, so it runs here.</summary>
 		public void Wait()
 		{
-			if (UnityThreadHelper.IsMainThread)
+			if (global::UnityThreadHelper.IsMainThread)
 				Run();
 			finished.WaitOne();
 		}

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
+using UnityThreading;
 
 namespace UnityThreading
 {
@@ -50,47 +51,48 @@ namespace UnityThreading
 			thread.Start();
 		}
 	}
+}
 
-	public class UnityThreadHelper : MonoBehaviour
+/// <summary>Global, as the callers use it without a using.</summary>
+public class UnityThreadHelper : MonoBehaviour
+{
+	private static readonly UnityThreading.Dispatcher dispatcher = new UnityThreading.Dispatcher();
+	private static UnityThreadHelper instance;
+	private static int mainThreadId = -1;
+
+	internal static bool IsMainThread
 	{
-		private static readonly Dispatcher dispatcher = new Dispatcher();
-		private static UnityThreadHelper instance;
-		private static int mainThreadId = -1;
+		get { return Thread.CurrentThread.ManagedThreadId == mainThreadId; }
+	}
 
-		internal static bool IsMainThread
+	public static UnityThreading.Dispatcher Dispatcher
+	{
+		get
 		{
-			get { return Thread.CurrentThread.ManagedThreadId == mainThreadId; }
+			if (mainThreadId == -1 || IsMainThread)
+				EnsureHelper();
+			return dispatcher;
 		}
+	}
 
-		public static Dispatcher Dispatcher
-		{
-			get
-			{
-				if (mainThreadId == -1 || IsMainThread)
-					EnsureHelper();
-				return dispatcher;
-			}
-		}
+	/// <summary>Creates the hidden object whose Update runs the dispatched tasks; call it on the main thread.</summary>
+	public static void EnsureHelper()
+	{
+		if (instance != null)
+			return;
+		mainThreadId = Thread.CurrentThread.ManagedThreadId;
+		var go = new GameObject("[UnityThreadHelper]");
+		DontDestroyOnLoad(go);
+		instance = go.AddComponent<UnityThreadHelper>();
+	}
 
-		/// <summary>Creates the hidden object whose Update runs the dispatched tasks; call it on the main thread.</summary>
-		public static void EnsureHelper()
-		{
-			if (instance != null)
-				return;
-			mainThreadId = Thread.CurrentThread.ManagedThreadId;
-			var go = new GameObject("[UnityThreadHelper]");
-			DontDestroyOnLoad(go);
-			instance = go.AddComponent<UnityThreadHelper>();
-		}
+	public static ActionThread CreateThread(Action<ActionThread> action)
+	{
+		return new ActionThread(action);
+	}
 
-		public static ActionThread CreateThread(Action<ActionThread> action)
-		{
-			return new ActionThread(action);
-		}
-
-		private void Update()
-		{
-			dispatcher.ProcessTasks();
-		}
+	private void Update()
+	{
+		dispatcher.ProcessTasks();
 	}
 }

@@ -61,6 +61,15 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>The assets (text files, ...) that a scene's serialized fields name: (component type, field, field type) -> asset or null. The player sets it.</summary>
+		public static Func<Type, string, Type, Object> SceneAsset;
+
+		/// <summary>The live root objects, for the player's dump.</summary>
+		public static IEnumerable<GameObject> Roots()
+		{
+			return SceneObjects().Where(go => go.transform.parent == null).ToArray();
+		}
+
 		/// <summary>The game's data/ folder: env IXVIREX_DATA, else the nearest data/ up from the current directory or the app's folder.</summary>
 		public static string DataPath
 		{
@@ -94,6 +103,7 @@ namespace UnityEngine
 		{
 			LoadPendingScene();
 			Time.BeginFrame(deltaTime);
+			Network.Poll();
 			CallStarts();
 			while (Time.StepFixed())
 			{
@@ -103,6 +113,7 @@ namespace UnityEngine
 			}
 			Time.EndFixed();
 			ForEachRunning("Update");
+			NavMeshAgent.StepAll(Time.deltaTime);
 			MonoBehaviour.RunInvokes();
 			Coroutines.Resume(Coroutines.Phase.Update);
 			ForEachRunning("LateUpdate");
@@ -303,9 +314,10 @@ namespace UnityEngine
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
 				{
+					// With a value, a method taking it; else (or lacking one) a method taking nothing.
 					MethodInfo m = FindMethod(behaviour.GetType(), methodName, 1);
 					object[] args = new[] { value };
-					if (m == null || (value != null && !m.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
+					if (m == null || (value == null ? FindMethod(behaviour.GetType(), methodName, 0) != null : !m.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
 					{
 						m = FindMethod(behaviour.GetType(), methodName, 0);
 						args = new object[0];
@@ -354,7 +366,7 @@ namespace UnityEngine
 				{
 					foreach (Component c in t.gameObject.components) Forget(c);
 					t.gameObject.destroyed = true;
-					sceneObjects.Remove(t.gameObject);
+					sceneObjects.RemoveAll(o => ReferenceEquals(o, t.gameObject));
 				}
 			}
 			else if (component != null)
@@ -366,7 +378,7 @@ namespace UnityEngine
 					Call(behaviour, "OnDestroy");
 				}
 				Forget(component);
-				component.gameObject.components.Remove(component);
+				component.gameObject.components.RemoveAll(c => ReferenceEquals(c, component));
 			}
 			else obj.destroyed = true;
 		}
@@ -376,7 +388,7 @@ namespace UnityEngine
 			c.destroyed = true;
 			MonoBehaviour behaviour = c as MonoBehaviour;
 			if (behaviour == null) return;
-			behaviours.Remove(behaviour);
+			behaviours.RemoveAll(b => ReferenceEquals(b, behaviour));
 			behaviour.StopAllCoroutines();
 			behaviour.CancelInvoke();
 		}

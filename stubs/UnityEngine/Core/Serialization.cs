@@ -49,6 +49,10 @@ namespace UnityEngine
 					Object placeholder = Engine.MakePlaceholder(c, f.Name, type);
 					if (placeholder != null) f.SetValue(c, placeholder);
 				}
+				else if (typeof(Object).IsAssignableFrom(type))
+				{
+					if (Engine.SceneAsset != null) f.SetValue(c, Engine.SceneAsset(c.GetType(), f.Name, type));
+				}
 				else f.SetValue(c, EmptyValue(type, 0));
 			}
 		}

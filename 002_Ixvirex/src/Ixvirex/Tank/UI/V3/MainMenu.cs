@@ -128,7 +128,7 @@ namespace Ixvirex.Tank.UI.V3 {
 			SoundMgr.ClickSound();
 			SetButtonPress(UIEnum.UI.CHAT_MANAGER);
 
-			U_ChatManager.Open(U_ChatManager.SendChannel.World);
+			ChatManager.Open((int)Channel.World);
 
 			SetChatNotification(false);
 

@@ -224,7 +224,7 @@ namespace Ixvirex.Tank.UI.V3
                 else
                 {
                     GoChat = true;
-                    U_ChatManager.Open(U_ChatManager.SendChannel.World);
+                    ChatManager.Open((int)Channel.World);
                 }
             });
             m_InviteBtn.onClick.AddListener(InviteBtn_Click);

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BattleInfoInGame : MonoSingleton<BattleInfoInGame>
+{
+    public class PlayerData : U_BattleInfoBase.PlayerData
+    {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A capturable camp, as seen by score and alert code.
+/// </summary>
+public interface ICamp
+{
+    int TeamID { get; }
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public class U_BattleAlertManager : UGUISingleton<U_BattleAlertManager> {}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public class U_BattleExpressionMgr : UGUISingleton<U_BattleExpressionMgr> {}

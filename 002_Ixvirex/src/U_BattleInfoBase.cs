@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class U_BattleInfoBase : UGUISingleton<U_BattleInfoBase>
+{
+    public class PlayerData
+    {
+    }
+}

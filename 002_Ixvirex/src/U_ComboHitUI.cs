@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public class U_ComboHitUI : UGUISingleton<U_ComboHitUI> {}

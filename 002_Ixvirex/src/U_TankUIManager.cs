@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public class U_TankUIManager : UGUISingleton<U_TankUIManager> {}

@@ -1,0 +1,456 @@
+// Stand-in for the game's server: the account, the lobby home, rewards, missions, inbox and currency top-ups.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Lobby
+	{
+		// The level each lobby link opens at (CheckUIUnlock: AchievementLink number -> level).
+		static readonly Dictionary<string, int> UnlockLevels = new Dictionary<string, int>
+		{
+			{ "6", 2 }, { "11", 3 }, { "13", 5 }, { "18", 4 }, { "900", 1 }, { "901", 8 }, { "902", 3 }, { "904", 2 },
+		};
+		const int RenameCash = 100, RobRefillCash = 10;
+
+		void AddHome()
+		{
+			var home = new Dictionary<string, Action<Connection, JArray>>
+			{
+				{ "random_name", RandomName },
+				{ "new_role", (c, a) => Rename(c, a, "new_role", 0) },
+				{ "update_name_and_flag_fee", (c, a) => c.Send("update_name_and_flag_fee", new object[] { 1, RenameCash }) },
+				{ "update_name_and_flag", (c, a) => Rename(c, a, "update_name_and_flag", RenameCash) },
+				{ "trial_to_regular", TrialToRegular },
+				{ "logout", (c, a) => c.Close() },
+				{ "current_money", (c, a) => Money(c) },
+				{ "exclamation_prompt", ExclamationPrompt },
+				{ "cmd_lock_lv", (c, a) => c.Send("cmd_lock_lv", new object[] { UnlockLevels }) },
+				{ "lobby_battle_open", LobbyBattleOpen },
+				{ "exp_battle_info", ExpBattleInfo },
+				{ "new_role_lv_gift_info", (c, a) => c.Send("new_role_lv_gift_info", new object[] { 1, LevelGifts(c.Account) }) },
+				{ "new_role_lv_gift_get", LevelGiftGet },
+				{ "new_role_login_gift_info", (c, a) => c.Send("new_role_login_gift_info", new object[] { 1, LoginGift(c.Account) }) },
+				{ "new_role_login_gift_get", LoginGiftGet },
+				{ "login_reward_info", (c, a) => c.Send("login_reward_info", new object[] { 1, new[] { c.Account.LoginDays, MonthlyRewards().Count } }) },
+				{ "login_accept_reward", LoginAcceptReward },
+				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { 0, 0 }) },
+				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
+				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", new object[0]) },
+				{ "lobby_banner", (c, a) => c.Send("lobby_banner", new object[0]) },
+				{ "show_lobby_prompt", (c, a) => c.Send("show_lobby_prompt", new object[] { new object[0] }) },
+				{ "update_lobby_prompt", (c, a) => c.Send("update_lobby_prompt", new object[0]) },
+				{ "check_usual_questionare", (c, a) => c.Send("check_usual_questionare", new object[] { 1 }) },
+				{ "update_usual_questionare", (c, a) => c.Send("update_usual_questionare", new object[] { 1 }) },
+				{ "usual_questionare_website", (c, a) => c.Send("usual_questionare_website", new object[] { "" }) },
+				{ "get_teach_step", (c, a) => c.Send("get_teach_step", new object[] { c.Account.TeachStep }) },
+				{ "finish_teach_step", (c, a) => { c.Account.TeachStep = Math.Max(c.Account.TeachStep, IntArg(a, 0)); c.Send("finish_teach_step", new object[] { 1 }); } },
+				{ "next_strengthen_prompt", NextStrengthenPrompt },
+				{ "count_renew_rob_by_cash", (c, a) => c.Send("count_renew_rob_by_cash", new object[] { 1, RobRefillCash.ToString() }) },
+				{ "renew_rob_by_cash", RenewRob },
+				{ "get_inbox_own_info", InboxInfo },
+				{ "receive_inbox", ReceiveInbox },
+				{ "get_day_mission_info", DayMissions },
+				{ "complete_day_mission", CompleteDayMission },
+				{ "give_up_mission", (c, a) => GiveUpMission(c, a, "give_up_mission", 0) },
+				{ "finish_give_up_mission_by_cash", (c, a) => GiveUpMission(c, a, "finish_give_up_mission_by_cash", 5) },
+				{ "get_achievement_info", (c, a) => c.Send("get_achievement_info", new object[] { 1, Achievements(c.Account) }) },
+				{ "finish_achievement", FinishAchievement },
+				{ "get_activity_info", (c, a) => SendCompressed(c, "get_activity_info", new object[] { 1, new object[0] }) },
+				{ "receive_activity_reward", (c, a) => c.Send("receive_activity_reward", new object[] { 0, "No activity is running." }) },
+				{ "input_invite_code", InputInviteCode },
+				{ "get_user_data", (c, a) => c.Send("get_user_data", new object[] { 1, c.Account.Id, c.Account.Nick, c.Account.Flag, c.Account.Level, c.Account.Message }) },
+				{ "set_user_data", (c, a) => { c.Account.Message = Arg(a, 7); c.Send("set_user_data", new object[] { 1, "" }); } },
+				{ "do_guestID_info", GuestIdInfo },
+				{ "do_guestID_bind", GuestIdBind },
+				{ "do_guestID_unbind", (c, a) => { c.Account.GuestBindings.RemoveWhere(b => b.StartsWith(Arg(a, 0) + ":")); c.Send("do_guestID_unbind", new object[] { 1, Arg(a, 0) }); } },
+				{ "do_guestID_switch", GuestIdSwitch },
+				{ "rank_player_info", RankPlayerInfo },
+				{ "request_bill_options", (c, a) => c.Send("set_bill_options", new object[] { 0 }) },
+				{ "begin_bill", (c, a) => c.Send("begin_bill", new object[] { 0, "Purchases are not available." }) },
+			};
+			foreach (var command in home) commands[command.Key] = command.Value;
+			// Commands the client only reports; the server records nothing the client reads back.
+			foreach (var report in new[] { "get_UI_push_num", "event_trigger_log", "lobby_banner_shown", "lobby_banner_click", "lobby_bigbanner_click",
+				"user_click_fb_button", "allow_notification", "User_status_time", "log_player_expcetion", "client2judge_err", "judge_ping" })
+				commands[report] = (c, a) => { };
+		}
+
+		void RandomName(Connection c, JArray args)
+		{
+			var random = new Random();
+			var taken = new HashSet<string>(accounts.Values.Select(a => a.Nick));
+			var names = Enumerable.Range(0, 20).Select(i => "Tanker" + random.Next(1000, 10000)).Where(n => !taken.Contains(n)).Distinct().Take(5).ToArray();
+			c.Send("random_name", names);
+		}
+
+		// new_role and update_name_and_flag [nick, flag]: [1, nick, flag] or [0, message].
+		void Rename(Connection c, JArray args, string reply, int cash)
+		{
+			var a = c.Account;
+			string nick = Arg(args, 0).Trim(), flag = Arg(args, 1);
+			if (nick.Length < 2 || nick.Length > 16)
+				c.Send(reply, new object[] { 0, "The name must be 2 to 16 characters." });
+			else if (accounts.Values.Any(o => o != a && o.Nick == nick))
+				c.Send(reply, new object[] { 0, "That name is taken." });
+			else if (!Pay(a, 1, cash))
+				c.Send(reply, new object[] { 0, NoMoney });
+			else
+			{
+				a.Nick = nick;
+				a.Flag = flag;
+				c.Send(reply, new object[] { 1, nick, flag });
+				if (cash > 0) Money(c);
+			}
+		}
+
+		// trial_to_regular [id, password, email, ...]: [1, message, account, session key] or [0, message].
+		void TrialToRegular(Connection c, JArray args)
+		{
+			var a = c.Account;
+			string id = Arg(args, 0), password = Arg(args, 1);
+			if (!a.Trial)
+				c.Send("trial_to_regular", new object[] { 0, "This account is already registered." });
+			else if (id.Length < 4 || password.Length < 4)
+				c.Send("trial_to_regular", new object[] { 0, "The account and the password need 4 characters or more." });
+			else if (accounts.ContainsKey(id))
+				c.Send("trial_to_regular", new object[] { 0, "That account exists." });
+			else
+			{
+				accounts.TryRemove(a.Id, out _);
+				online.TryRemove(a.Id, out _);
+				a.Id = id;
+				a.Password = password;
+				a.Trial = false;
+				a.Message = Arg(args, 2);
+				accounts[id] = a;
+				online[id] = c;
+				c.SessionKey = Guid.NewGuid().ToString("N");
+				c.Send("trial_to_regular", new object[] { 1, "", id, c.SessionKey });
+			}
+		}
+
+		void ExclamationPrompt(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var tags = new List<string>();
+			if (a.Inbox.Count > 0) tags.Add("gift_box");
+			if (Achievements(a).Any(m => (int)m["flag"] == 1)) tags.Add("achievement_mission");
+			if (DayMissionList(a).Any(m => (int)m["flag"] == 2)) tags.Add("day_mission");
+			c.Send("exclamation_prompt", new object[] { 1, tags });
+		}
+
+		// The mode buttons (SingleModeUI ids: 0 death match .. 5 experience) the player's level opens.
+		void LobbyBattleOpen(Connection c, JArray args)
+		{
+			int level = c.Account.Level;
+			var modes = new List<string> { "0", "1" };
+			if (level >= UnlockLevels["18"]) modes.Add("2");
+			if (level >= UnlockLevels["901"]) modes.Add("3");
+			if (level >= UnlockLevels["902"]) modes.Add("4");
+			if (level >= UnlockLevels["904"]) modes.Add("5");
+			c.Send("lobby_battle_open", new object[] { modes });
+		}
+
+		// The experience battle's three levels: the exp and gmoney each gives, and the battles needed to open the next.
+		void ExpBattleInfo(Connection c, JArray args)
+		{
+			int level = c.Account.Level;
+			var info = new Dictionary<string, object>
+			{
+				{ "exp", new[] { 1, 2, 3 }.Select(l => (l * level * 100).ToString()).ToArray() },
+				{ "gmoney", new[] { 1, 2, 3 }.Select(l => (l * 500).ToString()).ToArray() },
+				{ "cash_cost", "10" },
+				{ "reset_num", "3" },
+				{ "Ecard_num", new[] { 1, 2, 3 }.Select(l => c.Account.Items.GetValueOrDefault("3003").ToString()).ToArray() },
+				{ "open_need_num_arr", new[] { "0", "3", "6" } },
+			};
+			c.Send("exp_battle_info", new object[] { 1, info });
+		}
+
+		// Level gifts: a gmoney gift at each fifth level up to the player's; "flag" 1 can be taken, 2 was taken.
+		List<Dictionary<string, object>> LevelGifts(Account a)
+		{
+			return Enumerable.Range(1, 4).Select(i => new Dictionary<string, object>
+			{
+				{ "lv", i * 5 }, { "gmoney", i * 1000 }, { "flag", a.DoneMissions.Contains("lv" + i * 5) ? 2 : a.Level >= i * 5 ? 1 : 0 },
+			}).ToList();
+		}
+
+		void LevelGiftGet(Connection c, JArray args)
+		{
+			var gift = LevelGifts(c.Account).FirstOrDefault(g => (int)g["flag"] == 1);
+			if (gift == null)
+			{
+				c.Send("new_role_lv_gift_get", new object[] { 0, "No level gift to take." });
+				return;
+			}
+			c.Account.DoneMissions.Add("lv" + gift["lv"]);
+			c.Account.GMoney += (int)gift["gmoney"];
+			c.Send("new_role_lv_gift_get", new object[] { 1 });
+			Money(c);
+		}
+
+		// The new player's seven-day login gift: today's day, its gifts and whether it was taken (flag 1 can take, 2 taken).
+		Dictionary<string, object> LoginGift(Account a)
+		{
+			int day = Math.Min(a.LoginGiftDays + 1, 7);
+			bool taken = a.LastLoginReward.Date == DateTime.Today && a.LoginGiftDays > 0;
+			return new Dictionary<string, object>
+			{
+				{ "day", taken ? a.LoginGiftDays : day }, { "flag", a.LoginGiftDays >= 7 ? 0 : taken ? 2 : 1 },
+				{ "gift", MonthlyRewards().Select(r => (string)r["Id"]).ToArray() }, { "update_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+			};
+		}
+
+		void LoginGiftGet(Connection c, JArray args)
+		{
+			var a = c.Account;
+			if ((int)LoginGift(a)["flag"] != 1)
+			{
+				c.Send("new_role_login_gift_get", new object[] { 0, "Today's gift was taken." });
+				return;
+			}
+			a.LoginGiftDays++;
+			a.LastLoginReward = DateTime.Today;
+			Grant(a, MonthlyRewards()[(a.LoginGiftDays - 1) % MonthlyRewards().Count]);
+			c.Send("new_role_login_gift_get", new object[] { 1 });
+			Money(c);
+		}
+
+		List<JObject> MonthlyRewards() => Table("MonthlyBonusTable").Values.ToList();
+
+		// A MonthlyBonusTable row's reward: Type 1 cash, 2 gmoney, 4 an item (by icon), 5 fuel.
+		void Grant(Account a, JObject reward)
+		{
+			int num = (int)reward["ItemNum"];
+			switch ((int)reward["Type"])
+			{
+				case 1: a.Cash += num; break;
+				case 2: a.GMoney += num; break;
+				case 5: a.Fuel += num; break;
+				default:
+					var item = Table("ItemTable").Values.FirstOrDefault(i => (string)i["IconName"] == (string)reward["ItemIcon"]);
+					if (item != null) a.Items[(string)item["Id"]] = a.Items.GetValueOrDefault((string)item["Id"]) + num;
+					break;
+			}
+		}
+
+		void LoginAcceptReward(Connection c, JArray args)
+		{
+			var a = c.Account;
+			if (a.LastLoginReward.Date == DateTime.Today)
+			{
+				c.Send("login_accept_reward", new object[] { 2 });
+				return;
+			}
+			var reward = MonthlyRewards()[a.LoginDays % MonthlyRewards().Count];
+			a.LoginDays++;
+			a.LastLoginReward = DateTime.Today;
+			Grant(a, reward);
+			c.Send("login_accept_reward", new object[] { 1, new object[] { (int)reward["Type"], (int)reward["ItemNum"] } });
+			Money(c);
+		}
+
+		void NextStrengthenPrompt(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var tank = a.Tanks[a.TankNo];
+			var tankRow = Row("NewTankTable", tank.Id);
+			int tankCost = (int)Enumerable.Range(1, 4).Min(p => Grow("GrowCostTable", (string)tankRow?["GrowCost"], tank.Levels[p]));
+			var gun = a.Gun2.Keys.Select(id => Row("SpGunTable", id)).Where(r => r != null).ToList();
+			int gunCost = gun.Count == 0 ? -1 : (int)gun.Min(r => Grow("GrowCostTable", (string)r["GrowCost"], a.Gun2[(string)r["Id"]]));
+			c.Send("next_strengthen_prompt", new object[] { 1, new[] { tankCost.ToString(), gunCost.ToString() } });
+		}
+
+		void RenewRob(Connection c, JArray args)
+		{
+			var a = c.Account;
+			if (a.Rob >= a.RobMax)
+				c.Send("renew_rob_by_cash", new object[] { 0, "The magnets are full." });
+			else if (!Pay(a, 1, RobRefillCash))
+				c.Send("renew_rob_by_cash", new object[] { 0, NoMoney });
+			else
+			{
+				a.Rob = a.RobMax;
+				c.Send("renew_rob_by_cash", new object[] { 1 });
+				c.Send("current_rob", new object[] { a.Rob, 0 });
+				Money(c);
+			}
+		}
+
+		// Inbox gifts: reward_no is the InboxTable row, numbers its count.
+		void InboxInfo(Connection c, JArray args)
+		{
+			c.Send("get_inbox_own_info", new object[] { 1, c.Account.Inbox.Select(g => new Dictionary<string, object>
+			{
+				{ "reward_no", g.RewardNo }, { "time", g.Time.ToString("yyyy-MM-dd HH:mm") }, { "bid", g.Bid }, { "numbers", g.Num },
+			}) });
+		}
+
+		void ReceiveInbox(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var gift = a.Inbox.FirstOrDefault(g => g.Bid == IntArg(args, 0));
+			if (gift == null)
+			{
+				c.Send("receive_inbox", new object[] { 0, "That gift is gone." });
+				return;
+			}
+			a.Inbox.Remove(gift);
+			var row = Row("InboxTable", gift.RewardNo);
+			string tip = (string)row?["RewardTip"];
+			if (tip == "coin") a.GMoney += gift.Num;
+			else if (tip == "gold") a.Cash += gift.Num;
+			else if (tip == "fuel") a.Fuel += gift.Num;
+			c.Send("receive_inbox", new object[] { 1, new object[] { gift.Bid, gift.RewardNo, gift.Num } });
+			Money(c);
+		}
+
+		// The daily random missions follow the account's battles and kills; "flag" 0 running, 1 taken, 2 can take.
+		List<Dictionary<string, object>> DayMissionList(Account a)
+		{
+			var goals = new[] { ("day_battle", 1, a.Battles, 3), ("day_kill", 2, a.Kills, 5), ("day_win", 3, a.Win, 2) };
+			return goals.Select(g => new Dictionary<string, object>
+			{
+				{ "m_id", g.Item1 }, { "difficult", g.Item2 }, { "num", Math.Min(g.Item3, g.Item4) }, { "condition", g.Item4 }, { "money", g.Item2 * 500 },
+				{ "flag", a.DoneMissions.Contains(g.Item1) ? 1 : g.Item3 >= g.Item4 ? 2 : 0 }, { "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+				{ "giftbox_id1", "R02" }, { "reset_flag", 0 }, { "link_page", 15 },
+			}).ToList();
+		}
+
+		void DayMissions(Connection c, JArray args)
+		{
+			var list = DayMissionList(c.Account);
+			var day = new Dictionary<string, object>
+			{
+				{ "reward", new[] { "R02" } }, { "finish", list.Count(m => (int)m["flag"] != 0) }, { "condition", list.Count },
+				{ "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+			};
+			c.Send("get_day_mission_info", new object[] { 1, list, day });
+		}
+
+		void CompleteDayMission(Connection c, JArray args)
+		{
+			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
+			if (mission == null || (int)mission["flag"] != 2)
+			{
+				c.Send("complete_day_mission", new object[] { 0, "The mission is not finished." });
+				return;
+			}
+			c.Account.DoneMissions.Add((string)mission["m_id"]);
+			c.Account.GMoney += (int)mission["money"];
+			c.Send("complete_day_mission", new object[] { 1, "" });
+			Money(c);
+		}
+
+		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash.
+		void GiveUpMission(Connection c, JArray args, string reply, int cash)
+		{
+			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
+			if (mission == null || (int)mission["flag"] == 1)
+				c.Send(reply, new object[] { 0, "No such mission." });
+			else if (!Pay(c.Account, 1, cash))
+				c.Send(reply, new object[] { 0, NoMoney });
+			else
+			{
+				c.Account.DoneMissions.Add((string)mission["m_id"]);
+				c.Send(reply, new object[] { 1, "" });
+				if (cash > 0) Money(c);
+			}
+		}
+
+		// Achievements from the career: "flag" 1 can take, 0 running, 2 taken.
+		List<Dictionary<string, object>> Achievements(Account a)
+		{
+			var goals = new[] { ("ach_level5", a.Level, 5, 1000), ("ach_battle10", a.Battles, 10, 2000), ("ach_kill50", a.Kills, 50, 5000) };
+			return goals.Select((g, i) => new Dictionary<string, object>
+			{
+				{ "m_id", g.Item1 }, { "difficult", i + 1 }, { "num", Math.Min(g.Item2, g.Item3) }, { "condition", g.Item3 }, { "money", g.Item4 },
+				{ "flag", a.DoneMissions.Contains(g.Item1) ? 2 : g.Item2 >= g.Item3 ? 1 : 0 }, { "giftbox_id1", "R02" }, { "link_page", 15 },
+			}).ToList();
+		}
+
+		void FinishAchievement(Connection c, JArray args)
+		{
+			var mission = Achievements(c.Account).FirstOrDefault(m => (string)m["m_id"] == Arg(args, 0));
+			if (mission == null || (int)mission["flag"] != 1)
+			{
+				c.Send("finish_achievement", new object[] { 0, "The achievement is not reached." });
+				return;
+			}
+			c.Account.DoneMissions.Add(Arg(args, 0));
+			c.Account.GMoney += (int)mission["money"];
+			c.Send("finish_achievement", new object[] { 1, Arg(args, 0) });
+			Money(c);
+		}
+
+		// An invite code is another player's account; each account may enter one, once, for a gift to both.
+		void InputInviteCode(Connection c, JArray args)
+		{
+			var a = c.Account;
+			if (a.DoneMissions.Contains("invite"))
+				c.Send("input_invite_code", new object[] { 0, "An invite code was already entered." });
+			else if (!accounts.TryGetValue(Arg(args, 0), out var inviter) || inviter == a)
+				c.Send("input_invite_code", new object[] { 0, "Unknown invite code." });
+			else
+			{
+				a.DoneMissions.Add("invite");
+				a.GMoney += 1000;
+				inviter.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = "M01", Num = 500 });
+				c.Send("input_invite_code", new object[] { 1 });
+				Money(c);
+			}
+		}
+
+		int bidCount;
+		int NextBid() => ++bidCount;
+
+		Dictionary<string, object> GuestIds(Account a)
+		{
+			string Id(string type) => a.GuestBindings.Where(b => b.StartsWith(type + ":")).Select(b => b.Substring(type.Length + 1)).FirstOrDefault() ?? "";
+			return new Dictionary<string, object> { { "google", Id("google") }, { "facebook", Id("facebook") }, { "vk", Id("vk") } };
+		}
+
+		void GuestIdInfo(Connection c, JArray args) => c.Send("do_guestID_info", new object[] { 1, GuestIds(c.Account) });
+
+		// Binding keeps the token as the account's id at that provider; switching logs in to the account bound to it.
+		void GuestIdBind(Connection c, JArray args)
+		{
+			string type = Arg(args, 0), token = Arg(args, 1), binding = type + ":" + token;
+			if (token == "" || accounts.Values.Any(o => o.GuestBindings.Contains(binding)))
+				c.Send("do_guestID_bind", new object[] { 0, type, "That account is bound already." });
+			else
+			{
+				c.Account.GuestBindings.Add(binding);
+				c.Send("do_guestID_bind", new object[] { 1, type, token });
+			}
+		}
+
+		void GuestIdSwitch(Connection c, JArray args)
+		{
+			string type = Arg(args, 0), binding = type + ":" + Arg(args, 1);
+			var bound = accounts.Values.FirstOrDefault(o => o.GuestBindings.Contains(binding));
+			if (bound == null)
+				c.Send("do_guestID_switch", new object[] { 0, type, "No game account is bound to it." });
+			else
+			{
+				online.TryRemove(c.Account.Id, out _);
+				StartSession(c, bound, "login");
+				c.Send("do_guestID_switch", new object[] { 1, type, bound.Id });
+			}
+		}
+
+		// Another player's profile by nickname (or account), in the session dictionary's shape.
+		void RankPlayerInfo(Connection c, JArray args)
+		{
+			var other = accounts.Values.FirstOrDefault(o => o.Nick == Arg(args, 0)) ?? accounts.GetValueOrDefault(Arg(args, 0));
+			if (other == null)
+				c.Send("rank_player_info", new object[] { 0, "No such player." });
+			else
+				c.Send("rank_player_info", new object[] { 1, SessionInfo(other) });
+		}
+	}
+}
