@@ -1,3 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 
-public class BuffIcon : MonoBehaviour {}
+/// <summary>
+/// A buff's icon on a HP bar or the buff list; BuffID names the buff shown.
+/// </summary>
+public class BuffIcon : MonoBehaviour
+{
+    public string BuffID = string.Empty;
+    public Image Icon;
+    public Image TimeMask;
+}

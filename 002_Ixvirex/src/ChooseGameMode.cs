@@ -178,7 +178,7 @@ public class ChooseGameMode : MonoSingleton<ChooseGameMode>, IBackClickHandler
         // running.
         StopAllCoroutines();
 
-        var missions = Client.Instance.EveryDayMission.RandomMission;
+        var missions = Client.Instance.RandomMission;
 
         for (int i = 0; i < MissionLabels.Length; ++i)
         {
@@ -192,7 +192,7 @@ public class ChooseGameMode : MonoSingleton<ChooseGameMode>, IBackClickHandler
     /// <summary>
     /// 更新任務單獨Label
     /// </summary>
-    void RefreshMissionLabel(int index, dfLabel label, MissionData mission)
+    void RefreshMissionLabel(int index, dfLabel label, MissionVO mission)
     {
         // Reset first, so a label stays clickable only while its mission is Complete.
         MissionDone[index] = false;
@@ -207,21 +207,21 @@ public class ChooseGameMode : MonoSingleton<ChooseGameMode>, IBackClickHandler
 			dfGuiTools.GetLang("mis001"),
             (index + 1));
 
-        switch ((MissionList.MType)mission.Flag)
+        switch ((MissionFlag)mission.Flag)
         {
-            case MissionList.MType.TakeRest:
+            case MissionFlag.TakeRest:
                 label.Text = prefix + dfGuiTools.GetLang("mis006");
                 break;
-            case MissionList.MType.Progress:
+            case MissionFlag.Progress:
                 label.Text = prefix + string.Format("{0}([color #00D2FF]{1}[/color]/{2})", 
-                    dfGuiTools.GetLang(mission.Id), mission.Num, mission.MaxNum);
+                    dfGuiTools.GetLang(mission.Id), mission.Num, mission.Condition);
                 break;
-            case MissionList.MType.Complete:
+            case MissionFlag.Complete:
                 MissionDone[index] = true;
                 label.Text = prefix + string.Format("{0}([color #00D2FF]{1}[/color])", 
                     dfGuiTools.GetLang(mission.Id), dfGuiTools.GetLang("mis004"));
                 break;
-            case MissionList.MType.WaitNewMission:
+            case MissionFlag.WaitNewMission:
                 // Writes the countdown once now so the label is filled before the first one-second
                 // tick.
                 LabelCountdown(index, label, mission);
@@ -233,7 +233,7 @@ public class ChooseGameMode : MonoSingleton<ChooseGameMode>, IBackClickHandler
     /// <summary>
     /// 重複更新剩餘時間
     /// </summary>
-    System.Collections.IEnumerator UpdateRemainTime(int index, dfLabel label, MissionData mission)
+    System.Collections.IEnumerator UpdateRemainTime(int index, dfLabel label, MissionVO mission)
     {
         // When the local clock passes mission.Time, the loop ends and a new random mission is
         // requested.
@@ -249,7 +249,7 @@ public class ChooseGameMode : MonoSingleton<ChooseGameMode>, IBackClickHandler
     /// <summary>
     /// 倒數秒數
     /// </summary>
-    void LabelCountdown(int index, dfLabel label, MissionData mission)
+    void LabelCountdown(int index, dfLabel label, MissionVO mission)
     {
         label.Text = string.Format("[color #00D2FF]{0}{1}[/color] {2}{3}",
 			dfGuiTools.GetLang("mis001"),

@@ -163,3 +163,66 @@ public interface IBackClickHandler
 {
 	bool OnBackClick();
 }
+
+/// <summary>A tank's designate value: the tank that goes to battle, or one at rest (GarageSpecGroup toggles 1 and 0).</summary>
+public enum DesignateState
+{
+	Rest = 0,
+	Battle = 1
+}
+
+/// <summary>Inbox attachment types, as InboxTable's Type: 11 is the item whose contents can be shown, 1 a prop.</summary>
+public enum AttachType
+{
+	Prop = 1,
+	Item = 11
+}
+
+/// <summary>session_status code of a new player (Client.SessionStatusCode).</summary>
+public enum ACHIEVEMENT_STATUS
+{
+	NEWBIE = SessionStatusCode.Noob
+}
+
+/// <summary>session_status code of a player who must play the tutorial battle.</summary>
+public enum TrainingMode
+{
+	Tutorial = SessionStatusCode.Noob
+}
+
+/// <summary>Chat pages ChatManager.Open opens: the friend's chat is the first page.</summary>
+public static class ContainmentTips
+{
+	public const int Friend = 0;
+}
+
+/// <summary>A special weapon's store: VIP weapons are not sold in the garage (StoreItemExtension keeps store 3 only once owned).</summary>
+public enum emGunStore
+{
+	VIP = 3
+}
+
+/// <summary>The status of a tactics battle point (TacticsBattlePointData.RefreshByStrongHoldInfo): 1 is active.</summary>
+public enum EPointState
+{
+	Calculating = 2,
+	InCatpure = 3,
+	Occupying = 4,
+	Rest = 5
+}
+
+/// <summary>A tactics team by its "group": 1 is East, drawn blue; the other side is West, drawn red.</summary>
+public enum ETeam
+{
+	Blue = 1,
+	Red = 2
+}
+
+/// <summary>Effect types of a tactics ground, in the order of their texts war002 to war005.</summary>
+public static class TrpGroundData
+{
+	public const int TYPE_MOVE_EFFECT = 1;
+	public const int TYPE_DEFENSE_EFFECT = 2;
+	public const int TYPE_ATTACK_EFFECT = 3;
+	public const int TYPE_ATTACK_RANGE_EFFECT = 4;
+}

@@ -1,3 +1,8 @@
-using UnityEngine;
-
-public interface ICamBase {}
+/// <summary>
+/// A camera mode of CameraMgr; only the current one is enabled.
+/// </summary>
+public interface ICamBase
+{
+    void SetEnable();
+    void SetDisable();
+}

@@ -153,7 +153,7 @@ public class MyAccountUI : MonoBehaviour
         PersonalInfoUI.Close();
         if(Lobby2.Instance != null)
         {
-            TrialToRegularUI.Open(Lobby2.Instance.Panels.UserInteractivePanel);
+            Ixvirex.Tank.UI.V3.RegisterUI.OpenUI();
         }
     }
 
@@ -223,9 +223,9 @@ public class MyAccountUI : MonoBehaviour
             SetTrialField();
             // The new e-mail is taken from the upgrade dialog's input, and only while that dialog
             // still exists.
-            if(TrialToRegularUI.Instance != null)
+            if(Ixvirex.Tank.UI.V3.RegisterUI.Instance != null)
             {
-                OnGetUserData(TrialToRegularUI.Instance.EMailInput.Text);
+                OnGetUserData(Ixvirex.Tank.UI.V3.RegisterUI.Instance.EMail);
             }
         }
     }

@@ -21,7 +21,7 @@ public class OptionAccount : MonoBehaviour
     public UILabel m_AccountStatus;
     public UIButton m_VerifyBtn;
     public UIButton m_UpgradeBtn;
-    public TrialToRegularUI m_TrialToRegularUI;
+    public Ixvirex.Tank.UI.V3.RegisterUI m_TrialToRegularUI;
     public UILabel m_InviteCode;
     public UILabel m_InviteTimes;
     public UIInput m_InputInvite;

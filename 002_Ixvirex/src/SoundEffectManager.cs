@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// Sound effects by Resources path (e.g. "Sound/Effect/2pop"), played on a temporary AudioSource
-/// that is destroyed when the clip ends; button clicks and music fades go through SoundMgr.
+/// that is destroyed when the clip ends; button clicks and music fades go through SoundMgr. The
+/// component in the scene marks that effects are wanted: some screens play theirs only while it exists.
 /// </summary>
-public static class SoundEffectManager
+public class SoundEffectManager : MonoSingleton<SoundEffectManager>
 {
 	public static void ClickSound()
 	{

@@ -527,4 +527,27 @@ public class TankCalculator
                 SpeedCurrent, Speed, SpeedBase, SpeedByDeco, SpeedByDriver,
                 Buffs == null ? "null" : string.Join(", ", strs.ToArray()), DriverComboBuff);
     }
+
+    /// <summary>A crew combo whose members are all aboard: its table row, and the buff it grants.</summary>
+    public class ComboSkillData
+    {
+        public DriverComboElement Combo;
+        public string BuffId { get { return Combo.BuffId; } }
+    }
+
+    /// <summary>
+    /// Adds to result every combo whose members are all among the drivers (a member of "0" is a
+    /// free slot), in table order. True when at least one was found.
+    /// </summary>
+    public static bool TryGetDriverComboBuff(Dictionary<string, DriverComboElement> comboData, List<Driver> drivers, List<ComboSkillData> result)
+    {
+        int before = result.Count;
+        foreach (DriverComboElement combo in comboData.Values)
+        {
+            string[] members = { combo.Member1, combo.Member2, combo.Member3, combo.Member4, combo.Member5 };
+            if (Array.TrueForAll(members, m => m == "0" || drivers.Exists(d => d.Id == m)))
+                result.Add(new ComboSkillData { Combo = combo });
+        }
+        return result.Count > before;
+    }
 }

@@ -279,7 +279,7 @@ public static class uGUITools
     /// Every child must have an Image. The first num children are fully opaque and the rest are at
     /// half alpha. Example: num 3 with 5 children gives children 0 to 2 opaque and 3 to 4 faded.
     /// </summary>
-    public static void SetStar(RectTransform trans, int num)
+    public static void SetStar(this RectTransform trans, int num)
     {
         for (int i = 0; i < trans.childCount; i++)
         {
@@ -295,12 +295,12 @@ public static class uGUITools
     /// <summary>
     /// Clamped so 1 star shows the 2-star frame and anything above 5 shows the 5-star frame.
     /// </summary>
-    public static void SetDriverFrame_Star(Image image, int star)
+    public static void SetDriverFrame_Star(this Image image, int star)
     {
         UGUISpriteTool.ChangerSprite(image, string.Format("Driver-frame_{0}star.png", Mathf.Clamp(star, 2, 5)));
     }
 
-    public static void SetDriverFrame_StarBG(Image image, int star)
+    public static void SetDriverFrame_StarBG(this Image image, int star)
     {
         image.color = DriverStarBGColor[star - 1];
     }

@@ -197,7 +197,7 @@ namespace GameServer
 		Dictionary<string, object> LoginGift(Account a)
 		{
 			int day = Math.Min(a.LoginGiftDays + 1, 7);
-			bool taken = a.LastLoginReward.Date == DateTime.Today && a.LoginGiftDays > 0;
+			bool taken = a.LastLoginGift.Date == DateTime.Today;
 			return new Dictionary<string, object>
 			{
 				{ "day", taken ? a.LoginGiftDays : day }, { "flag", a.LoginGiftDays >= 7 ? 0 : taken ? 2 : 1 },
@@ -214,7 +214,7 @@ namespace GameServer
 				return;
 			}
 			a.LoginGiftDays++;
-			a.LastLoginReward = DateTime.Today;
+			a.LastLoginGift = DateTime.Today;
 			Grant(a, MonthlyRewards()[(a.LoginGiftDays - 1) % MonthlyRewards().Count]);
 			c.Send("new_role_login_gift_get", new object[] { 1 });
 			Money(c);

@@ -31,7 +31,7 @@ namespace GameServer
 		public List<Mail> Mails = new List<Mail>();
 		public HashSet<string> DoneMissions = new HashSet<string>(), GuestBindings = new HashSet<string>();
 		public int LoginDays, LoginGiftDays;
-		public DateTime LastLoginReward = DateTime.MinValue;
+		public DateTime LastLoginReward = DateTime.MinValue, LastLoginGift = DateTime.MinValue;
 		public string Message = "";
 		public Loot Loot = new Loot();
 	}
@@ -180,8 +180,8 @@ namespace GameServer
 				c.Send("session_status", new object[] { 0, "Not logged in." });
 				return;
 			}
-			// Code 3 asks a player without a nickname for one (new_role); 2 sends a new player to the tutorial battle; 1 is a known player.
-			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : a.Battles == 0 && a.Level == 1 && a.TeachStep == 0 ? 2 : 1, SessionInfo(a) });
+			// Code 3 asks a player without a nickname for one (new_role); 1 is a known player.
+			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : 1, SessionInfo(a) });
 			c.Send("reconnect", new object[] { 0 });
 		}
 

@@ -27,6 +27,8 @@ public static class UnityPlayer
 		("NewLobby", new[] { EventSystemRoot, ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
 		("Menu", new[] { ("Menu", false, new[] { "MenuUI" }) }),
+		// The Judge (battle server): start it in the folder holding Setting.xml, with --scene Judge.
+		("Judge", new[] { ("Socket", true, new[] { "Ixvirex.Networking.NetworkManager", "JudgeStart" }) }),
 	};
 
 	// The assets that the scenes' serialized fields name: "Type.field" -> a path under data/Resources.

@@ -24,13 +24,13 @@ namespace Ixvirex
 			return Localization2.GetLang(tips[Random.Range(0, tips.Count)]);
 		}
 
-		public static void SetRandomGameTip(UILabel label)
+		public static void SetRandomGameTip(this UILabel label)
 		{
 			if (label != null)
 				label.text = GetRandomGameTip();
 		}
 
-		public static void SetTextWithLocalize(UILabel label, string key)
+		public static void SetTextWithLocalize(this UILabel label, string key)
 		{
 			if (label != null)
 				label.text = Localization2.GetLang(key);

@@ -10,7 +10,8 @@ using Newtonsoft.Json.Linq;
 namespace JsonFx.Json
 {
 	/// <summary>
-	/// Untyped, a JSON object reads as Dictionary&lt;string, object&gt;, an array as object[], an
+	/// Untyped, a JSON object reads as Dictionary&lt;string, object&gt;, an array as object[] (or as
+	/// an array of its items' type when they all have one, such as string[]), an
 	/// integer as int when it fits (else long, else decimal), any other number as double, true and
 	/// false as bool. Typed, the value is coerced to the type asked for: arrays and lists of it,
 	/// dictionaries, enums from names or numbers, and classes whose public fields and properties
@@ -95,7 +96,16 @@ namespace JsonFx.Json
 				var list = new object[array.Count];
 				for (int i = 0; i < list.Length; i++)
 					list[i] = ToObject(array[i]);
-				return list;
+				// An array whose items are all of one type reads as an array of that type (string[], int[], ...).
+				Type itemType = list.Length > 0 && list[0] != null ? list[0].GetType() : null;
+				foreach (object item in list)
+					if (item == null || item.GetType() != itemType)
+						return list;
+				if (itemType == null || itemType == typeof(object))
+					return list;
+				Array typed = Array.CreateInstance(itemType, list.Length);
+				Array.Copy(list, typed, list.Length);
+				return typed;
 			case JTokenType.Integer:
 				object number = ((JValue)token).Value;
 				if (number is long)
@@ -161,6 +171,11 @@ namespace JsonFx.Json
 			}
 
 			object[] items = value as object[];
+			if (items == null && value is Array typedItems)
+			{
+				items = new object[typedItems.Length];
+				Array.Copy(typedItems, items, items.Length);
+			}
 			if (type.IsArray)
 			{
 				if (items == null)

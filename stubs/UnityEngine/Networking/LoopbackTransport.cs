@@ -1,6 +1,6 @@
 // Stand-in for Unity: the legacy networking's transport — plain TCP on 127.0.0.1 between one server (the Judge) and its clients.
 // One JSON object per line, "t" naming the kind:
-//   welcome {player, time}   server -> a client just accepted: its player number and the server's Network.time
+//   welcome {player, started}   server -> a client just accepted: its player number and the server's clock start
 //   rpc {view, owner, group, name, args, mode | to, from, time}
 //   inst {prefab, components, views, pos, rot, group, from, time}   Network.Instantiate
 //   destroy {view, from}     Network.Destroy
@@ -209,7 +209,7 @@ namespace UnityEngine
 					peer.leaving = true;
 					return;
 				case "welcome":
-					Network.timeOffset += (double)message["time"] - Network.time;
+					Network.started = new DateTime((long)message["started"], DateTimeKind.Utc);
 					Network.player = new NetworkPlayer((int)message["player"], "127.0.0.1", ((IPEndPoint)peer.client.Client.LocalEndPoint).Port);
 					Network.peerType = NetworkPeerType.Client;
 					Network.AddConnection(peer.player);
@@ -251,6 +251,7 @@ namespace UnityEngine
 			peers.Add(peer);
 			JObject welcome = Message("welcome");
 			welcome["player"] = peer.player.index;
+			welcome["started"] = Network.started.Ticks;
 			Write(peer, welcome);
 			foreach (JObject message in buffered) Write(peer, message);
 			Network.AddConnection(peer.player);

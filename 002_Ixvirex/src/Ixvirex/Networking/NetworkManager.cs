@@ -9,7 +9,8 @@
 //   Server to client: "<key> <json>" or the bare "<key>"; the first line the server sends is
 //   "lobby501connected". Each line is handed, on the main thread in Update, to
 //   Client.Instance.ClientSocket (and to Tactics' TacticsSocket while one exists); in the judge
-//   build (BUILD_AS_JUDGE) to Judge.Instance.JudgeSocket instead.
+//   (BuildAsJudge, set by the Judge's start) to Judge.Instance.JudgeSocket instead. The Judge
+//   connects straight to the host and port of its Setting.xml with Connect(host, port).
 // - After StartPingPong the client writes "ping" every PING_INTERVAL seconds while no ping is
 //   outstanding; the server answers a bare "pong", and PingTime is the round trip in milliseconds.
 // - A connection that fails or closes without Disconnect sets MainGame.IsDisconnect: in a match
@@ -38,6 +39,11 @@ namespace Ixvirex.Networking
 		const float PING_ALERT_TIME = 10f;
 
 		static NetworkManager mInstance;
+
+		/// <summary>
+		/// True in the Judge (the battle server), which Unity built with BUILD_AS_JUDGE.
+		/// </summary>
+		public static bool BuildAsJudge;
 
 		public static NetworkManager Instance { get { return mInstance; } }
 
@@ -93,6 +99,13 @@ namespace Ixvirex.Networking
 			StartCoroutine(ConnectRoutine(url, mGeneration));
 		}
 
+		public void Connect(string host, int port)
+		{
+			Close();
+			mState = ConnectionState.Connecting;
+			StartCoroutine(OpenSocket(host, port, mGeneration));
+		}
+
 		public void Disconnect()
 		{
 			Close();
@@ -127,9 +140,13 @@ namespace Ixvirex.Networking
 				yield break;
 			}
 			mNeedDrt = info.ContainsKey("drt") ? Convert.ToInt32(info["drt"]) : 0;
+			yield return StartCoroutine(OpenSocket(Convert.ToString(info["host"]), Convert.ToInt32(info["port"]), generation));
+		}
 
+		IEnumerator OpenSocket(string host, int port, int generation)
+		{
 			TcpClient client = new TcpClient();
-			Task task = client.ConnectAsync(Convert.ToString(info["host"]), Convert.ToInt32(info["port"]));
+			Task task = client.ConnectAsync(host, port);
 			while (!task.IsCompleted)
 				yield return null;
 			if (generation != mGeneration)
@@ -290,12 +307,13 @@ namespace Ixvirex.Networking
 			}
 			try
 			{
-#if BUILD_AS_JUDGE
-				Judge.Instance.JudgeSocket(command);
-#else
-				Client.Instance.ClientSocket(command);
-				TacticsSocket.Receive(command);
-#endif
+				if (BuildAsJudge)
+					Judge.Instance.JudgeSocket(command);
+				else
+				{
+					Client.Instance.ClientSocket(command);
+					TacticsSocket.Receive(command);
+				}
 			}
 			catch (Exception e)
 			{

@@ -118,6 +118,11 @@ namespace Ixvirex.Tank.UI.V3
 
         private ClientObserver mDateTimeCallback;
 
+        /// <summary>Raised with the new account's e-mail once the server accepts the upgrade.</summary>
+        public event Action<string> OnSuccess;
+
+        public string EMail { get { return m_eMail.text; } }
+
         /// <summary>
         /// Taps on the date panel open the native date picker. Text that cannot be parsed as a date
         /// opens it at 1970-01-01.
@@ -321,6 +326,9 @@ namespace Ixvirex.Tank.UI.V3
                 CloseUI();
                 Login.RemoveTrialLogin();
                 Login.SaveIDPassword(m_IxvirexId.text + GetPlatformName(), Option.IsSavePassword ? m_Password.text : string.Empty);
+                if (OnSuccess != null) {
+                    OnSuccess(m_eMail.text);
+                }
             }
             else {
                 Utility.SetActive(m_SignUpBtn, true);

@@ -100,6 +100,23 @@ namespace Ixvirex.Tank.UI.V3
             m_EffectText.Color = value > 0 ? Color.green : Color.red;
         }
 
+        /// <summary>
+        /// Shows a crew combo in this row: the combo's name and its buff, with no skill points.
+        /// The buff's detail opens on the effect button, as for a skill.
+        /// </summary>
+        public void SetSkillInfoAsCombo( TankCalculator.ComboSkillData combo, System.Collections.Generic.List<global::Driver> drivers )
+        {
+            m_SkillName.text = Localization2.Localize( combo.Combo.Id );
+            for ( int i = 0; i < m_SkillPoint.Length; ++i )
+            {
+                m_SkillPoint[i].enabled = false;
+            }
+            m_Total.text = string.Empty;
+            mEffectId = combo.BuffId;
+            m_EffectText.SetText( Localization2.Localize( mEffectId ) );
+            m_EffectText.Color = Color.green;
+        }
+
         public void SetBackground( bool enable )
         {
             m_Background.enabled = enable;

@@ -1,0 +1,405 @@
+// Stand-in for the game's server: matching, the Judge (battle server) on this socket, friend rooms, results and the loot game.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public class Room
+	{
+		public string Gid, Scene = "S010";
+		public int Mode, Type, OpenType;
+		public string Owner;
+		public Connection Judge;
+		public Dictionary<string, int> Teams = new Dictionary<string, int>();
+		public HashSet<string> Ready = new HashSet<string>();
+	}
+
+	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; }
+
+	public partial class Lobby
+	{
+		// The Judge's port when it has not said one: env GAMESERVER_JUDGE_PORT, default 12345.
+		static readonly int JudgePort = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_JUDGE_PORT"), out var port) ? port : 12345;
+		const int WinGMoney = 500, BattleExp = 100, LootAPCash = 5;
+		readonly List<Connection> judges = new List<Connection>();
+		readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>(), friendRooms = new Dictionary<string, Room>();
+		readonly Dictionary<Connection, List<string>> maps = new Dictionary<Connection, List<string>>();
+		readonly Random roomNumbers = new Random();
+
+		void AddBattle()
+		{
+			var battle = new Dictionary<string, Action<Connection, JArray>>
+			{
+				{ "have_map", (c, a) => maps[c] = a.Select(t => (string)t).ToList() },
+				{ "auto_join", AutoJoin },
+				{ "leave_room", (c, a) => { LeaveRooms(c.Account); c.Send("leave_room", new object[] { 1 }); } },
+				{ "to_lobby", (c, a) => { LeaveRooms(c.Account); c.Send("to_lobby", new object[] { 1, "" }); } },
+				{ "client2judge_res", (c, a) => { if (IntArg(a, 0) == 2) c.Send("join_game_info_err", null); } },
+				{ "helo_judge", (c, a) => { if (!judges.Contains(c)) judges.Add(c); Console.WriteLine("game server stand-in: judge at " + Arg(a, 0) + " registered"); } },
+				{ "judge_ready", JudgeReady },
+				{ "close_judge", CloseJudge },
+				{ "log_player_disconnect", (c, a) => Console.WriteLine("game server stand-in: judge lost " + Arg(a, 0)) },
+				{ "friend_room_open", FriendRoomOpen },
+				{ "friend_room_join", FriendRoomJoin },
+				{ "friend_room_leave", (c, a) => { LeaveFriendRoom(c.Account.Id, null); c.Send("friend_room_leave", new object[] { 1 }); } },
+				{ "friend_room_side", (c, a) => FriendRoomChange(c, a, "friend_room_side", r => r.Teams[c.Account.Id] = IntArg(a, 1)) },
+				{ "friend_room_ready", (c, a) => FriendRoomChange(c, a, null, r => { if (IntArg(a, 1) == 1) r.Ready.Add(c.Account.Id); else r.Ready.Remove(c.Account.Id); }) },
+				{ "friend_room_mode", (c, a) => FriendRoomChange(c, a, "friend_room_mode", r => r.Mode = IntArg(a, 1)) },
+				{ "friend_room_kick", FriendRoomKick },
+				{ "friend_room_close", FriendRoomClose },
+				{ "friend_room_battle", FriendRoomBattle },
+				{ "battle_invite", BattleInvite },
+				{ "loot_game_status", (c, a) => c.Send("loot_game_status", new object[] { 1, LootStatus(c.Account) }) },
+				{ "loot_driver", LootDriver },
+				{ "loot_enemy_list", (c, a) => c.Send("loot_enemy_list", new object[] { 1, IntArg(a, 0), accounts.Values.Where(p => p != c.Account && p.Nick != "" && !c.Account.Friends.Contains(p.Id)).Take(10).Select(LootPlayer).ToArray() }) },
+				{ "loot_friend_list", (c, a) => c.Send("loot_friend_list", new object[] { 1, IntArg(a, 0), c.Account.Friends.Select(f => LootPlayer(accounts[f])).ToArray() }) },
+				{ "loot_player_detail", (c, a) => c.Send("loot_player_detail", accounts.TryGetValue(Arg(a, 0), out var p) ? new object[] { 1, LootPlayer(p) } : new object[] { 0, "No such player." }) },
+				{ "loot_def_friend", LootDefFriend },
+				{ "loot_buy_ap", LootBuyAP },
+				{ "loot_buy_friend_cd", (c, a) => c.Send("loot_buy_friend_cd", c.Account.Friends.Contains(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, "Not a friend." }) },
+				{ "loot_log", (c, a) => c.Send("loot_log", new object[] { 1, IntArg(a, 0), c.Account.Loot.Logs.Where(l => (int)l["type"] == IntArg(a, 0)).ToArray() }) },
+				{ "loot_log_del", (c, a) => c.Send("loot_log_del", c.Account.Loot.Logs.RemoveAll(l => (string)l["id"] == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, "No such report." }) },
+				{ "loot_log_clear", (c, a) => { c.Account.Loot.Logs.RemoveAll(l => (int)l["type"] == IntArg(a, 0)); c.Send("loot_log_clear", new object[] { 1, IntArg(a, 0) }); } },
+				{ "loot_rank", (c, a) => c.Send("loot_rank", new object[] { 1, accounts.Values.Where(p => p.Nick != "").OrderByDescending(p => p.Loot.Score).Take(20).Select((p, i) => new Dictionary<string, object> { { "rank", i + 1 }, { "muid", p.Id }, { "name", p.Nick }, { "score", p.Loot.Score } }).ToArray(), 0 }) },
+				{ "loot_gift", (c, a) => c.Send("loot_gift", new object[] { 1, new Dictionary<string, object>(), 0, 0 }) },
+				{ "loot_last_score", LootLastScore },
+				{ "loot_store_info", (c, a) => c.Send("loot_store_info", new object[] { 1, c.Account.Loot.Crystal, Table("ItemTable").Values.Select(i => new Dictionary<string, object> { { "item_id", (string)i["Id"] }, { "price", (int)i["Price"] } }).ToArray() }) },
+				{ "loot_exchange_item", LootExchangeItem },
+			};
+			foreach (var command in battle) commands[command.Key] = command.Value;
+		}
+
+		// A player as the Judge's player_info reads it (PlayerInfo2): the designated tank's stats with its upgrades, and the chosen sub-weapons.
+		Dictionary<string, object> BattlePlayer(Account a, int team)
+		{
+			var t = a.Tanks[a.TankNo];
+			var row = Row("NewTankTable", t.Id);
+			var grows = ((string)row["Grow"]).Split('#');
+			double Up(int part) => Enumerable.Range(0, t.Levels[part]).Sum(l => Grow("GrowTable", grows[part - 1 < 1 ? 1 : part == 2 ? 0 : part - 1], l));
+			var tank = new Dictionary<string, object>
+			{
+				{ "id", t.Id }, { "set_skin", t.Skin }, { "set_decals", t.Decal }, { "set_paint", t.Paint },
+				{ "power", (double)row["Power"] + Up(1) }, { "armor", (int)((double)row["Armor"] + Up(2)) }, { "reload", (double)row["Reload"] + Up(3) }, { "speed", (double)row["Speed"] + Up(4) },
+				{ "turret_turn", (double)row["TurretTurn"] }, { "hull_turn", (double)row["HullTurn"] }, { "aim_time", (double)row["AimTime"] },
+				{ "stand_hit", (double)row["StandHit"] }, { "move_hit", (double)row["MoveHit"] }, { "durability", t.Durability },
+			};
+			var gun2s = a.Gun2Designate.Where(a.Gun2.ContainsKey).Select(id =>
+			{
+				var data = Gun2Data(id, a.Gun2[id]);
+				var gun = Row("SpGunTable", id);
+				data["explode_range"] = (double)gun["ExplodeRange"];
+				data["fly_speed"] = (double?)gun["FlySpeed"] ?? 0;
+				return data;
+			}).ToArray();
+			return new Dictionary<string, object>
+			{
+				{ "userid", a.Id }, { "nick", a.Nick }, { "pic", "" }, { "flag", a.Flag }, { "lv", a.Level }, { "rob", a.Rob }, { "team", team },
+				{ "legion_tag", a.LegionId == "0" ? "" : legions[a.LegionId].Tag }, { "tank", tank }, { "gun2s", gun2s },
+			};
+		}
+
+		// auto_join ["mode"(, "experience level")]: a room of its own for the player, handed to a registered Judge.
+		void AutoJoin(Connection c, JArray args)
+		{
+			LeaveRooms(c.Account);
+			if (!c.Account.Tanks.TryGetValue(c.Account.TankNo, out var tank) || tank.Durability <= 0)
+			{
+				c.Send("auto_join", new object[] { 0, "Repair your tank first." });
+				return;
+			}
+			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = IntArg(args, 1) };
+			room.Teams[c.Account.Id] = 1;
+			StartBattle(room);
+		}
+
+		void StartBattle(Room room)
+		{
+			// The map: the built-in S010 unless every player has another map bundle.
+			var players = room.Teams.Keys.Select(p => online.GetValueOrDefault(p)).Where(p => p != null).ToList();
+			var common = players.Select(p => maps.GetValueOrDefault(p) ?? new List<string>()).Aggregate((x, y) => x.Intersect(y).ToList());
+			room.Scene = common.FirstOrDefault(m => m.StartsWith("S")) ?? "S010";
+			room.Judge = judges.FirstOrDefault();
+			rooms[room.Gid] = room;
+			foreach (var p in players) p.Send("auto_join", new object[] { 2 });
+			if (room.Judge == null)
+			{
+				// No Judge registered here: point the players at one listening on the judge port.
+				foreach (var p in players) SendJudgeReady(p, room, JudgePort);
+				return;
+			}
+			SendRoomInfo(room);
+			foreach (var p in players) room.Judge.Send("player_info", new object[] { 1, BattlePlayer(p.Account, room.Teams[p.Account.Id]) });
+			room.Judge.Send("game_start_num", new object[] { players.Count });
+		}
+
+		void SendRoomInfo(Room room)
+		{
+			room.Judge?.Send("room_info", new object[] { 1, new Dictionary<string, object>
+			{
+				{ "gid", room.Gid }, { "type", room.Type }, { "mode", room.Mode }, { "scene", room.Scene }, { "game_minute", 5 }, { "close_room_minute", 1 },
+				{ "player_num", room.Teams.Count }, { "room_userids", room.Teams.Keys.ToArray() }, { "close_point", 300 },
+				{ "mode_type_info", new Dictionary<string, object> { { "get_exp", 10 }, { "continu_kill", new[] { 0, 5, 10, 20 } } } },
+			} });
+		}
+
+		void SendJudgeReady(Connection player, Room room, int port) =>
+			player.Send("judge_ready", new object[] { "127.0.0.1", port, room.Mode, room.Scene, room.Gid, room.Type });
+
+		// The Judge's judge_ready [account, ip, port]: its scene is ready for that player.
+		void JudgeReady(Connection judge, JArray args)
+		{
+			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)));
+			if (room != null && online.TryGetValue(Arg(args, 0), out var player))
+				SendJudgeReady(player, room, IntArg(args, 2) > 0 ? IntArg(args, 2) : JudgePort);
+		}
+
+		// The Judge's close_judge ends its rooms: each player gets game_stat, the reward and the money push.
+		void CloseJudge(Connection judge, JArray args)
+		{
+			foreach (var room in rooms.Values.Where(r => r.Judge == judge).ToList())
+			{
+				rooms.Remove(room.Gid);
+				var detail = new Dictionary<string, object>();
+				foreach (var id in room.Teams.Keys)
+				{
+					var a = accounts[id];
+					int oldLevel = a.Level, oldExp = a.Exp;
+					a.Battles++;
+					a.GMoney += WinGMoney;
+					a.Exp += BattleExp;
+					while (a.Exp >= a.Level * 1000) a.Exp -= a.Level++ * 1000;
+					a.Tanks[a.TankNo].Durability = Math.Max(0, a.Tanks[a.TankNo].Durability - 10);
+					detail[id] = new Dictionary<string, object>
+					{
+						{ "stat1", 0 }, { "stat2", 0 }, { "stat3", 0 }, { "stat4", 0 }, { "stat5", 0 }, { "dead", 0 }, { "cash", 0 }, { "fuel", 0 }, { "have_rob", a.Rob },
+						{ "score", new[] { 0, 0, 0 } }, { "gmoney", new[] { WinGMoney, 0, 0, 0 } },
+						{ "exp_info", new object[] { BattleExp, 0, a.Exp, a.Level, 0, new[] { new[] { oldExp, oldLevel * 1000 } } } },
+					};
+				}
+				var stat = new Dictionary<string, object>
+				{
+					{ "team_score", room.Teams.Values.Distinct().ToDictionary(t => t.ToString(), t => 0) },
+					{ "rank", new Dictionary<string, object> { { "1", room.Teams.Keys.Select(id => new[] { id }).ToArray() } } },
+					{ "detail", detail }, { "show_button_again", 1 },
+				};
+				foreach (var id in room.Teams.Keys)
+					if (online.TryGetValue(id, out var player))
+					{
+						player.Send("game_stat", stat);
+						Money(player);
+					}
+			}
+		}
+
+		// Leaving takes the account out of its battle room (the Judge hears the new roster) and its friend room.
+		void LeaveRooms(Account a)
+		{
+			if (a == null) return;
+			foreach (var room in rooms.Values.Where(r => r.Teams.Remove(a.Id)).ToList())
+			{
+				SendRoomInfo(room);
+				if (room.Teams.Count == 0) rooms.Remove(room.Gid);
+			}
+			LeaveFriendRoom(a.Id, null);
+		}
+
+		Dictionary<string, object> FriendRoomData(Room r)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "Owner", r.Owner }, { "RoomId", r.Gid }, { "open_room_mode", r.Mode },
+				{ "Member", r.Teams.ToDictionary(m => m.Key, m => (object)new Dictionary<string, object>
+				{
+					{ "flag", accounts[m.Key].Flag }, { "lv", accounts[m.Key].Level }, { "tank_no", accounts[m.Key].TankNo }, { "nick", accounts[m.Key].Nick },
+					{ "legion_tag", accounts[m.Key].LegionId == "0" ? "" : legions[accounts[m.Key].LegionId].Tag }, { "designate_gun2_ids", accounts[m.Key].Gun2Designate },
+					{ "team", m.Value }, { "open_room_type", r.OpenType }, { "ready", r.Ready.Contains(m.Key) ? 1 : 0 },
+				}) },
+			};
+		}
+
+		void PushFriendRoom(Room r)
+		{
+			foreach (var member in r.Teams.Keys)
+			{
+				Push(member, "friend_room_info", new object[] { 1, FriendRoomData(r) });
+				Push(member, "friend_room_info_gun2", new object[] { 1, r.Teams.Keys.ToDictionary(m => m, m => accounts[m].Gun2Designate) });
+			}
+		}
+
+		// friend_room_open ["type"]: 2 a 2v2 room, 3 a 5v5 room, 4 a legion battle; the mode starts at the type's match mode.
+		void FriendRoomOpen(Connection c, JArray args)
+		{
+			LeaveFriendRoom(c.Account.Id, null);
+			string id;
+			do id = roomNumbers.Next(100000, 1000000).ToString(); while (friendRooms.ContainsKey(id));
+			int type = IntArg(args, 0);
+			var room = new Room { Gid = id, Owner = c.Account.Id, OpenType = type, Mode = type == 2 ? 7 : type == 4 ? 6 : 0 };
+			room.Teams[c.Account.Id] = 1;
+			friendRooms[id] = room;
+			c.Send("friend_room_open", new object[] { 1, FriendRoomData(room) });
+		}
+
+		int RoomSize(Room r) => r.OpenType == 2 ? 4 : 10;
+
+		void FriendRoomJoin(Connection c, JArray args)
+		{
+			if (!friendRooms.TryGetValue(Arg(args, 0), out var room))
+				c.Send("friend_room_join", new object[] { 0, "No such room." });
+			else if (room.Teams.Count >= RoomSize(room))
+				c.Send("friend_room_join", new object[] { 0, "The room is full." });
+			else
+			{
+				LeaveFriendRoom(c.Account.Id, null);
+				room.Teams[c.Account.Id] = room.Teams.Values.Count(t => t == 1) <= room.Teams.Values.Count(t => t == 2) ? 1 : 2;
+				c.Send("friend_room_join", new object[] { 1, room.Gid, "" });
+				PushFriendRoom(room);
+			}
+		}
+
+		// A member's change to the room it is in; the owner alone sets the mode.
+		void FriendRoomChange(Connection c, JArray args, string reply, Action<Room> change)
+		{
+			if (!friendRooms.TryGetValue(Arg(args, 0), out var room) || !room.Teams.ContainsKey(c.Account.Id) || (reply == "friend_room_mode" && room.Owner != c.Account.Id))
+			{
+				if (reply != null) c.Send(reply, new object[] { 0, "You may not change this room." });
+				return;
+			}
+			change(room);
+			if (reply != null) c.Send(reply, new object[] { 1, "" });
+			PushFriendRoom(room);
+		}
+
+		// Takes a member out of its friend room; the room closes when the owner goes, and the others are sent back with the message.
+		void LeaveFriendRoom(string account, string message)
+		{
+			foreach (var room in friendRooms.Values.Where(r => r.Teams.ContainsKey(account)).ToList())
+			{
+				room.Teams.Remove(account);
+				room.Ready.Remove(account);
+				if (message != null) Push(account, "friend_room_to_lobby", new object[] { message });
+				if (room.Owner == account || room.Teams.Count == 0)
+				{
+					friendRooms.Remove(room.Gid);
+					foreach (var member in room.Teams.Keys) Push(member, "friend_room_to_lobby", new object[] { "The room was closed." });
+				}
+				else PushFriendRoom(room);
+			}
+		}
+
+		void FriendRoomKick(Connection c, JArray args)
+		{
+			if (friendRooms.TryGetValue(Arg(args, 0), out var room) && room.Owner == c.Account.Id && Arg(args, 1) != c.Account.Id)
+				LeaveFriendRoom(Arg(args, 1), "You were removed from the room.");
+		}
+
+		void FriendRoomClose(Connection c, JArray args)
+		{
+			if (friendRooms.TryGetValue(Arg(args, 0), out var room) && room.Owner == c.Account.Id)
+				LeaveFriendRoom(c.Account.Id, "The room was closed.");
+		}
+
+		// The owner starts the battle once every other member is ready: one battle room with the friend room's teams.
+		void FriendRoomBattle(Connection c, JArray args)
+		{
+			if (!friendRooms.TryGetValue(Arg(args, 0), out var room) || room.Owner != c.Account.Id)
+				return;
+			if (room.Teams.Keys.Any(m => m != room.Owner && !room.Ready.Contains(m)))
+			{
+				c.Send("friend_room_mode", new object[] { 0, "Not every member is ready." });
+				return;
+			}
+			var battle = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = room.Mode, Teams = new Dictionary<string, int>(room.Teams) };
+			foreach (var member in battle.Teams.Keys) rooms.Values.ToList().ForEach(r => r.Teams.Remove(member));
+			room.Ready.Clear();
+			StartBattle(battle);
+		}
+
+		// battle_invite [kind, room, legion, room type, players]: 1 world, 2 friends, 3 the legion, as a chat line naming the room.
+		void BattleInvite(Connection c, JArray args)
+		{
+			int kind = IntArg(args, 0);
+			var listeners = kind == 3 ? online.Values.Where(o => o.Account != null && o.Account.LegionId == c.Account.LegionId && c.Account.LegionId != "0")
+				: kind == 2 ? online.Values.Where(o => o.Account != null && c.Account.Friends.Contains(o.Account.Id)) : online.Values;
+			Chat(c, kind == 3 ? 1 : 0, "room " + Arg(args, 1), listeners);
+			c.Send("battle_invite", new object[] { 1, Arg(args, 1) });
+		}
+
+		Dictionary<string, object> LootStatus(Account a)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "ap", a.Loot.AP }, { "crystal", a.Loot.Crystal }, { "score", a.Loot.Score }, { "def_friend", a.Loot.Defender }, { "driver", a.Loot.DriverSerial },
+				{ "tank", a.TankNo }, { "rob", a.Rob },
+			};
+		}
+
+		Dictionary<string, object> LootPlayer(Account p)
+		{
+			var entry = PlayerEntry(p);
+			entry["crystal"] = p.Loot.Crystal;
+			entry["score"] = p.Loot.Score;
+			entry["def_friend"] = p.Loot.Defender;
+			return entry;
+		}
+
+		void LootDriver(Connection c, JArray args)
+		{
+			if (Arg(args, 0) != "" && !c.Account.Drivers.ContainsKey(Arg(args, 0)))
+			{
+				c.Send("loot_driver", new object[] { 0, "No such driver." });
+				return;
+			}
+			c.Account.Loot.DriverSerial = Arg(args, 0);
+			c.Send("loot_driver", new object[] { 1, Arg(args, 0) });
+		}
+
+		// loot_def_friend ["muid"|""]: a friend (or the system, "") defends the base for an hour.
+		void LootDefFriend(Connection c, JArray args)
+		{
+			string friend = Arg(args, 0);
+			if (friend != "" && !c.Account.Friends.Contains(friend))
+			{
+				c.Send("loot_def_friend", new object[] { 0, "Not a friend." });
+				return;
+			}
+			c.Account.Loot.Defender = friend;
+			c.Send("loot_def_friend", new object[] { 1, friend, 3600, friend == "" ? c.Account.TankNo : accounts[friend].TankNo });
+		}
+
+		void LootBuyAP(Connection c, JArray args)
+		{
+			if (!Pay(c.Account, 1, LootAPCash))
+			{
+				c.Send("loot_buy_ap", new object[] { 0, NoMoney });
+				return;
+			}
+			c.Account.Loot.AP += 5;
+			c.Send("loot_buy_ap", new object[] { 1, c.Account.Loot.AP });
+			Money(c);
+		}
+
+		void LootLastScore(Connection c, JArray args)
+		{
+			var order = accounts.Values.OrderByDescending(p => p.Loot.Score).ToList();
+			int rank = order.IndexOf(c.Account) + 1;
+			int untilMonday = (int)(DateTime.Today.AddDays(((int)DayOfWeek.Monday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 1) - DateTime.Now).TotalSeconds;
+			c.Send("loot_last_score", new object[] { 1, 0, untilMonday, c.Account.Loot.Score, rank, rank + "/" + order.Count, rank * 100 / order.Count });
+		}
+
+		void LootExchangeItem(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var item = Row("ItemTable", Arg(args, 0));
+			if (item == null || a.Loot.Crystal < (int)item["Price"])
+			{
+				c.Send("loot_exchange_item", new object[] { 0, item == null ? "No such item." : "Not enough crystals.", a.Loot.Crystal });
+				return;
+			}
+			a.Loot.Crystal -= (int)item["Price"];
+			a.Items[Arg(args, 0)] = a.Items.GetValueOrDefault(Arg(args, 0)) + 1;
+			c.Send("loot_exchange_item", new object[] { 1, Arg(args, 0), a.Loot.Crystal });
+		}
+	}
+}

@@ -1,0 +1,389 @@
+// Stand-in for the game's server: friends, blacklist, player mail, chat, legions and rankings.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public class Legion
+	{
+		public string Id, Name, Tag, Info = "", Leader;
+		public int Type;
+		public List<string> Members = new List<string>(), Applicants = new List<string>();
+		// 1 the leader, 3 a member (legion_personnel_changes' default).
+		public Dictionary<string, int> Positions = new Dictionary<string, int>();
+		public int Position(string account) => Positions.GetValueOrDefault(account, 3);
+	}
+
+	public partial class Lobby
+	{
+		const int MaxFriends = 50, LegionCreateGMoney = 10000;
+		readonly Dictionary<string, Legion> legions = new Dictionary<string, Legion>();
+		int mailCount, legionCount;
+
+		void AddCommunity()
+		{
+			var community = new Dictionary<string, Action<Connection, JArray>>
+			{
+				{ "friend_list", (c, a) => c.Send("friend_list", new object[] { 1, c.Account.Friends.Select(f => PlayerEntry(accounts[f])).ToArray() }) },
+				{ "invite_friend_list", (c, a) => c.Send("invite_friend_list", new object[] { 1, c.Account.Invites.Select(f => PlayerEntry(accounts[f])).ToArray() }) },
+				{ "ignore_list", (c, a) => c.Send("ignore_list", new object[] { 1, c.Account.Ignores.Select(f => PlayerEntry(accounts[f])).ToArray() }) },
+				{ "mail_list", MailList },
+				{ "search_player", SearchPlayer },
+				{ "invite_friend", InviteFriend },
+				{ "invite_friend_by_name", InviteFriend },
+				{ "accept_invite_friend", (c, a) => AnswerInvite(c, a, "accept_invite_friend", true) },
+				{ "reject_invite_friend", (c, a) => AnswerInvite(c, a, "reject_invite_friend", false) },
+				{ "delete_friend", DeleteFriend },
+				{ "add_ignore", AddIgnore },
+				{ "add_ignore_by_name", AddIgnore },
+				{ "del_ignore", (c, a) => c.Send("del_ignore", c.Account.Ignores.Remove(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), "Not on the blacklist." }) },
+				{ "new_mail", NewMail },
+				{ "legion_new_mail", LegionNewMail },
+				{ "mail_content", MailContent },
+				{ "del_mail", (c, a) => c.Send("del_mail", c.Account.Mails.RemoveAll(m => m.MailId == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), "No such mail." }) },
+				{ "set_msg", (c, a) => { c.Account.Message = Arg(a, 0); c.Send("set_msg", new object[] { 1, c.Account.Message }); } },
+				{ "broadcast", (c, a) => Chat(c, 0, Arg(a, 0), online.Values) },
+				{ "legion_chat", (c, a) => Chat(c, 1, Arg(a, 0), c.Account.LegionId == "0" ? new[] { c } : online.Values.Where(o => o.Account?.LegionId == c.Account.LegionId)) },
+				{ "get_legion_info", GetLegionInfo },
+				{ "create_legion", CreateLegion },
+				{ "edit_legion_name_and_tag", EditLegionName },
+				{ "edit_legion_type_and_info", EditLegionType },
+				{ "apply_legion", ApplyLegion },
+				{ "cancel_legion_apply", CancelLegionApply },
+				{ "search_legion", SearchLegion },
+				{ "recommend_legion", (c, a) => c.Send("recommend_legion", new object[] { 1, 1, legions.Values.Take(10).Select(LegionData).ToArray() }) },
+				{ "get_legion_by_id", (c, a) => c.Send("get_legion_by_id", legions.TryGetValue(Arg(a, 0), out var l) ? new object[] { 1, LegionData(l) } : new object[] { 0, "No such legion." }) },
+				{ "legion_personnel_changes", LegionPersonnel },
+				{ "check_legion_apply", (c, a) => c.Send("check_legion_apply", new object[] { 1, legions.Values.Any(l => l.Applicants.Contains(Arg(a, 0))) ? "applied" : "" }) },
+				{ "legion_rank_content_page", (c, a) => c.Send("legion_rank_content_page", new object[] { 1, LegionRanking() }) },
+				{ "legion_rank_explain_page", (c, a) => c.Send("legion_rank_explain_page", new object[] { 1, "Legions rank by their members' total score." }) },
+				{ "legion_rank_show_message", (c, a) => c.Send("legion_rank_show_message", new object[] { 1, LegionRanking().FirstOrDefault() }) },
+				{ "legion_mission_show_info", (c, a) => c.Send("legion_mission_show_info", new object[] { 1, new object[0] }) },
+				{ "legion_mission_get_reward", (c, a) => c.Send("legion_mission_get_reward", new object[] { 0, "No legion mission is finished." }) },
+				{ "rank_button", RankButton },
+				{ "rank_HighScore", (c, a) => c.Send("rank_HighScore", new object[] { 1, Ranking(c.Account, p => p.BestScore) }) },
+				{ "rank_groups", (c, a) => c.Send("rank_groups", new object[] { 1, Ranking(c.Account, p => p.Win) }) },
+				{ "rank_global", (c, a) => c.Send("rank_global", new object[] { 1, Ranking(c.Account, p => p.Exp + p.Level * 1000) }) },
+				{ "get_rank_list", GetRankList },
+			};
+			foreach (var command in community) commands[command.Key] = command.Value;
+		}
+
+		// A player as the friend, invite, blacklist and search pages read one (FriendData).
+		Dictionary<string, object> PlayerEntry(Account p)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "muid", p.Id }, { "name", p.Nick }, { "flag", p.Flag }, { "legion_name", p.LegionId == "0" ? "" : legions[p.LegionId].Name }, { "msg", p.Message },
+				{ "tank", p.TankNo }, { "last_play", 0 }, { "status", online.ContainsKey(p.Id) ? 1 : 0 }, { "level", p.Level }, { "best_score", p.BestScore },
+			};
+		}
+
+		Account FindPlayer(string idOrNick) => accounts.GetValueOrDefault(idOrNick) ?? accounts.Values.FirstOrDefault(p => p.Nick == idOrNick && p.Nick != "");
+
+		void SearchPlayer(Connection c, JArray args)
+		{
+			var p = FindPlayer(Arg(args, 0));
+			c.Send("search_player", new object[] { 1, p == null ? new Dictionary<string, object>() : PlayerEntry(p) });
+		}
+
+		void InviteFriend(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var p = FindPlayer(Arg(args, 0));
+			string error = p == null ? "No such player." : p == a ? "That is you." : a.Friends.Contains(p.Id) ? "Already a friend." :
+				a.Friends.Count >= MaxFriends ? "The friend list is full." : p.Ignores.Contains(a.Id) ? "The player does not take invites." : null;
+			if (error != null)
+			{
+				c.Send("invite_friend", new object[] { 0, error });
+				return;
+			}
+			p.Invites.Add(a.Id);
+			c.Send("invite_friend", new object[] { 1, "" });
+		}
+
+		void AnswerInvite(Connection c, JArray args, string reply, bool accept)
+		{
+			var a = c.Account;
+			string id = Arg(args, 0);
+			if (!a.Invites.Remove(id))
+			{
+				c.Send(reply, new object[] { 0, id, "No such invite." });
+				return;
+			}
+			if (accept)
+			{
+				a.Friends.Add(id);
+				accounts[id].Friends.Add(a.Id);
+			}
+			c.Send(reply, new object[] { 1, id });
+		}
+
+		void DeleteFriend(Connection c, JArray args)
+		{
+			string id = Arg(args, 0);
+			if (!c.Account.Friends.Remove(id))
+			{
+				c.Send("delete_friend", new object[] { 0, id, "Not a friend." });
+				return;
+			}
+			accounts[id].Friends.Remove(c.Account.Id);
+			c.Send("delete_friend", new object[] { 1, id });
+		}
+
+		void AddIgnore(Connection c, JArray args)
+		{
+			var p = FindPlayer(Arg(args, 0));
+			if (p == null || p == c.Account)
+			{
+				c.Send("add_ignore", new object[] { 0, "No such player." });
+				return;
+			}
+			c.Account.Ignores.Add(p.Id);
+			c.Account.Friends.Remove(p.Id);
+			p.Friends.Remove(c.Account.Id);
+			c.Send("add_ignore", new object[] { 1, "" });
+		}
+
+		void MailList(Connection c, JArray args)
+		{
+			c.Send("mail_list", new object[] { 1, c.Account.Mails.Select(m => new Dictionary<string, object>
+			{
+				{ "mail_id", m.MailId }, { "muid", m.From }, { "name", accounts.GetValueOrDefault(m.From)?.Nick ?? "" }, { "legion_name", "" },
+				{ "title", m.Title }, { "time_limit", (int)(m.Time.AddDays(30) - DateTime.Now).TotalSeconds }, { "read", m.Read ? 1 : 0 },
+			}).ToArray() });
+		}
+
+		bool Deliver(Account from, Account to, string title, string content)
+		{
+			if (to.Ignores.Contains(from.Id)) return false;
+			to.Mails.Add(new Mail { MailId = (++mailCount).ToString(), From = from.Id, Title = title, Content = content });
+			return true;
+		}
+
+		// new_mail [receiver, title, content].
+		void NewMail(Connection c, JArray args)
+		{
+			var to = FindPlayer(Arg(args, 0));
+			if (to == null || !Deliver(c.Account, to, Arg(args, 1), Arg(args, 2)))
+				c.Send("new_mail", new object[] { 0, "The mail cannot be delivered." });
+			else
+				c.Send("new_mail", new object[] { 1, "" });
+		}
+
+		void LegionNewMail(Connection c, JArray args)
+		{
+			if (c.Account.LegionId == "0")
+			{
+				c.Send("legion_new_mail", new object[] { 0, "You are in no legion." });
+				return;
+			}
+			foreach (var member in legions[c.Account.LegionId].Members.Where(m => m != c.Account.Id))
+				Deliver(c.Account, accounts[member], Arg(args, 0), Arg(args, 1));
+			c.Send("legion_new_mail", new object[] { 1, "" });
+		}
+
+		void MailContent(Connection c, JArray args)
+		{
+			var mail = c.Account.Mails.FirstOrDefault(m => m.MailId == Arg(args, 0));
+			if (mail == null)
+			{
+				c.Send("mail_content", new object[] { 0, "No such mail." });
+				return;
+			}
+			mail.Read = true;
+			c.Send("mail_content", new object[] { 1, new Dictionary<string, object>
+			{
+				{ "mail_id", mail.MailId }, { "muid", mail.From }, { "name", accounts.GetValueOrDefault(mail.From)?.Nick ?? "" }, { "title", mail.Title },
+				{ "content", mail.Content }, { "time", mail.Time.ToString("yyyy-MM-dd HH:mm") },
+			} });
+		}
+
+		// channel [channel, message, {nick, ...}] to everyone listening on it.
+		void Chat(Connection c, int channel, string text, IEnumerable<Connection> listeners)
+		{
+			var content = new Dictionary<string, object> { { "nick", c.Account.Nick }, { "msg", text }, { "time", DateTimeOffset.Now.ToUnixTimeSeconds() }, { "flag", c.Account.Flag } };
+			foreach (var listener in listeners.ToList())
+				if (listener.Account != null && !listener.Account.Ignores.Contains(c.Account.Id))
+					listener.Send("channel", new object[] { channel, text, content });
+		}
+
+		Dictionary<string, object> LegionData(Legion l)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "type", l.Type }, { "info", l.Info }, { "leader", accounts.GetValueOrDefault(l.Leader)?.Nick ?? "" },
+				{ "member_num", l.Members.Count }, { "score", l.Members.Sum(m => accounts[m].BestScore) },
+				{ "member", l.Members.Select(m => new Dictionary<string, object> { { "account", m }, { "nick", accounts[m].Nick }, { "lv", accounts[m].Level }, { "position", l.Position(m) } }).ToArray() },
+				{ "apply", l.Applicants.Select(m => new Dictionary<string, object> { { "account", m }, { "nick", accounts[m].Nick }, { "lv", accounts[m].Level } }).ToArray() },
+			};
+		}
+
+		void GetLegionInfo(Connection c, JArray args)
+		{
+			if (c.Account.LegionId == "0")
+				c.Send("get_legion_info", new object[] { 0, "You are in no legion." });
+			else
+				c.Send("get_legion_info", new object[] { 1, LegionData(legions[c.Account.LegionId]) });
+		}
+
+		// create_legion [type, name, tag, info].
+		void CreateLegion(Connection c, JArray args)
+		{
+			var a = c.Account;
+			string name = Arg(args, 1).Trim(), tag = Arg(args, 2).Trim();
+			string error = a.LegionId != "0" ? "You are in a legion." : name.Length < 2 || tag.Length < 1 ? "A legion needs a name and a tag." :
+				legions.Values.Any(l => l.Name == name || l.Tag == tag) ? "That name or tag is taken." : !Pay(a, 2, LegionCreateGMoney) ? NoMoney : null;
+			if (error != null)
+			{
+				c.Send("create_legion", new object[] { 0, error });
+				return;
+			}
+			var legion = new Legion { Id = (++legionCount).ToString(), Name = name, Tag = tag, Info = Arg(args, 3), Type = IntArg(args, 0), Leader = a.Id };
+			legion.Members.Add(a.Id);
+			legion.Positions[a.Id] = 1;
+			legions[legion.Id] = legion;
+			legions.Values.ToList().ForEach(l => l.Applicants.Remove(a.Id));
+			a.LegionId = legion.Id;
+			c.Send("create_legion", new object[] { 1, LegionData(legion) });
+			Money(c);
+		}
+
+		Legion LeaderLegion(Account a) => a.LegionId != "0" && legions[a.LegionId].Leader == a.Id ? legions[a.LegionId] : null;
+
+		void EditLegionName(Connection c, JArray args)
+		{
+			var l = LeaderLegion(c.Account);
+			if (l == null)
+			{
+				c.Send("edit_legion_name_and_tag", new object[] { 0, "Only the leader may do that." });
+				return;
+			}
+			l.Name = Arg(args, 0);
+			l.Tag = Arg(args, 1);
+			c.Send("edit_legion_name_and_tag", new object[] { 1, l.Name, l.Tag });
+		}
+
+		void EditLegionType(Connection c, JArray args)
+		{
+			var l = LeaderLegion(c.Account);
+			if (l == null)
+			{
+				c.Send("edit_legion_type_and_info", new object[] { 0, "Only the leader may do that." });
+				return;
+			}
+			l.Type = IntArg(args, 0);
+			l.Info = Arg(args, 1);
+			c.Send("edit_legion_type_and_info", new object[] { 1, l.Type, l.Info });
+		}
+
+		// apply_legion [legion, action, account]: action 3 applies (type 0 legions take the player at once), 1 accepts, 2 refuses an applicant.
+		void ApplyLegion(Connection c, JArray args)
+		{
+			string id = Arg(args, 0), account = Arg(args, 2);
+			int action = IntArg(args, 1);
+			if (!legions.TryGetValue(id, out var l) || !accounts.TryGetValue(account, out var player))
+			{
+				c.Send("apply_legion", new object[] { 0, action, account, "No such legion or player." });
+				return;
+			}
+			if (action == 3)
+			{
+				if (player.LegionId != "0") { c.Send("apply_legion", new object[] { 0, action, account, "You are in a legion." }); return; }
+				if (l.Type == 0) Join(l, player); else if (!l.Applicants.Contains(account)) l.Applicants.Add(account);
+			}
+			else if (LeaderLegion(c.Account) != l || !l.Applicants.Remove(account))
+			{
+				c.Send("apply_legion", new object[] { 0, action, account, "Only the leader may answer an application." });
+				return;
+			}
+			else if (action == 1 && player.LegionId == "0") Join(l, player);
+			c.Send("apply_legion", new object[] { 1, action, account });
+		}
+
+		void Join(Legion l, Account player)
+		{
+			l.Members.Add(player.Id);
+			player.LegionId = l.Id;
+			foreach (var other in legions.Values) other.Applicants.Remove(player.Id);
+		}
+
+		void CancelLegionApply(Connection c, JArray args)
+		{
+			bool any = legions.Values.Count(l => l.Applicants.Remove(c.Account.Id)) > 0;
+			c.Send("cancel_legion_apply", any ? new object[] { 1 } : new object[] { 0, "No application to cancel." });
+		}
+
+		// search_legion [keyword, offset]: [1, keyword, offset, total, [legions]].
+		void SearchLegion(Connection c, JArray args)
+		{
+			string keyword = Arg(args, 0);
+			var found = legions.Values.Where(l => l.Name.Contains(keyword) || l.Tag.Contains(keyword) || l.Id == keyword).ToList();
+			int offset = IntArg(args, 1);
+			c.Send("search_legion", new object[] { 1, keyword, offset, found.Count, found.Skip(offset).Take(10).Select(LegionData).ToArray() });
+		}
+
+		// legion_personnel_changes [account, position]: position 0 removes the member (the leader, or the member leaving).
+		void LegionPersonnel(Connection c, JArray args)
+		{
+			var a = c.Account;
+			string account = Arg(args, 0);
+			int position = IntArg(args, 1);
+			var l = a.LegionId == "0" ? null : legions[a.LegionId];
+			if (l == null || !l.Members.Contains(account) || (l.Leader != a.Id && account != a.Id))
+			{
+				c.Send("legion_personnel_changes", new object[] { 0, "You may not change that member." });
+				return;
+			}
+			if (position == 0)
+			{
+				l.Members.Remove(account);
+				accounts[account].LegionId = "0";
+				if (l.Members.Count == 0) legions.Remove(l.Id);
+				else if (l.Leader == account) { l.Leader = l.Members[0]; l.Positions[l.Leader] = 1; }
+			}
+			else
+			{
+				l.Positions[account] = position;
+				if (position == 1) { l.Positions[l.Leader] = 3; l.Leader = account; }
+			}
+			c.Send("legion_personnel_changes", new object[] { 1, account, position });
+		}
+
+		object[] LegionRanking()
+		{
+			return legions.Values.OrderByDescending(l => l.Members.Sum(m => accounts[m].BestScore))
+				.Select((l, i) => (object)new Dictionary<string, object> { { "rank", i + 1 }, { "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "score", l.Members.Sum(m => accounts[m].BestScore) } }).ToArray();
+		}
+
+		// A ranking of the registered players by a score: the player's own place and the top ten.
+		Dictionary<string, object> Ranking(Account a, Func<Account, int> score)
+		{
+			var order = accounts.Values.Where(p => p.Nick != "").OrderByDescending(score).ToList();
+			return new Dictionary<string, object>
+			{
+				{ "my_rank", order.IndexOf(a) + 1 }, { "my_score", score(a) },
+				{ "list", order.Take(10).Select((p, i) => new Dictionary<string, object> { { "rank", i + 1 }, { "nick", p.Nick }, { "flag", p.Flag }, { "lv", p.Level }, { "score", score(p) } }).ToArray() },
+			};
+		}
+
+		// The ranking events of RankEvent, with the player's place in each.
+		void RankButton(Connection c, JArray args)
+		{
+			var events = Table("RankEvent").Keys.ToDictionary(id => id, id => (object)Ranking(c.Account, p => p.BestScore)["my_rank"]);
+			c.Send("rank_button", new object[] { 1, events });
+		}
+
+		// get_rank_list [event, from, to] (1-based): [1, event, from, [rows]].
+		void GetRankList(Connection c, JArray args)
+		{
+			int from = Math.Max(1, IntArg(args, 1)), to = IntArg(args, 2);
+			var order = accounts.Values.Where(p => p.Nick != "").OrderByDescending(p => p.BestScore).ToList();
+			var rows = order.Skip(from - 1).Take(Math.Max(0, to - from + 1))
+				.Select((p, i) => new Dictionary<string, object> { { "rank", from + i }, { "nick", p.Nick }, { "flag", p.Flag }, { "lv", p.Level }, { "score", p.BestScore } }).ToArray();
+			c.Send("get_rank_list", new object[] { 1, Arg(args, 0), from, rows });
+		}
+	}
+}

@@ -1,0 +1,183 @@
+// Stand-in for the game's server: the drivers (commanders): their list, levels, crews and the recruit lottery.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Lobby
+	{
+		const int DriverSpaceCash = 50, NormalRecruitGMoney = 1000, EliteRecruitCash = 30;
+		readonly Random lottery = new Random();
+
+		void AddDrivers()
+		{
+			var drivers = new Dictionary<string, Action<Connection, JArray>>
+			{
+				{ "get_driver_all_info", (c, a) => SendCompressed(c, "get_driver_all_info", new object[] { 1, c.Account.Drivers.Values.ToDictionary(d => d.Serial, d => DriverData(d, c.Account)) }) },
+				{ "get_own_driver_id", (c, a) => c.Send("get_own_driver_id", new object[] { 1, c.Account.Drivers.Values.Select(d => d.ItemId).Distinct().ToArray() }) },
+				{ "sell_driver", SellDriver },
+				{ "set_driver_designate", SetDriverDesignate },
+				{ "grow_level_driver", GrowLevelDriver },
+				{ "buy_driver_space", BuyDriverSpace },
+				{ "lock_open_driver", LockDriver },
+				{ "driver_combine", DriverCombine },
+				{ "check_driver_bag_overflow", (c, a) => c.Send("check_driver_bag_overflow", c.Account.Drivers.Count < c.Account.DriverSpace ? new object[] { 1 } : new object[] { 2, "The driver list is full." }) },
+				{ "driver_lottery", DriverLottery },
+				{ "lottery_activity_open", (c, a) => c.Send("lottery_activity_open", new object[] { 0, "No recruit event is running." }) },
+				{ "driver_guarantee_page", (c, a) => c.Send("driver_guarantee_page", new object[] { 1, c.Account.Drivers.Count % 10, 10, 0 }) },
+			};
+			foreach (var command in drivers) commands[command.Key] = command.Value;
+		}
+
+		// A driver as Driver(Dictionary) reads it; "tanks" names the tanks whose crew holds it.
+		static Dictionary<string, object> DriverData(Driver d, Account a)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "Did", d.Serial }, { "item_id", d.ItemId }, { "get_time", 0 }, { "level", d.Level }, { "exp", d.Exp }, { "lv_plus", 0 },
+				{ "lock_flag", d.Locked ? 1 : 0 }, { "tanks", a.Tanks.Values.Where(t => t.Drivers.Contains(d.Serial)).Select(t => t.Id).ToArray() },
+			};
+		}
+
+		Driver NewDriver(Account a, string itemId)
+		{
+			var driver = new Driver { Serial = (a.NextSerial++).ToString(), ItemId = itemId };
+			a.Drivers[driver.Serial] = driver;
+			return driver;
+		}
+
+		// sell_driver [serial, ...]: locked drivers are kept; each sold one pays half its DriverTable price in gmoney.
+		void SellDriver(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var serials = args.Select(t => (string)t).ToArray();
+			if (serials.Length == 0 || serials.Any(s => !a.Drivers.TryGetValue(s, out var d) || d.Locked))
+			{
+				c.Send("sell_driver", new object[] { 0, serials });
+				return;
+			}
+			foreach (var serial in serials)
+			{
+				a.GMoney += (int?)Row("DriverTable", a.Drivers[serial].ItemId)?["Price"] / 2 ?? 0;
+				a.Drivers.Remove(serial);
+				foreach (var tank in a.Tanks.Values) tank.Drivers.Remove(serial);
+			}
+			c.Send("sell_driver", new object[] { 1, serials });
+			Money(c);
+		}
+
+		// set_driver_designate ["serial"|"", ...]: the crew of the designated tank, at most its DriverNum seats.
+		void SetDriverDesignate(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var tank = a.Tanks[a.TankNo];
+			var serials = args.Select(t => (string)t).Where(s => s != "").ToList();
+			int seats = (int?)Row("NewTankTable", tank.Id)?["DriverNum"] ?? 1;
+			if (serials.Count > seats || serials.Any(s => !a.Drivers.ContainsKey(s)) || serials.Distinct().Count() != serials.Count)
+				c.Send("set_driver_designate", new object[] { 0, "Those drivers cannot man this tank." });
+			else
+			{
+				foreach (var other in a.Tanks.Values) other.Drivers.RemoveAll(serials.Contains);
+				tank.Drivers = serials;
+				c.Send("set_driver_designate", new object[] { 1, tank.Id, serials.ToArray() });
+			}
+		}
+
+		// A driver's level from its exp and GrowDriverExpTable (the exp each level needs), capped at LevelToMax.
+		void LevelDriver(Driver d)
+		{
+			var row = Row("DriverTable", d.ItemId);
+			int max = (int?)row?["LevelToMax"] ?? 1;
+			while (d.Level < max && d.Exp >= Grow("GrowDriverExpTable", (string)row?["GrowExp"], d.Level - 1))
+				d.Exp -= (int)Grow("GrowDriverExpTable", (string)row["GrowExp"], d.Level++ - 1);
+		}
+
+		// grow_level_driver [serial, exp]: the exp is bought with gmoney, one for one.
+		void GrowLevelDriver(Connection c, JArray args)
+		{
+			var a = c.Account;
+			int exp = IntArg(args, 1);
+			if (!a.Drivers.TryGetValue(Arg(args, 0), out var driver) || exp <= 0)
+				c.Send("grow_level_driver", new object[] { 0, "No such driver." });
+			else if (!Pay(a, 2, exp))
+				c.Send("grow_level_driver", new object[] { 0, NoMoney });
+			else
+			{
+				driver.Exp += exp;
+				LevelDriver(driver);
+				c.Send("grow_level_driver", new object[] { 1, new Dictionary<string, object> { { driver.Serial, DriverData(driver, a) } } });
+				Money(c);
+			}
+		}
+
+		void BuyDriverSpace(Connection c, JArray args)
+		{
+			if (!Pay(c.Account, 1, DriverSpaceCash))
+			{
+				c.Send("buy_driver_space", new object[] { 0, NoMoney });
+				return;
+			}
+			c.Account.DriverSpace += 5;
+			c.Send("buy_driver_space", new object[] { 1, c.Account.DriverSpace });
+			Money(c);
+		}
+
+		void LockDriver(Connection c, JArray args)
+		{
+			if (!c.Account.Drivers.TryGetValue(Arg(args, 0), out var driver))
+			{
+				c.Send("lock_open_driver", new object[] { 0, Arg(args, 0) });
+				return;
+			}
+			driver.Locked = IntArg(args, 1) == 1;
+			c.Send("lock_open_driver", new object[] { 1, driver.Serial, driver.Locked ? 1 : 0 });
+		}
+
+		// driver_combine [target, [materials]]: the materials are used up and the target gains a level per material.
+		void DriverCombine(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var materials = (args.Count > 1 ? args[1] as JArray : null)?.Select(t => (string)t).ToArray() ?? new string[0];
+			if (!a.Drivers.TryGetValue(Arg(args, 0), out var target) || materials.Length == 0
+				|| materials.Any(m => m == target.Serial || !a.Drivers.TryGetValue(m, out var d) || d.Locked))
+			{
+				c.Send("driver_combine", new object[] { 0, "Those drivers cannot be combined." });
+				return;
+			}
+			foreach (var m in materials)
+			{
+				a.Drivers.Remove(m);
+				foreach (var tank in a.Tanks.Values) tank.Drivers.Remove(m);
+			}
+			int max = (int?)Row("DriverTable", target.ItemId)?["LevelToMax"] ?? 1;
+			target.Level = Math.Min(max, target.Level + materials.Length);
+			c.Send("driver_combine", new object[] { 1, materials, new Dictionary<string, object> { { target.Serial, DriverData(target, a) } }, 1.0 });
+		}
+
+		// driver_lottery ["code"]: "1" a normal recruit (a recruit point, else gmoney), "2" an elite one (cash, the two best ranks).
+		void DriverLottery(Connection c, JArray args)
+		{
+			var a = c.Account;
+			bool elite = Arg(args, 0) == "2";
+			var pool = Table("DriverTable").Values.Where(r => !elite || (int)r["Rank"] >= 3).Select(r => (string)r["Id"]).ToList();
+			if (a.Drivers.Count >= a.DriverSpace)
+			{
+				c.Send("driver_lottery", new object[] { 2, "The driver list is full." });
+				return;
+			}
+			if (elite ? !Pay(a, 1, EliteRecruitCash) : a.Recruitment > 0 ? a.Recruitment-- < 0 : !Pay(a, 2, NormalRecruitGMoney))
+			{
+				c.Send("driver_lottery", new object[] { 0, NoMoney });
+				return;
+			}
+			string id = pool[lottery.Next(pool.Count)];
+			bool isNew = !a.Drivers.Values.Any(d => d.ItemId == id);
+			NewDriver(a, id);
+			c.Send("driver_lottery", new object[] { 1, new[] { new Dictionary<string, int> { { id, isNew ? 1 : 0 } } }, a.Recruitment });
+			c.Send("current_money", new object[] { 6, a.Recruitment });
+			Money(c);
+		}
+	}
+}
