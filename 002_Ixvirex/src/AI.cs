@@ -14,9 +14,21 @@ public class AI : MonoBehaviour
     }
 
     /// <summary>
-    /// Every tank in the battle, as AI targets; tanks add themselves through Tank.
+    /// Every tank in the battle (the managed objects that are tanks), as AI targets.
     /// </summary>
-    public static List<Tank> TankList = new List<Tank>();
+    public static List<Tank> TankList
+    {
+        get
+        {
+            List<Tank> tanks = new List<Tank>();
+            foreach (ManagedObject mo in ManagedObject.All)
+            {
+                Tank tank = mo as Tank;
+                if (tank != null) tanks.Add(tank);
+            }
+            return tanks;
+        }
+    }
 
     /// <summary>
     /// Every live AI.

@@ -8,6 +8,7 @@ public class BattleData
     public string Flag = string.Empty;
     public string Badge = string.Empty;
     public int Rank;
+    public string Account = string.Empty;
     public string Nickname = string.Empty;
     public string LegionName = string.Empty;
     public int Score;

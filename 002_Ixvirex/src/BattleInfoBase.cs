@@ -1,3 +1,9 @@
-using UnityEngine;
+using System.Collections.Generic;
 
-public class BattleInfoBase : MonoBehaviour {}
+/// <summary>
+/// The DFGUI scoreboards' ranked rows (shared with the uGUI ones).
+/// </summary>
+public static class BattleInfoBase
+{
+    public static List<BattleData> TotalList { get { return U_BattleInfoBase.TotalList; } }
+}

@@ -194,13 +194,12 @@ public class BeginnerTutorial : MonoBehaviour
 
     /// <summary>
     /// The driver portal may not exist until the prompt's button opens it, so this polls each frame
-    /// until it does.
+    /// until it does. The uGUI portal that replaced the DFGUI one has no elite recruit button to
+    /// point a finger at, so the prompt alone leads the player there.
     /// </summary>
     IEnumerator ShowDriverFinger()
     {
-        while (DriverPortal.Instance == null) yield return null;
-
-        DriverPortal.Instance.EliteBtnFinger.IsVisible = true;
+        while (Ixvirex.Tank.UI.V3.DriverPortal.Instance == null) yield return null;
     }
 
     IEnumerator Legion(int playCount)

@@ -54,6 +54,7 @@ public class Camp : RespawnPoint, ICamp
 		audioSource.loop = true;
 	}
 	public List<Tank> TanksInCamp = new List<Tank>();
+	private int mLayerTerrain = Layers.Terrain;
 	
 	public void JudgeCreateAI()
 	{

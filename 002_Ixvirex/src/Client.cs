@@ -2622,11 +2622,11 @@ public class Client
         // Index 1 must be an array. Missing keys in an entry fall back to an empty string or 0.
         // The gift list is built and forwarded even when the result is a failure.
         object[] items = objs[1] as object[];
-        List<InboxItem.GiftInfo> gifts = new List<InboxItem.GiftInfo>();
+        List<Ixvirex.Tank.UI.V3.InboxItem.GiftInfo> gifts = new List<Ixvirex.Tank.UI.V3.InboxItem.GiftInfo>();
         foreach (object item in items)
         {
             Dictionary<string, object> data = item as Dictionary<string, object>;
-            gifts.Add(new InboxItem.GiftInfo
+            gifts.Add(new Ixvirex.Tank.UI.V3.InboxItem.GiftInfo
             {
                 RewardNo = Utility.GetStringValue(data, "reward_no", string.Empty),
                 SendDate = Utility.GetStringValue(data, "time", string.Empty),
@@ -3964,6 +3964,9 @@ public class Client
             mSessionInfo.ActivityNotification = Array.Exists(prompts, m => m == "activity_mission");
             mSessionInfo.RandomMissionNotification = Array.Exists(prompts, m => m == "day_mission");
             mSessionInfo.LegionNotification = Array.Exists(prompts, m => m == "legion_mission");
+            mSessionInfo.FriendInviteNotification = Array.Exists(prompts, m => m == "friend_invite");
+            mSessionInfo.MailboxNotification = Array.Exists(prompts, m => m == "mail");
+            mSessionInfo.DefenseReportNotification = Array.Exists(prompts, m => m == "loot_defense_report");
         }
         if (OnExclamationPrompt != null)
         {
@@ -4375,7 +4378,16 @@ public class Client
     private void Socket_AddIgnore(string value) { RaiseResultMessage(value, OnAddIgnore); }
     private void Socket_NewMail(string value) { RaiseResultMessage(value, OnNewMail); }
     private void Socket_LegionNewMail(string value) { RaiseResultMessage(value, OnLegionNewMail); }
-    private void Socket_SetMsg(string value) { RaiseResultMessage(value, OnSetMsg); }
+    private void Socket_SetMsg(string value)
+    {
+        // The stored text becomes the player's message before the page hears of it.
+        object[] objs = ReadArray(value);
+        if (mSessionInfo != null && Utility.GetIntValue(objs, 0, 0) == 1)
+        {
+            mSessionInfo.SetWinMsg(Utility.GetStringValue(objs, 1, string.Empty));
+        }
+        RaiseResultMessage(value, OnSetMsg);
+    }
 
     /// <summary>
     /// [1, {player}] or [1, {}] when nobody has that name. A failure also reaches the page as an

@@ -102,7 +102,7 @@ public class DFResultCompleteUI : MonoSingleton<DFResultCompleteUI>
 	private void CreateBattleInfo(List<BattleInfo.PlayerData> dataList)
 	{		
 		var control = NewResultPanel.AddPrefab(m_BattleInfoPrefab);
-		control.SetRelativePosition(0, 0);
+		control.SetRelativePosition(Vector3.zero);
 		
 		var battleInfo = control.GetComponent<BattleInfo>();
 		battleInfo.ReceiveData(dataList);

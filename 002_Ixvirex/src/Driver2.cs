@@ -193,7 +193,7 @@ public class Driver2 : MonoSingleton<Driver2>, IBackClickHandler
     }
   }
 
-  public void OpenPortal()
+  public void OpenPortal(DriverPortalEntry entry = DriverPortalEntry.List)
   {
     BackClickHandler.Register(this);
 
@@ -204,7 +204,7 @@ public class Driver2 : MonoSingleton<Driver2>, IBackClickHandler
     {
       DriverFilterBtn.Instance.FilterBtnShow(false);
     }
-    DriverPortal.Initial(Control);
+    DriverPortal.Initial(Control.transform as RectTransform, entry);
     if (!Lobby2.Instance.IsLobbyV2)
     {
       if (Overlay != null)
@@ -422,8 +422,7 @@ public class Driver2 : MonoSingleton<Driver2>, IBackClickHandler
   }
 
   /// <summary>
-  /// Returns true when the screen may leave. A Pick callback, a portal child or the roster's own
-  /// hide keeps it. A visible portal container is hidden, and leaving is allowed.
+  /// Returns true when the screen may leave. A Pick callback or an open driver portal keeps it.
   /// </summary>
   public bool TryClose()
   {
@@ -438,22 +437,12 @@ public class Driver2 : MonoSingleton<Driver2>, IBackClickHandler
       return false;
     }
     var driverPortal = DriverPortal.Instance;
-    if (driverPortal != null)
+    if (driverPortal != null && UIPanelManager.CheckUIExist(driverPortal.UID))
     {
-      if (driverPortal.Container.IsVisible)
-      {
-        driverPortal.EliteBtnFinger.IsVisible = false;
-        driverPortal.Container.IsVisible = false;
-        return true;
-      }
-      if (driverPortal.HasChild)
-      {
-        if (driverPortal.TryClose())
-        {
-          driverPortal.OnBecameTop();
-        }
-        return false;
-      }
+      // The portal and the view it opened sit on the panel stack: back closes the top one, and
+      // the portal closes with its last view. Leaving is allowed once the portal is gone.
+      UIPanelManager.CloseLast();
+      return !UIPanelManager.CheckUIExist(driverPortal.UID);
     }
     return true;
   }

@@ -12,6 +12,7 @@ public class EventTriggerListener : MonoBehaviour
    , IPointerExitHandler
    , IPointerUpHandler
    , ISelectHandler 
+   , IDeselectHandler
    , IUpdateSelectedHandler
 {
     public delegate void BaseEventDelegate( GameObject go , BaseEventData eventData ) ;
@@ -23,6 +24,7 @@ public class EventTriggerListener : MonoBehaviour
     public PointerEventDelegate onUp ;
     public BaseEventDelegate onSelect;
     public BaseEventDelegate onUpdateSelect;
+    public BaseEventDelegate onDeselect;
     /// <summary>
     /// Reuses an existing listener so repeated calls on one object share the same delegates instead
     /// of stacking components.
@@ -58,6 +60,10 @@ public class EventTriggerListener : MonoBehaviour
     public void OnSelect( BaseEventData eventData )
     {
         if( onSelect != null ) onSelect( gameObject , eventData ) ;
+    }
+    public void OnDeselect( BaseEventData eventData )
+    {
+        if( onDeselect != null ) onDeselect( gameObject , eventData ) ;
     }
     public void OnUpdateSelected( BaseEventData eventData )
     {

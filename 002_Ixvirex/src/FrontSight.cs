@@ -408,3 +408,14 @@ public class FrontSight : TankUIBase
         }
     }
 }
+
+public static class LaserSightFlagExtension
+{
+    /// <summary>
+    /// Sets the flag when enable is true, clears it otherwise; the other flags stay.
+    /// </summary>
+    public static FrontSight.emLaserSight ApplyFlag(this FrontSight.emLaserSight flags, FrontSight.emLaserSight flag, bool enable)
+    {
+        return enable ? (flags | flag) : (flags & ~flag);
+    }
+}

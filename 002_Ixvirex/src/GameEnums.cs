@@ -7,6 +7,7 @@ using System.Collections.Generic;
 public enum GameMode
 {
 	Destroy = 0,
+	Normal = Destroy,
 	Melee = 1,
 	CampOnly = 2,
 	BloodyBattle = 3,

@@ -177,6 +177,24 @@ public class GameInfoUI : TankUIBase {
 		}
 	}
 
+	/// <summary>
+	/// A base was hit: its team's panel shows the base energy left and shows the warning sprite
+	/// for two seconds.
+	/// </summary>
+	public void BaseUnderAttackWarning(int teamID, float hpRatio)
+	{
+		InfoUI info = teamID == MainGame.TeamID ? MyGameInfo : OtherGameInfo;
+		info.SetBaseHpRatio(hpRatio);
+		info.BaseWarningSprite.Show();
+		StartCoroutine(HideBaseWarning(info.BaseWarningSprite));
+	}
+
+	IEnumerator HideBaseWarning(dfSprite warning)
+	{
+		yield return new WaitForSeconds(2f);
+		warning.Hide();
+	}
+
 	void Instance_OnBloodWarning (bool isSameTeam)
 	{
 		if(isSameTeam)

@@ -18,7 +18,7 @@ public class GarageDriverBtn : MonoBehaviour
         DriverBtn.onClick.AddListener(() =>
             {
                 SoundMgr.ClickSound();
-                SelectTankDriversUI.OpenUI();
+                Ixvirex.Tank.UI.V3.SelectTankDriversUI.OpenUI();
             });
 	}
 	

@@ -151,7 +151,7 @@ public class GroundInfoPanel : MonoBehaviour
                 AssetBundle packet;
                 if(packet = unit.Target)
                 {
-                    UnityEngine.Object[] sprites = packet.LoadAll(typeof(Sprite));
+                    UnityEngine.Object[] sprites = packet.LoadAllAssets<Sprite>();
                     for(int i = 0; i < sprites.Length; ++i)
                     {
                         // Sprite names are lower-cased before comparison, so a match is found only

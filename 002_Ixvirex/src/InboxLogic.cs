@@ -123,9 +123,10 @@ public class InboxLogic : MonoBehaviour, IPopBackClickHandler
 
     //-----------------------------------------
     #region Network
-    private void OnInboxContentUpdate(bool success, List<InboxItem.GiftInfo> list)
+    private void OnInboxContentUpdate(bool success, List<Ixvirex.Tank.UI.V3.InboxItem.GiftInfo> list)
     {
-        ContentUpdate(success, list);
+        // Client reports the uGUI inbox's gift type; this screen's rows hold its own, same fields.
+        ContentUpdate(success, list == null ? null : list.ConvertAll(g => new InboxItem.GiftInfo { Bid = g.Bid, RewardNo = g.RewardNo, ItemNum = g.ItemNum, SendDate = g.SendDate, IsReceive = g.IsReceive }));
     }
 
     private void OnInboxReceiveResult(bool success, System.Object[] objs)

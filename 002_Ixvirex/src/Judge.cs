@@ -68,6 +68,12 @@ public class Judge
     /// </summary>
     private Dictionary<int, List<string>> mPlayerTeam;
 
+    // key : account -> value : the player's record of this battle
+    private Dictionary<string, PlayerReport> mPlayerReports;
+
+    // key : team -> value : the team's record of this battle
+    private Dictionary<int, TeamReport> mTeamReports;
+
     private Dictionary<string, SocketDeleagte> mSocketDispatcher;
 
     #endregion
@@ -179,6 +185,8 @@ public class Judge
         mPlayerNetworkStates = new List<PlayerNetworkState>();
         mPlayerTeam = new Dictionary<int, List<string>>();
         mPlayersInRoom = new Dictionary<string, PlayerInfo2>();
+        mPlayerReports = new Dictionary<string, PlayerReport>();
+        mTeamReports = new Dictionary<int, TeamReport>();
         mSocketDispatcher = new Dictionary<string, SocketDeleagte>();
         // Keys must match the server command strings exactly, spellings such as get_jugde_ip
         // included. Add throws on a duplicate key.
@@ -223,6 +231,18 @@ public class Judge
     public bool GetPlayerInfo(string account, out PlayerInfo2 info)
     {
         return mPlayersInRoom.TryGetValue(account, out info);
+    }
+
+    public bool GetPlayerReport(string account, out PlayerReport report)
+    {
+        return mPlayerReports.TryGetValue(account, out report);
+    }
+
+    public TeamReport[] GetAllTeamReports()
+    {
+        TeamReport[] reports = new TeamReport[mTeamReports.Count];
+        mTeamReports.Values.CopyTo(reports, 0);
+        return reports;
     }
     /// <summary>
     /// Returns a copy of the list, or null rather than an empty array for an unknown team.
@@ -488,8 +508,40 @@ public class Judge
         AddGamePlayer(player);
     }
 
+    /// <summary>
+    /// Puts the player in the roster and its team, replacing an earlier entry of the account, and
+    /// gives the player and its team a report when they have none. A human added after SceneReady
+    /// is announced to the server at once (judge_ready); earlier ones SceneReady announces.
+    /// </summary>
     private void AddGamePlayer(PlayerInfo2 info)
     {
+        PlayerInfo2 old = null;
+        List<string> players = null;
+
+        if (mPlayersInRoom.TryGetValue(info.Account, out old) && mPlayerTeam.TryGetValue(old.Team, out players))
+        {
+            players.Remove(old.Account);
+        }
+
+        mPlayersInRoom[info.Account] = info;
+
+        if (!mPlayerTeam.TryGetValue(info.Team, out players))
+        {
+            players = new List<string>();
+            mPlayerTeam.Add(info.Team, players);
+        }
+        players.Add(info.Account);
+
+        if (!mPlayerReports.ContainsKey(info.Account))
+            mPlayerReports.Add(info.Account, new PlayerReport(info.Account));
+
+        if (!mTeamReports.ContainsKey(info.Team))
+            mTeamReports.Add(info.Team, new TeamReport(info.Team));
+
+        if (mSceneIsReady && !info.IsAI)
+        {
+            NetworkManager.Instance.WriteSocket(string.Format("judge_ready [\"{0}\",\"{1}\",\"{2}\"]", info.Account, Network.player.ipAddress, Settings.ListenPort));
+        }
     }
 
     /// <summary>
@@ -693,8 +745,26 @@ public class Judge
         NetworkManager.Instance.WriteSocket("!EXTRA");
     }
 
+    /// <summary>
+    /// One player's own settlement, [account, "0"]: that player's battle ends here. The player
+    /// leaves the game as RemovePlayer does, and its report stops counting; the roster keeps the
+    /// player's info for the settlement.
+    /// </summary>
     private void Socket_PrepareSettle(string value)
     {
+        JsonReader reader = new JsonReader(value);
+        object[] objList = reader.Deserialize(typeof(object[])) as object[];
+
+        if (objList == null || objList.Length < 1)
+            return;
+
+        string account = objList[0].ConvertToString(string.Empty);
+        PlayerReport report;
+
+        RemovePlayer(account);
+
+        if (mPlayerReports.TryGetValue(account, out report))
+            report.IsPlaying = false;
     }
 
     private void Socket_ReconnectUserGameStat(string value)

@@ -21,6 +21,9 @@ public class LegionData
     public int Rank;
     public string Level;
     public bool IsReady;
+
+    /// <summary>The player's standing, as get_legion_info's nonzero reply codes give it (LegionStatus's values).</summary>
+    public enum PlayerLegeionStatus { NotInLegion = LegionStatus.NoLegion, InLegion = LegionStatus.InLegion, WaitForVerifing = LegionStatus.WaitForVerifing }
     public LegionData()
     {
       IsReady = false;

@@ -565,7 +565,7 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
 
         SoundMgr.ClickSound();
 
-        Upgrade.Open(mCurrentTank);
+        Upgrade.Open(mCurrentTank, TankComponent.None);
         TankInfoUI.ShowTank(mCurrentTank, TankInfoUI.Mode.Upgrade);
         if (IsLobbyV2)
         {
@@ -598,7 +598,7 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
         if (Ixvirex.Tank.UI.V3.CheckUIUnlock.CheckUnlock(decor, out unlockLevel, true))
         {
             var type = control != null ? DecorationType.Image : DecorationType.Skin;
-            var mode = control != null ? TankInfoUI.Mode.Decal : TankInfoUI.Mode.Skin;
+            var mode = control != null ? TankInfoUI.Mode.Decal : TankInfoUI.Mode.Painting;
             DecalPaint.Open(mCurrentTank, type);
             TankInfoUI.ShowTank(mCurrentTank, mode, false);
             if (IsLobbyV2)
@@ -637,6 +637,12 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
 
     public void DriverBtn_Click(dfControl control, dfMouseEventArgs mouseEvent)
     {
+        OpenDriverPortal(Ixvirex.Tank.UI.V3.DriverPortalEntry.List);
+    }
+
+    /// <summary>Opens the driver portal on the given tab.</summary>
+    void OpenDriverPortal(Ixvirex.Tank.UI.V3.DriverPortalEntry entry)
+    {
         SoundMgr.ClickSound();
 
         TankInfoUI.TweenPos.Hide();
@@ -647,7 +653,7 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
             ProfilePanelTween.Hide(false);
         }
         Tweens.ForEach(t => t.Hide(false));
-        Driver.OpenPortal();
+        Driver.OpenPortal(entry);
     }
 
     public void SubWeaponSelector_Click(dfControl control, dfMouseEventArgs mouseEvent)
@@ -846,14 +852,11 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
                 break;
 
             case AchievementLink.Link.DriverList:
-                DriverBtn_Click(null, null);
-                // The flag is set after the driver portal has been opened.
-                Ixvirex.Tank.UI.Driver.DriverPortal.OpenDriverList = true;
+                OpenDriverPortal(Ixvirex.Tank.UI.V3.DriverPortalEntry.List);
                 break;
 
             case AchievementLink.Link.DriverUpgrade:
-                DriverBtn_Click(null, null);
-                Ixvirex.Tank.UI.Driver.DriverPortal.OpenDriverUpgrade = true;
+                OpenDriverPortal(Ixvirex.Tank.UI.V3.DriverPortalEntry.Upgrade);
                 break;
 
             default:

@@ -35,6 +35,7 @@ public class LostFocusExtension : MonoBehaviour
     //Loop Control fields
     private IEnumerator mLoopCoroutine;
     private bool focus = true;
+    private bool mPointerInside = false;
 
     void Start()
     {
@@ -53,6 +54,7 @@ public class LostFocusExtension : MonoBehaviour
                 delegate (BaseEventData baseEventData)
                 {
                     focus = true;
+                    mPointerInside = true;
                 });
 
         // Entering an excluded item sets focus back to true, so moving from the button onto it
@@ -61,6 +63,7 @@ public class LostFocusExtension : MonoBehaviour
                 delegate (BaseEventData baseEventData)
                 {
                     focus = false;
+                    mPointerInside = false;
                 });
 
         //Widget action event from button pointer
@@ -80,6 +83,26 @@ public class LostFocusExtension : MonoBehaviour
             entries.Add(exit);
             eventTemp.delegates = entries;
         }
+    }
+
+    /// <summary>
+    /// Starts watching for the focus to leave, as a click on the target button does.
+    /// </summary>
+    public void StartFocus()
+    {
+        focus = true;
+        if (mLoopCoroutine == null) mLoopCoroutine = Loop();
+        StopCoroutine(mLoopCoroutine);
+        StartCoroutine(mLoopCoroutine);
+    }
+
+    /// <summary>
+    /// The target lost its selection: unless the pointer is on the button or an excluded item,
+    /// that counts as leaving, and onLostFocus fires on the watch's next frame.
+    /// </summary>
+    public void SetOnDeselect()
+    {
+        if (!mPointerInside) focus = false;
     }
 
     IEnumerator Loop()

@@ -32,6 +32,8 @@ public static class MainGame
 	public static float CloseTime;
 
 	public static bool ShowEnemyIndicator = false;
+	// Friend ids already invited from this battle's result screen.
+	public static List<string> InviteFriends = new List<string>();
 
 	public static string GetName(string account)
 	{
@@ -83,6 +85,7 @@ public static class MainGame
 		PlayersNames = new Dictionary<string, string>();
         RecoilSetDict = new Dictionary<string, FireRecoilSetElement>();
 		ShowEnemyIndicator = false;
+		InviteFriends = new List<string>();
 	}
 
 	/// <summary>

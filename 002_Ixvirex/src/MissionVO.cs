@@ -104,4 +104,24 @@ public class MissionVO {
 		};
 		return tVO;
 	}
+
+	/// <summary>One achievement row: Stats 0 in progress (Num of Condition), 1 reward to claim, 3 done.</summary>
+	public class AchievementData
+	{
+		public string ID;
+		public int Stats;
+		public int Star;
+		public int Num;
+		public int Condition;
+		public string RewardID;
+	}
+
+	/// <summary>The one-day mission: progress Num of MaxNum, its reward items, and the seconds until it resets.</summary>
+	public class DayMissionData
+	{
+		public int Num;
+		public int MaxNum;
+		public List<object> Items;
+		public float Timer;
+	}
 }

@@ -318,6 +318,19 @@ public class NetworkFoo : MonoBehaviour
 					              true
 				              );
 
+				// The tank is made here first, with its full data, as RefreshPlayer2_V3 makes it on
+				// every peer. Its owner, whose view id it carries, gets the full data too; every other
+				// player gets the shown part. This host's own states (the AIs) are skipped.
+				RefreshPlayer2_V3(id, raw);
+				PlayerNetworkState[] states = Judge.Instance.GetAllPlayerNetworkState();
+				for (int i = 0; i < states.Length; ++i)
+				{
+					NetworkPlayer player = states[i].ViewID.owner;
+					if (!object.Equals(player, Network.player))
+					{
+						mNetworkView.RPC("RefreshPlayer2_V3", player, id, object.Equals(player, id.owner) ? raw : raw2);
+					}
+				}
 			}
 		}
 	}

@@ -24,6 +24,7 @@ public class PlayerInfo2
 
     private TankInfo3 mTankInfo;
     private List<SubWeaponInfo2> mSubWeapons;
+    private List<Driver> mDrivers;
 
     internal PlayerInfo2(Dictionary<string, object> dict, bool isAI)
     {
@@ -40,6 +41,8 @@ public class PlayerInfo2
         // A missing "tank" entry still yields a TankInfo3 built from an empty dictionary, so
         // mTankInfo is set after construction.
         mTankInfo = new TankInfo3((Dictionary<string, object>)Ixvirex.Utility.GetDictionaryValue(dict, "tank", new Dictionary<string, object>()));
+        // The crew rides in the tank entry, as in a garage tank's "driver_info".
+        mDrivers = Driver.Parse(Ixvirex.Utility.GetListValue((Dictionary<string, object>)Ixvirex.Utility.GetDictionaryValue(dict, "tank", new Dictionary<string, object>()), "driver_info", null));
         subWeapons = Ixvirex.Utility.GetListValue(dict, "gun2s", subWeapons);
         mSubWeapons = new List<SubWeaponInfo2>();
         for (int i = 0; i < subWeapons.Count; ++i)
@@ -96,6 +99,11 @@ public class PlayerInfo2
     public TankInfo3 TankInfo
     {
         get { return mTankInfo; }
+    }
+
+    public List<Driver> Drivers
+    {
+        get { return mDrivers; }
     }
 
     public SubWeaponInfo2[] SubWeapons

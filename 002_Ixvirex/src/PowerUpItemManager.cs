@@ -21,7 +21,7 @@ public class PowerUpItemManager : MonoSingleton<PowerUpItemManager> {
 	}
 
 	void OnNetworkInstantiate(NetworkMessageInfo info) {
-		if (Network.isServer && MainGame.InGameMode == InGameMode.Normal) {
+		if (Network.isServer && MainGame.InGameMode == GameMode.Normal) {
 			StartCoroutine(CoFindSpawnRoot());
 		}
 	}

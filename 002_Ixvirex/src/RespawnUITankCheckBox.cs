@@ -45,7 +45,7 @@ public class RespawnUITankCheckBox : MonoBehaviour
         // trigger a selection.
         if (enabled)
         {
-            MonoSingleton<DfRespawnUI>.Instance.SelectTank(mIndex);
+            RespawnUI.Instance.SelectTank(mIndex);
         }
     }
 }

@@ -126,6 +126,18 @@ public class ScreenIconMgr : TankUIBase
 		}
 	}
 
+	/// <summary>
+	/// A copy of the hidden camp icon that follows the camp on screen (CampIconCtrl).
+	/// </summary>
+	public void AddCampIcon(Camp camp)
+	{
+		GameObject icon = ScreenIconPanel.AddPrefab(CampIconGO).gameObject;
+		icon.name = camp.gameObject.name;
+		CampIconCtrl ctrl = icon.GetComponent<CampIconCtrl>() ?? icon.AddComponent<CampIconCtrl>();
+		ctrl.RefTrans = camp.transform;
+		icon.SetActive(true);
+	}
+
 	public void RemoveHpBar(DamageBehaviour db)
 	{
 		if (mHpDict.ContainsKey(db))

@@ -165,7 +165,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
     private void Awake()
     {
         SelectTankDriversUI.Instance = this;
-        this.mDriversCalculator = new TankCalculator((IBuffCsv)this, (IDecalCsv)this, (IGrowCsv)this, (IDriverComboCsv)this, (IDriverCsv)this, (IDriverEffectCsv)this, (IGrowDriverCsv)this, (ITankCsv)this);
+        this.mDriversCalculator = new TankCalculator((ITankCsv)this, (IGrowCsv)this, (IDecalCsv)this, (IDriverCsv)this, (IGrowDriverCsv)this, (IDriverComboCsv)this, (IDriverEffectCsv)this, (IBuffCsv)this);
         this.m_ComboBuffLabel.Click += new MouseEventHandler(this.OnBuffClick);
         // Seeds the combo label so OnBuffClick finds an entry before any buff data is set.
         this.mActiveBuff[this.m_ComboBuffLabel] = string.Empty;

@@ -175,6 +175,30 @@ public class SessionInfo
 
     public bool LegionChatNotification = false;
     public bool InviteChatNotification = false;
+    public bool WorldChatNotification = false;
+
+    // Red dots of the community and loot pages, set from the server's exclamation prompts.
+    public bool FriendInviteNotification = false;
+    public bool MailboxNotification = false;
+    public bool DefenseReportNotification = false;
+
+    /// <summary>
+    /// Community list limits from the login reply; a full list refuses new entries.
+    /// </summary>
+    public int MaxFriendNumber { get; private set; }
+    public int MaxBlacklistNumber { get; private set; }
+    public int MaxMailNumber { get; private set; }
+
+    /// <summary>
+    /// The player's own message on the community page; empty when none is set.
+    /// </summary>
+    public string WinMsg { get { return mWinMsg; } }
+    private string mWinMsg = string.Empty;
+
+    /// <summary>
+    /// Whether this account has entered a friend's invite code (InviteFlag not 0).
+    /// </summary>
+    public bool IsInvite { get { return mInviteFlag != 0; } set { mInviteFlag = value ? 1 : 0; } }
 
     /// <summary>
     /// -1 means SetUpgradeMinCost has not run yet; both upgrade checks stay false until it does.
@@ -331,6 +355,11 @@ public class SessionInfo
         TacticLevelLimit = Utility.GetIntValue(subDict, "Weakbattle", 4);
         BloodyBattleLevelLimit = Utility.GetIntValue(subDict, "Bloodbattle", 8);
 
+        MaxFriendNumber = Utility.GetIntValue(dict, "friend_max", 50);
+        MaxBlacklistNumber = Utility.GetIntValue(dict, "ignore_max", 50);
+        MaxMailNumber = Utility.GetIntValue(dict, "mail_max", 50);
+        mWinMsg = Utility.GetStringValue(dict, "win_msg", string.Empty);
+
         // Kept last so the display copy sees every field set above.
         RefreshUIData();
     }
@@ -450,6 +479,11 @@ public class SessionInfo
         mNickname = nickName;
         mCountry = country;
         RefreshUIData();
+    }
+
+    public void SetWinMsg(string msg)
+    {
+        mWinMsg = msg ?? string.Empty;
     }
 
     public void UpdateDriverSpace(int space)

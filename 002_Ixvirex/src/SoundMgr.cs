@@ -244,16 +244,27 @@ public class SoundMgr : MonoBehaviour
         Instance.InsPlaySfx2D(id);
     }
 
+    /// <summary>
+    /// A looping sound goes through PlayLoopSfx2D; otherwise the clip plays once at volumeScale.
+    /// </summary>
+    public static void PlaySfx2D(string id, bool loop, float volumeScale)
+    {
+        if (loop)
+            PlayLoopSfx2D(id);
+        else
+            Instance.InsPlaySfx2D(id, volumeScale);
+    }
+
     #endregion
 
-    private void InsPlaySfx2D(string id)
+    private void InsPlaySfx2D(string id, float volumeScale = 1f)
     {
         if (!SoundEnable)
             return;
 
         var clip = Get2DSfxAudio(id);
         if (clip != null)
-            Sfx2D.PlayOneShot(clip);
+            Sfx2D.PlayOneShot(clip, volumeScale);
         else
             L.Error("Not Find ClickSound audio.");
     }
@@ -372,6 +383,43 @@ public class SoundMgr : MonoBehaviour
     {
         var clip = Resources.Load<AudioClip>(string.Format("Sound/Effect/{0}", id));
         return clip != null;
+    }
+
+    /// <summary>
+    /// Music to load ahead of use, with the progress a loading screen reads. A clip that takes
+    /// longer than TimeOut seconds is skipped, so a missing sound cannot stall the loading.
+    /// </summary>
+    public class PreloadInfo
+    {
+        public string[] MusicIds;
+        public float TimeOut;
+        public int ProgressIndex;
+        public float SubProgress;
+
+        public PreloadInfo(string[] musicIds, float timeOut)
+        {
+            MusicIds = musicIds;
+            TimeOut = timeOut;
+        }
+
+        public int Total { get { return MusicIds.Length; } }
+        public bool IsAllDone { get { return ProgressIndex >= Total; } }
+    }
+
+    public static IEnumerator Preload(PreloadInfo info)
+    {
+        foreach (string id in info.MusicIds)
+        {
+            float start = Time.realtimeSinceStartup;
+            ResourceRequest request = Resources.LoadAsync(string.Format("Sound/Music/{0}", id), typeof(AudioClip));
+            while (!request.isDone && Time.realtimeSinceStartup - start < info.TimeOut)
+            {
+                info.SubProgress = request.progress;
+                yield return null;
+            }
+            info.SubProgress = 1f;
+            info.ProgressIndex++;
+        }
     }
 
     public static AudioClip GetMusicAudio(string id)

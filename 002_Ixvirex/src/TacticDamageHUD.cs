@@ -39,7 +39,7 @@ public class TacticDamageHUD : MonoBehaviour {
         tween.SetDuration(2);
         tween.SetEasing(TweenEasingFunctions.Linear);
         tween.OnExecute(delegate (float value) {
-            TweenTools.SetAnchoredPosition(RTs, Axis.Y, value);
+            TweenTools.SetAnchoredPosition(RTs, TweenTools.Component.Y, value);
         });
         return tween;
     }

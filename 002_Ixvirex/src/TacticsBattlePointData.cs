@@ -7,6 +7,16 @@ using Ixvirex;
 /// tables.
 /// </summary>
 public class TacticsBattlePointData {
+    // Status values as the stronghold info's first entry gives them (RefreshByStrongHoldInfo):
+    // 1 fighting, 2 won by a side (WinTeam), 3 over with its results, 4 and 5 the later phases.
+    public const int STATUS_BATTLE = 1;
+    public const int STATUS_OCCUPY = 2;
+    public const int STATUS_FINISHED = 3;
+    public const int STATUS_REINFORCE = 4;
+    public const int STATUS_ENSURE = 5;
+    // Reward.Type of a reward given to each person (GroundInfoPanel tests the same 11).
+    public const int BONUS_TYPE_PERSON = 11;
+
     private string mId;
     private string mName;
     private int mStatus;

@@ -13,6 +13,19 @@ public class TacticsPerformDatabase
 
     public enum emInfluence { None, East, West }
 
+    /// <summary>
+    /// Values of TacticBattleResultInfo.ResultType (the fourth game_stat entry). The battle banner
+    /// takes 1 as a loss and 2 and up as a win; the values past 2 are assumed.
+    /// </summary>
+    public static class WarResult
+    {
+        public const int TEAM_DEFEAT = 1;
+        public const int TEAM_VICTORY = 2;
+        public const int TEAM_DRAW = 3;
+        public const int TEAM_ALL_WIN = 4;
+        public const int TEAM_ALL_LOSE = 5;
+    }
+
     public event UnityEngine.Events.UnityAction<int, string> WeakBattleReceived;
 
     #endregion

@@ -108,6 +108,21 @@ public class TankCalculator
     public float ReloadByDeco { get { return mReloadByDeco; } }
     public float SpeedByDeco { get { return mSpeedByDeco; } }
 
+    // Each decoration's share of the ByDeco values, by stat: armor, power, reload, speed.
+    private readonly float[] mByPaint = new float[4], mByDecal = new float[4], mBySkin = new float[4];
+    public float ArmorByPaint { get { return mByPaint[0]; } }
+    public float PowerByPaint { get { return mByPaint[1]; } }
+    public float ReloadByPaint { get { return mByPaint[2]; } }
+    public float SpeedByPaint { get { return mByPaint[3]; } }
+    public float ArmorByDecal { get { return mByDecal[0]; } }
+    public float PowerByDecal { get { return mByDecal[1]; } }
+    public float ReloadByDecal { get { return mByDecal[2]; } }
+    public float SpeedByDecal { get { return mByDecal[3]; } }
+    public float ArmorBySkin { get { return mBySkin[0]; } }
+    public float PowerBySkin { get { return mBySkin[1]; } }
+    public float ReloadBySkin { get { return mBySkin[2]; } }
+    public float SpeedBySkin { get { return mBySkin[3]; } }
+
     public float ArmorByDriver { get { return mArmorByDriver; } }
     public float PowerByDriver { get { return mPowerByDriver; } }
     public float ReloadByDriver { get { return mReloadByDriver; } }
@@ -203,9 +218,9 @@ public class TankCalculator
         // The decoration and driver totals accumulate with +=, so they are zeroed here; otherwise
         // a reused calculator would carry over the previous tank.
         mArmorByDeco = mPowerByDeco = mReloadByDeco = mSpeedByDeco = 0;
-        CalculateDecoration(skin);
-        CalculateDecoration(decal);
-        CalculateDecoration(paint);
+        CalculateDecoration(skin, mBySkin);
+        CalculateDecoration(decal, mByDecal);
+        CalculateDecoration(paint, mByPaint);
 
         mArmorByDriver = mPowerByDriver = mReloadByDriver = mSpeedByDriver = 0;
         CalculateDrivers();
@@ -241,6 +256,16 @@ public class TankCalculator
         }
 
         return value;
+    }
+
+    private void CalculateDecoration(string decalId, float[] share)
+    {
+        float armor = mArmorByDeco, power = mPowerByDeco, reload = mReloadByDeco, speed = mSpeedByDeco;
+        CalculateDecoration(decalId);
+        share[0] = mArmorByDeco - armor;
+        share[1] = mPowerByDeco - power;
+        share[2] = mReloadByDeco - reload;
+        share[3] = mSpeedByDeco - speed;
     }
 
     private void CalculateDecoration(string decalId)

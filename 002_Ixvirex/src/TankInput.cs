@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Has no members, so attaching it adds no behaviour of its own.
+/// The battle controls' root object, reached through Instance.
 /// </summary>
-public class TankInput : MonoBehaviour {
+public class TankInput : MonoSingleton<TankInput> {
 }

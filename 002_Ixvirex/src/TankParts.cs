@@ -140,8 +140,8 @@ public class TankParts : MonoBehaviour {
 	/// </summary>
 	void AutoFindTankParts()
 	{
-		// Array length comes from Tank.Part.MAX, so any part not found stays null.
-		mParts = new Transform[ (int)Tank.Part.MAX ];
+		// Array length comes from Tank.Part.TotalPartsCount, so any part not found stays null.
+		mParts = new Transform[ (int)Tank.Part.TotalPartsCount ];
 
 		Transform self = transform;
 
@@ -151,28 +151,28 @@ public class TankParts : MonoBehaviour {
 		{
 			//포탑 회전체까지는 공통
 			var part = self.FindChild( TANK_PART_BODY );
-			mParts [ (int)Tank.Part.BODY] = part;
+			mParts [ (int)Tank.Part.Body] = part;
 			part = part.FindChild( TANK_PART_TURRET_PIVOT );
-			mParts [ (int)Tank.Part.TURRET_ROOT] = part;
+			mParts [ (int)Tank.Part.TurretPivot] = part;
 			part = part.FindChild( TANK_PART_TURRET );
-			mParts [ (int)Tank.Part.TURRET] = part;
+			mParts [ (int)Tank.Part.Turret] = part;
 
-			mParts [ (int)Tank.Part.MAIN_FIRE_POINT] = part.FindChild( TANK_PART_MAIN_LAUNCH_POINT );
-			mParts [ (int)Tank.Part.SUB_FIRE_POINT] = part.FindChild( TANK_PART_SUB_LAUNCH_POINT );
-			mParts [ (int)Tank.Part.LAUNCH_PIVOT] = part.FindChild( TANK_PART_LAUNCH_PIVOT );
+			mParts [ (int)Tank.Part.MainLaunchPoint] = part.FindChild( TANK_PART_MAIN_LAUNCH_POINT );
+			mParts [ (int)Tank.Part.SubLaunchPoint] = part.FindChild( TANK_PART_SUB_LAUNCH_POINT );
+			mParts [ (int)Tank.Part.LaunchPivot] = part.FindChild( TANK_PART_LAUNCH_PIVOT );
 
 			//이펙트 파트
 			part = self.FindChild( TANK_PART_EFFECT );
-			mParts [ (int)Tank.Part.EFFECT_ROOT] = part;
-			mParts [ (int)Tank.Part.EFFECT_SMOKE] = part.FindChild( TANK_PART_EFFECT_SMOKER );
-			// EFFECT_TRACE and TRACK_ROOT both look for "Track", but under different parents.
-			mParts [ (int)Tank.Part.EFFECT_TRACE] = part.FindChild( TANK_PART_EFFECT_TRACK ); 
+			mParts [ (int)Tank.Part.Effect] = part;
+			mParts [ (int)Tank.Part.Effect_Smoker] = part.FindChild( TANK_PART_EFFECT_SMOKER );
+			// Effect_Track and Track both look for "Track", but under different parents.
+			mParts [ (int)Tank.Part.Effect_Track] = part.FindChild( TANK_PART_EFFECT_TRACK ); 
 
 			//트랙이펙트 파트
 			part = self.FindChild( TANK_PART_TRACK_ROOT );
-			mParts [ (int)Tank.Part.TRACK_ROOT ] = part.FindChild( TANK_PART_TRACK_TRACK );
-			mParts [ (int)Tank.Part.WHEEL_FRONT ] = part.FindChild( TANK_PART_TRACK_WHEEL_FRONT );
-			mParts [ (int)Tank.Part.WHEEL_BACK ] = part.FindChild( TANK_PART_TRACK_WHEEL_BACK );
+			mParts [ (int)Tank.Part.Track ] = part.FindChild( TANK_PART_TRACK_TRACK );
+			mParts [ (int)Tank.Part.FrontWheel ] = part.FindChild( TANK_PART_TRACK_WHEEL_FRONT );
+			mParts [ (int)Tank.Part.BackWheel ] = part.FindChild( TANK_PART_TRACK_WHEEL_BACK );
 
 			//충돌파트
 			part = self.FindChild( TANK_PART_COLLIDER );

@@ -17,6 +17,11 @@ public class TeamGameStat {
     public Dictionary<string, UserGameStat> Details;
     public Dictionary<int, string> Photo; // TeamId, url
     public bool ShowBattleAgain;
+    // Account => friend id the player can invite from the result screen.
+    public Dictionary<string, object> CanInviteFriends;
+    public bool InviteEnable;
+    // Why inviting is refused now; empty when it is allowed.
+    public string CantInviteMsg;
 
     public TeamGameStat(Dictionary<string, object> dict, GameMode mode) {
 
@@ -67,6 +72,13 @@ public class TeamGameStat {
         if (dict.TryGetValue("show_button_again", out value)) {
             ShowBattleAgain = Utility.ConvertToInt32(value) == 1;
         }
+
+        CanInviteFriends = new Dictionary<string, object>();
+        if (dict.TryGetValue("can_invite_friends", out value) && value is Dictionary<string, object>) {
+            CanInviteFriends = (Dictionary<string, object>)value;
+        }
+        InviteEnable = dict.TryGetValue("invite_enable", out value) && Utility.ConvertToInt32(value) == 1;
+        CantInviteMsg = dict.TryGetValue("cant_invite_msg", out value) ? Utility.ConvertToString(value) : string.Empty;
 
         Photo = new Dictionary<int, string>();
         if (dict.TryGetValue("photo", out value)) {

@@ -211,7 +211,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete>
                 GoogleTracker.PlayModeEvent("再玩一局=>血戰模式", string.Empty);
                 break;
         }
-        Client.Instance.AutoJoinGame(AccountPrefs.GetInt("GAME_MODE", 0), -99);
+        Client.Instance.AutoJoinGame(AccountPrefs.GetInt("GAME_MODE", 0));
     }
 
     /// <summary>
@@ -270,7 +270,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete>
                     }
                     else if (MainGame.InGameMode == GameMode.LootGame && UGUISingleton<U_GameInfoUI>.Instance != null)
                     {
-                        MyTeamScore = UGUISingleton<U_GameInfoUI>.Instance.LootGameUI.MyTeamHP;
+                        MyTeamScore = UGUISingleton<U_GameInfoUI>.Instance.TeamUI.MyTeamHP;
                     }
                     else
                     {
@@ -286,7 +286,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete>
                     }
                     else if (MainGame.InGameMode == GameMode.LootGame && UGUISingleton<U_GameInfoUI>.Instance != null)
                     {
-                        EnemyTeamScore = UGUISingleton<U_GameInfoUI>.Instance.LootGameUI.EnemyTeamHP;
+                        EnemyTeamScore = UGUISingleton<U_GameInfoUI>.Instance.TeamUI.EnemyTeamHP;
                     }
                     else
                     {

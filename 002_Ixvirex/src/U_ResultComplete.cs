@@ -26,6 +26,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
         LeaveResult,
         MeleeResult,
         TeamBloodResult,
+        LootGame,
     }
 
     [AutoReference]

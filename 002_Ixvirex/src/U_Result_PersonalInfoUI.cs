@@ -150,7 +150,7 @@ public class U_Result_PersonalInfoUI : UGUISingleton<U_Result_PersonalInfoUI>, I
 	}
 
     /// <summary>
-    /// Lists crew combo bonuses in green, then each buff in green when positive and red when zero
+    /// Lists the crew combo bonus in green, then each buff in green when positive and red when zero
     /// or negative.
     /// </summary>
     private void UpdateDriverFigure()
@@ -159,12 +159,9 @@ public class U_Result_PersonalInfoUI : UGUISingleton<U_Result_PersonalInfoUI>, I
         string strFormat1 = "<color=#00ff00>{0}</color>";
         string strFormat2 = "<color=#ff0000>{0}</color>";
 
-        foreach (var item in mCalculator.DriverCombo)
+        if (!string.IsNullOrEmpty(mCalculator.DriverComboBuff))
         {
-            if (!string.IsNullOrEmpty(item.ComboBuff))
-            {
-                txt.AppendLine(string.Format(strFormat1, Localization2.GetLang(item.ComboBuff)));
-            }
+            txt.AppendLine(string.Format(strFormat1, Localization2.GetLang(mCalculator.DriverComboBuff)));
         }
         foreach (var item in mCalculator.Buffs)
         {

@@ -189,7 +189,7 @@ public class U_Result_StatsPanel : UGUIContainer
 
         if (mAddSound != null)
         {
-            mAddSound.StopAudio();
+            mAddSound.Stop();
         }
     }
 
@@ -248,6 +248,6 @@ public class U_Result_StatsPanel : UGUIContainer
     {
         // Returns null when sound is off; callers check for null before stopping.
         if (!Option.SoundEnable) return null;
-        return SoundMgr.PlayLoopSfx2D(clipPath, false, 2F);
+        return SoundMgr.PlayLoopSfx2D(clipPath);
     }
 }

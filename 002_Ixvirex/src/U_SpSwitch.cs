@@ -48,8 +48,8 @@ public class U_SpSwitch : UGUIContainer, I_BattleUIBase {
 
 			SpTweenGroup.Play();
 
-			// The tutorial step counts only while the session is in battle.
-			if (Client.Instance.SessionStatusCode == (int)Client.SessionStatus.SSCode.InBattle) {
+			// The tutorial step counts only in the new player's battle (session status 2).
+			if (Client.Instance.SessionStatusCode == 2) {
 				if (BeginnerInstruction.Instance != null) {
 					BeginnerInstruction.Instance.OnMissionComplete(BeginnerInstruction.MissionType.ChangeSP);
 				}

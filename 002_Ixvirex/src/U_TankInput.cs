@@ -1,3 +1,138 @@
+using System;
 using UnityEngine;
+using UnityEngine.UI;
 
-public class U_TankInput : UGUISingleton<U_TankInput> {}
+/// <summary>
+/// The uGUI battle controls of the local player: fire, special fire, special switch and
+/// periscope buttons, the move and camera pads, the HP bar and the cool-down masks. The tank
+/// subscribes to the input events (TankNetwork) and feeds the cool-downs back.
+/// </summary>
+public class U_TankInput : UGUISingleton<U_TankInput>
+{
+    public event Action<Vector2> OnDragMove;
+    public event Action<bool> OnPressMove;
+    public event Action<Vector2> OnDragCam;
+    public event Action OnFire;
+    public event Action OnSpAttack;
+    public event Action<bool> OnPeriscopeClick;
+
+    public Button FireBtn;
+    public Button SpFireBtn;
+    public Button SpSwitchBtn;
+    public Button PeriscopeBtn;
+    public RawImage SpFireIcon;
+    public Image AttackCoolMask;
+    public Image SPAttackCoolMask;
+    public Image SpChangeCoolMask;
+    public Slider HPBar;
+    public Text HpText;
+    public Text MagnetText;
+    public GameObject PeriscopeScreenMask;
+    public RectTransform GameInfoPanel;
+    public RectTransform MovePanel;
+    public RectTransform FirePanel;
+    public RectTransform CamPanel;
+    public RectTransform BeginnerTip;
+
+    private bool mPeriscopeOpen;
+
+    public bool PeriscopeOpen
+    {
+        get { return mPeriscopeOpen; }
+        set
+        {
+            mPeriscopeOpen = value;
+            if (PeriscopeScreenMask != null) PeriscopeScreenMask.SetActive(value);
+        }
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        if (FireBtn != null) FireBtn.onClick.AddListener(() => { if (OnFire != null) OnFire(); });
+        if (SpFireBtn != null) SpFireBtn.onClick.AddListener(() => { if (OnSpAttack != null) OnSpAttack(); });
+        if (PeriscopeBtn != null) PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
+    }
+
+    private void PeriscopeBtn_Click()
+    {
+        PeriscopeOpen = !PeriscopeOpen;
+        if (OnPeriscopeClick != null) OnPeriscopeClick(PeriscopeOpen);
+    }
+
+    /// <summary>
+    /// The move pad: a drag direction (zero on release) and whether it is held.
+    /// </summary>
+    public void DragMove(Vector2 dir, bool press)
+    {
+        if (OnPressMove != null) OnPressMove(press);
+        if (OnDragMove != null) OnDragMove(dir);
+    }
+
+    public void DragCam(Vector2 delta)
+    {
+        if (OnDragCam != null) OnDragCam(delta);
+    }
+
+    public void AttackCooling(float percent)
+    {
+        if (AttackCoolMask != null) AttackCoolMask.fillAmount = percent;
+    }
+
+    public void SPAttackCooling(float percent)
+    {
+        if (SPAttackCoolMask != null) SPAttackCoolMask.fillAmount = percent;
+    }
+
+    public void SpChangeCooling(float percent)
+    {
+        if (SpChangeCoolMask != null) SpChangeCoolMask.fillAmount = percent;
+    }
+
+    /// <summary>
+    /// Shows or hides the move pad and the fire buttons (the battle tutorial opens them in steps).
+    /// </summary>
+    public void SetControlVisible(bool move, bool fire)
+    {
+        if (MovePanel != null) MovePanel.SetActive(move);
+        if (FirePanel != null) FirePanel.SetActive(fire);
+    }
+
+    public void OpenAllControlPanel()
+    {
+        SetControlVisible(true, true);
+        if (CamPanel != null) CamPanel.SetActive(true);
+    }
+
+    public void HideAllControlPanel()
+    {
+        SetControlVisible(false, false);
+        if (CamPanel != null) CamPanel.SetActive(false);
+    }
+
+    /// <summary>
+    /// Enables the action buttons while the tank lives.
+    /// </summary>
+    public void SwitchUIBtn(bool enable)
+    {
+        foreach (Button btn in new[] { FireBtn, SpFireBtn, SpSwitchBtn, PeriscopeBtn })
+        {
+            if (btn != null) btn.interactable = enable;
+        }
+    }
+
+    public void ShowBeginnerTip(BeginnerInstruction.MissionType type)
+    {
+        if (BeginnerTip != null) BeginnerTip.SetActive(type != BeginnerInstruction.MissionType.None);
+    }
+
+    public void SetMagnetNum(int num)
+    {
+        if (MagnetText != null) MagnetText.text = num.ToString();
+    }
+
+    public void ShowBattleUI(bool visible)
+    {
+        IsVisible = visible;
+    }
+}

@@ -45,6 +45,13 @@ public class UserGameStat
     private int mRobScore = 0;
     private bool mIsBestScore = false;
 
+    private bool mIsRankRecord = false;
+    private int mGlobalScore = 0;
+    private int mSelf7Score = 0;
+    private int mHighScore = 0;
+    private bool mIsNewHighScore = false;
+    private int mNowDurability = 0;
+
     public LevelUpData LevelUpdata = new LevelUpData();
 
     public UserGameStat(object o, GameMode mode)
@@ -64,6 +71,16 @@ public class UserGameStat
             mGold = Utility.ConvertToInt32(result.TryGetValue("cash", out v) ? v : 0, 0);
             mGFuel = Utility.ConvertToInt32(result.TryGetValue("fuel", out v) ? v : 0, 0);
             mHaveRob = Utility.ConvertToInt32(result.TryGetValue("have_rob", out v) ? v : 0, 0);
+
+            // Ranking of this battle: whether its score counts toward the rankings, the world and
+            // own 7-day totals, the solo best score and whether this battle set it, and the
+            // durability (percent) the tank is left with.
+            mIsRankRecord = Utility.ConvertToInt32(result.TryGetValue("is_rank_record", out v) ? v : 0, 0) == 1;
+            mGlobalScore = Utility.ConvertToInt32(result.TryGetValue("global_score", out v) ? v : 0, 0);
+            mSelf7Score = Utility.ConvertToInt32(result.TryGetValue("self_7_score", out v) ? v : 0, 0);
+            mHighScore = Utility.ConvertToInt32(result.TryGetValue("high_score", out v) ? v : 0, 0);
+            mIsNewHighScore = Utility.ConvertToInt32(result.TryGetValue("is_new_high_score", out v) ? v : 0, 0) == 1;
+            mNowDurability = Utility.ConvertToInt32(result.TryGetValue("now_durability", out v) ? v : 0, 0);
 
             if (result.TryGetValue("score", out v))
             {
@@ -247,6 +264,90 @@ public class UserGameStat
         get
         {
             return mIsBestScore;
+        }
+    }
+
+    public bool IsRankRecord
+    {
+        get
+        {
+            return mIsRankRecord;
+        }
+    }
+
+    public int Global_Score
+    {
+        get
+        {
+            return mGlobalScore;
+        }
+    }
+
+    public int Self_7_Score
+    {
+        get
+        {
+            return mSelf7Score;
+        }
+    }
+
+    public int HighScore
+    {
+        get
+        {
+            return mHighScore;
+        }
+    }
+
+    public bool IsNewHighScroe
+    {
+        get
+        {
+            return mIsNewHighScore;
+        }
+    }
+
+    public int NowDurability
+    {
+        get
+        {
+            return mNowDurability;
+        }
+    }
+
+    /// <summary>
+    /// The older stat screens' names for the stat slots, as ToString labels them: assist, cap
+    /// (stat2), dmg (stat3) and base (stat4).
+    /// </summary>
+    public int AssistKillCount
+    {
+        get
+        {
+            return mAssistCount;
+        }
+    }
+
+    public int CampOccupiedCount
+    {
+        get
+        {
+            return mFirstBloodPointCount;
+        }
+    }
+
+    public int TotalDamage
+    {
+        get
+        {
+            return mRevengeCount;
+        }
+    }
+
+    public int TotalBaseDamage
+    {
+        get
+        {
+            return mSpKillCount;
         }
     }
 

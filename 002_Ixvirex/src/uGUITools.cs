@@ -153,15 +153,16 @@ public static class uGUITools
     }
     /// <summary>
     /// The object is activated first because only an active and enabled behaviour can start a
-    /// coroutine. If a parent is inactive, IsActive is false and nothing loads.
+    /// coroutine. If a parent is inactive, IsActive is false and nothing loads. onLoaded gets the
+    /// id, the rect and the image once the icon is in place (not on a load error).
     /// </summary>
-    public static void UGuiLoadingIcon(this RawImage img, string id, Vector2 size)
+    public static void UGuiLoadingIcon(this RawImage img, string id, Vector2 size, System.Action<string, RectTransform, RawImage> onLoaded = null)
     {
         img.SetActive(true);
         img.enabled = true;
         if (img.IsActive())
         {
-            img.StartCoroutine(CoUGUILoadIcon(img, id, size));
+            img.StartCoroutine(CoUGUILoadIcon(img, id, size, onLoaded));
         }
     }
 
@@ -193,7 +194,7 @@ public static class uGUITools
     /// The loaded texture is named "Icon_" plus id. It is applied only if the image is still active
     /// and still carries this id, so a later request supersedes this one.
     /// </summary>
-    public static IEnumerator CoUGUILoadIcon(RawImage img, string id, Vector2 size)
+    public static IEnumerator CoUGUILoadIcon(RawImage img, string id, Vector2 size, System.Action<string, RectTransform, RawImage> onLoaded = null)
     {
         LoadingIconMgr tempInfo = new LoadingIconMgr(img);
         img.name = id;
@@ -208,6 +209,7 @@ public static class uGUITools
                 img.texture = tmp.Target.Load("Icon_" + id) as Texture;
                 img.rectTransform.sizeDelta = size;
                 img.transform.rotation = new Quaternion(0, 0, 0, 0);
+                if (onLoaded != null) onLoaded(id, img.rectTransform, img);
             }
             else
             {
@@ -221,16 +223,17 @@ public static class uGUITools
     }
 
     /// <summary>
-    /// Reuses the loader component already on the image instead of adding a second one.
+    /// Reuses the loader component already on the image instead of adding a second one. onLoaded
+    /// gets the driver id, the rect and the image once the figure is set.
     /// </summary>
-    public static void UGUILoadDriverFigure(this Image image, string driverId, Vector2 size)
+    public static void UGUILoadDriverFigure(this Image image, string driverId, Vector2 size, System.Action<string, RectTransform, Image> onLoaded = null)
     {
         uGUILoadDriverFigure eventTrigTool = image.GetComponent<uGUILoadDriverFigure>();
         if (eventTrigTool == null)
         {
             eventTrigTool = image.gameObject.AddComponent<uGUILoadDriverFigure>();
         }
-        eventTrigTool.LoadFigure(driverId, size, null);
+        eventTrigTool.LoadFigure(driverId, size, onLoaded == null ? null : (System.Action<RectTransform, Image>)((rect, img) => onLoaded(driverId, rect, img)));
     }
 
     public static void UGUILoadTextureUseURL(this RawImage img, string url, AspectRatioFitter aspect)
@@ -239,12 +242,15 @@ public static class uGUITools
     }
 
     /// <summary>
-    /// On a download error or a null texture the image and the fitter are left unchanged.
+    /// On a download error or a null texture the image and the fitter are left unchanged. The
+    /// loading graphic, if given, shows while the download runs.
     /// </summary>
-    public static IEnumerator CoUGUILoadTextureUseURL(RawImage img, string url, AspectRatioFitter aspect)
+    public static IEnumerator CoUGUILoadTextureUseURL(RawImage img, string url, AspectRatioFitter aspect, Graphic loading = null)
     {
+        if (loading != null) loading.SetActive(true);
         WWW www = new WWW(url);
         yield return www;
+        if (loading != null) loading.SetActive(false);
         if (!string.IsNullOrEmpty(www.error))
         {
             yield break;

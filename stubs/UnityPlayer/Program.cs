@@ -42,7 +42,8 @@ public static class UnityPlayer
 	static readonly ConcurrentQueue<string> Commands = new ConcurrentQueue<string>();
 	static volatile bool inputEnded;
 
-	public static int Main(string[] args)
+	/// <summary>Gives the engine the scene table and the scenes' assets.</summary>
+	public static void RegisterScenes()
 	{
 		Engine.SceneAsset = (type, field, fieldType) =>
 			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
@@ -51,7 +52,11 @@ public static class UnityPlayer
 		// The map scenes (S010, ...) hold the level loader.
 		foreach (var map in new[] { "S001", "S010", "S011", "S013", "S014", "S015" })
 			Engine.RegisterScene(map, () => Build(new[] { ("LevelLoader", false, new[] { "LevelLoader" }) }));
+	}
 
+	public static int Main(string[] args)
+	{
+		RegisterScenes();
 		string first = "NewLoad";
 		TextReader input = Console.In;
 		for (int i = 0; i < args.Length; i++)
@@ -101,25 +106,33 @@ public static class UnityPlayer
 			{
 				if (Commands.TryDequeue(out var line))
 				{
-					var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-					if (parts.Length == 0 || parts[0].StartsWith("#")) continue;
-					switch (parts[0])
-					{
-						case "quit": return 0;
-						case "wait": waitUntil = clock.Elapsed.TotalSeconds + double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
-						case "dump": Dump(); break;
-						case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
-						case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
-						default: Console.WriteLine("player: unknown command " + parts[0]); break;
-					}
+					if (line.Trim() == "quit") return 0;
+					if (line.Trim().StartsWith("wait "))
+						waitUntil = clock.Elapsed.TotalSeconds + double.Parse(line.Trim().Substring(5), System.Globalization.CultureInfo.InvariantCulture);
+					else
+						Execute(line);
 					continue;
 				}
-				if (inputEnded) return 0;
+				if (inputEnded || Engine.QuitRequested) return 0;
 			}
 			var start = clock.Elapsed.TotalSeconds;
 			Engine.Tick(FrameSeconds);
 			var left = FrameSeconds - (clock.Elapsed.TotalSeconds - start);
 			if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
+		}
+	}
+
+	/// <summary>Runs one typed command: click PATH, type PATH TEXT or dump.</summary>
+	public static void Execute(string line)
+	{
+		var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0 || parts[0].StartsWith("#")) return;
+		switch (parts[0])
+		{
+			case "dump": Dump(); break;
+			case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
+			case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
 	}
 

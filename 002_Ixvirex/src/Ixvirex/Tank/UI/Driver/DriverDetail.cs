@@ -136,9 +136,9 @@ namespace Ixvirex.Tank.UI.Driver
 
 			MonoSingleton<DriverDetail>.Instance.mNewIconVisible = false;
 			MonoSingleton<DriverDetail>.Instance.mCallBack = callBack;
-			// A Driver built from the id alone, with serial "0" and every number zero, is shown on
-			// the NewDriver page.
-			MonoSingleton<DriverDetail>.Instance.ShowDetail(new Driver("0", driverID, 0, 0, 0, 0, 0, 0, 0), DetailType.NewDriver);
+			// A Driver built from the id alone, with serial "0", every number zero, in no tank and
+			// unlocked, is shown on the NewDriver page.
+			MonoSingleton<DriverDetail>.Instance.ShowDetail(new Driver("0", driverID, 0, 0, 0, 0, 0, 0, 0, new List<string>(), false), DetailType.NewDriver);
 		}
 
 		/// <summary>
@@ -159,7 +159,7 @@ namespace Ixvirex.Tank.UI.Driver
 			// Sets the NEW icon, which keeps this value for later pages until another Open changes
 			// it.
 			MonoSingleton<DriverDetail>.Instance.mNewIconVisible = isNewDriver;
-			MonoSingleton<DriverDetail>.Instance.ShowDetail(new Driver("0", driverID, 0, 0, 0, 0, 0, 0, 0), DetailType.NewDriver);
+			MonoSingleton<DriverDetail>.Instance.ShowDetail(new Driver("0", driverID, 0, 0, 0, 0, 0, 0, 0, new List<string>(), false), DetailType.NewDriver);
 
 			while (!MonoSingleton<DriverDetail>.Instance.mNewDriverShowEnd)
 			{

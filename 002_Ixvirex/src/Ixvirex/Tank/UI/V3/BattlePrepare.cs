@@ -273,13 +273,13 @@ namespace Ixvirex.Tank.UI.V3
             {
                 switch ((DecorationType)decorationType)
                 {
-                    case Network.Data.DecorationType.Paint:
+                    case DecorationType.Paint:
                         uGUITools.UGuiLoadingIcon(PaintImage, TankInfoUI.GetTextureIdFromDecorationId(mCurrentTank, DecorationType.Paint), DECAL_PAINT_IMAGE_SIZE);
                         break;
-                    case Network.Data.DecorationType.Decals:
+                    case DecorationType.Decals:
                         uGUITools.UGuiLoadingIcon(DecalImage, TankInfoUI.GetTextureIdFromDecorationId(mCurrentTank, DecorationType.Decals), DECAL_PAINT_IMAGE_SIZE);
                         break;
-                    case Network.Data.DecorationType.Skin:
+                    case DecorationType.Skin:
                         break;
                     default:
                         break;

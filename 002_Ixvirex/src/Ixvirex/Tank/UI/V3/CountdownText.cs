@@ -15,6 +15,7 @@ namespace Ixvirex.Tank.UI.V3
         private Text mText = null;
         private DateTime mFinishTime;
         private Action mCallback = null;
+        private string mFormatKey = string.Empty;
 
         /// <summary>隱藏文字 [計時結束後]</summary>
         [SerializeField]
@@ -85,18 +86,24 @@ namespace Ixvirex.Tank.UI.V3
 
         void UpdateRemainTime()
         {
-            mText.text = GetRemainTimeString(mFinishTime);
+            string remain = GetRemainTimeString(mFinishTime);
+            mText.text = string.IsNullOrEmpty(mFormatKey) ? remain : string.Format(Localization2.GetLang(mFormatKey), remain);
         }
 
-        public void Countdown(int secondsLeft, Action callback = null)
+        /// <summary>
+        /// formatKey, when given, is the language key of the text that holds the remaining time
+        /// as {0}; empty shows the time alone.
+        /// </summary>
+        public void Countdown(int secondsLeft, Action callback = null, string formatKey = "")
         {
-            Countdown(DateTime.Now.AddSeconds(secondsLeft), callback);
+            Countdown(DateTime.Now.AddSeconds(secondsLeft), callback, formatKey);
         }
 
-        public void Countdown(DateTime finishTime, Action callback = null)
+        public void Countdown(DateTime finishTime, Action callback = null, string formatKey = "")
         {
             mFinishTime = finishTime;
             mCallback = callback;
+            mFormatKey = formatKey;
 
             // Only one countdown runs at a time; a new call replaces the old callback without
             // invoking it.

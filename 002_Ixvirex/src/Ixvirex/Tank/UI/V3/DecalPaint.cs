@@ -221,7 +221,7 @@ namespace Ixvirex.Tank.UI.V3
 
 		public void Open(ClientTankInfo tankInfo, DecorationType decorationType = DecorationType.Paint)
 		{
-			UIPanelManager.Open(this, isPush: false);
+			UIPanelManager.Open(this, closePrevious: false);
 
 			mTankInfo = tankInfo;
 			GameObject btn = null;
@@ -306,7 +306,7 @@ namespace Ixvirex.Tank.UI.V3
 			mSelected = Buttons.Find((DecorationScrollButton b) => { return (b.Id == itemId); });
 			if (mSelected != null)
 			{
-				mSelected.Button_Click(isUserClick: false);
+				mSelected.Button_Click(playSFX: false);
 			}
 		}
 
@@ -363,7 +363,7 @@ namespace Ixvirex.Tank.UI.V3
 				btn.DiscountLabel.text = decoration.DiscountInfo.DiscountOffText;
 			}
 
-			btn.Selected(isSelected: false);
+			btn.Selected(false);
 		}
 
 		string GetTextureIdFromDecorationId(string decorationId)

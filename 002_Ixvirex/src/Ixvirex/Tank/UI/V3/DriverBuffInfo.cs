@@ -25,7 +25,7 @@ namespace Ixvirex.Tank.UI.V3
 				uGUITools.AddPrefab(parent, Resources.Load<GameObject>(PREFAB));
 			}
 			MonoSingleton<DriverBuffInfo>.Instance.FillInfo(comboBuff, buffs);
-			UIPanelManager.Open(MonoSingleton<DriverBuffInfo>.Instance, isPush: false);
+			UIPanelManager.Open(MonoSingleton<DriverBuffInfo>.Instance, closePrevious: false);
 		}
 
 		protected override void Awake()

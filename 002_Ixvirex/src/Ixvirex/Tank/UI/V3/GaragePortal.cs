@@ -289,7 +289,7 @@ namespace Ixvirex.Tank.UI.V3
         {
             SoundMgr.ClickSound();
             HasChildWindow = true;
-            Upgrade.Initial(Lobby.Instance.UIRoot, LobbyData.AllTankInfo.Find(f => f.Id == Client.Instance.SessionInfo.RecentTankId));
+            Upgrade.Initial(Lobby.Instance.UIRoot, LobbyData.AllTankInfo.Find(f => f.Id == Client.Instance.SessionInfo.RecentTankId), TankComponent.None);
 
             StrengthInfo tankStrengthInfo;
             // A finished timed upgrade is confirmed when its screen is opened, clearing the hub

@@ -46,6 +46,23 @@ namespace Ixvirex.Tank.UI.V3
 		public static string[] PaymentIconItems { get; private set; }
 
 
+		/// <summary>
+		/// Puts the App Store's price texts (store product id to price) on the offers that carry
+		/// those product ids.
+		/// </summary>
+		public static void UpdateAppleProduct(Dictionary<string, string> dict)
+		{
+			if (dict == null) return;
+			foreach (Iap2Element element in IapDataDict.Values)
+			{
+				string price;
+				if (!string.IsNullOrEmpty(element.ProductId) && dict.TryGetValue(element.ProductId, out price))
+				{
+					element.PriceBtn = price;
+				}
+			}
+		}
+
 		public static void RemoveData()
 		{
 			if (IapItems != null)

@@ -378,7 +378,7 @@ namespace Ixvirex.Tank.UI.V3
 
 		private static void OpenCheckBoxUI(string title, string message, Action callback = null)
 		{
-			CheckBoxUI.OpenUI(title, message, callback:callback, anchor:TextAnchor.MiddleCenter);
+			CheckBoxUI.OpenUI(title, message, okCallback:callback, align:TextAnchor.MiddleCenter);
 		}
 
 		public static void ShowSuccessNotify()

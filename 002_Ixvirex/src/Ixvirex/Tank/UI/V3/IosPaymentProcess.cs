@@ -81,6 +81,24 @@ namespace Ixvirex.Tank.UI.V3
 			IapDatabase.UpdateAppleProduct(dict);
 		}
 
+		/// <summary>
+		/// The iapp_bill_plan reply: the ids of the offers on sale. The offers are kept by store
+		/// product id and handed to the shop's tables, as the Android list is.
+		/// </summary>
+		public void ReceiveStoreList(object[] objs)
+		{
+			this.DataDict.Clear();
+			foreach (object id in objs)
+			{
+				global::Iap2Element element;
+				if (GameDataDownloader.Iap2Data.TryGetValue(Utility.ConvertToString(id, string.Empty), out element) && !string.IsNullOrEmpty(element.ProductId))
+				{
+					this.DataDict[element.ProductId] = element;
+				}
+			}
+			IapDatabase.SetData(objs);
+		}
+
 		// Token: 0x06002E8E RID: 11918 RVA: 0x0015F324 File Offset: 0x0015D524
 		public static void IosBillPre(string value)
 		{
@@ -95,7 +113,7 @@ namespace Ixvirex.Tank.UI.V3
 			}
 			else
 			{
-				IapManagerUGUI.HandlePurchaseFailed(Utility.ConvertToString(val[1], string.Empty));
+				IapManagerUGUI.ShowFailNotify(Utility.ConvertToString(val[1], string.Empty));
 			}
 		}
 
@@ -162,7 +180,7 @@ namespace Ixvirex.Tank.UI.V3
 		public void FailedTransaction(string errorString)
 		{
 			Debug.Log("FailedTransaction:" + errorString);
-			IapManagerUGUI.HandlePurchaseFailed(string.Empty);
+			IapManagerUGUI.ShowFailNotify(string.Empty);
 		}
 
 		// Token: 0x06002E95 RID: 11925 RVA: 0x0015F4F0 File Offset: 0x0015D6F0
@@ -175,11 +193,11 @@ namespace Ixvirex.Tank.UI.V3
 				string stringValue = Utility.GetStringValue(val, 1, string.Empty);
 				// The product is consumed by its id before success is reported.
 				global::MobilePurchase.ConsumeProductByProductID(stringValue);
-				IapManagerUGUI.HandlePurchaseSuccessfully();
+				IapManagerUGUI.ShowSuccessNotify();
 			}
 			else
 			{
-				IapManagerUGUI.HandlePurchaseFailed(string.Empty);
+				IapManagerUGUI.ShowFailNotify(string.Empty);
 			}
 			// The enc is cleared on both success and failure.
 			IosPaymentProcess.ClearProductEnc();

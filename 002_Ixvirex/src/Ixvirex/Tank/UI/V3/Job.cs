@@ -183,7 +183,7 @@ namespace Ixvirex.Tank.UI.V3
 
         void JobContent_Click()
         {
-            if (mSelected == PromptType.none)
+            if (mSelected == PromptType.None)
                 return;
             if (!this.Dict.ContainsKey(mSelected))
                 return;
@@ -205,7 +205,7 @@ namespace Ixvirex.Tank.UI.V3
                 if (prompt == null)
                 {
                     int index = this.GetUpgradeIndex();
-                    Job.PromptData.Insert(index, new Prompt(PromptType.level_unlock));
+                    Job.PromptData.Insert(index, new Prompt(PromptType.level_unlock, null));
                 }
             }
             else
@@ -226,7 +226,7 @@ namespace Ixvirex.Tank.UI.V3
                 if (add)
                 {
                     var index = this.GetDailyLoseIndex();
-                    Job.PromptData.Insert(index, new Prompt(PromptType.daily_lose));
+                    Job.PromptData.Insert(index, new Prompt(PromptType.daily_lose, null));
                 }
             }
         }
@@ -397,7 +397,7 @@ namespace Ixvirex.Tank.UI.V3
 
         void ShowTopInfo(bool show)
         {
-            Lobby.Instance.Info.TopInfo.ShowTopInfo(show ? TopInfoManager.TopInfoType.Normal : TopInfoManager.TopInfoType.Hidden);
+            Lobby.Instance.Info.TopInfo.ShowTopInfo(show ? TopInfoManager.TopInfoType.Rank : TopInfoManager.TopInfoType.None);
         }
 
         void ShowRightInfo(bool show)

@@ -83,7 +83,7 @@ namespace Ixvirex.Tank.UI.V3
         /// <summary>
         /// 一開始開啟 Login Panel，或是從 Guest 頁面切到 Ixvirex 頁面
         /// </summary>
-        public void ShowLoginPanel(Login.LoginMenu menu, bool isFirst)
+        public void ShowLoginPanel(Login.LoginMenu menu, bool isFirst = true)
         {
             // On first open, only the fade-in for the requested page plays, and that page is
             // recorded as current. The page-switch tween is not used.

@@ -45,7 +45,7 @@ namespace Ixvirex.Tank.UI.V3
         public void Open()
         {
             // Opened without pushing onto the panel stack.
-            UIPanelManager.Open(this, isPush: false);
+            UIPanelManager.Open(this, closePrevious: false);
         }
 
         void Close()

@@ -81,12 +81,34 @@ namespace Ixvirex.Tank.UI.V3
         }
 
         /// <summary>
+        /// Opens as OpenUI(msg); when timeout (seconds) is above 0 and the panel is still open by
+        /// then, it closes and onTimeout runs. A timeout of 0 waits until CloseUI.
+        /// </summary>
+        public static void OpenUI(string msg, System.Action onTimeout, float timeout = 0f)
+        {
+            OpenUI(msg);
+            if (Instance != null)
+            {
+                Instance.StopAllCoroutines();
+                if (timeout > 0f) Instance.StartCoroutine(Instance.CloseAfter(timeout, onTimeout));
+            }
+        }
+
+        private System.Collections.IEnumerator CloseAfter(float timeout, System.Action onTimeout)
+        {
+            yield return new WaitForSeconds(timeout);
+            CloseUI();
+            if (onTimeout != null) onTimeout();
+        }
+
+        /// <summary>
         /// Only disables the canvas; the object stays alive for the next OpenUI.
         /// </summary>
         public static void CloseUI()
         {
             if (Instance != null)
             {
+                Instance.StopAllCoroutines();
                 Instance.ShowUI(false);
             }
         }

@@ -68,6 +68,11 @@ namespace Ixvirex.Tank.UI.V3
       }
     }
 
+    /// <summary>
+    /// Whether the view was created, without creating it as Instance does.
+    /// </summary>
+    public static bool IsExist { get { return mInstance != null; } }
+
     static void InstanceUI()
     {
       var prefabObj = Resources.Load(PREFAB_PATH, typeof(GameObject)) as GameObject;

@@ -123,6 +123,9 @@ namespace Ixvirex.Tank.UI.V3
 
         public string EMail { get { return m_eMail.text; } }
 
+        /// <summary>A free user id the server suggested; it fills the id field.</summary>
+        public string RandomUserID { set { m_IxvirexId.text = value; } }
+
         /// <summary>
         /// Taps on the date panel open the native date picker. Text that cannot be parsed as a date
         /// opens it at 1970-01-01.

@@ -101,7 +101,7 @@ namespace Ixvirex.Tank.UI.V3
                 SelectTankDriversUI.Instance.OnDriverSelect(this);
             }
             else {
-                CheckBoxUI.OpenUI(string.Empty, Localization2.Localize("drv085"));
+                CheckBoxUI.OpenUI(string.Empty, Localization2.Localize("drv085"), null);
             }
         }
     }

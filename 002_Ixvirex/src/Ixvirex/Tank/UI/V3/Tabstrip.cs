@@ -6,6 +6,10 @@ namespace Ixvirex.Tank.UI.V3
 {
     public class Tabstrip : MonoBehaviour
     {
+        /// <summary>
+        /// The shop's tabs in toggle order, the slots of IapDatabase's per-scheme lists.
+        /// </summary>
+        public enum TabType { Gold, TankCoin, Vip, Magent }
 
         [SerializeField]
         ToggleGroup m_ToggleGroup;

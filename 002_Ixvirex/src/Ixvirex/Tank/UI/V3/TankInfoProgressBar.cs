@@ -18,6 +18,21 @@ namespace Ixvirex.Tank.UI.V3
         readonly Color BLUE = new Color(0.29411766f, 1, 0.9607843f), RED = Color.red, GREEN = Color.green;
 
         /// <summary>
+        /// Writes a stat change with its sign, green for a gain and red for a loss (the other way
+        /// round with colorInvert, for a stat where lower is better); 0 is written plain.
+        /// </summary>
+        public static void ColorSignText(Text text, float value, bool colorInvert = false)
+        {
+            if (value == 0)
+            {
+                text.text = "0";
+                return;
+            }
+            string valueColor = value > 0 == colorInvert ? COLOR_RED : COLOR_GREEN;
+            text.text = valueColor + (value > 0 ? "+" : string.Empty) + value.ToString("0.##") + COLOR_END_TAG;
+        }
+
+        /// <summary>
         /// Compares the current value with the value after upgrade; a rise is green unless
         /// colorInvert marks a stat where lower is better. E.g. full 10, upgrade 12 gives "+2" in
         /// green and fills 10/max and 12/max.

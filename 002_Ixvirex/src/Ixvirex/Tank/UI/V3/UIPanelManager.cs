@@ -158,10 +158,10 @@ namespace Ixvirex.Tank.UI.V3
 			return false;
 		}
 
-		public static void Open(IPopPanel panel, bool closePrevious, params object[] args)
+		public static void Open(IPopPanel panel, bool closePrevious = true, params object[] args)
 		{
 			// Only a null panel is ignored; this and the other calls below assume the instance
-			// exists.
+			// exists. Callers that name no closePrevious open a page that hides the previous top.
 			if (panel == null) return;
 
 			UIPanelManager.Instance.OpenPanel(new PopItem(panel, closePrevious, args), false);

@@ -259,11 +259,11 @@ namespace Ixvirex.Tank.UI.V3
 							CheckBoxUI.OpenUI(
 								Localization2.Localize("mis007"),
 								Localization2.Localize("mis010"),
-								okFun: () =>
+								okCallback: () =>
 								{
 									NetworkManager.Instance.WriteSocket("give_up_mission [" + mMissionData.Difficult + "]");
 								},
-								okBtnText: Localization2.Localize("btn001"));
+								btnText: Localization2.Localize("btn001"));
 							break;
 						case MissionFlag.Complete:
 							NetworkManager.Instance.WriteSocket("complete_day_mission [" + mMissionData.Difficult + "]");
@@ -276,11 +276,11 @@ namespace Ixvirex.Tank.UI.V3
 								CheckBoxUI.OpenUI(
 									string.Empty,
 									Localization2.Localize("inf097"),
-									okFun: () =>
+									okCallback: () =>
 									{
 										NetworkManager.Instance.WriteSocket("finish_give_up_mission_by_cash [" + mMissionData.Difficult + "]");
 									},
-									okBtnText: Localization2.Localize("btn001"));
+									btnText: Localization2.Localize("btn001"));
 							}
 							else
 							{

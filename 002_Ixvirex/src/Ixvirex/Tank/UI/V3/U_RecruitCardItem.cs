@@ -131,7 +131,7 @@ namespace Ixvirex.Tank.UI.V3
         {
             if (mData.IsNew || U_RecruitFlowMgr.Instance.OneShow)
             {
-                RecruitDriverView.Open(mData.Id, mData.IsNew);
+                RecruitDriverView.Open(mData.Id);
                 NowShowDriverInfo = false;
             }
             U_RecruitFlowMgr.Instance.NoNewShowCard();

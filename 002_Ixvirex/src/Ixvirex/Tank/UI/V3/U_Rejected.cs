@@ -40,7 +40,7 @@ namespace Ixvirex.Tank.UI.V3
 		{
 			SoundMgr.ClickSound ();
 			AccountPrefs.SetString ("LAST_REJECT_ID", mId);
-			UGUISingleton<U_Legion>.Instance.Instance_OnGetLegionInfo (1);
+			UGUISingleton<U_Legion>.Instance.Instance_OnGetLegionInfo (1, null, null);
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Ixvirex.Tank.UI.V3
 		void Instance_OnCancelLegionApply(int returnCode, string errMsg)
 		{
 			if (returnCode == 1) {
-				GetComponentInParent<U_Legion>().Instance_OnGetLegionInfo(1);
+				GetComponentInParent<U_Legion>().Instance_OnGetLegionInfo(1, null, null);
 			} else {
 				LobbyAlertUI.AddSocketError(errMsg);
 			}
