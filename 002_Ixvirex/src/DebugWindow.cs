@@ -110,6 +110,12 @@ public sealed class DebugWindow : MonoBehaviour, IDragHandler
         }
     }
 
+    /// <summary>
+    /// Whether the hidden debug tools (such as the server dropdown of SwitchServerEx) are open to
+    /// this player; they start locked.
+    /// </summary>
+    public static bool Unlocked { get; private set; }
+
     private static void Create()
     {
         // Only one window is instantiated; later calls reuse the stored instance.

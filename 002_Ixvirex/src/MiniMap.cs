@@ -162,11 +162,6 @@ public partial class MiniMap : MonoSingleton<MiniMap>
 
 	public void AddPowerUpItem(PowerUpItem item)
 	{
-		if (RespawnUI.Instance != null)
-		{
-			RespawnUI.Instance.AddPowerUpItem(item);
-		}
-
 		if (item == null)
 		{
 			return;
@@ -191,11 +186,6 @@ public partial class MiniMap : MonoSingleton<MiniMap>
 
 	public void AddTank(Tank tk)
 	{
-		if (RespawnUI.Instance != null)
-		{
-			RespawnUI.Instance.AddTank(tk);
-		}
-
 		if (tk == null)
 		{
 			return;
@@ -272,11 +262,6 @@ public partial class MiniMap : MonoSingleton<MiniMap>
 
 	public void RemoveTank(Tank tk)
 	{
-		if (RespawnUI.Instance != null)
-		{
-			RespawnUI.Instance.RemoveTank(tk);
-		}
-
 		if (tk == null)
 		{
 			return;
@@ -299,11 +284,6 @@ public partial class MiniMap : MonoSingleton<MiniMap>
 
 	public void AddBaseOrCamp(RespawnPoint rp)
 	{
-		if (RespawnUI.Instance != null)
-		{
-			RespawnUI.Instance.AddRespawnPoint(rp);
-		}
-
 		if (rp == null)
 		{
 			return;
@@ -336,11 +316,6 @@ public partial class MiniMap : MonoSingleton<MiniMap>
 
 	public void RemoveBaseOrCamp(RespawnPoint rp)
 	{
-		if (RespawnUI.Instance != null)
-		{
-			RespawnUI.Instance.RemoveRespawnPoint(rp);
-		}
-
 		if (rp is Base)
 		{
 			Base b = rp as Base;

@@ -6,7 +6,7 @@ namespace Ixvirex.Tank.UI.Driver {
 	[NullCheckable]
 	[RequireComponent(typeof(LoadDriverFigure))]
 	public class DriverInfo : MonoBehaviour {
-		private const string MAX_LABEL = " [#color red]MAX[/color]";
+		public const string MAX_LABEL = " [#color red]MAX[/color]";
 		private const string LOCK_SPRITE = "btn_lock";
 		private const string UNLOCK_SPRITE = "btn_unlock";
 

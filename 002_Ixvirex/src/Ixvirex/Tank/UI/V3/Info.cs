@@ -374,6 +374,19 @@ namespace Ixvirex.Tank.UI.V3
             NewbieLevelRewardUI.OpenUI();
         }
 
+        /// <summary>
+        /// Shows or hides the whole top bar (the loot game covers it) through a CanvasGroup, so the
+        /// buttons keep their own shown or hidden state and the countdowns keep running.
+        /// </summary>
+        public void ShowUI(bool show)
+        {
+            CanvasGroup group = GetComponent<CanvasGroup>();
+            if (group == null) group = gameObject.AddComponent<CanvasGroup>();
+            group.alpha = show ? 1 : 0;
+            group.interactable = show;
+            group.blocksRaycasts = show;
+        }
+
         public void ShowHomeBtn(bool show)
         {
             AnimatorShow(HomeBtnAnimator, show);

@@ -14,6 +14,9 @@ namespace Ixvirex.Tank.UI.V3
         private int mRootHash;
         private int mEmptyHash;
         private int mGarageHash;
+        private int mLootWithFriendHash;
+        private int mLootNoFriendHash;
+        private int mLootFinishHash;
         Animator mSceneAnimator;
         /// <summary>
         /// Trigger hashes are computed once; names must match the Animator controller's trigger
@@ -26,6 +29,9 @@ namespace Ixvirex.Tank.UI.V3
             mRootHash = Animator.StringToHash("Lobby_1");
             mEmptyHash = Animator.StringToHash("Lobby_2");
             mGarageHash = Animator.StringToHash("Garage");
+            mLootWithFriendHash = Animator.StringToHash("LootGame_Friend");
+            mLootNoFriendHash = Animator.StringToHash("LootGame_NoFriend");
+            mLootFinishHash = Animator.StringToHash("LootGame_Finish");
         }
 
         /// <summary>
@@ -106,6 +112,22 @@ namespace Ixvirex.Tank.UI.V3
             mSceneAnimator.SetTrigger(mGarageHash);
         }
 
+        /// <summary>
+        /// The loot game's lobby scenes: a friend tank guarding the base, no guard, and the season
+        /// over.
+        /// </summary>
+        public void LootGameWithFriend() { LootGameScene(mLootWithFriendHash); }
+        public void LootGameNoFriend() { LootGameScene(mLootNoFriendHash); }
+        public void LootGameFinishScene() { LootGameScene(mLootFinishHash); }
+
+        private void LootGameScene(int hash)
+        {
+            LobbyLightmap();
+            mSceneAnimator.enabled = true;
+            ResetAllTrigger();
+            mSceneAnimator.SetTrigger(hash);
+        }
+
         private void DisableAnimator()
         {
             mSceneAnimator.enabled = false;
@@ -116,6 +138,9 @@ namespace Ixvirex.Tank.UI.V3
             mSceneAnimator.ResetTrigger(mRootHash);
             mSceneAnimator.ResetTrigger(mEmptyHash);
             mSceneAnimator.ResetTrigger(mGarageHash);
+            mSceneAnimator.ResetTrigger(mLootWithFriendHash);
+            mSceneAnimator.ResetTrigger(mLootNoFriendHash);
+            mSceneAnimator.ResetTrigger(mLootFinishHash);
         }
     }
 

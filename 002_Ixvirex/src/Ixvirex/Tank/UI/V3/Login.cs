@@ -402,7 +402,7 @@ namespace Ixvirex.Tank.UI.V3
 				CheckBoxUI.OpenUI(title, message, okCallback, btnText, TextAnchor.MiddleCenter);
 		}
 		
-		private void OpenCheckBoxUI( string title, string message, Action cancelCallback, Action gotoCallback, string leftText, string rightText )
+		public void OpenCheckBoxUI( string title, string message, Action cancelCallback, Action gotoCallback, string leftText, string rightText )
 		{
 			if(EnsureCheckBoxUI())
 				CheckBoxUI.OpenUI(title, message, cancelCallback, gotoCallback, leftText, rightText, TextAnchor.MiddleCenter);

@@ -94,7 +94,7 @@ namespace Ixvirex.Tank.UI.V3
 
 			// IsGoldBox decides how ShowContent reads its argument, so it has to be set before
 			// UIPanelManager.Open triggers OpenPopUI.
-			this.IsGoldBox = mDataInfo.ItemType == (int)RewardItemType.Gold_box;
+			this.IsGoldBox = mDataInfo.ItemType == (int)RewardItemType.GoldBox;
 
 			UIPanelManager.Open(this, false, obj);
 		}
@@ -106,7 +106,7 @@ namespace Ixvirex.Tank.UI.V3
 
 		    mNewUserRewardDataInfo = rewardData;
 
-		    IsGoldBox = mNewUserRewardDataInfo.Type == (int)RewardItemType.Gold_box;
+		    IsGoldBox = mNewUserRewardDataInfo.Type == (int)RewardItemType.GoldBox;
 
 			object[] rewardInfo = { mNewUserRewardDataInfo.BigIcon, mNewUserRewardDataInfo.Num ,mNewUserRewardDataInfo.Time};
 			UIPanelManager.Open(this, false, rewardInfo);

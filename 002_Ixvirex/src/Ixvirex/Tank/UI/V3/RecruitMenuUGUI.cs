@@ -120,6 +120,16 @@ namespace Ixvirex.Tank.UI.V3
 			UIPanelManager.OpenAfterRemoveAll(Instance, args);
 		}
 
+		/// <summary>
+		/// Opens the preview of the drivers a lottery can give and asks the server for them with
+		/// lottery_content ["code"]; the list arrives through Client.OnLotteryContent.
+		/// </summary>
+		public static void RequestLotteryContent(int lotteryCode, RecruitMenuItem.RecruitMenuItemType type)
+		{
+			DriverPreviewUI.OpenUI(type);
+			NetworkManager.Instance.WriteSocket(string.Format("lottery_content [\"{0}\"]", lotteryCode));
+		}
+
 		private void OpenCanvas(bool enable)
 		{
 			m_UICanvas.enabled = enable;

@@ -133,7 +133,7 @@ namespace Ixvirex.Tank.UI.V3
         private void Start()
         {
             m_DatePanel.enabled = true;
-            m_DatePanel.rectTransform.AddListener().OnClick += (e) => {
+            EventTriggerListener.Get(m_DatePanel.gameObject).onClick += (go, e) => {
                 SoundMgr.ClickSound();
                 DateTime time;
                 if (!DateTime.TryParse(string.Format("{0}/{1}/{2}", m_Year.text, m_Month.text, m_Day.text), out time)) {

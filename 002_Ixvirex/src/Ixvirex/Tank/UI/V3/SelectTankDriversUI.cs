@@ -153,6 +153,29 @@ namespace Ixvirex.Tank.UI.V3
             }
         }
 
+        /// <summary>
+        /// Opens the picker for the loot game's support driver: only the current support (a
+        /// serial id) starts picked, and closing hands the last pick's serial id ("" for none) to
+        /// onClose instead of saving the vehicle's crew.
+        /// </summary>
+        public static void OpenUI(string support, System.Action<string> onClose)
+        {
+            if (mInstance == null)
+            {
+                CreateInstance();
+            }
+
+            if (mInstance != null)
+            {
+                mInstance.mSupport = support;
+                mInstance.mSupportCallback = onClose;
+                UIPanelManager.Open(SelectTankDriversUI.Instance);
+            }
+        }
+
+        private string mSupport;
+        private System.Action<string> mSupportCallback;
+
         public void CloseUI(bool immediate = false)
         {
             SoundMgr.ClickSound();
@@ -184,7 +207,13 @@ namespace Ixvirex.Tank.UI.V3
         {
             // Saving happens on close, so every toggle made while the popup was open goes out in a
             // single request.
-            if (CheckChange())
+            if (mSupportCallback != null)
+            {
+                var callback = mSupportCallback;
+                mSupportCallback = null;
+                callback(CurrentSelectDrivers.Count > 0 ? CurrentSelectDrivers[CurrentSelectDrivers.Count - 1].SerialId : string.Empty);
+            }
+            else if (CheckChange())
             {
                 SaveCurrentSelectDrivers();
             }
@@ -347,6 +376,16 @@ namespace Ixvirex.Tank.UI.V3
 
             mOldDesignate.Clear();
             CurrentSelectDrivers.Clear();
+
+            if (mSupportCallback != null)
+            {
+                var supportDriver = LobbyData.AllDrivers.Find(d => d.SerialId == mSupport);
+                if (supportDriver != null)
+                {
+                    CurrentSelectDrivers.Add(supportDriver);
+                }
+                return;
+            }
 
             string currentTankId = Client.Instance.SessionInfo.RecentTankId;
             var data = LobbyData.AllTankInfo.Find(t=>t.Id == currentTankId);

@@ -488,14 +488,14 @@ namespace Ixvirex.Tank.UI.V3
 
 			switch(mNowSubWeapon.State) 
 			{
-				case SubWeaponItemUI.EmUiState.Equip: 
+				case SubWeaponItemUI.SubweaponState.NoEquip: 
 				Utility.SetActive(m_EquipSubWeaponButton, true);
 				break;
 				
-				case SubWeaponItemUI.EmUiState.UnEquip: 
+				case SubWeaponItemUI.SubweaponState.Equip: 
 				Utility.SetActive(m_UnEquipSubWeaponButton, true);
 				break;
-				case SubWeaponItemUI.EmUiState.CanBuy: 
+				case SubWeaponItemUI.SubweaponState.CanBuy: 
 				Utility.SetActive(m_BuySubWeaponButton, true);
 				switch(subWeapon.MoneyType) 
 				{
@@ -511,12 +511,12 @@ namespace Ixvirex.Tank.UI.V3
 					break;
 				}
 				break;
-				case SubWeaponItemUI.EmUiState.CanUnlock:
+				case SubWeaponItemUI.SubweaponState.NotBuy:
 				Utility.SetActive(m_LockSubWeaponButton, true);
 				m_LockSubWeaponButton.GetComponentInChildren<Text>().text = 
 					string.Format(Localization2.Localize("btn004"),subWeapon.UnlockVariable);
 				break;
-				case SubWeaponItemUI.EmUiState.Lock:
+				case SubWeaponItemUI.SubweaponState.NotSale:
 				Utility.SetActive(m_LockSubWeaponButton, true);
 				m_LockSubWeaponButton.GetComponentInChildren<Text>().text = Localization2.Localize(subWeapon.Id+"i2");
 				break;

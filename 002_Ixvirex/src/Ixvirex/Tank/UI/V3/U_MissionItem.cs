@@ -85,7 +85,7 @@ namespace Ixvirex.Tank.UI.V3
 			// tile still carries the previous mission's state.
 			var flag = (MissionFlag)mMissionData.Flag;
 			Utility.SetActive(TakeText, flag == MissionFlag.TakeRest);
-			Utility.SetActive(Button, flag == MissionFlag.Init
+			Utility.SetActive(Button, flag == MissionFlag.Progress
 				|| flag == MissionFlag.WaitNewMission
 				|| flag == MissionFlag.Complete);
 			// Set before the per-type switch, which may override it, for example to true for a
@@ -93,7 +93,7 @@ namespace Ixvirex.Tank.UI.V3
 			Button.interactable = flag == MissionFlag.Complete
 				|| flag == MissionFlag.WaitNewMission;
 			Utility.SetActive(Done, flag == MissionFlag.Received);
-			Utility.SetActive(ProgressPanel, flag == MissionFlag.Init && mMissionData.MissionType != MissionType.Achievement);
+			Utility.SetActive(ProgressPanel, flag == MissionFlag.Progress && mMissionData.MissionType != MissionType.Achievement);
 			Utility.SetActive(CompletedLabel, flag == MissionFlag.Received || flag == MissionFlag.Complete);
 			Utility.SetActive(RewardPanel, flag == MissionFlag.Complete || flag == MissionFlag.Progress);
 			Utility.SetActive(RewardImage, flag == MissionFlag.Complete || flag == MissionFlag.Progress);
