@@ -6,6 +6,13 @@ using System.Collections.Generic;
 /// </summary>
 public static class Platform
 {
+	/// <summary>Names of the analytics events logged by name through logEvent.</summary>
+	public enum AnalyticTag
+	{
+		gamestart,
+		AIgamestart,
+	}
+
 	public static void getFBButtonClick()
 	{
         AndroidFunction.getFBButtonClick();

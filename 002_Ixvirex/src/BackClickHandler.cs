@@ -75,7 +75,7 @@ public class BackClickHandler : MonoSingleton<BackClickHandler>
 			// Each handled back press moves an active tutorial one step forward.
 			if (TeachManager.Guideing)
 			{
-				TeachManager.StepEndGoNext();
+				TeachManager.StepEndGoNext(CompleteCode.RETURN_BTN);
 			}
 		}
 		else if (mLobbyV3 != null)
@@ -92,8 +92,8 @@ public class BackClickHandler : MonoSingleton<BackClickHandler>
 		UIPanelManager.UnLock();
 		instance.MainMenu.RestoreCamera();
 		instance.Info.ShowHomeBtn(false);
-		instance.SideBar.Show();
-		TeachManager.StepEndGoNext();
+		instance.SideBar.Show(true);
+		TeachManager.StepEndGoNext(CompleteCode.RETURN_BTN);
 		UIPanelManager.UnLock();
 		UIPanelManager.CloseLast();
 		MonoSingleton<Lobby2>.Instance.TankInfoUI.HideTank();

@@ -287,6 +287,34 @@ public class BuffData
 		return data;
 	}
 	
+	/// <summary>
+	/// The buff a picked-up power-up item gives: Heal repairs at once (E0015, Value1 HP, the repair
+	/// amount the fake data gives E0015), Regeneration repairs Value2 percent of MaxHp each second
+	/// for its effect time (E0016). Both are RepairBuff ids; type 1 marks an item buff. Values
+	/// assumed.
+	/// </summary>
+	public static BuffData GenerateBuffForPowerUpItem(PowerUpEffect effect)
+	{
+		BuffData data = new BuffData();
+		data.mType = 1;
+		data.mRate = 100;
+		if (effect == PowerUpEffect.Regeneration)
+		{
+			data.mId = "E0016";
+			data.mValue2 = 5;
+			data.mInterval = 1;
+			data.mEffectTime = 10;
+		}
+		else
+		{
+			data.mId = "E0015";
+			data.mValue1 = 100;
+			data.mEffectTime = 1;
+		}
+		data.mStaticIcon = data.mId;
+		return data;
+	}
+
 	/// <summary>버프를 데이터를 직렬화 한다</summary>
 	public static string GetJson(BuffData b)
 	{

@@ -161,7 +161,7 @@ public class ChooseGameMode : MonoSingleton<ChooseGameMode>, IBackClickHandler
 
         Container.IsVisible = true;
         ChooseGameModePanel.IsVisible = true;
-        FriendRoom.Control.IsVisible = false;
+        FriendRoom.Container.IsVisible = false;
 
         // The list is refreshed right away from cached data. The server reply raises
         // OnRandomMission, which refreshes it again.

@@ -361,6 +361,8 @@ public class Client
     public event System.Action OnLobby501Connected;
     public event EventNotify OnConnectInfo;
     public event System.Action<int, System.Collections.Generic.Dictionary<string, object>> OnShowLobbyBanner;
+    /// <summary>Result codes of show_lobby_banner (OnShowLobbyBanner's first argument).</summary>
+    public enum OnRequestShhowLobbyBannerCode { ERROR = 0, OK = 1 }
     public event EventNotify OnLogin;
     public event EventNotify OnTrialLogin;
     public event EventNotify OnFacebookConnect;
@@ -473,6 +475,8 @@ public class Client
     public event System.Action<bool, string> OnInputInviteCodeResult;
     public event System.Action<int, FriendRoomInfo, string> OnFriendRoomOpen;
     public event System.Action<int, string, string> OnFriendRoomJoin;
+    /// <summary>Result codes of friend_room_join (OnFriendRoomJoin's first argument): 1 joined, 0 refused with a message.</summary>
+    public enum OnRequestJoinFriendRoomCode { ERROR = 0, JOIN_FRIEND_ROOM_OK = 1 }
     public event System.Action<int, string> OnFriendRoomMode;
     public event System.Action<int> OnFriendRoomLeave;
     public event System.Action<int, string> OnFriendRoomSide;
@@ -717,6 +721,12 @@ public class Client
     public bool IsTrialLogin { get { return mIsTrialLogin; } set { mIsTrialLogin = value; } }
     //session連線的有效狀態，1好，0是拒絕
     public int SessionStatusCode { get; private set; }
+    /// <summary>Codes of SessionStatusCode that callers name.</summary>
+    public static class EnterStatus
+    {
+        /// <summary>The player has just registered (the new-player case of LogGameEndFunnel and Socket_GameStat).</summary>
+        public const int ResisterComplete = 2;
+    }
 
     //個人資訊
     public SessionInfo SessionInfo { get { return mSessionInfo; } }
@@ -733,6 +743,29 @@ public class Client
         }
         AccountPrefs.SetInt("GAME_MODE", gameMode);
         BattleMatchUI.DownloadGameAssetsAndAutoJoin();
+    }
+    /// <summary>
+    /// The loot game's join (LootGameChooseFriend): lootType is 1 for an attack, the list type
+    /// loot_friend_list uses for attack helpers. AutoJoinGame2 sends it with the enemy and the
+    /// friend chosen through SetLootGameEnemy and SetLootGameFriend.
+    /// </summary>
+    public void AutoJoinGame(int gameMode, int lootType)
+    {
+        mLootType = lootType;
+        AutoJoinGame(gameMode);
+    }
+    private int mLootType;
+    private static string mLootGameEnemy = string.Empty;
+    private static string mLootGameFriend = string.Empty;
+    /// <summary>The enemy the loot game attacks (LootGameEnemyItem's confirm).</summary>
+    public static void SetLootGameEnemy(string muid)
+    {
+        mLootGameEnemy = muid;
+    }
+    /// <summary>The friend helping the loot game's attack; empty for none.</summary>
+    public static void SetLootGameFriend(string muid)
+    {
+        mLootGameFriend = muid;
     }
     public void AutoJoinGame2()
     {
@@ -755,9 +788,14 @@ public class Client
         {
             expLevelInt = ExperienceModeUI.Instance.ChoseExpLevel;
         }
-        // Mode 1 with level 2 sends auto_join ["1","2"]. Any other case sends auto_join
-        // ["<mode>"]. Values go out as JSON strings.
-        if (expLevelInt != 0 && gameMode == 1)
+        // Mode 1 with level 2 sends auto_join ["1","2"]. The loot game sends its type, enemy and
+        // friend: auto_join ["5","1","<enemy muid>","<friend muid or empty>"]. Any other case
+        // sends auto_join ["<mode>"]. Values go out as JSON strings.
+        if (gameMode == (int)GameMode.Loot_Game)
+        {
+            NetworkManager.Instance.WriteSocket("auto_join " + JsonFx.Json.JsonWriter.Serialize(new string[] { gameMode.ToString(), mLootType.ToString(), mLootGameEnemy, mLootGameFriend }));
+        }
+        else if (expLevelInt != 0 && gameMode == 1)
         {
             NetworkManager.Instance.WriteSocket(string.Format("auto_join [\"{0}\",\"{1}\"]", gameMode, expLevelInt));
         }

@@ -4,8 +4,8 @@ using Ixvirex;
 using UnityEngine;
 
 /// <summary>
-/// Coupon popup singleton, created on demand like IapUI. It reads its content from
-/// Client.Instance.CouponData each time it opens.
+/// Coupon popup singleton, created on demand like IapUI. It reads its content from the coupon
+/// the lobby Job keeps (Job.CachedCouponData) each time it opens.
 /// </summary>
 public class CouponUI : MonoBehaviour, IPopBackClickHandler, IPopBecameTop
 {
@@ -141,9 +141,9 @@ public class CouponUI : MonoBehaviour, IPopBackClickHandler, IPopBecameTop
 	}
 	#endregion
 
-	private CouponData CouponInfo {
+	private Ixvirex.Tank.UI.V3.CouponData CouponInfo {
 		get{
-			return Client.Instance.CouponData;
+			return MonoSingleton<Ixvirex.Tank.UI.V3.Job>.Instance.CachedCouponData;
 		}
 	}
 

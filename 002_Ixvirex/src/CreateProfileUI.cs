@@ -66,19 +66,19 @@ public class CreateProfileUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// r of 1 means the role was created; otherwise msg[0] is a localization key for the error.
+	/// success means the role was created; otherwise errMsg is a localization key for the error.
 	/// </summary>
-	void Socket_NewRoleHandler (int r, string[] msg)
+	void Socket_NewRoleHandler (bool success, string name, string country, string errMsg)
 	{
-		if (r == 1)
+		if (success)
 		{
 			//完成選角
 			if (OnProfileCreated != null)
 				OnProfileCreated ();
 		}else
 		{
-			if (msg != null && msg.Length > 0)
-				ErrorMsg.text = Get(msg[0]);
+			if (!string.IsNullOrEmpty(errMsg))
+				ErrorMsg.text = Get(errMsg);
 		}
 		mSocket = false;
 	}

@@ -24,6 +24,8 @@ public sealed class DebugWindow : MonoBehaviour, IDragHandler
         SocketSend = 1 << 1,
         NetworkReceive = 1 << 2,
         NetworkSend = 1 << 3,
+        UnityError = 1 << 4,
+        UnityException = 1 << 5,
         All = ~0
     }
 

@@ -83,8 +83,9 @@ public class DriverLevelUpInfo : MonoBehaviour
 		int sector = DriverInfo.GetExpSector(oldDriver.Element, GameDataDownloader.GrowDriverExpData, oldDriver.Exp, out current, out max);
 		// Each frame adds a 24th of the current level's cost, so every level takes about the same time.
 		float exp = oldDriver.Exp;
-		while (exp < newDriver.Exp && !IsSkip) {
-			exp = Mathf.Min(newDriver.Exp, exp + Mathf.Max(1f, Mathf.Ceil(max / FRAMES_PER_LEVEL)));
+		// Without experience data (no level cost) there is nothing to animate.
+		while (exp < newDriver.Exp && !IsSkip && max > 0) {
+			exp = Mathf.Min(newDriver.Exp, exp + Mathf.Ceil(max / FRAMES_PER_LEVEL));
 			int newSector = DriverInfo.GetExpSector(oldDriver.Element, GameDataDownloader.GrowDriverExpData, (int)exp, out current, out max);
 			// Passing into the next sector is a level gained.
 			if (newSector > sector && level < newDriver.Level) {

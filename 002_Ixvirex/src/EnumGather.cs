@@ -18,6 +18,12 @@ public enum RewardItemType
     Driver = 10,
     LuckyBag = 11,
     Engine = 12,
+    // The experience cards (small, medium, large) and loot crystals that level-up rewards show;
+    // their numbers are assumed, next after Engine.
+    ECard1 = 13,
+    ECard2 = 14,
+    ECard3 = 15,
+    LootPoint = 16,
     GoldBox = 99,
 }
 

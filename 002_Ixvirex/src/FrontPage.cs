@@ -298,7 +298,7 @@ public class FrontPage : MonoSingleton<FrontPage>, IBackClickHandler
 
     void CheckLevelUp()
     {
-        if (ContentUnlockUI.CheckShowContentUnlock() == true)
+        if (Ixvirex.Tank.UI.V3.ContentUnlockUI.CheckShowContentUnlock() == true)
         {
             // The old level is read before it is overwritten below. The closure keeps both
             // numbers, so a stored 4 with a current 6 opens with (4, 6) and then stores 6.

@@ -45,6 +45,7 @@ public class GameDataDownloader : Downloader
 	public static Dictionary<string, TacticsWarMapElement> TacticsWarMapData;
 	public static Dictionary<string, TacticsWarRankRewardElement> TacticsWarRankRewardData;
 	public static Dictionary<string, EmotionElement> EmotionData;
+	public static Dictionary<string, AIAct2Element> AIAct2Data;
 
     private List<AssetBundleData> mAssetBundleData;
     private WWW mWWW;
@@ -82,6 +83,7 @@ public class GameDataDownloader : Downloader
 		TacticsWarMapData = new Dictionary<string,TacticsWarMapElement>();
 		TacticsWarRankRewardData = new Dictionary<string,TacticsWarRankRewardElement>();
 		EmotionData = new Dictionary<string, EmotionElement>();
+		AIAct2Data = new Dictionary<string, AIAct2Element>();
 
         // The parser and list must exist before base.Awake runs.
         mParser = new CsvAssetBundleDataParser();
@@ -289,6 +291,9 @@ public class GameDataDownloader : Downloader
                 break;
             case "Emotion":
                 Add<EmotionScriptable, EmotionElement>(assetBundle, data.Name, EmotionData);
+                break;
+            case "AIAct2Table":
+                Add<AIAct2Scriptable, AIAct2Element>(assetBundle, data.Name, AIAct2Data);
                 break;
             case "FireRecoilTable":
                 Add<FireRecoilScriptable, FireRecoilElement>(assetBundle, data.Name, FireRecoilData);

@@ -193,6 +193,19 @@ public static class GoogleTracker {
 	}
 	#endregion Event - New Bie Giftpack
 
+	#region Event - Mission
+	[Conditional(SUPPORT_GAME_ANALYTICS)]
+	public static void MissionEvent(string action, string label) {
+		#if UNITY_IOS
+		
+		#elif UNITY_ANDROID
+		LogEvent(Mission.Category, action, label);
+		#else
+		
+		#endif
+	}
+	#endregion Event - Mission
+
 	#region Event - Play Mode
 	[Conditional(SUPPORT_GAME_ANALYTICS)]
 	public static void PlayModeEvent(string action, string label) {
@@ -205,6 +218,20 @@ public static class GoogleTracker {
 		#endif
 	}
 	#endregion Event - Play Mode
+
+	#region Event - Into Game Scene
+	/// <summary>The steps from the lobby into a battle (asset, sound and effect loading).</summary>
+	[Conditional(SUPPORT_GAME_ANALYTICS)]
+	public static void IntoGameSceneEvent(string action, string label) {
+		#if UNITY_IOS
+		
+		#elif UNITY_ANDROID
+		LogEvent(IntoGameScene.Category, action, label);
+		#else
+		
+		#endif
+	}
+	#endregion Event - Into Game Scene
 
 	#region Timing - Measure Speed
 	[Conditional(SUPPORT_GAME_ANALYTICS)]
@@ -518,6 +545,14 @@ public static class GoogleTracker {
 	#endregion Event - Newbie Gift pack
 
 	#region Event - Play Mode
+	public static class Mission {
+		public const string Category = "任務事件";
+	}
+
+	public static class IntoGameScene {
+		public const string Category = "大廳進入遊戲流程事件";
+	}
+
 	public static class PlayMode {
 		public const string Category = "模式選擇事件";
 

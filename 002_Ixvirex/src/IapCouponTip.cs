@@ -30,7 +30,7 @@ public class IapCouponTip : MonoBehaviour
 	#region public - function
 	public void SetVisible(bool visible, Action callback)
 	{
-		CouponUI.CouponData couponData = Client.Instance.CouponData;
+		Ixvirex.Tank.UI.V3.CouponData couponData = MonoSingleton<Ixvirex.Tank.UI.V3.Job>.Instance.CachedCouponData;
 		// Shown only for a coupon that has not yet expired. Any other case hides the panel and
 		// stops the countdown.
 		if(visible && couponData != null && couponData.FinishTime > DateTime.Now)

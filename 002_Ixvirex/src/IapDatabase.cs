@@ -107,13 +107,13 @@ public static class IapDatabase
         return elements;
     }
     
-    private static Dictionary<string, List<IapData>> GetGroupBySchemeId(List<IapData> elements)
+    private static Dictionary<int, List<IapData>> GetGroupBySchemeId(List<IapData> elements)
     {
         // Each PaymentSchemeId group becomes one payment method.
         return elements.GroupBy(e => e.Data.PaymentSchemeId).ToDictionary(g => g.Key, g => g.ToList());
     }
 
-    private static string[] GetIconKey(Dictionary<string, List<IapData>> dict)
+    private static string[] GetIconKey(Dictionary<int, List<IapData>> dict)
     {
         var icons = new List<string>();
         foreach (var value in dict.Values)
@@ -135,7 +135,7 @@ public static class IapDatabase
         return icons.ToArray();
     }
 
-    private static List<List<IapData>[]> GetIapItems(Dictionary<string, List<IapData>> schemeItems)
+    private static List<List<IapData>[]> GetIapItems(Dictionary<int, List<IapData>> schemeItems)
     {
         // These two lists are built once and the same instances are shared by every scheme. They
         // ignore Show and the received id list.

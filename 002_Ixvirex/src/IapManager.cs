@@ -1,5 +1,6 @@
 using UnityEngine;
 using Ixvirex;
+using Ixvirex.Networking;
 
 /// <summary>
 /// Singleton shop screen. Instance is assigned in Awake and cleared in OnDestroy.

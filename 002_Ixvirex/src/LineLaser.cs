@@ -33,7 +33,7 @@ public class LineLaser : BulletBase
         mDamageInterval = bulletData.Special;
         mOwner = ManagedObject.Get(BulletInfo.OwnerGuid) as Tank;
 
-        Trajectory = new TrajectoryFollow(this, SpAtkMapping.GetFireTs(mOwner));
+        Trajectory = new TrajectoryFollow(this, SpAtkMapping.GetFireTs(mOwner), Vector3.zero);
 
         mLaserRadius = BulletInfo.SenseRange * VALUE.HALF;
         // mShotTs is set only when the owner exists. JudgeApplyDamage reads it without a null
@@ -165,7 +165,7 @@ public class LineLaser : BulletBase
 
         // Hit sparks are skipped below Middle quality. Sparks that are already playing are left as
         // they are.
-        if (!Option.IsReachRequestQuality(EffectSetting.Quality.Middle))
+        if (!Option.IsReachRequestQuality(Option.QualityMedium))
         {
             return;
         }

@@ -132,7 +132,7 @@ public class MatchUI : MonoSingleton<MatchUI>, IPopBackClickHandler {
 			}
 		}
 
-		Funnel.Log(Funnel.Node.download_game_asset_end, single:false);
+		Funnel.Log(Funnel.Node.download_game_asset_end, once:false);
 		Client.Instance.AutoJoinGame2();
 	}
 

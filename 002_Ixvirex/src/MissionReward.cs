@@ -20,7 +20,7 @@ public class MissionReward : RewardBase
 
         // Only one reward is ever kept, replacing the one from any earlier Refresh.
         Rewards.Clear();
-        RewardVO re = null;
+        RewardVO re;
         re = new RewardVO();
         Dictionary<string, object> item = infos[1] as Dictionary<string, object>;
 

@@ -74,7 +74,7 @@ public class MissionVO {
 			};
             // Flag 3 is outside the documented values 0 to 2, so readers of Flag must handle it
             // for daily and legion missions.
-            if (tVO.MissionType == MissionType.Daily || tVO.MissionType == MissionType.Legion)
+            if (tVO.MissionType == MissionType.RandomMission || tVO.MissionType == MissionType.Legion)
             {
                 if (tVO.Flag == 2)
                 {

@@ -1026,6 +1026,26 @@ public class NetworkFoo : MonoBehaviour
 
 	#endregion
 
+	#region radar
+
+	/// <summary>
+	/// Sends the server's radar list (Beam.Serialize) to the clients, whose Radar refreshes the
+	/// enemy tanks it tracks.
+	/// </summary>
+	public void SyncRadar(string json)
+	{
+		mNetworkView.RPC("S2C_SyncRadar", RPCMode.Others, json);
+	}
+
+	[RPC]
+	private void S2C_SyncRadar(string json)
+	{
+		if (Radar.Instance != null)
+			Radar.Instance.UpdateTrackedBeams(json);
+	}
+
+	#endregion
+
 	#region Airdop
 
 	[RPC]

@@ -52,7 +52,7 @@ public class SpAttackObject : ManagedObject
             {
                 lsDmg.Add(dmgH);
 
-                dmgH.TakeDamage(DamageBehaviour.DamageType.SpAtk, Damage, (Tank)Owner, Vector3.zero, string.Empty);
+                dmgH.TakeDamage(DamageBehaviour.DamageType.SpAtk, Damage, (Tank)Owner, Vector3.zero);
                 // The buff roll is made per target, and only player tanks of the other team
                 // receive it.
                 if (BuffData != null && BuffData.Evaluate())

@@ -75,7 +75,7 @@ public class SubWeaponActionButton : MonoBehaviour
 		{
 			// A warning sprite can also come from a locked weapon. The no-money message is shown
 			// only when the level requirement is met.
-			if (mSubWeapon.IsUnlock(Client.Instance.SessionInfo.Level))
+			if (mSubWeapon.IsUnlock(Client.Instance.SessionInfo.Level, 1))
 			{
 				if (!mSubWeapon.Affordable(Client.Instance.SessionInfo.Cash, Client.Instance.SessionInfo.GMoney))
 				{
@@ -269,7 +269,7 @@ public class SubWeaponActionButton : MonoBehaviour
 				return;
 			}
 
-			if (mSubWeapon.IsUnlock(Client.Instance.SessionInfo.Level))
+			if (mSubWeapon.IsUnlock(Client.Instance.SessionInfo.Level, 1))
 			{
 				BuyBtn.IsVisible = true;
 				LockPanel.IsVisible = false;

@@ -67,7 +67,7 @@ public class SubWeaponSelectorItem : MonoBehaviour
         if (mIsUpper)
         {
             SoundMgr.ClickSound();
-            TeachManager.StepEndGoNext(TeachManager.TeachSectionIndex._105队伍SelectGun);
+            TeachManager.StepEndGoNext(CompleteCode.REMOVE_LAST_SUB_WEAPON);
             GetComponentInParent<SubWeaponSelector>().Remove(this);
         }
     }
@@ -80,7 +80,7 @@ public class SubWeaponSelectorItem : MonoBehaviour
 
         // 引导步骤结束
         if (mId == "40006")
-            TeachManager.StepEndGoNext(TeachManager.TeachSectionIndex._106队伍SelectMk76);
+            TeachManager.StepEndGoNext(CompleteCode.PICK_SUB_WEAPON_40006);
 
         // The frame turns to selected only when the selector accepted the weapon.
         if (GetComponentInParent<SubWeaponSelector>().Add(mId))

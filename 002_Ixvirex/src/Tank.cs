@@ -131,6 +131,11 @@ public class Tank : ManagedObject, IFire
 
 	public TankParts TankParts { get { return mTankParts; } set { mTankParts = value; } }
 	public TankInfo3 TankInfo { get { return mTankInfo; } }
+	public PlayerInfo2 PlayerInfo { get { return mPlayerInfo; } }
+	/// <summary>
+	/// Today's tank data (TankInfo3, the tank table) carries no tank class, so every tank is Null.
+	/// </summary>
+	public TankType Type { get { return TankType.Null; } }
 	public SubWeaponInfo2[] SubWeapons { get { return mPlayerInfo.SubWeapons; } }
 
 	public string FireName { get { return this.PlayerName; } }
@@ -313,7 +318,7 @@ public class Tank : ManagedObject, IFire
 
 	#region Take power up
 	[System.Diagnostics.Conditional("BUILD_AS_JUDGE")]
-	public void ApplyBuff(string buffId) { }
+	public void ApplyBuff(BuffData buff) { }
 	#endregion
 
 	#region Initialize
@@ -572,7 +577,7 @@ public class Tank : ManagedObject, IFire
 		{
 
 			UGUISingleton<U_TankInput>.Instance.enabled = true;
-			TankCamera.Instance.SetFollow(null);
+			TankCamera.Instance.SetFollow(null, 0);
 
 			NetworkBehaviour.SendingEnabled = true;
 
@@ -726,6 +731,14 @@ public class Tank : ManagedObject, IFire
 			else
 				SetLayer(child, layer);
 		}
+	}
+
+	/// <summary>
+	/// Marks the tank whose weak point the periscope has locked with the outline; false removes it.
+	/// </summary>
+	public void ShowWeakness(bool show)
+	{
+		mTankParts.SetOutlineEnabled(show);
 	}
 
 	public void SetIsMine()

@@ -80,6 +80,13 @@ public class TankInfo {
     public string Id {
         get { return mId; }
     }
+    /// <summary>
+    /// The tank's id as a number (tank ids are numeric), the key PlayerInfo and NPCInfo file their
+    /// tanks under; 0 when the id is not a number.
+    /// </summary>
+    public int Tid {
+        get { int tid; return int.TryParse( mId, out tid ) ? tid : 0; }
+    }
     public string Rank {
         get { return mRank; }
     }
@@ -115,6 +122,34 @@ public class TankInfo {
     /// </summary>
     public string[] OwnedSkins {
         get { return mOwnedSkin.ToArray(); }
+    }
+
+    /// <summary>
+    /// The keys the constructor reads, so new TankInfo( info.Serialize() ) gives the same tank.
+    /// </summary>
+    public Dictionary< string, object > Serialize() {
+        var durability = new Dictionary< string, object >();
+        durability.Add( "price", mDurabilityInfo.RepairPrice );
+        durability.Add( "flag", mDurabilityInfo.RepairFlag );
+        durability.Add( "armor", mDurabilityInfo.DeltaArmor );
+        durability.Add( "power", mDurabilityInfo.DeltaPower );
+        durability.Add( "speed", mDurabilityInfo.DeltaSpeed );
+        durability.Add( "reload", mDurabilityInfo.DeltaReload );
+
+        var dict = new Dictionary< string, object >();
+        dict.Add( "id", mId );
+        dict.Add( "rank", mRank );
+        dict.Add( "set_skin", mSkinId );
+        dict.Add( "set_paint", mPaintId );
+        dict.Add( "set_decals", mDecalId );
+        dict.Add( "durability", mDurability );
+        dict.Add( "armor", mArmor );
+        dict.Add( "reload", mReload );
+        dict.Add( "speed", mSpeed );
+        dict.Add( "power", mPower );
+        dict.Add( "durability_decrease_info", durability );
+        dict.Add( "skin_info", new List< object >( mOwnedSkin.Cast< object >() ) );
+        return dict;
     }
 
     private string mId;

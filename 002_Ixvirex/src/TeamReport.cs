@@ -66,6 +66,19 @@ public class TeamReport
         }
     }
 
+    /// <summary>
+    /// The keys the dictionary constructor reads (id, name, score), so a report sent this way is
+    /// read back the same.
+    /// </summary>
+    public Dictionary<string, object> Serialize()
+    {
+        Dictionary<string, object> dict = new Dictionary<string, object>();
+        dict.Add("id", mId);
+        dict.Add("name", mName);
+        dict.Add("score", mScore);
+        return dict;
+    }
+
     public void AddScore(int score)
     {
         this.mScore += score;

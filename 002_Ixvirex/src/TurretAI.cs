@@ -14,7 +14,7 @@ public class TurretAI : MonoBehaviour
         mTurret = GetComponent<DefenseTurret>();
     }
 
-    public void LockFireTank(IFire fireObj, int damage)
+    public void LockFireTank(IFire fireObj, float damage)
     {
         Tank tank = fireObj as Tank;
         if (tank != null && mTurret != null && tank.TeamID != mTurret.TeamID)

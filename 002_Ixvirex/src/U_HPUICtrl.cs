@@ -168,6 +168,20 @@ public class U_HPUICtrl : UGUIContainer
         }
     }
 
+    /// <summary>
+    /// Shows the buff's icon ("icon_" + buff id) on the bar; a buff already shown keeps its icon,
+    /// and none is added once the panel is full.
+    /// </summary>
+    public void ShowBuff(Buff buff)
+    {
+        BuffIcon icon = GetBuffIcon(buff.RefBuff.Id, mShowBuffIconPool, ShowBuffIconPanel.gameObject);
+        if (icon == null)
+            return;
+        icon.BuffID = buff.RefBuff.Id;
+        icon.gameObject.SetActive(true);
+        icon.StartCoroutine(U_BuffIconMgr.GetBuffIcon(icon.Icon, "icon_" + buff.RefBuff.Id));
+    }
+
     private BuffIcon GetBuffIcon(string buffID, List<BuffIcon> buffList, GameObject countrerPoint)
     {
         BuffIcon result = buffList.Find((b) => { return b.BuffID == buffID; });

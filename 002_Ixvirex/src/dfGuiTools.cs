@@ -5,6 +5,12 @@ using UnityEngine;
 /// </summary>
 public static class dfGuiTools
 {
+	/// <summary>The text of the key (the form GetLeague takes as a Func&lt;string, string&gt;).</summary>
+	public static string GetLang(string key)
+	{
+		return Localization2.GetLang(key);
+	}
+
 	/// <summary>The text of the key, formatted with the arguments when any are given.</summary>
 	public static string GetLang(string key, params object[] args)
 	{

@@ -101,15 +101,20 @@ namespace GameServer
 		}
 
 		// auto_join ["mode"(, "experience level")]: a room of its own for the player, handed to a registered Judge.
+		// The loot game (mode 5) sends ["5","1" (attack),"enemy muid","friend muid" or ""]: an attack costs one AP and is a normal match.
 		void AutoJoin(Connection c, JArray args)
 		{
 			LeaveRooms(c.Account);
-			if (!c.Account.Tanks.TryGetValue(c.Account.TankNo, out var tank) || tank.Durability <= 0)
+			bool loot = IntArg(args, 0) == 5;
+			string lootError = !loot ? null : c.Account.Loot.AP <= 0 ? "No AP left." : !accounts.ContainsKey(Arg(args, 2)) ? "No such player."
+				: Arg(args, 3) != "" && !c.Account.Friends.Contains(Arg(args, 3)) ? "Not a friend." : null;
+			if (!c.Account.Tanks.TryGetValue(c.Account.TankNo, out var tank) || tank.Durability <= 0 || lootError != null)
 			{
-				c.Send("auto_join", new object[] { 0, "Repair your tank first." });
+				c.Send("auto_join", new object[] { 0, lootError ?? "Repair your tank first." });
 				return;
 			}
-			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = IntArg(args, 1) };
+			if (loot) c.Account.Loot.AP--;
+			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = loot ? 0 : IntArg(args, 1) };
 			room.Teams[c.Account.Id] = 1;
 			StartBattle(room);
 		}

@@ -298,6 +298,32 @@ namespace Ixvirex
 		}
 		#endregion
 
+		#region Vectors as JSON lists
+		/// <summary>[x, y, z], the list ToVector3 reads back.</summary>
+		public static float[] ToArray(this Vector3 v)
+		{
+			return new float[] { v.x, v.y, v.z };
+		}
+
+		/// <summary>[x, y, z, w], the list ToQuaternion reads back.</summary>
+		public static float[] ToArray(this Quaternion q)
+		{
+			return new float[] { q.x, q.y, q.z, q.w };
+		}
+
+		/// <summary>Missing or unreadable entries are 0.</summary>
+		public static Vector3 ToVector3<T>(this IList<T> list)
+		{
+			return new Vector3(list.GetFloatValue(0), list.GetFloatValue(1), list.GetFloatValue(2));
+		}
+
+		/// <summary>An empty list gives the identity rotation; other missing entries are 0.</summary>
+		public static Quaternion ToQuaternion<T>(this IList<T> list)
+		{
+			return list.Count == 0 ? Quaternion.identity : new Quaternion(list.GetFloatValue(0), list.GetFloatValue(1), list.GetFloatValue(2), list.GetFloatValue(3));
+		}
+		#endregion
+
 		/// <summary>
 		/// Rotation along the arc from <paramref name="from"/> to <paramref name="to"/>, continued past
 		/// the end for t over 1 (extrapolation of network snapshots).

@@ -114,6 +114,7 @@ public class dfControl : MonoBehaviour, IDFControlHost, IPointerClickHandler
 	}
 
 	public void SetRelativePosition(Vector3 position) { RelativePosition = position; }
+	public void SetRelativePosition(float x, float y) { RelativePosition = new Vector3(x, y, RelativePosition.z); }
 
 	/// <summary>Sibling order among the parent's children.</summary>
 	public int ZOrder

@@ -32,11 +32,17 @@ public class dfSprite : dfControl
 		get { return Atlas != null && SpriteName != null ? Atlas[SpriteName] : null; }
 	}
 
-	/// <summary>Sizes the control to the sprite's own pixel size.</summary>
-	public void MakePixelPerfect()
+	/// <summary>Sizes the control to the sprite's own pixel size; recursive does the same for the sprites under it.</summary>
+	public void MakePixelPerfect(bool recursive = true)
 	{
 		dfAtlas.ItemInfo info = SpriteInfo;
 		if (info != null) Size = info.sizeInPixels;
+		if (!recursive) return;
+		foreach (dfControl child in Controls)
+		{
+			dfSprite sprite = child as dfSprite;
+			if (sprite != null) sprite.MakePixelPerfect(true);
+		}
 	}
 }
 

@@ -164,6 +164,7 @@ namespace UnityEngine
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAsync(name, typeof(T)); }
 
 		public Object[] LoadAll() { return LoadAllAssets(); }
+		public Object[] LoadAll(Type type) { return entries.Properties().Select(p => Load(p.Name, type)).Where(a => a != null).ToArray(); }
 		public Object[] LoadAllAssets() { return entries.Properties().Select(p => Load(p.Name)).ToArray(); }
 		public T[] LoadAllAssets<T>() where T : Object { return entries.Properties().Select(p => Load(p.Name, typeof(T)) as T).Where(a => a != null).ToArray(); }
 

@@ -44,6 +44,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public NetworkView networkView { get { return GetComponent<NetworkView>(); } }
+		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		public bool activeSelf { get { return activeSelfField; } }
 

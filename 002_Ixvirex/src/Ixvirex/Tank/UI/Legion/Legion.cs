@@ -53,7 +53,7 @@ namespace Ixvirex.Tank.UI.Legion
 		#endregion
 
 		#region Callback.
-		void Instance_OnGetLegionInfo(int returnCode, string errMsg, object legionData, List<object> recommendation)
+		void Instance_OnGetLegionInfo(int returnCode, string errMsg, object legionData)
 		{
 			// A code of 0 is treated as an error. Any other code is read as a PlayerLegeionStatus.
 			if (returnCode == 0)
@@ -63,8 +63,6 @@ namespace Ixvirex.Tank.UI.Legion
 			else
 			{
 				mLegion = null == legionData ? null : new LegionData(legionData);
-				var recommendData = null == recommendation ? 
-					null : recommendation.ConvertAll(d => new LegionData(d));
 
 				switch ((LegionData.PlayerLegeionStatus)returnCode)
 				{
@@ -76,9 +74,9 @@ namespace Ixvirex.Tank.UI.Legion
 			}
 		}
 
-		void Instance_OnCreateLegion(bool success, string errMsg)
+		void Instance_OnCreateLegion(int returnCode, object legionData, string errMsg)
 		{
-			Debug.LogError("Instance_OnCreateLegion: " + success);
+			Debug.LogError("Instance_OnCreateLegion: " + (returnCode == 1));
 		}
 		#endregion
 

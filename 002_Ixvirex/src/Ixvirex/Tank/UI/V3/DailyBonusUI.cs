@@ -118,6 +118,22 @@ namespace Ixvirex.Tank.UI.V3
             }
         }
 
+        /// <summary>
+        /// Opens the calendar from the DFGUI lobby (FrontPage button, SystemMenu2 at login) and
+        /// returns the close step for the system menu. Opened at login (mustReceive), it will not
+        /// close until today's reward has been received.
+        /// </summary>
+        public static System.Func<bool> OpenDailyBonus(bool mustReceive)
+        {
+            OpenUI();
+            return () =>
+            {
+                if (mustReceive && !isTodayGetReward) return false;
+                if (Instance != null) Instance.CloseUI();
+                return true;
+            };
+        }
+
         public void CloseUI()
         {
             UIPanelManager.Close(Instance);

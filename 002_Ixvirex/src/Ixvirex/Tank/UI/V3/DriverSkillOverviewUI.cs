@@ -340,5 +340,39 @@ namespace Ixvirex.Tank.UI.V3
         {
             SkillId = skillId;
         }
+
+        /// <summary>
+        /// Adds the three skills of every driver to skills, all in point slot index, so one skill
+        /// held by several drivers adds up there; new rows get pointLength slots.
+        /// </summary>
+        public static void SkillCategory(List<SkillInfo> skills, List<Driver> drivers, int index, int pointLength)
+        {
+            foreach (Driver driver in drivers)
+            {
+                SetSkill(skills, driver.Element.Effect1Id, driver.EffectV1, index, pointLength);
+                SetSkill(skills, driver.Element.Effect2Id, driver.EffectV2, index, pointLength);
+                SetSkill(skills, driver.Element.Effect3Id, driver.EffectV3, index, pointLength);
+            }
+        }
+
+        /// <summary>
+        /// Adds skillPoint to slot index of the skill's row, making the row (with pointLength
+        /// slots) when skills lacks it; an empty skill id is skipped.
+        /// </summary>
+        public static void SetSkill(List<SkillInfo> skills, string skillId, int skillPoint, int index, int pointLength)
+        {
+            if (string.IsNullOrEmpty(skillId))
+            {
+                return;
+            }
+
+            SkillInfo skillInfo = skills.Find(s => s.SkillId == skillId);
+            if (skillInfo == null)
+            {
+                skillInfo = new SkillInfo(skillId) { PointList = new int[pointLength] };
+                skills.Add(skillInfo);
+            }
+            skillInfo.PointList[index] += skillPoint;
+        }
     }
 }

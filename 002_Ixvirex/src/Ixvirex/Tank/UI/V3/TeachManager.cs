@@ -292,6 +292,26 @@ namespace Ixvirex.Tank.UI.V3
             Instance.SetTeachIndex(index);
         }
 
+        /// <summary>
+        /// The curriculum index a tutorial section resumes at, or FORECE_END_CODE (-1) when it has
+        /// nothing to run. TeachScript writes curricula only for the lobby (CURRICULUM_ARRAY, whose
+        /// index comes from get_teach_step), none for a TeachType section, so each section answers
+        /// -1 and its caller skips the tutorial.
+        /// </summary>
+        public static int GetTeachIndex(TeachScript.TeachType type)
+        {
+            return FORECE_END_CODE;
+        }
+
+        /// <summary>
+        /// Starts a tutorial section at a curriculum index. A section has no curricula written (see
+        /// GetTeachIndex), so there is nothing to show and nothing is opened.
+        /// </summary>
+        public static void StartTeach(TeachScript.TeachType type, int index)
+        {
+            Debug.LogWarning(string.Format(@"No curriculum for {0}, index {1}", type, index));
+        }
+
         /// <summary>設定教學的場景</summary>
         private void SetTeachIndex(int index)
         {

@@ -85,6 +85,20 @@ namespace Ixvirex.Tank.UI.V3
             }
         }
 
+        /// <summary>
+        /// Tutorial sections beside the lobby's own curricula (CURRICULUM_ARRAY, resumed from the
+        /// server's get_teach_step), started through TeachManager.GetTeachIndex and StartTeach.
+        /// </summary>
+        public enum TeachType
+        {
+            /// <summary>
+            /// The loot game's tutorial (LootGame.StartTeach). Its screens send the completion
+            /// codes GuideStep.AC_CLICK_LOOTGAME_ENEMY, AC_CLICK_LOOTGAME_FRIEND and 1103 to 1105,
+            /// but no curriculum is written for it here.
+            /// </summary>
+            LootGame
+        }
+
         #endregion 課程架構
 
         #region Tag 分類教學

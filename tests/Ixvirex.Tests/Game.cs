@@ -1,0 +1,53 @@
+// The program as the start joins it, for the tests: the server stand-in on 127.0.0.1 (the proxy setting points
+// the code's URLs at it), the player's scene table, and frames run until a condition holds.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Ixvirex.Tests
+{
+	public sealed class Game
+	{
+		public static readonly GameServer.Server Server;
+
+		static Game()
+		{
+			Server = new GameServer.Server(0, 0, GameServer.Server.FindData());
+			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server.HttpPort);
+			Engine.DataPath = Server.DataPath;
+			Engine.PlayerDataPath = Path.Combine(Path.GetTempPath(), "ixvirex-tests-" + Guid.NewGuid().ToString("N"));
+			UnityPlayer.RegisterScenes();
+		}
+
+		/// <summary>Runs frames until the condition holds, or fails after the given seconds.</summary>
+		public static void RunUntil(Func<bool> condition, double seconds = 20, string what = null)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!condition())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + (what ?? "the condition"));
+				Engine.Tick(1f / 30f);
+				Thread.Sleep(5);
+			}
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++) { Engine.Tick(1f / 30f); Thread.Sleep(5); }
+		}
+
+		/// <summary>Loads a scene as the program does, and runs frames until it is there.</summary>
+		public static void Load(string scene)
+		{
+			Application.LoadLevel(scene);
+			RunUntil(() => Application.loadedLevelName == scene, 5, "scene " + scene);
+		}
+	}
+}
