@@ -142,10 +142,10 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
             tankAI = tankGameObj.AddComponent<EnemyTankAI>();
             tankAI.RefTank = tank = tankGameObj.AddComponent<Tank>();
 
-            tankAI.RefTank.SetAppearance(tankGameObj, 1, "311001", "211001", "111001", "400001", string.Empty, string.Empty, string.Empty, false);
+            PlayerInfo2 info = EnemyInfo(account, team, UnityEngine.Random.Range(1, 5), GetRandomCountry(), "311001", 100);
+            tank.Initialize(info, info.TankInfo, string.Empty, 100);
             tankAI.AiIdleBehavior = AI.IdleBehavior.RandomRun;
         
-        tankAI.RefTank.FireBehaviour.FireEffectPrefab = Resources.Load("Effect/Fire_1") as GameObject;
         // Lifted 1 unit above the spawn point so the rigidbody does not start inside the ground.
         tankGameObj.transform.position = position + Vector3.up * 1.0f;
         tankGameObj.transform.rotation = Quaternion.identity;
@@ -153,17 +153,11 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
  
             tankAI.AIFireType = AIAtkType.Null;
 
-        tank.PlayerName = account;
-        tank.Star = 1;
         tank.HP = 100;
-        tank.MaxHp = 100;
         tank.NetworkBehaviour.InitializeWithNetworkViewID(viewId);
-        tank.TeamID = team;
         tank.DestroyNum = 0;
         tank.MoveBehaviour.SetRotateSensorEnable(false);
         tank.Rigid.mass = 20.0f;
-        tank.PlayerLevel = UnityEngine.Random.Range(1, 5);
-        tank.UserCountry = GetRandomCountry();
 
         tank.Owner = account;
         tank.MainGunReloadSpeed = 2.5f;
@@ -264,8 +258,7 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
         if (tank != null)
         {
             tank.Owner = owner;
-            tank.UserCountry = country;
-            tank.PlayerLevel = level;
+            tank.SetPlayerInfo(EnemyInfo(owner, tank.TeamID, level, country, tank.TankId, tank.MaxHp));
             if (ScreenIconMgr.Instance)
                 ScreenIconMgr.Instance.SetFlag(tank.DamageBehaviour);
         }
@@ -292,39 +285,35 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
         if (mTeamID == -1)
         {
             string turretNo = ((tankAI.m_PriorityNo % 2) == 0) ? "211101" : "211102";
-            tankAI.RefTank.SetAppearance(tankGameObj, 1, "311101", turretNo, "111101", "400001", string.Empty, string.Empty, string.Empty, false);
             StartCoroutine(LoadMainTexture(tankAI));
             tankAI.AiIdleBehavior = AI.IdleBehavior.NotRun;
         }
         else
         {
-            tankAI.RefTank.SetAppearance(tankGameObj, 1, "311001", "211001", "111001", "400001", string.Empty, string.Empty, string.Empty, false);
             tankAI.AiIdleBehavior = AI.IdleBehavior.RandomRun;
         }
-        tankAI.RefTank.FireBehaviour.FireEffectPrefab = Resources.Load("Effect/Fire_1") as GameObject;
         tankGameObj.transform.position = position + Vector3.up * 1.0f;
         tankGameObj.transform.rotation = rotation;
         if (TutorialBase.Instance != null)
             TutorialBase.Instance.SetupEnemy(tankAI);
 
         tankAI.AIFireType = AIAtkType.Null;
+        PlayerInfo2 info;
         if (mTeamID != -1)
         {
             // nameNo is taken modulo the list length before use, because it is incremented after
             // the read and may equal the length.
             nameNo = nameNo % mAIName.Length;
-            tank.PlayerName = mAIName[nameNo];
+            info = EnemyInfo(mAIName[nameNo], mTeamID, 1, string.Empty, "311001", maxHp);
             nameNo++;
         }
         else
         {
-            tank.PlayerName = "Enemy";
+            info = EnemyInfo("Enemy", mTeamID, 1, string.Empty, "311101", maxHp);
         }
-        tank.Star = star;
+        tank.Initialize(info, info.TankInfo, string.Empty, hp);
         tank.HP = hp;
-        tank.MaxHp = maxHp;
         tank.NetworkBehaviour.InitializeWithNetworkViewID(viewID);
-        tank.TeamID = mTeamID;
         tank.DestroyNum = killCount;
         tank.MoveBehaviour.SetRotateSensorEnable(false);
         tank.Rigid.mass = 20.0f;
@@ -424,6 +413,25 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
                 break;
             }
         }
+    }
+
+    /// <summary>
+    /// The enemy's profile in the keys PlayerInfo2 reads from the Judge's AI info, so that
+    /// Tank.Initialize gives it its name, team, level, country, look (tank id) and armour.
+    /// </summary>
+    private static PlayerInfo2 EnemyInfo(string account, int team, int level, string country, string tankId, int maxHp)
+    {
+        System.Collections.Generic.Dictionary<string, object> tank = new System.Collections.Generic.Dictionary<string, object>();
+        tank.Add("id", tankId);
+        tank.Add("armor", maxHp);
+        System.Collections.Generic.Dictionary<string, object> info = new System.Collections.Generic.Dictionary<string, object>();
+        info.Add("userid", account);
+        info.Add("nick", account);
+        info.Add("team", team);
+        info.Add("lv", level);
+        info.Add("flag", country);
+        info.Add("tank", tank);
+        return new PlayerInfo2(info, true);
     }
 
     private static string GetRandomCountry()

@@ -271,6 +271,39 @@ public class Judge
         return ready;
     }
 
+    /// <summary>
+    /// Rounds of AI the room still needs, one AI per team in each round: the seats (player_num)
+    /// the players in the room leave empty, halved.
+    /// </summary>
+    public int TeamAICount
+    {
+        get { return Math.Max(0, mPlayerCount - mPlayersInRoom.Count) / 2; }
+    }
+
+    /// <summary>
+    /// Gives the team its roster and its report if it has none yet.
+    /// </summary>
+    public void AddTeam(int team)
+    {
+        if (!mPlayerTeam.ContainsKey(team))
+            mPlayerTeam.Add(team, new List<string>());
+        if (!mTeamReports.ContainsKey(team))
+            mTeamReports.Add(team, new TeamReport(team));
+    }
+
+    /// <summary>
+    /// Puts an AI account made on this host (it has no PlayerInfo2 from the server) on the team and
+    /// gives it a report, so its score counts like a player's.
+    /// </summary>
+    public void AddTeamAIPlayer(string account, int team)
+    {
+        AddTeam(team);
+        if (!mPlayerTeam[team].Contains(account))
+            mPlayerTeam[team].Add(account);
+        if (!mPlayerReports.ContainsKey(account))
+            mPlayerReports.Add(account, new PlayerReport(account));
+    }
+
     public string[] GetGamePlayers()
     {
         string[] list = new string[mPlayersInRoom.Keys.Count];

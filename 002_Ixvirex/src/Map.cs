@@ -50,6 +50,15 @@ public class Map : MonoBehaviour
 		return spot.position;
 	}
 
+	/// <summary>
+	/// A random spawn spot of the team (index -1), without its rotation.
+	/// </summary>
+	public Vector3 GetSpawnPosition(int team)
+	{
+		Quaternion rotation;
+		return RespawnPoint.GetSpawnPoint(team, -1, out rotation);
+	}
+
 	public Vector3 GetAIPath()
 	{
 		return mStage.Positions.GetAIPath().position;

@@ -45,6 +45,22 @@ public class NetworkFoo : MonoBehaviour
 		return mAllTanks.Values;
 	}
 
+	/// <summary>
+	/// Registers a tank made outside RefreshPlayer2 (an AI enemy) under its view id; a second tank
+	/// with the same id replaces the first.
+	/// </summary>
+	public void AddTank(NetworkViewID viewId, Tank tank)
+	{
+		mAllTanks[viewId] = tank;
+	}
+
+	/// <summary>Null when no tank has this view id.</summary>
+	public Tank GetTank(NetworkViewID viewId)
+	{
+		Tank tank;
+		return mAllTanks.TryGetValue(viewId, out tank) ? tank : null;
+	}
+
 	void OnDestroy()
 	{
 		Client.Instance.OnSessionStatus -= GotoLobby;

@@ -372,6 +372,15 @@ public class Tank : ManagedObject, IFire
 		}
 	}
 
+	/// <summary>
+	/// Replaces the profile the tank shows (name, team, level, country) without rebuilding the
+	/// tank, for details that arrive after it was made.
+	/// </summary>
+	public void SetPlayerInfo(PlayerInfo2 player_info)
+	{
+		mPlayerInfo = player_info;
+	}
+
 	public void OnLoadingFinished()
 	{
 		// Loading can finish after the tank was hidden, so the hidden state is applied to the

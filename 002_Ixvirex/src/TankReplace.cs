@@ -71,6 +71,15 @@ public class TankReplace : MonoBehaviour
 		return gameObject;
 	}
 
+	/// <summary>
+	/// The tank is one model with one material, so the textures given for any part cover the whole
+	/// tank and the last call wins.
+	/// </summary>
+	public void ReplacePartMaterial( TankEquipmentType part, Texture main, Texture normal, Texture skin )
+	{
+		mReplacer.ReplaceMaterial( TankBehaviour.TankParts, main, normal, skin );
+	}
+
 	public void EnableSmoke( bool enabled )
 	{
 		mReplacer.EnableSmoke( enabled );

@@ -186,6 +186,19 @@ public class TankReplacer
 	}
 
 	/// <summary>
+	/// Puts a diffuse and a normal map on the tank's material. Today's tank is one model with one
+	/// material, so the textures cover the whole tank; a null skin keeps the current one.
+	/// </summary>
+	public void ReplaceMaterial(TankParts parts, Texture main, Texture normal, Texture skin)
+	{
+		mTankPartAssets[0, 1] = main;
+		mTankPartAssets[0, 2] = normal;
+		if (skin != null)
+			mSkinTexture = skin;
+		UpdateMaterial(parts);
+	}
+
+	/// <summary>
 	/// Swaps in the built-in hull without touching any bundle. This is the only path that fills
 	/// both launch points from real parts.
 	/// </summary>

@@ -87,7 +87,7 @@ public static class UnityPlayer
 				UnityEngine.Object.DontDestroyOnLoad(go);
 			foreach (var typeName in components)
 			{
-				var type = Type.GetType(typeName + ", Ixvirex") ?? Type.GetType(typeName + ", UnityEngine");
+				var type = System.Type.GetType(typeName + ", Ixvirex") ?? System.Type.GetType(typeName + ", UnityEngine");
 				if (type == null)
 					Console.WriteLine("player: " + typeName + " is not in the build");
 				else
@@ -131,7 +131,7 @@ public static class UnityPlayer
 		{
 			case "dump": Dump(); break;
 			case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
-			case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+			case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
 	}
@@ -151,7 +151,7 @@ public static class UnityPlayer
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
-	static void Type(string path, string text)
+	static void TypeText(string path, string text)
 	{
 		var go = Target(path);
 		if (go == null) return;
