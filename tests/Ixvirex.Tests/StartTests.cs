@@ -1,0 +1,49 @@
+using Ixvirex.Networking;
+using UnityEngine;
+using Xunit;
+
+namespace Ixvirex.Tests
+{
+	// The start: V3 Load downloads the tables, V3 Login logs in, the lobby opens (jobs 1 and 2).
+	public class StartTests
+	{
+		[Fact]
+		public void LoadDownloadsTheTablesThenOpensLogin()
+		{
+			Game.Load("NewLoad");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLogin", 30, "the login scene");
+			Assert.True(GameDataDownloader.TankData.ContainsKey("9001"));
+			Assert.True(GameDataDownloader.DriverData.Count > 0);
+			Assert.NotEqual("cnt001", Localization2.instance.Get("cnt001"));
+		}
+
+		[Fact]
+		public void FirstRunLogsInAsTrialAndOpensTheLobby()
+		{
+			Game.Load("NewLoad");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 40, "the lobby");
+			Assert.StartsWith("guest", Client.Instance.SessionInfo.Account);
+			Assert.False(string.IsNullOrEmpty(Client.Instance.SessionKey));
+		}
+
+		[Fact]
+		public void LoginReplyStoresTheSessionKeyAndHidesItFromSubscribers()
+		{
+			int result = -1;
+			string[] messages = null;
+			Client.EventNotify handler = (r, m) => { result = r; messages = m; };
+			Client.Instance.OnLogin += handler;
+			try
+			{
+				Client.Instance.ClientSocket(new SocketCommand("login", "[1,\"KEY\"]"));
+			}
+			finally
+			{
+				Client.Instance.OnLogin -= handler;
+			}
+			Assert.Equal(1, result);
+			Assert.Equal(new string[] { null, null, null }, messages);
+			Assert.Equal("KEY", Client.Instance.SessionKey);
+		}
+	}
+}
