@@ -201,7 +201,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "day", taken ? a.LoginGiftDays : day }, { "flag", a.LoginGiftDays >= 7 ? 0 : taken ? 2 : 1 },
-				{ "gift", MonthlyRewards().Select(r => (string)r["Id"]).ToArray() }, { "update_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+				{ "gift", LoginGiftRows().Select(r => (string)r["Id"]).ToArray() }, { "update_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
 			};
 		}
 
@@ -215,12 +215,19 @@ namespace GameServer
 			}
 			a.LoginGiftDays++;
 			a.LastLoginGift = DateTime.Today;
-			Grant(a, MonthlyRewards()[(a.LoginGiftDays - 1) % MonthlyRewards().Count]);
+			a.GMoney += (int)LoginGiftRows()[a.LoginGiftDays - 1]["Num"];
 			c.Send("new_role_login_gift_get", new object[] { 1 });
 			Money(c);
 		}
 
 		List<JObject> MonthlyRewards() => Table("MonthlyBonusTable").Values.ToList();
+
+		// The seven days' gifts are InboxTable rows (the client shows them from that table), taken in turn.
+		List<JObject> LoginGiftRows()
+		{
+			var rows = Table("InboxTable").Values.ToList();
+			return Enumerable.Range(0, 7).Select(i => rows[i % rows.Count]).ToList();
+		}
 
 		// A MonthlyBonusTable row's reward: Type 1 cash, 2 gmoney, 4 an item (by icon), 5 fuel.
 		void Grant(Account a, JObject reward)

@@ -24,7 +24,7 @@ public static class UnityPlayer
 			EventSystemRoot,
 			("Load", false, new[] { "Ixvirex.Tank.UI.V3.Load" }) }),
 		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
-		("NewLobby", new[] { EventSystemRoot, ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager" }) }),
+		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new string[0]), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
 		("Menu", new[] { ("Menu", false, new[] { "MenuUI" }) }),
 		// The Judge (battle server): start it in the folder holding Setting.xml, with --scene Judge.

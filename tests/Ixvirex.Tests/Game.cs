@@ -43,6 +43,23 @@ namespace Ixvirex.Tests
 			for (int i = 0; i < count; i++) { Engine.Tick(1f / 30f); Thread.Sleep(5); }
 		}
 
+		/// <summary>Starts the program from its first scene unless the lobby is open, and runs it until the lobby is.</summary>
+		public static void EnterLobby()
+		{
+			if (Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account != null)
+				return;
+			Load("NewLoad");
+			RunUntil(() => Application.loadedLevelName == "NewLobby", 40, "the lobby");
+			Frames(30);
+		}
+
+		/// <summary>Runs the player's typed command (click PATH, type PATH TEXT), then a few frames.</summary>
+		public static void Player(string command)
+		{
+			UnityPlayer.Execute(command);
+			Frames(5);
+		}
+
 		/// <summary>Loads a scene as the program does, and runs frames until it is there.</summary>
 		public static void Load(string scene)
 		{

@@ -18,6 +18,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static int deferDepth;
 		static int placeholderDepth;
+		static readonly int PlaceholderDepthLimit = int.TryParse(Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_DEPTH"), out int d) ? d : 2;
 		static bool quitSent;
 		static string pendingScene;
 		static bool pendingAdditive;
@@ -202,7 +203,10 @@ namespace UnityEngine
 		/// <summary>Gives an empty serialized reference field a blank child holding the component, as a scene with blank art would (depth-limited).</summary>
 		internal static Object MakePlaceholder(Component owner, string name, Type type)
 		{
-			if (placeholderDepth >= 2) return null;
+			// Past the limit only the engine's own types (Button, Text, Transform, ...) still get one, so the
+			// innermost game components keep their widgets while game-typed chains stop.
+			if (placeholderDepth >= PlaceholderDepthLimit + 2) return null;
+			if (placeholderDepth >= PlaceholderDepthLimit && type.Assembly != typeof(Object).Assembly) return null;
 			placeholderDepth++;
 			try
 			{

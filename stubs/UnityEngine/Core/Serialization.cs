@@ -51,7 +51,16 @@ namespace UnityEngine
 				}
 				else if (typeof(Object).IsAssignableFrom(type))
 				{
-					if (Engine.SceneAsset != null) f.SetValue(c, Engine.SceneAsset(c.GetType(), f.Name, type));
+					// An asset the scene names where the player ships one; else a blank data asset, as blank art would be.
+					Object asset = Engine.SceneAsset != null ? Engine.SceneAsset(c.GetType(), f.Name, type) : null;
+					if (asset == null && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+					{
+						asset = ScriptableObject.CreateInstance(type);
+						foreach (FieldInfo af in Fields(type))
+							if (IsSerialized(af) && af.GetValue(asset) == null && !typeof(Object).IsAssignableFrom(af.FieldType))
+								af.SetValue(asset, EmptyValue(af.FieldType, 0));
+					}
+					f.SetValue(c, asset);
 				}
 				else f.SetValue(c, EmptyValue(type, 0));
 			}
