@@ -3679,8 +3679,8 @@ public class Client
     }
 
     /// <summary>
-    /// Payload is [channel, message, content]. A channel number above 0 carries content at index 2.
-    /// For 0 or below, the ChatVO is built with null content and is never buffered in mChatlist.
+    /// Payload is [channel, message, content]. World (0) and legion (1) messages carry content at
+    /// index 2; an error (-1) has none, its ChatVO is built with null content and never buffered.
     /// </summary>
     private void Socket_Channel(string value)
     {
@@ -3690,7 +3690,7 @@ public class Client
             return;
         }
         int channel = Utility.ConvertToInt32(objs[0], 0);
-        bool hasContent = channel > 0;
+        bool hasContent = channel >= 0;
         string message = Utility.ConvertToString(objs[1], string.Empty);
         ChatVO chat = hasContent ? new ChatVO(channel, message, objs[2]) : new ChatVO(channel, message, null);
 

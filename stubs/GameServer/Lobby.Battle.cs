@@ -16,7 +16,7 @@ namespace GameServer
 		public HashSet<string> Ready = new HashSet<string>();
 	}
 
-	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; }
+	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; public DateTime APSince = DateTime.Now, DefenderUntil; }
 
 	public partial class Lobby
 	{
@@ -106,14 +106,15 @@ namespace GameServer
 		{
 			LeaveRooms(c.Account);
 			bool loot = IntArg(args, 0) == 5;
-			string lootError = !loot ? null : c.Account.Loot.AP <= 0 ? "No AP left." : !accounts.ContainsKey(Arg(args, 2)) ? "No such player."
+			if (loot) RecoverAP(c.Account.Loot);
+			string lootError = !loot ? null : c.Account.Loot.AP < LootGameAP ? "No AP left." : !accounts.ContainsKey(Arg(args, 2)) ? "No such player."
 				: Arg(args, 3) != "" && !c.Account.Friends.Contains(Arg(args, 3)) ? "Not a friend." : null;
 			if (!c.Account.Tanks.TryGetValue(c.Account.TankNo, out var tank) || tank.Durability <= 0 || lootError != null)
 			{
 				c.Send("auto_join", new object[] { 0, lootError ?? "Repair your tank first." });
 				return;
 			}
-			if (loot) c.Account.Loot.AP--;
+			if (loot) { if (c.Account.Loot.AP >= LootAPMax) c.Account.Loot.APSince = DateTime.Now; c.Account.Loot.AP -= LootGameAP; }
 			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = loot ? 0 : IntArg(args, 1) };
 			room.Teams[c.Account.Id] = 1;
 			StartBattle(room);
@@ -331,13 +332,42 @@ namespace GameServer
 			c.Send("battle_invite", new object[] { 1, Arg(args, 1) });
 		}
 
+		// The loot season runs the week: it ends an hour before Monday, its ranking is final half an hour later, the next starts on Monday.
+		// Times are seconds from now; AP comes back one per LootAPSeconds up to LootAPMax (ap_last: the wait already served, negative).
+		const int LootAPMax = 5, LootAPSeconds = 1800, LootGameAP = 1;
+
+		void RecoverAP(Loot l)
+		{
+			int points = (int)((DateTime.Now - l.APSince).TotalSeconds / LootAPSeconds);
+			if (l.AP >= LootAPMax) l.APSince = DateTime.Now;
+			else if (points > 0) { l.AP = Math.Min(LootAPMax, l.AP + points); l.APSince = l.APSince.AddSeconds(points * LootAPSeconds); }
+		}
+
 		Dictionary<string, object> LootStatus(Account a)
 		{
-			return new Dictionary<string, object>
+			var l = a.Loot;
+			RecoverAP(l);
+			var now = DateTime.Now;
+			int days = ((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7;
+			var next = now.Date.AddDays(days == 0 ? 7 : days);
+			int toNext = (int)(next - now).TotalSeconds, toEnd = toNext - 3600;
+			var order = accounts.Values.OrderByDescending(p => p.Loot.Score).ToList();
+			int rank = order.IndexOf(a) + 1;
+			var status = new Dictionary<string, object>
 			{
-				{ "ap", a.Loot.AP }, { "crystal", a.Loot.Crystal }, { "score", a.Loot.Score }, { "def_friend", a.Loot.Defender }, { "driver", a.Loot.DriverSerial },
-				{ "tank", a.TankNo }, { "rob", a.Rob },
+				{ "game_id", "loot" + now.Year + "-" + System.Globalization.ISOWeek.GetWeekOfYear(now) }, { "start_time", toNext - 7 * 86400 }, { "end_time", toEnd },
+				{ "final_time", toEnd + 1800 }, { "next_time", toNext }, { "top10_time", toEnd }, { "score", l.Score }, { "rank", rank }, { "percent", rank * 100 / order.Count },
+				{ "range", rank + "/" + order.Count }, { "game_ap", LootGameAP }, { "ap", l.AP }, { "ap_max", LootAPMax }, { "gold_per_ap", LootAPCash }, { "aps", LootAPSeconds },
+				{ "ap_last", l.AP >= LootAPMax ? 0 : -(int)(now - l.APSince).TotalSeconds }, { "sup", l.DriverSerial },
+				{ "sup_id", a.Drivers.TryGetValue(l.DriverSerial, out var driver) ? driver.ItemId : "" },
 			};
+			if (l.Defender != "" && accounts.TryGetValue(l.Defender, out var friend) && l.DefenderUntil > now)
+			{
+				status["def_friend_name"] = new[] { "", friend.Nick };
+				status["def_friend_tank"] = friend.TankNo;
+				status["def_friend_time"] = (int)(l.DefenderUntil - now).TotalSeconds;
+			}
+			return status;
 		}
 
 		Dictionary<string, object> LootPlayer(Account p)
@@ -370,18 +400,22 @@ namespace GameServer
 				return;
 			}
 			c.Account.Loot.Defender = friend;
+			c.Account.Loot.DefenderUntil = DateTime.Now.AddSeconds(3600);
 			c.Send("loot_def_friend", new object[] { 1, friend, 3600, friend == "" ? c.Account.TankNo : accounts[friend].TankNo });
 		}
 
+		// loot_buy_ap: refills AP to the most, LootAPCash cash a point.
 		void LootBuyAP(Connection c, JArray args)
 		{
-			if (!Pay(c.Account, 1, LootAPCash))
+			var l = c.Account.Loot;
+			RecoverAP(l);
+			if (l.AP >= LootAPMax || !Pay(c.Account, 1, LootAPCash * (LootAPMax - l.AP)))
 			{
-				c.Send("loot_buy_ap", new object[] { 0, NoMoney });
+				c.Send("loot_buy_ap", new object[] { 0, l.AP >= LootAPMax ? "Your AP is full." : NoMoney });
 				return;
 			}
-			c.Account.Loot.AP += 5;
-			c.Send("loot_buy_ap", new object[] { 1, c.Account.Loot.AP });
+			l.AP = LootAPMax;
+			c.Send("loot_buy_ap", new object[] { 1, l.AP });
 			Money(c);
 		}
 

@@ -63,9 +63,9 @@ namespace GameServer
 				{ "legion_mission_show_info", (c, a) => c.Send("legion_mission_show_info", new object[] { 1, new object[0] }) },
 				{ "legion_mission_get_reward", (c, a) => c.Send("legion_mission_get_reward", new object[] { 0, "No legion mission is finished." }) },
 				{ "rank_button", RankButton },
-				{ "rank_HighScore", (c, a) => c.Send("rank_HighScore", new object[] { 1, Ranking(c.Account, p => p.BestScore) }) },
-				{ "rank_groups", (c, a) => c.Send("rank_groups", new object[] { 1, Ranking(c.Account, p => p.Win) }) },
-				{ "rank_global", (c, a) => c.Send("rank_global", new object[] { 1, Ranking(c.Account, p => p.Exp + p.Level * 1000) }) },
+				{ "rank_HighScore", (c, a) => RankOne(c, "HighScore") },
+				{ "rank_groups", (c, a) => RankOne(c, "groups") },
+				{ "rank_global", (c, a) => RankOne(c, "global") },
 				{ "get_rank_list", GetRankList },
 			};
 			foreach (var command in community) commands[command.Key] = command.Value;
@@ -358,31 +358,44 @@ namespace GameServer
 				.Select((l, i) => (object)new Dictionary<string, object> { { "rank", i + 1 }, { "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "score", l.Members.Sum(m => accounts[m].BestScore) } }).ToArray();
 		}
 
-		// A ranking of the registered players by a score: the player's own place and the top ten.
-		Dictionary<string, object> Ranking(Account a, Func<Account, int> score)
+		// The three rankings of rank_button: its key, the table naming the event, and the score players rank by.
+		static readonly (string Key, string Table, Func<Account, int> Score)[] Rankings =
 		{
-			var order = accounts.Values.Where(p => p.Nick != "").OrderByDescending(score).ToList();
+			("HighScore", "SingleScoreRank", p => p.BestScore), ("groups", "RankEvent", p => p.Win), ("global", "GlobalRank", p => p.Exp + p.Level * 1000),
+		};
+
+		List<Account> Ranked(Func<Account, int> score) => accounts.Values.Where(p => p.Nick != "").OrderByDescending(score).ToList();
+
+		// A ranking as LeaderboardData reads it: the event, the player's place (-1 unranked) and score, the season's end (each Monday) and the list's length.
+		Dictionary<string, object> Ranking(Account a, (string Key, string Table, Func<Account, int> Score) ranking)
+		{
+			var order = Ranked(ranking.Score);
+			int left = (int)(DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7) - DateTime.Now).TotalSeconds;
 			return new Dictionary<string, object>
 			{
-				{ "my_rank", order.IndexOf(a) + 1 }, { "my_score", score(a) },
-				{ "list", order.Take(10).Select((p, i) => new Dictionary<string, object> { { "rank", i + 1 }, { "nick", p.Nick }, { "flag", p.Flag }, { "lv", p.Level }, { "score", score(p) } }).ToArray() },
+				{ "e_id", Table(ranking.Table).Keys.First() }, { "rank", order.Contains(a) ? order.IndexOf(a) + 1 : -1 }, { "score", ranking.Score(a) },
+				{ "league", 1 }, { "groups", 1 }, { "milestone_value", ranking.Score(a) }, { "left_time", left }, { "next_event_left_time", left },
+				{ "last_update", 0 }, { "num_rank_list", order.Count },
 			};
 		}
 
-		// The ranking events of RankEvent, with the player's place in each.
-		void RankButton(Connection c, JArray args)
-		{
-			var events = Table("RankEvent").Keys.ToDictionary(id => id, id => (object)Ranking(c.Account, p => p.BestScore)["my_rank"]);
-			c.Send("rank_button", new object[] { 1, events });
-		}
+		// rank_button: [1, {HighScore, groups, global}]; rank_HighScore / rank_groups / rank_global: [1, that ranking].
+		void RankButton(Connection c, JArray args) => c.Send("rank_button", new object[] { 1, Rankings.ToDictionary(r => r.Key, r => (object)Ranking(c.Account, r)) });
 
-		// get_rank_list [event, from, to] (1-based): [1, event, from, [rows]].
+		void RankOne(Connection c, string key) => c.Send("rank_" + key, new object[] { 1, Ranking(c.Account, Rankings.First(r => r.Key == key)) });
+
+		// get_rank_list [event, from, to] (1-based): [1, event, from, [[flag, level, nick, score, legion tag], ...]].
 		void GetRankList(Connection c, JArray args)
 		{
+			var ranking = Rankings.FirstOrDefault(r => Table(r.Table).ContainsKey(Arg(args, 0)));
+			if (ranking.Key == null)
+			{
+				c.Send("get_rank_list", new object[] { 0, "No such ranking." });
+				return;
+			}
 			int from = Math.Max(1, IntArg(args, 1)), to = IntArg(args, 2);
-			var order = accounts.Values.Where(p => p.Nick != "").OrderByDescending(p => p.BestScore).ToList();
-			var rows = order.Skip(from - 1).Take(Math.Max(0, to - from + 1))
-				.Select((p, i) => new Dictionary<string, object> { { "rank", from + i }, { "nick", p.Nick }, { "flag", p.Flag }, { "lv", p.Level }, { "score", p.BestScore } }).ToArray();
+			var rows = Ranked(ranking.Score).Skip(from - 1).Take(Math.Max(0, to - from + 1))
+				.Select(p => new object[] { p.Flag, p.Level, p.Nick, ranking.Score(p), p.LegionId == "0" ? "" : legions[p.LegionId].Tag }).ToArray();
 			c.Send("get_rank_list", new object[] { 1, Arg(args, 0), from, rows });
 		}
 	}

@@ -8,7 +8,7 @@ namespace GameServer
 {
 	public partial class Lobby
 	{
-		const int DriverSpaceCash = 50, NormalRecruitGMoney = 1000, EliteRecruitCash = 30;
+		const int DriverSpaceCash = 50, NormalRecruitGMoney = 1000, EliteRecruitCash = 30, RecruitPoints = 10;
 		readonly Random lottery = new Random();
 
 		void AddDrivers()
@@ -25,7 +25,8 @@ namespace GameServer
 				{ "driver_combine", DriverCombine },
 				{ "check_driver_bag_overflow", (c, a) => c.Send("check_driver_bag_overflow", c.Account.Drivers.Count < c.Account.DriverSpace ? new object[] { 1 } : new object[] { 2, "The driver list is full." }) },
 				{ "driver_lottery", DriverLottery },
-				{ "lottery_activity_open", (c, a) => c.Send("lottery_activity_open", new object[] { 0, "No recruit event is running." }) },
+				// [1, [elite banner urls], [normal banner urls]]: no recruit event is running, so no banners.
+				{ "lottery_activity_open", (c, a) => c.Send("lottery_activity_open", new object[] { 1, new[] { new[] { "" }, new[] { "" } } }) },
 				{ "driver_guarantee_page", (c, a) => c.Send("driver_guarantee_page", new object[] { 1, c.Account.Drivers.Count % 10, 10, 0 }) },
 			};
 			foreach (var command in drivers) commands[command.Key] = command.Value;
@@ -156,26 +157,35 @@ namespace GameServer
 			c.Send("driver_combine", new object[] { 1, materials, new Dictionary<string, object> { { target.Serial, DriverData(target, a) } }, 1.0 });
 		}
 
-		// driver_lottery ["code"]: "1" a normal recruit (a recruit point, else gmoney), "2" an elite one (cash, the two best ranks).
+		// driver_lottery ["code"], the codes of RecruitMenuUGUI: "1" one normal recruit and "2" ten (gmoney), "3" one elite and "5" ten
+		// (cash, the two best ranks), "4" one normal recruit for RecruitPoints recruit points.
 		void DriverLottery(Connection c, JArray args)
 		{
 			var a = c.Account;
-			bool elite = Arg(args, 0) == "2";
+			string code = Arg(args, 0);
+			bool elite = code == "3" || code == "5";
+			int count = code == "2" || code == "5" ? 10 : 1;
 			var pool = Table("DriverTable").Values.Where(r => !elite || (int)r["Rank"] >= 3).Select(r => (string)r["Id"]).ToList();
-			if (a.Drivers.Count >= a.DriverSpace)
+			if (a.Drivers.Count + count > a.DriverSpace)
 			{
 				c.Send("driver_lottery", new object[] { 2, "The driver list is full." });
 				return;
 			}
-			if (elite ? !Pay(a, 1, EliteRecruitCash) : a.Recruitment > 0 ? a.Recruitment-- < 0 : !Pay(a, 2, NormalRecruitGMoney))
+			bool paid = code == "4" ? a.Recruitment >= RecruitPoints && (a.Recruitment -= RecruitPoints) >= 0
+				: elite ? Pay(a, 1, EliteRecruitCash * count) : Pay(a, 2, NormalRecruitGMoney * count);
+			if (!paid)
 			{
 				c.Send("driver_lottery", new object[] { 0, NoMoney });
 				return;
 			}
-			string id = pool[lottery.Next(pool.Count)];
-			bool isNew = !a.Drivers.Values.Any(d => d.ItemId == id);
-			NewDriver(a, id);
-			c.Send("driver_lottery", new object[] { 1, new[] { new Dictionary<string, int> { { id, isNew ? 1 : 0 } } }, a.Recruitment });
+			var drivers = new List<Dictionary<string, int>>();
+			for (int i = 0; i < count; i++)
+			{
+				string id = pool[lottery.Next(pool.Count)];
+				drivers.Add(new Dictionary<string, int> { { id, a.Drivers.Values.Any(d => d.ItemId == id) ? 0 : 1 } });
+				NewDriver(a, id);
+			}
+			c.Send("driver_lottery", new object[] { 1, drivers, a.Recruitment });
 			c.Send("current_money", new object[] { 6, a.Recruitment });
 			Money(c);
 		}

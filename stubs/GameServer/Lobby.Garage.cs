@@ -33,6 +33,9 @@ namespace GameServer
 			foreach (var command in garage) commands[command.Key] = command.Value;
 		}
 
+		/// <summary>The account's server-side state, for the tests to set up (level, money, tanks) and check.</summary>
+		public Account FindAccount(string id) => accounts.TryGetValue(id, out var account) ? account : null;
+
 		// [1, [owned tank ids], [ids needing repair]].
 		void TankOwnInfo(Connection c, JArray args)
 		{

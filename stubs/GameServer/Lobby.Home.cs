@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the account, the lobby home, rewards, missions, inbox and currency top-ups.
+// Stand-in for the game's server: the account, the lobby home, rewards, missions, inbox, currency top-ups and the shop's commands (Lobby.Shop.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,8 +68,10 @@ namespace GameServer
 				{ "do_guestID_unbind", (c, a) => { c.Account.GuestBindings.RemoveWhere(b => b.StartsWith(Arg(a, 0) + ":")); c.Send("do_guestID_unbind", new object[] { 1, Arg(a, 0) }); } },
 				{ "do_guestID_switch", GuestIdSwitch },
 				{ "rank_player_info", RankPlayerInfo },
-				{ "request_bill_options", (c, a) => c.Send("set_bill_options", new object[] { 0 }) },
-				{ "begin_bill", (c, a) => c.Send("begin_bill", new object[] { 0, "Purchases are not available." }) },
+				{ "request_bill_options", BillOptions },
+				{ "begin_bill", BeginBill },
+				{ "finish_bill", FinishBill },
+				{ "iapp_bill_consume", ConsumeBill },
 			};
 			foreach (var command in home) commands[command.Key] = command.Value;
 			// Commands the client only reports; the server records nothing the client reads back.
@@ -106,7 +108,7 @@ namespace GameServer
 			}
 		}
 
-		// trial_to_regular [id, password, email, ...]: [1, message, account, session key] or [0, message].
+		// trial_to_regular [id, password, sex, email, year, month, day]: [1, message, account, session key] or [0, message].
 		void TrialToRegular(Connection c, JArray args)
 		{
 			var a = c.Account;
@@ -124,7 +126,7 @@ namespace GameServer
 				a.Id = id;
 				a.Password = password;
 				a.Trial = false;
-				a.Message = Arg(args, 2);
+				a.Message = Arg(args, 3);
 				accounts[id] = a;
 				online[id] = c;
 				c.SessionKey = Guid.NewGuid().ToString("N");

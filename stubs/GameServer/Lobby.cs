@@ -33,6 +33,7 @@ namespace GameServer
 		public int LoginDays, LoginGiftDays;
 		public DateTime LastLoginReward = DateTime.MinValue, LastLoginGift = DateTime.MinValue;
 		public string Message = "";
+		public string SignIn; // the Facebook token or Twitter id this account signs in with
 		public Loot Loot = new Loot();
 	}
 
@@ -79,19 +80,26 @@ namespace GameServer
 				{ "login", Login },
 				{ "trial_login", TrialLogin },
 				{ "session_status", SessionStatus },
-				{ "fb_connect", (c, a) => c.Send("fb_connect", new object[] { 0, "Facebook sign-in is not available." }) },
-				{ "twitter_connect", (c, a) => c.Send("twitter_connect", new object[] { 0, "Twitter sign-in is not available." }) },
+				{ "fb_connect", (c, a) => SignIn(c, "fb_connect", "facebook " + Arg(a, 0), Arg(a, 0) != "") },
+				{ "twitter_connect", (c, a) => SignIn(c, "twitter_connect", "twitter " + Arg(a, 0), Arg(a, 0) != "" && Arg(a, 1) != "") },
 			};
 			AddHome();
 			AddGarage();
 			AddDrivers();
 			AddCommunity();
 			AddBattle();
+			AddTactics();
 		}
 
 		public void Add(string account, string password, string nick = "")
 		{
 			accounts[account] = new Account { Id = account, Password = password, Nick = nick };
+		}
+
+		/// <summary>Closes the account's live connection from the server's side, as a server going down does.</summary>
+		public void Drop(string account)
+		{
+			if (online.TryGetValue(account, out var c)) c.Close();
 		}
 
 		// machine.php: the accounts last played on this machine, as [[id], ...].
@@ -161,6 +169,25 @@ namespace GameServer
 				accounts[account.Id] = account;
 			}
 			StartSession(c, account, "trial_login");
+		}
+
+		// fb_connect [token, device, old session key] and twitter_connect [id, secret]: the account that signs in
+		// so, made on its first sign-in; [1, session key] or [0, message].
+		void SignIn(Connection c, string reply, string signIn, bool valid)
+		{
+			if (!valid)
+			{
+				c.Send(reply, new object[] { 0, "The sign-in was cancelled." });
+				return;
+			}
+			var account = accounts.Values.FirstOrDefault(a => a.SignIn == signIn);
+			if (account == null)
+			{
+				int n = System.Threading.Interlocked.Increment(ref trialCount);
+				account = new Account { Id = "player" + n, Password = "", Nick = "Player" + n, SignIn = signIn };
+				accounts[account.Id] = account;
+			}
+			StartSession(c, account, reply);
 		}
 
 		void StartSession(Connection c, Account account, string reply)

@@ -8,6 +8,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Ixvirex.Tank.UI.V3;
 
 public static class UnityPlayer
 {
@@ -24,8 +25,13 @@ public static class UnityPlayer
 			EventSystemRoot,
 			("Load", false, new[] { "Ixvirex.Tank.UI.V3.Load" }) }),
 		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
-		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new string[0]), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager" }) }),
+		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera" }),
+			("MultiModeUI", false, new[] { "Ixvirex.Tank.UI.V3.MultiModeUI" }),
+			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
+		// The tactics mode: its canvas (the menu and panels), then the war map loaded additively (TacticWorld).
+		("Tactics", new[] { EventSystemRoot, ("TacticsCanvas", false, new[] { "TacticsUI" }) }),
+		("TacticWorld", new[] { ("TacticWorld", false, new[] { "TacticsMap" }) }),
 		("Menu", new[] { ("Menu", false, new[] { "MenuUI" }) }),
 		// The Judge (battle server): start it in the folder holding Setting.xml, with --scene Judge.
 		("Judge", new[] { ("Socket", true, new[] { "Ixvirex.Networking.NetworkManager", "JudgeStart" }) }),
@@ -37,7 +43,120 @@ public static class UnityPlayer
 		{ "Job.PromptCsv", "Csv/Prompt" },
 		{ "U_NationSelector.textAsset", "Csv/Nation" },
 		{ "MyAccountUI.m_NationTextAsset", "Csv/Nation" },
+		{ "Login.m_CheckBoxPrefab", "Prefab/Lobby3/CheckBoxUI" },
+		{ "LevelLoader.CameraPrefab", "Prefab/TankCamera" },
+		{ "LevelLoader.UGUIPrefab", "UGUIPrefab/TankUI" },
+		{ "LevelLoader.GameEffectPrefab", "Prefab/GameEffectMgr" },
+		{ "GameFlowMgr.NetworkManagerPrefab", "Prefab/NetworkManager" },
 	};
+
+	// The prefabs under data/Resources that no file holds, with the game components the shipped prefab carries
+	// (where the code does not ask for its root component by GetComponent): path -> components.
+	static readonly System.Collections.Generic.Dictionary<string, string[]> Prefabs = new System.Collections.Generic.Dictionary<string, string[]>
+	{
+		{ "Prefab/Lobby3/CheckBoxUI", new[] { "Ixvirex.Tank.UI.V3.CheckBoxUI" } },
+		{ "Prefab/Lobby3/RegisterUI/RegisterUI", new[] { "Ixvirex.Tank.UI.V3.RegisterUI" } },
+		// The battle: the level loader's game flow, camera, HUD and effects, and the network manager the Judge instantiates.
+		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
+		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
+		{ "Prefab/TankCamera", new[] { "TankCamera" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankInput", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ResultComplete" } },
+		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
+		{ "Prefab/NetworkManager", new[] { "UnityEngine.NetworkView", "NetworkFoo", "RPCManager", "PowerUpItemManager" } },
+		// Garage, battle preparation, drivers and recruit.
+		{ "Prefab/Lobby3/GaragePortal", new[] { "Ixvirex.Tank.UI.V3.GaragePortal" } },
+		{ "Prefab/Lobby3/TankInfoUI", new[] { "Ixvirex.Tank.UI.V3.TankInfoUI" } },
+		{ "Prefab/Lobby3/Garage", new[] { "Ixvirex.Tank.UI.V3.Garage" } },
+		{ "Prefab/Lobby3/Upgrade", new[] { "Ixvirex.Tank.UI.V3.Upgrade" } },
+		{ "Prefab/Lobby3/FinishUpgradeDialog/FinishUpgradeDialog", new[] { "Ixvirex.Tank.UI.V3.FinishUpgradeDialog" } },
+		{ "Prefab/Lobby3/BattlePrepare", new[] { "Ixvirex.Tank.UI.V3.BattlePrepare" } },
+		{ "Prefab/Lobby3/DecalPaint", new[] { "Ixvirex.Tank.UI.V3.DecalPaint" } },
+		{ "Prefab/Lobby3/SelectTankDriversUI/SelectTankDriversUI", new[] { "Ixvirex.Tank.UI.V3.SelectTankDriversUI" } },
+		{ "Prefab/Lobby3/SubWeaponUI/SubWeaponUI", new[] { "Ixvirex.Tank.UI.V3.SubWeaponUI" } },
+		{ "Prefab/Lobby3/SubWeaponSelector/SubWeaponSelectorUI", new[] { "Ixvirex.Tank.UI.V3.SubWeaponSelectorUI" } },
+		{ "Prefab/Lobby3/DriverPortal/DriverPortal", new[] { "Ixvirex.Tank.UI.V3.DriverPortal" } },
+		{ "Prefab/Lobby3/DriverListUI/DriverListUI", new[] { "Ixvirex.Tank.UI.V3.DriverListUI" } },
+		{ "Prefab/Lobby3/DriverListUI/DriverListDetailUI", new[] { "Ixvirex.Tank.UI.V3.DriverListDetailUI" } },
+		{ "Prefab/Lobby3/DriverManagerUI/DriverManagerUI", new[] { "Ixvirex.Tank.UI.V3.DriverManagerUI" } },
+		{ "Prefab/Lobby3/DriverCombineUI/DriverCombineUI", new[] { "Ixvirex.Tank.UI.V3.DriverCombineUI" } },
+		{ "Prefab/Lobby3/DriverLevelUpUI/DriverLevelUpUI", new[] { "Ixvirex.Tank.UI.V3.DriverLevelUpUI" } },
+		{ "Prefab/RecruitUI/RecruitMenuUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitMenuUGUI" } },
+		{ "Prefab/RecruitUI/RecruitFlowMgrUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitFlowMgrUGUI" } },
+		{ "Prefab/RecruitUI/RecruitResultUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitResultUGUI" } },
+		{ "Prefab/RecruitUI/RecruitCheckDialogUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitCheckDialogUGUI" } },
+		{ "Prefab/Lobby3/NewAnnounceUI/NewAnnounceUI", new[] { "Ixvirex.Tank.UI.V3.NewAnnounceUI" } },
+		{ "Prefab/Lobby3/LobbyTutorial/LobbyTutorial", new[] { "Ixvirex.Tank.UI.V3.TeachManager" } },
+		{ "Prefab/UI/Iap/uGui/IapUI_uGui", new[] { "Ixvirex.Tank.UI.V3.IapManagerUGUI" } },
+		{ "Prefab/Lobby3/SupplementUI/SupplementUI", new[] { "Ixvirex.Tank.UI.V3.SupplementUI" } },
+		{ "Prefab/Lobby3/VipUI/VipUI", new[] { "Ixvirex.Tank.UI.V3.VipUI" } },
+		{ "UGUIPrefab/UI/Mission", new[] { "Ixvirex.Tank.UI.V3.U_Mission" } },
+		{ "Prefab/Lobby3/InboxUI/InboxUI", new[] { "Ixvirex.Tank.UI.V3.InboxLogic" } },
+		{ "Prefab/Lobby3/Community/CommunityUI", new[] { "Ixvirex.Tank.UI.V3.CommunityUI" } },
+		{ "Prefab/Lobby3/Leaderboard", new[] { "Ixvirex.Tank.UI.V3.Leaderboard.Leaderboard" } },
+		{ "UGUIPrefab/UI/LegionContainer", new[] { "Ixvirex.Tank.UI.V3.U_Legion" } },
+		{ "Prefab/Lobby3/BattleModeUI/MultiRoomUI", new[] { "Ixvirex.Tank.UI.V3.MultiRoomUI" } },
+		// The loot game and the tactics mode (its root, kept across the Tactics scenes).
+		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
+		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
+		{ "Tactics/Prefabs/Tactics", new[] { "Tactics" } },
+	};
+
+	// The concrete widget a scene holds where a serialized field names an abstract type.
+	static readonly System.Collections.Generic.Dictionary<Type, Type> ConcreteTypes = new System.Collections.Generic.Dictionary<Type, Type>
+	{
+		{ typeof(DaikonForge.Tween.Components.TweenComponentBase), typeof(DaikonForge.Tween.Components.TweenFloatProperty) },
+	};
+
+	// Serialized values that the scenes' objects hold beyond blank placeholders: "Type.field" -> the value, made for the component.
+	static readonly System.Collections.Generic.Dictionary<string, Func<Component, object>> SceneValues = new System.Collections.Generic.Dictionary<string, Func<Component, object>>
+	{
+		{ "SingleModeUI.OriginButtonList", ModeCards },
+		{ "SingleModeObj.m_Button", card => card.gameObject.AddComponent<UnityEngine.UI.Button>() },
+		{ "SingleModeObj.m_Rect", card => card.transform },
+		{ "LobbyAlertUI.Messages", alerts => new System.Collections.Generic.List<Ixvirex.Tank.UI.V3.LobbyAlertMessage> { Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message0"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message1"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message2"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message3") } },
+		{ "CheckBoxUI.m_CancelBtn", box => InspectorButton(box, "m_CancelBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnCancelBtnClick) },
+		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
+		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
+		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
+		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
+		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
+	};
+
+	// A child object holding a component that a prefab's list names.
+	static T Child<T>(Component owner, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(owner.transform, false);
+		return go.AddComponent<T>();
+	}
+
+	// A button whose click the prefab wires in the inspector.
+	static object InspectorButton(Component owner, string name, UnityEngine.Events.UnityAction click)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(owner.transform, false);
+		var button = go.AddComponent<UnityEngine.UI.Button>();
+		button.onClick.AddListener(click);
+		return button;
+	}
+
+	// The lobby's mode carousel: a card per mode id (SingleModeUI.GameMode 0 to 5), named as SingleModeUI finds it, each card its own button.
+	static object ModeCards(Component modeUI)
+	{
+		var links = new[] { SingleModeObj.LinkID.DeathMatch, SingleModeObj.LinkID.TeamMatchMode, SingleModeObj.LinkID.WeakBattle,
+			SingleModeObj.LinkID.BloodyBattleMode, SingleModeObj.LinkID.MutliMode, SingleModeObj.LinkID.ExperienceMode };
+		var cards = new System.Collections.Generic.List<GameObject>();
+		for (int id = 0; id < links.Length; id++)
+		{
+			var card = new GameObject("Button_" + (SingleModeUI.GameMode)id);
+			card.transform.SetParent(modeUI.transform, false);
+			var mode = card.AddComponent<SingleModeObj>();
+			mode.Id = id;
+			mode.ObjLinkID = links[id];
+			cards.Add(card);
+		}
+		return cards;
+	}
 
 	static readonly ConcurrentQueue<string> Commands = new ConcurrentQueue<string>();
 	static volatile bool inputEnded;
@@ -45,13 +164,16 @@ public static class UnityPlayer
 	/// <summary>Gives the engine the scene table and the scenes' assets.</summary>
 	public static void RegisterScenes()
 	{
+		Engine.ConcreteType = type => ConcreteTypes.TryGetValue(type, out var concrete) ? concrete : null;
 		Engine.SceneAsset = (type, field, fieldType) =>
 			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
+		Engine.SceneValue = (component, field) => SceneValues.TryGetValue(component.GetType().Name + "." + field, out var make) ? make(component) : null;
+		Engine.PrefabComponents = path => Prefabs.TryGetValue(path, out var names) ? System.Array.ConvertAll(names, FindType) : null;
 		foreach (var (scene, roots) in Scenes)
 			Engine.RegisterScene(scene, () => Build(roots));
-		// The map scenes (S010, ...) hold the level loader.
+		// The map scenes (S010, ...): the main camera, the spawn positions and the stage root; the level loader (Prefab/LevelLoaderV3) comes with the match.
 		foreach (var map in new[] { "S001", "S010", "S011", "S013", "S014", "S015" })
-			Engine.RegisterScene(map, () => Build(new[] { ("LevelLoader", false, new[] { "LevelLoader" }) }));
+			Engine.RegisterScene(map, () => Build(new[] { ("Main Camera", false, new[] { "UnityEngine.Camera" }), ("Position", false, new string[0]), ("SceneRoot", false, new[] { "Stage" }) }));
 	}
 
 	public static int Main(string[] args)
@@ -83,17 +205,23 @@ public static class UnityPlayer
 			if (persistent && GameObject.Find("/" + name) != null)
 				continue;
 			var go = new GameObject(name);
+			if (name == "Main Camera") go.tag = "MainCamera"; // as Unity tags a scene's main camera
 			if (persistent)
 				UnityEngine.Object.DontDestroyOnLoad(go);
 			foreach (var typeName in components)
 			{
-				var type = System.Type.GetType(typeName + ", Ixvirex") ?? System.Type.GetType(typeName + ", UnityEngine");
+				var type = FindType(typeName);
 				if (type == null)
 					Console.WriteLine("player: " + typeName + " is not in the build");
 				else
 					go.AddComponent(type);
 			}
 		}
+	}
+
+	static System.Type FindType(string typeName)
+	{
+		return System.Type.GetType(typeName + ", Ixvirex") ?? System.Type.GetType(typeName + ", UnityEngine");
 	}
 
 	static int Run()

@@ -43,12 +43,19 @@ namespace Ixvirex.Tests
 			for (int i = 0; i < count; i++) { Engine.Tick(1f / 30f); Thread.Sleep(5); }
 		}
 
-		/// <summary>Starts the program from its first scene unless the lobby is open, and runs it until the lobby is.</summary>
+		/// <summary>Starts the program afresh (every object of the last test gone, the socket closed) from its first scene.</summary>
+		public static void Restart()
+		{
+			foreach (var root in Engine.Roots())
+				UnityEngine.Object.DestroyImmediate(root);
+			Frames(1);
+			Load("NewLoad");
+		}
+
+		/// <summary>Starts the program afresh and runs it until the lobby is open.</summary>
 		public static void EnterLobby()
 		{
-			if (Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account != null)
-				return;
-			Load("NewLoad");
+			Restart();
 			RunUntil(() => Application.loadedLevelName == "NewLobby", 40, "the lobby");
 			Frames(30);
 		}

@@ -10,7 +10,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void LoadDownloadsTheTablesThenOpensLogin()
 		{
-			Game.Load("NewLoad");
+			Game.Restart();
 			Game.RunUntil(() => Application.loadedLevelName == "NewLogin", 30, "the login scene");
 			Assert.True(GameDataDownloader.TankData.ContainsKey("9001"));
 			Assert.True(GameDataDownloader.DriverData.Count > 0);
@@ -20,7 +20,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void FirstRunLogsInAsTrialAndOpensTheLobby()
 		{
-			Game.Load("NewLoad");
+			Game.Restart();
 			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 40, "the lobby");
 			Assert.StartsWith("guest", Client.Instance.SessionInfo.Account);
 			Assert.False(string.IsNullOrEmpty(Client.Instance.SessionKey));

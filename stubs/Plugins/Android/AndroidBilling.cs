@@ -89,11 +89,11 @@ public static class AndroidBilling
 			UnityThreadHelper.Dispatcher.Dispatch(() => listener.Invoke("onItemConsumed", new object[] { productId }));
 	}
 
-	/// <summary>The payment page's answer: unpaid, with no reason, unless a test paid it.</summary>
-	internal static void FinishBill()
+	/// <summary>The payment page's answer: unpaid, with no reason, unless a test paid it; a paid page sends back what it was opened with (its bill).</summary>
+	internal static void FinishBill(string page)
 	{
 		string answer = TakePayment()
-			? JsonConvert.SerializeObject(new Dictionary<string, object> { { "success", 1 }, { "send_back", "test-" + Guid.NewGuid() } })
+			? JsonConvert.SerializeObject(new Dictionary<string, object> { { "success", 1 }, { "send_back", page } })
 			: JsonConvert.SerializeObject(new Dictionary<string, object> { { "success", 0 }, { "reason", "" } });
 		AndroidHost.SendToSocket("OnPurchaseFinishBill", answer);
 	}

@@ -151,7 +151,7 @@ public static class AndroidHost
 			case 0x20000000: // PURCHASE_START
 			case 0x60000001: // PURCHASE_2_MEASY
 			case 0x60000002: // PURCHASE_2_WEB
-				AndroidBilling.FinishBill();
+				AndroidBilling.FinishBill(Text(obj));
 				break;
 		}
 	}

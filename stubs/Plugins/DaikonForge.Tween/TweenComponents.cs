@@ -125,7 +125,8 @@ namespace DaikonForge.Tween.Components
 			RaiseStarted();
 			if (pending == 0)
 			{
-				RaiseCompleted();
+				// Like a playing tween's, an empty group's completion comes in a later frame: callers subscribe after Play.
+				StartCoroutine(CompleteEmpty());
 				return;
 			}
 			if (mode == TweenGroupMode.Concurrent)
@@ -140,11 +141,18 @@ namespace DaikonForge.Tween.Components
 		public override void Stop()
 		{
 			pending = 0;
+			StopAllCoroutines();
 			foreach (var tween in tweens)
 			{
 				tween.TweenCompleted -= ChildCompleted;
 				tween.Stop();
 			}
+		}
+
+		private System.Collections.IEnumerator CompleteEmpty()
+		{
+			yield return null;
+			RaiseCompleted();
 		}
 
 		private void PlayNext()

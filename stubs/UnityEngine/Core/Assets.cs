@@ -93,7 +93,12 @@ namespace UnityEngine
 			if (loaded.TryGetValue(key, out asset) && asset != null) return asset;
 			string name = Path.GetFileName(path);
 			string file = textExtensions.Select(e => Path.Combine(Engine.DataPath, "Resources", path + e)).FirstOrDefault(File.Exists);
-			if (file == null) asset = Assets.Make(name, systemTypeInstance, null);
+			if (file == null)
+			{
+				asset = Assets.Make(name, systemTypeInstance, null);
+				GameObject prefab = asset as GameObject ?? (asset as Component)?.gameObject;
+				if (prefab != null) foreach (Type t in Engine.PrefabComponents?.Invoke(path) ?? Type.EmptyTypes) prefab.GetComponent(t);
+			}
 			else if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && file.EndsWith(".json"))
 				asset = Assets.Make(name, systemTypeInstance, JToken.Parse(File.ReadAllText(file)));
 			else if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(name, File.ReadAllBytes(file));

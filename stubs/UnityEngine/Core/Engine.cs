@@ -18,7 +18,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static int deferDepth;
 		static int placeholderDepth;
-		static readonly int PlaceholderDepthLimit = int.TryParse(Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_DEPTH"), out int d) ? d : 2;
+		static readonly int PlaceholderDepthLimit = int.TryParse(Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_DEPTH"), out int d) ? d : 4;
 		static bool quitSent;
 		static string pendingScene;
 		static bool pendingAdditive;
@@ -64,6 +64,15 @@ namespace UnityEngine
 
 		/// <summary>The assets (text files, ...) that a scene's serialized fields name: (component type, field, field type) -> asset or null. The player sets it.</summary>
 		public static Func<Type, string, Type, Object> SceneAsset;
+
+		/// <summary>The root components of a prefab that no file holds, by its Resources path (as the prefab would hold them), or null. The player sets it.</summary>
+		public static Func<string, Type[]> PrefabComponents;
+
+		/// <summary>A serialized field's value that a scene object holds beyond blank placeholders (a list of its children, ...): (component, field) -> value or null. The player sets it.</summary>
+		public static Func<Component, string, object> SceneValue;
+
+		/// <summary>For an abstract serialized field type, the concrete type a scene's object would hold (null: none). The player sets it.</summary>
+		public static Func<Type, Type> ConcreteType;
 
 		/// <summary>The live root objects, for the player's dump.</summary>
 		public static IEnumerable<GameObject> Roots()
@@ -163,7 +172,9 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); }
 			EndDefer();
 			foreach (MonoBehaviour behaviour in behaviours.ToArray())
-				if (!behaviour.destroyed && behaviour.isActiveAndEnabled) Call(behaviour, "OnLevelWasLoaded", Application.loadedLevel);
+				if (!behaviour.destroyed && behaviour.isActiveAndEnabled)   // OnLevelWasLoaded(int level) or OnLevelWasLoaded(), either may be a coroutine
+					Coroutines.StartIfRoutine(behaviour, FindMethod(behaviour.GetType(), "OnLevelWasLoaded", 1) != null
+						? Call(behaviour, "OnLevelWasLoaded", Application.loadedLevel) : Call(behaviour, "OnLevelWasLoaded"), "OnLevelWasLoaded");
 			if (operation != null) { operation.progress = 1f; operation.isDone = true; }
 		}
 
@@ -203,14 +214,19 @@ namespace UnityEngine
 		/// <summary>Gives an empty serialized reference field a blank child holding the component, as a scene with blank art would (depth-limited).</summary>
 		internal static Object MakePlaceholder(Component owner, string name, Type type)
 		{
-			// Past the limit only the engine's own types (Button, Text, Transform, ...) still get one, so the
-			// innermost game components keep their widgets while game-typed chains stop.
+			// Past the limit only widgets (the engine's Button, Text, Transform, ... and the game's own in UnityEngine.UI, such as
+			// GraphicRaycasterEx) still get one, so the innermost game components keep their widgets while game-typed chains stop.
 			if (placeholderDepth >= PlaceholderDepthLimit + 2) return null;
-			if (placeholderDepth >= PlaceholderDepthLimit && type.Assembly != typeof(Object).Assembly) return null;
+			if (placeholderDepth >= PlaceholderDepthLimit && type.Assembly != typeof(Object).Assembly && !(type.Namespace ?? "").StartsWith("UnityEngine")) return null;
+			// A game component's reference to a type that its object or one above holds is that one (a panel pointing back at its screen).
+			if (type.Assembly != typeof(Object).Assembly)
+				for (Transform t = owner.transform; t != null; t = t.parent)
+					foreach (Component c in t.gameObject.components)
+						if (c != owner && type.IsInstanceOfType(c) && !c.destroyed) return c;
 			placeholderDepth++;
 			try
 			{
-				GameObject child = new GameObject(name);
+				GameObject child = new GameObject(name) { isPlaceholder = true };
 				child.transform.SetParent(owner.transform, false);
 				if (type == typeof(GameObject)) return child;
 				return child.GetComponent(type) ?? child.AddComponent(type);

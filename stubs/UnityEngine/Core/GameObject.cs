@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool dontDestroyOnLoad;
 		internal bool isAsset;        // a prefab or bundle asset: not in the scene, no callbacks
-		internal bool isPlaceholder;  // a prefab no file holds: GetComponent of a missing type adds it
+		internal bool isPlaceholder;  // a prefab no file holds, or a scene's blank placeholder object: GetComponent of a missing type adds it
 		bool activeSelfField = true;
 		string tagField = "Untagged";
 
@@ -135,12 +135,13 @@ namespace UnityEngine
 
 		public Component GetComponentInParent(Type type)
 		{
+			// One that the object or one above holds; a blank placeholder adds a missing one only when none is there.
 			for (Transform t = transform; t != null; t = t.parent)
 			{
-				Component c = t.gameObject.GetComponent(type);
+				Component c = t.gameObject.components.FirstOrDefault(held => type.IsInstanceOfType(held) && !held.destroyed);
 				if (c != null) return c;
 			}
-			return null;
+			return GetComponent(type);
 		}
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)

@@ -43,10 +43,16 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(c.GetType()))
 			{
 				if (!IsSerialized(f) || f.GetValue(c) != null) continue;
+				object given = Engine.SceneValue != null ? Engine.SceneValue(c, f.Name) : null;
+				if (given != null) { f.SetValue(c, given); continue; }
 				Type type = f.FieldType;
+				// An abstract widget type stands for whichever concrete one the scene held: the player names it.
+				if (type.IsAbstract && Engine.ConcreteType != null) type = Engine.ConcreteType(type) ?? type;
 				if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters))
 				{
-					Object placeholder = Engine.MakePlaceholder(c, f.Name, type);
+					// A prefab the scene names where the player gives one; else a blank child.
+					Object placeholder = (type == typeof(GameObject) && Engine.SceneAsset != null ? Engine.SceneAsset(c.GetType(), f.Name, type) : null)
+						?? Engine.MakePlaceholder(c, f.Name, type);
 					if (placeholder != null) f.SetValue(c, placeholder);
 				}
 				else if (typeof(Object).IsAssignableFrom(type))

@@ -69,6 +69,8 @@ namespace Ixvirex.Tank.UI.V3
         void Awake()
         {
             mInstance = this;
+            // The pages read the lists that CommunityData caches from the replies.
+            CommunityData.EnsureInstance();
             m_Tab.OnTabCallback += OnTabClick;
             Client.Instance.OnExclamationPrompt += Instance_OnExclamationPrompt;
         }

@@ -202,6 +202,8 @@ namespace Ixvirex.Tank.UI.V3 {
 			mAnimator.ResetTrigger(mEndHash);
 
 			mAnimator.SetTrigger(show ? mStartHash : mEndHash);
+			// The side menu with the community and legion buttons comes and goes with the main menu.
+			CommunityMenu.Instance.Show(show);
 
 			MainMenuIsOpen = show;
 			// Reopening re-checks finished upgrades, since they may have completed while the menu

@@ -1,0 +1,218 @@
+// Stand-in for the game's server: the tactics mode ("weak battle" war), from the war map (WarMap, TerrainTable), the teams'
+// tanks (TeamTable), the formations (FormationTable) and the account's tanks and drivers. Replies in the shapes TacticsSocket reads.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public class Tactic { public int Group, Score, Joins, Wins; public string BattleArray = ""; public Dictionary<string, string[][]> Arrays = new Dictionary<string, string[][]>(); }
+
+	public partial class Lobby
+	{
+		// Fuel: the account's fuel, up to FuelMax; one comes back every FuelSeconds; buy_fuel gives FuelPerBuy for FuelCash cash.
+		const int FuelMax = 10, FuelSeconds = 600, FuelPerBuy = 5, FuelCash = 10;
+		readonly Dictionary<string, Tactic> tactics = new Dictionary<string, Tactic>();
+		readonly Dictionary<string, int[]> strongholdScores = new Dictionary<string, int[]>(); // stronghold -> east, west score
+
+		void AddTactics()
+		{
+			var war = new Dictionary<string, Action<Connection, JArray>>
+			{
+				{ "weak_session_status", (c, a) => c.Send("weak_session_status", new object[] { 1, TacticSession(c.Account) }) },
+				{ "get_stronghold_info", StrongholdInfo },
+				{ "weak_choice_enemy", ChoiceEnemy },
+				{ "get_weak_rank", WeakRank },
+				{ "get_world_status", (c, a) => c.Send("get_world_status", new object[] { IntArg(a, 0) == 2 ? 2 : 1, new Dictionary<string, object>(), 0, 0 }) },
+				{ "get_fuel_info", (c, a) => c.Send("get_fuel_info", new object[] { 1, FuelInfo(c.Account) }) },
+				{ "buy_fuel", BuyFuel },
+				{ "weak_battle", WeakBattle },
+				{ "get_weak_array_info", (c, a) => c.Send("get_weak_array_info", new object[] { 1, ArrayInfo(c.Account) }) },
+				{ "set_battle_array", SetBattleArray },
+			};
+			foreach (var command in war) commands[command.Key] = command.Value;
+		}
+
+		// The war's side: alternate joiners go east (1) and west (2).
+		Tactic TacticOf(Account a)
+		{
+			if (!tactics.TryGetValue(a.Id, out var t))
+				tactics[a.Id] = t = new Tactic { Group = tactics.Count % 2 + 1 };
+			return t;
+		}
+
+		// The war runs from Monday to Monday; its id is the week's.
+		static int WarSecondsLeft()
+		{
+			var now = DateTime.Now;
+			int days = ((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7;
+			return (int)(now.Date.AddDays(days == 0 ? 7 : days) - now).TotalSeconds;
+		}
+		static string WarId() { var now = DateTime.Now; return "war" + now.Year + "-" + System.Globalization.ISOWeek.GetWeekOfYear(now); }
+
+		Dictionary<string, object> TacticSession(Account a)
+		{
+			var t = TacticOf(a);
+			return new Dictionary<string, object>
+			{
+				{ "gmoney", a.GMoney }, { "cash", a.Cash }, { "userid", a.Id }, { "nick", a.Nick }, { "legion", a.LegionId }, { "group", t.Group },
+				{ "battle_score", TroopPower(t, t.BattleArray) }, { "exp", a.Exp }, { "array_no", t.BattleArray }, { "war_finish", WarSecondsLeft() }, { "w_id", WarId() },
+				{ "fuel_info", FuelInfo(a) },
+				{ "map_info", Table("WarMap").Values.Select(m => new Dictionary<string, object> { { "id", (string)m["Id"] }, { "name", (string)m["Name"] }, { "status", 1 }, { "group", (int)m["Team"] } }).ToArray() },
+			};
+		}
+
+		static object[] FuelInfo(Account a) => new object[] { a.Fuel, FuelMax, 0, FuelSeconds, 1, FuelPerBuy, FuelCash };
+
+		// A troop's power: each placed tank's TeamTable stats.
+		int TroopPower(Tactic t, string formation)
+		{
+			if (!t.Arrays.TryGetValue(formation, out var members)) return 0;
+			return members.Select(m => Table("TeamTable").Values.FirstOrDefault(r => (string)r["TankId"] == m[0]))
+				.Where(r => r != null).Sum(r => (int)r["Hp"] + (int)r["Atk"] + (int)r["Def"] + (int)r["Spd"]);
+		}
+
+		// get_stronghold_info ["WM01"]: [1, id, {scores, end_time, best players}, {num, win}].
+		void StrongholdInfo(Connection c, JArray args)
+		{
+			var id = Arg(args, 0);
+			if (Row("WarMap", id) == null)
+			{
+				c.Send("get_stronghold_info", new object[] { 0, id });
+				return;
+			}
+			var t = TacticOf(c.Account);
+			strongholdScores.TryGetValue(id, out var scores);
+			scores = scores ?? new int[2];
+			c.Send("get_stronghold_info", new object[] { 1, id,
+				new Dictionary<string, object> { { "my_score", t.Score }, { "east_score", scores[0] }, { "west_score", scores[1] }, { "end_time", WarSecondsLeft() },
+					{ "east_best", BestOf(1) }, { "west_best", BestOf(2) } },
+				new Dictionary<string, object> { { "num", t.Joins }, { "win", t.Wins } } });
+		}
+
+		Dictionary<string, object> BestOf(int group)
+		{
+			var best = tactics.Where(p => p.Value.Group == group && accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).FirstOrDefault();
+			if (best.Value == null) return new Dictionary<string, object>();
+			best.Value.Arrays.TryGetValue(best.Value.BattleArray, out var members);
+			return new Dictionary<string, object> { { "nick", accounts[best.Key].Nick }, { "group", group }, { "score", best.Value.Score }, { "tankdriver", (members ?? new string[0][]).Where(m => m[0] != "0").ToArray() } };
+		}
+
+		// weak_choice_enemy: players of the other side with a troop; [type, [{userid, nick, legion_tag, battle_score, tank_driver}]] or [0, message].
+		void ChoiceEnemy(Connection c, JArray args)
+		{
+			var me = TacticOf(c.Account);
+			var enemies = tactics.Where(p => p.Value.Group != me.Group && p.Value.BattleArray != "" && accounts.ContainsKey(p.Key)).Take(3)
+				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "battle_score", TroopPower(p.Value, p.Value.BattleArray) },
+					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].FirstOrDefault(m => m[0] != "0") ?? new[] { "", "" } } }).ToArray();
+			c.Send("weak_choice_enemy", enemies.Length > 0 ? new object[] { 1, enemies } : new object[] { 0, "No enemy troop to fight yet." });
+		}
+
+		// get_weak_rank [type, from, count]: [type, from, [rows], {rank, ...mine}].
+		void WeakRank(Connection c, JArray args)
+		{
+			var order = tactics.Where(p => accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).ToList();
+			Func<KeyValuePair<string, Tactic>, Dictionary<string, object>> row = p => new Dictionary<string, object>
+				{ { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "flag", accounts[p.Key].Flag }, { "score", p.Value.Score }, { "fighting_ability", TroopPower(p.Value, p.Value.BattleArray) } };
+			int from = IntArg(args, 1), count = IntArg(args, 2) > 0 ? IntArg(args, 2) : 20;
+			TacticOf(c.Account);
+			int mine = order.FindIndex(p => p.Key == c.Account.Id);
+			var me = row(order[mine]);
+			me["rank"] = mine + 1;
+			c.Send("get_weak_rank", new object[] { IntArg(args, 0), from, order.Skip(from).Take(count).Select(row).ToArray(), me });
+		}
+
+		void BuyFuel(Connection c, JArray args)
+		{
+			if (c.Account.Fuel >= FuelMax)
+				c.Send("buy_fuel", new object[] { 0, "The fuel is full." });
+			else if (!Pay(c.Account, 1, FuelCash))
+				c.Send("buy_fuel", new object[] { 0, NoMoney });
+			else
+			{
+				c.Account.Fuel = Math.Min(FuelMax, c.Account.Fuel + FuelPerBuy);
+				c.Send("buy_fuel", new object[] { 1, "" });
+			}
+		}
+
+		// [1, {array: {formation: [[tank, driver serial], ...]}, driver: {serial: {level, total_plus, item_id}}, tank: {id: {power_lv, speed_lv, reload_lv, armor_lv}}}]
+		Dictionary<string, object> ArrayInfo(Account a)
+		{
+			var t = TacticOf(a);
+			return new Dictionary<string, object>
+			{
+				{ "array", t.Arrays.ToDictionary(p => p.Key, p => (object)p.Value) },
+				{ "driver", a.Drivers.Values.ToDictionary(d => d.Serial, d => (object)new Dictionary<string, object> { { "level", d.Level }, { "total_plus", d.Level }, { "item_id", d.ItemId } }) },
+				{ "tank", a.Tanks.Values.ToDictionary(k => k.Id, k => (object)new Dictionary<string, object> { { "power_lv", k.Levels[0] }, { "speed_lv", k.Levels[1] }, { "reload_lv", k.Levels[2] }, { "armor_lv", k.Levels[3] } }) },
+			};
+		}
+
+		// set_battle_array [[formation, [[tank, driver], ...], "1" for the battle troop], ...]: [1, ""] or [0, message].
+		void SetBattleArray(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var arrays = new Dictionary<string, string[][]>();
+			string battle = "", error = null;
+			foreach (var entry in args.OfType<JArray>())
+			{
+				var formation = (string)entry[0];
+				var members = (entry[1] as JArray ?? new JArray()).OfType<JArray>().Select(m => new[] { (string)m[0], (string)m[1] }).ToArray();
+				if (Row("FormationTable", formation) == null) error = "No such formation.";
+				else if (members.Any(m => m[0] != "0" && !a.Tanks.ContainsKey(m[0])) || members.Any(m => m[1] != "0" && !a.Drivers.ContainsKey(m[1]))) error = "A tank or driver is not yours.";
+				arrays[formation] = members;
+				if (Arg(entry, 2) == "1") battle = formation;
+			}
+			if (error != null)
+			{
+				c.Send("set_battle_array", new object[] { 0, error });
+				return;
+			}
+			var t = TacticOf(a);
+			foreach (var p in arrays) t.Arrays[p.Key] = p.Value;
+			if (battle != "") t.BattleArray = battle;
+			c.Send("set_battle_array", new object[] { 1, "" });
+		}
+
+		// weak_battle [enemy, stronghold, battle id]: the stronghold's fuel is paid, the stronger troop wins; [1, {battle script}] or [0, message].
+		void WeakBattle(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var me = TacticOf(a);
+			var point = Row("WarMap", Arg(args, 1));
+			tactics.TryGetValue(Arg(args, 0), out var enemy);
+			int fuel = point == null ? 0 : (int)point["FuelConsume"];
+			string error = point == null ? "No such stronghold." : me.BattleArray == "" ? "Set your battle troop first." : enemy == null || enemy.BattleArray == "" ? "No such enemy." : a.Fuel < fuel ? "Not enough fuel." : null;
+			if (error != null)
+			{
+				c.Send("weak_battle", new object[] { 0, error });
+				return;
+			}
+			a.Fuel -= fuel;
+			int mine = TroopPower(me, me.BattleArray), theirs = TroopPower(enemy, enemy.BattleArray);
+			bool win = mine >= theirs;
+			int score = (int)Row("scoreMatch", win ? "SM01" : "SM02")["Score"];
+			me.Joins++;
+			if (win) { me.Wins++; me.Score += score + (int)point["OccupiedScore"]; } else me.Score += score;
+			if (!strongholdScores.ContainsKey((string)point["Id"])) strongholdScores[(string)point["Id"]] = new int[2];
+			strongholdScores[(string)point["Id"]][me.Group - 1] += score;
+			var teams = new[] { (a.Nick, me, mine), (accounts[Arg(args, 0)].Nick, enemy, theirs) };
+			c.Send("weak_battle", new object[] { 1, new Dictionary<string, object>
+			{
+				{ "terrain", (string)point["Terrain"] },
+				{ "team_nick", teams.Select(x => x.Item1).ToArray() },
+				{ "team_group", teams.Select(x => x.Item2.Group).ToArray() },
+				{ "team_HP", teams.Select(x => x.Item3).ToArray() },
+				{ "orignal_battle_score", teams.Select(x => x.Item3).ToArray() },
+				{ "array2terrain", new[] { 0, 0 } },
+				{ "array2array", new[] { 0, 0 } },
+				{ "driver_bonus", new[] { new Dictionary<string, object>(), new Dictionary<string, object>() } },
+				{ "battle_array", teams.Select(x => x.Item2.BattleArray).ToArray() },
+				{ "tanks", teams.Select(x => x.Item2.Arrays[x.Item2.BattleArray].Select((m, i) => new Dictionary<string, object> { { "tank_id", m[0] }, { "seat", i + 1 }, { "driver_id", m[1] }, { "each_data", new Dictionary<string, object>() } }).Where(m => (string)m["tank_id"] != "0").ToArray()).ToArray() },
+				// One blow: the winner's first tank takes the loser's whole troop HP.
+				{ "battle_process", new[] { new[] { win ? 0 : 1, 1, win ? 1 : 0, 1, win ? theirs : mine, 0 } } },
+				{ "game_stat", new object[] { score, new[] { 0, 0 }, new[] { 0, 0 }, win ? 1 : 2 } },
+			} });
+		}
+	}
+}

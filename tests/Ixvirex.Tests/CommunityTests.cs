@@ -1,0 +1,89 @@
+using System.IO;
+using System.Net.Sockets;
+using Ixvirex.Tank.UI.V3;
+using Newtonsoft.Json.Linq;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ixvirex.Tests
+{
+	// Community (job 16), chat (17): the lobby's community window and chat against the server stand-in,
+	// with a second player on a raw socket speaking the line protocol.
+	public class CommunityTests
+	{
+		const string Window = "Lobby/UITop/CommunityUI(Clone)/";
+
+		// A second player: a trial login on its own connection; Send writes a command and returns the reply line of that key.
+		sealed class OtherPlayer
+		{
+			readonly StreamReader reader;
+			readonly StreamWriter writer;
+			public readonly string Account, Nick;
+
+			public OtherPlayer()
+			{
+				var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
+				reader = new StreamReader(stream);
+				writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
+				Send("connect_info", "[\"\"]");
+				Send("trial_login", "[\"\"]");
+				var session = JArray.Parse(Send("session_status", "").Substring(15))[1];
+				Account = (string)session["userid"];
+				Nick = (string)session["nick"];
+			}
+
+			public string Send(string command, string json)
+			{
+				writer.WriteLine(command + " " + json);
+				string line;
+				while (!(line = reader.ReadLine()).StartsWith(command + " ")) { }
+				return line;
+			}
+		}
+
+		static CommunityUI OpenCommunity()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/CommunityBtn");
+			Assert.True(CommunityUI.isOpen);
+			return CommunityUI.Instance;
+		}
+
+		[Fact]
+		public void PlayerFoundByNameAndInvitedShowsInTheFriendListOnceAccepted()
+		{
+			var other = new OtherPlayer();
+			var window = OpenCommunity();
+			window.GetComponentInChildren<SearchPage>().Open();
+			Game.Player("type " + Window + "m_Search/m_InputField " + other.Nick);
+			Game.Player("click " + Window + "m_Search/m_SearchBtn");
+			Game.RunUntil(() => window.transform.Find("m_Search/m_Nickname").GetComponent<Text>().text == other.Nick, 5, "the search result");
+			Game.Player("click " + Window + "m_Search/m_InviteBtn");
+			Game.RunUntil(() => other.Send("invite_friend_list", "").Contains(Client.Instance.SessionInfo.Account), 5, "the invite");
+
+			other.Send("accept_invite_friend", "[\"" + Client.Instance.SessionInfo.Account + "\"]");
+			window.GetComponentInChildren<FriendListPage>().Open();
+			Game.RunUntil(() => CommunityData.FriendList.Exists(f => f.Nickname == other.Nick), 5, "the friend in the list");
+		}
+
+		[Fact]
+		public void SearchingAnUnknownNameShowsTheNoPlayerTip()
+		{
+			var window = OpenCommunity();
+			window.GetComponentInChildren<SearchPage>().Open();
+			Game.Player("type " + Window + "m_Search/m_InputField NobodyByThisName");
+			Game.Player("click " + Window + "m_Search/m_SearchBtn");
+			Game.RunUntil(() => window.transform.Find("m_Search/m_NoPlayerTip").GetComponent<Text>().enabled, 5, "the no-player tip");
+		}
+
+		[Fact]
+		public void WorldChatMessageSentComesBackUnderThePlayersNickname()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_MainMenu/ChatBtn");
+			ChatManager.Instance.Textbox.Text = "hello tanks";
+			Game.Player("click Lobby/SendBtn");
+			Game.RunUntil(() => Client.Instance.WorldChatList.Exists(c => c.Msg == "hello tanks" && c.NickName == Client.Instance.SessionInfo.Nickname), 5, "the message back");
+		}
+	}
+}

@@ -1,0 +1,100 @@
+using System;
+using Ixvirex.Tank.UI.V3;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ixvirex.Tests
+{
+	// Battle preparation, the garage and upgrades, the drivers and the recruit (jobs 6 to 9).
+	public class GarageTests
+	{
+		// The player's server account, set up and then logged in again so the client reads it.
+		static GameServer.Account Relogin(Action<GameServer.Account> setUp)
+		{
+			Game.EnterLobby();
+			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			setUp(account);
+			Game.Load("NewLoad");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == account.Level, 40, "the lobby");
+			Game.Frames(30);
+			return account;
+		}
+
+		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
+
+		static void OpenGarageAndShow(string tankId)
+		{
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
+			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/GarageBtn");
+			Game.RunUntil(() => Garage.Instance != null && Garage.Instance.Buttons.Exists(b => b.Id == tankId), 5, "the garage list");
+			Garage.Instance.Buttons.Find(b => b.Id == tankId).Button_Click(true);
+			Game.Frames(5);
+		}
+
+		[Fact]
+		public void BuyingATankSpendsTheMoneyAndTheGarageHoldsIt()
+		{
+			var account = Relogin(a => { a.Level = 3; a.GMoney = 30000; a.Tanks.Remove("9002"); });
+			OpenGarageAndShow("9002");
+			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/BuyBtn");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+			Game.RunUntil(() => LobbyData.AllTankInfo.Find(t => t.Id == "9002").Owned, 5, "the tank bought");
+
+			Assert.Equal(10000, Client.Instance.SessionInfo.GMoney);
+			Assert.Equal("10,000", Text("Lobby/m_Info/TankCoin"));
+			Assert.True(account.Tanks.ContainsKey("9002"));
+			Assert.True(Engine.FindByPath("Lobby/UIRoot/Garage(Clone)/AssignButton/NormalBtn").activeSelf);
+		}
+
+		[Fact]
+		public void ATankThePlayerCannotAffordShowsTheNoMoneyMessage()
+		{
+			Relogin(a => { a.Level = 3; a.GMoney = 1000; a.Tanks.Remove("9002"); });
+			OpenGarageAndShow("9002");
+			Assert.Equal("20,000", Text("Lobby/UIRoot/Garage(Clone)/AssignButton/LockLabel"));
+			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/LockBtn");
+			Assert.Equal(Localization2.Localize("inf066"), Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+		}
+
+		[Fact]
+		public void AnUpgradeFinishedByCashRaisesThePartsLevel()
+		{
+			var account = Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 5000; a.Cash = 100; });
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
+			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/UpgradeBtn");
+			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/GunBtn");
+			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradeByCoinBtn");
+			Game.RunUntil(() => account.TankStrengthen != null && Client.Instance.SessionInfo.GMoney == 4500, 5, "the upgrade started");
+			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradingFinishBtn");
+			Game.RunUntil(() => account.TankStrengthen == null, 5, "the upgrade finished");
+			Assert.Equal(1, account.Tanks["9001"].Levels[(int)TankComponent.Gun]);
+		}
+
+		[Fact]
+		public void RepairingBeforeBattleSpendsTankCoinsAndRestoresTheTank()
+		{
+			var account = Relogin(a => { a.Tanks["9001"].Durability = 50; a.GMoney = 5000; });
+			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
+			Game.RunUntil(() => Engine.FindByPath("Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn")?.activeSelf == true, 5, "the repair button");
+			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn");
+			Game.RunUntil(() => account.Tanks["9001"].Durability == 100, 5, "the repair");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == 4000, 5, "the money");
+			Assert.False(Engine.FindByPath("Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn").activeSelf);
+		}
+
+		[Fact]
+		public void ARecruitWithARecruitPointAddsADriver()
+		{
+			var account = Relogin(a => { a.Recruitment = 12; a.Drivers.Clear(); });
+			RecruitMenuUGUI.OpenAfterRemoveAll();
+			Game.Frames(5);
+			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
+			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
+			Game.RunUntil(() => account.Drivers.Count == 1, 5, "the recruit");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Recruitment == 2, 5, "the recruit points");
+		}
+	}
+}

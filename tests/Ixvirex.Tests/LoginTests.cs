@@ -1,0 +1,128 @@
+using System;
+using Ixvirex.Networking;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using V3Login = Ixvirex.Tank.UI.V3.Login;
+
+namespace Ixvirex.Tests
+{
+	// Login in its forms (id and password, Facebook, Twitter), registration, and the dropped connection (jobs 2 and 3).
+	public class LoginTests : IDisposable
+	{
+		const string CheckBox = "Login/m_SelfPanel/CheckBoxUI(Clone)/";
+
+		// The next start signs in as the trial player again, as the other tests expect.
+		public void Dispose()
+		{
+			MainGame.IsDisconnect = false;
+			PlayerPrefs.SetInt("loginType", (int)emLoginType.Trial);
+			PlayerPrefs.SetInt("TRIAL_LOGIN_ENABLE", 1);
+		}
+
+		// Logs out from the lobby, as the account screen does, and waits for the login panel.
+		static void OpenLoginPanel()
+		{
+			Game.EnterLobby();
+			V3Login.Logout(false);
+			Game.RunUntil(() => Application.loadedLevelName == "NewLogin" && V3Login.Instance != null, 30, "the login panel");
+			Game.Frames(5);
+		}
+
+		static void LogIn(string id, string password)
+		{
+			Game.Player("click Login/m_LoginPanel/m_SwitchToIxvirexBtn");
+			Game.Player("type Login/m_LoginPanel/m_IdInputField " + id);
+			Game.Player("type Login/m_LoginPanel/m_PasswordInputField " + password);
+			Game.Player("click Login/m_LoginPanel/m_LoginBtn");
+		}
+
+		static string Shown(string path)
+		{
+			var go = Engine.FindByPath(path);
+			return go == null ? null : go.GetComponent<Text>().text;
+		}
+
+		[Fact]
+		public void AccountAndPasswordOpenTheLobby()
+		{
+			Game.Server.Lobby.Add("pilot", "password1", "Pilot");
+			OpenLoginPanel();
+			LogIn("pilot", "password1");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account == "pilot", 30, "the lobby");
+			Assert.Equal("Pilot", Client.Instance.SessionInfo.Nickname);
+		}
+
+		[Fact]
+		public void WrongPasswordShowsTheServersMessage()
+		{
+			Game.Server.Lobby.Add("pilot2", "password1", "Pilot2");
+			OpenLoginPanel();
+			LogIn("pilot2", "password2");
+			Game.RunUntil(() => Shown(CheckBox + "m_Message") == "Wrong password.", 20, "the error message");
+			Assert.Equal(Localization2.Localize("lgi012"), Shown(CheckBox + "m_Title"));
+			Assert.Equal("NewLogin", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void FacebookButtonSignsInThroughTheDevice()
+		{
+			OpenLoginPanel();
+			Game.Player("click Login/m_LoginPanel/m_FacebookBtn");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 30, "the lobby");
+			Assert.StartsWith("player", Client.Instance.SessionInfo.Account);
+			Assert.Equal((int)emLoginType.Facebook, PlayerPrefs.GetInt("loginType"));
+		}
+
+		[Fact]
+		public void TwitterButtonSignsInThroughTheDevice()
+		{
+			OpenLoginPanel();
+			Game.Player("click Login/m_LoginPanel/m_TwitterBtn");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 30, "the lobby");
+			Assert.StartsWith("player", Client.Instance.SessionInfo.Account);
+			Assert.Equal((int)emLoginType.Twitter, PlayerPrefs.GetInt("loginType"));
+		}
+
+		[Fact]
+		public void RegistrationTurnsTheTrialIntoAnAccount()
+		{
+			if (!Client.Instance.IsTrialLogin)
+				Game.Load("NewLoad");
+			Game.EnterLobby();
+			string guest = Client.Instance.SessionInfo.Account;
+			Ixvirex.Tank.UI.V3.RegisterUI.OpenUI();
+			Game.Frames(5);
+			const string form = "Lobby/UITop/RegisterUI(Clone)/";
+			foreach (var (field, text) in new[] { ("m_Password", "password1"), ("m_ConfirmPassword", "password1"), ("m_eMail", "pilot@example.com"), ("m_Year", "1990"), ("m_Month", "5"), ("m_Day", "17") })
+				Game.Player("type " + form + field + " " + text);
+			Game.Player("click " + form + "m_SignUpBtn");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Account == guest + "@an", 20, "the new account");
+		}
+
+		[Fact]
+		public void DroppedConnectionShowsTheDisconnectMessageAndReconnects()
+		{
+			Game.EnterLobby();
+			Game.Server.Lobby.Drop(Client.Instance.SessionInfo.Account);
+			Game.RunUntil(() => Shown(CheckBox + "m_Message") == Localization2.Localize("cnt011"), 20, "the disconnect message");
+			Assert.True(MainGame.IsDisconnect);
+			Game.Player("click " + CheckBox + "m_CancelBtn");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 30, "the lobby again");
+			Assert.False(MainGame.IsDisconnect);
+		}
+
+		[Fact]
+		public void SessionStatusReadsTheStringArrayInsideTheUntypedReply()
+		{
+			Game.EnterLobby();
+			string account = Client.Instance.SessionInfo.Account;
+			Client.Instance.ClientSocket(new SocketCommand("session_status",
+				"[1,{\"userid\":\"" + account + "\",\"lv_exp_start_end\":[120,2000],\"designate_gun2_ids\":[\"4001\",\"4002\",\"0\"]}]"));
+			Assert.Equal(new[] { "4001", "4002", "0" }, Client.Instance.SessionInfo.RecentGun2Id);
+			Assert.Equal(2000, Client.Instance.SessionInfo.NextLevelExp);
+			NetworkManager.Instance.WriteSocket("session_status");
+			Game.RunUntil(() => Client.Instance.SessionInfo.NextLevelExp != 2000, 10, "the server's session");
+		}
+	}
+}

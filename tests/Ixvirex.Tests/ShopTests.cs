@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using Ixvirex.Networking;
+using Ixvirex.Tank.UI.V3;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using V3 = Ixvirex.Tank.UI.V3;
+
+namespace Ixvirex.Tests
+{
+	// Shop / IAP (job 10), magnet top-ups (11), VIP (12), missions (14), inbox (15), against the server stand-in and the
+	// Android host stand-in, whose billing answers unpaid unless the test pays.
+	public class ShopTests
+	{
+		const string Shop = "Lobby/UITop/IapUI_uGui(Clone)/";
+
+		static GameServer.Account Account => Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+
+		static Text Dialog => CheckBoxUI.Instance.transform.Find("m_Message").GetComponent<Text>();
+
+		// The player opens the shop, takes the first payment method and buys its first offer (60 gold).
+		static void BuyFirstOffer()
+		{
+			Game.EnterLobby();
+			if (CheckBoxUI.Instance != null) Dialog.text = "";
+			Game.Player("click Lobby/m_MainMenu/BuyBtn");
+			Game.RunUntil(() => IapDatabase.HasData, 5, "the offers");
+			Game.Player("click " + Shop + "m_IapSelector/m_PaymentOption/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_Button");
+			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
+		}
+
+		[Fact]
+		public void PurchaseFromTheShopEndsUnpaidWithTheFailureMessage()
+		{
+			BuyFirstOffer();
+			int cash = Account.Cash;
+			Game.RunUntil(() => CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap109"), 5, "the failure message");
+			Game.Frames(10);
+			Assert.Equal(cash, Account.Cash);
+			Assert.Equal(cash, Client.Instance.SessionInfo.Cash);
+		}
+
+		[Fact]
+		public void PaidPurchaseAddsTheGoldAndShowsTheSuccessMessage()
+		{
+			Game.EnterLobby();
+			int cash = Account.Cash;
+			AndroidBilling.PayNextPurchaseForTest();
+			BuyFirstOffer();
+			Game.RunUntil(() => CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap108"), 5, "the success message");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
+		}
+
+		// The client's magnets are short (as the server's current_rob push says); the player refills them from the top bar.
+		static void RefillMagnets()
+		{
+			Game.EnterLobby();
+			Account.Rob = 0;
+			Client.Instance.ClientSocket(new SocketCommand("current_rob", "[0,600]"));
+			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
+			Game.RunUntil(() => SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the refill price");
+			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
+		}
+
+		[Fact]
+		public void MagnetRefillPaysCashAndFillsTheMagnets()
+		{
+			Game.EnterLobby();
+			int cash = Account.Cash;
+			RefillMagnets();
+			Game.RunUntil(() => Client.Instance.SessionInfo.Rob == Account.RobMax, 5, "the magnets");
+			Assert.Equal(cash - 10, Account.Cash);
+		}
+
+		[Fact]
+		public void MagnetRefillWithoutEnoughCashShowsTheServersError()
+		{
+			Game.EnterLobby();
+			int cash = Account.Cash;
+			Account.Cash = 5; // spent elsewhere: the client still shows the old balance, the server refuses
+			try
+			{
+				RefillMagnets();
+				Game.RunUntil(() => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == "Not enough money."), 5, "the error");
+				Assert.Equal(0, Account.Rob);
+			}
+			finally
+			{
+				Account.Cash = cash;
+			}
+		}
+
+		[Fact]
+		public void VipButtonOpensTheVipScreenWhileVipLasts()
+		{
+			Game.EnterLobby();
+			long expire = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
+			Client.Instance.ClientSocket(new SocketCommand("current_vip_expire", "[" + expire + "]"));
+			Game.Frames(5);
+			Assert.True(Lobby.Instance.Info.transform.Find("VipBonusBtn").gameObject.activeSelf);
+			Game.Player("click Lobby/m_Info/VipBonusBtn");
+			Assert.True(MonoSingleton<VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
+		}
+
+		[Fact]
+		public void MissionButtonShowsTheDailyMissions()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Info/MissionBtn");
+			Game.RunUntil(() => U_Mission.Instance != null && U_Mission.Instance.transform.Find("OneMission/ProgressText").GetComponent<Text>().text != "", 5, "the daily missions");
+		}
+
+		[Fact]
+		public void InboxGiftTakenAddsItsCoins()
+		{
+			Game.EnterLobby();
+			Account.Inbox.Add(new GameServer.Gift { Bid = 7001, RewardNo = "M01", Num = 300 });
+			int gmoney = Account.GMoney;
+			Game.Player("click Lobby/m_Info/RewardBtn");
+			V3.InboxItem gift = null;
+			Game.RunUntil(() => (gift = V3.InboxLogic.Instance.GetComponentsInChildren<V3.InboxItem>().FirstOrDefault(i => i.Bid == 7001)) != null, 5, "the gift");
+			V3.InboxLogic.Instance.OnRewardClick(gift);
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == gmoney + 300, 5, "the coins");
+			Assert.Empty(Account.Inbox);
+		}
+	}
+}
