@@ -18,7 +18,7 @@ namespace GameServer
 
 	public partial class Lobby
 	{
-		const int MaxFriends = 50, LegionCreateGMoney = 10000;
+		const int MaxFriends = 50, LegionCreateGMoney = 10000, MaxLegionMembers = 30;
 		readonly Dictionary<string, Legion> legions = new Dictionary<string, Legion>();
 		int mailCount, legionCount;
 
@@ -53,7 +53,7 @@ namespace GameServer
 				{ "apply_legion", ApplyLegion },
 				{ "cancel_legion_apply", CancelLegionApply },
 				{ "search_legion", SearchLegion },
-				{ "recommend_legion", (c, a) => c.Send("recommend_legion", new object[] { 1, 1, legions.Values.Take(10).Select(LegionData).ToArray() }) },
+				{ "recommend_legion", (c, a) => c.Send("recommend_legion", new object[] { 1, LegionStatus(c.Account).Status, legions.Values.Take(10).Select(LegionData).ToArray() }) },
 				{ "get_legion_by_id", (c, a) => c.Send("get_legion_by_id", legions.TryGetValue(Arg(a, 0), out var l) ? new object[] { 1, LegionData(l) } : new object[] { 0, "No such legion." }) },
 				{ "legion_personnel_changes", LegionPersonnel },
 				{ "check_legion_apply", (c, a) => c.Send("check_legion_apply", new object[] { 1, legions.Values.Any(l => l.Applicants.Contains(Arg(a, 0))) ? "applied" : "" }) },
@@ -210,23 +210,34 @@ namespace GameServer
 					listener.Send("channel", new object[] { channel, text, content });
 		}
 
+		int LegionScore(Legion l) => l.Members.Sum(m => accounts[m].BestScore);
+
 		Dictionary<string, object> LegionData(Legion l)
 		{
 			return new Dictionary<string, object>
 			{
-				{ "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "type", l.Type }, { "info", l.Info }, { "leader", accounts.GetValueOrDefault(l.Leader)?.Nick ?? "" },
-				{ "member_num", l.Members.Count }, { "score", l.Members.Sum(m => accounts[m].BestScore) },
-				{ "member", l.Members.Select(m => new Dictionary<string, object> { { "account", m }, { "nick", accounts[m].Nick }, { "lv", accounts[m].Level }, { "position", l.Position(m) } }).ToArray() },
-				{ "apply", l.Applicants.Select(m => new Dictionary<string, object> { { "account", m }, { "nick", accounts[m].Nick }, { "lv", accounts[m].Level } }).ToArray() },
+				{ "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "type", l.Type }, { "info", l.Info }, { "num", l.Members.Count }, { "max", MaxLegionMembers },
+				{ "score", LegionScore(l) }, { "rank", 1 + legions.Values.Count(o => LegionScore(o) > LegionScore(l)) },
+				{ "member", l.Members.Select(m => new Dictionary<string, object>
+				{
+					{ "account", m }, { "name", accounts[m].Nick }, { "flag", accounts[m].Flag }, { "level", accounts[m].Level }, { "position", l.Position(m) }, { "score", accounts[m].BestScore }, { "last_play", 0 },
+				}).ToArray() },
 			};
 		}
 
+		// The player's standing as get_legion_info's reply code gives it (LegionStatus): 1 in no legion, 2 in one, 3 waiting for a leader to answer.
+		(int Status, Legion Legion) LegionStatus(Account a)
+		{
+			if (a.LegionId != "0") return (2, legions[a.LegionId]);
+			var applied = legions.Values.FirstOrDefault(l => l.Applicants.Contains(a.Id));
+			return applied == null ? (1, null) : (3, applied);
+		}
+
+		// get_legion_info: [status, legion] (an empty one when in none).
 		void GetLegionInfo(Connection c, JArray args)
 		{
-			if (c.Account.LegionId == "0")
-				c.Send("get_legion_info", new object[] { 0, "You are in no legion." });
-			else
-				c.Send("get_legion_info", new object[] { 1, LegionData(legions[c.Account.LegionId]) });
+			var (status, legion) = LegionStatus(c.Account);
+			c.Send("get_legion_info", new object[] { status, legion == null ? new Dictionary<string, object>() : LegionData(legion) });
 		}
 
 		// create_legion [type, name, tag, info].
@@ -279,7 +290,8 @@ namespace GameServer
 			c.Send("edit_legion_type_and_info", new object[] { 1, l.Type, l.Info });
 		}
 
-		// apply_legion [legion, action, account]: action 3 applies (type 0 legions take the player at once), 1 accepts, 2 refuses an applicant.
+		// apply_legion [legion, action, account]: action 3 applies (type 0 legions take the player at once, type 2 take none), 1 accepts, 2 refuses an applicant,
+		// 4 removes a member (the member leaving, or the leader's kick).
 		void ApplyLegion(Connection c, JArray args)
 		{
 			string id = Arg(args, 0), account = Arg(args, 2);
@@ -291,8 +303,18 @@ namespace GameServer
 			}
 			if (action == 3)
 			{
-				if (player.LegionId != "0") { c.Send("apply_legion", new object[] { 0, action, account, "You are in a legion." }); return; }
+				string error = player.LegionId != "0" ? "You are in a legion." : l.Type == 2 ? "The legion takes no members." : l.Members.Count >= MaxLegionMembers ? "The legion is full." : null;
+				if (error != null) { c.Send("apply_legion", new object[] { 0, action, account, error }); return; }
 				if (l.Type == 0) Join(l, player); else if (!l.Applicants.Contains(account)) l.Applicants.Add(account);
+			}
+			else if (action == 4)
+			{
+				if (!l.Members.Contains(account) || (account != c.Account.Id && LeaderLegion(c.Account) != l))
+				{
+					c.Send("apply_legion", new object[] { 0, action, account, "You may not remove that member." });
+					return;
+				}
+				Leave(l, player);
 			}
 			else if (LeaderLegion(c.Account) != l || !l.Applicants.Remove(account))
 			{
@@ -308,6 +330,16 @@ namespace GameServer
 			l.Members.Add(player.Id);
 			player.LegionId = l.Id;
 			foreach (var other in legions.Values) other.Applicants.Remove(player.Id);
+		}
+
+		// A member leaves: an emptied legion closes, a leaving leader hands the lead to the next member.
+		void Leave(Legion l, Account player)
+		{
+			l.Members.Remove(player.Id);
+			l.Positions.Remove(player.Id);
+			player.LegionId = "0";
+			if (l.Members.Count == 0) legions.Remove(l.Id);
+			else if (l.Leader == player.Id) { l.Leader = l.Members[0]; l.Positions[l.Leader] = 1; }
 		}
 
 		void CancelLegionApply(Connection c, JArray args)
@@ -338,12 +370,7 @@ namespace GameServer
 				return;
 			}
 			if (position == 0)
-			{
-				l.Members.Remove(account);
-				accounts[account].LegionId = "0";
-				if (l.Members.Count == 0) legions.Remove(l.Id);
-				else if (l.Leader == account) { l.Leader = l.Members[0]; l.Positions[l.Leader] = 1; }
-			}
+				Leave(l, accounts[account]);
 			else
 			{
 				l.Positions[account] = position;

@@ -120,6 +120,8 @@ public static class UnityPlayer
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
+		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
+		{ "U_Legion.Tabstrip", legion => TabStrip(legion, "Tabstrip", 5) },
 	};
 
 	// A child object holding a component that a prefab's list names.
@@ -128,6 +130,15 @@ public static class UnityPlayer
 		var go = new GameObject(name);
 		go.transform.SetParent(owner.transform, false);
 		return go.AddComponent<T>();
+	}
+
+	// A tab strip with its page buttons (Tab0, Tab1, ...), as the prefab lays them out.
+	static object TabStrip(Component owner, string name, int pages)
+	{
+		var strip = Child<UnityEngine.UI.UGUITab>(owner, name);
+		for (int page = 0; page < pages; page++)
+			Child<UnityEngine.UI.UGUITabButton>(strip, "Tab" + page).SetTabGroup(strip);
+		return strip;
 	}
 
 	// A button whose click the prefab wires in the inspector.

@@ -19,11 +19,18 @@ namespace Ixvirex.Tests
 
 		static Game()
 		{
-			Server = new GameServer.Server(0, 0, GameServer.Server.FindData());
+			Server = new GameServer.Server(0, 0, DataFolder());
 			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server.HttpPort);
 			Engine.DataPath = Server.DataPath;
 			Engine.PlayerDataPath = Path.Combine(Path.GetTempPath(), "ixvirex-tests-" + Guid.NewGuid().ToString("N"));
 			UnityPlayer.RegisterScenes();
+		}
+
+		// The repo's data/ (found from this file's place when the tests run from a build folder elsewhere).
+		static string DataFolder([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+		{
+			var found = GameServer.Server.FindData();
+			return Directory.Exists(found) ? found : Path.Combine(Path.GetDirectoryName(here), "..", "..", "data");
 		}
 
 		/// <summary>Runs frames until the condition holds, or fails after the given seconds.</summary>

@@ -17,15 +17,15 @@ namespace Ixvirex.Tests
 
 		static GameServer.Account Account => Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 
-		static Text Dialog => CheckBoxUI.Instance.transform.Find("m_Message").GetComponent<Text>();
+		static Text Dialog => V3.CheckBoxUI.Instance.transform.Find("m_Message").GetComponent<Text>();
 
 		// The player opens the shop, takes the first payment method and buys its first offer (60 gold).
 		static void BuyFirstOffer()
 		{
 			Game.EnterLobby();
-			if (CheckBoxUI.Instance != null) Dialog.text = "";
+			if (V3.CheckBoxUI.Instance != null) Dialog.text = "";
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
-			Game.RunUntil(() => IapDatabase.HasData, 5, "the offers");
+			Game.RunUntil(() => V3.IapDatabase.HasData, 5, "the offers");
 			Game.Player("click " + Shop + "m_IapSelector/m_PaymentOption/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_Button");
 			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
 		}
@@ -35,7 +35,7 @@ namespace Ixvirex.Tests
 		{
 			BuyFirstOffer();
 			int cash = Account.Cash;
-			Game.RunUntil(() => CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap109"), 5, "the failure message");
+			Game.RunUntil(() => V3.CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap109"), 5, "the failure message");
 			Game.Frames(10);
 			Assert.Equal(cash, Account.Cash);
 			Assert.Equal(cash, Client.Instance.SessionInfo.Cash);
@@ -48,7 +48,7 @@ namespace Ixvirex.Tests
 			int cash = Account.Cash;
 			AndroidBilling.PayNextPurchaseForTest();
 			BuyFirstOffer();
-			Game.RunUntil(() => CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap108"), 5, "the success message");
+			Game.RunUntil(() => V3.CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap108"), 5, "the success message");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
 		}
 
@@ -59,7 +59,7 @@ namespace Ixvirex.Tests
 			Account.Rob = 0;
 			Client.Instance.ClientSocket(new SocketCommand("current_rob", "[0,600]"));
 			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
-			Game.RunUntil(() => SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the refill price");
+			Game.RunUntil(() => V3.SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the refill price");
 			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
 		}
 
@@ -98,9 +98,9 @@ namespace Ixvirex.Tests
 			long expire = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
 			Client.Instance.ClientSocket(new SocketCommand("current_vip_expire", "[" + expire + "]"));
 			Game.Frames(5);
-			Assert.True(Lobby.Instance.Info.transform.Find("VipBonusBtn").gameObject.activeSelf);
+			Assert.True(V3.Lobby.Instance.Info.transform.Find("VipBonusBtn").gameObject.activeSelf);
 			Game.Player("click Lobby/m_Info/VipBonusBtn");
-			Assert.True(MonoSingleton<VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
+			Assert.True(MonoSingleton<V3.VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
 		}
 
 		[Fact]

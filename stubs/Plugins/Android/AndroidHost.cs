@@ -134,7 +134,8 @@ public static class AndroidHost
 	static void PostMessage(int what, int arg1, int arg2, object obj)
 	{
 		string text = string.Format("postMessage 0x{0:X} {1} {2} {3}", what, arg1, arg2, Text(obj));
-		Console.WriteLine("android: " + text);
+		if (!Engine.TraceEnabled)
+			Console.WriteLine("android: " + text);
 		Record(text);
 		switch (what)
 		{

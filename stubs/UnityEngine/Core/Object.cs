@@ -59,7 +59,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
+			// As in Unity, only a root object (with its children) is kept across loads.
+			if (go != null && go.transform.parent == null) go.dontDestroyOnLoad = true;
 		}
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }

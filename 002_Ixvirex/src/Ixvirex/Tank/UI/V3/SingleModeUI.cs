@@ -580,6 +580,19 @@ namespace Ixvirex.Tank.UI.V3
             m_TweenTips2.Play();
             m_TipsText.text = Localization2.Localize(mNowButtonScript.TipsId);
 
+            // The front card (the top layer) opens its mode; it is told apart by its layer, as with two modes
+            // the card behind shares its x, and after a turn its z may differ from the centre's by a rounding.
+            if (mNowButtonScript.Layer == ModeCount - 1)
+            {
+                if (!isOpen)
+                {
+                    mNowButtonScript.LockInfoCheck();
+                    return;
+                }
+                ClickAction(id);
+                return;
+            }
+
             if (Convert.ToInt32(buttonPositionX) == Convert.ToInt32(UIRightPosition.x))
             {
                 mMoveRect = -(360f / ButtonList.Count);
@@ -590,19 +603,6 @@ namespace Ixvirex.Tank.UI.V3
             {
                 mMoveRect = 360f / ButtonList.Count;
                 return;
-            }
-
-            if (mNowButtonRect != null && mNowButtonScript != null)
-            {
-                if (mNowButtonRect.anchoredPosition3D.z == UICenterPosition.z)
-                {
-                    if (!isOpen)
-                    {
-                        mNowButtonScript.LockInfoCheck();
-                        return;
-                    }
-                    ClickAction(id);
-                }
             }
         }
 
