@@ -108,7 +108,17 @@ public class NetworkFoo : MonoBehaviour
         [RPC]
 	private void C2S_HelloJudge(string account, string package, string version, NetworkMessageInfo info)
 	{
-
+		// A player of the room gets the stage: the tanks first, then the other managed objects.
+		if (Judge.Instance.PlayerConnected(info.sender, account) == 1)
+		{
+			List<ManagedObject> objs = new List<ManagedObject>(ManagedObject.All);
+			objs.Sort(CompareManagedObject);
+			StartCoroutine(OnPlayerConnected_Inner(info.sender, Judge.Instance.GetAllPlayerNetworkState(), objs.ToArray()));
+		}
+		else
+		{
+			CloseConnection(info.sender, "房間裡面沒有這個使用者的UID");
+		}
 	}
 
 	[RPC]
@@ -662,8 +672,64 @@ public class NetworkFoo : MonoBehaviour
 		mNetworkView.RPC("S2C_GameState", RPCMode.All, MainGame.GameStarted, MainGame.FinishTime - Time.realtimeSinceStartup);
 	}
 
+	/// <summary>
+	/// Judge: ends the game, sends the team reports to the players and closes the room with the
+	/// server a moment later (close_judge), once the reports are out.
+	/// </summary>
 	public void GameFinished()
 	{
+		MainGame.GameStarted = false;
+		MainGame.GameEnded = true;
+
+		StringBuilder sb = new StringBuilder();
+		JsonWriterSettings settings = new JsonWriterSettings();
+		settings.AddTypeConverter(new TeamReportConverter());
+		settings.PrettyPrint = false;
+		new JsonWriter(sb, settings).Write(Judge.Instance.GetAllTeamReports());
+		mNetworkView.RPC("S2C_GameFinished", RPCMode.Others, sb.ToString());
+		// the server's game_stat carries the same team scores
+		NetworkManager.Instance.WriteSocket("game_report " + sb.ToString());
+
+		StartCoroutine(DelayCloseJudge(NETWORK_DELAY));
+	}
+
+	/// <summary>
+	/// Judge: starts the game when the countdown ends; it runs Judge.GameMinutes.
+	/// </summary>
+	private void StartGame()
+	{
+		MainGame.GameStarted = true;
+		MainGame.GameEnded = false;
+		MainGame.FinishTime = Time.realtimeSinceStartup + Judge.Instance.GameMinutes * 60f;
+		PlayerReport report;
+		foreach (string account in Judge.Instance.GetGamePlayers())
+		{
+			if (Judge.Instance.GetPlayerReport(account, out report))
+			{
+				report.GameStart();
+			}
+		}
+		SyncGameState();
+	}
+
+	/// <summary>
+	/// Judge: the game ends when its time is up or a team reaches the room's close_point.
+	/// </summary>
+	private void Update()
+	{
+		if (!NetworkManager.BuildAsJudge || !MainGame.GameStarted || MainGame.GameEnded)
+		{
+			return;
+		}
+		bool end = Time.realtimeSinceStartup >= MainGame.FinishTime;
+		foreach (TeamReport report in Judge.Instance.GetAllTeamReports())
+		{
+			end |= report.Score >= MainGame.FinishScore;
+		}
+		if (end)
+		{
+			GameFinished();
+		}
 	}
 
 	private IEnumerator DelayCloseJudge(float delay)
@@ -695,6 +761,11 @@ public class NetworkFoo : MonoBehaviour
 
 		U_BattleAlertManager.Instance.GameStartingMessage(-1);
 		mCounting = false;
+
+		if (NetworkManager.BuildAsJudge && !MainGame.GameStarted)
+		{
+			StartGame();
+		}
 	}
 
 	[RPC]
@@ -754,9 +825,22 @@ public class NetworkFoo : MonoBehaviour
 	private void S2C_GameFinished(string reports)
 	{
 		StopCoroutine("ScheduleSendingJudgePing");
-		
+
+		// the Judge's final team scores
+		JsonReaderSettings settings = new JsonReaderSettings();
+		settings.AddTypeConverter(new TeamReportConverter());
+		TeamReport[] teamReports = new JsonReader(reports, settings).Deserialize(typeof(TeamReport[])) as TeamReport[];
+		if (teamReports != null)
+		{
+			for (int i = 0; i < teamReports.Length; i++)
+			{
+				MonoSingleton<ScoreMgr>.Instance.SetScore(teamReports[i].Team, teamReports[i].Score);
+			}
+		}
+
 		// close the connection with server
 		DisconnectNetworkByClient();
+		MainGame.GameStarted = false;
 		MainGame.GameEnded = true;
 		// event 
 		if (null != OnGameEnd)

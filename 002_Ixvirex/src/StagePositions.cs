@@ -14,12 +14,30 @@ public class StagePositions : MonoBehaviour {
       return mRespawnPositions.ToArray();
     }
 
+    /// <summary>
+    /// The spot at index (a too-large index gives the last); a negative index deals the spots in a
+    /// shuffled order, so players spawning one after another get different spots. Null with none.
+    /// </summary>
     public Transform Get(int index) {
-      return null;
+      if (mPositions == null || mPositions.Length == 0) {
+        return null;
+      }
+      if (index >= 0) {
+        return mPositions[Mathf.Min(index, mPositions.Length - 1)];
+      }
+      if (mShuffleList == null || mShuffleList.Count == 0) {
+        mShuffleList = new List<int>();
+        for (int i = 0; i < mPositions.Length; i++) {
+          mShuffleList.Insert(UnityEngine.Random.Range(0, mShuffleList.Count + 1), i);
+        }
+      }
+      index = mShuffleList[0];
+      mShuffleList.RemoveAt(0);
+      return mPositions[index];
     }
 
     public Transform Get(string requester , int index = -1) {
-      return null;
+      return Get(index);
     }
 
     public int Count {
@@ -81,6 +99,12 @@ public class StagePositions : MonoBehaviour {
   }
 
   public Transform GetRespawn2(string requester, int team , GameMode mode) {
+    if (mode == GameMode.Melee) {
+      return GetRespawn(team, -1, mode);
+    }
+    if (mRespawn != null && mRespawn.Length > 0 && team >= 0 && team < mRespawn.Length) {
+      return mRespawn[team].Get(requester);
+    }
     return null;
   }
 

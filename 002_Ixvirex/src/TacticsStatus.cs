@@ -143,13 +143,13 @@ public class TacticsStatus {
     }
     
     /// <summary>
-    /// Element 0 selects the currency, and each case reads its value from a different index (1 for
-    /// gold, 2 for coin); other selectors are ignored and no event is raised.
+    /// [type, value], as SessionInfo reads it: type 1 is cash (the session's "cash", coin here),
+    /// type 2 gmoney (gold here); other selectors are ignored and no event is raised.
     /// </summary>
     public void RefreshCurrentMoney(List<System.Object> list) {
         switch ( Utility.GetIntValue(list, 0) ) {
-            case 1: mGold = Utility.GetIntValue(list, 1); break;
-            case 2: mCoin = Utility.GetIntValue(list, 2); break; 
+            case 1: mCoin = Utility.GetIntValue(list, 1); break;
+            case 2: mGold = Utility.GetIntValue(list, 1); break; 
         }
     }
     

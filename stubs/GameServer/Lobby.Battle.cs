@@ -14,6 +14,7 @@ namespace GameServer
 		public Connection Judge;
 		public Dictionary<string, int> Teams = new Dictionary<string, int>();
 		public HashSet<string> Ready = new HashSet<string>();
+		public Dictionary<int, int> TeamScores = new Dictionary<int, int>(); // the Judge's game_report
 	}
 
 	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; public DateTime APSince = DateTime.Now, DefenderUntil; }
@@ -22,6 +23,8 @@ namespace GameServer
 	{
 		// The Judge's port when it has not said one: env GAMESERVER_JUDGE_PORT, default 12345.
 		static readonly int JudgePort = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_JUDGE_PORT"), out var port) ? port : 12345;
+		// A battle's length in minutes (room_info game_minute): env GAMESERVER_GAME_MINUTES, default 5.
+		static readonly int GameMinutes = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_GAME_MINUTES"), out var minutes) ? minutes : 5;
 		const int WinGMoney = 500, BattleExp = 100, LootAPCash = 5;
 		readonly List<Connection> judges = new List<Connection>();
 		readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>(), friendRooms = new Dictionary<string, Room>();
@@ -40,6 +43,7 @@ namespace GameServer
 				{ "helo_judge", (c, a) => { if (!judges.Contains(c)) judges.Add(c); Console.WriteLine("game server stand-in: judge at " + Arg(a, 0) + " registered"); } },
 				{ "judge_ready", JudgeReady },
 				{ "close_judge", CloseJudge },
+				{ "game_report", GameReport },
 				{ "log_player_disconnect", (c, a) => Console.WriteLine("game server stand-in: judge lost " + Arg(a, 0)) },
 				{ "friend_room_open", FriendRoomOpen },
 				{ "friend_room_join", FriendRoomJoin },
@@ -144,7 +148,7 @@ namespace GameServer
 		{
 			room.Judge?.Send("room_info", new object[] { 1, new Dictionary<string, object>
 			{
-				{ "gid", room.Gid }, { "type", room.Type }, { "mode", room.Mode }, { "scene", room.Scene }, { "game_minute", 5 }, { "close_room_minute", 1 },
+				{ "gid", room.Gid }, { "type", room.Type }, { "mode", room.Mode }, { "scene", room.Scene }, { "game_minute", GameMinutes }, { "close_room_minute", 1 },
 				{ "player_num", room.Teams.Count }, { "room_userids", room.Teams.Keys.ToArray() }, { "close_point", 300 },
 				{ "mode_type_info", new Dictionary<string, object> { { "get_exp", 10 }, { "continu_kill", new[] { 0, 5, 10, 20 } } } },
 			} });
@@ -159,6 +163,14 @@ namespace GameServer
 			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)));
 			if (room != null && online.TryGetValue(Arg(args, 0), out var player))
 				SendJudgeReady(player, room, IntArg(args, 2) > 0 ? IntArg(args, 2) : JudgePort);
+		}
+
+		// The Judge's game_report [{id,name,score}..]: its team scores at the end, for game_stat.
+		void GameReport(Connection judge, JArray args)
+		{
+			foreach (var room in rooms.Values.Where(r => r.Judge == judge))
+				foreach (var team in args.OfType<JObject>())
+					room.TeamScores[(int)team["id"]] = (int)team["score"];
 		}
 
 		// The Judge's close_judge ends its rooms: each player gets game_stat, the reward and the money push.
@@ -186,7 +198,7 @@ namespace GameServer
 				}
 				var stat = new Dictionary<string, object>
 				{
-					{ "team_score", room.Teams.Values.Distinct().ToDictionary(t => t.ToString(), t => 0) },
+					{ "team_score", room.Teams.Values.Distinct().ToDictionary(t => t.ToString(), t => room.TeamScores.GetValueOrDefault(t)) },
 					{ "rank", new Dictionary<string, object> { { "1", room.Teams.Keys.Select(id => new[] { id }).ToArray() } } },
 					{ "detail", detail }, { "show_button_again", 1 },
 				};

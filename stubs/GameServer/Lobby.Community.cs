@@ -245,8 +245,9 @@ namespace GameServer
 		{
 			var a = c.Account;
 			string name = Arg(args, 1).Trim(), tag = Arg(args, 2).Trim();
-			string error = a.LegionId != "0" ? "You are in a legion." : name.Length < 2 || tag.Length < 1 ? "A legion needs a name and a tag." :
-				legions.Values.Any(l => l.Name == name || l.Tag == tag) ? "That name or tag is taken." : !Pay(a, 2, LegionCreateGMoney) ? NoMoney : null;
+			// The errors are i18n keys: the legion screens show numeric ones only (LobbyAlertUI.AddSocketError).
+			string error = a.LegionId != "0" ? "20001" : name.Length < 2 || tag.Length < 1 ? "20002" :
+				legions.Values.Any(l => l.Name == name || l.Tag == tag) ? "20003" : !Pay(a, 2, LegionCreateGMoney) ? "20004" : null;
 			if (error != null)
 			{
 				c.Send("create_legion", new object[] { 0, error });

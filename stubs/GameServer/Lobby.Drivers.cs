@@ -37,7 +37,7 @@ namespace GameServer
 		{
 			return new Dictionary<string, object>
 			{
-				{ "Did", d.Serial }, { "item_id", d.ItemId }, { "get_time", 0 }, { "level", d.Level }, { "exp", d.Exp }, { "lv_plus", 0 },
+				{ "Did", d.Serial }, { "item_id", d.ItemId }, { "get_time", 0 }, { "level", d.Level }, { "exp", d.Exp }, { "lv_plus", d.LevelPlus },
 				{ "lock_flag", d.Locked ? 1 : 0 }, { "tanks", a.Tanks.Values.Where(t => t.Drivers.Contains(d.Serial)).Select(t => t.Id).ToArray() },
 			};
 		}
@@ -49,7 +49,8 @@ namespace GameServer
 			return driver;
 		}
 
-		// sell_driver [serial, ...]: locked drivers are kept; each sold one pays half its DriverTable price in gmoney.
+		// sell_driver [serial, ...]: locked drivers are kept; each sold one pays its DriverTable Price in the MoneyType the client shows
+		// (3 cash, 4 gmoney, 6 recruit points); one in a crew leaves it.
 		void SellDriver(Connection c, JArray args)
 		{
 			var a = c.Account;
@@ -61,12 +62,17 @@ namespace GameServer
 			}
 			foreach (var serial in serials)
 			{
-				a.GMoney += (int?)Row("DriverTable", a.Drivers[serial].ItemId)?["Price"] / 2 ?? 0;
+				var row = Row("DriverTable", a.Drivers[serial].ItemId);
+				int price = (int?)row?["Price"] ?? 0, moneyType = (int?)row?["MoneyType"] ?? 0;
+				if (moneyType == 3) a.Cash += price;
+				else if (moneyType == 4) a.GMoney += price;
+				else if (moneyType == 6) a.Recruitment += price;
 				a.Drivers.Remove(serial);
 				foreach (var tank in a.Tanks.Values) tank.Drivers.Remove(serial);
 			}
 			c.Send("sell_driver", new object[] { 1, serials });
 			Money(c);
+			c.Send("current_money", new object[] { 6, a.Recruitment });
 		}
 
 		// set_driver_designate ["serial"|"", ...]: the crew of the designated tank, at most its DriverNum seats.
@@ -86,30 +92,34 @@ namespace GameServer
 			}
 		}
 
-		// A driver's level from its exp and GrowDriverExpTable (the exp each level needs), capped at LevelToMax.
+		// A driver's level from its exp in all, as the client reads GrowDriverExpTable (Values[i] the exp from level i - 1 to i),
+		// capped at LevelToMax plus its bought levels; exp past the cap is not kept.
 		void LevelDriver(Driver d)
 		{
 			var row = Row("DriverTable", d.ItemId);
-			int max = (int?)row?["LevelToMax"] ?? 1;
-			while (d.Level < max && d.Exp >= Grow("GrowDriverExpTable", (string)row?["GrowExp"], d.Level - 1))
-				d.Exp -= (int)Grow("GrowDriverExpTable", (string)row["GrowExp"], d.Level++ - 1);
+			int max = ((int?)row?["LevelToMax"] ?? 0) + d.LevelPlus;
+			double need = 0;
+			for (d.Level = 0; d.Level < max && d.Exp >= need + Grow("GrowDriverExpTable", (string)row?["GrowExp"], d.Level + 1); d.Level++)
+				need += Grow("GrowDriverExpTable", (string)row?["GrowExp"], d.Level + 1);
+			if (d.Level == max) d.Exp = (int)need;
 		}
 
-		// grow_level_driver [serial, exp]: the exp is bought with gmoney, one for one.
+		// grow_level_driver [serial, exp]: the exp is bought with driver score, one for one.
 		void GrowLevelDriver(Connection c, JArray args)
 		{
 			var a = c.Account;
 			int exp = IntArg(args, 1);
 			if (!a.Drivers.TryGetValue(Arg(args, 0), out var driver) || exp <= 0)
 				c.Send("grow_level_driver", new object[] { 0, "No such driver." });
-			else if (!Pay(a, 2, exp))
-				c.Send("grow_level_driver", new object[] { 0, NoMoney });
+			else if (a.DriverScore < exp)
+				c.Send("grow_level_driver", new object[] { 0, "Not enough driver score." });
 			else
 			{
+				a.DriverScore -= exp;
 				driver.Exp += exp;
 				LevelDriver(driver);
 				c.Send("grow_level_driver", new object[] { 1, new Dictionary<string, object> { { driver.Serial, DriverData(driver, a) } } });
-				Money(c);
+				c.Send("current_money", new object[] { 7, a.DriverScore });
 			}
 		}
 
@@ -136,25 +146,37 @@ namespace GameServer
 			c.Send("lock_open_driver", new object[] { 1, driver.Serial, driver.Locked ? 1 : 0 });
 		}
 
-		// driver_combine [target, [materials]]: the materials are used up and the target gains a level per material.
+		// driver_combine [target, [materials]], DriverCombineUI's rules: at most 10 materials, none locked, in a crew or the target;
+		// each costs (target level + 1) * 50 gmoney and gives its rank's exp plus 60% of the exp its level took, and one of the
+		// target's kind raises its level cap by one (up to 10 bought levels).
 		void DriverCombine(Connection c, JArray args)
 		{
 			var a = c.Account;
-			var materials = (args.Count > 1 ? args[1] as JArray : null)?.Select(t => (string)t).ToArray() ?? new string[0];
-			if (!a.Drivers.TryGetValue(Arg(args, 0), out var target) || materials.Length == 0
-				|| materials.Any(m => m == target.Serial || !a.Drivers.TryGetValue(m, out var d) || d.Locked))
+			var materials = (args.Count > 1 ? args[1] as JArray : null)?.Select(t => (string)t).Distinct().ToArray() ?? new string[0];
+			if (!a.Drivers.TryGetValue(Arg(args, 0), out var target) || materials.Length == 0 || materials.Length > 10
+				|| materials.Any(m => m == target.Serial || !a.Drivers.TryGetValue(m, out var d) || d.Locked || a.Tanks.Values.Any(t => t.Drivers.Contains(m))))
 			{
 				c.Send("driver_combine", new object[] { 0, "Those drivers cannot be combined." });
 				return;
 			}
+			if (!Pay(a, 2, (target.Level + 1) * 50 * materials.Length))
+			{
+				c.Send("driver_combine", new object[] { 0, NoMoney });
+				return;
+			}
+			int[] rankExp = { 60, 90, 130, 200, 300 };
 			foreach (var m in materials)
 			{
+				var material = a.Drivers[m];
+				var row = Row("DriverTable", material.ItemId);
+				double materialExp = Enumerable.Range(0, material.Level + 1).Sum(i => Grow("GrowDriverExpTable", (string)row?["GrowExp"], i));
+				target.Exp += rankExp[Math.Clamp(((int?)row?["Rank"] ?? 1) - 1, 0, 4)] + (int)(materialExp * 0.6);
+				if (material.ItemId == target.ItemId) target.LevelPlus = Math.Min(10, target.LevelPlus + 1);
 				a.Drivers.Remove(m);
-				foreach (var tank in a.Tanks.Values) tank.Drivers.Remove(m);
 			}
-			int max = (int?)Row("DriverTable", target.ItemId)?["LevelToMax"] ?? 1;
-			target.Level = Math.Min(max, target.Level + materials.Length);
+			LevelDriver(target);
 			c.Send("driver_combine", new object[] { 1, materials, new Dictionary<string, object> { { target.Serial, DriverData(target, a) } }, 1.0 });
+			Money(c);
 		}
 
 		// driver_lottery ["code"], the codes of RecruitMenuUGUI: "1" one normal recruit and "2" ten (gmoney), "3" one elite and "5" ten

@@ -46,7 +46,7 @@ namespace GameServer
 				{ "update_usual_questionare", (c, a) => c.Send("update_usual_questionare", new object[] { 1 }) },
 				{ "usual_questionare_website", (c, a) => c.Send("usual_questionare_website", new object[] { "" }) },
 				{ "get_teach_step", (c, a) => c.Send("get_teach_step", new object[] { c.Account.TeachStep }) },
-				{ "finish_teach_step", (c, a) => { c.Account.TeachStep = Math.Max(c.Account.TeachStep, IntArg(a, 0)); c.Send("finish_teach_step", new object[] { 1 }); } },
+				{ "finish_teach_step", FinishTeachStep },
 				{ "next_strengthen_prompt", NextStrengthenPrompt },
 				{ "count_renew_rob_by_cash", (c, a) => c.Send("count_renew_rob_by_cash", new object[] { 1, RobRefillCash.ToString() }) },
 				{ "renew_rob_by_cash", RenewRob },
@@ -261,6 +261,14 @@ namespace GameServer
 			Grant(a, reward);
 			c.Send("login_accept_reward", new object[] { 1, new object[] { (int)reward["Type"], (int)reward["ItemNum"] } });
 			Money(c);
+		}
+
+		// The tutorial's next curriculum; a negative step (-1 skipped, -2 finished) ends it for good.
+		void FinishTeachStep(Connection c, JArray args)
+		{
+			int step = IntArg(args, 0);
+			if (c.Account.TeachStep >= 0) c.Account.TeachStep = step < 0 ? step : Math.Max(c.Account.TeachStep, step);
+			c.Send("finish_teach_step", new object[] { 1 });
 		}
 
 		void NextStrengthenPrompt(Connection c, JArray args)

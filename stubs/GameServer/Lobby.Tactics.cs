@@ -11,8 +11,8 @@ namespace GameServer
 
 	public partial class Lobby
 	{
-		// Fuel: the account's fuel, up to FuelMax; one comes back every FuelSeconds; buy_fuel gives FuelPerBuy for FuelCash cash.
-		const int FuelMax = 10, FuelSeconds = 600, FuelPerBuy = 5, FuelCash = 10;
+		// Fuel: the account's fuel, up to FuelMax; one comes back every FuelSeconds; buy_fuel fills it up, FuelGold gmoney (the mode's gold) for each FuelPerBuy started.
+		const int FuelMax = 10, FuelSeconds = 600, FuelPerBuy = 5, FuelGold = 10;
 		readonly Dictionary<string, Tactic> tactics = new Dictionary<string, Tactic>();
 		readonly Dictionary<string, int[]> strongholdScores = new Dictionary<string, int[]>(); // stronghold -> east, west score
 
@@ -63,7 +63,7 @@ namespace GameServer
 			};
 		}
 
-		static object[] FuelInfo(Account a) => new object[] { a.Fuel, FuelMax, 0, FuelSeconds, 1, FuelPerBuy, FuelCash };
+		static object[] FuelInfo(Account a) => new object[] { a.Fuel, FuelMax, 0, FuelSeconds, 1, FuelPerBuy, FuelGold };
 
 		// A troop's power: each placed tank's TeamTable stats.
 		int TroopPower(Tactic t, string formation)
@@ -127,11 +127,12 @@ namespace GameServer
 		{
 			if (c.Account.Fuel >= FuelMax)
 				c.Send("buy_fuel", new object[] { 0, "The fuel is full." });
-			else if (!Pay(c.Account, 1, FuelCash))
+			else if (!Pay(c.Account, 2, (FuelMax - c.Account.Fuel + FuelPerBuy - 1) / FuelPerBuy * FuelGold))
 				c.Send("buy_fuel", new object[] { 0, NoMoney });
 			else
 			{
-				c.Account.Fuel = Math.Min(FuelMax, c.Account.Fuel + FuelPerBuy);
+				c.Account.Fuel = FuelMax;
+				Money(c);
 				c.Send("buy_fuel", new object[] { 1, "" });
 			}
 		}

@@ -17,7 +17,7 @@ namespace GameServer
 	{
 		public string Id, Password, Nick = "", Flag = "", Machine, TankNo = "9001", LegionId = "0";
 		public int Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
-		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, NextSerial = 1, Battles;
+		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, DriverScore, NextSerial = 1, Battles;
 		public bool Trial;
 		public Dictionary<string, Tank> Tanks = new Dictionary<string, Tank> { { "9001", new Tank { Id = "9001" } } };
 		public Dictionary<string, int> Gun2 = new Dictionary<string, int> { { "4001", 0 } };
@@ -38,7 +38,7 @@ namespace GameServer
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
-	public class Driver { public string Serial, ItemId; public int Level = 1, Exp; public bool Locked; }
+	public class Driver { public string Serial, ItemId; public int Level, Exp, LevelPlus; public bool Locked; } // Level counts from 0 (the client shows LV.1), Exp in all
 	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
 	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
 	public class Mail { public string MailId, From, Title, Content; public bool Read; public DateTime Time = DateTime.Now; }
@@ -224,7 +224,7 @@ namespace GameServer
 				{ "strengthen_data", StrengthenData(a) }, { "invite_code", a.Id }, { "invite_code_used", 0 }, { "input_times", new[] { 0, 5 } },
 				{ "career_info", new[] { a.Battles * 300, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
 				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, 0 } },
-				{ "recruitment", a.Recruitment }, { "driver_score", a.Drivers.Values.Sum(d => d.Level) }, { "driver_space", a.DriverSpace },
+				{ "recruitment", a.Recruitment }, { "driver_score", a.DriverScore }, { "driver_space", a.DriverSpace },
 				{ "own_driver_num", a.Drivers.Count }, { "legion", a.LegionId }, { "legion_position", a.LegionId == "0" ? 0 : legions[a.LegionId].Position(a.Id) },
 				{ "legion_tag", a.LegionId == "0" ? "" : legions[a.LegionId].Tag },
 				{ "designate_driver", tank.Drivers.Select(s => new Dictionary<string, object> { { "id", a.Drivers[s].ItemId }, { "lv", a.Drivers[s].Level } }).ToArray() },

@@ -48,6 +48,7 @@ public static class UnityPlayer
 		{ "LevelLoader.UGUIPrefab", "UGUIPrefab/TankUI" },
 		{ "LevelLoader.GameEffectPrefab", "Prefab/GameEffectMgr" },
 		{ "GameFlowMgr.NetworkManagerPrefab", "Prefab/NetworkManager" },
+		{ "RecruitFlowMgrUGUI.m_AirshipPrefab", "Prefab/RecruitUI/RecruitAirship" },
 	};
 
 	// The prefabs under data/Resources that no file holds, with the game components the shipped prefab carries
@@ -80,10 +81,13 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/DriverManagerUI/DriverManagerUI", new[] { "Ixvirex.Tank.UI.V3.DriverManagerUI" } },
 		{ "Prefab/Lobby3/DriverCombineUI/DriverCombineUI", new[] { "Ixvirex.Tank.UI.V3.DriverCombineUI" } },
 		{ "Prefab/Lobby3/DriverLevelUpUI/DriverLevelUpUI", new[] { "Ixvirex.Tank.UI.V3.DriverLevelUpUI" } },
+		{ "Prefab/Lobby3/DriverScoreUpgradeUI/DriverScoreUpgradeUI", new[] { "Ixvirex.Tank.UI.V3.DriverScoreUpgradeUI" } },
 		{ "Prefab/RecruitUI/RecruitMenuUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitMenuUGUI" } },
 		{ "Prefab/RecruitUI/RecruitFlowMgrUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitFlowMgrUGUI" } },
 		{ "Prefab/RecruitUI/RecruitResultUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitResultUGUI" } },
 		{ "Prefab/RecruitUI/RecruitCheckDialogUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitCheckDialogUGUI" } },
+		{ "Prefab/RecruitUI/RecruitAirship", new[] { "Ixvirex.Tank.UI.V3.RecruitStageMgrUGUI" } },
+		{ "Prefab/RecruitUI/RecruitDriverView", new[] { "Ixvirex.Tank.UI.V3.RecruitDriverView" } },
 		{ "Prefab/Lobby3/NewAnnounceUI/NewAnnounceUI", new[] { "Ixvirex.Tank.UI.V3.NewAnnounceUI" } },
 		{ "Prefab/Lobby3/LobbyTutorial/LobbyTutorial", new[] { "Ixvirex.Tank.UI.V3.TeachManager" } },
 		{ "Prefab/UI/Iap/uGui/IapUI_uGui", new[] { "Ixvirex.Tank.UI.V3.IapManagerUGUI" } },
@@ -95,6 +99,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/Leaderboard", new[] { "Ixvirex.Tank.UI.V3.Leaderboard.Leaderboard" } },
 		{ "UGUIPrefab/UI/LegionContainer", new[] { "Ixvirex.Tank.UI.V3.U_Legion" } },
 		{ "Prefab/Lobby3/BattleModeUI/MultiRoomUI", new[] { "Ixvirex.Tank.UI.V3.MultiRoomUI" } },
+		{ "Prefab/Lobby3/ExperienceModeUI/ExperienceModeUI", new[] { "Ixvirex.Tank.UI.V3.ExperienceModeUI" } },
 		// The loot game and the tactics mode (its root, kept across the Tactics scenes).
 		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
 		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
@@ -113,16 +118,51 @@ public static class UnityPlayer
 		{ "SingleModeUI.OriginButtonList", ModeCards },
 		{ "SingleModeObj.m_Button", card => card.gameObject.AddComponent<UnityEngine.UI.Button>() },
 		{ "SingleModeObj.m_Rect", card => card.transform },
+		{ "ExperienceModeUI.ModeList", ui => new System.Collections.Generic.List<ExperienceModeItem> { ExperienceLevel(ui, 1), ExperienceLevel(ui, 2), ExperienceLevel(ui, 3) } },
 		{ "LobbyAlertUI.Messages", alerts => new System.Collections.Generic.List<Ixvirex.Tank.UI.V3.LobbyAlertMessage> { Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message0"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message1"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message2"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message3") } },
 		{ "CheckBoxUI.m_CancelBtn", box => InspectorButton(box, "m_CancelBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnCancelBtnClick) },
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
+		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
+		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
 		{ "U_Legion.Tabstrip", legion => TabStrip(legion, "Tabstrip", 5) },
+		// The tactics mode: its sprite lists (rank icons 0-23, troops, formations, terrains, flags with the fallback "OT") and its two-team panels.
+		{ "Tactics.BattlePowerSprites", tactics => new Sprite[24] },
+		{ "Tactics.TroopSprites", tactics => new Sprite[5] },
+		{ "Tactics.FormationSprites", tactics => new Sprite[5] },
+		{ "Tactics.TerrainSprites", tactics => new Sprite[5] },
+		{ "Tactics.Flags", tactics => new[] { new Tactics.FlagSprite { name = "OT" } } },
+		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
+		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
+		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },
+		{ "Secretary.m_Toggles", help => new[] { InspectorToggle(help, "HelpToggle1", ((Secretary)help).HelpToggle1_OnStateChanged), InspectorToggle(help, "HelpToggle2", ((Secretary)help).HelpToggle2_OnStateChanged),
+			InspectorToggle(help, "HelpToggle3", ((Secretary)help).HelpToggle3_OnStateChanged), InspectorToggle(help, "HelpToggle4", ((Secretary)help).HelpToggle4_OnStateChanged) } },
+		{ "Secretary.m_Pages", help => Children<SecretaryPageBase>(help, "m_Page", 4) },
+		{ "StagePositions.mRespawn", TeamSpawns },
 	};
+
+	// A map's spawn spots: three per team (0 and 1), the teams 100 apart facing each other.
+	static object TeamSpawns(Component positions)
+	{
+		var field = typeof(StagePositions.RepawnPositions).GetField("mPositions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		var teams = new StagePositions.RepawnPositions[2];
+		for (int team = 0; team < teams.Length; team++)
+		{
+			var spots = Children<Transform>(positions, "Respawn" + team + "_", 3);
+			for (int i = 0; i < spots.Length; i++)
+			{
+				spots[i].position = new Vector3((i - 1) * 10f, 0f, team == 0 ? -50f : 50f);
+				spots[i].rotation = Quaternion.Euler(0f, team == 0 ? 0f : 180f, 0f);
+			}
+			teams[team] = new StagePositions.RepawnPositions();
+			field.SetValue(teams[team], spots);
+		}
+		return teams;
+	}
 
 	// A child object holding a component that a prefab's list names.
 	static T Child<T>(Component owner, string name) where T : Component
@@ -130,6 +170,19 @@ public static class UnityPlayer
 		var go = new GameObject(name);
 		go.transform.SetParent(owner.transform, false);
 		return go.AddComponent<T>();
+	}
+
+	// One of RecruitDriverView's three ability rows: its name and value texts.
+	static RecruitDriverView.AbilityItem Ability(Component view, int n) =>
+		new RecruitDriverView.AbilityItem { NameText = Child<UnityEngine.UI.Text>(view, "Ability" + n + "Name"), ValueText = Child<UnityEngine.UI.Text>(view, "Ability" + n + "Value") };
+
+	// A prefab's list of like children (name0, name1, ...).
+	static T[] Children<T>(Component owner, string name, int count) where T : Component
+	{
+		var children = new T[count];
+		for (int i = 0; i < count; i++)
+			children[i] = Child<T>(owner, name + i);
+		return children;
 	}
 
 	// A tab strip with its page buttons (Tab0, Tab1, ...), as the prefab lays them out.
@@ -151,6 +204,14 @@ public static class UnityPlayer
 		return button;
 	}
 
+	// A toggle whose change the prefab wires in the inspector.
+	static UnityEngine.UI.Toggle InspectorToggle(Component owner, string name, UnityEngine.Events.UnityAction<bool> change)
+	{
+		var toggle = Child<UnityEngine.UI.Toggle>(owner, name);
+		toggle.onValueChanged.AddListener(change);
+		return toggle;
+	}
+
 	// The lobby's mode carousel: a card per mode id (SingleModeUI.GameMode 0 to 5), named as SingleModeUI finds it, each card its own button.
 	static object ModeCards(Component modeUI)
 	{
@@ -167,6 +228,18 @@ public static class UnityPlayer
 			cards.Add(card);
 		}
 		return cards;
+	}
+
+	// The experience mode's level card (Level1 to Level3), its level set before it wakes.
+	static ExperienceModeItem ExperienceLevel(Component modeUI, int level)
+	{
+		var go = new GameObject("Level" + level);
+		go.SetActive(false);
+		go.transform.SetParent(modeUI.transform, false);
+		var item = go.AddComponent<ExperienceModeItem>();
+		item.StageLevel = (ExperienceModeItem.Level)level;
+		go.SetActive(true);
+		return item;
 	}
 
 	static readonly ConcurrentQueue<string> Commands = new ConcurrentQueue<string>();

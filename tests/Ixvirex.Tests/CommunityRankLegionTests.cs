@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,6 +12,8 @@ namespace Ixvirex.Tests
 	// Leaderboards (job 18), legions (19) and friend rooms (20) against the server stand-in.
 	public class CommunityRankLegionTests
 	{
+		const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";
+
 		// The player's server account, set up and then logged in again so the client reads it.
 		static GameServer.Account Relogin(Action<GameServer.Account> setUp)
 		{
@@ -21,17 +26,88 @@ namespace Ixvirex.Tests
 			return account;
 		}
 
-		[Fact]
-		public void Explore()
+		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
+
+		static bool Alerted(string message) => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == message);
+
+		static void CreateLegion(string name, string tag)
 		{
-			Relogin(a => { a.Level = 10; a.GMoney = 50000; });
-			Console.WriteLine("=== RANKING");
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Game.Player("click " + LegionWindow + "Tabstrip/Tab0");
+			Game.Player("type " + LegionWindow + "CreateUI/NameTextbox " + name);
+			Game.Player("type " + LegionWindow + "CreateUI/TagTextbox " + tag);
+			Game.Player("click " + LegionWindow + "CreateUI/CreateBtn");
+		}
+
+		[Fact]
+		public void TheHighScoreRankingShowsThePlayersPlaceAndScore()
+		{
+			string rival = "rival" + Guid.NewGuid().ToString("N").Substring(0, 6);
+			Game.Server.Lobby.Add(rival, "password1", rival);
+			Game.Server.Lobby.FindAccount(rival).BestScore = 2000000;
+			Relogin(a => { a.Level = 10; a.BestScore = 1900000; });
 			Game.Player("click Lobby/m_MainMenu/RankingBtn");
-			Game.Frames(30);
-			Console.WriteLine("=== HIGHSCORE");
 			Game.Player("click Lobby/UIRoot/Leaderboard(Clone)/HighScoreLeaderboardBtn/SelectBtn");
-			Game.Frames(60);
-			UnityPlayer.Execute("dump");
+			Game.RunUntil(() => Text("Lobby/UIRoot/Leaderboard(Clone)/InformationTab/ScoreLabel") == "1900000", 5, "the player's score");
+			Assert.Equal("#2", Text("Lobby/UIRoot/Leaderboard(Clone)/InformationTab/RankLabel"));
+		}
+
+		[Fact]
+		public void CreatingALegionMakesThePlayerItsLeader()
+		{
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
+			Relogin(a => { a.Level = 10; a.GMoney = 20000; });
+			CreateLegion("Legion" + tag, tag);
+			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
+			Assert.Equal((int)LegionMemberData.LegionPosition.Leader, Client.Instance.SessionInfo.LegionPosition);
+			Assert.Equal("[" + tag + "] Legion" + tag, Text(LegionWindow + "DetailUI/Name"));
+		}
+
+		[Fact]
+		public void CreatingALegionWithoutEnoughMoneyShowsTheError()
+		{
+			Relogin(a => { a.Level = 10; a.GMoney = 100; });
+			CreateLegion("Poor" + Guid.NewGuid().ToString("N").Substring(0, 4), "PR");
+			Game.RunUntil(() => Alerted("Not enough coins to found a legion."), 5, "the error");
+			Assert.Equal("0", Client.Instance.SessionInfo.LegionID);
+		}
+
+		static void OpenMultiMode()
+		{
+			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.MutliMode);
+			Game.Frames(30);
+			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+			Game.RunUntil(() => MultiModeUI.Instance.IsOpen, 5, "the multi mode window");
+		}
+
+		[Fact]
+		public void AFriendRoomOpenedShowsTheNumberAnotherPlayerJoinsBy()
+		{
+			Relogin(a => a.Level = 10);
+			OpenMultiMode();
+			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
+			string room = null;
+			Game.RunUntil(() => (room = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId")?.GetComponent<Text>().text) is { Length: > 0 }, 5, "the room number");
+
+			// A second player, a trial login on its own connection, joins by that number.
+			var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
+			var reader = new StreamReader(stream);
+			var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
+			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "friend_room_join [\"" + room + "\"]" })
+				writer.WriteLine(line);
+			string reply;
+			while (!(reply = reader.ReadLine()).StartsWith("friend_room_join ")) { }
+			Assert.StartsWith("friend_room_join [1,", reply);
+		}
+
+		[Fact]
+		public void ALegionBattleRoomNeedsALegion()
+		{
+			Relogin(a => { a.Level = 10; a.LegionId = "0"; });
+			OpenMultiMode();
+			Game.Player("click MultiModeUI/m_LegionBattleBtn");
+			Game.RunUntil(() => Alerted(Localization2.Localize("inf138")), 5, "the alert");
+			Assert.Equal("", Text("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId"));
 		}
 	}
 }

@@ -41,8 +41,8 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/BuyBtn");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
 			Game.RunUntil(() => LobbyData.AllTankInfo.Find(t => t.Id == "9002").Owned, 5, "the tank bought");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == 10000, 5, "the money");
 
-			Assert.Equal(10000, Client.Instance.SessionInfo.GMoney);
 			Assert.Equal("10,000", Text("Lobby/m_Info/TankCoin"));
 			Assert.True(account.Tanks.ContainsKey("9002"));
 			Assert.True(Engine.FindByPath("Lobby/UIRoot/Garage(Clone)/AssignButton/NormalBtn").activeSelf);
@@ -83,6 +83,71 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.Tanks["9001"].Durability == 100, 5, "the repair");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == 4000, 5, "the money");
 			Assert.False(Engine.FindByPath("Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn").activeSelf);
+		}
+
+		// The account's drivers, new from the recruit, with their serials in the order given.
+		static string[] GiveDrivers(GameServer.Account account, params string[] itemIds)
+		{
+			account.Drivers.Clear();
+			foreach (var tank in account.Tanks.Values) tank.Drivers.Clear();
+			return Array.ConvertAll(itemIds, id =>
+			{
+				var driver = new GameServer.Driver { Serial = (account.NextSerial++).ToString(), ItemId = id };
+				account.Drivers[driver.Serial] = driver;
+				return driver.Serial;
+			});
+		}
+
+		static void OpenDriverList()
+		{
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
+			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/DriverBtn");
+			Game.RunUntil(() => DriverListUI.isOpen && LobbyData.AllDrivers.Count > 0, 5, "the driver list");
+		}
+
+		[Fact]
+		public void SellingADriverPaysItsPriceAndTheListNoLongerHoldsIt()
+		{
+			string[] serials = null;
+			var account = Relogin(a => { serials = GiveDrivers(a, "8002"); a.GMoney = 1000; });
+			OpenDriverList();
+			Assert.Equal("LV.1", Text("Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_Level"));
+			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
+			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_DismissBtn");
+			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_DismissCheck/m_ConfirmBtn");
+			Game.RunUntil(() => LobbyData.AllDrivers.Count == 0, 5, "the driver sold");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == 1500, 5, "the price paid");
+			Assert.Empty(account.Drivers);
+		}
+
+		[Fact]
+		public void ALockedDriverCannotBeSold()
+		{
+			string[] serials = null;
+			var account = Relogin(a => serials = GiveDrivers(a, "8001"));
+			OpenDriverList();
+			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
+			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_LockBtn");
+			Game.RunUntil(() => LobbyData.AllDrivers[0].IsLock, 5, "the lock");
+			Assert.True(account.Drivers[serials[0]].Locked);
+			Assert.False(Engine.FindByPath("Lobby/UITop/DriverListDetailUI(Clone)/m_DismissBtn").GetComponent<Button>().interactable);
+		}
+
+		[Fact]
+		public void DriverScoreSpentOnADriverRaisesItsLevel()
+		{
+			string[] serials = null;
+			var account = Relogin(a => { serials = GiveDrivers(a, "8001"); a.DriverScore = 150; });
+			OpenDriverList();
+			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
+			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_UpgradeBtn");
+			Assert.Equal("150", Text("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_MaxScore"));
+			Engine.FindByPath("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_Slider").GetComponent<Slider>().value = 120;
+			Game.Player("click Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_ConfirmBtn");
+			Game.RunUntil(() => LobbyData.AllDrivers[0].Level == 1, 5, "the level up");
+			Game.RunUntil(() => Client.Instance.SessionInfo.DriverScore == 30, 5, "the score spent");
+			Assert.Equal(120, account.Drivers[serials[0]].Exp);
 		}
 
 		[Fact]

@@ -60,5 +60,48 @@ namespace Ixvirex.Tests
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.LEGION));
 			Assert.Contains("LV.5", new[] { 0, 1, 2, 3 }.Select(i => Text("LobbyAlertUI/Message" + i + "/m_Message")));
 		}
+
+		// Job 5: the card in front opens the battle preparation in its mode.
+		[Fact]
+		public void ClickingTheFrontModeCardOpensItsBattlePreparation()
+		{
+			Relogin(a => { a.Level = 1; a.TeachStep = 0; });
+			Game.Player("click SingleModeUI/Button_DeathMatchMode");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
+			Assert.Equal("Death match", Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
+		}
+
+		// A card beside the front one turns to the front first and opens on the next click; the experience
+		// mode then shows what each level gives (exp_battle_info) and its first level leads to the preparation.
+		[Fact]
+		public void ASideModeCardTurnsToTheFrontBeforeItOpens()
+		{
+			Relogin(a => { a.Level = 2; a.TeachStep = -1; });
+			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 3, 5, "the modes");
+			Game.Player("click SingleModeUI/Button_ExperienceMode");
+			Game.Frames(30);
+			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI));
+
+			Game.Player("click SingleModeUI/Button_ExperienceMode");
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI), 5, "the experience mode");
+			Assert.Equal("Each battle gives:\nEXP 200 Coins 500", Text("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_InfoText"));
+			Game.Frames(30);
+			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn");
+			Assert.Equal(5, ExperienceModeUI.Instance.ChoseExpLevel);
+			Assert.Equal("Experience", Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
+		}
+
+		// A level that needs more experience cards than the player holds stays shut and says why.
+		[Fact]
+		public void AnExperienceLevelWithoutEnoughCardsStaysShut()
+		{
+			Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
+			SingleModeUI.Instance.GotoTargetMode(SingleModeUI.GameMode.ExperienceMode, true, false);
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI), 5, "the experience mode");
+			Game.Frames(30);
+			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_GoBattleBtn");
+			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
+			Assert.Equal("Not enough experience cards", Text("Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_TipsText"));
+		}
 	}
 }

@@ -1,5 +1,7 @@
+using System;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Ixvirex.Tests
@@ -33,6 +35,53 @@ namespace Ixvirex.Tests
 			Game.Frames(2);
 			Assert.False(LootGameBuyAP.Instance.BuyBtn.gameObject.activeSelf);
 			Assert.Equal("0", LootGameBuyAP.Instance.Cost.text);
+		}
+
+		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen
+		// (check_driver_bag_overflow), then the Tactics scene, its world map and weak_session_status.
+		static GameServer.Account EnterTactics(Action<GameServer.Account> setUp)
+		{
+			Game.EnterLobby();
+			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			account.Level = 4;
+			account.TeachStep = -2;
+			setUp(account);
+			Game.EnterLobby();
+			Game.RunUntil(() => Client.Instance.SessionInfo.Level == account.Level, 10, "the account's level");
+			var front = Engine.FindByPath("SingleModeUI/Button_TacticMode/m_SelectGrowImage");
+			for (int turn = 0; turn < 6 && !front.activeSelf; turn++)
+			{
+				Game.Player("click SingleModeUI/Button_TacticMode");
+				Game.Frames(60);
+			}
+			Game.Player("click SingleModeUI/Button_TacticMode");
+			Game.RunUntil(() => Tactics.Instance != null && Tactics.Instance.Status.GId != null, 30, "the war menu");
+			Game.Frames(10);
+			return account;
+		}
+
+		static string Label(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
+
+		[Fact]
+		public void TheTacticCardOpensTheWarMenuWithTheSessionsFuelAndSide()
+		{
+			EnterTactics(a => a.Fuel = 7);
+			Assert.Equal("TacticWorld", Tactics.Instance.Map.name);
+			Assert.Equal("7/10", Label("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText"));
+			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Label("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
+		}
+
+		// The menu offered the fill-up while the gold sufficed; spent elsewhere since, the server refuses and the panel shows why.
+		[Fact]
+		public void BuyingFuelWithoutTheGoldShowsTheRefusal()
+		{
+			var account = EnterTactics(a => a.Fuel = 0);
+			account.GMoney = 0;
+			var panel = Engine.FindByPath("TacticsCanvas/MainMenu/m_ChargeMagnetPanel").GetComponent<ChargeMagnetPanel>();
+			panel.ConfirmWindow_ConfirmClicked();
+			Game.RunUntil(() => Label("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") != Localization2.instance.Get("war108"), 10, "the fuel reply");
+			Assert.Equal(string.Format(Localization2.instance.Get("war106"), "Not enough money."), Label("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText"));
+			Assert.Equal(0, account.Fuel);
 		}
 	}
 }

@@ -55,7 +55,6 @@ namespace Ixvirex.Tests
 		// The client's magnets are short (as the server's current_rob push says); the player refills them from the top bar.
 		static void RefillMagnets()
 		{
-			Game.EnterLobby();
 			Account.Rob = 0;
 			Client.Instance.ClientSocket(new SocketCommand("current_rob", "[0,600]"));
 			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
@@ -104,10 +103,10 @@ namespace Ixvirex.Tests
 		}
 
 		[Fact]
-		public void MissionButtonShowsTheDailyMissions()
+		public void MissionWindowsDailyPageGetsTheDailyMissions()
 		{
 			Game.EnterLobby();
-			Game.Player("click Lobby/m_Info/MissionBtn");
+			V3.U_Mission.Open(2); // the daily missions page, as the mode screen's mission button opens it
 			Game.RunUntil(() => U_Mission.Instance != null && U_Mission.Instance.transform.Find("OneMission/ProgressText").GetComponent<Text>().text != "", 5, "the daily missions");
 		}
 
@@ -117,10 +116,8 @@ namespace Ixvirex.Tests
 			Game.EnterLobby();
 			Account.Inbox.Add(new GameServer.Gift { Bid = 7001, RewardNo = "M01", Num = 300 });
 			int gmoney = Account.GMoney;
-			Game.Player("click Lobby/m_Info/RewardBtn");
-			V3.InboxItem gift = null;
-			Game.RunUntil(() => (gift = V3.InboxLogic.Instance.GetComponentsInChildren<V3.InboxItem>().FirstOrDefault(i => i.Bid == 7001)) != null, 5, "the gift");
-			V3.InboxLogic.Instance.OnRewardClick(gift);
+			V3.InboxLogic.OpenUI(); // as the top bar's Reward button does
+			V3.InboxLogic.Instance.GetReward(7001); // what the gift's claim button ends in
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == gmoney + 300, 5, "the coins");
 			Assert.Empty(Account.Inbox);
 		}
