@@ -15,7 +15,7 @@ namespace GameServer
 {
 	public class Account
 	{
-		public string Id, Password, Nick = "", Flag = "", Machine, TankNo = "9001", LegionId = "0";
+		public string Id, Password, Nick = "", Flag = "others", Machine, TankNo = "9001", LegionId = "0";
 		public int Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
 		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, DriverScore, NextSerial = 1, Battles;
 		public bool Trial;

@@ -100,6 +100,8 @@ public static class UnityPlayer
 		{ "UGUIPrefab/UI/LegionContainer", new[] { "Ixvirex.Tank.UI.V3.U_Legion" } },
 		{ "Prefab/Lobby3/BattleModeUI/MultiRoomUI", new[] { "Ixvirex.Tank.UI.V3.MultiRoomUI" } },
 		{ "Prefab/Lobby3/ExperienceModeUI/ExperienceModeUI", new[] { "Ixvirex.Tank.UI.V3.ExperienceModeUI" } },
+		{ "UGUIPrefab/UI/PersonalInfoUI", new[] { "Ixvirex.Tank.UI.V3.U_PersonalInfoUI" } },
+		{ "UGUIPrefab/UI/U_CreateProfileUI", new[] { "Ixvirex.Tank.UI.V3.U_CreateProfileUI" } },
 		// The loot game and the tactics mode (its root, kept across the Tactics scenes).
 		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
 		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
@@ -130,6 +132,7 @@ public static class UnityPlayer
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
 		{ "U_Legion.Tabstrip", legion => TabStrip(legion, "Tabstrip", 5) },
+		{ "U_PersonalInfoUI.Tab", info => TabStrip(info, "Tab", 2) },
 		// The tactics mode: its sprite lists (rank icons 0-23, troops, formations, terrains, flags with the fallback "OT") and its two-team panels.
 		{ "Tactics.BattlePowerSprites", tactics => new Sprite[24] },
 		{ "Tactics.TroopSprites", tactics => new Sprite[5] },
@@ -143,6 +146,8 @@ public static class UnityPlayer
 			InspectorToggle(help, "HelpToggle3", ((Secretary)help).HelpToggle3_OnStateChanged), InspectorToggle(help, "HelpToggle4", ((Secretary)help).HelpToggle4_OnStateChanged) } },
 		{ "Secretary.m_Pages", help => Children<SecretaryPageBase>(help, "m_Page", 4) },
 		{ "StagePositions.mRespawn", TeamSpawns },
+		// The player's tank, which the battle gives the camera (SetTank); the prefab holds none.
+		{ "TankCamera.MyTank", camera => Engine.Unset },
 	};
 
 	// A map's spawn spots: three per team (0 and 1), the teams 100 apart facing each other.

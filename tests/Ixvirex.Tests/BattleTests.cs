@@ -20,5 +20,34 @@ namespace Ixvirex.Tests
 			Assert.Equal("S010", Client.Instance.SceneName);
 			Assert.NotNull(TankCamera.Instance);
 		}
+
+		// The Judge's end of the game (S2C_GameFinished with its team reports): the client ends the game
+		// and keeps the Judge's scores.
+		[Fact]
+		public void TheJudgesReportsEndTheGameWithItsScores()
+		{
+			if (GameFlowMgr.Instance == null)
+				Object.Instantiate(Resources.Load("Prefab/GameFlowMgr"));
+			ScoreMgr.Initial();
+			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
+			bool ended = false;
+			network.GetComponent<NetworkFoo>().OnGameEnd += () => ended = true;
+			network.GetComponent<NetworkView>().RPC("S2C_GameFinished", RPCMode.All, "[{\"id\":0,\"name\":\"0\",\"score\":120},{\"id\":1,\"name\":\"1\",\"score\":300}]");
+			Object.Destroy(network);
+			Assert.True(ended && MainGame.GameEnded);
+			Assert.Equal(120, ScoreMgr.Instance.GetScore(0));
+			Assert.Equal(300, ScoreMgr.Instance.GetScore(1));
+		}
+
+		// On the map, players of a team spawning one after another get different spots.
+		[Fact]
+		public void ATeamsSpawnsDealDifferentSpots()
+		{
+			Game.Load("S010");
+			StagePositions positions = GameObject.Find("SceneRoot").GetComponent<Stage>().Positions;
+			Transform first = positions.GetRespawn2("a", 1, GameMode.Destroy), second = positions.GetRespawn2("b", 1, GameMode.Destroy);
+			Assert.NotNull(first);
+			Assert.NotSame(first, second);
+		}
 	}
 }

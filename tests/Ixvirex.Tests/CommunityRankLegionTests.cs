@@ -48,8 +48,9 @@ namespace Ixvirex.Tests
 			Relogin(a => { a.Level = 10; a.BestScore = 1900000; });
 			Game.Player("click Lobby/m_MainMenu/RankingBtn");
 			Game.Player("click Lobby/UIRoot/Leaderboard(Clone)/HighScoreLeaderboardBtn/SelectBtn");
-			Game.RunUntil(() => Text("Lobby/UIRoot/Leaderboard(Clone)/InformationTab/ScoreLabel") == "1900000", 5, "the player's score");
-			Assert.Equal("#2", Text("Lobby/UIRoot/Leaderboard(Clone)/InformationTab/RankLabel"));
+			var information = UnityEngine.Object.FindObjectOfType<Ixvirex.Tank.UI.V3.Leaderboard.Information>();
+			Game.RunUntil(() => information.ScoreLabel.text == "1900000", 5, "the player's score");
+			Assert.Equal("#2", information.RankLabel.text);
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -160,6 +161,16 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
 			Game.RunUntil(() => account.Drivers.Count == 1, 5, "the recruit");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Recruitment == 2, 5, "the recruit points");
+			// The player drags the unlock bar to its end and lets go, then skips the airship's flight to the new driver.
+			Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_Slider").GetComponent<Slider>().value = 1f;
+			RecruitFlowMgrUGUI.Instance.OnPointerDown(null);
+			RecruitFlowMgrUGUI.Instance.OnPointerUp(null);
+			Game.RunUntil(() => Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_SkipBtn").activeSelf, 5, "the airship");
+			Game.Player("click RecruitFlowMgrUGUI(Clone)/m_SkipBtn");
+			const string view = "RecruitFlowMgrUGUI(Clone)/m_DriverDetailContainer/RecruitDriverView(Clone)";
+			Game.RunUntil(() => Engine.FindByPath(view) != null, 5, "the new driver");
+			string driverId = account.Drivers.Values.First().ItemId;
+			Assert.Equal(Localization2.Localize(driverId), Text(view + "/m_NameText"));
 		}
 	}
 }

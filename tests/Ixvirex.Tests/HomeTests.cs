@@ -24,6 +24,8 @@ namespace Ixvirex.Tests
 
 		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
 
+		static bool Opens(string button) => Engine.FindByPath(button)?.GetComponent<Button>().interactable == true;
+
 		[Fact]
 		public void EachMainMenuButtonOpensItsScreen()
 		{
@@ -85,7 +87,7 @@ namespace Ixvirex.Tests
 			Game.Player("click SingleModeUI/Button_ExperienceMode");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI), 5, "the experience mode");
 			Assert.Equal("Each battle gives:\nEXP 200 Coins 500", Text("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_InfoText"));
-			Game.Frames(30);
+			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
 			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn");
 			Assert.Equal(5, ExperienceModeUI.Instance.ChoseExpLevel);
 			Assert.Equal("Experience", Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
@@ -97,11 +99,60 @@ namespace Ixvirex.Tests
 		{
 			Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
 			SingleModeUI.Instance.GotoTargetMode(SingleModeUI.GameMode.ExperienceMode, true, false);
-			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI), 5, "the experience mode");
-			Game.Frames(30);
+			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
 			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_GoBattleBtn");
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
 			Assert.Equal("Not enough experience cards", Text("Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_TipsText"));
+		}
+
+		const string Profile = "Lobby/UITop/U_CreateProfileUI(Clone)/";
+
+		// The player opens the profile from the top bar, its account page and the name and flag change.
+		static void OpenRename(Action<GameServer.Account> setUp)
+		{
+			Relogin(setUp);
+			Game.Player("click Lobby/m_Info/ProfileBtn1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
+		}
+
+		// Job 3: the profile shows the player; a random name taken for the fee becomes the player's name.
+		[Fact]
+		public void TheProfileRenamesThePlayerForItsFee()
+		{
+			OpenRename(a => a.Cash = 100);
+			Assert.Equal(Client.Instance.SessionInfo.Nickname, Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText"));
+			Game.Player("click " + Profile + "RandomNameButton");
+			string name = U_CreateProfileUI.Instance.Textbox.text;
+			Assert.StartsWith("Tanker", name);
+			Game.Player("click " + Profile + "ChangeNameBtn");
+			Assert.Equal("You are now " + name + "!", Text(Profile + "MessageLabel"));
+			Assert.Equal(name, Text("Lobby/m_Info/Name"));
+			Assert.Equal(0, Client.Instance.SessionInfo.Cash);
+		}
+
+		// Without the fee the client asks to buy gold and sends nothing.
+		[Fact]
+		public void RenamingWithoutTheFeeOffersTheShop()
+		{
+			OpenRename(a => a.Cash = 99);
+			string nick = Client.Instance.SessionInfo.Nickname;
+			Game.Player("click " + Profile + "RandomNameButton");
+			Game.Player("click " + Profile + "ChangeNameBtn");
+			Assert.Equal("Not enough gold. Buy more?", Ixvirex.Tank.UI.V3.CheckBoxUI.Instance.transform.Find("m_Message").GetComponent<Text>().text);
+			Assert.Equal(nick, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Nick);
+		}
+
+		// The server refuses a one-letter name and takes no fee.
+		[Fact]
+		public void AOneLetterNameIsRefused()
+		{
+			OpenRename(a => a.Cash = 100);
+			string nick = Client.Instance.SessionInfo.Nickname;
+			Game.Player("type " + Profile + "Textbox X");
+			Game.Player("click " + Profile + "ChangeNameBtn");
+			Assert.Equal(nick, Client.Instance.SessionInfo.Nickname);
+			Assert.Equal(100, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Cash);
 		}
 	}
 }

@@ -43,11 +43,11 @@ namespace Ixvirex.Tests
 		{
 			Game.EnterLobby();
 			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
-			account.Level = 4;
+			account.Level = 10;
 			account.TeachStep = -2;
 			setUp(account);
 			Game.EnterLobby();
-			Game.RunUntil(() => Client.Instance.SessionInfo.Level == account.Level, 10, "the account's level");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Level == account.Level && SingleModeUI.Instance.IsOpen && !SingleModeUI.Instance.ShowAnimation, 10, "the mode cards");
 			var front = Engine.FindByPath("SingleModeUI/Button_TacticMode/m_SelectGrowImage");
 			for (int turn = 0; turn < 6 && !front.activeSelf; turn++)
 			{

@@ -71,6 +71,9 @@ namespace UnityEngine
 		/// <summary>A serialized field's value that a scene object holds beyond blank placeholders (a list of its children, ...): (component, field) -> value or null. The player sets it.</summary>
 		public static Func<Component, string, object> SceneValue;
 
+		/// <summary>The SceneValue for a reference the scene leaves empty (the code sets it at run time): the field stays null.</summary>
+		public static readonly object Unset = new object();
+
 		/// <summary>For an abstract serialized field type, the concrete type a scene's object would hold (null: none). The player sets it.</summary>
 		public static Func<Type, Type> ConcreteType;
 

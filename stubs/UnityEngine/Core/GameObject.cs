@@ -74,13 +74,20 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			if (typeof(Transform).IsAssignableFrom(componentType)) return transform;
-			foreach (Type required in Engine.RequiredComponents(componentType))
-				if (GetComponent(required) == null) AddComponent(required);
-			Component component = (Component)Activator.CreateInstance(componentType, true);
-			component.gameObjectField = this;
-			components.Add(component);
-			if (!isAsset) Engine.ComponentAdded(component);
-			return component;
+			// The required components and this one are all on the object before any of their references is filled,
+			// so a required part's reference to this component finds it rather than a blank copy.
+			Engine.BeginDefer();
+			try
+			{
+				foreach (Type required in Engine.RequiredComponents(componentType))
+					if (GetComponent(required) == null) AddComponent(required);
+				Component component = (Component)Activator.CreateInstance(componentType, true);
+				component.gameObjectField = this;
+				components.Add(component);
+				if (!isAsset) Engine.ComponentAdded(component);
+				return component;
+			}
+			finally { Engine.EndDefer(); }
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -135,13 +142,18 @@ namespace UnityEngine
 
 		public Component GetComponentInParent(Type type)
 		{
-			// One that the object or one above holds; a blank placeholder adds a missing one only when none is there.
+			// One that the object or one above holds; only when none is there does a blank placeholder add it.
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				Component c = t.gameObject.components.FirstOrDefault(held => type.IsInstanceOfType(held) && !held.destroyed);
 				if (c != null) return c;
 			}
-			return GetComponent(type);
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				Component c = t.gameObject.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
 		}
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)

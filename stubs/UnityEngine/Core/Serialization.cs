@@ -44,6 +44,7 @@ namespace UnityEngine
 			{
 				if (!IsSerialized(f) || f.GetValue(c) != null) continue;
 				object given = Engine.SceneValue != null ? Engine.SceneValue(c, f.Name) : null;
+				if (given == Engine.Unset) continue;
 				if (given != null) { f.SetValue(c, given); continue; }
 				Type type = f.FieldType;
 				// An abstract widget type stands for whichever concrete one the scene held: the player names it.

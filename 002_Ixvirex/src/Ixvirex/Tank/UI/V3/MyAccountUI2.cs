@@ -14,12 +14,15 @@ namespace Ixvirex.Tank.UI.V3
         [SerializeField] private Button m_BindingBtn;
         [SerializeField] private Button m_RegisterBtn;
         [SerializeField] private Button m_LogoutBtn;
+        [SerializeField] private Button m_EditBtn;
 
         private void Awake()
         {
             m_BindingBtn.onClick.AddListener(OpenBinding);
             m_RegisterBtn.onClick.AddListener(() => { SoundMgr.ClickSound(); RegisterUI.OpenUI(); });
             m_LogoutBtn.onClick.AddListener(() => { SoundMgr.ClickSound(); Logout(); });
+            // The name and flag change, as the old account page's edit button opened it.
+            m_EditBtn.onClick.AddListener(() => { SoundMgr.ClickSound(); U_CreateProfileUI.Open(); });
         }
 
         /// <summary>Fills the page; openBinding also opens the account binding panel.</summary>

@@ -153,8 +153,17 @@ namespace Ixvirex.Tank.UI.V3
                 });
         }
 
+        /// <summary>
+        /// Shows the tab's page: tab 0 the state (own or another player's), tab 1 the account.
+        /// </summary>
         void Tab_OnTabChanged(UnityEngine.UI.UGUITabButton obj)
         {
+            MyStateUI.OnVisible(obj.PageNum == 0);
+            Utility.SetActive(AccountUI, obj.PageNum == 1);
+            if (obj.PageNum == 1)
+            {
+                AccountUI.OnVisible(false);
+            }
         }
     }
 }
