@@ -58,6 +58,9 @@ public class Bullet : MonoBehaviour
             armor.ApplyBuff(hitPosition);
             armor.ArmorRepairs(hitPosition);
         }
+        // The Judge deals the attacker's gun power less the struck zone's defence.
+        DamageTools.CalculateDamage(new BulletData { OwnerGuid = attacker.guid, TeamId = attacker.TeamId,
+            Damage = Mathf.Max(0f, attacker.GunPower - (armor != null && armor.Armors != null ? armor.GetArmorDef(hitPosition) : 0)) }, target, 0f);
         if (MainGame.RefTank != null && target.guid == MainGame.RefTank.guid)
         {
             TankCamera.ShakingByDamage();

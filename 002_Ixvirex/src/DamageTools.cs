@@ -12,7 +12,10 @@ public static class DamageTools {
     /// applies damage.
     /// </summary>
     [System.Diagnostics.Conditional(BUILD_AS_JUDGE)]
-    public static void CalculateDamage(BulletData bulletData, DamageBehaviour db, float delay) { }
+    public static void CalculateDamage(BulletData bulletData, DamageBehaviour db, float delay) {
+        // One target: as a list of one.
+        CalculateDamage(bulletData, new List<DamageBehaviour> { db }, delay);
+    }
 
     [System.Diagnostics.Conditional(BUILD_AS_JUDGE)]
     public static void CalculateDamage(BulletData bulletData, List<DamageBehaviour> list, float delay) {

@@ -308,6 +308,13 @@ public class Tank : ManagedObject, IFire
 	public int TakeDamage(DamageBehaviour.DamageType type, int damage, Vector3 firePoint, IFire fireObj)
 	{
 		var fireDamage = 0;
+		// The Judge takes the damage off a live tank, down to 0 HP, and gives every peer the new HP:
+		// S2C_TakeDamage shows the hit and handles a death (on the Judge, KilledByOnServer).
+		if (Network.isServer && IsAlive && damage > 0)
+		{
+			fireDamage = Mathf.Min(damage, HP);
+			MoveNetworkView.RPC("S2C_TakeDamage", RPCMode.All, fireDamage, HP - fireDamage, firePoint, fireObj.guid);
+		}
 		return fireDamage;
 	}
 
@@ -662,8 +669,17 @@ public class Tank : ManagedObject, IFire
 		mDieNum++;
 	}
 
+	/// <summary>
+	/// Judge: the killer's team scores the kill by this tank's class (a tank of no class scores as a
+	/// light one), and every peer gets the team scores.
+	/// </summary>
 	public void KilledByOnServer(IFire firer)
 	{
+		TeamReport report = firer == null ? null : Array.Find(Judge.Instance.GetAllTeamReports(), r => r.Team == firer.TeamID);
+		if (report == null)
+			return;
+		report.AddScore(ExpCalculator.GetKillTeamScore(Type == TankType.Null ? TankType.Light : Type));
+		RPCManager.Instance.SyncScore();
 	}
 
 	public void KilledSomeone(Tank deadTank, DamageBehaviour.DamageType type)

@@ -35,6 +35,7 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     public RectTransform BeginnerTip;
 
     private bool mPeriscopeOpen;
+    private Vector2 mKeyMove;
 
     public bool PeriscopeOpen
     {
@@ -67,6 +68,21 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     {
         if (OnPressMove != null) OnPressMove(press);
         if (OnDragMove != null) OnDragMove(dir);
+    }
+
+    /// <summary>
+    /// The arrow keys stand in for the move pad's drag: held, they drive the tank.
+    /// </summary>
+    private void Update()
+    {
+        Vector2 dir = new Vector2(KeyAxis(KeyCode.LeftArrow, KeyCode.RightArrow), KeyAxis(KeyCode.DownArrow, KeyCode.UpArrow));
+        if (dir != mKeyMove)
+            DragMove(mKeyMove = dir, dir != Vector2.zero);
+    }
+
+    private static float KeyAxis(KeyCode minus, KeyCode plus)
+    {
+        return (Input.GetKey(plus) ? 1f : 0f) - (Input.GetKey(minus) ? 1f : 0f);
     }
 
     public void DragCam(Vector2 delta)

@@ -160,7 +160,8 @@ namespace GameServer
 		// The Judge's judge_ready [account, ip, port]: its scene is ready for that player.
 		void JudgeReady(Connection judge, JArray args)
 		{
-			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)));
+			// A room whose game the Judge has reported is over: a player leaving it is not sent back.
+			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)) && r.TeamScores.Count == 0);
 			if (room != null && online.TryGetValue(Arg(args, 0), out var player))
 				SendJudgeReady(player, room, IntArg(args, 2) > 0 ? IntArg(args, 2) : JudgePort);
 		}
@@ -193,7 +194,8 @@ namespace GameServer
 					{
 						{ "stat1", 0 }, { "stat2", 0 }, { "stat3", 0 }, { "stat4", 0 }, { "stat5", 0 }, { "dead", 0 }, { "cash", 0 }, { "fuel", 0 }, { "have_rob", a.Rob },
 						{ "score", new[] { 0, 0, 0 } }, { "gmoney", new[] { WinGMoney, 0, 0, 0 } },
-						{ "exp_info", new object[] { BattleExp, 0, a.Exp, a.Level, 0, new[] { new[] { oldExp, oldLevel * 1000 } } } },
+						// The old-level pair [exp, need] of mixed number types, so that the client's JsonFx reads it as object[], as it reads it.
+						{ "exp_info", new object[] { BattleExp, 0, a.Exp, a.Level, 0, new[] { new object[] { oldExp, oldLevel * 1000.0 } } } },
 					};
 				}
 				var stat = new Dictionary<string, object>

@@ -190,7 +190,7 @@ namespace GameServer
 			var pool = Table("DriverTable").Values.Where(r => !elite || (int)r["Rank"] >= 3).Select(r => (string)r["Id"]).ToList();
 			if (a.Drivers.Count + count > a.DriverSpace)
 			{
-				c.Send("driver_lottery", new object[] { 2, "The driver list is full." });
+				c.Send("driver_lottery", new object[] { 2, DriversFull });
 				return;
 			}
 			bool paid = code == "4" ? a.Recruitment >= RecruitPoints && (a.Recruitment -= RecruitPoints) >= 0

@@ -143,7 +143,7 @@ namespace GameServer
 			else if (c.Account.Level < (int)row["UnlockLevel"])
 				c.Send("open_lock_gun2", new object[] { 0, id, "Your level is too low." });
 			else if (!Pay(c.Account, (int)row["MoneyType"], (int)row["Price"]))
-				c.Send("open_lock_gun2", new object[] { 0, id, NoMoney });
+				c.Send("open_lock_gun2", new object[] { 0, id, NoMoneyText });
 			else
 			{
 				c.Account.Gun2[id] = 0;

@@ -34,7 +34,7 @@ namespace GameServer
 				{ "new_role_lv_gift_get", LevelGiftGet },
 				{ "new_role_login_gift_info", (c, a) => c.Send("new_role_login_gift_info", new object[] { 1, LoginGift(c.Account) }) },
 				{ "new_role_login_gift_get", LoginGiftGet },
-				{ "login_reward_info", (c, a) => c.Send("login_reward_info", new object[] { 1, new[] { c.Account.LoginDays, MonthlyRewards().Count } }) },
+				{ "login_reward_info", (c, a) => c.Send("login_reward_info", new object[] { 1, LoginRewardDays(c.Account) }) },
 				{ "login_accept_reward", LoginAcceptReward },
 				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { 0, 0 }) },
 				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
@@ -247,6 +247,22 @@ namespace GameServer
 			}
 		}
 
+		// [today's day of the calendar, days left before it starts over], as strings (the client reads an object array).
+		string[] LoginRewardDays(Account a)
+		{
+			int day = (a.LastLoginReward.Date == DateTime.Today ? a.LoginDays - 1 : a.LoginDays) % MonthlyRewards().Count + 1;
+			return new[] { day.ToString(), (MonthlyRewards().Count - day).ToString() };
+		}
+
+		// Pushed at login: [1, days] while today's reward waits, [2] once it was taken.
+		void LoginReward(Connection c)
+		{
+			if (c.Account.LastLoginReward.Date == DateTime.Today)
+				c.Send("login_reward", new object[] { 2 });
+			else
+				c.Send("login_reward", new object[] { 1, LoginRewardDays(c.Account) });
+		}
+
 		void LoginAcceptReward(Connection c, JArray args)
 		{
 			var a = c.Account;
@@ -259,7 +275,7 @@ namespace GameServer
 			a.LoginDays++;
 			a.LastLoginReward = DateTime.Today;
 			Grant(a, reward);
-			c.Send("login_accept_reward", new object[] { 1, new object[] { (int)reward["Type"], (int)reward["ItemNum"] } });
+			c.Send("login_accept_reward", new object[] { 1, new object[] { (int)reward["Type"], reward["ItemNum"].ToString(), (int)reward["ItemTime"] } });
 			Money(c);
 		}
 
@@ -404,14 +420,14 @@ namespace GameServer
 			Money(c);
 		}
 
-		// An invite code is another player's account; each account may enter one, once, for a gift to both.
+		// An invite code is another player's account; each account may enter one, once, for a gift to both. Refusals are the client's text keys.
 		void InputInviteCode(Connection c, JArray args)
 		{
 			var a = c.Account;
 			if (a.DoneMissions.Contains("invite"))
-				c.Send("input_invite_code", new object[] { 0, "An invite code was already entered." });
+				c.Send("input_invite_code", new object[] { 0, "10053" });
 			else if (!accounts.TryGetValue(Arg(args, 0), out var inviter) || inviter == a)
-				c.Send("input_invite_code", new object[] { 0, "Unknown invite code." });
+				c.Send("input_invite_code", new object[] { 0, "10033" });
 			else
 			{
 				a.DoneMissions.Add("invite");

@@ -128,7 +128,7 @@ namespace GameServer
 			if (c.Account.Fuel >= FuelMax)
 				c.Send("buy_fuel", new object[] { 0, "The fuel is full." });
 			else if (!Pay(c.Account, 2, (FuelMax - c.Account.Fuel + FuelPerBuy - 1) / FuelPerBuy * FuelGold))
-				c.Send("buy_fuel", new object[] { 0, NoMoney });
+				c.Send("buy_fuel", new object[] { 0, NoMoneyText });
 			else
 			{
 				c.Account.Fuel = FuelMax;

@@ -210,6 +210,7 @@ namespace GameServer
 			// Code 3 asks a player without a nickname for one (new_role); 1 is a known player.
 			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : 1, SessionInfo(a) });
 			c.Send("reconnect", new object[] { 0 });
+			LoginReward(c);
 		}
 
 		Dictionary<string, object> SessionInfo(Account a)
@@ -221,7 +222,7 @@ namespace GameServer
 				{ "lv_exp_start_end", new[] { a.Exp, a.Level * 1000 } }, { "cash", a.Cash }, { "gmoney", a.GMoney }, { "fuel", a.Fuel },
 				{ "rob", a.Rob }, { "rob_max", a.RobMax }, { "rob_recover_time", 150 }, { "vip_expire", a.VipExpire },
 				{ "tank", a.Tanks.Keys.ToArray() }, { "tank_no", a.TankNo }, { "designate_gun2_ids", a.Gun2Designate },
-				{ "strengthen_data", StrengthenData(a) }, { "invite_code", a.Id }, { "invite_code_used", 0 }, { "input_times", new[] { 0, 5 } },
+				{ "strengthen_data", StrengthenData(a) }, { "invite_code", a.Id }, { "invite_code_used", a.DoneMissions.Contains("invite") ? 1 : 0 }, { "input_times", new[] { 0, 5 } },
 				{ "career_info", new[] { a.Battles * 300, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
 				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, 0 } },
 				{ "recruitment", a.Recruitment }, { "driver_score", a.DriverScore }, { "driver_space", a.DriverSpace },
@@ -262,6 +263,10 @@ namespace GameServer
 			return true;
 		}
 
-		const string NoMoney = "Not enough money.";
+		// Error codes, for the replies whose client shows a code (LobbyAlertUI.AddSocketError, CommonTools.GetErrorLang):
+		// the client looks each up as a text key of data/bundles/t/i18n.json.
+		const string NoMoney = "10023", DriversFull = "10062";
+		// Where the client shows the reply's message as it is (SubWeaponSelectorUI, ChargeMagnetPanel), the text.
+		const string NoMoneyText = "Not enough money.";
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the start. It holds the scene table (each scene's root objects and their
 // components, as the scenes that the first commit does not ship would hold them), loads the first scene,
-// runs the frame loop and reads typed input: click PATH, type PATH TEXT, wait SECONDS, dump, quit.
+// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY, wait SECONDS, dump, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -25,7 +25,7 @@ public static class UnityPlayer
 			EventSystemRoot,
 			("Load", false, new[] { "Ixvirex.Tank.UI.V3.Load" }) }),
 		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
-		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera" }),
+		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera", "ScreenOverlay" }),
 			("MultiModeUI", false, new[] { "Ixvirex.Tank.UI.V3.MultiModeUI" }),
 			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
@@ -61,7 +61,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankInput", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ResultComplete" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "U_FrontSight", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ScreenIconContainer" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
 		{ "Prefab/NetworkManager", new[] { "UnityEngine.NetworkView", "NetworkFoo", "RPCManager", "PowerUpItemManager" } },
 		// Garage, battle preparation, drivers and recruit.
@@ -75,6 +75,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/SelectTankDriversUI/SelectTankDriversUI", new[] { "Ixvirex.Tank.UI.V3.SelectTankDriversUI" } },
 		{ "Prefab/Lobby3/SubWeaponUI/SubWeaponUI", new[] { "Ixvirex.Tank.UI.V3.SubWeaponUI" } },
 		{ "Prefab/Lobby3/SubWeaponSelector/SubWeaponSelectorUI", new[] { "Ixvirex.Tank.UI.V3.SubWeaponSelectorUI" } },
+		{ "Prefab/Lobby3/SubWeaponSelector/SubWeaponSelectorItem", new[] { "Ixvirex.Tank.UI.V3.SubWeaponItemUI" } },
 		{ "Prefab/Lobby3/DriverPortal/DriverPortal", new[] { "Ixvirex.Tank.UI.V3.DriverPortal" } },
 		{ "Prefab/Lobby3/DriverListUI/DriverListUI", new[] { "Ixvirex.Tank.UI.V3.DriverListUI" } },
 		{ "Prefab/Lobby3/DriverListUI/DriverListDetailUI", new[] { "Ixvirex.Tank.UI.V3.DriverListDetailUI" } },
@@ -89,6 +90,10 @@ public static class UnityPlayer
 		{ "Prefab/RecruitUI/RecruitAirship", new[] { "Ixvirex.Tank.UI.V3.RecruitStageMgrUGUI" } },
 		{ "Prefab/RecruitUI/RecruitDriverView", new[] { "Ixvirex.Tank.UI.V3.RecruitDriverView" } },
 		{ "Prefab/Lobby3/NewAnnounceUI/NewAnnounceUI", new[] { "Ixvirex.Tank.UI.V3.NewAnnounceUI" } },
+		{ "Prefab/Lobby3/DailyBonusUI/DailyBonusUI", new[] { "Ixvirex.Tank.UI.V3.DailyBonusUI" } },
+		{ "Prefab/Lobby3/NewUserBonusUI/NewUserBonusUI", new[] { "Ixvirex.Tank.UI.V3.NewUserBonusUI" } },
+		{ "Prefab/Lobby3/LobbyOptionUI/LobbyOptionUI", new[] { "Ixvirex.Tank.UI.V3.LobbyOptionUI" } },
+		{ "Prefab/Lobby3/InviteUI/InviteUI", new[] { "Ixvirex.Tank.UI.V3.InviteUI", "Ixvirex.Tank.UI.V3.InvitePage2" } },
 		{ "Prefab/Lobby3/LobbyTutorial/LobbyTutorial", new[] { "Ixvirex.Tank.UI.V3.TeachManager" } },
 		{ "Prefab/UI/Iap/uGui/IapUI_uGui", new[] { "Ixvirex.Tank.UI.V3.IapManagerUGUI" } },
 		{ "Prefab/Lobby3/SupplementUI/SupplementUI", new[] { "Ixvirex.Tank.UI.V3.SupplementUI" } },
@@ -106,6 +111,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
 		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
 		{ "Tactics/Prefabs/Tactics", new[] { "Tactics" } },
+		{ "Tank/TankTII/TankTII", new[] { "TankParts" } },
 	};
 
 	// The concrete widget a scene holds where a serialized field names an abstract type.
@@ -128,6 +134,7 @@ public static class UnityPlayer
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
+		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
@@ -148,7 +155,71 @@ public static class UnityPlayer
 		{ "StagePositions.mRespawn", TeamSpawns },
 		// The player's tank, which the battle gives the camera (SetTank); the prefab holds none.
 		{ "TankCamera.MyTank", camera => Engine.Unset },
+		// A tank made at run time (NetworkFoo.CreatePlayerTank) holds no body, buffs or effects: TankReplacer adds them.
+		{ "Tank.Rigid", tank => Engine.Unset },
+		{ "Tank.BuffSystem", tank => Engine.Unset },
+		{ "Tank.TankEffectMgr", tank => Engine.Unset },
+		{ "TankParts.mParts", TankModel },
+		{ "TankPlugin.mGroundSensors", plugin => new[] { Child<GroundSensor>(plugin, "Left_Front"), Child<GroundSensor>(plugin, "Right_Front"), Child<GroundSensor>(plugin, "Left_Back"), Child<GroundSensor>(plugin, "Right_Back") } },
+		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
+		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
+		// Battle preparation's crew seats and sub-weapon slots.
+		{ "BattlePrepare.DriverBtns", prepare => new System.Collections.Generic.List<GarageDriverBtn>(Children<GarageDriverBtn>(prepare, "DriverBtn", 3)) },
+		{ "BattlePrepare.SubWeaponBtns", prepare => new System.Collections.Generic.List<GarageSubWeaponBtn>(Children<GarageSubWeaponBtn>(prepare, "SubWeaponBtn", 3)) },
+		// The scrolling lists' row template and a grid row's cells (the row's own children).
+		{ "UGUIClipHelpper.AddPrefabItem", RowTemplate },
+		{ "ScrollItemRow.m_RowList", row => row.transform },
+		// The old lobby's sub-weapon panels, hidden until opened.
+		{ "SubWeapon2.Control", HiddenControl },
+		{ "SubWeaponSelector.Control", HiddenControl },
 	};
+
+	// An old (DFGUI) panel's root control, hidden as the scene leaves it.
+	static object HiddenControl(Component panel)
+	{
+		var control = Child<dfControl>(panel, "Control");
+		control.IsVisible = false;
+		return control;
+	}
+
+	// Screen -> the tile its scrolling list copies per row, and the cells a grid row holds (0: the row is the tile).
+	static readonly System.Collections.Generic.Dictionary<string, (string tile, int cells)> RowTiles = new System.Collections.Generic.Dictionary<string, (string, int)>
+	{
+		{ "SelectTankDriversUI", ("Ixvirex.Tank.UI.V3.SelectDriver", 4) },
+		{ "DriverListUI", ("Ixvirex.Tank.UI.V3.DriverListItem", 4) },
+		{ "InboxUI", ("Ixvirex.Tank.UI.V3.InboxItem", 0) },
+		{ "Rank", ("Ixvirex.Tank.UI.V3.Leaderboard.RankScrollItem", 0) },
+		{ "U_Search", ("Ixvirex.Tank.UI.V3.U_LegionSearchItem", 0) },
+		{ "U_LegionDetailUI", ("Ixvirex.Tank.UI.V3.U_LegionMemberItem", 0) },
+		{ "FriendListPage", ("Ixvirex.Tank.UI.V3.FriendListitem", 0) },
+		{ "MailboxPage", ("Ixvirex.Tank.UI.V3.MailItem", 0) },
+	};
+
+	// A scrolling list's row template, by the screen holding the list: a hidden child the list copies, sized by its LayoutElement.
+	static object RowTemplate(Component list)
+	{
+		var screen = list.transform.parent == null ? null : System.Array.Find(list.transform.parent.GetComponents<MonoBehaviour>(), c => RowTiles.ContainsKey(c.GetType().Name));
+		if (screen == null) return null;
+		var (tile, cells) = RowTiles[screen.GetType().Name];
+		var row = new GameObject("RowTemplate");
+		row.SetActive(false);
+		row.transform.SetParent(list.transform, false);
+		var size = row.AddComponent<UnityEngine.UI.LayoutElement>();
+		size.minWidth = size.minHeight = 100f;
+		if (cells == 0)
+			row.AddComponent(FindType(tile));
+		else
+		{
+			row.AddComponent<ScrollItemRow>();
+			for (int i = 0; i < cells; i++)
+			{
+				var cell = new GameObject("Cell" + i);
+				cell.transform.SetParent(row.transform, false);
+				cell.AddComponent(FindType(tile));
+			}
+		}
+		return row;
+	}
 
 	// A map's spawn spots: three per team (0 and 1), the teams 100 apart facing each other.
 	static object TeamSpawns(Component positions)
@@ -175,6 +246,24 @@ public static class UnityPlayer
 		var go = new GameObject(name);
 		go.transform.SetParent(owner.transform, false);
 		return go.AddComponent<T>();
+	}
+
+	// The tank model's parts, which TankParts finds by name (so the field stays empty): hull, turret, launch points, effects, tracks, collider.
+	static object TankModel(Component parts)
+	{
+		foreach (var path in new[] { "Body/TurretPivot/Turret/MainLaunchPoint", "Body/TurretPivot/Turret/2ndLaunchPoint", "Body/TurretPivot/Turret/LaunchPivot",
+			"Effect/Smoker", "Effect/Track", "TrackRoot/Track", "TrackRoot/WheelFoward", "TrackRoot/WheelBack", "Collider" })
+		{
+			Transform t = parts.transform;
+			foreach (var name in path.Split('/'))
+			{
+				Transform next = t.Find(name);
+				if (next == null) { next = new GameObject(name).transform; next.SetParent(t, false); }
+				t = next;
+			}
+		}
+		parts.transform.Find("Collider").gameObject.AddComponent<BoxCollider>();
+		return Engine.Unset;
 	}
 
 	// One of RecruitDriverView's three ability rows: its name and value texts.
@@ -339,7 +428,7 @@ public static class UnityPlayer
 		}
 	}
 
-	/// <summary>Runs one typed command: click PATH, type PATH TEXT or dump.</summary>
+	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY (a KeyCode name) or dump.</summary>
 	public static void Execute(string line)
 	{
 		var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -349,6 +438,7 @@ public static class UnityPlayer
 			case "dump": Dump(); break;
 			case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
 			case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+			case "press": Input.Press(Enum.Parse<KeyCode>(parts[1])); break;
 			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
 	}

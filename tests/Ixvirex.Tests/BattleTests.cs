@@ -39,6 +39,23 @@ namespace Ixvirex.Tests
 			Assert.Equal(300, ScoreMgr.Instance.GetScore(1));
 		}
 
+		// On the Judge a kill scores for the killer's team by the dead tank's class (a light tank's: 7), the score
+		// that the Judge syncs and reports at the end.
+		[Fact]
+		public void AKillScoresForTheKillersTeam()
+		{
+			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
+			Judge.Instance.JudgeSocket(new Ixvirex.Networking.SocketCommand("player_info", "[1,{\"userid\":\"killer\",\"team\":5}]"));
+			Judge.Instance.GetPlayerInfo("killer", out PlayerInfo2 info);
+			global::Tank killer = new GameObject("Killer").AddComponent<global::Tank>();
+			killer.SetPlayerInfo(info);
+			TeamReport team = System.Array.Find(Judge.Instance.GetAllTeamReports(), report => report.Team == 5);
+			int before = team.Score;
+			new GameObject("Dead").AddComponent<global::Tank>().KilledByOnServer(killer);
+			Object.Destroy(network);
+			Assert.Equal(before + 7, team.Score);
+		}
+
 		// On the map, players of a team spawning one after another get different spots.
 		[Fact]
 		public void ATeamsSpawnsDealDifferentSpots()

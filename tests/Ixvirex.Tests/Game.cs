@@ -55,6 +55,8 @@ namespace Ixvirex.Tests
 		{
 			foreach (var root in Engine.Roots())
 				UnityEngine.Object.DestroyImmediate(root);
+			// A connection the last test lost would make the login ask to reconnect first.
+			MainGame.IsDisconnect = false;
 			Frames(1);
 			Load("NewLoad");
 		}

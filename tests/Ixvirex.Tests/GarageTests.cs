@@ -172,5 +172,69 @@ namespace Ixvirex.Tests
 			string driverId = account.Drivers.Values.First().ItemId;
 			Assert.Equal(Localization2.Localize(driverId), Text(view + "/m_NameText"));
 		}
+
+		const string Prepare = "Lobby/UIRoot/BattlePrepare(Clone)/";
+
+		static void OpenBattlePrepare()
+		{
+			Game.Player("click SingleModeUI/Button_DeathMatchMode");
+			Game.RunUntil(() => BattlePrepare.Instance != null && BattlePrepare.Instance.CurrentTank != null, 5, "battle preparation");
+		}
+
+		[Fact]
+		public void ADriverEquippedBeforeBattleMansTheTank()
+		{
+			var account = Relogin(a => GiveDrivers(a, "8001", "8002"));
+			OpenBattlePrepare();
+			Game.Player("click " + Prepare + "DriverBtn0/DriverBtn");
+			const string select = "Lobby/UITop/SelectTankDriversUI(Clone)/";
+			Game.RunUntil(() => Ixvirex.Tank.UI.V3.SelectTankDriversUI.Instance.GetCurrentDetailDriver() != null, 5, "the driver list");
+			string shown = Ixvirex.Tank.UI.V3.SelectTankDriversUI.Instance.GetCurrentDetailDriver().SerialId;
+			Game.Player("click " + select + "m_SelectDriverDetail/m_EquipBtn");
+			Game.Player("click " + select + "m_CloseBtn");
+			Game.RunUntil(() => account.Tanks["9001"].Drivers.Count == 1, 5, "the crew saved");
+			Assert.Equal(shown, account.Tanks["9001"].Drivers[0]);
+		}
+
+		[Fact]
+		public void TheDriverListShowsARowOfFourPerOwnedDrivers()
+		{
+			Relogin(a => GiveDrivers(a, "8001", "8002", "8001", "8002", "8001"));
+			OpenDriverList();
+			const string rows = "Lobby/UIRoot/DriverListUI(Clone)/m_Scroll/DragPanel/m_Content";
+			Assert.Equal(2, Engine.FindByPath(rows).transform.childCount);
+			Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(0, 4).Select(i => Engine.FindByPath(rows + "/Item : 1/Cell" + i).activeSelf));
+		}
+
+		[Fact]
+		public void ASubWeaponEquippedBeforeBattleIsSaved()
+		{
+			var account = Relogin(a => { a.Gun2["4002"] = 0; a.Gun2Designate = new[] { "4001", "0", "0" }; });
+			OpenBattlePrepare();
+			Game.Player("click " + Prepare + "SubWeaponBtn0/SubWeaponBtn");
+			const string selector = "Lobby/UITop/SubWeaponSelectorUI(Clone)/";
+			Game.RunUntil(() => Engine.FindByPath(selector + "m_ScrollContainer/4002") != null, 5, "the sub-weapons");
+			Game.Player("click " + selector + "m_ScrollContainer/4002/m_FrameBtn");
+			Game.Player("click " + selector + "m_EquipSubWeaponButton");
+			Game.Player("click " + selector + "m_CloseBtn");
+			Game.RunUntil(() => account.Gun2Designate.Contains("4002"), 5, "the sub-weapons saved");
+			Assert.Contains("4002", Client.Instance.SessionInfo.RecentGun2Id);
+		}
+
+		[Fact]
+		public void ADecalBoughtBeforeBattleIsPutOnTheTank()
+		{
+			var account = Relogin(a => { a.Level = 3; a.GMoney = 5000; a.Decorations.Remove("6001"); a.Tanks["9001"].Decal = "0"; });
+			OpenBattlePrepare();
+			Game.Player("click " + Prepare + "DecalBtn");
+			Game.RunUntil(() => DecalPaint.Instance != null && DecalPaint.Instance.Buttons.Exists(b => b.Id == "6001"), 5, "the decals");
+			DecalPaint.Instance.Buttons.Find(b => b.Id == "6001").Button_Click(true);
+			const string assign = "Lobby/UITop/DecalPaint(Clone)/DecorationAssignButton/";
+			Game.Player("click " + assign + "BuyBtn");
+			Game.RunUntil(() => Engine.FindByPath(assign + "NormalBtn").activeSelf, 5, "the decal bought");
+			Game.Player("click " + assign + "NormalBtn");
+			Game.RunUntil(() => account.Tanks["9001"].Decal == "6001", 5, "the decal put on");
+			Assert.Equal(3000, Client.Instance.SessionInfo.GMoney);
+		}
 	}
 }

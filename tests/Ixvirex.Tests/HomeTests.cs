@@ -154,5 +154,76 @@ namespace Ixvirex.Tests
 			Assert.Equal(nick, Client.Instance.SessionInfo.Nickname);
 			Assert.Equal(100, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Cash);
 		}
+
+		const string DailyBonus = "Lobby/UITop/DailyBonusUI(Clone)/";
+
+		// Job 13: taking today's daily bonus adds its reward; logged in again the same day, the calendar offers no second take.
+		[Fact]
+		public void TheDailyBonusIsTakenOnceADay()
+		{
+			var account = Relogin(a => { a.TeachStep = -1; a.LoginDays = 0; a.LastLoginReward = DateTime.MinValue; });
+			int coins = Client.Instance.SessionInfo.GMoney;
+			Game.Player("click Lobby/m_Info/DailyBonusBtn");
+			Game.Player("click " + DailyBonus + "m_ReceieveBtn");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == coins + 500, 5, "the day's coins");
+			Assert.Equal(1, account.LoginDays);
+
+			Relogin(a => { });
+			Game.Player("click Lobby/m_Info/DailyBonusBtn");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.DAILYBONUS));
+			Assert.False(Engine.FindByPath(DailyBonus + "m_ReceieveBtn").activeSelf);
+		}
+
+		const string Options = "Lobby/UITop/LobbyOptionUI(Clone)/";
+
+		// Job 28: a setting changed on the options screen is kept in PlayerPrefs and shown again by the next lobby's screen.
+		[Fact]
+		public void AnOptionChangedIsKept()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Sidebar/SettingBtn");
+			bool music = Engine.FindByPath(Options + "m_MusicToggle").GetComponent<ToggleEx>().isOn;
+			Game.Player("click " + Options + "m_MusicToggle");
+			Assert.Equal(music ? 0 : 1, PlayerPrefs.GetInt("MusicEnable"));
+
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Sidebar/SettingBtn");
+			Assert.Equal(!music, Engine.FindByPath(Options + "m_MusicToggle").GetComponent<ToggleEx>().isOn);
+		}
+
+		const string Invite = "Lobby/UITop/InviteUI(Clone)/";
+
+		// Job 27: a friend's invite code gives the player's gift once; a code that is no account gets the client's error text.
+		[Fact]
+		public void AnInviteCodeIsTakenOnce()
+		{
+			Game.Server.Lobby.Add("inviter", "password1", "Inviter");
+			Relogin(a => a.DoneMissions.Remove("invite"));
+			Game.Player("click Lobby/m_Sidebar/InviteCodeBtn");
+			Game.Player("type " + Invite + "m_InputField nobody");
+			Game.Player("click " + Invite + "m_SubmitBtn");
+			Game.RunUntil(() => Text(Invite + "m_TipMsg") == "That invite code is not valid.", 5, "the error");
+
+			int coins = Client.Instance.SessionInfo.GMoney;
+			Game.Player("type " + Invite + "m_InputField inviter");
+			Game.Player("click " + Invite + "m_SubmitBtn");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == coins + 1000, 5, "the gift");
+			Assert.False(Engine.FindByPath(Invite + "m_SubmitBtn").activeSelf);
+		}
+
+		const string Tutorial = "Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/";
+
+		// Job 25: a new player's lobby tutorial leads step by step from the server's step; skipping it ends it on the server for good.
+		[Fact]
+		public void TheLobbyTutorialLeadsAndCanBeSkipped()
+		{
+			var account = Relogin(a => { a.Level = 1; a.TeachStep = 0; });
+			Game.RunUntil(() => Text(Tutorial + "m_Text") == "Open the garage to fit out your tank.", 5, "the first step");
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => Text(Tutorial + "m_Text") == "Open the special weapons.", 5, "the next step");
+			Game.Player("click " + Tutorial + "m_SkipBtn");
+			Game.RunUntil(() => account.TeachStep == -1, 5, "the skip");
+			Assert.False(Engine.FindByPath("Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg").activeInHierarchy);
+		}
 	}
 }

@@ -118,11 +118,11 @@ namespace Ixvirex.Tests
 			Game.EnterLobby();
 			string account = Client.Instance.SessionInfo.Account;
 			Client.Instance.ClientSocket(new SocketCommand("session_status",
-				"[1,{\"userid\":\"" + account + "\",\"lv_exp_start_end\":[120,2000],\"designate_gun2_ids\":[\"4001\",\"4002\",\"0\"]}]"));
+				"[1,{\"userid\":\"" + account + "\",\"lv_exp_start_end\":[120,2001],\"designate_gun2_ids\":[\"4001\",\"4002\",\"0\"]}]"));
 			Assert.Equal(new[] { "4001", "4002", "0" }, Client.Instance.SessionInfo.RecentGun2Id);
-			Assert.Equal(2000, Client.Instance.SessionInfo.NextLevelExp);
+			Assert.Equal(2001, Client.Instance.SessionInfo.NextLevelExp);
 			NetworkManager.Instance.WriteSocket("session_status");
-			Game.RunUntil(() => Client.Instance.SessionInfo.NextLevelExp != 2000, 10, "the server's session");
+			Game.RunUntil(() => Client.Instance.SessionInfo.NextLevelExp != 2001, 10, "the server's session");
 		}
 	}
 }

@@ -65,16 +65,17 @@ namespace UnityEngine
 						asset = ScriptableObject.CreateInstance(type);
 						foreach (FieldInfo af in Fields(type))
 							if (IsSerialized(af) && af.GetValue(asset) == null && !typeof(Object).IsAssignableFrom(af.FieldType))
-								af.SetValue(asset, EmptyValue(af.FieldType, 0));
+								af.SetValue(asset, EmptyValue(af.FieldType, 0, null));
 					}
 					f.SetValue(c, asset);
 				}
-				else f.SetValue(c, EmptyValue(type, 0));
+				else f.SetValue(c, EmptyValue(type, 0, c));
 			}
 		}
 
-		// Unity never leaves a serialized string, array, list or [Serializable] class null.
-		static object EmptyValue(Type type, int depth)
+		// Unity never leaves a serialized string, array, list or [Serializable] class null; a component's [Serializable] class
+		// gets placeholders for its GameObject and Component fields too, children of the owner, as the scene would hold them.
+		static object EmptyValue(Type type, int depth, Component owner)
 		{
 			if (type == typeof(string)) return "";
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -82,7 +83,12 @@ namespace UnityEngine
 			if (depth > 3 || !type.IsClass || type.IsAbstract || typeof(Object).IsAssignableFrom(type) || !type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null) return null;
 			object value = Activator.CreateInstance(type);
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (IsSerialized(f) && f.GetValue(value) == null && !typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(value, EmptyValue(f.FieldType, depth + 1));
+			{
+				if (!IsSerialized(f) || f.GetValue(value) != null) continue;
+				if (!typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(value, EmptyValue(f.FieldType, depth + 1, owner));
+				else if (owner != null && (f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !f.FieldType.ContainsGenericParameters)))
+					f.SetValue(value, Engine.MakePlaceholder(owner, f.Name, f.FieldType));
+			}
 			return value;
 		}
 
@@ -213,7 +219,7 @@ namespace UnityEngine
 			if (fields is JObject)
 				using (JsonReader reader = fields.CreateReader()) serializer.Populate(reader, asset);
 			foreach (FieldInfo f in Fields(type))
-				if (IsSerialized(f) && f.GetValue(asset) == null && !typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(asset, EmptyValue(f.FieldType, 0));
+				if (IsSerialized(f) && f.GetValue(asset) == null && !typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(asset, EmptyValue(f.FieldType, 0, null));
 			return asset;
 		}
 	}
