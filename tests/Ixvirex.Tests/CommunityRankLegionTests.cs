@@ -14,18 +14,6 @@ namespace Ixvirex.Tests
 	{
 		const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";
 
-		// The player's server account, set up and then logged in again so the client reads it.
-		static GameServer.Account Relogin(Action<GameServer.Account> setUp)
-		{
-			Game.EnterLobby();
-			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
-			setUp(account);
-			Game.Load("NewLoad");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == account.Level, 40, "the lobby");
-			Game.Frames(30);
-			return account;
-		}
-
 		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
 
 		static bool Alerted(string message) => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == message);
@@ -45,7 +33,7 @@ namespace Ixvirex.Tests
 			string rival = "rival" + Guid.NewGuid().ToString("N").Substring(0, 6);
 			Game.Server.Lobby.Add(rival, "password1", rival);
 			Game.Server.Lobby.FindAccount(rival).BestScore = 2000000;
-			Relogin(a => { a.Level = 10; a.BestScore = 1900000; });
+			Game.Relogin(a => { a.Level = 10; a.BestScore = 1900000; });
 			Game.Player("click Lobby/m_MainMenu/RankingBtn");
 			Game.Player("click Lobby/UIRoot/Leaderboard(Clone)/HighScoreLeaderboardBtn/SelectBtn");
 			var information = UnityEngine.Object.FindObjectOfType<Ixvirex.Tank.UI.V3.Leaderboard.Information>();
@@ -57,7 +45,7 @@ namespace Ixvirex.Tests
 		public void CreatingALegionMakesThePlayerItsLeader()
 		{
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
-			Relogin(a => { a.Level = 10; a.GMoney = 20000; });
+			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; });
 			CreateLegion("Legion" + tag, tag);
 			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
 			Assert.Equal((int)LegionMemberData.LegionPosition.Leader, Client.Instance.SessionInfo.LegionPosition);
@@ -67,7 +55,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void CreatingALegionWithoutEnoughMoneyShowsTheError()
 		{
-			Relogin(a => { a.Level = 10; a.GMoney = 100; });
+			Game.Relogin(a => { a.Level = 10; a.GMoney = 100; });
 			CreateLegion("Poor" + Guid.NewGuid().ToString("N").Substring(0, 4), "PR");
 			Game.RunUntil(() => Alerted("Not enough coins to found a legion."), 5, "the error");
 			Assert.Equal("0", Client.Instance.SessionInfo.LegionID);
@@ -84,7 +72,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AFriendRoomOpenedShowsTheNumberAnotherPlayerJoinsBy()
 		{
-			Relogin(a => a.Level = 10);
+			Game.Relogin(a => a.Level = 10);
 			OpenMultiMode();
 			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
 			string room = null;
@@ -104,7 +92,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ALegionBattleRoomNeedsALegion()
 		{
-			Relogin(a => { a.Level = 10; a.LegionId = "0"; });
+			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
 			OpenMultiMode();
 			Game.Player("click MultiModeUI/m_LegionBattleBtn");
 			Game.RunUntil(() => Alerted(Localization2.Localize("inf138")), 5, "the alert");

@@ -69,6 +69,18 @@ namespace Ixvirex.Tests
 			Frames(30);
 		}
 
+		/// <summary>The player's server account, set up and then logged in again so the client reads it.</summary>
+		public static GameServer.Account Relogin(Action<GameServer.Account> setUp)
+		{
+			EnterLobby();
+			var account = Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			setUp(account);
+			Load("NewLoad");
+			RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == account.Level, 40, "the lobby");
+			Frames(30);
+			return account;
+		}
+
 		/// <summary>Runs the player's typed command (click PATH, type PATH TEXT), then a few frames.</summary>
 		public static void Player(string command)
 		{

@@ -10,18 +10,6 @@ namespace Ixvirex.Tests
 	// Battle preparation, the garage and upgrades, the drivers and the recruit (jobs 6 to 9).
 	public class GarageTests
 	{
-		// The player's server account, set up and then logged in again so the client reads it.
-		static GameServer.Account Relogin(Action<GameServer.Account> setUp)
-		{
-			Game.EnterLobby();
-			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
-			setUp(account);
-			Game.Load("NewLoad");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == account.Level, 40, "the lobby");
-			Game.Frames(30);
-			return account;
-		}
-
 		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
 
 		static void OpenGarageAndShow(string tankId)
@@ -37,7 +25,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void BuyingATankSpendsTheMoneyAndTheGarageHoldsIt()
 		{
-			var account = Relogin(a => { a.Level = 3; a.GMoney = 30000; a.Tanks.Remove("9002"); });
+			var account = Game.Relogin(a => { a.Level = 3; a.GMoney = 30000; a.Tanks.Remove("9002"); });
 			OpenGarageAndShow("9002");
 			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/BuyBtn");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
@@ -52,7 +40,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ATankThePlayerCannotAffordShowsTheNoMoneyMessage()
 		{
-			Relogin(a => { a.Level = 3; a.GMoney = 1000; a.Tanks.Remove("9002"); });
+			Game.Relogin(a => { a.Level = 3; a.GMoney = 1000; a.Tanks.Remove("9002"); });
 			OpenGarageAndShow("9002");
 			Assert.Equal("20,000", Text("Lobby/UIRoot/Garage(Clone)/AssignButton/LockLabel"));
 			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/LockBtn");
@@ -62,7 +50,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AnUpgradeFinishedByCashRaisesThePartsLevel()
 		{
-			var account = Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 5000; a.Cash = 100; });
+			var account = Game.Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 5000; a.Cash = 100; });
 			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
 			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
 			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/UpgradeBtn");
@@ -77,7 +65,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void RepairingBeforeBattleSpendsTankCoinsAndRestoresTheTank()
 		{
-			var account = Relogin(a => { a.Tanks["9001"].Durability = 50; a.GMoney = 5000; });
+			var account = Game.Relogin(a => { a.Tanks["9001"].Durability = 50; a.GMoney = 5000; });
 			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
 			Game.RunUntil(() => Engine.FindByPath("Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn")?.activeSelf == true, 5, "the repair button");
 			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn");
@@ -111,7 +99,7 @@ namespace Ixvirex.Tests
 		public void SellingADriverPaysItsPriceAndTheListNoLongerHoldsIt()
 		{
 			string[] serials = null;
-			var account = Relogin(a => { serials = GiveDrivers(a, "8002"); a.GMoney = 1000; });
+			var account = Game.Relogin(a => { serials = GiveDrivers(a, "8002"); a.GMoney = 1000; });
 			OpenDriverList();
 			Assert.Equal("LV.1", Text("Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_Level"));
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
@@ -126,7 +114,7 @@ namespace Ixvirex.Tests
 		public void ALockedDriverCannotBeSold()
 		{
 			string[] serials = null;
-			var account = Relogin(a => serials = GiveDrivers(a, "8001"));
+			var account = Game.Relogin(a => serials = GiveDrivers(a, "8001"));
 			OpenDriverList();
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_LockBtn");
@@ -139,7 +127,7 @@ namespace Ixvirex.Tests
 		public void DriverScoreSpentOnADriverRaisesItsLevel()
 		{
 			string[] serials = null;
-			var account = Relogin(a => { serials = GiveDrivers(a, "8001"); a.DriverScore = 150; });
+			var account = Game.Relogin(a => { serials = GiveDrivers(a, "8001"); a.DriverScore = 150; });
 			OpenDriverList();
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_UpgradeBtn");
@@ -154,7 +142,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ARecruitWithARecruitPointAddsADriver()
 		{
-			var account = Relogin(a => { a.Recruitment = 12; a.Drivers.Clear(); });
+			var account = Game.Relogin(a => { a.Recruitment = 12; a.Drivers.Clear(); });
 			RecruitMenuUGUI.OpenAfterRemoveAll();
 			Game.Frames(5);
 			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
@@ -184,7 +172,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ADriverEquippedBeforeBattleMansTheTank()
 		{
-			var account = Relogin(a => GiveDrivers(a, "8001", "8002"));
+			var account = Game.Relogin(a => GiveDrivers(a, "8001", "8002"));
 			OpenBattlePrepare();
 			Game.Player("click " + Prepare + "DriverBtn0/DriverBtn");
 			const string select = "Lobby/UITop/SelectTankDriversUI(Clone)/";
@@ -199,7 +187,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheDriverListShowsARowOfFourPerOwnedDrivers()
 		{
-			Relogin(a => GiveDrivers(a, "8001", "8002", "8001", "8002", "8001"));
+			Game.Relogin(a => GiveDrivers(a, "8001", "8002", "8001", "8002", "8001"));
 			OpenDriverList();
 			const string rows = "Lobby/UIRoot/DriverListUI(Clone)/m_Scroll/DragPanel/m_Content";
 			Assert.Equal(2, Engine.FindByPath(rows).transform.childCount);
@@ -209,7 +197,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ASubWeaponEquippedBeforeBattleIsSaved()
 		{
-			var account = Relogin(a => { a.Gun2["4002"] = 0; a.Gun2Designate = new[] { "4001", "0", "0" }; });
+			var account = Game.Relogin(a => { a.Gun2["4002"] = 0; a.Gun2Designate = new[] { "4001", "0", "0" }; });
 			OpenBattlePrepare();
 			Game.Player("click " + Prepare + "SubWeaponBtn0/SubWeaponBtn");
 			const string selector = "Lobby/UITop/SubWeaponSelectorUI(Clone)/";
@@ -224,7 +212,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ADecalBoughtBeforeBattleIsPutOnTheTank()
 		{
-			var account = Relogin(a => { a.Level = 3; a.GMoney = 5000; a.Decorations.Remove("6001"); a.Tanks["9001"].Decal = "0"; });
+			var account = Game.Relogin(a => { a.Level = 3; a.GMoney = 5000; a.Decorations.Remove("6001"); a.Tanks["9001"].Decal = "0"; });
 			OpenBattlePrepare();
 			Game.Player("click " + Prepare + "DecalBtn");
 			Game.RunUntil(() => DecalPaint.Instance != null && DecalPaint.Instance.Buttons.Exists(b => b.Id == "6001"), 5, "the decals");

@@ -10,18 +10,6 @@ namespace Ixvirex.Tests
 	// The lobby home, the mode select, the account, rewards, tutorials, announcements, invites and options (jobs 3, 4, 5, 13, 25 to 28).
 	public class HomeTests
 	{
-		// The player's server account, set up and then logged in again so the client reads it.
-		static GameServer.Account Relogin(Action<GameServer.Account> setUp)
-		{
-			Game.EnterLobby();
-			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
-			setUp(account);
-			Game.Load("NewLoad");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == account.Level, 40, "the lobby");
-			Game.Frames(30);
-			return account;
-		}
-
 		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
 
 		static bool Opens(string button) => Engine.FindByPath(button)?.GetComponent<Button>().interactable == true;
@@ -29,7 +17,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void EachMainMenuButtonOpensItsScreen()
 		{
-			Relogin(a => a.Level = 5);
+			Game.Relogin(a => a.Level = 5);
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.SINGLE_MODE_UI));
 
 			Game.Player("click Lobby/m_MainMenu/ChatBtn");
@@ -49,7 +37,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheModeSelectShowsTheModesTheServerOpensAtThePlayersLevel()
 		{
-			Relogin(a => a.Level = 4);
+			Game.Relogin(a => a.Level = 4);
 			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 5, 5, "the modes");
 			Assert.Equal(new[] { 0, 1, 2, 4, 5 }, SingleModeUI.Instance.ButtonList.Select(b => b.Id));
 		}
@@ -57,7 +45,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ALockedMainMenuButtonTellsTheLevelItOpensAt()
 		{
-			Relogin(a => a.Level = 1);
+			Game.Relogin(a => a.Level = 1);
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.LEGION));
 			Assert.Contains("LV.5", new[] { 0, 1, 2, 3 }.Select(i => Text("LobbyAlertUI/Message" + i + "/m_Message")));
@@ -67,7 +55,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ClickingTheFrontModeCardOpensItsBattlePreparation()
 		{
-			Relogin(a => { a.Level = 1; a.TeachStep = 0; });
+			Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; });
 			Game.Player("click SingleModeUI/Button_DeathMatchMode");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
 			Assert.Equal("Death match", Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
@@ -78,7 +66,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ASideModeCardTurnsToTheFrontBeforeItOpens()
 		{
-			Relogin(a => { a.Level = 2; a.TeachStep = -1; });
+			Game.Relogin(a => { a.Level = 2; a.TeachStep = -1; });
 			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 3, 5, "the modes");
 			Game.Player("click SingleModeUI/Button_ExperienceMode");
 			Game.Frames(30);
@@ -97,7 +85,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AnExperienceLevelWithoutEnoughCardsStaysShut()
 		{
-			Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
+			Game.Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
 			SingleModeUI.Instance.GotoTargetMode(SingleModeUI.GameMode.ExperienceMode, true, false);
 			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
 			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_GoBattleBtn");
@@ -110,7 +98,7 @@ namespace Ixvirex.Tests
 		// The player opens the profile from the top bar, its account page and the name and flag change.
 		static void OpenRename(Action<GameServer.Account> setUp)
 		{
-			Relogin(setUp);
+			Game.Relogin(setUp);
 			Game.Player("click Lobby/m_Info/ProfileBtn1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
@@ -161,14 +149,14 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheDailyBonusIsTakenOnceADay()
 		{
-			var account = Relogin(a => { a.TeachStep = -1; a.LoginDays = 0; a.LastLoginReward = DateTime.MinValue; });
+			var account = Game.Relogin(a => { a.TeachStep = -1; a.LoginDays = 0; a.LastLoginReward = DateTime.MinValue; });
 			int coins = Client.Instance.SessionInfo.GMoney;
 			Game.Player("click Lobby/m_Info/DailyBonusBtn");
 			Game.Player("click " + DailyBonus + "m_ReceieveBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == coins + 500, 5, "the day's coins");
 			Assert.Equal(1, account.LoginDays);
 
-			Relogin(a => { });
+			Game.Relogin(a => { });
 			Game.Player("click Lobby/m_Info/DailyBonusBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.DAILYBONUS));
 			Assert.False(Engine.FindByPath(DailyBonus + "m_ReceieveBtn").activeSelf);
@@ -198,7 +186,7 @@ namespace Ixvirex.Tests
 		public void AnInviteCodeIsTakenOnce()
 		{
 			Game.Server.Lobby.Add("inviter", "password1", "Inviter");
-			Relogin(a => a.DoneMissions.Remove("invite"));
+			Game.Relogin(a => a.DoneMissions.Remove("invite"));
 			Game.Player("click Lobby/m_Sidebar/InviteCodeBtn");
 			Game.Player("type " + Invite + "m_InputField nobody");
 			Game.Player("click " + Invite + "m_SubmitBtn");
@@ -217,7 +205,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheLobbyTutorialLeadsAndCanBeSkipped()
 		{
-			var account = Relogin(a => { a.Level = 1; a.TeachStep = 0; });
+			var account = Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; });
 			Game.RunUntil(() => Text(Tutorial + "m_Text") == "Open the garage to fit out your tank.", 5, "the first step");
 			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
 			Game.RunUntil(() => Text(Tutorial + "m_Text") == "Open the special weapons.", 5, "the next step");
