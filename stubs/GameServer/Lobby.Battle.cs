@@ -141,6 +141,9 @@ namespace GameServer
 			}
 			SendRoomInfo(room);
 			foreach (var p in players) room.Judge.Send("player_info", new object[] { 1, BattlePlayer(p.Account, room.Teams[p.Account.Id]) });
+			// A room of one team gets an AI opponent on the other team (the maps have teams 0 and 1), the Judge's AI_info [1, [player..]].
+			if (room.Teams.Values.Distinct().Count() == 1)
+				room.Judge.Send("AI_info", new object[] { 1, new[] { BattlePlayer(new Account { Id = "AI" + room.Gid, Nick = "AI" }, 1 - room.Teams.Values.First()) } });
 			room.Judge.Send("game_start_num", new object[] { players.Count });
 		}
 
@@ -200,7 +203,7 @@ namespace GameServer
 				}
 				var stat = new Dictionary<string, object>
 				{
-					{ "team_score", room.Teams.Values.Distinct().ToDictionary(t => t.ToString(), t => room.TeamScores.GetValueOrDefault(t)) },
+					{ "team_score", room.Teams.Values.Union(room.TeamScores.Keys).ToDictionary(t => t.ToString(), t => room.TeamScores.GetValueOrDefault(t)) },
 					{ "rank", new Dictionary<string, object> { { "1", room.Teams.Keys.Select(id => new[] { id }).ToArray() } } },
 					{ "detail", detail }, { "show_button_again", 1 },
 				};

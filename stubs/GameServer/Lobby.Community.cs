@@ -65,6 +65,7 @@ namespace GameServer
 				{ "rank_button", RankButton },
 				{ "rank_HighScore", (c, a) => RankOne(c, "HighScore") },
 				{ "rank_groups", (c, a) => RankOne(c, "groups") },
+				{ "mini_rank_2Team", MiniRank },
 				{ "rank_global", (c, a) => RankOne(c, "global") },
 				{ "get_rank_list", GetRankList },
 			};
@@ -138,7 +139,7 @@ namespace GameServer
 			var p = FindPlayer(Arg(args, 0));
 			if (p == null || p == c.Account)
 			{
-				c.Send("add_ignore", new object[] { 0, "No such player." });
+				c.Send("add_ignore", new object[] { 0, NoSuchPlayer });
 				return;
 			}
 			c.Account.Ignores.Add(p.Id);
@@ -168,7 +169,7 @@ namespace GameServer
 		{
 			var to = FindPlayer(Arg(args, 0));
 			if (to == null || !Deliver(c.Account, to, Arg(args, 1), Arg(args, 2)))
-				c.Send("new_mail", new object[] { 0, "The mail cannot be delivered." });
+				c.Send("new_mail", new object[] { 0, MailUndelivered });
 			else
 				c.Send("new_mail", new object[] { 1, "" });
 		}
@@ -177,7 +178,7 @@ namespace GameServer
 		{
 			if (c.Account.LegionId == "0")
 			{
-				c.Send("legion_new_mail", new object[] { 0, "You are in no legion." });
+				c.Send("legion_new_mail", new object[] { 0, NotInLegion });
 				return;
 			}
 			foreach (var member in legions[c.Account.LegionId].Members.Where(m => m != c.Account.Id))
@@ -270,7 +271,7 @@ namespace GameServer
 			var l = LeaderLegion(c.Account);
 			if (l == null)
 			{
-				c.Send("edit_legion_name_and_tag", new object[] { 0, "Only the leader may do that." });
+				c.Send("edit_legion_name_and_tag", new object[] { 0, LeaderOnly });
 				return;
 			}
 			l.Name = Arg(args, 0);
@@ -283,7 +284,7 @@ namespace GameServer
 			var l = LeaderLegion(c.Account);
 			if (l == null)
 			{
-				c.Send("edit_legion_type_and_info", new object[] { 0, "Only the leader may do that." });
+				c.Send("edit_legion_type_and_info", new object[] { 0, LeaderOnly });
 				return;
 			}
 			l.Type = IntArg(args, 0);
@@ -346,7 +347,7 @@ namespace GameServer
 		void CancelLegionApply(Connection c, JArray args)
 		{
 			bool any = legions.Values.Count(l => l.Applicants.Remove(c.Account.Id)) > 0;
-			c.Send("cancel_legion_apply", any ? new object[] { 1 } : new object[] { 0, "No application to cancel." });
+			c.Send("cancel_legion_apply", any ? new object[] { 1 } : new object[] { 0, NoApplication });
 		}
 
 		// search_legion [keyword, offset]: [1, keyword, offset, total, [legions]].
@@ -367,7 +368,7 @@ namespace GameServer
 			var l = a.LegionId == "0" ? null : legions[a.LegionId];
 			if (l == null || !l.Members.Contains(account) || (l.Leader != a.Id && account != a.Id))
 			{
-				c.Send("legion_personnel_changes", new object[] { 0, "You may not change that member." });
+				c.Send("legion_personnel_changes", new object[] { 0, MemberUnchangeable });
 				return;
 			}
 			if (position == 0)
@@ -409,6 +410,13 @@ namespace GameServer
 
 		// rank_button: [1, {HighScore, groups, global}]; rank_HighScore / rank_groups / rank_global: [1, that ranking].
 		void RankButton(Connection c, JArray args) => c.Send("rank_button", new object[] { 1, Rankings.ToDictionary(r => r.Key, r => (object)Ranking(c.Account, r)) });
+
+		// mini_rank_2Team: mini_rank_show [1, {league, groups, rank_list: [[rank, flag, nick, legion tag], ...]}], the group ranking's top five.
+		void MiniRank(Connection c, JArray args)
+		{
+			var rows = Ranked(p => p.Win).Take(5).Select((p, i) => new object[] { i + 1, p.Flag, p.Nick, p.LegionId == "0" ? "" : legions[p.LegionId].Tag }).ToArray();
+			c.Send("mini_rank_show", new object[] { 1, new Dictionary<string, object> { { "league", 1 }, { "groups", 1 }, { "rank_list", rows } } });
+		}
 
 		void RankOne(Connection c, string key) => c.Send("rank_" + key, new object[] { 1, Ranking(c.Account, Rankings.First(r => r.Key == key)) });
 

@@ -25,6 +25,7 @@ namespace GameServer
 				{ "driver_combine", DriverCombine },
 				{ "check_driver_bag_overflow", (c, a) => c.Send("check_driver_bag_overflow", c.Account.Drivers.Count < c.Account.DriverSpace ? new object[] { 1 } : new object[] { 2, "The driver list is full." }) },
 				{ "driver_lottery", DriverLottery },
+				{ "lottery_content", (c, a) => c.Send("lottery_content", new object[] { 1, LotteryPool(Arg(a, 0)) }) },
 				// [1, [elite banner urls], [normal banner urls]]: no recruit event is running, so no banners.
 				{ "lottery_activity_open", (c, a) => c.Send("lottery_activity_open", new object[] { 1, new[] { new[] { "" }, new[] { "" } } }) },
 				{ "driver_guarantee_page", (c, a) => c.Send("driver_guarantee_page", new object[] { 1, c.Account.Drivers.Count % 10, 10, 0 }) },
@@ -83,7 +84,7 @@ namespace GameServer
 			var serials = args.Select(t => (string)t).Where(s => s != "").ToList();
 			int seats = (int?)Row("NewTankTable", tank.Id)?["DriverNum"] ?? 1;
 			if (serials.Count > seats || serials.Any(s => !a.Drivers.ContainsKey(s)) || serials.Distinct().Count() != serials.Count)
-				c.Send("set_driver_designate", new object[] { 0, "Those drivers cannot man this tank." });
+				c.Send("set_driver_designate", new object[] { 0, DriversNotForTank });
 			else
 			{
 				foreach (var other in a.Tanks.Values) other.Drivers.RemoveAll(serials.Contains);
@@ -110,9 +111,9 @@ namespace GameServer
 			var a = c.Account;
 			int exp = IntArg(args, 1);
 			if (!a.Drivers.TryGetValue(Arg(args, 0), out var driver) || exp <= 0)
-				c.Send("grow_level_driver", new object[] { 0, "No such driver." });
+				c.Send("grow_level_driver", new object[] { 0, NoSuchDriver });
 			else if (a.DriverScore < exp)
-				c.Send("grow_level_driver", new object[] { 0, "Not enough driver score." });
+				c.Send("grow_level_driver", new object[] { 0, NoDriverScore });
 			else
 			{
 				a.DriverScore -= exp;
@@ -156,7 +157,7 @@ namespace GameServer
 			if (!a.Drivers.TryGetValue(Arg(args, 0), out var target) || materials.Length == 0 || materials.Length > 10
 				|| materials.Any(m => m == target.Serial || !a.Drivers.TryGetValue(m, out var d) || d.Locked || a.Tanks.Values.Any(t => t.Drivers.Contains(m))))
 			{
-				c.Send("driver_combine", new object[] { 0, "Those drivers cannot be combined." });
+				c.Send("driver_combine", new object[] { 0, DriversNotCombinable });
 				return;
 			}
 			if (!Pay(a, 2, (target.Level + 1) * 50 * materials.Length))
@@ -181,13 +182,16 @@ namespace GameServer
 
 		// driver_lottery ["code"], the codes of RecruitMenuUGUI: "1" one normal recruit and "2" ten (gmoney), "3" one elite and "5" ten
 		// (cash, the two best ranks), "4" one normal recruit for RecruitPoints recruit points.
+		// The drivers a recruit code can draw (lottery_content [code] → [1, [driver ids]]): elite codes "3" and "5" the two best ranks.
+		List<string> LotteryPool(string code) => Table("DriverTable").Values.Where(r => (code != "3" && code != "5") || (int)r["Rank"] >= 3).Select(r => (string)r["Id"]).ToList();
+
 		void DriverLottery(Connection c, JArray args)
 		{
 			var a = c.Account;
 			string code = Arg(args, 0);
 			bool elite = code == "3" || code == "5";
 			int count = code == "2" || code == "5" ? 10 : 1;
-			var pool = Table("DriverTable").Values.Where(r => !elite || (int)r["Rank"] >= 3).Select(r => (string)r["Id"]).ToList();
+			var pool = LotteryPool(code);
 			if (a.Drivers.Count + count > a.DriverSpace)
 			{
 				c.Send("driver_lottery", new object[] { 2, DriversFull });

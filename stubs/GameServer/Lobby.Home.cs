@@ -40,6 +40,8 @@ namespace GameServer
 				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
 				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", new object[0]) },
 				{ "lobby_banner", (c, a) => c.Send("lobby_banner", new object[0]) },
+				{ "show_lobby_banner", (c, a) => c.Send("show_lobby_banner", new object[] { 0 }) },
+				{ "storehouse_sellItem", SellItem },
 				{ "show_lobby_prompt", (c, a) => c.Send("show_lobby_prompt", new object[] { new object[0] }) },
 				{ "update_lobby_prompt", (c, a) => c.Send("update_lobby_prompt", new object[0]) },
 				{ "check_usual_questionare", (c, a) => c.Send("check_usual_questionare", new object[] { 1 }) },
@@ -280,6 +282,25 @@ namespace GameServer
 		}
 
 		// The tutorial's next curriculum; a negative step (-1 skipped, -2 finished) ends it for good.
+		// storehouse_sellItem [serial (the item id), item id, number]: sells items at half their ItemTable price in gmoney;
+		// [1, serial, number] + current_money, or [0, code].
+		void SellItem(Connection c, JArray args)
+		{
+			var a = c.Account;
+			var item = Row("ItemTable", Arg(args, 1));
+			int number = IntArg(args, 2);
+			if (item == null || number <= 0 || a.Items.GetValueOrDefault(Arg(args, 1)) < number)
+			{
+				c.Send("storehouse_sellItem", new object[] { 0, NoItems });
+				return;
+			}
+			a.Items[Arg(args, 1)] -= number;
+			if (a.Items[Arg(args, 1)] == 0) a.Items.Remove(Arg(args, 1));
+			a.GMoney += (int)item["Price"] / 2 * number;
+			c.Send("storehouse_sellItem", new object[] { 1, Arg(args, 0), number });
+			Money(c);
+		}
+
 		void FinishTeachStep(Connection c, JArray args)
 		{
 			int step = IntArg(args, 0);
@@ -329,7 +350,7 @@ namespace GameServer
 			var gift = a.Inbox.FirstOrDefault(g => g.Bid == IntArg(args, 0));
 			if (gift == null)
 			{
-				c.Send("receive_inbox", new object[] { 0, "That gift is gone." });
+				c.Send("receive_inbox", new object[] { 0, GiftGone });
 				return;
 			}
 			a.Inbox.Remove(gift);

@@ -265,7 +265,9 @@ namespace GameServer
 
 		// Error codes, for the replies whose client shows a code (LobbyAlertUI.AddSocketError, CommonTools.GetErrorLang):
 		// the client looks each up as a text key of data/bundles/t/i18n.json.
-		const string NoMoney = "10023", DriversFull = "10062";
+		const string NoMoney = "10023", DriversFull = "10062", NoSuchPlayer = "10001", NoSuchDriver = "10063", NoDriverScore = "10064",
+			DriversNotCombinable = "10065", DriversNotForTank = "10066", MailUndelivered = "10070", GiftGone = "10080", NoItems = "10081",
+			NotInLegion = "20005", LeaderOnly = "20006", NoApplication = "20007", MemberUnchangeable = "20008";
 		// Where the client shows the reply's message as it is (SubWeaponSelectorUI, ChargeMagnetPanel), the text.
 		const string NoMoneyText = "Not enough money.";
 	}

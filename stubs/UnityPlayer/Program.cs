@@ -27,7 +27,7 @@ public static class UnityPlayer
 		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
 		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera", "ScreenOverlay" }),
 			("MultiModeUI", false, new[] { "Ixvirex.Tank.UI.V3.MultiModeUI" }),
-			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }) }),
+			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }), ("Lobby2", false, new[] { "Lobby2", "Ixvirex.Tank.UI.V3.Lobby2Blocker" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
 		// The tactics mode: its canvas (the menu and panels), then the war map loaded additively (TacticWorld).
 		("Tactics", new[] { EventSystemRoot, ("TacticsCanvas", false, new[] { "TacticsUI" }) }),
@@ -135,6 +135,7 @@ public static class UnityPlayer
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
 		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
+		{ "Upgrade2.Tweens", upgrade => new System.Collections.Generic.List<Lobby2TweenPosition> { UpgradeTween(upgrade) } },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
@@ -238,6 +239,15 @@ public static class UnityPlayer
 			field.SetValue(teams[team], spots);
 		}
 		return teams;
+	}
+
+	// The upgrade page's tween: its control (the page) starts hidden, as the page is closed until opened.
+	static Lobby2TweenPosition UpgradeTween(Component upgrade)
+	{
+		var tween = Child<Lobby2TweenPosition>(upgrade, "Tween");
+		tween.Control = Child<dfPanel>(upgrade, "Page");
+		tween.Control.IsVisible = false;
+		return tween;
 	}
 
 	// A child object holding a component that a prefab's list names.
@@ -431,6 +441,8 @@ public static class UnityPlayer
 	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY (a KeyCode name) or dump.</summary>
 	public static void Execute(string line)
 	{
+		// As in Unity, what was added since the last frame has started before the input is read.
+		Engine.CallStarts();
 		var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length == 0 || parts[0].StartsWith("#")) return;
 		switch (parts[0])

@@ -29,7 +29,8 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/m_MainMenu/RankingBtn");
 			Assert.NotNull(Ixvirex.Tank.UI.V3.Leaderboard.Leaderboard.Instance);
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
-			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.LEGION));
+			// The legion window opens on the server's legion status.
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.LEGION), 10, "the legion window");
 			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.GARAGE_PORTAL));
 		}

@@ -274,7 +274,8 @@ namespace UnityEngine
 			}
 		}
 
-		static void CallStarts()
+		/// <summary>Runs the Start of every behaviour that has not started yet (the frame loop does this first each frame).</summary>
+		public static void CallStarts()
 		{
 			foreach (MonoBehaviour behaviour in behaviours.ToArray())
 			{
