@@ -93,7 +93,7 @@ public class Client
     private GameType mGameType = GameType.Normal;
 
     //玩家配置文件
-    private SessionInfoUI mSessionInfoUI;
+    private SessionInfoUI mSessionInfoUI = new SessionInfoUI();
 
 
     //玩家個人資訊

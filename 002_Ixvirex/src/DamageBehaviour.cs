@@ -50,8 +50,21 @@ public abstract class DamageBehaviour : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// Judge: a hit from another team counts in the reports as damage the firing player gave and
+    /// this object's player (a tank's) received; a same-team report (a recovery) counts for neither.
+    /// </summary>
     protected void FillReport(int damage, IFire fireObj, DamageType type = DamageType.Bullet)
     {
+        if (!Network.isServer || fireObj == null || fireObj.TeamID == TeamID)
+            return;
+        PlayerReport report;
+        Tank firer = fireObj as Tank;
+        if (firer != null && Judge.Instance.GetPlayerReport(firer.Account, out report))
+            report.GaveDamage += damage;
+        Tank tank = GetComponent<Tank>();
+        if (tank != null && Judge.Instance.GetPlayerReport(tank.Account, out report))
+            report.ReceivedDamage += damage;
     }
 
     public virtual string guid { get { return string.Empty; } }

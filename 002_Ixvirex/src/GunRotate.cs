@@ -45,6 +45,9 @@ public class GunRotate : MonoBehaviour
         float settle = Time.deltaTime / Mathf.Max(TankBehaviour.AimTime, 0.01f);
         mHitFactorX = Mathf.Max(0f, mHitFactorX - settle);
         mHitFactorY = Mathf.Max(0f, mHitFactorY - settle);
+        // The own tank's gun turns toward the camera's aim point (what the screen centre shows).
+        if (TankBehaviour == MainGame.RefTank && TankCamera.Instance != null && TankCamera.Instance.MyTank == TankBehaviour)
+            RotateGun(TankCamera.Instance.CameraRaycastPoint - TankBehaviour.MainGunTrans.position);
     }
 
     /// <summary>

@@ -634,6 +634,8 @@ public class Judge
 
         tank.Initialize(player_info, tankInfo, subWeaponId, tankInfo.Armor);
         tank.NetworkBehaviour.InitializeWithNetworkViewID(viewId, player_info.IsAI);
+        // The Judge drives its own AI tanks.
+        tankGo.AddComponent<TankAI>();
         
         ManagedObject.Add(ManagedObject.NewGuid(), tank);
 

@@ -11,6 +11,8 @@ public class PlayerReport
     public string Account = string.Empty;
     public int Exp;
     public int OccupyCampCount;
+    public int GaveDamage;
+    public int ReceivedDamage;
     public int TankIndex = -1;
     public int SubWeaponIndex = -1;
     public bool IsPlaying;
@@ -25,6 +27,8 @@ public class PlayerReport
         IsPlaying = true;
         Exp = 0;
         OccupyCampCount = 0;
+        GaveDamage = 0;
+        ReceivedDamage = 0;
     }
 
     public void SelectTank(int tankIndex, int subWeaponIndex)

@@ -39,6 +39,9 @@ public class TankAI : AI
     {
         string path = string.Empty;
         path = "tank_Data/AI_Act.dll";
+        // The strategy plugin is built into the game here (stubs/Plugins/AIAct).
+        if (AIAct == null)
+            AIAct = new AIActStrategy();
     }
 
     #region Properties

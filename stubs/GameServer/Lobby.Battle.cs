@@ -59,17 +59,17 @@ namespace GameServer
 				{ "loot_driver", LootDriver },
 				{ "loot_enemy_list", (c, a) => c.Send("loot_enemy_list", new object[] { 1, IntArg(a, 0), accounts.Values.Where(p => p != c.Account && p.Nick != "" && !c.Account.Friends.Contains(p.Id)).Take(10).Select(LootPlayer).ToArray() }) },
 				{ "loot_friend_list", (c, a) => c.Send("loot_friend_list", new object[] { 1, IntArg(a, 0), c.Account.Friends.Select(f => LootPlayer(accounts[f])).ToArray() }) },
-				{ "loot_player_detail", (c, a) => c.Send("loot_player_detail", accounts.TryGetValue(Arg(a, 0), out var p) ? new object[] { 1, LootPlayer(p) } : new object[] { 0, "No such player." }) },
+				{ "loot_player_detail", (c, a) => c.Send("loot_player_detail", accounts.TryGetValue(Arg(a, 0), out var p) ? new object[] { 1, SessionInfo(p) } : new object[] { 0, NoSuchPlayer }) },
 				{ "loot_def_friend", LootDefFriend },
 				{ "loot_buy_ap", LootBuyAP },
 				{ "loot_buy_friend_cd", (c, a) => c.Send("loot_buy_friend_cd", c.Account.Friends.Contains(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, "Not a friend." }) },
 				{ "loot_log", (c, a) => c.Send("loot_log", new object[] { 1, IntArg(a, 0), c.Account.Loot.Logs.Where(l => (int)l["type"] == IntArg(a, 0)).ToArray() }) },
 				{ "loot_log_del", (c, a) => c.Send("loot_log_del", c.Account.Loot.Logs.RemoveAll(l => (string)l["id"] == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, "No such report." }) },
 				{ "loot_log_clear", (c, a) => { c.Account.Loot.Logs.RemoveAll(l => (int)l["type"] == IntArg(a, 0)); c.Send("loot_log_clear", new object[] { 1, IntArg(a, 0) }); } },
-				{ "loot_rank", (c, a) => c.Send("loot_rank", new object[] { 1, accounts.Values.Where(p => p.Nick != "").OrderByDescending(p => p.Loot.Score).Take(20).Select((p, i) => new Dictionary<string, object> { { "rank", i + 1 }, { "muid", p.Id }, { "name", p.Nick }, { "score", p.Loot.Score } }).ToArray(), 0 }) },
+				{ "loot_rank", LootRank },
 				{ "loot_gift", (c, a) => c.Send("loot_gift", new object[] { 1, new Dictionary<string, object>(), 0, 0 }) },
 				{ "loot_last_score", LootLastScore },
-				{ "loot_store_info", (c, a) => c.Send("loot_store_info", new object[] { 1, c.Account.Loot.Crystal, Table("ItemTable").Values.Select(i => new Dictionary<string, object> { { "item_id", (string)i["Id"] }, { "price", (int)i["Price"] } }).ToArray() }) },
+				{ "loot_store_info", (c, a) => c.Send("loot_store_info", new object[] { 1, c.Account.Loot.Crystal, Table("ItemTable").Values.Select(i => new Dictionary<string, object> { { "id", (string)i["Id"] }, { "money_type", 3 }, { "price", (int)i["Price"] } }).ToArray() }) },
 				{ "loot_exchange_item", LootExchangeItem },
 			};
 			foreach (var command in battle) commands[command.Key] = command.Value;
@@ -111,7 +111,7 @@ namespace GameServer
 			LeaveRooms(c.Account);
 			bool loot = IntArg(args, 0) == 5;
 			if (loot) RecoverAP(c.Account.Loot);
-			string lootError = !loot ? null : c.Account.Loot.AP < LootGameAP ? "No AP left." : !accounts.ContainsKey(Arg(args, 2)) ? "No such player."
+			string lootError = !loot ? null : c.Account.Loot.AP < LootGameAP ? "No AP left." : !accounts.ContainsKey(Arg(args, 2)) ? NoSuchPlayer
 				: Arg(args, 3) != "" && !c.Account.Friends.Contains(Arg(args, 3)) ? "Not a friend." : null;
 			if (!c.Account.Tanks.TryGetValue(c.Account.TankNo, out var tank) || tank.Durability <= 0 || lootError != null)
 			{
@@ -259,7 +259,7 @@ namespace GameServer
 			do id = roomNumbers.Next(100000, 1000000).ToString(); while (friendRooms.ContainsKey(id));
 			int type = IntArg(args, 0);
 			var room = new Room { Gid = id, Owner = c.Account.Id, OpenType = type, Mode = type == 2 ? 7 : type == 4 ? 6 : 0 };
-			room.Teams[c.Account.Id] = 1;
+			room.Teams[c.Account.Id] = 0;
 			friendRooms[id] = room;
 			c.Send("friend_room_open", new object[] { 1, FriendRoomData(room) });
 		}
@@ -275,7 +275,7 @@ namespace GameServer
 			else
 			{
 				LeaveFriendRoom(c.Account.Id, null);
-				room.Teams[c.Account.Id] = room.Teams.Values.Count(t => t == 1) <= room.Teams.Values.Count(t => t == 2) ? 1 : 2;
+				room.Teams[c.Account.Id] = room.Teams.Values.Count(t => t == 0) <= room.Teams.Values.Count(t => t == 1) ? 0 : 1;
 				c.Send("friend_room_join", new object[] { 1, room.Gid, "" });
 				PushFriendRoom(room);
 			}
@@ -380,27 +380,39 @@ namespace GameServer
 			};
 			if (l.Defender != "" && accounts.TryGetValue(l.Defender, out var friend) && l.DefenderUntil > now)
 			{
-				status["def_friend_name"] = new[] { "", friend.Nick };
+				status["def_friend_name"] = new[] { LegionTag(friend), friend.Nick };
 				status["def_friend_tank"] = friend.TankNo;
 				status["def_friend_time"] = (int)(l.DefenderUntil - now).TotalSeconds;
 			}
 			return status;
 		}
 
+		// A loot enemy or friend row (LootGameEnemy, LootGameFriend): name [legion tag, nick], sup_tank the tank of the friend defending the base,
+		// driver_id the loot support driver.
 		Dictionary<string, object> LootPlayer(Account p)
 		{
-			var entry = PlayerEntry(p);
-			entry["crystal"] = p.Loot.Crystal;
-			entry["score"] = p.Loot.Score;
-			entry["def_friend"] = p.Loot.Defender;
-			return entry;
+			var l = p.Loot;
+			return new Dictionary<string, object>
+			{
+				{ "muid", p.Id }, { "name", new[] { LegionTag(p), p.Nick } }, { "tank", p.TankNo }, { "score", l.Score },
+				{ "sup_tank", l.Defender != "" && l.DefenderUntil > DateTime.Now ? accounts[l.Defender].TankNo : "" },
+				{ "driver_id", p.Drivers.TryGetValue(l.DriverSerial, out var driver) ? driver.ItemId : "" },
+			};
+		}
+
+		// loot_rank ["1" the world | "2" friends]: [1, [rows as LootGameRankItemData reads them], 0 (no update time)].
+		void LootRank(Connection c, JArray args)
+		{
+			var players = IntArg(args, 0) == 2 ? c.Account.Friends.Select(f => accounts[f]).Append(c.Account) : accounts.Values.Where(p => p.Nick != "");
+			c.Send("loot_rank", new object[] { 1, players.OrderByDescending(p => p.Loot.Score).Take(20).Select((p, i) => new Dictionary<string, object>
+				{ { "rank", i + 1 }, { "frank", i + 1 }, { "flag", p.Flag }, { "lv", p.Level }, { "name", new[] { LegionTag(p), p.Nick } }, { "score", p.Loot.Score } }).ToArray(), 0 });
 		}
 
 		void LootDriver(Connection c, JArray args)
 		{
 			if (Arg(args, 0) != "" && !c.Account.Drivers.ContainsKey(Arg(args, 0)))
 			{
-				c.Send("loot_driver", new object[] { 0, "No such driver." });
+				c.Send("loot_driver", new object[] { 0, NoSuchDriver });
 				return;
 			}
 			c.Account.Loot.DriverSerial = Arg(args, 0);

@@ -56,7 +56,7 @@ namespace GameServer
 				{ "recommend_legion", (c, a) => c.Send("recommend_legion", new object[] { 1, LegionStatus(c.Account).Status, legions.Values.Take(10).Select(LegionData).ToArray() }) },
 				{ "get_legion_by_id", (c, a) => c.Send("get_legion_by_id", legions.TryGetValue(Arg(a, 0), out var l) ? new object[] { 1, LegionData(l) } : new object[] { 0, "No such legion." }) },
 				{ "legion_personnel_changes", LegionPersonnel },
-				{ "check_legion_apply", (c, a) => c.Send("check_legion_apply", new object[] { 1, legions.Values.Any(l => l.Applicants.Contains(Arg(a, 0))) ? "applied" : "" }) },
+				{ "check_legion_apply", CheckLegionApply },
 				{ "legion_rank_content_page", (c, a) => c.Send("legion_rank_content_page", new object[] { 1, LegionRanking() }) },
 				{ "legion_rank_explain_page", (c, a) => c.Send("legion_rank_explain_page", new object[] { 1, "Legions rank by their members' total score." }) },
 				{ "legion_rank_show_message", (c, a) => c.Send("legion_rank_show_message", new object[] { 1, LegionRanking().FirstOrDefault() }) },
@@ -77,10 +77,13 @@ namespace GameServer
 		{
 			return new Dictionary<string, object>
 			{
-				{ "muid", p.Id }, { "name", p.Nick }, { "flag", p.Flag }, { "legion_name", p.LegionId == "0" ? "" : legions[p.LegionId].Name }, { "msg", p.Message },
+				{ "muid", p.Id }, { "name", p.Nick }, { "flag", p.Flag }, { "legion_name", LegionName(p) }, { "msg", p.Message },
 				{ "tank", p.TankNo }, { "last_play", 0 }, { "status", online.ContainsKey(p.Id) ? 1 : 0 }, { "level", p.Level }, { "best_score", p.BestScore },
 			};
 		}
+
+		string LegionName(Account p) => p == null || p.LegionId == "0" ? "" : legions[p.LegionId].Name;
+		string LegionTag(Account p) => p.LegionId == "0" ? "" : legions[p.LegionId].Tag;
 
 		Account FindPlayer(string idOrNick) => accounts.GetValueOrDefault(idOrNick) ?? accounts.Values.FirstOrDefault(p => p.Nick == idOrNick && p.Nick != "");
 
@@ -94,7 +97,7 @@ namespace GameServer
 		{
 			var a = c.Account;
 			var p = FindPlayer(Arg(args, 0));
-			string error = p == null ? "No such player." : p == a ? "That is you." : a.Friends.Contains(p.Id) ? "Already a friend." :
+			string error = p == null ? NoSuchPlayer : p == a ? "That is you." : a.Friends.Contains(p.Id) ? "Already a friend." :
 				a.Friends.Count >= MaxFriends ? "The friend list is full." : p.Ignores.Contains(a.Id) ? "The player does not take invites." : null;
 			if (error != null)
 			{
@@ -152,7 +155,7 @@ namespace GameServer
 		{
 			c.Send("mail_list", new object[] { 1, c.Account.Mails.Select(m => new Dictionary<string, object>
 			{
-				{ "mail_id", m.MailId }, { "muid", m.From }, { "name", accounts.GetValueOrDefault(m.From)?.Nick ?? "" }, { "legion_name", "" },
+				{ "mail_id", m.MailId }, { "muid", m.From }, { "name", accounts.GetValueOrDefault(m.From)?.Nick ?? "" }, { "legion_name", LegionName(accounts.GetValueOrDefault(m.From)) },
 				{ "title", m.Title }, { "time_limit", (int)(m.Time.AddDays(30) - DateTime.Now).TotalSeconds }, { "read", m.Read ? 1 : 0 },
 			}).ToArray() });
 		}
@@ -198,7 +201,7 @@ namespace GameServer
 			c.Send("mail_content", new object[] { 1, new Dictionary<string, object>
 			{
 				{ "mail_id", mail.MailId }, { "muid", mail.From }, { "name", accounts.GetValueOrDefault(mail.From)?.Nick ?? "" }, { "title", mail.Title },
-				{ "content", mail.Content }, { "time", mail.Time.ToString("yyyy-MM-dd HH:mm") },
+				{ "content", mail.Content }, { "ctime", new DateTimeOffset(mail.Time).ToUnixTimeSeconds() },
 			} });
 		}
 
@@ -226,11 +229,13 @@ namespace GameServer
 			};
 		}
 
-		// The player's standing as get_legion_info's reply code gives it (LegionStatus): 1 in no legion, 2 in one, 3 waiting for a leader to answer.
+		// The player's standing as get_legion_info's reply code gives it (LegionStatus): 1 in no legion, 2 in one, 3 waiting for a leader to answer,
+		// 5 refused by the legion applied to last.
 		(int Status, Legion Legion) LegionStatus(Account a)
 		{
 			if (a.LegionId != "0") return (2, legions[a.LegionId]);
 			var applied = legions.Values.FirstOrDefault(l => l.Applicants.Contains(a.Id));
+			if (applied == null && a.RejectedBy != null && legions.TryGetValue(a.RejectedBy, out var refused)) return (5, refused);
 			return applied == null ? (1, null) : (3, applied);
 		}
 
@@ -305,25 +310,28 @@ namespace GameServer
 			}
 			if (action == 3)
 			{
-				string error = player.LegionId != "0" ? "You are in a legion." : l.Type == 2 ? "The legion takes no members." : l.Members.Count >= MaxLegionMembers ? "The legion is full." : null;
+				string error = player.LegionId != "0" ? "20001" : l.Type == 2 ? "The legion takes no members." : l.Members.Count >= MaxLegionMembers ? "The legion is full." : null;
 				if (error != null) { c.Send("apply_legion", new object[] { 0, action, account, error }); return; }
-				if (l.Type == 0) Join(l, player); else if (!l.Applicants.Contains(account)) l.Applicants.Add(account);
+				player.RejectedBy = null;
+				if (l.Type == 0) Join(l, player);
+				else if (!l.Applicants.Contains(account)) { l.Applicants.Add(account); LegionNotice(l, 1, player); }
 			}
 			else if (action == 4)
 			{
 				if (!l.Members.Contains(account) || (account != c.Account.Id && LeaderLegion(c.Account) != l))
 				{
-					c.Send("apply_legion", new object[] { 0, action, account, "You may not remove that member." });
+					c.Send("apply_legion", new object[] { 0, action, account, MemberUnchangeable });
 					return;
 				}
 				Leave(l, player);
 			}
 			else if (LeaderLegion(c.Account) != l || !l.Applicants.Remove(account))
 			{
-				c.Send("apply_legion", new object[] { 0, action, account, "Only the leader may answer an application." });
+				c.Send("apply_legion", new object[] { 0, action, account, LeaderOnly });
 				return;
 			}
 			else if (action == 1 && player.LegionId == "0") Join(l, player);
+			else if (action == 2) player.RejectedBy = l.Id;
 			c.Send("apply_legion", new object[] { 1, action, account });
 		}
 
@@ -332,11 +340,23 @@ namespace GameServer
 			l.Members.Add(player.Id);
 			player.LegionId = l.Id;
 			foreach (var other in legions.Values) other.Applicants.Remove(player.Id);
+			LegionNotice(l, 2, player);
+		}
+
+		// A legion chat notice (ChatVO's cmd_key: 1 an application, 2 a member joined, 3 one left, 4 a new position) to the legion's online members.
+		void LegionNotice(Legion l, int cmdKey, Account player, int position = 0)
+		{
+			var content = new Dictionary<string, object>
+			{
+				{ "userid", player.Id }, { "nick", player.Nick }, { "flag", player.Flag }, { "time", DateTimeOffset.Now.ToUnixTimeSeconds() }, { "cmd_key", cmdKey }, { "position", position },
+			};
+			foreach (var member in l.Members) Push(member, "channel", new object[] { 1, "", content });
 		}
 
 		// A member leaves: an emptied legion closes, a leaving leader hands the lead to the next member.
 		void Leave(Legion l, Account player)
 		{
+			LegionNotice(l, 3, player);
 			l.Members.Remove(player.Id);
 			l.Positions.Remove(player.Id);
 			player.LegionId = "0";
@@ -359,14 +379,15 @@ namespace GameServer
 			c.Send("search_legion", new object[] { 1, keyword, offset, found.Count, found.Skip(offset).Take(10).Select(LegionData).ToArray() });
 		}
 
-		// legion_personnel_changes [account, position]: position 0 removes the member (the leader, or the member leaving).
+		// legion_personnel_changes [account, position]: the leader sets a member's position (1 hands over the lead, the leader becoming
+		// a co-leader, as U_LegionDetailUI shows it); position 0 removes the member (the leader, or the member leaving).
 		void LegionPersonnel(Connection c, JArray args)
 		{
 			var a = c.Account;
 			string account = Arg(args, 0);
 			int position = IntArg(args, 1);
 			var l = a.LegionId == "0" ? null : legions[a.LegionId];
-			if (l == null || !l.Members.Contains(account) || (l.Leader != a.Id && account != a.Id))
+			if (l == null || !l.Members.Contains(account) || (l.Leader != a.Id && (account != a.Id || position != 0)))
 			{
 				c.Send("legion_personnel_changes", new object[] { 0, MemberUnchangeable });
 				return;
@@ -376,9 +397,26 @@ namespace GameServer
 			else
 			{
 				l.Positions[account] = position;
-				if (position == 1) { l.Positions[l.Leader] = 3; l.Leader = account; }
+				if (position == 1) { l.Positions[l.Leader] = 2; l.Leader = account; }
+				LegionNotice(l, 4, accounts[account], position);
 			}
 			c.Send("legion_personnel_changes", new object[] { 1, account, position });
+		}
+
+		// check_legion_apply [applicant, 1 accepts | 2 refuses]: a leader or co-leader answers an application from the legion chat;
+		// [1, applicant], or [2, applicant, error] when it is answered already (ChatManager drops the application either way).
+		void CheckLegionApply(Connection c, JArray args)
+		{
+			string account = Arg(args, 0);
+			var l = c.Account.LegionId == "0" ? null : legions[c.Account.LegionId];
+			if (l == null || l.Position(c.Account.Id) > 2 || !l.Applicants.Remove(account))
+			{
+				c.Send("check_legion_apply", new object[] { 2, account, NoApplication });
+				return;
+			}
+			if (IntArg(args, 1) != 1) accounts[account].RejectedBy = l.Id;
+			else if (accounts[account].LegionId == "0" && l.Members.Count < MaxLegionMembers) Join(l, accounts[account]);
+			c.Send("check_legion_apply", new object[] { 1, account });
 		}
 
 		object[] LegionRanking()

@@ -23,7 +23,7 @@ namespace GameServer
 				{ "buy_driver_space", BuyDriverSpace },
 				{ "lock_open_driver", LockDriver },
 				{ "driver_combine", DriverCombine },
-				{ "check_driver_bag_overflow", (c, a) => c.Send("check_driver_bag_overflow", c.Account.Drivers.Count < c.Account.DriverSpace ? new object[] { 1 } : new object[] { 2, "The driver list is full." }) },
+				{ "check_driver_bag_overflow", (c, a) => c.Send("check_driver_bag_overflow", c.Account.Drivers.Count < c.Account.DriverSpace ? new object[] { 1 } : new object[] { 2, DriversFull }) },
 				{ "driver_lottery", DriverLottery },
 				{ "lottery_content", (c, a) => c.Send("lottery_content", new object[] { 1, LotteryPool(Arg(a, 0)) }) },
 				// [1, [elite banner urls], [normal banner urls]]: no recruit event is running, so no banners.

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the account, the lobby home, rewards, missions, inbox, currency top-ups and the shop's commands (Lobby.Shop.cs).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -39,7 +40,7 @@ namespace GameServer
 				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { 0, 0 }) },
 				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
 				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", new object[0]) },
-				{ "lobby_banner", (c, a) => c.Send("lobby_banner", new object[0]) },
+				{ "lobby_banner", (c, a) => c.Send("lobby_banner", Banners()) },
 				{ "show_lobby_banner", (c, a) => c.Send("show_lobby_banner", new object[] { 0 }) },
 				{ "storehouse_sellItem", SellItem },
 				{ "show_lobby_prompt", (c, a) => c.Send("show_lobby_prompt", new object[] { new object[0] }) },
@@ -74,6 +75,10 @@ namespace GameServer
 				{ "begin_bill", BeginBill },
 				{ "finish_bill", FinishBill },
 				{ "iapp_bill_consume", ConsumeBill },
+				// The iPhone's list: the offers of the channel it can pay, the web page (Google Play is Android's).
+				{ "iapp_bill_plan", (c, a) => SendOffers(c, "iapp_bill_plan", scheme => scheme == WebPayment) },
+				// ios_bill_done64 [enc, receipt, transaction]: no App Store receipt is taken (unpaid); [0] shows the client's purchase failure.
+				{ "ios_bill_done64", (c, a) => c.Send("ios_bill_done", new object[] { 0 }) },
 			};
 			foreach (var command in home) commands[command.Key] = command.Value;
 			// Commands the client only reports; the server records nothing the client reads back.
@@ -81,6 +86,12 @@ namespace GameServer
 				"user_click_fb_button", "allow_notification", "User_status_time", "log_player_expcetion", "client2judge_err", "judge_ping" })
 				commands[report] = (c, a) => { };
 		}
+
+		// lobby_banner: the announcements of data/LobbyBanner.json, each as the row the client reads
+		// [type (0 text and picture, 1 picture), order, title, message, picture URL, link, tab text, button text, button URL, id].
+		JToken[][] Banners() =>
+			JArray.Parse(File.ReadAllText(Path.Combine(dataPath, "LobbyBanner.json")))
+				.Select(b => new[] { b["Type"], b["Order"], b["Title"], b["Message"], b["Picture"], b["Link"], b["Tab"], b["Button"], b["Url"], b["Id"] }).ToArray();
 
 		void RandomName(Connection c, JArray args)
 		{

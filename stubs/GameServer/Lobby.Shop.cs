@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the shop's bills (Android). It answers as an unpaid store: a bill it opens stays unpaid
+// Stand-in for the game's server: the shop's bills (Android; the iPhone's list and receipts). It answers as an unpaid store: a bill it opens stays unpaid
 // until the payment channel's answer for it comes back (finish_bill for the web page, iapp_bill_consume for Google Play).
 using System.Collections.Concurrent;
 using System.Linq;
@@ -27,11 +27,15 @@ namespace GameServer
 		void BillOptions(Connection c, JArray args)
 		{
 			int bits = IntArg(args, 0);
-			var ids = Table("Iap2Table").Values
-				.Where(r => (bool)r["Show"] && SchemeBits.Any(s => s.scheme == (int)r["PaymentSchemeId"] && (bits & s.bit) != 0))
-				.Select(r => (string)r["Id"]).ToArray();
+			SendOffers(c, "set_bill_options", scheme => SchemeBits.Any(s => s.scheme == scheme && (bits & s.bit) != 0));
+		}
+
+		// The ids of the shown offers sold through the channels given, kept for begin_bill.
+		void SendOffers(Connection c, string reply, System.Func<int, bool> sold)
+		{
+			var ids = Table("Iap2Table").Values.Where(r => (bool)r["Show"] && sold((int)r["PaymentSchemeId"])).Select(r => (string)r["Id"]).ToArray();
 			billOptions[c.Account] = ids;
-			c.Send("set_bill_options", ids);
+			c.Send(reply, ids);
 		}
 
 		// begin_bill [place(, "2.0")]: opens a bill and answers the channel's way to pay it: [999, page] or [54, product id, payload].

@@ -34,6 +34,7 @@ namespace GameServer
 		public DateTime LastLoginReward = DateTime.MinValue, LastLoginGift = DateTime.MinValue;
 		public string Message = "";
 		public string SignIn; // the Facebook token or Twitter id this account signs in with
+		public string RejectedBy; // the legion that refused this account's last application
 		public Loot Loot = new Loot();
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the start. It holds the scene table (each scene's root objects and their
 // components, as the scenes that the first commit does not ship would hold them), loads the first scene,
-// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY, wait SECONDS, dump, quit.
+// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY [SECONDS], wait SECONDS, dump, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -61,7 +61,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "U_FrontSight", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ScreenIconContainer" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "U_FrontSight", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
 		{ "Prefab/NetworkManager", new[] { "UnityEngine.NetworkView", "NetworkFoo", "RPCManager", "PowerUpItemManager" } },
 		// Garage, battle preparation, drivers and recruit.
@@ -156,6 +156,9 @@ public static class UnityPlayer
 		{ "StagePositions.mRespawn", TeamSpawns },
 		// The player's tank, which the battle gives the camera (SetTank); the prefab holds none.
 		{ "TankCamera.MyTank", camera => Engine.Unset },
+		// The camera manager added at run time (CameraMgr.Initialize) holds no orbits: SetCamOrbit takes the scene's.
+		{ "CameraMgr.m_UGuiCamOrbit", manager => Engine.Unset },
+		{ "CameraMgr.m_CamOrbit", manager => Engine.Unset },
 		// A tank made at run time (NetworkFoo.CreatePlayerTank) holds no body, buffs or effects: TankReplacer adds them.
 		{ "Tank.Rigid", tank => Engine.Unset },
 		{ "Tank.BuffSystem", tank => Engine.Unset },
@@ -414,7 +417,6 @@ public static class UnityPlayer
 
 	static int Run()
 	{
-		var clock = Stopwatch.StartNew();
 		double waitUntil = 0;
 		while (true)
 		{
@@ -432,13 +434,19 @@ public static class UnityPlayer
 				if (inputEnded || Engine.QuitRequested) return 0;
 			}
 			var start = clock.Elapsed.TotalSeconds;
+			foreach (var key in new System.Collections.Generic.List<KeyCode>(holds.Keys))
+				if (start >= holds[key]) { Input.Release(key); holds.Remove(key); }
 			Engine.Tick(FrameSeconds);
 			var left = FrameSeconds - (clock.Elapsed.TotalSeconds - start);
 			if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
 		}
 	}
 
-	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY (a KeyCode name) or dump.</summary>
+	// The run's clock; the keys held down (press KEY SECONDS) and when, on it, each is let go.
+	static readonly Stopwatch clock = Stopwatch.StartNew();
+	static readonly System.Collections.Generic.Dictionary<KeyCode, double> holds = new System.Collections.Generic.Dictionary<KeyCode, double>();
+
+	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY [SECONDS] (a KeyCode name, held for the seconds) or dump.</summary>
 	public static void Execute(string line)
 	{
 		// As in Unity, what was added since the last frame has started before the input is read.
@@ -450,9 +458,15 @@ public static class UnityPlayer
 			case "dump": Dump(); break;
 			case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
 			case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
-			case "press": Input.Press(Enum.Parse<KeyCode>(parts[1])); break;
+			case "press": Press(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 0); break;
 			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
+	}
+
+	static void Press(KeyCode key, double seconds)
+	{
+		Input.Press(key, seconds > 0);
+		if (seconds > 0) holds[key] = clock.Elapsed.TotalSeconds + seconds;
 	}
 
 	static GameObject Target(string path)

@@ -56,6 +56,44 @@ namespace Ixvirex.Tests
 			Assert.Equal(before + 7, team.Score);
 		}
 
+		// On the Judge a hit from the other team's tank takes the struck tank's HP, and the reports count it as damage
+		// the firer gave and the struck player received.
+		[Fact]
+		public void AHitOnTheJudgeTakesHpAndFillsTheReports()
+		{
+			Game.Load("S010");
+			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
+			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
+			global::Tank shooter = JudgeTank("shooter", 0), target = JudgeTank("target", 1);
+			Network.peerType = NetworkPeerType.Server;
+			try
+			{
+				target.DamageBehaviour.TakeDamage(DamageBehaviour.DamageType.Bullet, 30, shooter, target.Trans.position);
+			}
+			finally
+			{
+				Network.peerType = NetworkPeerType.Disconnected;
+				Object.Destroy(network);
+			}
+			Judge.Instance.GetPlayerReport("shooter", out PlayerReport gave);
+			Judge.Instance.GetPlayerReport("target", out PlayerReport received);
+			Assert.Equal(90, target.HP);
+			Assert.Equal(30, gave.GaveDamage);
+			Assert.Equal(30, received.ReceivedDamage);
+		}
+
+		// A player's tank as the Judge makes one (120 armour).
+		static global::Tank JudgeTank(string account, int team)
+		{
+			Judge.Instance.JudgeSocket(new Ixvirex.Networking.SocketCommand("player_info", "[1,{\"userid\":\"" + account + "\",\"team\":" + team + ",\"tank\":{\"armor\":120}}]"));
+			Judge.Instance.GetPlayerInfo(account, out PlayerInfo2 info);
+			global::Tank tank = new GameObject(account).AddComponent<global::Tank>();
+			tank.Initialize(info, info.TankInfo, string.Empty, info.TankInfo.Armor);
+			tank.NetworkBehaviour.InitializeWithNetworkViewID(Network.AllocateViewID(), true);
+			ManagedObject.Add(ManagedObject.NewGuid(), tank);
+			return tank;
+		}
+
 		// On the map, players of a team spawning one after another get different spots.
 		[Fact]
 		public void ATeamsSpawnsDealDifferentSpots()
@@ -65,6 +103,42 @@ namespace Ixvirex.Tests
 			Transform first = positions.GetRespawn2("a", 1, GameMode.Destroy), second = positions.GetRespawn2("b", 1, GameMode.Destroy);
 			Assert.NotNull(first);
 			Assert.NotSame(first, second);
+		}
+
+		// A friend room's sides are the teams the maps have spawn points for: the owner of a 2v2 room and a player
+		// who joins it each get a spot on the map.
+		[Fact]
+		public void AFriendRoomsSidesHaveSpawnPoints()
+		{
+			Game.Relogin(a => a.Level = 10);
+			Ixvirex.Tank.UI.FriendRoom.FriendRoomInfo info = null;
+			System.Action<Ixvirex.Tank.UI.FriendRoom.FriendRoomInfo> seen = i => info = i;
+			Client.Instance.OnFriendRoomInfo += seen;
+			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.MutliMode);
+			Game.Frames(30);
+			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+			Game.RunUntil(() => MultiModeUI.Instance.IsOpen, 5, "the multi mode window");
+			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
+			string room = null;
+			Game.RunUntil(() => (room = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId")?.GetComponent<UnityEngine.UI.Text>().text) is { Length: > 0 }, 5, "the room number");
+			var writer = new System.IO.StreamWriter(new System.Net.Sockets.TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream()) { AutoFlush = true, NewLine = "\n" };
+			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "friend_room_join [\"" + room + "\"]" })
+				writer.WriteLine(line);
+			Game.RunUntil(() => info != null && info.Members.Count == 2, 5, "the player who joined");
+			Client.Instance.OnFriendRoomInfo -= seen;
+			Game.Load("S010");
+			StagePositions positions = GameObject.Find("SceneRoot").GetComponent<Stage>().Positions;
+			foreach (var member in info.Members)
+				Assert.NotNull(positions.GetRespawn2(member.Id, member.Team, GameMode.Destroy));
+		}
+
+		// A fired bullet takes its model (the main gun's b1000) from the effect bundle.
+		[Fact]
+		public void AFiredBulletGetsItsModel()
+		{
+			Game.Load("S010");
+			BulletBase bullet = BulletFactory.CreateBullet(new BulletData { Guid = "model", BulletType = emBulletType.BulletTrail, ModelId = "b1000", LifeTime = 3f });
+			Game.RunUntil(() => bullet.BulletTs.Find("b1000(Clone)") != null, 5, "the bullet's model");
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace Ixvirex.Tests
 		public void CreatingALegionMakesThePlayerItsLeader()
 		{
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
-			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; });
+			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; a.LegionId = "0"; });
 			CreateLegion("Legion" + tag, tag);
 			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
 			Assert.Equal((int)LegionMemberData.LegionPosition.Leader, Client.Instance.SessionInfo.LegionPosition);
@@ -55,10 +55,63 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void CreatingALegionWithoutEnoughMoneyShowsTheError()
 		{
-			Game.Relogin(a => { a.Level = 10; a.GMoney = 100; });
+			Game.Relogin(a => { a.Level = 10; a.GMoney = 100; a.LegionId = "0"; });
 			CreateLegion("Poor" + Guid.NewGuid().ToString("N").Substring(0, 4), "PR");
 			Game.RunUntil(() => Alerted("Not enough coins to found a legion."), 5, "the error");
 			Assert.Equal("0", Client.Instance.SessionInfo.LegionID);
+		}
+
+		// The application comes to the leader's legion chat; the leader's agree there (ChatItem's check_legion_apply) adds the member,
+		// whom the leader then promotes in the member list.
+		[Fact]
+		public void AnApplicantAgreedToInTheChatJoinsAndIsPromoted()
+		{
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
+			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; a.LegionId = "0"; });
+			CreateLegion("Legion" + tag, tag);
+			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
+			var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
+			var reader = new StreamReader(stream);
+			var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
+			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status" })
+				writer.WriteLine(line);
+			string reply;
+			while (!(reply = reader.ReadLine()).StartsWith("session_status ")) { }
+			writer.WriteLine("apply_legion [\"" + Client.Instance.SessionInfo.LegionID + "\",\"3\",\"" + Newtonsoft.Json.Linq.JArray.Parse(reply.Substring(15))[1]["userid"] + "\"]");
+			ChatVO application = null;
+			Game.RunUntil(() => (application = Client.Instance.LegionChatList.Find(c => c.ChatCmdKey == ChatVO.CmdKey.Apply)) != null, 5, "the application");
+			Socket.WriteSocket(string.Format("check_legion_apply [\"{0}\",1]", application.Uid));
+			Game.Frames(10);
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			U_LegionMemberItem row = null;
+			Game.RunUntil(() => (row = U_Legion.Instance.DetailUI.GetComponentsInChildren<U_LegionMemberItem>().FirstOrDefault(i => i.Name.text == application.NickName)) != null, 5, "the new member");
+			Game.Player("click " + Engine.PathOf(row.ManageBtn.gameObject));
+			Game.Player("click " + Engine.PathOf(U_MemberManagement.Instance.PromotionBtn.gameObject));
+			Game.RunUntil(() => row.Position.text == Localization2.GetLang("lgn038"), 5, "the co-leader");
+		}
+
+		// A player who joined a free legion (the search detail's join) and opens the legion tab sees the legion, not the search.
+		[Fact]
+		public void AJoinedFreeLegionOpensOnItsOwnTab()
+		{
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
+			Game.Server.Lobby.Add("founder" + tag, "password1", "Founder" + tag);
+			var founder = Game.Server.Lobby.FindAccount("founder" + tag);
+			founder.GMoney = 20000;
+			var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
+			var reader = new StreamReader(stream);
+			var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
+			foreach (var line in new[] { "connect_info [\"\"]", "login [\"founder" + tag + "\",\"password1\"]", "create_legion [\"0\",\"Free" + tag + "\",\"" + tag + "\",\"\"]" })
+				writer.WriteLine(line);
+			while (!reader.ReadLine().StartsWith("create_legion ")) { }
+			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Socket.WriteSocket(string.Format("apply_legion [\"{0}\",\"3\",\"{1}\"]", founder.LegionId, Client.Instance.SessionInfo.Account));
+			Game.Frames(10);
+			Game.Player("click " + LegionWindow + "Tabstrip/Tab0");
+			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID == founder.LegionId, 5, "the legion");
+			Assert.Equal(0, U_Legion.Instance.Tabstrip.NowOpenPage);
+			Assert.Equal("[" + tag + "] Free" + tag, Text(LegionWindow + "DetailUI/Name"));
 		}
 
 		static void OpenMultiMode()

@@ -2,6 +2,7 @@ using System.IO;
 using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -74,6 +75,20 @@ namespace Ixvirex.Tests
 			Game.Player("type " + Window + "m_Search/m_InputField NobodyByThisName");
 			Game.Player("click " + Window + "m_Search/m_SearchBtn");
 			Game.RunUntil(() => window.transform.Find("m_Search/m_NoPlayerTip").GetComponent<Text>().enabled, 5, "the no-player tip");
+		}
+
+		[Fact]
+		public void AMailReceivedShowsItsTextAndSendingDayWhenRead()
+		{
+			var other = new OtherPlayer();
+			var window = OpenCommunity();
+			other.Send("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Meet at the bridge.\"]");
+			window.GetComponentInChildren<MailboxPage>().Open();
+			Game.RunUntil(() => window.GetComponentsInChildren<MailItem>().Length > 0, 5, "the mail row");
+			Game.Player("click " + Engine.PathOf(window.GetComponentInChildren<MailItem>().transform.Find("m_MailBtn").gameObject));
+			var content = window.GetComponentInChildren<MailContent>();
+			Game.RunUntil(() => content.transform.Find("m_MailContent").GetComponent<Text>().text == "Meet at the bridge.", 5, "the mail's text");
+			Assert.StartsWith(System.DateTime.Now.ToString("yyyy / MM / dd"), content.transform.Find("m_SendTime").GetComponent<Text>().text);
 		}
 
 		[Fact]

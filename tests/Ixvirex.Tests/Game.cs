@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
+using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using Xunit;
 
@@ -65,7 +66,14 @@ namespace Ixvirex.Tests
 		public static void EnterLobby()
 		{
 			Restart();
-			RunUntil(() => Application.loadedLevelName == "NewLobby", 40, "the lobby");
+			OpenLobby(() => true);
+		}
+
+		// After the login the lobby opens on its announcements (lobby_banner); the player closes them with the back key.
+		static void OpenLobby(Func<bool> loggedIn)
+		{
+			RunUntil(() => Application.loadedLevelName == "NewLobby" && loggedIn() && UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
+			Player("press Escape");
 			Frames(30);
 		}
 
@@ -76,8 +84,7 @@ namespace Ixvirex.Tests
 			var account = Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 			setUp(account);
 			Load("NewLoad");
-			RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == account.Level, 40, "the lobby");
-			Frames(30);
+			OpenLobby(() => Client.Instance.SessionInfo.Level == account.Level);
 			return account;
 		}
 

@@ -48,6 +48,28 @@ namespace Ixvirex.Tests
 		}
 
 		[Fact]
+		public void TheGarageBuildsTheTankModelFromItsHullBundle()
+		{
+			Game.Relogin(a => a.TankNo = "9001");
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => Engine.FindByPath("TankModelManager/9001")?.layer == Layers.Tank, 5, "the tank model");
+			Assert.Contains(Engine.FindByPath("TankModelManager/9001").GetComponentsInChildren<TankParts>(), parts => parts.GetPart(global::Tank.Part.Turret) != null);
+		}
+
+		[Fact]
+		public void DraggingInTheGarageTurnsTheCameraAroundTheTank()
+		{
+			Game.Relogin(a => { });
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			var orbit = Engine.FindByPath("UGuiCamOrbit");
+			Game.RunUntil(() => orbit.activeSelf && orbit.GetComponent<UGuiCamOrbit>().IsInitialized, 5, "the garage camera");
+			float yaw = Camera.main.transform.eulerAngles.y;
+			UnityEngine.EventSystems.ExecuteEvents.Execute(orbit, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { delta = new Vector2(10f, 0f) }, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+			Game.Frames(3);
+			Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, Camera.main.transform.eulerAngles.y)) > 10f);
+		}
+
+		[Fact]
 		public void AnUpgradeFinishedByCashRaisesThePartsLevel()
 		{
 			var account = Game.Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 5000; a.Cash = 100; });

@@ -214,5 +214,21 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.TeachStep == -1, 5, "the skip");
 			Assert.False(Engine.FindByPath("Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg").activeInHierarchy);
 		}
+
+		const string Announce = "Lobby/UITop/NewAnnounceUI(Clone)/";
+
+		// Job 26: after the login the lobby opens on the server's announcement (lobby_banner), a tab and its page; its button follows its link.
+		[Fact]
+		public void TheLobbyOpensOnTheAnnouncementWhoseButtonFollowsItsLink()
+		{
+			Game.Restart();
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the announcement");
+			Assert.Equal("News", Text(Announce + "m_TabListPanel/m_TabPrefab(Clone)/m_Title"));
+			Assert.Equal("Welcome, commander!", Text(Announce + "m_AnnounceContent/m_Title"));
+			Assert.StartsWith("Win battles", Text(Announce + "m_AnnounceContent/m_Content"));
+			Game.Player("click " + Announce + "m_AnnounceContent/m_GotoBtn");
+			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE));
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.GARAGE_PORTAL));
+		}
 	}
 }

@@ -37,6 +37,24 @@ namespace Ixvirex.Tests
 			Assert.Equal("0", LootGameBuyAP.Instance.Cost.text);
 		}
 
+		// The enemy list's row names the rival; the row's detail button (loot_player_detail) opens the rival's profile.
+		[Fact]
+		public void ALootEnemyRowNamesTheRivalAndItsDetailShowsTheirLevel()
+		{
+			Game.Server.Lobby.Add("rival" + Guid.NewGuid().ToString("N").Substring(0, 6), "password1", "Rival");
+			OpenLootGame();
+			System.Collections.Generic.List<object> enemies = null;
+			Client.Instance.OnLootEnemyList += (result, group, list, error) => enemies = list;
+			Socket.WriteSocket("loot_enemy_list [\"1\"]");
+			Game.RunUntil(() => enemies != null, 5, "the enemy list");
+			var enemy = LootGameEnemy.Parse(enemies)[0];
+			var rival = Game.Server.Lobby.FindAccount(enemy.MUID);
+			Assert.Equal(rival.Nick, enemy.Name);
+			Socket.WriteSocket(string.Format("loot_player_detail [\"{0}\"]", enemy.MUID));
+			Game.RunUntil(() => Engine.FindByPath("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText")?.GetComponent<Text>().text == rival.Nick, 5, "the rival's profile");
+			Assert.Equal(rival.Level.ToString(), Label("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/RankText"));
+		}
+
 		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen
 		// (check_driver_bag_overflow), then the Tactics scene, its world map and weak_session_status.
 		static GameServer.Account EnterTactics(Action<GameServer.Account> setUp)

@@ -42,12 +42,14 @@ namespace UnityEngine
 		public static float dpi { get { return 160f; } }
 	}
 
-	/// <summary>Input as plain state: the player presses keys (Press) and sets the mouse and touches; a press shows as down for one frame and up two frames later.</summary>
+	/// <summary>Input as plain state: the player presses keys (Press) and sets the mouse and touches; a press shows as down for one frame and up two frames later,
+	/// or, pressed with hold, stays held until Release.</summary>
 	public static class Input
 	{
 		static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		static HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static HashSet<KeyCode> up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> holding = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; set; }
 		public static Touch[] touches { get; set; } = new Touch[0];
@@ -58,12 +60,16 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
-		public static void Press(KeyCode key) { down.Add(key); }
+		public static void Press(KeyCode key, bool hold = false) { down.Add(key); if (hold) holding.Add(key); }
+		public static void Release(KeyCode key) { holding.Remove(key); }
 
 		internal static void EndFrame()
 		{
+			HashSet<KeyCode> next = new HashSet<KeyCode>(down);
+			next.UnionWith(holding);
 			up = held;
-			held = down;
+			up.ExceptWith(next);
+			held = next;
 			down = new HashSet<KeyCode>();
 		}
 	}

@@ -38,6 +38,8 @@ namespace UnityEngine
 			{
 				Bounds box = c.bounds;
 				if (radius > 0f) box.Expand(radius * 2f);
+				// As in Unity, a cast does not report a collider it starts inside (a gun's ray leaves its own tank).
+				if (box.Contains(ray.origin)) continue;
 				RaycastHit hit;
 				if (c.RaycastBounds(box, ray, maxDistance, out hit)) hits.Add(hit);
 			}

@@ -102,7 +102,7 @@ namespace Ixvirex.Tank.UI.V3
 		// Token: 0x06002E8E RID: 11918 RVA: 0x0015F324 File Offset: 0x0015D524
 		public static void IosBillPre(string value)
 		{
-			List<object> val = new JsonReader(value).Deserialize() as List<object>;
+			List<object> val = new List<object>((object[])new JsonReader(value).Deserialize());
 			// A first element equal to 1 means success. The second element is then the product enc
 			// on success, or the failure message otherwise.
 			bool flag = Utility.ConvertToInt32(val[0], 0) == 1;
@@ -186,7 +186,7 @@ namespace Ixvirex.Tank.UI.V3
 		// Token: 0x06002E95 RID: 11925 RVA: 0x0015F4F0 File Offset: 0x0015D6F0
 		public static void IosBillDone(string value)
 		{
-			List<object> val = new JsonReader(value).Deserialize() as List<object>;
+			List<object> val = new List<object>((object[])new JsonReader(value).Deserialize());
 			bool flag = Utility.ConvertToInt32(val[0], 0) == 1;
 			if (flag)
 			{

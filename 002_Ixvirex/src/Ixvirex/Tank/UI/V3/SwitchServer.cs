@@ -208,7 +208,8 @@ namespace Ixvirex.Tank.UI.V3
                 JsonReader reader = new JsonReader(www.text);
                 // The reply is a JSON array: [account, time, login type, nickname, level]. Missing
                 // entries fall back to empty or 0.
-                List<object> json = reader.Deserialize() as List<object>;
+                object[] array = reader.Deserialize() as object[];
+                List<object> json = array == null ? null : new List<object>(array);
 
 
                 if (json != null)

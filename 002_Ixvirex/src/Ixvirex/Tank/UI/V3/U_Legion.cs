@@ -189,7 +189,7 @@ namespace Ixvirex.Tank.UI.V3
                 LobbyAlertUI.AddSocketError(errMsg);
                 return;
             }
-            bool hasLegion = Client.Instance.SessionInfo.LegionID != "0";
+            bool hasLegion = returnCode == (int)LegionStatus.InLegion;
             Utility.SetActive(MissionBtn, hasLegion);
             Utility.SetActive(TournaBtn, hasLegion);
             Utility.SetActive(RankBtn, hasLegion);
