@@ -73,6 +73,8 @@ public class NetworkFoo : MonoBehaviour
 
 	private void OnNetworkInstantiate(NetworkMessageInfo info) // only executed in the client
 	{
+		if (Network.isServer)
+			return;
 		Funnel.Log(Funnel.Node.connect_judge_success);
 		
 		mLogged = false;
@@ -687,8 +689,9 @@ public class NetworkFoo : MonoBehaviour
 		settings.PrettyPrint = false;
 		new JsonWriter(sb, settings).Write(Judge.Instance.GetAllTeamReports());
 		mNetworkView.RPC("S2C_GameFinished", RPCMode.Others, sb.ToString());
-		// the server's game_stat carries the same team scores
-		NetworkManager.Instance.WriteSocket("game_report " + sb.ToString());
+		CancelInvoke("SyncInGameState");
+		// the server's game_stat carries the same team scores and each player's figures
+		NetworkManager.Instance.WriteSocket("game_report [" + sb.ToString() + "," + Utility.ToJsonString(GetPlayerStates()) + "]");
 
 		StartCoroutine(DelayCloseJudge(NETWORK_DELAY));
 	}
@@ -710,6 +713,51 @@ public class NetworkFoo : MonoBehaviour
 			}
 		}
 		SyncGameState();
+		InvokeRepeating("SyncInGameState", 0f, 3f);
+	}
+
+	/// <summary>
+	/// Judge: every few seconds of the game, each player's figures and the team scores for the
+	/// players' in-game scoreboard (S2C_UpdateInGameState).
+	/// </summary>
+	private void SyncInGameState()
+	{
+		List<object> players = new List<object>();
+		foreach (KeyValuePair<string, object> player in GetPlayerStates())
+		{
+			players.Add(new Dictionary<string, object> { { player.Key, player.Value } });
+		}
+		Dictionary<string, object> teams = new Dictionary<string, object>();
+		foreach (TeamReport report in Judge.Instance.GetAllTeamReports())
+		{
+			teams[report.Team.ToString()] = report.Serialize();
+		}
+		Dictionary<string, object> state = new Dictionary<string, object> { { "battle_info", players }, { "team_state", teams } };
+		mNetworkView.RPC("S2C_UpdateInGameState", RPCMode.Others, EzBzip2.Compress(Utility.ToJsonString(state)));
+	}
+
+	/// <summary>
+	/// Judge: account -> the player's figures: the report's experience as the score, the tank's
+	/// kills and deaths, the ping, the damage given and received and the camps occupied.
+	/// </summary>
+	private Dictionary<string, object> GetPlayerStates()
+	{
+		Dictionary<string, object> players = new Dictionary<string, object>();
+		PlayerReport report;
+		foreach (Tank tank in AI.TankList)
+		{
+			if (Judge.Instance.GetPlayerReport(tank.Account, out report))
+			{
+				PlayerNetworkState state = Judge.Instance.GetPlayerNetworkState(tank.Account);
+				players[tank.Account] = new Dictionary<string, object>
+				{
+					{ "score", report.Exp }, { "kill", tank.DestroyNum }, { "dead", tank.DieNum },
+					{ "ping", state == null ? -1 : Network.GetLastPing(state.ViewID.owner) },
+					{ "gave_damage", report.GaveDamage }, { "received_damage", report.ReceivedDamage }, { "occupy_camp", report.OccupyCampCount },
+				};
+			}
+		}
+		return players;
 	}
 
 	/// <summary>

@@ -525,6 +525,7 @@ public class Tank : ManagedObject, IFire
 			{
 				Quaternion tank_rotation;
 				Vector3 pos = RespawnPoint.GetSpawnPoint(account, respawnIndex, TeamId, out tank_rotation);
+				MoveNetworkView.RPC("S2C_TankRevival", RPCMode.All, 0, pos, tank_rotation, MaxHp, subId, string.Empty, string.Empty, string.Empty);
 			}
 			else
 			{
@@ -671,7 +672,8 @@ public class Tank : ManagedObject, IFire
 
 	/// <summary>
 	/// Judge: the killer's team scores the kill by this tank's class (a tank of no class scores as a
-	/// light one), and every peer gets the team scores.
+	/// light one), and every peer gets the team scores. A killing tank's player gains the mode's
+	/// experience for a kill and for its kill streak.
 	/// </summary>
 	public void KilledByOnServer(IFire firer)
 	{
@@ -680,6 +682,10 @@ public class Tank : ManagedObject, IFire
 			return;
 		report.AddScore(ExpCalculator.GetKillTeamScore(Type == TankType.Null ? TankType.Light : Type));
 		RPCManager.Instance.SyncScore();
+		Tank killer = firer as Tank;
+		PlayerReport player;
+		if (killer != null && Judge.Instance.GetPlayerReport(killer.Account, out player))
+			player.AddExp(PlayerReport.KILL_ONE_EXP + PlayerReport.GetComboExp(ref PlayerReport.COMBO_EXP, killer.mComboCount));
 	}
 
 	public void KilledSomeone(Tank deadTank, DamageBehaviour.DamageType type)

@@ -53,6 +53,8 @@ public class U_TankInput : UGUISingleton<U_TankInput>
         if (FireBtn != null) FireBtn.onClick.AddListener(() => { if (OnFire != null) OnFire(); });
         if (SpFireBtn != null) SpFireBtn.onClick.AddListener(() => { if (OnSpAttack != null) OnSpAttack(); });
         if (PeriscopeBtn != null) PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
+        // A drag on the camera pad turns the camera.
+        if (CamPanel != null) CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
     }
 
     private void PeriscopeBtn_Click()

@@ -15,6 +15,8 @@ namespace GameServer
 		public Dictionary<string, int> Teams = new Dictionary<string, int>();
 		public HashSet<string> Ready = new HashSet<string>();
 		public Dictionary<int, int> TeamScores = new Dictionary<int, int>(); // the Judge's game_report
+		public JObject Players; // the Judge's game_report: account -> the player's figures
+		public string LootEnemy; // the player a loot attack raids
 	}
 
 	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; public DateTime APSince = DateTime.Now, DefenderUntil; }
@@ -119,7 +121,7 @@ namespace GameServer
 				return;
 			}
 			if (loot) { if (c.Account.Loot.AP >= LootAPMax) c.Account.Loot.APSince = DateTime.Now; c.Account.Loot.AP -= LootGameAP; }
-			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = loot ? 0 : IntArg(args, 1) };
+			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = loot ? 0 : IntArg(args, 1), LootEnemy = loot ? Arg(args, 2) : null };
 			room.Teams[c.Account.Id] = 1;
 			StartBattle(room);
 		}
@@ -169,12 +171,16 @@ namespace GameServer
 				SendJudgeReady(player, room, IntArg(args, 2) > 0 ? IntArg(args, 2) : JudgePort);
 		}
 
-		// The Judge's game_report [{id,name,score}..]: its team scores at the end, for game_stat.
+		// The Judge's game_report [[{id,name,score}..], {account: {score,kill,dead,..}}]: its team scores and each player's figures
+		// at the end, for game_stat.
 		void GameReport(Connection judge, JArray args)
 		{
 			foreach (var room in rooms.Values.Where(r => r.Judge == judge))
-				foreach (var team in args.OfType<JObject>())
+			{
+				foreach (var team in args[0].OfType<JObject>())
 					room.TeamScores[(int)team["id"]] = (int)team["score"];
+				room.Players = args[1] as JObject;
+			}
 		}
 
 		// The Judge's close_judge ends its rooms: each player gets game_stat, the reward and the money push.
@@ -183,22 +189,25 @@ namespace GameServer
 			foreach (var room in rooms.Values.Where(r => r.Judge == judge).ToList())
 			{
 				rooms.Remove(room.Gid);
+				if (room.LootEnemy != null) LootResult(room);
 				var detail = new Dictionary<string, object>();
 				foreach (var id in room.Teams.Keys)
 				{
 					var a = accounts[id];
-					int oldLevel = a.Level, oldExp = a.Exp;
+					// The Judge's figures for the player: its score (the battle's experience), kills and deaths.
+					int Stat(string key) => (int?)room.Players?[id]?[key] ?? 0;
+					int oldLevel = a.Level, oldExp = a.Exp, exp = BattleExp + Stat("score");
 					a.Battles++;
 					a.GMoney += WinGMoney;
-					a.Exp += BattleExp;
+					a.Exp += exp;
 					while (a.Exp >= a.Level * 1000) a.Exp -= a.Level++ * 1000;
 					a.Tanks[a.TankNo].Durability = Math.Max(0, a.Tanks[a.TankNo].Durability - 10);
 					detail[id] = new Dictionary<string, object>
 					{
-						{ "stat1", 0 }, { "stat2", 0 }, { "stat3", 0 }, { "stat4", 0 }, { "stat5", 0 }, { "dead", 0 }, { "cash", 0 }, { "fuel", 0 }, { "have_rob", a.Rob },
-						{ "score", new[] { 0, 0, 0 } }, { "gmoney", new[] { WinGMoney, 0, 0, 0 } },
+						{ "stat1", Stat("kill") }, { "stat2", 0 }, { "stat3", 0 }, { "stat4", 0 }, { "stat5", 0 }, { "dead", Stat("dead") }, { "cash", 0 }, { "fuel", 0 }, { "have_rob", a.Rob },
+						{ "score", new[] { Stat("score"), 0, 0 } }, { "gmoney", new[] { WinGMoney, 0, 0, 0 } },
 						// The old-level pair [exp, need] of mixed number types, so that the client's JsonFx reads it as object[], as it reads it.
-						{ "exp_info", new object[] { BattleExp, 0, a.Exp, a.Level, 0, new[] { new object[] { oldExp, oldLevel * 1000.0 } } } },
+						{ "exp_info", new object[] { exp, 0, a.Exp, a.Level, 0, new[] { new object[] { oldExp, oldLevel * 1000.0 } } } },
 					};
 				}
 				var stat = new Dictionary<string, object>
@@ -454,6 +463,25 @@ namespace GameServer
 			int rank = order.IndexOf(c.Account) + 1;
 			int untilMonday = (int)(DateTime.Today.AddDays(((int)DayOfWeek.Monday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 1) - DateTime.Now).TotalSeconds;
 			c.Send("loot_last_score", new object[] { 1, 0, untilMonday, c.Account.Loot.Score, rank, rank + "/" + order.Count, rank * 100 / order.Count });
+		}
+
+		// A finished loot attack: a win (the attacker's team outscored the other) takes LootWinScore score and LootWinCrystal crystals;
+		// the attacker gets the attack report (type 1), the raided player the defense report (type 2), as BattleReportData reads them.
+		const int LootWinScore = 100, LootWinCrystal = 10;
+		int lootReports;
+
+		void LootResult(Room room)
+		{
+			var (attacker, defender) = (accounts[room.Teams.Keys.First()], accounts[room.LootEnemy]);
+			bool win = room.TeamScores.GetValueOrDefault(room.Teams[attacker.Id]) > room.TeamScores.GetValueOrDefault(1 - room.Teams[attacker.Id]);
+			if (win) { attacker.Loot.Score += LootWinScore; attacker.Loot.Crystal += LootWinCrystal; }
+			foreach (var (owner, type) in new[] { (attacker, 1), (defender, 2) })
+				owner.Loot.Logs.Add(new Dictionary<string, object>
+				{
+					{ "id", (++lootReports).ToString() }, { "type", type }, { "win", win ? 1 : 0 }, { "get_score", win ? LootWinScore : 0 }, { "win_msg", "" },
+					{ "is_def_friend", defender.Loot.Defender != "" && defender.Loot.DefenderUntil > DateTime.Now ? 1 : 0 }, { "ctime", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() },
+					{ "atk_name", new[] { LegionTag(attacker), attacker.Nick } }, { "def_name", new[] { LegionTag(defender), defender.Nick } },
+				});
 		}
 
 		void LootExchangeItem(Connection c, JArray args)

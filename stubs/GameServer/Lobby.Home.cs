@@ -136,6 +136,17 @@ namespace GameServer
 			{
 				accounts.TryRemove(a.Id, out _);
 				online.TryRemove(a.Id, out _);
+				// The legions, the other players' lists and the tactics name the player by the account too.
+				foreach (var l in legions.Values)
+				{
+					l.Members = l.Members.Select(m => m == a.Id ? id : m).ToList();
+					l.Applicants = l.Applicants.Select(m => m == a.Id ? id : m).ToList();
+					if (l.Leader == a.Id) l.Leader = id;
+					if (l.Positions.Remove(a.Id, out int position)) l.Positions[id] = position;
+				}
+				foreach (var list in accounts.Values.SelectMany(o => new[] { o.Friends, o.Invites, o.Ignores }))
+					if (list.Remove(a.Id)) list.Add(id);
+				if (tactics.Remove(a.Id, out var tactic)) tactics[id] = tactic;
 				a.Id = id;
 				a.Password = password;
 				a.Trial = false;
@@ -154,6 +165,8 @@ namespace GameServer
 			if (a.Inbox.Count > 0) tags.Add("gift_box");
 			if (Achievements(a).Any(m => (int)m["flag"] == 1)) tags.Add("achievement_mission");
 			if (DayMissionList(a).Any(m => (int)m["flag"] == 2)) tags.Add("day_mission");
+			if (a.Mails.Any(m => !m.Read)) tags.Add("mail");
+			if (a.Invites.Count > 0) tags.Add("friend_invite");
 			c.Send("exclamation_prompt", new object[] { 1, tags });
 		}
 
@@ -513,7 +526,7 @@ namespace GameServer
 		{
 			var other = accounts.Values.FirstOrDefault(o => o.Nick == Arg(args, 0)) ?? accounts.GetValueOrDefault(Arg(args, 0));
 			if (other == null)
-				c.Send("rank_player_info", new object[] { 0, "No such player." });
+				c.Send("rank_player_info", new object[] { 0, NoSuchPlayer });
 			else
 				c.Send("rank_player_info", new object[] { 1, SessionInfo(other) });
 		}

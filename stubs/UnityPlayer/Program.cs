@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the start. It holds the scene table (each scene's root objects and their
 // components, as the scenes that the first commit does not ship would hold them), loads the first scene,
-// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY [SECONDS], wait SECONDS, dump, quit.
+// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY [SECONDS], drag PATH DX DY, wait SECONDS, dump, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -61,7 +61,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "U_FrontSight", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "U_FrontSight", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
 		{ "Prefab/NetworkManager", new[] { "UnityEngine.NetworkView", "NetworkFoo", "RPCManager", "PowerUpItemManager" } },
 		// Garage, battle preparation, drivers and recruit.
@@ -110,6 +110,11 @@ public static class UnityPlayer
 		// The loot game and the tactics mode (its root, kept across the Tactics scenes).
 		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
 		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
+		{ "Prefab/Lobby3/LootGame/LootGameChooseEnemy", new[] { "Ixvirex.Tank.UI.V3.LootGameChooseEnemy" } },
+		{ "Prefab/Lobby3/LootGame/LootGameChooseFriend", new[] { "Ixvirex.Tank.UI.V3.LootGameChooseFriend" } },
+		{ "Prefab/Lobby3/LootGame/LootGameRank", new[] { "Ixvirex.Tank.UI.V3.LootGameLeaderboard" } },
+		{ "Prefab/Lobby3/LootGame/LootGameRedeem", new[] { "Ixvirex.Tank.UI.V3.LootGameRedeem" } },
+		{ "Prefab/Lobby3/LootGame/BattleReport/LootGameBattleReport", new[] { "Ixvirex.Tank.UI.V3.LootGameBattleReport" } },
 		{ "Tactics/Prefabs/Tactics", new[] { "Tactics" } },
 		{ "Tank/TankTII/TankTII", new[] { "TankParts" } },
 	};
@@ -141,12 +146,30 @@ public static class UnityPlayer
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
 		{ "U_Legion.Tabstrip", legion => TabStrip(legion, "Tabstrip", 5) },
 		{ "U_PersonalInfoUI.Tab", info => TabStrip(info, "Tab", 2) },
+		// The legion search's own panel (not the legion window) and the search detail's position badge holding its label.
+		{ "U_Search.SearchPanel", search => Child<UGUIContainer>(search, "SearchPanel") },
+		{ "U_LegionSearchDetailUI.CurrentPosition", detail => Child<UnityEngine.UI.Text>(Child<UnityEngine.UI.Image>(detail, "Position"), "CurrentPosition") },
+		// The chat window's tab buttons (world, legion, invite, report) and its channel list with the row tile.
+		{ "ChatManager.Strip", chat => { var strip = Child<dfTabstrip>(((ChatManager)chat).ThisPanel, "Strip"); Children<dfButton>(strip, "Tab", 4); return strip; } },
+		{ "ChatManager.ChannelPanel", ChatChannel },
+		{ "ChatItem.ThisPanel", item => Engine.Unset },
+		// The loot game's tab groups (enemy groups; reports: attack, defense, message; leaderboard: friends, world and three rewards, its own buttons).
+		{ "LootGameChooseEnemy.Tab", enemy => TabGroup(enemy, "Tab", 3) },
+		{ "LootGameBattleReport.m_Tab", report => TabGroup(report, "m_Tab", 3) },
+		{ "LootGameLeaderboard.m_Tab", board => TabGroup(board, "m_Tab", 5) },
+		{ "LootGameLeaderboard.m_FriendRankBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[0] },
+		{ "LootGameLeaderboard.m_WorldRankBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[1] },
+		{ "LootGameLeaderboard.m_RankRewardBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[2] },
+		{ "LootGameLeaderboard.m_RangeRewardBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[3] },
+		{ "LootGameLeaderboard.m_PercentRewardBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[4] },
 		// The tactics mode: its sprite lists (rank icons 0-23, troops, formations, terrains, flags with the fallback "OT") and its two-team panels.
 		{ "Tactics.BattlePowerSprites", tactics => new Sprite[24] },
 		{ "Tactics.TroopSprites", tactics => new Sprite[5] },
 		{ "Tactics.FormationSprites", tactics => new Sprite[5] },
 		{ "Tactics.TerrainSprites", tactics => new Sprite[5] },
 		{ "Tactics.Flags", tactics => new[] { new Tactics.FlagSprite { name = "OT" } } },
+		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
+		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
 		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
 		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },
@@ -178,6 +201,16 @@ public static class UnityPlayer
 		{ "SubWeaponSelector.Control", HiddenControl },
 	};
 
+	// The chat's channel list and its row tile, whose own panel is added after its layers got theirs (so that they are not the tile).
+	static object ChatChannel(Component chat)
+	{
+		var panel = Child<dfScrollPanel>(((ChatManager)chat).ThisPanel, "ChannelPanel");
+		var tile = new GameObject("ChatItem");
+		tile.AddComponent<ChatItem>().ThisPanel = tile.AddComponent<dfPanel>();
+		tile.transform.SetParent(panel.transform, false);
+		return panel;
+	}
+
 	// An old (DFGUI) panel's root control, hidden as the scene leaves it.
 	static object HiddenControl(Component panel)
 	{
@@ -195,8 +228,14 @@ public static class UnityPlayer
 		{ "Rank", ("Ixvirex.Tank.UI.V3.Leaderboard.RankScrollItem", 0) },
 		{ "U_Search", ("Ixvirex.Tank.UI.V3.U_LegionSearchItem", 0) },
 		{ "U_LegionDetailUI", ("Ixvirex.Tank.UI.V3.U_LegionMemberItem", 0) },
+		{ "U_LegionSearchDetailUI", ("Ixvirex.Tank.UI.V3.U_LegionMemberItem", 0) },
 		{ "FriendListPage", ("Ixvirex.Tank.UI.V3.FriendListitem", 0) },
 		{ "MailboxPage", ("Ixvirex.Tank.UI.V3.MailItem", 0) },
+		{ "LootGameChooseEnemy", ("Ixvirex.Tank.UI.V3.LootGameEnemyItem", 0) },
+		{ "LootGameChooseFriend", ("Ixvirex.Tank.UI.V3.LootGameFriendItem", 0) },
+		{ "LootGameRankPage", ("Ixvirex.Tank.UI.V3.LootGameRankItem", 0) },
+		{ "LootGameRedeem", ("Ixvirex.Tank.UI.V3.LootGameRedeemItem", 4) },
+		{ "BattleReportPage", ("Ixvirex.Tank.UI.V3.BattleReportItem", 0) },
 	};
 
 	// A scrolling list's row template, by the screen holding the list: a hidden child the list copies, sized by its LayoutElement.
@@ -299,6 +338,15 @@ public static class UnityPlayer
 		for (int page = 0; page < pages; page++)
 			Child<UnityEngine.UI.UGUITabButton>(strip, "Tab" + page).SetTabGroup(strip);
 		return strip;
+	}
+
+	// A tab group (the scroll rect of tab buttons) with its buttons (Tab0, Tab1, ...) registered as pages.
+	static Tab TabGroup(Component owner, string name, int pages)
+	{
+		var tab = Child<Tab>(owner, name);
+		for (int page = 0; page < pages; page++)
+			tab.RegisterTab(Child<TabButton>(tab, "Tab" + page));
+		return tab;
 	}
 
 	// A button whose click the prefab wires in the inspector.
@@ -446,7 +494,8 @@ public static class UnityPlayer
 	static readonly Stopwatch clock = Stopwatch.StartNew();
 	static readonly System.Collections.Generic.Dictionary<KeyCode, double> holds = new System.Collections.Generic.Dictionary<KeyCode, double>();
 
-	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY [SECONDS] (a KeyCode name, held for the seconds) or dump.</summary>
+	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY [SECONDS] (a KeyCode name, held for the seconds),
+	/// drag PATH DX DY (a drag on the object by DX, DY pixels) or dump.</summary>
 	public static void Execute(string line)
 	{
 		// As in Unity, what was added since the last frame has started before the input is read.
@@ -459,6 +508,7 @@ public static class UnityPlayer
 			case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
 			case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 			case "press": Press(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 0); break;
+			case "drag": Drag(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
 			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
 	}
@@ -482,6 +532,18 @@ public static class UnityPlayer
 		if (go == null) return;
 		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// drag PATH DX DY: the path may hold spaces; the last two words are the drag in pixels.
+	static void Drag(string[] words)
+	{
+		var go = Target(string.Join(" ", words, 1, words.Length - 3));
+		if (go == null) return;
+		var data = new PointerEventData(EventSystem.current) { pointerDrag = go, dragging = true,
+			delta = new Vector2(float.Parse(words[^2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[^1], System.Globalization.CultureInfo.InvariantCulture)) };
+		ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
+		ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
+		ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
 	}
 
 	static void TypeText(string path, string text)

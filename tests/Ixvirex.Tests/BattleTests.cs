@@ -140,5 +140,50 @@ namespace Ixvirex.Tests
 			BulletBase bullet = BulletFactory.CreateBullet(new BulletData { Guid = "model", BulletType = emBulletType.BulletTrail, ModelId = "b1000", LifeTime = 3f });
 			Game.RunUntil(() => bullet.BulletTs.Find("b1000(Clone)") != null, 5, "the bullet's model");
 		}
+
+		// On the Judge a killed player's revival request (C2S_TankRevival) brings the tank back, with full HP, on a
+		// spawn spot of its team (team 1's are at z 50).
+		[Fact]
+		public void ARevivalOnTheJudgeBringsTheKilledTankBack()
+		{
+			Game.Load("S010");
+			if (GameFlowMgr.Instance == null)
+				Object.Instantiate(Resources.Load("Prefab/GameFlowMgr"));
+			ScoreMgr.Initial();
+			GameFlowMgr.Instance.Map = GameObject.Find("SceneRoot").AddComponent<Map>();
+			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
+			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
+			Object.Instantiate(Resources.Load("Prefab/GameEffectMgr"));
+			global::Tank killer = JudgeTank("killer", 0), tank = JudgeTank("revived", 1);
+			Network.peerType = NetworkPeerType.Server;
+			try
+			{
+				tank.DamageBehaviour.TakeDamage(DamageBehaviour.DamageType.Bullet, 120, killer, tank.Trans.position);
+				Assert.True(tank.IsDeath);
+				tank.MoveNetworkView.InvokeRPC("C2S_TankRevival", new object[] { "revived", string.Empty, -1 }, Network.player);
+			}
+			finally
+			{
+				Network.peerType = NetworkPeerType.Disconnected;
+				Object.Destroy(network);
+			}
+			Assert.Equal(120, tank.HP);
+			Assert.Equal(50f, tank.Trans.position.z);
+		}
+
+		// A drag on the battle HUD's camera pad turns the player's camera.
+		[Fact]
+		public void ADragOnTheCameraPadTurnsTheCamera()
+		{
+			Game.Load("S010");
+			Game.Frames(2);
+			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
+			var camera = ((GameObject)Object.Instantiate(Resources.Load("Prefab/TankCamera"))).GetComponent<TankCamera>();
+			camera.SetTank(JudgeTank("driver", 1));
+			float before = camera.Trans.eulerAngles.y;
+			Game.Player("drag TankUI(Clone)/CamPanel 300 0");
+			Game.Frames(30);
+			Assert.NotEqual(before, camera.Trans.eulerAngles.y, 1);
+		}
 	}
 }

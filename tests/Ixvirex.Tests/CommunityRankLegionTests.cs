@@ -61,7 +61,7 @@ namespace Ixvirex.Tests
 			Assert.Equal("0", Client.Instance.SessionInfo.LegionID);
 		}
 
-		// The application comes to the leader's legion chat; the leader's agree there (ChatItem's check_legion_apply) adds the member,
+		// The application comes to the leader's legion chat; the leader's agree there (check_legion_apply) adds the member,
 		// whom the leader then promotes in the member list.
 		[Fact]
 		public void AnApplicantAgreedToInTheChatJoinsAndIsPromoted()
@@ -80,7 +80,9 @@ namespace Ixvirex.Tests
 			writer.WriteLine("apply_legion [\"" + Client.Instance.SessionInfo.LegionID + "\",\"3\",\"" + Newtonsoft.Json.Linq.JArray.Parse(reply.Substring(15))[1]["userid"] + "\"]");
 			ChatVO application = null;
 			Game.RunUntil(() => (application = Client.Instance.LegionChatList.Find(c => c.ChatCmdKey == ChatVO.CmdKey.Apply)) != null, 5, "the application");
-			Socket.WriteSocket(string.Format("check_legion_apply [\"{0}\",1]", application.Uid));
+			Game.Player("click Lobby/m_MainMenu/ChatBtn");
+			Game.Player("click Lobby/ThisPanel/Strip/Tab1");
+			Game.Player("click " + Engine.PathOf(Engine.FindByPath("Lobby/ThisPanel/ChannelPanel/ChatItem").GetComponent<ChatItem>().CheckBox.AgreeBtn.gameObject));
 			Game.Frames(10);
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
 			U_LegionMemberItem row = null;
@@ -90,7 +92,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => row.Position.text == Localization2.GetLang("lgn038"), 5, "the co-leader");
 		}
 
-		// A player who joined a free legion (the search detail's join) and opens the legion tab sees the legion, not the search.
+		// A player who found a free legion and joined it (the search detail's join) and opens the legion tab sees the legion, not the search.
 		[Fact]
 		public void AJoinedFreeLegionOpensOnItsOwnTab()
 		{
@@ -106,8 +108,12 @@ namespace Ixvirex.Tests
 			while (!reader.ReadLine().StartsWith("create_legion ")) { }
 			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
-			Socket.WriteSocket(string.Format("apply_legion [\"{0}\",\"3\",\"{1}\"]", founder.LegionId, Client.Instance.SessionInfo.Account));
-			Game.Frames(10);
+			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox Free" + tag);
+			Game.Player("click " + LegionWindow + "SearchUI/SearchBtn");
+			U_LegionSearchItem row = null;
+			Game.RunUntil(() => (row = U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>().FirstOrDefault(i => i.Name.text.EndsWith("Free" + tag))) != null, 5, "the legion found");
+			Game.Player("click " + Engine.PathOf(row.Btn.gameObject));
+			Game.Player("click " + LegionWindow + "SearchUI/DetailUI/JoinBtn");
 			Game.Player("click " + LegionWindow + "Tabstrip/Tab0");
 			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID == founder.LegionId, 5, "the legion");
 			Assert.Equal(0, U_Legion.Instance.Tabstrip.NowOpenPage);

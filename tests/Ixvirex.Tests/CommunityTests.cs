@@ -91,6 +91,23 @@ namespace Ixvirex.Tests
 			Assert.StartsWith(System.DateTime.Now.ToString("yyyy / MM / dd"), content.transform.Find("m_SendTime").GetComponent<Text>().text);
 		}
 
+		// An unread mail and a friend's invitation waiting at login light the lobby's community dot (exclamation_prompt's mail, friend_invite).
+		[Fact]
+		public void UnreadMailAndAnInviteLightTheCommunityDot()
+		{
+			var other = new OtherPlayer();
+			var account = Game.Relogin(a =>
+			{
+				other.Send("new_mail", "[\"" + a.Nick + "\",\"Hello\",\"Unread.\"]");
+				other.Send("invite_friend", "[\"" + a.Id + "\"]");
+			});
+			Game.RunUntil(() => Client.Instance.SessionInfo.MailboxNotification && Client.Instance.SessionInfo.FriendInviteNotification, 5, "the mail and invite prompts");
+			Assert.True(Engine.FindByPath("Lobby/CommunityNotify").GetComponent<Image>().enabled);
+			// The tests share the player: its mailbox and invitations are left empty.
+			account.Mails.Clear();
+			account.Invites.Clear();
+		}
+
 		[Fact]
 		public void WorldChatMessageSentComesBackUnderThePlayersNickname()
 		{

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,6 +55,36 @@ namespace Ixvirex.Tests
 			Socket.WriteSocket(string.Format("loot_player_detail [\"{0}\"]", enemy.MUID));
 			Game.RunUntil(() => Engine.FindByPath("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText")?.GetComponent<Text>().text == rival.Nick, 5, "the rival's profile");
 			Assert.Equal(rival.Level.ToString(), Label("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/RankText"));
+		}
+
+		// Another player's won loot attack on the player (auto_join ["5","1",player,""], a Judge's game_report and close_judge) comes to
+		// the player's battle report, on its defense tab, as a lost defense.
+		[Fact]
+		public void ALootAttackWonOnThePlayerShowsInTheDefenseReports()
+		{
+			OpenLootGame();
+			string session;
+			using (var judge = new TcpClient("127.0.0.1", Game.Server.SocketPort))
+			using (var attacker = new TcpClient("127.0.0.1", Game.Server.SocketPort))
+			{
+				var judgeWriter = new StreamWriter(judge.GetStream()) { AutoFlush = true, NewLine = "\n" };
+				var judgeReader = new StreamReader(judge.GetStream());
+				judgeWriter.WriteLine("helo_judge [\"127.0.0.1\"]");
+				var reader = new StreamReader(attacker.GetStream());
+				var writer = new StreamWriter(attacker.GetStream()) { AutoFlush = true, NewLine = "\n" };
+				foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "auto_join [\"5\",\"1\",\"" + Client.Instance.SessionInfo.Account + "\",\"\"]" })
+					writer.WriteLine(line);
+				while (!(session = reader.ReadLine()).StartsWith("session_status ")) { }
+				while (!judgeReader.ReadLine().StartsWith("game_start_num ")) { }
+				judgeWriter.WriteLine("game_report [[{\"id\":1,\"name\":\"1\",\"score\":100},{\"id\":0,\"name\":\"0\",\"score\":0}],{}]");
+				judgeWriter.WriteLine("close_judge");
+				while (!reader.ReadLine().StartsWith("game_stat ")) { }
+			}
+			Game.Player("click Lobby/UITop/LootGame(Clone)/BattleReportBtn");
+			Game.Player("click Lobby/UITop/LootGameBattleReport(Clone)/m_Tab/Tab1");
+			BattleReportItem report = null;
+			Game.RunUntil(() => (report = Engine.FindByPath("Lobby/UITop/LootGameBattleReport(Clone)").GetComponentInChildren<BattleReportItem>()) != null, 5, "the defense report");
+			Assert.Equal(string.Format(Localization2.Localize("loot055"), Newtonsoft.Json.Linq.JArray.Parse(session.Substring(15))[1]["nick"], 100), report.transform.Find("m_Report").GetComponent<Text>().text);
 		}
 
 		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen

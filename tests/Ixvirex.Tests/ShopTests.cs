@@ -65,7 +65,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void MagnetRefillPaysCashAndFillsTheMagnets()
 		{
-			Game.EnterLobby();
+			Game.Relogin(a => a.Cash = 100);
 			int cash = Account.Cash;
 			RefillMagnets();
 			Game.RunUntil(() => Client.Instance.SessionInfo.Rob == Account.RobMax, 5, "the magnets");
