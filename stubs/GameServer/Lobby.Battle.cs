@@ -205,8 +205,8 @@ namespace GameServer
 					detail[id] = new Dictionary<string, object>
 					{
 						{ "stat1", Stat("kill") }, { "stat2", 0 }, { "stat3", 0 }, { "stat4", 0 }, { "stat5", 0 }, { "dead", Stat("dead") }, { "cash", 0 }, { "fuel", 0 }, { "have_rob", a.Rob },
-						{ "score", new[] { Stat("score"), 0, 0 } }, { "gmoney", new[] { WinGMoney, 0, 0, 0 } },
-						// The old-level pair [exp, need] of mixed number types, so that the client's JsonFx reads it as object[], as it reads it.
+						// Arrays of mixed number types (score's flag, gmoney's last bonus and the old-level pair's need as 0.0, ...), so that the client's JsonFx reads them as object[], as it reads them.
+						{ "score", new object[] { Stat("score"), 0, 0.0 } }, { "gmoney", new object[] { WinGMoney, 0, 0, 0.0 } },
 						{ "exp_info", new object[] { exp, 0, a.Exp, a.Level, 0, new[] { new object[] { oldExp, oldLevel * 1000.0 } } } },
 					};
 				}

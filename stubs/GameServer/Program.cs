@@ -60,7 +60,7 @@ namespace GameServer
 				TcpClient client;
 				try { client = listener.AcceptTcpClient(); }
 				catch (Exception) { return; }
-				new Thread(() => { try { serve(client); } catch (Exception) { } finally { client.Close(); } }) { IsBackground = true }.Start();
+				new Thread(() => { try { serve(client); } catch (Exception e) { if (!(e is IOException || e is ObjectDisposedException)) Console.Error.WriteLine(e); } finally { client.Close(); } }) { IsBackground = true }.Start();
 			}
 		}
 

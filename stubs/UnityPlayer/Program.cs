@@ -27,7 +27,7 @@ public static class UnityPlayer
 		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
 		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera", "ScreenOverlay" }),
 			("MultiModeUI", false, new[] { "Ixvirex.Tank.UI.V3.MultiModeUI" }),
-			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }), ("Lobby2", false, new[] { "Lobby2", "Ixvirex.Tank.UI.V3.Lobby2Blocker" }) }),
+			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }), ("Lobby2", false, new[] { "Lobby2", "Ixvirex.Tank.UI.V3.Lobby2Blocker", "Ixvirex.Tank.UI.Driver.Filter.DriverFilterBtn" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
 		// The tactics mode: its canvas (the menu and panels), then the war map loaded additively (TacticWorld).
 		("Tactics", new[] { EventSystemRoot, ("TacticsCanvas", false, new[] { "TacticsUI" }) }),
@@ -52,7 +52,7 @@ public static class UnityPlayer
 	};
 
 	// The prefabs under data/Resources that no file holds, with the game components the shipped prefab carries
-	// (where the code does not ask for its root component by GetComponent): path -> components.
+	// (where the code does not ask for its root component by GetComponent): path -> components, "Child/Type" for one on its own child.
 	static readonly System.Collections.Generic.Dictionary<string, string[]> Prefabs = new System.Collections.Generic.Dictionary<string, string[]>
 	{
 		{ "Prefab/Lobby3/CheckBoxUI", new[] { "Ixvirex.Tank.UI.V3.CheckBoxUI" } },
@@ -61,7 +61,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "U_FrontSight", "U_BattleAlertManager", "U_BattleInfoInGame", "U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
 		{ "Prefab/NetworkManager", new[] { "UnityEngine.NetworkView", "NetworkFoo", "RPCManager", "PowerUpItemManager" } },
 		// Garage, battle preparation, drivers and recruit.
@@ -190,6 +190,9 @@ public static class UnityPlayer
 		{ "TankPlugin.mGroundSensors", plugin => new[] { Child<GroundSensor>(plugin, "Left_Front"), Child<GroundSensor>(plugin, "Right_Front"), Child<GroundSensor>(plugin, "Left_Back"), Child<GroundSensor>(plugin, "Right_Back") } },
 		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
 		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
+		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
+		{ "U_ResultComplete.MyPerformancePanel", screen => { var row = Child<U_MyPerformancePanel>(screen, "MyPerformancePanel"); row.NormalPanel = Child<UGUIContainer>(row, "NormalPanel");
+			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },
 		// Battle preparation's crew seats and sub-weapon slots.
 		{ "BattlePrepare.DriverBtns", prepare => new System.Collections.Generic.List<GarageDriverBtn>(Children<GarageDriverBtn>(prepare, "DriverBtn", 3)) },
 		{ "BattlePrepare.SubWeaponBtns", prepare => new System.Collections.Generic.List<GarageSubWeaponBtn>(Children<GarageSubWeaponBtn>(prepare, "SubWeaponBtn", 3)) },
@@ -407,7 +410,8 @@ public static class UnityPlayer
 		Engine.SceneAsset = (type, field, fieldType) =>
 			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
 		Engine.SceneValue = (component, field) => SceneValues.TryGetValue(component.GetType().Name + "." + field, out var make) ? make(component) : null;
-		Engine.PrefabComponents = path => Prefabs.TryGetValue(path, out var names) ? System.Array.ConvertAll(names, FindType) : null;
+		Engine.PrefabComponents = path => Prefabs.TryGetValue(path, out var names)
+			? System.Array.ConvertAll(names, name => (name.Contains('/') ? name.Split('/')[0] : null, FindType(name.Substring(name.IndexOf('/') + 1)))) : null;
 		foreach (var (scene, roots) in Scenes)
 			Engine.RegisterScene(scene, () => Build(roots));
 		// The map scenes (S010, ...): the main camera, the spawn positions and the stage root; the level loader (Prefab/LevelLoaderV3) comes with the match.

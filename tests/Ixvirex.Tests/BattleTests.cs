@@ -185,5 +185,28 @@ namespace Ixvirex.Tests
 			Game.Frames(30);
 			Assert.NotEqual(before, camera.Trans.eulerAngles.y, 1);
 		}
+
+		// The server's game_stat opens the result screen, which hides the in-game scoreboard; its Continue still takes
+		// the click and brings in the player's own row with the figures game_stat carries.
+		[Fact]
+		public void ContinueOnTheResultScreenShowsThePlayersOwnRow()
+		{
+			Game.EnterLobby();
+			Game.Load("S010");
+			if (GameFlowMgr.Instance == null)
+				Object.Instantiate(Resources.Load("Prefab/GameFlowMgr"));
+			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
+			U_TankUIManager.Instance.StartUI();
+			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
+			Game.Frames(2);
+			Client.Instance.ClientSocket(new Ixvirex.Networking.SocketCommand("game_stat", "{\"team_score\":{\"0\":7},\"detail\":{\"" + Client.Instance.SessionInfo.Account +
+				"\":{\"stat1\":1,\"dead\":2,\"score\":[7,0,0.0],\"gmoney\":[500,0,0,0.0],\"exp_info\":[107,0,107,1,0,[[0,1000.0]]]}}}"));
+			Object.Destroy(network);
+			Game.Frames(60);
+			Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
+			var row = U_ResultComplete.Instance.MyPerformancePanel;
+			Game.RunUntil(() => row.KillText.text == "1", 10, "the player's row");
+			Assert.Equal(new[] { "2", "7", "500", "107" }, new[] { row.DeadText.text, row.ScoreText.text, row.GMoneyText.text, row.ExpText.text });
+		}
 	}
 }

@@ -97,7 +97,12 @@ namespace UnityEngine
 			{
 				asset = Assets.Make(name, systemTypeInstance, null);
 				GameObject prefab = asset as GameObject ?? (asset as Component)?.gameObject;
-				if (prefab != null) foreach (Type t in Engine.PrefabComponents?.Invoke(path) ?? Type.EmptyTypes) prefab.GetComponent(t);
+				if (prefab != null) foreach (var (child, t) in Engine.PrefabComponents?.Invoke(path) ?? new (string, Type)[0])
+				{
+					GameObject holder = prefab;
+					if (child != null) { holder = new GameObject(child, true) { isPlaceholder = true }; holder.transform.SetParent(prefab.transform, false); }
+					holder.GetComponent(t);
+				}
 			}
 			else if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && file.EndsWith(".json"))
 				asset = Assets.Make(name, systemTypeInstance, JToken.Parse(File.ReadAllText(file)));

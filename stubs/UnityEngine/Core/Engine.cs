@@ -65,8 +65,8 @@ namespace UnityEngine
 		/// <summary>The assets (text files, ...) that a scene's serialized fields name: (component type, field, field type) -> asset or null. The player sets it.</summary>
 		public static Func<Type, string, Type, Object> SceneAsset;
 
-		/// <summary>The root components of a prefab that no file holds, by its Resources path (as the prefab would hold them), or null. The player sets it.</summary>
-		public static Func<string, Type[]> PrefabComponents;
+		/// <summary>The components of a prefab that no file holds, by its Resources path (as the prefab would hold them), or null: each on the root, or on its own child where a child name is given. The player sets it.</summary>
+		public static Func<string, (string child, Type type)[]> PrefabComponents;
 
 		/// <summary>A serialized field's value that a scene object holds beyond blank placeholders (a list of its children, ...): (component, field) -> value or null. The player sets it.</summary>
 		public static Func<Component, string, object> SceneValue;
