@@ -738,7 +738,7 @@ public class NetworkFoo : MonoBehaviour
 
 	/// <summary>
 	/// Judge: account -> the player's figures: the report's experience as the score, the tank's
-	/// kills and deaths, the ping, the damage given and received and the camps occupied.
+	/// kills and deaths and the ping.
 	/// </summary>
 	private Dictionary<string, object> GetPlayerStates()
 	{
@@ -753,7 +753,6 @@ public class NetworkFoo : MonoBehaviour
 				{
 					{ "score", report.Exp }, { "kill", tank.DestroyNum }, { "dead", tank.DieNum },
 					{ "ping", state == null ? -1 : Network.GetLastPing(state.ViewID.owner) },
-					{ "gave_damage", report.GaveDamage }, { "received_damage", report.ReceivedDamage }, { "occupy_camp", report.OccupyCampCount },
 				};
 			}
 		}

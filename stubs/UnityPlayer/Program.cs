@@ -469,6 +469,7 @@ public static class UnityPlayer
 
 	static int Run()
 	{
+		var clock = Stopwatch.StartNew();
 		double waitUntil = 0;
 		while (true)
 		{
@@ -486,17 +487,11 @@ public static class UnityPlayer
 				if (inputEnded || Engine.QuitRequested) return 0;
 			}
 			var start = clock.Elapsed.TotalSeconds;
-			foreach (var key in new System.Collections.Generic.List<KeyCode>(holds.Keys))
-				if (start >= holds[key]) { Input.Release(key); holds.Remove(key); }
 			Engine.Tick(FrameSeconds);
 			var left = FrameSeconds - (clock.Elapsed.TotalSeconds - start);
 			if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
 		}
 	}
-
-	// The run's clock; the keys held down (press KEY SECONDS) and when, on it, each is let go.
-	static readonly Stopwatch clock = Stopwatch.StartNew();
-	static readonly System.Collections.Generic.Dictionary<KeyCode, double> holds = new System.Collections.Generic.Dictionary<KeyCode, double>();
 
 	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY [SECONDS] (a KeyCode name, held for the seconds),
 	/// drag PATH DX DY (a drag on the object by DX, DY pixels) or dump.</summary>
@@ -511,16 +506,10 @@ public static class UnityPlayer
 			case "dump": Dump(); break;
 			case "click": Click(string.Join(" ", parts, 1, parts.Length - 1)); break;
 			case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
-			case "press": Press(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 0); break;
+			case "press": Input.Press(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 0f); break;
 			case "drag": Drag(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
 			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
-	}
-
-	static void Press(KeyCode key, double seconds)
-	{
-		Input.Press(key, seconds > 0);
-		if (seconds > 0) holds[key] = clock.Elapsed.TotalSeconds + seconds;
 	}
 
 	static GameObject Target(string path)

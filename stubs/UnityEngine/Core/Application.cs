@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -43,13 +44,13 @@ namespace UnityEngine
 	}
 
 	/// <summary>Input as plain state: the player presses keys (Press) and sets the mouse and touches; a press shows as down for one frame and up two frames later,
-	/// or, pressed with hold, stays held until Release.</summary>
+	/// or, pressed for some seconds, stays held until that time of the game clock.</summary>
 	public static class Input
 	{
 		static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		static HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static HashSet<KeyCode> up = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> holding = new HashSet<KeyCode>();
+		static readonly Dictionary<KeyCode, float> holding = new Dictionary<KeyCode, float>();
 
 		public static Vector3 mousePosition { get; set; }
 		public static Touch[] touches { get; set; } = new Touch[0];
@@ -60,13 +61,13 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
-		public static void Press(KeyCode key, bool hold = false) { down.Add(key); if (hold) holding.Add(key); }
-		public static void Release(KeyCode key) { holding.Remove(key); }
+		public static void Press(KeyCode key, float seconds = 0f) { down.Add(key); if (seconds > 0f) holding[key] = Time.time + seconds; }
 
 		internal static void EndFrame()
 		{
+			foreach (KeyCode key in holding.Where(hold => hold.Value <= Time.time).Select(hold => hold.Key).ToArray()) holding.Remove(key);
 			HashSet<KeyCode> next = new HashSet<KeyCode>(down);
-			next.UnionWith(holding);
+			next.UnionWith(holding.Keys);
 			up = held;
 			up.ExceptWith(next);
 			held = next;
