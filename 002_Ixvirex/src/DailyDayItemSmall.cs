@@ -4,6 +4,8 @@ public class DailyDayItemSmall : DailyDayItem
 {
 	public UILabel		m_MsgText;
 	public UISprite		m_Claimed;
+	// Held by the older DailyDayItem, which the live one no longer has.
+	public UISprite		m_FlashSprite;
 
 	void Awake()
 	{
@@ -11,7 +13,7 @@ public class DailyDayItemSmall : DailyDayItem
 			m_Claimed.enabled = false;
 	}
 
-	public override bool Claimed{
+	public new bool Claimed{
 		set {
 			if(m_Claimed != null)
 				m_Claimed.enabled = value;
@@ -24,7 +26,7 @@ public class DailyDayItemSmall : DailyDayItem
 			m_MsgText.text = value;
 	}
 
-	public override void OpenFlahSprite()
+	public void OpenFlahSprite()
 	{
 		m_FlashSprite.enabled = true;
 	}
@@ -52,7 +54,14 @@ public class DailyDayItemSmall : DailyDayItem
 	/// <summary>
 	/// Small items show no double rate.
 	/// </summary>
-	public override void SetDoubleRate(string value)
+	public void SetDoubleRate(string value)
+	{
+	}
+
+	/// <summary>
+	/// The NGUI tiles keep the background their prefab gives them.
+	/// </summary>
+	public override void SetBackground()
 	{
 	}
 }

@@ -46,9 +46,9 @@ public class DriverCombineList : MonoBehaviour, IDFVirtualScrollingTile
 		var cnt = 0;
 		for (int i = VirtualScrollItemIndex * 4; i < (VirtualScrollItemIndex + 1) * 4; i++)
 		{
-			if (mDriverCombine.DriverList.Count > i)
+			if (mDriverCombine.SelectManager.AllDriverInfo.Count > i)
 			{
-				var driver = mDriverCombine.DriverList[i];
+				var driver = mDriverCombine.SelectManager.AllDriverInfo[i];
 
 				// Reuse the tile already bound to this driver, or else any hidden tile, before
 				// creating a new one.

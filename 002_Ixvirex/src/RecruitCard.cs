@@ -33,7 +33,7 @@ public class RecruitCard : MonoBehaviour
 
 	private static readonly Vector2 CARD_SIZE = new Vector2(180, 220);
 
-	public DriverData CardData { get; private set; }
+	public Ixvirex.Tank.UI.V3.DriverData CardData { get; private set; }
 	public event System.Action<int> OnAnimationComplete;
 
 	bool mIsTurning = false;
@@ -48,7 +48,7 @@ public class RecruitCard : MonoBehaviour
 		m_TurnGroup.TweenCompleted += OnTweenCompleted;
 	}
 
-	public void SetParam(DriverData data)
+	public void SetParam(Ixvirex.Tank.UI.V3.DriverData data)
 	{
 		CardData = data;
 

@@ -79,7 +79,7 @@ public class RecruitFlowMgr : MonoBehaviour
 		control.FitToParent();
 	}
 
-	public static void Open(RecruitCard.DriverData[] drivers)
+	public static void Open(Ixvirex.Tank.UI.V3.DriverData[] drivers)
 	{
 		if (Instance != null)
 		{
@@ -95,7 +95,7 @@ public class RecruitFlowMgr : MonoBehaviour
 		}
 	}
 
-	private void OpenPanel(RecruitCard.DriverData[] drivers)
+	private void OpenPanel(Ixvirex.Tank.UI.V3.DriverData[] drivers)
 	{
 		DriverList = drivers;
 		m_SelfPanel.Show();
@@ -154,7 +154,7 @@ public class RecruitFlowMgr : MonoBehaviour
 		}
 	}
 
-	public RecruitCard.DriverData[] DriverList { get; private set; }
+	public Ixvirex.Tank.UI.V3.DriverData[] DriverList { get; private set; }
 
 	public int DriverNum
 	{
@@ -275,7 +275,7 @@ public class RecruitFlowMgr : MonoBehaviour
 		}
 	}
 
-	void PortraitPreload(RecruitCard.DriverData[] drivers)
+	void PortraitPreload(Ixvirex.Tank.UI.V3.DriverData[] drivers)
 	{
 		foreach (var i in drivers)
 		{
@@ -361,14 +361,14 @@ public class RecruitFlowMgr : MonoBehaviour
 		}
 	}
 
-	IEnumerator ShowFeatureUI(RecruitCard.DriverData data)
+	IEnumerator ShowFeatureUI(Ixvirex.Tank.UI.V3.DriverData data)
 	{
 		yield return StartCoroutine(Ixvirex.Tank.UI.Driver.DriverDetail.Open_NewDriverDetail(data.Id, data.IsNew));
 		SetFlowStep(FlowStep.End);
 		RecruitMenuUI.Instance.CloseRecruitStage();
 	}
 
-	void ShowMultiResultUI(RecruitCard.DriverData[] dataList)
+	void ShowMultiResultUI(Ixvirex.Tank.UI.V3.DriverData[] dataList)
 	{
 		SetFlowStep(FlowStep.TurnCard);
 		RecruitResultUI.Open(dataList);

@@ -357,7 +357,7 @@ public class RecruitMenuUI : MonoBehaviour, IPopBecameTop
     /// Return codes: 0 is an error with errMsg as a language code, 1 is success with drivers, 2
     /// means driver space is full. Any other value is shown as a generic error.
     /// </summary>
-    private void OnDriverLottery(int returnCode, RecruitCard.DriverData[] drivers, string errMsg)
+    private void OnDriverLottery(int returnCode, Ixvirex.Tank.UI.V3.DriverData[] drivers, int currency, string errMsg)
     {
         mLockCallback = false;
         ProcessUI.Close();
@@ -398,7 +398,7 @@ public class RecruitMenuUI : MonoBehaviour, IPopBecameTop
         CheckBoxUI.OpenCheckBox(lang.Get(DRIVER_FULL_CODE),
             lang.Get("drv014"),
             ExtendSpace,
-            Ixvirex.Tank.UI.Driver.DriverPortal.MarshalDriver);
+            () => AchievementLink.OpenLink(AchievementLink.Link.DriverList));
         CheckBoxUI.CancelBackCallback();
         CheckBoxUI.ChangeBtnText(lang.Get("drv015"), lang.Get("drv055"));
     }
@@ -428,7 +428,7 @@ public class RecruitMenuUI : MonoBehaviour, IPopBecameTop
     /// <summary>
     /// The lock is taken again for the whole reveal and released only in CloseRecruitStage.
     /// </summary>
-    private void OpenRecruitStage(RecruitCard.DriverData[] drivers)
+    private void OpenRecruitStage(Ixvirex.Tank.UI.V3.DriverData[] drivers)
     {
         mLockCallback = true;
 

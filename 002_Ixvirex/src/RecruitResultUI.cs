@@ -23,7 +23,7 @@ public class RecruitResultUI : MonoBehaviour
     [SerializeField]
     dfSlicedSprite m_BgMask;
 
-    RecruitCard.DriverData[] mDataList = new RecruitCard.DriverData[0];
+    Ixvirex.Tank.UI.V3.DriverData[] mDataList = new Ixvirex.Tank.UI.V3.DriverData[0];
     List<RecruitCard> mCardList = new List<RecruitCard>();
     int mTurnIndex;
 
@@ -68,7 +68,7 @@ public class RecruitResultUI : MonoBehaviour
         ui.FitToParent();
     }
 
-    public static void Open(RecruitCard.DriverData[] dataList)
+    public static void Open(Ixvirex.Tank.UI.V3.DriverData[] dataList)
     {
         if (Instance != null)
         {
@@ -81,7 +81,7 @@ public class RecruitResultUI : MonoBehaviour
         Instance.ClosePanel();
     }
 
-    private void OpenPanel(RecruitCard.DriverData[] dataList)
+    private void OpenPanel(Ixvirex.Tank.UI.V3.DriverData[] dataList)
     {
         mDataList = dataList;
         m_SelfPanel.BringToFront();
@@ -188,7 +188,7 @@ public class RecruitResultUI : MonoBehaviour
             RecruitCard card = mCardList[i];
             if (delay > 0)
             {
-                RecruitCard.DriverData data = card.CardData;
+                Ixvirex.Tank.UI.V3.DriverData data = card.CardData;
                 card.PlayBackToFront(i, delay);
                 yield return new WaitForSeconds(delay);
 
@@ -207,7 +207,7 @@ public class RecruitResultUI : MonoBehaviour
         }
     }
 
-    private IEnumerator ShowNewCard(RecruitCard.DriverData data)
+    private IEnumerator ShowNewCard(Ixvirex.Tank.UI.V3.DriverData data)
     {
         yield return new WaitForSeconds(0.5f);
         m_ScrollPanel.Hide();

@@ -62,11 +62,8 @@ public class dfSlider : dfControl
 		}
 	}
 
-	/// <summary>The value as a share of the range, 0 to 1.</summary>
-	public float Progress
-	{
-		get { return MaxValue > MinValue ? (value - MinValue) / (MaxValue - MinValue) : 0f; }
-	}
+	/// <summary>The control that shows the filled part of the track.</summary>
+	public dfControl Progress { get; set; }
 }
 
 public class dfCheckbox : dfControl

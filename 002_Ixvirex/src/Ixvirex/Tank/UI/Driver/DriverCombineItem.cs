@@ -72,7 +72,7 @@ namespace Ixvirex.Tank.UI.Driver
             // The count check above reads Instance without a null test, so by this point it has
             // already been used.
             if (DriverCombine.Instance != null)
-                DriverCombine.Instance.SelectDriver(mSelected, Driver);
+                DriverCombine.Instance.SelectManager.SelectDriver(mSelected, Driver);
             RefreshUI();
         }
 
