@@ -99,6 +99,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/SupplementUI/SupplementUI", new[] { "Ixvirex.Tank.UI.V3.SupplementUI" } },
 		{ "Prefab/Lobby3/VipUI/VipUI", new[] { "Ixvirex.Tank.UI.V3.VipUI" } },
 		{ "UGUIPrefab/UI/Mission", new[] { "Ixvirex.Tank.UI.V3.U_Mission" } },
+		{ "UGUIPrefab/UI/U_RewardUI", new[] { "Ixvirex.Tank.UI.V3.U_RewardUI" } },
 		{ "Prefab/Lobby3/InboxUI/InboxUI", new[] { "Ixvirex.Tank.UI.V3.InboxLogic" } },
 		{ "Prefab/Lobby3/Community/CommunityUI", new[] { "Ixvirex.Tank.UI.V3.CommunityUI" } },
 		{ "Prefab/Lobby3/Leaderboard", new[] { "Ixvirex.Tank.UI.V3.Leaderboard.Leaderboard" } },
@@ -157,6 +158,11 @@ public static class UnityPlayer
 		{ "LootGameChooseEnemy.Tab", enemy => TabGroup(enemy, "Tab", 3) },
 		{ "LootGameBattleReport.m_Tab", report => TabGroup(report, "m_Tab", 3) },
 		{ "LootGameLeaderboard.m_Tab", board => TabGroup(board, "m_Tab", 5) },
+		// The community's pages (CommunityUI.TabType: friends, rank, invites, mail, search, blacklist) and the sub-weapon list's (all, remote, short, support).
+		{ "CommunityUI.m_Tab", community => TabGroup(community, "m_Tab", 6) },
+		{ "SubWeaponUI.m_Tab", weapons => TabGroup(weapons, "m_Tab", 4) },
+		// The shop's tab toggles (Tabstrip.TabType) in the strip's toggle group, the first on.
+		{ "Tabstrip.m_Toggles", ShopTabs },
 		{ "LootGameLeaderboard.m_FriendRankBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[0] },
 		{ "LootGameLeaderboard.m_WorldRankBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[1] },
 		{ "LootGameLeaderboard.m_RankRewardBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[2] },
@@ -239,6 +245,11 @@ public static class UnityPlayer
 		{ "LootGameRankPage", ("Ixvirex.Tank.UI.V3.LootGameRankItem", 0) },
 		{ "LootGameRedeem", ("Ixvirex.Tank.UI.V3.LootGameRedeemItem", 4) },
 		{ "BattleReportPage", ("Ixvirex.Tank.UI.V3.BattleReportItem", 0) },
+		{ "FriendRankPage", ("Ixvirex.Tank.UI.V3.FriendRankItem", 0) },
+		{ "FriendInvitePage", ("Ixvirex.Tank.UI.V3.FriendInviteItem", 0) },
+		{ "BlacklistPage", ("Ixvirex.Tank.UI.V3.BlacklistItem", 0) },
+		{ "SubWeaponUI", ("Ixvirex.Tank.UI.V3.SubWeaponItem", 0) },
+		{ "U_Mission", ("Ixvirex.Tank.UI.V3.U_MissionItem", 0) },
 	};
 
 	// A scrolling list's row template, by the screen holding the list: a hidden child the list copies, sized by its LayoutElement.
@@ -341,6 +352,17 @@ public static class UnityPlayer
 		for (int page = 0; page < pages; page++)
 			Child<UnityEngine.UI.UGUITabButton>(strip, "Tab" + page).SetTabGroup(strip);
 		return strip;
+	}
+
+	// The shop's tab toggles, named by Tabstrip.TabType, in the strip's own toggle group; the first is on.
+	static object ShopTabs(Component strip)
+	{
+		var group = strip.GetComponentInChildren<UnityEngine.UI.ToggleGroup>();
+		var toggles = System.Array.ConvertAll(Enum.GetNames(typeof(Tabstrip.TabType)), name => Child<UnityEngine.UI.Toggle>(strip, name));
+		foreach (var toggle in toggles)
+			toggle.group = group;
+		toggles[0].isOn = true;
+		return toggles;
 	}
 
 	// A tab group (the scroll rect of tab buttons) with its buttons (Tab0, Tab1, ...) registered as pages.
@@ -559,7 +581,10 @@ public static class UnityPlayer
 		foreach (var c in t.GetComponents<Component>())
 		{
 			var prop = c == null ? null : c.GetType().GetProperty("text") ?? c.GetType().GetProperty("Text");
-			if (prop != null && prop.PropertyType == typeof(string)) text += " \"" + prop.GetValue(c) + "\"";
+			// A game component's own text property may read a label it only finds when it wakes (a hidden one has not).
+			try { if (prop != null && prop.PropertyType == typeof(string)) text += " \"" + prop.GetValue(c) + "\""; }
+			catch (System.Reflection.TargetInvocationException) { }
+			if (c is UnityEngine.UI.Toggle toggle) text += toggle.isOn ? " [on]" : " [off]";
 		}
 		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + text);
 		for (int i = 0; i < t.childCount; i++)

@@ -15,7 +15,7 @@ namespace Ixvirex.Tests
 		const string Window = "Lobby/UITop/CommunityUI(Clone)/";
 
 		// A second player: a trial login on its own connection; Send writes a command and returns the reply line of that key.
-		sealed class OtherPlayer
+		internal sealed class OtherPlayer
 		{
 			readonly StreamReader reader;
 			readonly StreamWriter writer;

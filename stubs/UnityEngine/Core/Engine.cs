@@ -51,15 +51,31 @@ namespace UnityEngine
 			return path;
 		}
 
+		/// <summary>The object at a path from its root; a segment Name[n] is the nth (from 1) of the objects of that name there.</summary>
 		public static GameObject FindByPath(string path)
 		{
-			string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
-			foreach (GameObject root in SceneObjects().Where(go => go.transform.parent == null && go.name == parts[0]).ToArray())
+			string[] parts = path.Trim('/').Split('/');
+			var (rootName, rootIndex) = PathSegment(parts[0]);
+			GameObject[] roots = SceneObjects().Where(go => go.transform.parent == null && go.name == rootName).ToArray();
+			if (rootIndex > 0) roots = rootIndex <= roots.Length ? new[] { roots[rootIndex - 1] } : new GameObject[0];
+			foreach (GameObject root in roots)
 			{
-				Transform found = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+				Transform found = root.transform;
+				for (int i = 1; i < parts.Length && found != null; i++)
+				{
+					var (name, index) = PathSegment(parts[i]);
+					Transform[] named = found.children.Where(child => child.name == name).ToArray();
+					found = named.Length >= Math.Max(index, 1) ? named[Math.Max(index, 1) - 1] : null;
+				}
 				if (found != null) return found.gameObject;
 			}
 			return null;
+		}
+
+		static (string name, int index) PathSegment(string segment)
+		{
+			var match = System.Text.RegularExpressions.Regex.Match(segment, @"^(.*)\[(\d+)\]$");
+			return match.Success ? (match.Groups[1].Value, int.Parse(match.Groups[2].Value)) : (segment, 0);
 		}
 
 		/// <summary>The assets (text files, ...) that a scene's serialized fields name: (component type, field, field type) -> asset or null. The player sets it.</summary>

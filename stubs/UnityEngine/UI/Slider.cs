@@ -1,10 +1,10 @@
-// Stand-in for Unity: Slider and Scrollbar (clamped value, change events; no dragging, nothing drawn).
+// Stand-in for Unity: Slider and Scrollbar (clamped value, change events; no dragging, nothing drawn; a typed number sets a Slider's value).
 using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-	public class Slider : Selectable
+	public class Slider : Selectable, EventSystems.ITypeTextHandler
 	{
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> {}
@@ -32,6 +32,8 @@ namespace UnityEngine.UI
 		}
 
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+
+		public void OnTypeText(string text) { value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture); }
 
 		/// <summary>Clamps to the range (rounded for whole numbers) and sends the change event when the value moves.</summary>
 		protected virtual void Set(float input, bool sendCallback = true)

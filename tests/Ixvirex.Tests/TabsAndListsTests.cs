@@ -1,0 +1,112 @@
+using Ixvirex.Tank.UI.V3;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ixvirex.Tests
+{
+	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment (issue 20), each through the start.
+	public class TabsAndListsTests
+	{
+		static string Text(string path) => Engine.FindByPath(path)?.GetComponent<Text>().text;
+
+		static string Row(string list, int index, string field) => list + "/DragPanel/m_Content/Item : " + index + "/" + field;
+
+		// The community window's tabs: another player's invite, their mail and the blacklist each on its own page.
+		[Fact]
+		public void TheCommunityTabsShowInvitesMailAndTheBlacklist()
+		{
+			var other = new CommunityTests.OtherPlayer();
+			Game.EnterLobby();
+			var me = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			me.Invites.Clear();
+			me.Ignores.Clear();
+			me.Mails.Clear();
+			other.Send("invite_friend", "[\"" + me.Id + "\"]");
+			other.Send("new_mail", "[\"" + me.Id + "\",\"Tabs\",\"Hello\"]");
+			me.Ignores.Add(other.Account);
+			const string Window = "Lobby/UITop/CommunityUI(Clone)/";
+			Game.Player("click Lobby/CommunityBtn");
+			Game.Player("click " + Window + "m_Tab/Tab2");
+			Game.RunUntil(() => Text(Row(Window + "m_FriendInvite/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the invite");
+			Game.Player("click " + Window + "m_Tab/Tab3");
+			Game.RunUntil(() => Text(Row(Window + "m_Mailbox/m_Scroll", 0, "m_MailTitle")) == "Tabs", 5, "the mail");
+			Game.Player("click " + Window + "m_Tab/Tab5");
+			Game.RunUntil(() => Text(Row(Window + "m_Blacklist/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the blacklist");
+		}
+
+		// The sub-weapon list of a new player's tutorial: the weapons are listed and the tutorial leaves step 202.
+		[Fact]
+		public void TheSubWeaponListListsTheWeaponsAndTheTutorialGoesOn()
+		{
+			Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; });
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => TeachManager.Guideing && TeachManager.Instance.CompleteCode == 202, 5, "the sub-weapon step");
+			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/SubWeaponBtn");
+			const string List = "Lobby/UIRoot/SubWeaponUI(Clone)/m_ClipHelpper";
+			Game.RunUntil(() => Text(Row(List, 1, "m_Title")) == "Rocket pod", 5, "the weapons");
+			Assert.Equal("Mortar", Text(Row(List, 0, "m_Title")));
+			Assert.False(TeachManager.Guideing && TeachManager.Instance.CompleteCode == 202);
+		}
+
+		// The shop's tabs: another tab's toggle takes the strip over and its list replaces the gold offers.
+		[Fact]
+		public void TheShopTabsSwitch()
+		{
+			Game.EnterLobby();
+			const string Shop = "Lobby/UITop/IapUI_uGui(Clone)/m_IapMenu/";
+			Game.Player("click Lobby/m_MainMenu/BuyBtn");
+			Game.RunUntil(() => Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)") != null, 5, "the gold offers");
+			Game.Player("click " + Shop + "m_Tabstrip/TankCoin");
+			Game.Frames(5);
+			Assert.Null(Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)"));
+			Assert.False(Engine.FindByPath(Shop + "m_Tabstrip/Gold").GetComponent<Toggle>().isOn);
+			Game.Player("click " + Shop + "m_Tabstrip/Gold");
+			Game.RunUntil(() => Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/m_TitleText") == "Sack of gold", 5, "the gold offers again");
+		}
+
+		// The mission window's lists: an achievement reached is taken for its money, a daily mission given up.
+		[Fact]
+		public void TheMissionListsListMissionsToCompleteAndGiveUp()
+		{
+			var account = Game.Relogin(a => { a.Level = 5; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			const string Window = "Lobby/UITop/Mission(Clone)/";
+			Game.Player("click Lobby/m_Info/MissionBtn");
+			Game.Player("click " + Window + "TabGroup/Tab1");
+			// Reached achievements are listed first.
+			Game.RunUntil(() => Text(Row(Window + "AchievemnetPanel", 0, "TitleText")) == "ach_level5", 5, "the achievements");
+			int money = account.GMoney;
+			Game.Player("click " + Row(Window + "AchievemnetPanel", 0, "Button"));
+			Game.RunUntil(() => account.GMoney == money + 1000, 5, "the achievement's money");
+			Game.Player("click " + Window + "TabGroup/Tab2");
+			Game.RunUntil(() => Text(Row(Window + "MissionPanel", 0, "TitleText")) == "day_battle", 5, "the daily missions");
+			Game.Player("click " + Row(Window + "MissionPanel", 0, "Button"));
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the give-up question
+			Game.RunUntil(() => account.DoneMissions.Contains("day_battle"), 5, "the mission given up");
+		}
+
+		// The garage's second tank, picked by its place in the list: too little money is refused, enough unlocks it.
+		[Fact]
+		public void TheSecondTankInTheGarageIsRefusedForMoneyThenUnlocked()
+		{
+			const string Garage = "Lobby/UIRoot/Garage(Clone)/";
+			void PickSecondTank()
+			{
+				Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+				Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/GarageBtn");
+				Game.RunUntil(() => Engine.FindByPath(Garage + "ScrollRect/m_Content/ScrollButtonPrefab(Clone)[2]") != null, 5, "the garage list");
+				Game.Player("click " + Garage + "ScrollRect/m_Content/ScrollButtonPrefab(Clone)[2]/Button");
+			}
+			Game.Relogin(a => { a.Level = 3; a.GMoney = 1000; a.TeachStep = -1; a.Tanks.Remove("9002"); });
+			PickSecondTank();
+			Game.Player("click " + Garage + "AssignButton/LockBtn");
+			Assert.Equal(Localization2.Localize("inf066"), Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+
+			var account = Game.Relogin(a => a.GMoney = 30000);
+			PickSecondTank();
+			Game.Player("click " + Garage + "AssignButton/BuyBtn");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+			Game.RunUntil(() => account.Tanks.ContainsKey("9002"), 5, "the tank unlocked");
+		}
+	}
+}
