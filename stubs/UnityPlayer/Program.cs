@@ -83,6 +83,10 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/DriverCombineUI/DriverCombineUI", new[] { "Ixvirex.Tank.UI.V3.DriverCombineUI" } },
 		{ "Prefab/Lobby3/DriverLevelUpUI/DriverLevelUpUI", new[] { "Ixvirex.Tank.UI.V3.DriverLevelUpUI" } },
 		{ "Prefab/Lobby3/DriverScoreUpgradeUI/DriverScoreUpgradeUI", new[] { "Ixvirex.Tank.UI.V3.DriverScoreUpgradeUI" } },
+		{ "Prefab/Lobby3/DriverGalleryUI/DriverGalleryUI", new[] { "Ixvirex.Tank.UI.V3.DriverGalleryUI" } },
+		{ "Prefab/Lobby3/DriverPreviewUI/DriverPreviewUI", new[] { "Ixvirex.Tank.UI.V3.DriverPreviewUI" } },
+		{ "Prefab/Lobby3/MakeMoneyTipUI/MakeMoneyTipUI", new[] { "Ixvirex.Tank.UI.V3.MakeMoneyTipUI" } },
+		{ "Prefab/Lobby3/PowerUpTipUI/PowerUpTipUI", new[] { "Ixvirex.Tank.UI.V3.PowerUpTipUI" } },
 		{ "Prefab/RecruitUI/RecruitMenuUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitMenuUGUI" } },
 		{ "Prefab/RecruitUI/RecruitFlowMgrUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitFlowMgrUGUI" } },
 		{ "Prefab/RecruitUI/RecruitResultUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitResultUGUI" } },
@@ -161,6 +165,10 @@ public static class UnityPlayer
 		// The community's pages (CommunityUI.TabType: friends, rank, invites, mail, search, blacklist) and the sub-weapon list's (all, remote, short, support).
 		{ "CommunityUI.m_Tab", community => TabGroup(community, "m_Tab", 6) },
 		{ "SubWeaponUI.m_Tab", weapons => TabGroup(weapons, "m_Tab", 4) },
+		// The driver gallery's pages (DriverGalleryUI.TabType but None), battle preparation's tips (MakeMoneyType, PowerUpType).
+		{ "DriverGalleryUI.m_Tab", gallery => TabGroup(gallery, "m_Tab", 6) },
+		{ "MakeMoneyTipUI.m_Tab", tip => TabGroup(tip, "m_Tab", 5) },
+		{ "PowerUpTipUI.m_Tab", tip => TabGroup(tip, "m_Tab", 4) },
 		// The shop's tab toggles (Tabstrip.TabType) in the strip's toggle group, the first on.
 		{ "Tabstrip.m_Toggles", ShopTabs },
 		{ "LootGameLeaderboard.m_FriendRankBtn", board => board.GetComponentInChildren<Tab>().tabButtonList[0] },
@@ -250,6 +258,11 @@ public static class UnityPlayer
 		{ "BlacklistPage", ("Ixvirex.Tank.UI.V3.BlacklistItem", 0) },
 		{ "SubWeaponUI", ("Ixvirex.Tank.UI.V3.SubWeaponItem", 0) },
 		{ "U_Mission", ("Ixvirex.Tank.UI.V3.U_MissionItem", 0) },
+		{ "U_Legion", ("Ixvirex.Tank.UI.V3.U_MissionItem", 0) },
+		{ "DriverCombineUI", ("Ixvirex.Tank.UI.V3.DriverCombineItem", 4) },
+		{ "DriverManagerUI", ("Ixvirex.Tank.UI.V3.DriverManagerItem", 5) },
+		{ "DriverPreviewUI", ("Ixvirex.Tank.UI.V3.DriverPreviewItem", 5) },
+		{ "DriverGalleryUI", ("Ixvirex.Tank.UI.V3.GalleryItem", 5) },
 	};
 
 	// A scrolling list's row template, by the screen holding the list: a hidden child the list copies, sized by its LayoutElement.
