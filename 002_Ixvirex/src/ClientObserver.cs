@@ -183,11 +183,16 @@ public class ClientObserver : MonoBehaviour
 
     /// <summary>
     /// Reached by name through Unity SendMessage, so the method names in this region must stay as
-    /// they are. The token is dropped when no Login instance exists.
+    /// they are. The token goes to the account binding while it is open, else to the login; it is
+    /// dropped when neither exists.
     /// </summary>
     void getFBString(string token)
     {
-        if (Ixvirex.Tank.UI.V3.Login.Instance != null)
+        if (Ixvirex.Tank.UI.V3.AccountBindingAction.Instance != null && Ixvirex.Tank.UI.V3.AccountBindingAction.Instance.gameObject.activeInHierarchy)
+        {
+            Ixvirex.Tank.UI.V3.AccountBindingAction.Instance.GetFBToken(token);
+        }
+        else if (Ixvirex.Tank.UI.V3.Login.Instance != null)
         {
             Ixvirex.Tank.UI.V3.Login.Instance.GetFBToken(token);
         }

@@ -486,10 +486,11 @@ namespace GameServer
 		int bidCount;
 		int NextBid() => ++bidCount;
 
+		// The info reply's keys are google, facebook and vk; a binding keeps the type the client sends (google, fb, vk).
 		Dictionary<string, object> GuestIds(Account a)
 		{
 			string Id(string type) => a.GuestBindings.Where(b => b.StartsWith(type + ":")).Select(b => b.Substring(type.Length + 1)).FirstOrDefault() ?? "";
-			return new Dictionary<string, object> { { "google", Id("google") }, { "facebook", Id("facebook") }, { "vk", Id("vk") } };
+			return new Dictionary<string, object> { { "google", Id("google") }, { "facebook", Id("fb") }, { "vk", Id("vk") } };
 		}
 
 		void GuestIdInfo(Connection c, JArray args) => c.Send("do_guestID_info", new object[] { 1, GuestIds(c.Account) });

@@ -107,6 +107,9 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/ExperienceModeUI/ExperienceModeUI", new[] { "Ixvirex.Tank.UI.V3.ExperienceModeUI" } },
 		{ "UGUIPrefab/UI/PersonalInfoUI", new[] { "Ixvirex.Tank.UI.V3.U_PersonalInfoUI" } },
 		{ "UGUIPrefab/UI/U_CreateProfileUI", new[] { "Ixvirex.Tank.UI.V3.U_CreateProfileUI" } },
+		{ "Prefab/Lobby3/AccountBinding/AccountBinding", new[] { "Ixvirex.Tank.UI.V3.AccountBinding" } },
+		{ "Prefab/Lobby3/AccountBinding/AccountBindingAction", new[] { "Ixvirex.Tank.UI.V3.AccountBindingAction" } },
+		{ "Prefab/Lobby3/AccountBinding/AccountBindingDialog", new[] { "Ixvirex.Tank.UI.V3.AccountBindingDialog" } },
 		// The loot game and the tactics mode (its root, kept across the Tactics scenes).
 		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
 		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
