@@ -69,6 +69,9 @@ namespace GameServer
 		readonly string dataPath;
 		readonly ConcurrentDictionary<string, Connection> online = new ConcurrentDictionary<string, Connection>();
 		int trialCount;
+		// The lowest app version the lobby logs in (GAMESERVER_CLIENT_VERSION) and the version of the APK the updates page
+		// offers (GAMESERVER_APK_VERSION); unset, every version passes.
+		public string ClientVersion = Environment.GetEnvironmentVariable("GAMESERVER_CLIENT_VERSION"), ApkVersion = Environment.GetEnvironmentVariable("GAMESERVER_APK_VERSION");
 
 		public Lobby(string dataPath)
 		{
@@ -147,8 +150,17 @@ namespace GameServer
 		void ConnectInfo(Connection c, JArray args)
 		{
 			c.Machine = Arg(args, 0);
-			c.Send("connect_info", new object[] { 1, 0 });
+			// [2, ""]: the client's update message (lgi015).
+			c.Send("connect_info", Older(Arg(args, 1), ClientVersion) ? new object[] { 2, "" } : new object[] { 1, 0 });
 		}
+
+		static bool Older(string version, string least) =>
+			Version.TryParse(least, out var l) && (!Version.TryParse(version, out var v) || v < l);
+
+		// check_version.php [valid, message, store page, APK address]: an app older than the APK on offer is sent to download it.
+		public string CheckVersion(string version, Uri url) => JsonConvert.SerializeObject(Older(version, ApkVersion)
+			? new object[] { 0, "Version " + ApkVersion + " is out. Update the game to play.", "market://details?id=com.ixvirex.tank.android", new Uri(url, "TankUpgrade/Tank.apk").ToString() }
+			: new object[] { 1, "", "", "" });
 
 		void Login(Connection c, JArray args)
 		{

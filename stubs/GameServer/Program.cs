@@ -96,7 +96,8 @@ namespace GameServer
 			{
 				case "server.inc.php": text = "{\"host\":\"127.0.0.1\",\"port\":" + SocketPort + ",\"drt\":0}"; break;
 				case "machine.php": text = Lobby.MachineUsers(query["machineid"]); break;
-				case "check_version.php": text = "[1,\"\",\"\",\"\"]"; break;
+				case "check_version.php": text = Lobby.CheckVersion(query["ver"], url); break;
+				case "Tank.apk": text = ""; break; // the app update the version check offers: a blank placeholder
 				case "last_play_userid.php": text = Lobby.MachineUsers(query["machineid"]); break;
 				case "user.php": text = "Terms of use."; break;
 			}

@@ -56,6 +56,7 @@ public static class UnityPlayer
 	static readonly System.Collections.Generic.Dictionary<string, string[]> Prefabs = new System.Collections.Generic.Dictionary<string, string[]>
 	{
 		{ "Prefab/Lobby3/CheckBoxUI", new[] { "Ixvirex.Tank.UI.V3.CheckBoxUI" } },
+		{ "Prefab/UI/LanucherUIManager", new[] { "LanucherUIManager" } },
 		{ "Prefab/Lobby3/RegisterUI/RegisterUI", new[] { "Ixvirex.Tank.UI.V3.RegisterUI" } },
 		// The battle: the level loader's game flow, camera, HUD and effects, and the network manager the Judge instantiates.
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },

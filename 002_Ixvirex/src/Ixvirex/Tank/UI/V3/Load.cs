@@ -27,6 +27,11 @@ namespace Ixvirex.Tank.UI.V3
 		private void Awake()
 		{
 			mDownloader = gameObject.AddComponent<CsvDownloader>();			
+			// The tables download once the server has taken the app's version (VersionVerify).
+			mDownloader.enabled = false;
+			VersionVerify verify = gameObject.AddComponent<VersionVerify>();
+			verify.OnVerifyResult += OnVerifyResult;
+			verify.RequestValid();
 			m_Canvas.enabled = true;
 			m_Graphic.enabled = true;
 			GoogleTracker.LogScreen("LOAD 畫面");
@@ -56,6 +61,15 @@ namespace Ixvirex.Tank.UI.V3
 			m_LoadingProgressBar.maxValue = 1f;
 			m_LoadingProgressBar.value = m_LoadingProgressBar.minValue;
 			m_LoadingProgressLabel.text = string.Format("{0}...", dfGuiTools.GetLang("cnt001"));
+		}
+		
+		// A version the server refuses gets the APK download screen, and no table is downloaded.
+		private void OnVerifyResult(VersionVerify.VerifyInfo info)
+		{
+			if (info.IsValid)
+				mDownloader.enabled = true;
+			else
+				LanucherUIManager.CreateApkDownloadUI().ShowApkDownloadUI(info);
 		}
 		
 		private void OnDownloadError()
