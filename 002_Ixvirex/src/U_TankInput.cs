@@ -50,8 +50,9 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     protected override void Awake()
     {
         base.Awake();
-        if (FireBtn != null) FireBtn.onClick.AddListener(() => { if (OnFire != null) OnFire(); });
-        if (SpFireBtn != null) SpFireBtn.onClick.AddListener(() => { if (OnSpAttack != null) OnSpAttack(); });
+        if (FireBtn != null) FireBtn.onClick.AddListener(() => { if (OnFire != null) OnFire(); Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Fire)); });
+        if (SpFireBtn != null) SpFireBtn.onClick.AddListener(() => { if (OnSpAttack != null) OnSpAttack(); Tutorial(t => t.SetSpFireClick()); });
+        if (SpSwitchBtn != null) SpSwitchBtn.onClick.AddListener(() => Tutorial(t => t.SetSwitchSpClick()));
         if (PeriscopeBtn != null) PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
         // A drag on the camera pad turns the camera.
         if (CamPanel != null) CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
@@ -68,6 +69,7 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     /// </summary>
     public void DragMove(Vector2 dir, bool press)
     {
+        if (press) Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Controller));
         if (OnPressMove != null) OnPressMove(press);
         if (OnDragMove != null) OnDragMove(dir);
     }
@@ -89,7 +91,14 @@ public class U_TankInput : UGUISingleton<U_TankInput>
 
     public void DragCam(Vector2 delta)
     {
+        Tutorial(t => t.SetTurnTurret());
         if (OnDragCam != null) OnDragCam(delta);
+    }
+
+    // The battle tutorial's steps hear the controls they teach: the turret turned, the tank moved, a shot, a special shot, a switch.
+    private static void Tutorial(Action<BattleTutorialPanel> done)
+    {
+        if (BattleTutorialPanel.isOpen) done(BattleTutorialPanel.Instance);
     }
 
     public void AttackCooling(float percent)

@@ -63,6 +63,8 @@ public static class UnityPlayer
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
 		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI" } },
+		// The battle tutorial (BattleTutorialPanel under the HUD's BattleTutorialPanel), its counted steps each on its own child.
+		{ "UGUIPrefab/UI/BattleTutorial", new[] { "BattleTutorialPanel", "TurnTurret/BattleTutorial_TurnTurret", "Controller/BattleTutorial_Controller", "Fire/BattleTutorial_Fire", "SpFire/BattleTutorial_SpFire", "SwitchSp/BattleTutorial_SwitchSp" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
 		{ "Prefab/NetworkManager", new[] { "UnityEngine.NetworkView", "NetworkFoo", "RPCManager", "PowerUpItemManager" } },
 		// Garage, battle preparation, drivers and recruit.
@@ -192,6 +194,16 @@ public static class UnityPlayer
 		{ "Tank.TankEffectMgr", tank => Engine.Unset },
 		{ "TankParts.mParts", TankModel },
 		{ "TankPlugin.mGroundSensors", plugin => new[] { Child<GroundSensor>(plugin, "Left_Front"), Child<GroundSensor>(plugin, "Right_Front"), Child<GroundSensor>(plugin, "Left_Back"), Child<GroundSensor>(plugin, "Right_Back") } },
+		// The battle tutorial's steps start hidden (each shows its own panel), and the controls they point at carry the tags they find them by.
+		{ "BattleTutorial_TurnTurret.m_SelfPanel", HiddenGroup },
+		{ "BattleTutorial_Controller.m_SelfPanel", HiddenGroup },
+		{ "BattleTutorial_Fire.m_SelfPanel", HiddenGroup },
+		{ "BattleTutorial_SpFire.m_SelfPanel", HiddenGroup },
+		{ "BattleTutorial_SwitchSp.m_SelfPanel", HiddenGroup },
+		{ "U_TankInput.MovePanel", input => Tagged<RectTransform>(input, "MovePanel", "BattleController") },
+		{ "U_TankInput.FireBtn", input => Tagged<UnityEngine.UI.Button>(input, "FireBtn", "BattleFire") },
+		{ "U_TankInput.SpFireBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpFireBtn", "BattleSpFire") },
+		{ "U_TankInput.SpSwitchBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpSwitchBtn", "BattleSwitchSp") },
 		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
 		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
@@ -297,6 +309,22 @@ public static class UnityPlayer
 		tween.Control = Child<dfPanel>(upgrade, "Page");
 		tween.Control.IsVisible = false;
 		return tween;
+	}
+
+	// A panel's canvas group, faded out as the prefab leaves it.
+	static object HiddenGroup(Component owner)
+	{
+		var group = Child<CanvasGroup>(owner, "m_SelfPanel");
+		group.alpha = 0f;
+		return group;
+	}
+
+	// A child with the tag that the code finds it by.
+	static T Tagged<T>(Component owner, string name, string tag) where T : Component
+	{
+		var child = Child<T>(owner, name);
+		child.gameObject.tag = tag;
+		return child;
 	}
 
 	// A child object holding a component that a prefab's list names.
@@ -565,7 +593,8 @@ public static class UnityPlayer
 			var prop = c == null ? null : c.GetType().GetProperty("text") ?? c.GetType().GetProperty("Text");
 			if (prop != null && prop.PropertyType == typeof(string)) text += " \"" + prop.GetValue(c) + "\"";
 		}
-		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + text);
+		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
+		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + text);
 		for (int i = 0; i < t.childCount; i++)
 			Dump(t.GetChild(i), indent + "  ");
 	}
