@@ -194,7 +194,8 @@ public static class UnityPlayer
 		{ "Tank.TankEffectMgr", tank => Engine.Unset },
 		{ "TankParts.mParts", TankModel },
 		{ "TankPlugin.mGroundSensors", plugin => new[] { Child<GroundSensor>(plugin, "Left_Front"), Child<GroundSensor>(plugin, "Right_Front"), Child<GroundSensor>(plugin, "Left_Back"), Child<GroundSensor>(plugin, "Right_Back") } },
-		// The battle tutorial's steps start hidden (each shows its own panel), and the controls they point at carry the tags they find them by.
+		// The battle tutorial's tip toggle and steps start hidden (each step shows its own panel), and the controls they point at carry the tags they find them by.
+		{ "BattleTutorialPanel.m_ShowTipBtn", panel => { var tips = Child<UnityEngine.UI.Toggle>(panel, "m_ShowTipBtn"); tips.gameObject.SetActive(false); return tips; } },
 		{ "BattleTutorial_TurnTurret.m_SelfPanel", HiddenGroup },
 		{ "BattleTutorial_Controller.m_SelfPanel", HiddenGroup },
 		{ "BattleTutorial_Fire.m_SelfPanel", HiddenGroup },
