@@ -9,7 +9,7 @@ using UnityEngine;
 /// tableCRC.csv) is at GetAssetURL(location) + "T/N.unity3d" and is fetched with
 /// WWW.LoadFromCacheOrDownload under the version the list gives. Loaded bundles are kept in
 /// AssetLibrary under AssetLibrary.GetKey(T, N). An icon that no bundle holds loads as a blank
-/// bundle with one asset of the icon's name.
+/// bundle holding a blank texture under the icon's name and under "Icon_" and its name.
 /// </summary>
 public class AssetLoader : MonoBehaviour
 {
@@ -154,7 +154,8 @@ public class AssetLoader : MonoBehaviour
 		AssetBundle bundle = null;
 		if (data == null && blankWhenMissing)
 		{
-			bundle = AssetBundle.CreateFromMemoryImmediate(System.Text.Encoding.UTF8.GetBytes(new JObject { { unit.Name, new JObject() } }.ToString()));
+			JObject blank = new JObject { { "width", 2 }, { "height", 2 } };
+			bundle = AssetBundle.CreateFromMemoryImmediate(System.Text.Encoding.UTF8.GetBytes(new JObject { { unit.Name, blank }, { "Icon_" + unit.Name, blank } }.ToString()));
 		}
 		else
 		{

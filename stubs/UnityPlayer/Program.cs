@@ -24,7 +24,7 @@ public static class UnityPlayer
 			("Socket", true, new[] { "Ixvirex.Networking.NetworkManager", "ClientObserver" }),
 			EventSystemRoot,
 			("Load", false, new[] { "Ixvirex.Tank.UI.V3.Load" }) }),
-		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }) }),
+		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }), ("SwitchServer", false, new[] { "Ixvirex.Tank.UI.V3.SwitchServer" }) }),
 		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera", "ScreenOverlay" }),
 			("MultiModeUI", false, new[] { "Ixvirex.Tank.UI.V3.MultiModeUI" }),
 			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }), ("Lobby2", false, new[] { "Lobby2", "Ixvirex.Tank.UI.V3.Lobby2Blocker", "Ixvirex.Tank.UI.Driver.Filter.DriverFilterBtn" }) }),
@@ -92,6 +92,11 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/NewAnnounceUI/NewAnnounceUI", new[] { "Ixvirex.Tank.UI.V3.NewAnnounceUI" } },
 		{ "Prefab/Lobby3/DailyBonusUI/DailyBonusUI", new[] { "Ixvirex.Tank.UI.V3.DailyBonusUI" } },
 		{ "Prefab/Lobby3/NewUserBonusUI/NewUserBonusUI", new[] { "Ixvirex.Tank.UI.V3.NewUserBonusUI" } },
+		{ "Prefab/Lobby3/NewbieLevelRewardUI/NewbieLevelRewardUI", new[] { "Ixvirex.Tank.UI.V3.NewbieLevelRewardUI" } },
+		{ "Prefab/Lobby3/NewbiePettyGiftUI/NewbiePettyGiftUI", new[] { "Ixvirex.Tank.UI.V3.NewbiePettyGiftUI" } },
+		{ "Prefab/Lobby3/FirstStoreRewardUI/FirstStoreRewardUI", new[] { "Ixvirex.Tank.UI.V3.FirstStoreRewardUI" } },
+		{ "Prefab/UI/CouponUGUI", new[] { "Ixvirex.Tank.UI.V3.CouponUGUI" } },
+		{ "Prefab/Lobby3/ContentUnlockUI/ContentUnlockUI", new[] { "Ixvirex.Tank.UI.V3.ContentUnlockUI" } },
 		{ "Prefab/Lobby3/LobbyOptionUI/LobbyOptionUI", new[] { "Ixvirex.Tank.UI.V3.LobbyOptionUI" } },
 		{ "Prefab/Lobby3/InviteUI/InviteUI", new[] { "Ixvirex.Tank.UI.V3.InviteUI", "Ixvirex.Tank.UI.V3.InvitePage2" } },
 		{ "Prefab/Lobby3/LobbyTutorial/LobbyTutorial", new[] { "Ixvirex.Tank.UI.V3.TeachManager" } },
@@ -101,12 +106,14 @@ public static class UnityPlayer
 		{ "UGUIPrefab/UI/Mission", new[] { "Ixvirex.Tank.UI.V3.U_Mission" } },
 		{ "Prefab/Lobby3/InboxUI/InboxUI", new[] { "Ixvirex.Tank.UI.V3.InboxLogic" } },
 		{ "Prefab/Lobby3/Community/CommunityUI", new[] { "Ixvirex.Tank.UI.V3.CommunityUI" } },
+		{ "Prefab/Lobby3/Community/SendMailUI", new[] { "Ixvirex.Tank.UI.V3.SendMailUI" } },
 		{ "Prefab/Lobby3/Leaderboard", new[] { "Ixvirex.Tank.UI.V3.Leaderboard.Leaderboard" } },
 		{ "UGUIPrefab/UI/LegionContainer", new[] { "Ixvirex.Tank.UI.V3.U_Legion" } },
 		{ "Prefab/Lobby3/BattleModeUI/MultiRoomUI", new[] { "Ixvirex.Tank.UI.V3.MultiRoomUI" } },
 		{ "Prefab/Lobby3/ExperienceModeUI/ExperienceModeUI", new[] { "Ixvirex.Tank.UI.V3.ExperienceModeUI" } },
 		{ "UGUIPrefab/UI/PersonalInfoUI", new[] { "Ixvirex.Tank.UI.V3.U_PersonalInfoUI" } },
 		{ "UGUIPrefab/UI/U_CreateProfileUI", new[] { "Ixvirex.Tank.UI.V3.U_CreateProfileUI" } },
+		{ "UGUIPrefab/UI/U_NationSelector", new[] { "Ixvirex.Tank.UI.V3.U_NationSelector" } },
 		// The loot game and the tactics mode (its root, kept across the Tactics scenes).
 		{ "Prefab/Lobby3/LootGame/LootGame", new[] { "Ixvirex.Tank.UI.V3.LootGame" } },
 		{ "Prefab/Lobby3/LootGame/LootGameBuyAP", new[] { "Ixvirex.Tank.UI.V3.LootGameBuyAP" } },
@@ -146,6 +153,19 @@ public static class UnityPlayer
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
 		{ "U_Legion.Tabstrip", legion => TabStrip(legion, "Tabstrip", 5) },
 		{ "U_PersonalInfoUI.Tab", info => TabStrip(info, "Tab", 2) },
+		// The flag selector: a button per region (wired to ShowNationsInRegion), the nation list inside the nation page.
+		{ "U_NationSelector.RegionPanel", NationRegions },
+		{ "U_NationSelector.NationScrollPanel", selector => Child<UnityEngine.UI.ScrollRect>(((U_NationSelector)selector).NationPanel, "NationScrollPanel") },
+		// The login's server list: a button per server location, in the list panel that opens hidden.
+		{ "SwitchServer.ServerBtns", ServerButtons },
+		// Buttons whose handler the prefab wires: the inbox's close.
+		{ "InboxUI.m_CloseBtn", inbox => InspectorButton(inbox, "m_CloseBtn", () => inbox.GetComponentInParent<Ixvirex.Tank.UI.V3.InboxLogic>().CloseUI()) },
+		// The options' radio groups (quality; move mode), each one ToggleGroup.
+		{ "LobbyOptionUI.m_LowToggle", options => GroupToggle(options, "m_LowToggle", "QualityGroup") },
+		{ "LobbyOptionUI.m_MediumToggle", options => GroupToggle(options, "m_MediumToggle", "QualityGroup") },
+		{ "LobbyOptionUI.m_HighToggle", options => GroupToggle(options, "m_HighToggle", "QualityGroup") },
+		{ "LobbyOptionUI.m_SimpleToggle", options => GroupToggle(options, "m_SimpleToggle", "MoveModeGroup") },
+		{ "LobbyOptionUI.m_RealisticToggle", options => GroupToggle(options, "m_RealisticToggle", "MoveModeGroup") },
 		// The legion search's own panel (not the legion window) and the search detail's position badge holding its label.
 		{ "U_Search.SearchPanel", search => Child<UGUIContainer>(search, "SearchPanel") },
 		{ "U_LegionSearchDetailUI.CurrentPosition", detail => Child<UnityEngine.UI.Text>(Child<UnityEngine.UI.Image>(detail, "Position"), "CurrentPosition") },
@@ -350,6 +370,35 @@ public static class UnityPlayer
 		for (int page = 0; page < pages; page++)
 			tab.RegisterTab(Child<TabButton>(tab, "Tab" + page));
 		return tab;
+	}
+
+	// The nation selector's region buttons, each showing its region's nations (the regions of Csv/Nation).
+	static object NationRegions(Component selector)
+	{
+		var panel = Child<RectTransform>(selector, "RegionPanel");
+		foreach (var region in new[] { "ASIA", "EUROPE", "AMERICA", "OCEANIA", "AFRICA", "OTHERS" })
+			InspectorButton(panel, region, () => ((U_NationSelector)selector).ShowNationsInRegion(region));
+		return panel;
+	}
+
+	// The server list's buttons (TW, RU) inside the list panel, which starts hidden.
+	static object ServerButtons(Component switcher)
+	{
+		var list = ((SwitchServer)switcher).ServerListPanel;
+		list.SetActive(false);
+		var buttons = new[] { Child<SwitchServerBtn>(list.transform, "TW"), Child<SwitchServerBtn>(list.transform, "RU") };
+		buttons[0].Location = PingTester.Location.TW;
+		buttons[1].Location = PingTester.Location.RU;
+		return buttons;
+	}
+
+	// A toggle of a radio group: the group (a child of the owner, made once) switches the others off.
+	static UnityEngine.UI.ToggleEx GroupToggle(Component owner, string name, string group)
+	{
+		var holder = owner.transform.Find(group);
+		var toggle = Child<UnityEngine.UI.ToggleEx>(owner, name);
+		toggle.group = holder != null ? holder.GetComponent<UnityEngine.UI.ToggleGroup>() : Child<UnityEngine.UI.ToggleGroup>(owner, group);
+		return toggle;
 	}
 
 	// A button whose click the prefab wires in the inspector.

@@ -64,6 +64,13 @@ namespace UnityEngine
 				return new TextAsset(name, Encoding.UTF8.GetBytes(text?.ToString() ?? ""));
 			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 				return Serialization.MakeScriptableObject(type, name, fields);
+			// Blank art: an entry holding a width and height is a blank texture (a sprite where one is asked for), untyped loads included.
+			JToken width = (fields as JObject)?["width"];
+			if (width != null && (type == typeof(Object) || typeof(Texture).IsAssignableFrom(type) || type == typeof(Sprite)))
+			{
+				Texture2D texture = new Texture2D((int)width, (int)fields["height"]) { name = name };
+				return type != typeof(Sprite) ? texture : Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+			}
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject prefab = new GameObject(name, true) { isPlaceholder = true };
@@ -104,7 +111,7 @@ namespace UnityEngine
 					holder.GetComponent(t);
 				}
 			}
-			else if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && file.EndsWith(".json"))
+			else if (file.EndsWith(".json") && (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) || (JToken.Parse(File.ReadAllText(file)) as JObject)?["width"] != null))
 				asset = Assets.Make(name, systemTypeInstance, JToken.Parse(File.ReadAllText(file)));
 			else if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(name, File.ReadAllBytes(file));
 			else asset = Assets.Make(name, systemTypeInstance, null);

@@ -24,6 +24,7 @@ namespace UnityEngine
 		WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			Engine.Trace("www " + url);
 			responseHeaders = new Dictionary<string, string>();
 			task = Task.Run(() => Fetch(postData, headers));
 		}
