@@ -4349,29 +4349,53 @@ public class Client
     private void Socket_FriendList(string value)
     {
         List<object> list = ReadResultList(value);
-        if (PreFriendList != null) PreFriendList(list);
-        if (OnFriendList != null) OnFriendList(list);
+        if (PreFriendList != null)
+        {
+            PreFriendList(list);
+        }
+        if (OnFriendList != null)
+        {
+            OnFriendList(list);
+        }
     }
 
     private void Socket_InviteFriendList(string value)
     {
         List<object> list = ReadResultList(value);
-        if (PreInviteFriendList != null) PreInviteFriendList(list);
-        if (OnInviteFriendList != null) OnInviteFriendList(list);
+        if (PreInviteFriendList != null)
+        {
+            PreInviteFriendList(list);
+        }
+        if (OnInviteFriendList != null)
+        {
+            OnInviteFriendList(list);
+        }
     }
 
     private void Socket_IgnoreList(string value)
     {
         List<object> list = ReadResultList(value);
-        if (PreIgnoreList != null) PreIgnoreList(list);
-        if (OnIgnoreList != null) OnIgnoreList(list);
+        if (PreIgnoreList != null)
+        {
+            PreIgnoreList(list);
+        }
+        if (OnIgnoreList != null)
+        {
+            OnIgnoreList(list);
+        }
     }
 
     private void Socket_MailList(string value)
     {
         List<object> list = ReadResultList(value);
-        if (PreMailList != null) PreMailList(list);
-        if (OnMailList != null) OnMailList(list);
+        if (PreMailList != null)
+        {
+            PreMailList(list);
+        }
+        if (OnMailList != null)
+        {
+            OnMailList(list);
+        }
     }
 
     // Replies about one player or mail: [1, "id"] or [0, "id", "message"]. The Pre event runs only
@@ -4395,11 +4419,30 @@ public class Client
         }
     }
 
-    private void Socket_AcceptInviteFriend(string value) { RaiseIdResult(value, PreAcceptInviteFriend, OnAcceptInviteFriend); }
-    private void Socket_RejectInviteFriend(string value) { RaiseIdResult(value, PreRejectInviteFriend, OnRejectInviteFriend); }
-    private void Socket_DeleteFriend(string value) { RaiseIdResult(value, PreDeleteFriend, OnDeleteFriend); }
-    private void Socket_DeleteIgnore(string value) { RaiseIdResult(value, PreDeleteIgnore, OnDeleteIgnore); }
-    private void Socket_DeleteMail(string value) { RaiseIdResult(value, PreDeleteMail, OnDeleteMail); }
+    private void Socket_AcceptInviteFriend(string value)
+    {
+        RaiseIdResult(value, PreAcceptInviteFriend, OnAcceptInviteFriend);
+    }
+
+    private void Socket_RejectInviteFriend(string value)
+    {
+        RaiseIdResult(value, PreRejectInviteFriend, OnRejectInviteFriend);
+    }
+
+    private void Socket_DeleteFriend(string value)
+    {
+        RaiseIdResult(value, PreDeleteFriend, OnDeleteFriend);
+    }
+
+    private void Socket_DeleteIgnore(string value)
+    {
+        RaiseIdResult(value, PreDeleteIgnore, OnDeleteIgnore);
+    }
+
+    private void Socket_DeleteMail(string value)
+    {
+        RaiseIdResult(value, PreDeleteMail, OnDeleteMail);
+    }
 
     // Replies of [result, "message"]: the message is the error text, or for set_msg the stored text.
     private static void RaiseResultMessage(string value, System.Action<int, string> on)
@@ -4412,10 +4455,26 @@ public class Client
         on(Utility.GetIntValue(objs, 0, 0), Utility.GetStringValue(objs, 1, string.Empty));
     }
 
-    private void Socket_InviteFriend(string value) { RaiseResultMessage(value, OnInviteFriend); }
-    private void Socket_AddIgnore(string value) { RaiseResultMessage(value, OnAddIgnore); }
-    private void Socket_NewMail(string value) { RaiseResultMessage(value, OnNewMail); }
-    private void Socket_LegionNewMail(string value) { RaiseResultMessage(value, OnLegionNewMail); }
+    private void Socket_InviteFriend(string value)
+    {
+        RaiseResultMessage(value, OnInviteFriend);
+    }
+
+    private void Socket_AddIgnore(string value)
+    {
+        RaiseResultMessage(value, OnAddIgnore);
+    }
+
+    private void Socket_NewMail(string value)
+    {
+        RaiseResultMessage(value, OnNewMail);
+    }
+
+    private void Socket_LegionNewMail(string value)
+    {
+        RaiseResultMessage(value, OnLegionNewMail);
+    }
+
     private void Socket_SetMsg(string value)
     {
         // The stored text becomes the player's message before the page hears of it.
@@ -4459,9 +4518,20 @@ public class Client
         }
     }
 
-    private void Socket_MailContent(string value) { RaiseResultDictionary(value, OnMailContent); }
-    private void Socket_LootGameStatus(string value) { RaiseResultDictionary(value, OnLootGameStatus); }
-    private void Socket_LootPlayerDetail(string value) { RaiseResultDictionary(value, OnLootPlayerDetail); }
+    private void Socket_MailContent(string value)
+    {
+        RaiseResultDictionary(value, OnMailContent);
+    }
+
+    private void Socket_LootGameStatus(string value)
+    {
+        RaiseResultDictionary(value, OnLootGameStatus);
+    }
+
+    private void Socket_LootPlayerDetail(string value)
+    {
+        RaiseResultDictionary(value, OnLootPlayerDetail);
+    }
 
     /// <summary>[1, {"google": id, "facebook": id, "vk": id}] (an empty id is not linked) or [0, "message"].</summary>
     private void Socket_DoGuestIdInfo(string value)
@@ -4490,8 +4560,15 @@ public class Client
         on(result, Utility.GetStringValue(objs, 1, string.Empty), result == 1 ? third : string.Empty, result == 1 ? string.Empty : third);
     }
 
-    private void Socket_DoGuestIdBind(string value) { RaiseGuestIdResult(value, OnDoGuestIdBind); }
-    private void Socket_DoGuestIdSwitch(string value) { RaiseGuestIdResult(value, OnDoGuestIdSwitch); }
+    private void Socket_DoGuestIdBind(string value)
+    {
+        RaiseGuestIdResult(value, OnDoGuestIdBind);
+    }
+
+    private void Socket_DoGuestIdSwitch(string value)
+    {
+        RaiseGuestIdResult(value, OnDoGuestIdSwitch);
+    }
 
     /// <summary>[1, "type"] or [0, "type", "message"].</summary>
     private void Socket_DoGuestIdUnbind(string value)
@@ -4534,11 +4611,25 @@ public class Client
         }
     }
 
-    private void Socket_LootEnemyList(string value) { RaiseTypedList(value, OnLootEnemyList); }
-    private void Socket_LootFriendList(string value) { RaiseTypedList(value, OnLootFriendList); }
-    private void Socket_LootLog(string value) { RaiseTypedList(value, OnLootLog); }
+    private void Socket_LootEnemyList(string value)
+    {
+        RaiseTypedList(value, OnLootEnemyList);
+    }
+
+    private void Socket_LootFriendList(string value)
+    {
+        RaiseTypedList(value, OnLootFriendList);
+    }
+
+    private void Socket_LootLog(string value)
+    {
+        RaiseTypedList(value, OnLootLog);
+    }
     /// <summary>[1, crystal, [items]] or [0, "message"].</summary>
-    private void Socket_LootStoreInfo(string value) { RaiseTypedList(value, OnLootStoreInfo); }
+    private void Socket_LootStoreInfo(string value)
+    {
+        RaiseTypedList(value, OnLootStoreInfo);
+    }
 
     /// <summary>[1, "friend muid" ("" = the system defender), defence seconds, "tank id"] or [0, "message"].</summary>
     private void Socket_LootDefFriend(string value)
@@ -4577,8 +4668,15 @@ public class Client
         on(result, result == 1 ? text : string.Empty, result == 1 ? string.Empty : text);
     }
 
-    private void Socket_LootBuyFriendCD(string value) { RaiseIdOrMessage(value, OnLootBuyFriendCD); }
-    private void Socket_LootLogDel(string value) { RaiseIdOrMessage(value, OnLootLogDel); }
+    private void Socket_LootBuyFriendCD(string value)
+    {
+        RaiseIdOrMessage(value, OnLootBuyFriendCD);
+    }
+
+    private void Socket_LootLogDel(string value)
+    {
+        RaiseIdOrMessage(value, OnLootLogDel);
+    }
 
     /// <summary>[1, report type] or [0, "message"].</summary>
     private void Socket_LootLogClear(string value)

@@ -73,8 +73,6 @@ public class NetworkFoo : MonoBehaviour
 
 	private void OnNetworkInstantiate(NetworkMessageInfo info) // only executed in the client
 	{
-		if (Network.isServer)
-			return;
 		Funnel.Log(Funnel.Node.connect_judge_success);
 		
 		mLogged = false;

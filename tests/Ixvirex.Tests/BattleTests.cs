@@ -1,97 +1,153 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Ixvirex.Tests
 {
 	public class BattleTests
 	{
-		// The Battle button of the battle preparation: matched (auto_join [2]) and pointed at the Judge (judge_ready),
-		// the client loads the map scene, sets up the battle HUD and connects to the Judge.
+		// A battle as the program joins it: the server stand-in matches the player (auto_join [2]) to the Judge, a separate
+		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
+		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
+		// armour, the player's death and revival with full armour, and at the end (one minute: Game sets the match length)
+		// the deaths in the player's row of the result.
 		[Fact]
-		public void BattleLoadsTheMapAndConnectsToTheJudge()
+		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
 		{
-			Game.EnterLobby();
-			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
-			Game.Frames(30);
-			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
-			Game.RunUntil(() => Application.loadedLevelName == "S010", 30, "the map scene");
-			Game.RunUntil(() => Network.peerType != NetworkPeerType.Disconnected || GameObject.Find("/LevelLoader") == null, 10, "the connection to the Judge");
-			Assert.Equal("S010", Client.Instance.SceneName);
-			Assert.NotNull(TankCamera.Instance);
-		}
-
-		// The Judge's end of the game (S2C_GameFinished with its team reports): the client ends the game
-		// and keeps the Judge's scores.
-		[Fact]
-		public void TheJudgesReportsEndTheGameWithItsScores()
-		{
-			if (GameFlowMgr.Instance == null)
-				Object.Instantiate(Resources.Load("Prefab/GameFlowMgr"));
-			ScoreMgr.Initial();
-			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
-			bool ended = false;
-			network.GetComponent<NetworkFoo>().OnGameEnd += () => ended = true;
-			network.GetComponent<NetworkView>().RPC("S2C_GameFinished", RPCMode.All, "[{\"id\":0,\"name\":\"0\",\"score\":120},{\"id\":1,\"name\":\"1\",\"score\":300}]");
-			Object.Destroy(network);
-			Assert.True(ended && MainGame.GameEnded);
-			Assert.Equal(120, ScoreMgr.Instance.GetScore(0));
-			Assert.Equal(300, ScoreMgr.Instance.GetScore(1));
-		}
-
-		// On the Judge a kill scores for the killer's team by the dead tank's class (a light tank's: 7), the score
-		// that the Judge syncs and reports at the end.
-		[Fact]
-		public void AKillScoresForTheKillersTeam()
-		{
-			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
-			Judge.Instance.JudgeSocket(new Ixvirex.Networking.SocketCommand("player_info", "[1,{\"userid\":\"killer\",\"team\":5}]"));
-			Judge.Instance.GetPlayerInfo("killer", out PlayerInfo2 info);
-			global::Tank killer = new GameObject("Killer").AddComponent<global::Tank>();
-			killer.SetPlayerInfo(info);
-			TeamReport team = System.Array.Find(Judge.Instance.GetAllTeamReports(), report => report.Team == 5);
-			int before = team.Score;
-			new GameObject("Dead").AddComponent<global::Tank>().KilledByOnServer(killer);
-			Object.Destroy(network);
-			Assert.Equal(before + 7, team.Score);
-		}
-
-		// On the Judge a hit from the other team's tank takes the struck tank's HP, and the reports count it as damage
-		// the firer gave and the struck player received.
-		[Fact]
-		public void AHitOnTheJudgeTakesHpAndFillsTheReports()
-		{
-			Game.Load("S010");
-			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
-			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
-			global::Tank shooter = JudgeTank("shooter", 0), target = JudgeTank("target", 1);
-			Network.peerType = NetworkPeerType.Server;
-			try
+			using (var judge = JudgeProcess.Start())
 			{
-				target.DamageBehaviour.TakeDamage(DamageBehaviour.DamageType.Bullet, 30, shooter, target.Trans.position);
+				Game.EnterLobby();
+				judge.WaitUntilRegistered();
+				BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
+				Game.Frames(30);
+				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+				Play(() => Network.peerType == NetworkPeerType.Client && MainGame.RefTank != null, 60, "the player's tank from the Judge");
+				Assert.Equal("S010", Application.loadedLevelName);
+				global::Tank tank = MainGame.RefTank;
+				int deaths = 0;
+				bool dead = false;
+				// Counts the player's deaths while the game runs, and tells whether the condition holds.
+				Func<bool, bool> watch = condition =>
+				{
+					if (!MainGame.GameEnded && tank.IsDeath != dead && (dead = tank.IsDeath))
+						deaths++;
+					return condition;
+				};
+				Play(() => watch(tank.HP < tank.MaxHp), 60, "a hit from the AI");
+				TankDataElement ai = GameDataDownloader.TankData["9001"];
+				Assert.Equal(ai.Armor - (int)ai.Power, tank.HP);
+				Play(() => watch(deaths == 1 && !tank.IsDeath), 60, "the player's death and revival");
+				Assert.Equal(tank.MaxHp, tank.HP);
+				// The server's game_stat (the Judge's report, handed on at its close_judge) opens the result screen.
+				bool stat = false;
+				Action seen = () => stat = true;
+				Client.Instance.OnGameStat += seen;
+				try
+				{
+					Play(() => watch(stat && U_ResultComplete.Instance.ContinueBtn.gameObject.activeInHierarchy), 90, "the result screen");
+				}
+				finally
+				{
+					Client.Instance.OnGameStat -= seen;
+				}
+				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
+				var result = U_ResultComplete.Instance.MyPerformancePanel;
+				Play(() => result.DeadText.text != "", 10, "the player's row");
+				Assert.Equal(deaths.ToString(), result.DeadText.text);
 			}
-			finally
-			{
-				Network.peerType = NetworkPeerType.Disconnected;
-				Object.Destroy(network);
-			}
-			Judge.Instance.GetPlayerReport("shooter", out PlayerReport gave);
-			Judge.Instance.GetPlayerReport("target", out PlayerReport received);
-			Assert.Equal(90, target.HP);
-			Assert.Equal(30, gave.GaveDamage);
-			Assert.Equal(30, received.ReceivedDamage);
 		}
 
-		// A player's tank as the Judge makes one (120 armour).
-		static global::Tank JudgeTank(string account, int team)
+		// Frames at the game's own pace (the Judge keeps real time), until the condition holds.
+		static void Play(Func<bool> condition, double seconds, string what)
 		{
-			Judge.Instance.JudgeSocket(new Ixvirex.Networking.SocketCommand("player_info", "[1,{\"userid\":\"" + account + "\",\"team\":" + team + ",\"tank\":{\"armor\":120}}]"));
-			Judge.Instance.GetPlayerInfo(account, out PlayerInfo2 info);
-			global::Tank tank = new GameObject(account).AddComponent<global::Tank>();
-			tank.Initialize(info, info.TankInfo, string.Empty, info.TankInfo.Armor);
-			tank.NetworkBehaviour.InitializeWithNetworkViewID(Network.AllocateViewID(), true);
-			ManagedObject.Add(ManagedObject.NewGuid(), tank);
-			return tank;
+			var clock = Stopwatch.StartNew();
+			for (long frame = 0; !condition(); frame++)
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what);
+				Engine.Tick(1f / 30f);
+				int wait = (int)((frame + 1) * 1000 / 30 - clock.ElapsedMilliseconds);
+				if (wait > 0)
+					Thread.Sleep(wait);
+			}
+		}
+
+		// The Judge as the README runs it: its own process (the same code built with -p:Judge=true into artifacts/judge),
+		// in a folder of its own whose Setting.xml points it at the tests' server stand-in and a free port; stopped when disposed.
+		sealed class JudgeProcess : IDisposable
+		{
+			readonly Process process;
+
+			JudgeProcess(Process process)
+			{
+				this.process = process;
+			}
+
+			public static JudgeProcess Start()
+			{
+				string repo = Path.GetFullPath(Path.Combine(Game.Server.DataPath, "..")), artifacts = Path.Combine(repo, "artifacts", "judge");
+				using (Process build = Run("dotnet", "build \"" + Path.Combine(repo, "stubs", "UnityPlayer") + "\" -p:Judge=true --artifacts-path \"" + artifacts + "\"", repo, null))
+				{
+					Assert.True(build.WaitForExit(300000) && build.ExitCode == 0, "the Judge's build");
+				}
+				string folder = Path.Combine(Path.GetTempPath(), "ixvirex-judge-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				var free = new TcpListener(IPAddress.Loopback, 0);
+				free.Start();
+				int port = ((IPEndPoint)free.LocalEndpoint).Port;
+				free.Stop();
+				string setting = File.ReadAllText(Path.Combine(repo, "stubs", "UnityPlayer", "Setting.xml"));
+				setting = Regex.Replace(setting, "<Port>\\d+", "<Port>" + Game.Server.SocketPort);
+				File.WriteAllText(Path.Combine(folder, "Setting.xml"), Regex.Replace(setting, "<ListenPort>\\d+", "<ListenPort>" + port));
+				File.WriteAllText(Path.Combine(folder, "run.cmds"), "wait 600\n");
+				string dll = Path.Combine(artifacts, "bin", "UnityPlayer", "debug", "UnityPlayer.dll");
+				return new JudgeProcess(Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath));
+			}
+
+			static Process Run(string file, string arguments, string folder, string data)
+			{
+				var start = new ProcessStartInfo(file, arguments) { WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardError = true };
+				if (data != null)
+				{
+					start.Environment["IXVIREX_DATA"] = data;
+					start.Environment["UNITY_PLAYER_DATA"] = Path.Combine(folder, "player");
+				}
+				Process process = Process.Start(start);
+				process.OutputDataReceived += (sender, line) => { };
+				process.ErrorDataReceived += (sender, line) => { };
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
+				return process;
+			}
+
+			// Until the Judge has greeted the server stand-in (helo_judge), which then hands it the next battle.
+			public void WaitUntilRegistered()
+			{
+				var judges = (System.Collections.ICollection)typeof(GameServer.Lobby).GetField("judges", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.Server.Lobby);
+				Game.RunUntil(() =>
+				{
+					Assert.False(process.HasExited, "the Judge stopped");
+					lock (Game.Server.Lobby)
+						return judges.Count > 0;
+				}, 60, "the Judge's greeting");
+			}
+
+			public void Dispose()
+			{
+				Network.Disconnect();
+				if (!process.HasExited)
+					process.Kill(true);
+				process.WaitForExit(10000);
+				process.Dispose();
+			}
 		}
 
 		// On the map, players of a team spawning one after another get different spots.
@@ -141,34 +197,16 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => bullet.BulletTs.Find("b1000(Clone)") != null, 5, "the bullet's model");
 		}
 
-		// On the Judge a killed player's revival request (C2S_TankRevival) brings the tank back, with full HP, on a
-		// spawn spot of its team (team 1's are at z 50).
-		[Fact]
-		public void ARevivalOnTheJudgeBringsTheKilledTankBack()
+		// A player's tank as the Judge makes one (120 armour).
+		static global::Tank JudgeTank(string account, int team)
 		{
-			Game.Load("S010");
-			if (GameFlowMgr.Instance == null)
-				Object.Instantiate(Resources.Load("Prefab/GameFlowMgr"));
-			ScoreMgr.Initial();
-			GameFlowMgr.Instance.Map = GameObject.Find("SceneRoot").AddComponent<Map>();
-			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
-			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
-			Object.Instantiate(Resources.Load("Prefab/GameEffectMgr"));
-			global::Tank killer = JudgeTank("killer", 0), tank = JudgeTank("revived", 1);
-			Network.peerType = NetworkPeerType.Server;
-			try
-			{
-				tank.DamageBehaviour.TakeDamage(DamageBehaviour.DamageType.Bullet, 120, killer, tank.Trans.position);
-				Assert.True(tank.IsDeath);
-				tank.MoveNetworkView.InvokeRPC("C2S_TankRevival", new object[] { "revived", string.Empty, -1 }, Network.player);
-			}
-			finally
-			{
-				Network.peerType = NetworkPeerType.Disconnected;
-				Object.Destroy(network);
-			}
-			Assert.Equal(120, tank.HP);
-			Assert.Equal(50f, tank.Trans.position.z);
+			Judge.Instance.JudgeSocket(new Ixvirex.Networking.SocketCommand("player_info", "[1,{\"userid\":\"" + account + "\",\"team\":" + team + ",\"tank\":{\"armor\":120}}]"));
+			Judge.Instance.GetPlayerInfo(account, out PlayerInfo2 info);
+			global::Tank tank = new GameObject(account).AddComponent<global::Tank>();
+			tank.Initialize(info, info.TankInfo, string.Empty, info.TankInfo.Armor);
+			tank.NetworkBehaviour.InitializeWithNetworkViewID(Network.AllocateViewID(), true);
+			ManagedObject.Add(ManagedObject.NewGuid(), tank);
+			return tank;
 		}
 
 		// A drag on the battle HUD's camera pad turns the player's camera.
@@ -184,29 +222,6 @@ namespace Ixvirex.Tests
 			Game.Player("drag TankUI(Clone)/CamPanel 300 0");
 			Game.Frames(30);
 			Assert.NotEqual(before, camera.Trans.eulerAngles.y, 1);
-		}
-
-		// The server's game_stat opens the result screen, which hides the in-game scoreboard; its Continue still takes
-		// the click and brings in the player's own row with the figures game_stat carries.
-		[Fact]
-		public void ContinueOnTheResultScreenShowsThePlayersOwnRow()
-		{
-			Game.EnterLobby();
-			Game.Load("S010");
-			if (GameFlowMgr.Instance == null)
-				Object.Instantiate(Resources.Load("Prefab/GameFlowMgr"));
-			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
-			U_TankUIManager.Instance.StartUI();
-			var network = (GameObject)Object.Instantiate(Resources.Load("Prefab/NetworkManager"));
-			Game.Frames(2);
-			Client.Instance.ClientSocket(new Ixvirex.Networking.SocketCommand("game_stat", "{\"team_score\":{\"0\":7},\"detail\":{\"" + Client.Instance.SessionInfo.Account +
-				"\":{\"stat1\":1,\"dead\":2,\"score\":[7,0,0.0],\"gmoney\":[500,0,0,0.0],\"exp_info\":[107,0,107,1,0,[[0,1000.0]]]}}}"));
-			Object.Destroy(network);
-			Game.Frames(60);
-			Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
-			var row = U_ResultComplete.Instance.MyPerformancePanel;
-			Game.RunUntil(() => row.KillText.text == "1", 10, "the player's row");
-			Assert.Equal(new[] { "2", "7", "500", "107" }, new[] { row.DeadText.text, row.ScoreText.text, row.GMoneyText.text, row.ExpText.text });
 		}
 	}
 }

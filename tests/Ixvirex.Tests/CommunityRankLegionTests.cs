@@ -137,15 +137,12 @@ namespace Ixvirex.Tests
 			string room = null;
 			Game.RunUntil(() => (room = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId")?.GetComponent<Text>().text) is { Length: > 0 }, 5, "the room number");
 
-			// A second player, a trial login on its own connection, joins by that number.
-			var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
-			var reader = new StreamReader(stream);
-			var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
+			// A second player, a trial login on its own connection, joins by that number; the room screen counts two.
+			var writer = new StreamWriter(new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream()) { AutoFlush = true, NewLine = "\n" };
 			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "friend_room_join [\"" + room + "\"]" })
 				writer.WriteLine(line);
-			string reply;
-			while (!(reply = reader.ReadLine()).StartsWith("friend_room_join ")) { }
-			Assert.StartsWith("friend_room_join [1,", reply);
+			var screen = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)").GetComponent<MultiRoomUI>();
+			Game.RunUntil(() => screen.RoomPlayerNum == 2, 5, "the player who joined");
 		}
 
 		[Fact]

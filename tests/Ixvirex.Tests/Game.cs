@@ -20,6 +20,8 @@ namespace Ixvirex.Tests
 
 		static Game()
 		{
+			// A battle with the Judge lasts a minute (the server stand-in's match length, read once).
+			Environment.SetEnvironmentVariable("GAMESERVER_GAME_MINUTES", "1");
 			Server = new GameServer.Server(0, 0, DataFolder());
 			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server.HttpPort);
 			Engine.DataPath = Server.DataPath;

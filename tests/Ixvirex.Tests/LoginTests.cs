@@ -48,9 +48,22 @@ namespace Ixvirex.Tests
 		{
 			Game.Server.Lobby.Add("pilot", "password1", "Pilot");
 			OpenLoginPanel();
-			LogIn("pilot", "password1");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account == "pilot", 30, "the lobby");
+			// The login reply's session key is kept by the client, not handed to the login screen.
+			string[] messages = null;
+			Client.EventNotify handler = (result, m) => messages = m;
+			Client.Instance.OnLogin += handler;
+			try
+			{
+				LogIn("pilot", "password1");
+				Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account == "pilot", 30, "the lobby");
+			}
+			finally
+			{
+				Client.Instance.OnLogin -= handler;
+			}
 			Assert.Equal("Pilot", Client.Instance.SessionInfo.Nickname);
+			Assert.Equal(new string[] { null, null, null }, messages);
+			Assert.False(string.IsNullOrEmpty(Client.Instance.SessionKey));
 		}
 
 		[Fact]
@@ -112,17 +125,15 @@ namespace Ixvirex.Tests
 			Assert.False(MainGame.IsDisconnect);
 		}
 
+		// The server's session (session_status) carries the designated sub-weapons as a string array inside its untyped
+		// reply, and the experience the next level starts at.
 		[Fact]
-		public void SessionStatusReadsTheStringArrayInsideTheUntypedReply()
+		public void TheSessionReadsTheDesignatedSubWeaponsAndTheNextLevel()
 		{
-			Game.EnterLobby();
-			string account = Client.Instance.SessionInfo.Account;
-			Client.Instance.ClientSocket(new SocketCommand("session_status",
-				"[1,{\"userid\":\"" + account + "\",\"lv_exp_start_end\":[120,2001],\"designate_gun2_ids\":[\"4001\",\"4002\",\"0\"]}]"));
-			Assert.Equal(new[] { "4001", "4002", "0" }, Client.Instance.SessionInfo.RecentGun2Id);
-			Assert.Equal(2001, Client.Instance.SessionInfo.NextLevelExp);
-			NetworkManager.Instance.WriteSocket("session_status");
-			Game.RunUntil(() => Client.Instance.SessionInfo.NextLevelExp != 2001, 10, "the server's session");
+			var account = Game.Relogin(a => { a.Level = 3; a.Gun2Designate = new[] { "0", "4001", "0" }; });
+			account.Gun2Designate = new[] { "4001", "0", "0" };
+			Assert.Equal(new[] { "0", "4001", "0" }, Client.Instance.SessionInfo.RecentGun2Id);
+			Assert.Equal(3000, Client.Instance.SessionInfo.NextLevelExp);
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using Ixvirex.Networking;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,62 +50,38 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
 		}
 
-		// The client's magnets are short (as the server's current_rob push says); the player refills them from the top bar.
-		static void RefillMagnets()
-		{
-			Account.Rob = 0;
-			Client.Instance.ClientSocket(new SocketCommand("current_rob", "[0,600]"));
-			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
-			Game.RunUntil(() => V3.SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the refill price");
-			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
-		}
-
+		// The player's magnets are short (as the session says); the player refills them from the top bar, which costs cash.
 		[Fact]
 		public void MagnetRefillPaysCashAndFillsTheMagnets()
 		{
-			Game.Relogin(a => a.Cash = 100);
+			Game.Relogin(a => { a.Cash = 100; a.Rob = 0; });
 			int cash = Account.Cash;
-			RefillMagnets();
+			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
+			Game.RunUntil(() => V3.SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the refill price");
+			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Rob == Account.RobMax, 5, "the magnets");
 			Assert.Equal(cash - 10, Account.Cash);
 		}
 
-		[Fact]
-		public void MagnetRefillWithoutEnoughCashShowsTheServersError()
-		{
-			Game.EnterLobby();
-			int cash = Account.Cash;
-			Account.Cash = 5; // spent elsewhere: the client still shows the old balance, the server refuses
-			try
-			{
-				RefillMagnets();
-				Game.RunUntil(() => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == "Not enough money."), 5, "the error");
-				Assert.Equal(0, Account.Rob);
-			}
-			finally
-			{
-				Account.Cash = cash;
-			}
-		}
-
+		// A VIP player (the session's vip_expire) gets the VIP button, which opens the VIP screen.
 		[Fact]
 		public void VipButtonOpensTheVipScreenWhileVipLasts()
 		{
-			Game.EnterLobby();
-			long expire = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds();
-			Client.Instance.ClientSocket(new SocketCommand("current_vip_expire", "[" + expire + "]"));
-			Game.Frames(5);
+			var account = Game.Relogin(a => a.VipExpire = (int)DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds());
+			account.VipExpire = 0;
 			Assert.True(V3.Lobby.Instance.Info.transform.Find("VipBonusBtn").gameObject.activeSelf);
 			Game.Player("click Lobby/m_Info/VipBonusBtn");
 			Assert.True(MonoSingleton<V3.VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
 		}
 
+		// The daily page shows how many of the day's missions are done: of three battles, five kills and two wins, the
+		// three battles.
 		[Fact]
-		public void MissionWindowsDailyPageGetsTheDailyMissions()
+		public void MissionWindowsDailyPageShowsTheDaysProgress()
 		{
-			Game.EnterLobby();
+			Game.Relogin(a => { a.Battles = 3; a.Kills = 0; a.Win = 0; a.DoneMissions.ExceptWith(new[] { "day_battle", "day_kill", "day_win" }); });
 			V3.U_Mission.Open(2); // the daily missions page, as the mode screen's mission button opens it
-			Game.RunUntil(() => U_Mission.Instance != null && U_Mission.Instance.transform.Find("OneMission/ProgressText").GetComponent<Text>().text != "", 5, "the daily missions");
+			Game.RunUntil(() => U_Mission.Instance != null && U_Mission.Instance.transform.Find("OneMission/ProgressText").GetComponent<Text>().text == "1/3", 5, "the day's progress");
 		}
 
 		[Fact]

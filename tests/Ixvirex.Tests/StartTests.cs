@@ -1,4 +1,3 @@
-using Ixvirex.Networking;
 using UnityEngine;
 using Xunit;
 
@@ -24,26 +23,6 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 40, "the lobby");
 			Assert.StartsWith("guest", Client.Instance.SessionInfo.Account);
 			Assert.False(string.IsNullOrEmpty(Client.Instance.SessionKey));
-		}
-
-		[Fact]
-		public void LoginReplyStoresTheSessionKeyAndHidesItFromSubscribers()
-		{
-			int result = -1;
-			string[] messages = null;
-			Client.EventNotify handler = (r, m) => { result = r; messages = m; };
-			Client.Instance.OnLogin += handler;
-			try
-			{
-				Client.Instance.ClientSocket(new SocketCommand("login", "[1,\"KEY\"]"));
-			}
-			finally
-			{
-				Client.Instance.OnLogin -= handler;
-			}
-			Assert.Equal(1, result);
-			Assert.Equal(new string[] { null, null, null }, messages);
-			Assert.Equal("KEY", Client.Instance.SessionKey);
 		}
 	}
 }

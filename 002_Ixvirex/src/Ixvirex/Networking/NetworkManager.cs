@@ -1,6 +1,6 @@
 // The lobby connection.
 //
-// Protocol (the server stand-in follows it; /work/notes/PROTOCOL.md says the same):
+// Protocol (the server stand-in follows it):
 // - Connect(url) GETs url (server.inc.php) through WWW and expects a JSON object
 //   {"host":"127.0.0.1","port":12346,"drt":0}: the lobby socket's address, and drt, the purchase
 //   flag handed on as NeedDrt (0 when missing).
