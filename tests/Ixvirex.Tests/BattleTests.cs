@@ -9,7 +9,6 @@ using System.Threading;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Ixvirex.Tests
 {
@@ -18,7 +17,7 @@ namespace Ixvirex.Tests
 		// A battle as the program joins it: the server stand-in matches the player (auto_join [2]) to the Judge, a separate
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
-		// armour, the player's death and revival with full armour, and at the end (one minute: Game sets the match length)
+		// armour (then the player's drag turns the camera), the player's death and revival with full armour, and at the end (one minute: Game sets the match length)
 		// the deaths in the player's row of the result.
 		[Fact]
 		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
@@ -45,6 +44,10 @@ namespace Ixvirex.Tests
 				Play(() => watch(tank.HP < tank.MaxHp), 60, "a hit from the AI");
 				TankDataElement ai = GameDataDownloader.TankData["9001"];
 				Assert.Equal(ai.Armor - (int)ai.Power, tank.HP);
+				// A drag on the HUD's camera pad turns the player's camera.
+				float before = TankCamera.Instance.Trans.eulerAngles.y;
+				Game.Player("drag TankUI(Clone)/CamPanel 300 0");
+				Play(() => watch(Math.Abs(Mathf.DeltaAngle(before, TankCamera.Instance.Trans.eulerAngles.y)) > 1), 5, "the camera's turn");
 				Play(() => watch(deaths == 1 && !tank.IsDeath), 60, "the player's death and revival");
 				Assert.Equal(tank.MaxHp, tank.HP);
 				// The server's game_stat (the Judge's report, handed on at its close_judge) opens the result screen.
@@ -195,33 +198,6 @@ namespace Ixvirex.Tests
 			Game.Load("S010");
 			BulletBase bullet = BulletFactory.CreateBullet(new BulletData { Guid = "model", BulletType = emBulletType.BulletTrail, ModelId = "b1000", LifeTime = 3f });
 			Game.RunUntil(() => bullet.BulletTs.Find("b1000(Clone)") != null, 5, "the bullet's model");
-		}
-
-		// A player's tank as the Judge makes one (120 armour).
-		static global::Tank JudgeTank(string account, int team)
-		{
-			Judge.Instance.JudgeSocket(new Ixvirex.Networking.SocketCommand("player_info", "[1,{\"userid\":\"" + account + "\",\"team\":" + team + ",\"tank\":{\"armor\":120}}]"));
-			Judge.Instance.GetPlayerInfo(account, out PlayerInfo2 info);
-			global::Tank tank = new GameObject(account).AddComponent<global::Tank>();
-			tank.Initialize(info, info.TankInfo, string.Empty, info.TankInfo.Armor);
-			tank.NetworkBehaviour.InitializeWithNetworkViewID(Network.AllocateViewID(), true);
-			ManagedObject.Add(ManagedObject.NewGuid(), tank);
-			return tank;
-		}
-
-		// A drag on the battle HUD's camera pad turns the player's camera.
-		[Fact]
-		public void ADragOnTheCameraPadTurnsTheCamera()
-		{
-			Game.Load("S010");
-			Game.Frames(2);
-			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
-			var camera = ((GameObject)Object.Instantiate(Resources.Load("Prefab/TankCamera"))).GetComponent<TankCamera>();
-			camera.SetTank(JudgeTank("driver", 1));
-			float before = camera.Trans.eulerAngles.y;
-			Game.Player("drag TankUI(Clone)/CamPanel 300 0");
-			Game.Frames(30);
-			Assert.NotEqual(before, camera.Trans.eulerAngles.y, 1);
 		}
 	}
 }

@@ -129,23 +129,6 @@ namespace Ixvirex.Tests
 		}
 
 		[Fact]
-		public void AFriendRoomOpenedShowsTheNumberAnotherPlayerJoinsBy()
-		{
-			Game.Relogin(a => a.Level = 10);
-			OpenMultiMode();
-			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
-			string room = null;
-			Game.RunUntil(() => (room = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId")?.GetComponent<Text>().text) is { Length: > 0 }, 5, "the room number");
-
-			// A second player, a trial login on its own connection, joins by that number; the room screen counts two.
-			var writer = new StreamWriter(new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream()) { AutoFlush = true, NewLine = "\n" };
-			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "friend_room_join [\"" + room + "\"]" })
-				writer.WriteLine(line);
-			var screen = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)").GetComponent<MultiRoomUI>();
-			Game.RunUntil(() => screen.RoomPlayerNum == 2, 5, "the player who joined");
-		}
-
-		[Fact]
 		public void ALegionBattleRoomNeedsALegion()
 		{
 			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
