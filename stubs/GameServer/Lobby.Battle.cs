@@ -17,6 +17,7 @@ namespace GameServer
 		public Dictionary<int, int> TeamScores = new Dictionary<int, int>(); // the Judge's game_report
 		public JObject Players; // the Judge's game_report: account -> the player's figures
 		public string LootEnemy; // the player a loot attack raids
+		public HashSet<string> Left = new HashSet<string>(); // players who left the running battle (they may rejoin it)
 	}
 
 	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; public DateTime APSince = DateTime.Now, DefenderUntil; }
@@ -40,7 +41,7 @@ namespace GameServer
 				{ "have_map", (c, a) => maps[c] = a.Select(t => (string)t).ToList() },
 				{ "auto_join", AutoJoin },
 				{ "leave_room", (c, a) => { LeaveRooms(c.Account); c.Send("leave_room", new object[] { 1 }); } },
-				{ "to_lobby", (c, a) => { LeaveRooms(c.Account); c.Send("to_lobby", new object[] { 1, "" }); } },
+				{ "to_lobby", ToLobby },
 				{ "client2judge_res", (c, a) => { if (IntArg(a, 0) == 2) c.Send("join_game_info_err", null); } },
 				{ "helo_judge", (c, a) => { if (!judges.Contains(c)) judges.Add(c); Console.WriteLine("game server stand-in: judge at " + Arg(a, 0) + " registered"); } },
 				{ "judge_ready", JudgeReady },
@@ -64,9 +65,9 @@ namespace GameServer
 				{ "loot_player_detail", (c, a) => c.Send("loot_player_detail", accounts.TryGetValue(Arg(a, 0), out var p) ? new object[] { 1, SessionInfo(p) } : new object[] { 0, NoSuchPlayer }) },
 				{ "loot_def_friend", LootDefFriend },
 				{ "loot_buy_ap", LootBuyAP },
-				{ "loot_buy_friend_cd", (c, a) => c.Send("loot_buy_friend_cd", c.Account.Friends.Contains(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, "Not a friend." }) },
+				{ "loot_buy_friend_cd", (c, a) => c.Send("loot_buy_friend_cd", c.Account.Friends.Contains(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, NotFriend }) },
 				{ "loot_log", (c, a) => c.Send("loot_log", new object[] { 1, IntArg(a, 0), c.Account.Loot.Logs.Where(l => (int)l["type"] == IntArg(a, 0)).ToArray() }) },
-				{ "loot_log_del", (c, a) => c.Send("loot_log_del", c.Account.Loot.Logs.RemoveAll(l => (string)l["id"] == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, "No such report." }) },
+				{ "loot_log_del", (c, a) => c.Send("loot_log_del", c.Account.Loot.Logs.RemoveAll(l => (string)l["id"] == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, NoSuchReport }) },
 				{ "loot_log_clear", (c, a) => { c.Account.Loot.Logs.RemoveAll(l => (int)l["type"] == IntArg(a, 0)); c.Send("loot_log_clear", new object[] { 1, IntArg(a, 0) }); } },
 				{ "loot_rank", LootRank },
 				{ "loot_gift", (c, a) => c.Send("loot_gift", new object[] { 1, new Dictionary<string, object>(), 0, 0 }) },
@@ -110,11 +111,20 @@ namespace GameServer
 		// The loot game (mode 5) sends ["5","1" (attack),"enemy muid","friend muid" or ""]: an attack costs one AP and is a normal match.
 		void AutoJoin(Connection c, JArray args)
 		{
+			// A player whose battle still runs goes back to it: the Judge takes the player again and says when it is ready (judge_ready).
+			var running = RunningRoom(c.Account);
+			if (running != null)
+			{
+				running.Left.Remove(c.Account.Id);
+				c.Send("auto_join", new object[] { 2 });
+				running.Judge.Send("player_info", new object[] { 1, BattlePlayer(c.Account, running.Teams[c.Account.Id]) });
+				return;
+			}
 			LeaveRooms(c.Account);
 			bool loot = IntArg(args, 0) == 5;
 			if (loot) RecoverAP(c.Account.Loot);
 			string lootError = !loot ? null : c.Account.Loot.AP < LootGameAP ? "No AP left." : !accounts.ContainsKey(Arg(args, 2)) ? NoSuchPlayer
-				: Arg(args, 3) != "" && !c.Account.Friends.Contains(Arg(args, 3)) ? "Not a friend." : null;
+				: Arg(args, 3) != "" && !c.Account.Friends.Contains(Arg(args, 3)) ? NotFriend : null;
 			if (!c.Account.Tanks.TryGetValue(c.Account.TankNo, out var tank) || tank.Durability <= 0 || lootError != null)
 			{
 				c.Send("auto_join", new object[] { 0, lootError ?? "Repair your tank first." });
@@ -216,13 +226,26 @@ namespace GameServer
 					{ "rank", new Dictionary<string, object> { { "1", room.Teams.Keys.Select(id => new[] { id }).ToArray() } } },
 					{ "detail", detail }, { "show_button_again", 1 },
 				};
-				foreach (var id in room.Teams.Keys)
+				foreach (var id in room.Teams.Keys.Except(room.Left))
 					if (online.TryGetValue(id, out var player))
 					{
 						player.Send("game_stat", stat);
 						Money(player);
 					}
 			}
+		}
+
+		// The battle room the Judge still runs with the account in it (its game not reported over), or null.
+		Room RunningRoom(Account a) => rooms.Values.FirstOrDefault(r => r.Judge != null && r.Teams.ContainsKey(a.Id) && r.TeamScores.Count == 0);
+
+		// to_lobby: a player leaving a running battle stays in it (session_status 2, the lobby offers to go back); else it leaves its rooms.
+		void ToLobby(Connection c, JArray args)
+		{
+			var running = RunningRoom(c.Account);
+			if (running == null) LeaveRooms(c.Account);
+			else running.Left.Add(c.Account.Id);
+			c.Send("to_lobby", new object[] { 1, "" });
+			if (running != null) c.Send("session_status", new object[] { 2, SessionInfo(c.Account) });
 		}
 
 		// Leaving takes the account out of its battle room (the Judge hears the new roster) and its friend room.
@@ -295,7 +318,7 @@ namespace GameServer
 		{
 			if (!friendRooms.TryGetValue(Arg(args, 0), out var room) || !room.Teams.ContainsKey(c.Account.Id) || (reply == "friend_room_mode" && room.Owner != c.Account.Id))
 			{
-				if (reply != null) c.Send(reply, new object[] { 0, "You may not change this room." });
+				if (reply != null) c.Send(reply, new object[] { 0, RoomUnchangeable });
 				return;
 			}
 			change(room);
@@ -314,7 +337,7 @@ namespace GameServer
 				if (room.Owner == account || room.Teams.Count == 0)
 				{
 					friendRooms.Remove(room.Gid);
-					foreach (var member in room.Teams.Keys) Push(member, "friend_room_to_lobby", new object[] { "The room was closed." });
+					foreach (var member in room.Teams.Keys) Push(member, "friend_room_to_lobby", new object[] { RoomClosed });
 				}
 				else PushFriendRoom(room);
 			}
@@ -323,13 +346,13 @@ namespace GameServer
 		void FriendRoomKick(Connection c, JArray args)
 		{
 			if (friendRooms.TryGetValue(Arg(args, 0), out var room) && room.Owner == c.Account.Id && Arg(args, 1) != c.Account.Id)
-				LeaveFriendRoom(Arg(args, 1), "You were removed from the room.");
+				LeaveFriendRoom(Arg(args, 1), RemovedFromRoom);
 		}
 
 		void FriendRoomClose(Connection c, JArray args)
 		{
 			if (friendRooms.TryGetValue(Arg(args, 0), out var room) && room.Owner == c.Account.Id)
-				LeaveFriendRoom(c.Account.Id, "The room was closed.");
+				LeaveFriendRoom(c.Account.Id, RoomClosed);
 		}
 
 		// The owner starts the battle once every other member is ready: one battle room with the friend room's teams.
@@ -339,7 +362,7 @@ namespace GameServer
 				return;
 			if (room.Teams.Keys.Any(m => m != room.Owner && !room.Ready.Contains(m)))
 			{
-				c.Send("friend_room_mode", new object[] { 0, "Not every member is ready." });
+				c.Send("friend_room_mode", new object[] { 0, RoomNotReady });
 				return;
 			}
 			var battle = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = room.Mode, Teams = new Dictionary<string, int>(room.Teams) };
@@ -434,7 +457,7 @@ namespace GameServer
 			string friend = Arg(args, 0);
 			if (friend != "" && !c.Account.Friends.Contains(friend))
 			{
-				c.Send("loot_def_friend", new object[] { 0, "Not a friend." });
+				c.Send("loot_def_friend", new object[] { 0, NotFriend });
 				return;
 			}
 			c.Account.Loot.Defender = friend;
@@ -449,7 +472,7 @@ namespace GameServer
 			RecoverAP(l);
 			if (l.AP >= LootAPMax || !Pay(c.Account, 1, LootAPCash * (LootAPMax - l.AP)))
 			{
-				c.Send("loot_buy_ap", new object[] { 0, l.AP >= LootAPMax ? "Your AP is full." : NoMoney });
+				c.Send("loot_buy_ap", new object[] { 0, l.AP >= LootAPMax ? APFull : NoMoney });
 				return;
 			}
 			l.AP = LootAPMax;
@@ -490,7 +513,7 @@ namespace GameServer
 			var item = Row("ItemTable", Arg(args, 0));
 			if (item == null || a.Loot.Crystal < (int)item["Price"])
 			{
-				c.Send("loot_exchange_item", new object[] { 0, item == null ? "No such item." : "Not enough crystals.", a.Loot.Crystal });
+				c.Send("loot_exchange_item", new object[] { 0, item == null ? NoSuchItem : NoCrystals, a.Loot.Crystal });
 				return;
 			}
 			a.Loot.Crystal -= (int)item["Price"];

@@ -38,11 +38,11 @@ namespace GameServer
 				{ "delete_friend", DeleteFriend },
 				{ "add_ignore", AddIgnore },
 				{ "add_ignore_by_name", AddIgnore },
-				{ "del_ignore", (c, a) => c.Send("del_ignore", c.Account.Ignores.Remove(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), "Not on the blacklist." }) },
+				{ "del_ignore", (c, a) => c.Send("del_ignore", c.Account.Ignores.Remove(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), NotIgnored }) },
 				{ "new_mail", NewMail },
 				{ "legion_new_mail", LegionNewMail },
 				{ "mail_content", MailContent },
-				{ "del_mail", (c, a) => c.Send("del_mail", c.Account.Mails.RemoveAll(m => m.MailId == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), "No such mail." }) },
+				{ "del_mail", (c, a) => c.Send("del_mail", c.Account.Mails.RemoveAll(m => m.MailId == Arg(a, 0)) > 0 ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), NoSuchMail }) },
 				{ "set_msg", (c, a) => { c.Account.Message = Arg(a, 0); c.Send("set_msg", new object[] { 1, c.Account.Message }); } },
 				{ "broadcast", (c, a) => Chat(c, 0, Arg(a, 0), online.Values) },
 				{ "legion_chat", (c, a) => Chat(c, 1, Arg(a, 0), c.Account.LegionId == "0" ? new[] { c } : online.Values.Where(o => o.Account?.LegionId == c.Account.LegionId)) },
@@ -54,14 +54,14 @@ namespace GameServer
 				{ "cancel_legion_apply", CancelLegionApply },
 				{ "search_legion", SearchLegion },
 				{ "recommend_legion", (c, a) => c.Send("recommend_legion", new object[] { 1, LegionStatus(c.Account).Status, legions.Values.Take(10).Select(LegionData).ToArray() }) },
-				{ "get_legion_by_id", (c, a) => c.Send("get_legion_by_id", legions.TryGetValue(Arg(a, 0), out var l) ? new object[] { 1, LegionData(l) } : new object[] { 0, "No such legion." }) },
+				{ "get_legion_by_id", (c, a) => c.Send("get_legion_by_id", legions.TryGetValue(Arg(a, 0), out var l) ? new object[] { 1, LegionData(l) } : new object[] { 0, NoSuchLegion }) },
 				{ "legion_personnel_changes", LegionPersonnel },
 				{ "check_legion_apply", CheckLegionApply },
 				{ "legion_rank_content_page", (c, a) => c.Send("legion_rank_content_page", new object[] { 1, LegionRanking() }) },
 				{ "legion_rank_explain_page", (c, a) => c.Send("legion_rank_explain_page", new object[] { 1, "Legions rank by their members' total score." }) },
 				{ "legion_rank_show_message", (c, a) => c.Send("legion_rank_show_message", new object[] { 1, LegionRanking().FirstOrDefault() }) },
 				{ "legion_mission_show_info", (c, a) => c.Send("legion_mission_show_info", new object[] { 1, new object[0] }) },
-				{ "legion_mission_get_reward", (c, a) => c.Send("legion_mission_get_reward", new object[] { 0, "No legion mission is finished." }) },
+				{ "legion_mission_get_reward", (c, a) => c.Send("legion_mission_get_reward", new object[] { 0, NoLegionMission }) },
 				{ "rank_button", RankButton },
 				{ "rank_HighScore", (c, a) => RankOne(c, "HighScore") },
 				{ "rank_groups", (c, a) => RankOne(c, "groups") },
@@ -97,8 +97,8 @@ namespace GameServer
 		{
 			var a = c.Account;
 			var p = FindPlayer(Arg(args, 0));
-			string error = p == null ? NoSuchPlayer : p == a ? "That is you." : a.Friends.Contains(p.Id) ? "Already a friend." :
-				a.Friends.Count >= MaxFriends ? "The friend list is full." : p.Ignores.Contains(a.Id) ? "The player does not take invites." : null;
+			string error = p == null ? NoSuchPlayer : p == a ? InviteSelf : a.Friends.Contains(p.Id) ? AlreadyFriend :
+				a.Friends.Count >= MaxFriends ? FriendsFull : p.Ignores.Contains(a.Id) ? NoInvites : null;
 			if (error != null)
 			{
 				c.Send("invite_friend", new object[] { 0, error });
@@ -114,7 +114,7 @@ namespace GameServer
 			string id = Arg(args, 0);
 			if (!a.Invites.Remove(id))
 			{
-				c.Send(reply, new object[] { 0, id, "No such invite." });
+				c.Send(reply, new object[] { 0, id, NoInvite });
 				return;
 			}
 			if (accept)
@@ -130,7 +130,7 @@ namespace GameServer
 			string id = Arg(args, 0);
 			if (!c.Account.Friends.Remove(id))
 			{
-				c.Send("delete_friend", new object[] { 0, id, "Not a friend." });
+				c.Send("delete_friend", new object[] { 0, id, NotFriend });
 				return;
 			}
 			accounts[id].Friends.Remove(c.Account.Id);
@@ -194,7 +194,7 @@ namespace GameServer
 			var mail = c.Account.Mails.FirstOrDefault(m => m.MailId == Arg(args, 0));
 			if (mail == null)
 			{
-				c.Send("mail_content", new object[] { 0, "No such mail." });
+				c.Send("mail_content", new object[] { 0, NoSuchMail });
 				return;
 			}
 			mail.Read = true;
@@ -305,12 +305,12 @@ namespace GameServer
 			int action = IntArg(args, 1);
 			if (!legions.TryGetValue(id, out var l) || !accounts.TryGetValue(account, out var player))
 			{
-				c.Send("apply_legion", new object[] { 0, action, account, "No such legion or player." });
+				c.Send("apply_legion", new object[] { 0, action, account, NoSuchLegion });
 				return;
 			}
 			if (action == 3)
 			{
-				string error = player.LegionId != "0" ? "20001" : l.Type == 2 ? "The legion takes no members." : l.Members.Count >= MaxLegionMembers ? "The legion is full." : null;
+				string error = player.LegionId != "0" ? "20001" : l.Type == 2 ? LegionClosed : l.Members.Count >= MaxLegionMembers ? LegionFull : null;
 				if (error != null) { c.Send("apply_legion", new object[] { 0, action, account, error }); return; }
 				player.RejectedBy = null;
 				if (l.Type == 0) Join(l, player);

@@ -39,15 +39,16 @@ namespace GameServer
 				{ "login_accept_reward", LoginAcceptReward },
 				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { 0, 0 }) },
 				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
-				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", new object[0]) },
+				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", Announcements()) },
 				{ "lobby_banner", (c, a) => c.Send("lobby_banner", Banners()) },
 				{ "show_lobby_banner", (c, a) => c.Send("show_lobby_banner", new object[] { 0 }) },
 				{ "storehouse_sellItem", SellItem },
-				{ "show_lobby_prompt", (c, a) => c.Send("show_lobby_prompt", new object[] { new object[0] }) },
-				{ "update_lobby_prompt", (c, a) => c.Send("update_lobby_prompt", new object[0]) },
-				{ "check_usual_questionare", (c, a) => c.Send("check_usual_questionare", new object[] { 1 }) },
-				{ "update_usual_questionare", (c, a) => c.Send("update_usual_questionare", new object[] { 1 }) },
-				{ "usual_questionare_website", (c, a) => c.Send("usual_questionare_website", new object[] { "" }) },
+				{ "show_lobby_prompt", (c, a) => c.Send("show_lobby_prompt", new object[] { Prompts(c.Account) }) },
+				{ "update_lobby_prompt", (c, a) => c.Send("update_lobby_prompt", Prompts(c.Account)) },
+				// The questionnaire: [1] once filled in, else [0, battles played, its page] (the client offers it from the eighth battle on).
+				{ "check_usual_questionare", (c, a) => c.Send("check_usual_questionare", c.Account.QuestionnaireDone ? new object[] { 1 } : new object[] { 0, c.Account.Battles, QuestionnaireUrl(c.Account) }) },
+				{ "update_usual_questionare", (c, a) => { c.Account.QuestionnaireDone = true; c.Send("update_usual_questionare", new object[] { 1 }); } },
+				{ "usual_questionare_website", (c, a) => c.Send("usual_questionare_website", new object[] { QuestionnaireUrl(c.Account) }) },
 				{ "get_teach_step", (c, a) => c.Send("get_teach_step", new object[] { c.Account.TeachStep }) },
 				{ "finish_teach_step", FinishTeachStep },
 				{ "next_strengthen_prompt", NextStrengthenPrompt },
@@ -93,6 +94,35 @@ namespace GameServer
 			JArray.Parse(File.ReadAllText(Path.Combine(dataPath, "LobbyBanner.json")))
 				.Select(b => new[] { b["Type"], b["Order"], b["Title"], b["Message"], b["Picture"], b["Link"], b["Tab"], b["Button"], b["Url"], b["Id"] }).ToArray();
 
+		// lobby_announce_new: the newest announcement of data/LobbyAnnounce.json as AnnounceVO reads it,
+		// [[id, title, content, id], type (AnnounceType), link, button text, 0, shown at once (1)], or [] for none.
+		JToken[] Announcements()
+		{
+			var file = Path.Combine(dataPath, "LobbyAnnounce.json");
+			var last = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).LastOrDefault() : null;
+			return last == null ? new JToken[0] : new[] { new JArray(last["Id"], last["Title"], last["Content"], last["Id"]), last["Type"], last["Url"], last["Button"], 0, last["Initiative"] };
+		}
+
+		// The questionnaire's page, served by the HTTP side (Program.cs).
+		public string QuestionnaireUrl(Account a) => "http://127.0.0.1:" + HttpPort + "/questionnaire.php?userid=" + Uri.EscapeDataString(a.Id);
+		public int HttpPort;
+
+		// The lobby prompts (Job, with the types of Csv/Prompt) the account's state gives, each {key, value: [the lower text's arguments]}.
+		List<Dictionary<string, object>> Prompts(Account a)
+		{
+			var prompts = new List<(string, object[])>();
+			if (a.Inbox.Count > 0) prompts.Add(("gift_box", new object[0]));
+			var days = DayMissionList(a);
+			if (days.Any(m => (int)m["flag"] != 1)) prompts.Add(("mission_day_24", new object[] { 1, days.Count(m => (int)m["flag"] != 0) * 100 / days.Count }));
+			var achievements = Achievements(a);
+			if (achievements.Any(m => (int)m["flag"] == 1)) prompts.Add(("mission_achievement", new object[] { achievements.Count(m => (int)m["flag"] != 0) * 100 / achievements.Count }));
+			if (a.LegionId != "0") prompts.Add(("legion", new object[] { LegionData(legions[a.LegionId])["rank"] }));
+			if (a.LegionId != "0" && legions[a.LegionId].Leader == a.Id && legions[a.LegionId].Applicants.Count > 0)
+				prompts.Add(("legion_message", new object[] { accounts[legions[a.LegionId].Applicants[0]].Nick }));
+			if (tactics.TryGetValue(a.Id, out var tactic)) prompts.Add(("weak_battle_group", new object[] { tactic.Group }));
+			return prompts.Select(p => new Dictionary<string, object> { { "key", p.Item1 }, { "value", p.Item2 } }).ToList();
+		}
+
 		void RandomName(Connection c, JArray args)
 		{
 			var random = new Random();
@@ -107,9 +137,9 @@ namespace GameServer
 			var a = c.Account;
 			string nick = Arg(args, 0).Trim(), flag = Arg(args, 1);
 			if (nick.Length < 2 || nick.Length > 16)
-				c.Send(reply, new object[] { 0, "The name must be 2 to 16 characters." });
+				c.Send(reply, new object[] { 0, NameLength });
 			else if (accounts.Values.Any(o => o != a && o.Nick == nick))
-				c.Send(reply, new object[] { 0, "That name is taken." });
+				c.Send(reply, new object[] { 0, NameTaken });
 			else if (!Pay(a, 1, cash))
 				c.Send(reply, new object[] { 0, NoMoney });
 			else
@@ -212,7 +242,7 @@ namespace GameServer
 			var gift = LevelGifts(c.Account).FirstOrDefault(g => (int)g["flag"] == 1);
 			if (gift == null)
 			{
-				c.Send("new_role_lv_gift_get", new object[] { 0, "No level gift to take." });
+				c.Send("new_role_lv_gift_get", new object[] { 0, NoLevelGift });
 				return;
 			}
 			c.Account.DoneMissions.Add("lv" + gift["lv"]);
@@ -221,14 +251,15 @@ namespace GameServer
 			Money(c);
 		}
 
-		// The new player's seven-day login gift: today's day, its gifts and whether it was taken (flag 1 can take, 2 taken).
+		// The new player's seven-day login gift, as NewUserBonusUI reads it: the day (from 1), its gifts and the flag: 0 today's was
+		// taken (update_time counts to the next), 1 play a battle first, 2 can take (a battle was played since the last), 3 all seven taken.
 		Dictionary<string, object> LoginGift(Account a)
 		{
-			int day = Math.Min(a.LoginGiftDays + 1, 7);
 			bool taken = a.LastLoginGift.Date == DateTime.Today;
 			return new Dictionary<string, object>
 			{
-				{ "day", taken ? a.LoginGiftDays : day }, { "flag", a.LoginGiftDays >= 7 ? 0 : taken ? 2 : 1 },
+				{ "day", taken || a.LoginGiftDays >= 7 ? a.LoginGiftDays : a.LoginGiftDays + 1 },
+				{ "flag", a.LoginGiftDays >= 7 ? 3 : taken ? 0 : a.Battles > a.BattlesAtLoginGift ? 2 : 1 },
 				{ "gift", LoginGiftRows().Select(r => (string)r["Id"]).ToArray() }, { "update_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
 			};
 		}
@@ -236,13 +267,14 @@ namespace GameServer
 		void LoginGiftGet(Connection c, JArray args)
 		{
 			var a = c.Account;
-			if ((int)LoginGift(a)["flag"] != 1)
+			if ((int)LoginGift(a)["flag"] != 2)
 			{
 				c.Send("new_role_login_gift_get", new object[] { 0, "Today's gift was taken." });
 				return;
 			}
 			a.LoginGiftDays++;
 			a.LastLoginGift = DateTime.Today;
+			a.BattlesAtLoginGift = a.Battles;
 			a.GMoney += (int)LoginGiftRows()[a.LoginGiftDays - 1]["Num"];
 			c.Send("new_role_login_gift_get", new object[] { 1 });
 			Money(c);
@@ -383,7 +415,10 @@ namespace GameServer
 			if (tip == "coin") a.GMoney += gift.Num;
 			else if (tip == "gold") a.Cash += gift.Num;
 			else if (tip == "fuel") a.Fuel += gift.Num;
-			c.Send("receive_inbox", new object[] { 1, new object[] { gift.Bid, gift.RewardNo, gift.Num } });
+			// The items the gift gave, as InboxLuckyBagUI reads them: icon, days (-1 a count), type (MonthlyBonusTable's: 1 cash, 2 gmoney, 5 fuel), number.
+			int type = tip == "coin" ? 2 : tip == "gold" ? 1 : tip == "fuel" ? 5 : 0;
+			var items = type == 0 ? new object[0] : new object[] { new Dictionary<string, object> { { "item_id", (string)row["BigIcon"] }, { "item_time", -1 }, { "item_type", type }, { "item_num", gift.Num } } };
+			c.Send("receive_inbox", new object[] { 1, items });
 			Money(c);
 		}
 

@@ -36,6 +36,8 @@ namespace GameServer
 		public string SignIn; // the Facebook token or Twitter id this account signs in with
 		public string RejectedBy; // the legion that refused this account's last application
 		public Loot Loot = new Loot();
+		public bool QuestionnaireDone;
+		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
@@ -50,13 +52,10 @@ namespace GameServer
 		public string Machine, SessionKey;
 		readonly StreamWriter writer;
 		public Connection(Stream stream) { writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" }; }
-		public void Send(string key, object value)
-		{
-			lock (writer)
-				writer.WriteLine(value == null ? key : key + " " + JsonConvert.SerializeObject(value));
-		}
+		public void Send(string key, object value) => SendRaw(value == null ? key : key + " " + JsonConvert.SerializeObject(value));
 		public void SendRaw(string line)
 		{
+			if (Lobby.Trace) Console.WriteLine("game server stand-in: sent " + line);
 			lock (writer) writer.WriteLine(line);
 		}
 		public void Close() => writer.BaseStream.Close();
@@ -69,6 +68,8 @@ namespace GameServer
 		readonly string dataPath;
 		readonly ConcurrentDictionary<string, Connection> online = new ConcurrentDictionary<string, Connection>();
 		int trialCount;
+		// GAMESERVER_TRACE=1 prints each command received and each reply sent.
+		public static readonly bool Trace = Environment.GetEnvironmentVariable("GAMESERVER_TRACE") == "1";
 
 		public Lobby(string dataPath)
 		{
@@ -90,6 +91,23 @@ namespace GameServer
 			AddCommunity();
 			AddBattle();
 			AddTactics();
+			Seed();
+		}
+
+		// data/Accounts.json: the seeded accounts, each with Account's fields, VipDays (a VIP running that many days from the
+		// start) and Tactic (its tactics troop).
+		void Seed()
+		{
+			var file = Path.Combine(dataPath, "Accounts.json");
+			if (!File.Exists(file)) return;
+			foreach (JObject o in JArray.Parse(File.ReadAllText(file)))
+			{
+				var a = o.ToObject<Account>();
+				if (o["VipDays"] != null) a.VipExpire = (int)DateTimeOffset.UtcNow.AddDays((int)o["VipDays"]).ToUnixTimeSeconds();
+				a.Inbox.ForEach(g => g.Bid = NextBid());
+				if (o["Tactic"] != null) tactics[a.Id] = o["Tactic"].ToObject<Tactic>();
+				accounts[a.Id] = a;
+			}
 		}
 
 		public void Add(string account, string password, string nick = "")
@@ -126,6 +144,7 @@ namespace GameServer
 
 		public void Handle(Connection c, string line)
 		{
+			if (Trace) Console.WriteLine("game server stand-in: received " + line);
 			int space = line.IndexOf(' ');
 			var command = space < 0 ? line : line.Substring(0, space);
 			JArray args;
@@ -208,8 +227,8 @@ namespace GameServer
 				c.Send("session_status", new object[] { 0, "Not logged in." });
 				return;
 			}
-			// Code 3 asks a player without a nickname for one (new_role); 1 is a known player.
-			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : 1, SessionInfo(a) });
+			// Code 3 asks a player without a nickname for one (new_role); 2 a player whose battle still runs (the login rejoins it); 1 is a known player.
+			c.Send("session_status", new object[] { string.IsNullOrEmpty(a.Nick) ? 3 : RunningRoom(a) != null ? 2 : 1, SessionInfo(a) });
 			c.Send("reconnect", new object[] { 0 });
 			LoginReward(c);
 		}
@@ -238,7 +257,9 @@ namespace GameServer
 			if (c.Account != null && online.TryGetValue(c.Account.Id, out var current) && current == c)
 			{
 				online.TryRemove(c.Account.Id, out _);
-				LeaveRooms(c.Account);
+				var running = RunningRoom(c.Account);
+				if (running == null) LeaveRooms(c.Account);
+				else running.Left.Add(c.Account.Id);
 			}
 			if (judges.Remove(c)) Console.WriteLine("game server stand-in: a judge left");
 		}
@@ -269,6 +290,11 @@ namespace GameServer
 		const string NoMoney = "10023", DriversFull = "10062", NoSuchPlayer = "10001", NoSuchDriver = "10063", NoDriverScore = "10064",
 			DriversNotCombinable = "10065", DriversNotForTank = "10066", MailUndelivered = "10070", GiftGone = "10080", NoItems = "10081",
 			NotInLegion = "20005", LeaderOnly = "20006", NoApplication = "20007", MemberUnchangeable = "20008";
+		// Refusals of the screens that show numeric codes alone (each an i18n key as above).
+		const string NameLength = "10011", NameTaken = "10012", InviteSelf = "10002", AlreadyFriend = "10003", FriendsFull = "10004", NoInvites = "10005",
+			NotFriend = "10006", NotIgnored = "10007", NoInvite = "10008", NoSuchMail = "10071", NoLevelGift = "10090", RoomUnchangeable = "30001",
+			RoomNotReady = "30002", APFull = "40001", NoSuchItem = "40002", NoCrystals = "40003", NoLegionMission = "20009", NoSuchLegion = "20010",
+			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40004", RoomClosed = "30003", RemovedFromRoom = "30004";
 		// Where the client shows the reply's message as it is (SubWeaponSelectorUI, ChargeMagnetPanel), the text.
 		const string NoMoneyText = "Not enough money.";
 	}

@@ -28,6 +28,7 @@ namespace GameServer
 			socket = new TcpListener(IPAddress.Loopback, socketPort);
 			http.Start();
 			socket.Start();
+			Lobby.HttpPort = HttpPort;
 			new Thread(() => Accept(http, ServeHttp)) { IsBackground = true }.Start();
 			new Thread(() => Accept(socket, c => Lobby.Serve(c))) { IsBackground = true }.Start();
 		}
@@ -35,6 +36,11 @@ namespace GameServer
 		public static int Main(string[] args)
 		{
 			int Port(string name, int fallback) => int.TryParse(Environment.GetEnvironmentVariable(name), out var p) ? p : fallback;
+			if (!Directory.Exists(Path.Combine(FindData(), "bundles")))
+			{
+				Console.Error.WriteLine($"game server stand-in: no game data at {Path.GetFullPath(FindData())}; set GAMESERVER_DATA to the project's data/ folder");
+				return 1;
+			}
 			using var server = new Server(Port("GAMESERVER_HTTP_PORT", 18080), Port("GAMESERVER_SOCKET_PORT", 18501), FindData());
 			Console.WriteLine($"game server stand-in: http 127.0.0.1:{server.HttpPort}  lobby socket 127.0.0.1:{server.SocketPort}  data {server.DataPath}");
 			Console.WriteLine($"start the game with: http_proxy=http://127.0.0.1:{server.HttpPort}");
@@ -42,15 +48,17 @@ namespace GameServer
 			return 0;
 		}
 
-		public static string FindData()
+		// data/ from GAMESERVER_DATA, else the nearest data/ with bundles above the working folder or the program, else the project's
+		// data/ beside this source file (as the tests find it).
+		public static string FindData([System.Runtime.CompilerServices.CallerFilePath] string here = "")
 		{
 			var env = Environment.GetEnvironmentVariable("GAMESERVER_DATA");
 			if (!string.IsNullOrEmpty(env)) return env;
 			foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
 				for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-					if (Directory.Exists(Path.Combine(dir.FullName, "data")))
+					if (Directory.Exists(Path.Combine(dir.FullName, "data", "bundles")))
 						return Path.Combine(dir.FullName, "data");
-			return "data";
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "data"));
 		}
 
 		static void Accept(TcpListener listener, Action<TcpClient> serve)
@@ -99,6 +107,9 @@ namespace GameServer
 				case "check_version.php": text = "[1,\"\",\"\",\"\"]"; break;
 				case "last_play_userid.php": text = Lobby.MachineUsers(query["machineid"]); break;
 				case "user.php": text = "Terms of use."; break;
+				// The questionnaire page (check_usual_questionare): its send button calls the game's "questionare" interface.
+				case "questionnaire.php": text = "<html><body><h1>Player questionnaire</h1><p>How do you like the game?</p><textarea></textarea>"
+					+ "<button onclick='questionare.postMessage(JSON.stringify(\"finish_questionare\"))'>Send</button></body></html>"; break;
 			}
 			if (text != null)
 				return ("200 OK", Encoding.UTF8.GetBytes(text), "text/plain; charset=utf-8");

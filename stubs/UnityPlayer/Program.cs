@@ -139,6 +139,8 @@ public static class UnityPlayer
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
+		// The lobby prompts' button the list copies (a hidden child).
+		{ "Job.m_JobBtnPrefab", job => { var button = new GameObject("JobBtn"); button.SetActive(false); button.transform.SetParent(job.transform, false); button.AddComponent<JobBtn>(); return button; } },
 		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
 		{ "Upgrade2.Tweens", upgrade => new System.Collections.Generic.List<Lobby2TweenPosition> { UpgradeTween(upgrade) } },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
