@@ -89,6 +89,7 @@ namespace GameServer
 			var target = requestLine.Split(' ')[1];
 			var url = new Uri(target.StartsWith("/") ? "http://localhost" + target : target);
 			var (status, content, type) = Answer(url, new string(body));
+			if (Lobby.Trace) Console.WriteLine($"game server stand-in: http {url.AbsolutePath} {status}");
 			var head = Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Type: {type}\r\nContent-Length: {content.Length}\r\nConnection: close\r\n\r\n");
 			stream.Write(head, 0, head.Length);
 			stream.Write(content, 0, content.Length);

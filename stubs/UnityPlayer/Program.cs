@@ -90,6 +90,8 @@ public static class UnityPlayer
 		{ "Prefab/RecruitUI/RecruitAirship", new[] { "Ixvirex.Tank.UI.V3.RecruitStageMgrUGUI" } },
 		{ "Prefab/RecruitUI/RecruitDriverView", new[] { "Ixvirex.Tank.UI.V3.RecruitDriverView" } },
 		{ "Prefab/Lobby3/NewAnnounceUI/NewAnnounceUI", new[] { "Ixvirex.Tank.UI.V3.NewAnnounceUI" } },
+		{ "Prefab/Lobby3/AnnounceUI/AnnounceUI", new[] { "Ixvirex.Tank.UI.V3.AnnounceUI" } },
+		{ "Prefab/Lobby3/QuestionnaireUI/QuestionnaireUI", new[] { "Ixvirex.Tank.UI.V3.QuestionnaireUI" } },
 		{ "Prefab/Lobby3/DailyBonusUI/DailyBonusUI", new[] { "Ixvirex.Tank.UI.V3.DailyBonusUI" } },
 		{ "Prefab/Lobby3/NewUserBonusUI/NewUserBonusUI", new[] { "Ixvirex.Tank.UI.V3.NewUserBonusUI" } },
 		{ "Prefab/Lobby3/LobbyOptionUI/LobbyOptionUI", new[] { "Ixvirex.Tank.UI.V3.LobbyOptionUI" } },
@@ -139,6 +141,8 @@ public static class UnityPlayer
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
+		// The new-user bonus's reward animation, set in the prefab to show that bonus.
+		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
 		// The lobby prompts' button the list copies (a hidden child).
 		{ "Job.m_JobBtnPrefab", job => { var button = new GameObject("JobBtn"); button.SetActive(false); button.transform.SetParent(job.transform, false); button.AddComponent<JobBtn>(); return button; } },
 		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
