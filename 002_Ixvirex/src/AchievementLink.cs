@@ -142,7 +142,7 @@ public class AchievementLink : MonoBehaviour
 			Ixvirex.Tank.UI.V3.InboxLogic.OpenUI();
 			break;
 		case (int)Link.LegionChatChannel: //公會聊天泡泡
-			ChatManager.Open((int)Channel.Legion);
+			U_ChatManager.Open(U_ChatManager.SendChannel.Legion);
 			break;
 		case (int)Link.ContentUnlock: //內容解鎖
 			Ixvirex.Tank.UI.V3.ContentUnlockUI.OpenUI();

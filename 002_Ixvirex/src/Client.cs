@@ -325,6 +325,8 @@ public class Client
         mSocketDispatcher.Add("search_player", Socket_SearchPlayer);
         mSocketDispatcher.Add("invite_friend", Socket_InviteFriend);
         mSocketDispatcher.Add("add_ignore", Socket_AddIgnore);
+        mSocketDispatcher.Add("invite_friend_by_name", Socket_InviteFriendByName);
+        mSocketDispatcher.Add("add_ignore_by_name", Socket_AddIgnoreByName);
         mSocketDispatcher.Add("new_mail", Socket_NewMail);
         mSocketDispatcher.Add("legion_new_mail", Socket_LegionNewMail);
         mSocketDispatcher.Add("set_msg", Socket_SetMsg);
@@ -653,6 +655,8 @@ public class Client
     public event System.Action<Dictionary<string, object>> OnSearchPlayer;
     public event System.Action<int, string> OnInviteFriend;
     public event System.Action<int, string> OnAddIgnore;
+    public event System.Action<int, string> OnInviteFriendByName;
+    public event System.Action<int, string> OnAddIgnoreByName;
     public event System.Action<int, string> OnNewMail;
     public event System.Action<int, string> OnLegionNewMail;
     public event System.Action<int, string> OnSetMsg;
@@ -3738,6 +3742,19 @@ public class Client
         {
             mChatlist.Add(chat);
         }
+    }
+
+    /// <summary>
+    /// [1] or [0, error]: the answer to an invite or block sent by name from a chat line.
+    /// </summary>
+    private void Socket_InviteFriendByName(string value)
+    {
+        RaiseResultMessage(value, OnInviteFriendByName);
+    }
+
+    private void Socket_AddIgnoreByName(string value)
+    {
+        RaiseResultMessage(value, OnAddIgnoreByName);
     }
 
     /// <summary>

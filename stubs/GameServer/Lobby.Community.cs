@@ -32,12 +32,12 @@ namespace GameServer
 				{ "mail_list", MailList },
 				{ "search_player", SearchPlayer },
 				{ "invite_friend", InviteFriend },
-				{ "invite_friend_by_name", InviteFriend },
+				{ "invite_friend_by_name", (c, a) => InviteFriend(c, a, "invite_friend_by_name") },
 				{ "accept_invite_friend", (c, a) => AnswerInvite(c, a, "accept_invite_friend", true) },
 				{ "reject_invite_friend", (c, a) => AnswerInvite(c, a, "reject_invite_friend", false) },
 				{ "delete_friend", DeleteFriend },
 				{ "add_ignore", AddIgnore },
-				{ "add_ignore_by_name", AddIgnore },
+				{ "add_ignore_by_name", (c, a) => AddIgnore(c, a, "add_ignore_by_name") },
 				{ "del_ignore", (c, a) => c.Send("del_ignore", c.Account.Ignores.Remove(Arg(a, 0)) ? new object[] { 1, Arg(a, 0) } : new object[] { 0, Arg(a, 0), "Not on the blacklist." }) },
 				{ "new_mail", NewMail },
 				{ "legion_new_mail", LegionNewMail },
@@ -93,7 +93,10 @@ namespace GameServer
 			c.Send("search_player", new object[] { 1, p == null ? new Dictionary<string, object>() : PlayerEntry(p) });
 		}
 
-		void InviteFriend(Connection c, JArray args)
+		// invite_friend [id] and invite_friend_by_name [nick] (from a chat line), each answered under its own name.
+		void InviteFriend(Connection c, JArray args) => InviteFriend(c, args, "invite_friend");
+
+		void InviteFriend(Connection c, JArray args, string reply)
 		{
 			var a = c.Account;
 			var p = FindPlayer(Arg(args, 0));
@@ -101,11 +104,11 @@ namespace GameServer
 				a.Friends.Count >= MaxFriends ? "The friend list is full." : p.Ignores.Contains(a.Id) ? "The player does not take invites." : null;
 			if (error != null)
 			{
-				c.Send("invite_friend", new object[] { 0, error });
+				c.Send(reply, new object[] { 0, error });
 				return;
 			}
 			p.Invites.Add(a.Id);
-			c.Send("invite_friend", new object[] { 1, "" });
+			c.Send(reply, new object[] { 1, "" });
 		}
 
 		void AnswerInvite(Connection c, JArray args, string reply, bool accept)
@@ -137,18 +140,20 @@ namespace GameServer
 			c.Send("delete_friend", new object[] { 1, id });
 		}
 
-		void AddIgnore(Connection c, JArray args)
+		void AddIgnore(Connection c, JArray args) => AddIgnore(c, args, "add_ignore");
+
+		void AddIgnore(Connection c, JArray args, string reply)
 		{
 			var p = FindPlayer(Arg(args, 0));
 			if (p == null || p == c.Account)
 			{
-				c.Send("add_ignore", new object[] { 0, NoSuchPlayer });
+				c.Send(reply, new object[] { 0, NoSuchPlayer });
 				return;
 			}
 			c.Account.Ignores.Add(p.Id);
 			c.Account.Friends.Remove(p.Id);
 			p.Friends.Remove(c.Account.Id);
-			c.Send("add_ignore", new object[] { 1, "" });
+			c.Send(reply, new object[] { 1, "" });
 		}
 
 		void MailList(Connection c, JArray args)

@@ -101,9 +101,13 @@ public static class UnityPlayer
 		{ "UGUIPrefab/UI/Mission", new[] { "Ixvirex.Tank.UI.V3.U_Mission" } },
 		{ "Prefab/Lobby3/InboxUI/InboxUI", new[] { "Ixvirex.Tank.UI.V3.InboxLogic" } },
 		{ "Prefab/Lobby3/Community/CommunityUI", new[] { "Ixvirex.Tank.UI.V3.CommunityUI" } },
+		{ "UGUIPrefab/UI/U_ChatManager", new[] { "U_ChatManager" } },
 		{ "Prefab/Lobby3/Leaderboard", new[] { "Ixvirex.Tank.UI.V3.Leaderboard.Leaderboard" } },
 		{ "UGUIPrefab/UI/LegionContainer", new[] { "Ixvirex.Tank.UI.V3.U_Legion" } },
 		{ "Prefab/Lobby3/BattleModeUI/MultiRoomUI", new[] { "Ixvirex.Tank.UI.V3.MultiRoomUI" } },
+		{ "Prefab/Lobby3/BattleModeUI/NumberPadUI", new[] { "Ixvirex.Tank.UI.V3.NumberPadUI" } },
+		{ "Prefab/Lobby3/BattleModeUI/RoomKickUI", new[] { "Ixvirex.Tank.UI.V3.RoomKickUI" } },
+		{ "Prefab/Lobby3/BattleModeUI/RoomInviteUI", new[] { "Ixvirex.Tank.UI.V3.RoomInviteUI" } },
 		{ "Prefab/Lobby3/ExperienceModeUI/ExperienceModeUI", new[] { "Ixvirex.Tank.UI.V3.ExperienceModeUI" } },
 		{ "UGUIPrefab/UI/PersonalInfoUI", new[] { "Ixvirex.Tank.UI.V3.U_PersonalInfoUI" } },
 		{ "UGUIPrefab/UI/U_CreateProfileUI", new[] { "Ixvirex.Tank.UI.V3.U_CreateProfileUI" } },
@@ -153,6 +157,23 @@ public static class UnityPlayer
 		{ "ChatManager.Strip", chat => { var strip = Child<dfTabstrip>(((ChatManager)chat).ThisPanel, "Strip"); Children<dfButton>(strip, "Tab", 4); return strip; } },
 		{ "ChatManager.ChannelPanel", ChatChannel },
 		{ "ChatItem.ThisPanel", item => Engine.Unset },
+		// The V3 chat's row, hidden, that its scroller copies: the sender, the line and the button opening the option menu.
+		{ "U_ChatManager.m_ChatItemCell", chat => { var row = Child<U_ChatItemCell>(chat, "ChatItemCell"); Child<UnityEngine.UI.Text>(row, "NickName"); Child<UnityEngine.UI.Text>(row, "Message");
+			Child<UnityEngine.UI.Button>(row, "EditBtn"); row.gameObject.SetActive(false); return row; } },
+		// The friend room (V3): each panel's and seat's canvas group on its root, which hides the panel and stops its clicks; the room's seats
+		// (two a side for 2v2, five for 5v5); the number pad's digit buttons (0-9, each labelled with its digit) and the six places of a room number.
+		{ "MultiRoomUI.m_CanvasGroup", RootGroup },
+		{ "NumberPadUI.m_CanvasGroup", RootGroup },
+		{ "RoomKickUI.m_CanvasGroup", RootGroup },
+		{ "RoomInviteUI.m_CanvasGroup", RootGroup },
+		{ "RoomMemberUI.m_Render", RootGroup },
+		{ "MultiRoomUI.BluePlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "BluePlayer", 2)) },
+		{ "MultiRoomUI.RedPlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "RedPlayer", 2)) },
+		{ "MultiRoomUI.Blue5Players", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "Blue5Player", 5)) },
+		{ "MultiRoomUI.Red5Players", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "Red5Player", 5)) },
+		{ "NumberPadUI.m_NumberBtns", pad => new System.Collections.Generic.List<UnityEngine.UI.Button>(System.Array.ConvertAll(Children<UnityEngine.UI.Button>(pad, "Number", 10),
+			button => { Child<UnityEngine.UI.Text>(button, "Text").text = button.name.Substring(6); return button; })) },
+		{ "NumberPadUI.m_NumberLabels", pad => new System.Collections.Generic.List<UnityEngine.UI.Text>(Children<UnityEngine.UI.Text>(pad, "Digit", 6)) },
 		// The loot game's tab groups (enemy groups; reports: attack, defense, message; leaderboard: friends, world and three rewards, its own buttons).
 		{ "LootGameChooseEnemy.Tab", enemy => TabGroup(enemy, "Tab", 3) },
 		{ "LootGameBattleReport.m_Tab", report => TabGroup(report, "m_Tab", 3) },
@@ -213,6 +234,9 @@ public static class UnityPlayer
 		tile.transform.SetParent(panel.transform, false);
 		return panel;
 	}
+
+	// A panel's canvas group on its own root.
+	static object RootGroup(Component panel) => panel.GetComponent<CanvasGroup>() ?? panel.gameObject.AddComponent<CanvasGroup>();
 
 	// An old (DFGUI) panel's root control, hidden as the scene leaves it.
 	static object HiddenControl(Component panel)
@@ -560,6 +584,7 @@ public static class UnityPlayer
 		{
 			var prop = c == null ? null : c.GetType().GetProperty("text") ?? c.GetType().GetProperty("Text");
 			if (prop != null && prop.PropertyType == typeof(string)) text += " \"" + prop.GetValue(c) + "\"";
+			if (c is CanvasGroup group && group.alpha == 0f) text += " (faded)";
 		}
 		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + text);
 		for (int i = 0; i < t.childCount; i++)

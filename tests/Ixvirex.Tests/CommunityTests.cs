@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// Community (job 16), chat (17): the lobby's community window and chat against the server stand-in,
+	// Community (job 16): the lobby's community window against the server stand-in (the chat is in ChatRoomTests),
 	// with a second player on a raw socket speaking the line protocol.
 	public class CommunityTests
 	{
@@ -106,16 +106,6 @@ namespace Ixvirex.Tests
 			// The tests share the player: its mailbox and invitations are left empty.
 			account.Mails.Clear();
 			account.Invites.Clear();
-		}
-
-		[Fact]
-		public void WorldChatMessageSentComesBackUnderThePlayersNickname()
-		{
-			Game.EnterLobby();
-			Game.Player("click Lobby/m_MainMenu/ChatBtn");
-			ChatManager.Instance.Textbox.Text = "hello tanks";
-			Game.Player("click Lobby/SendBtn");
-			Game.RunUntil(() => Client.Instance.WorldChatList.Exists(c => c.Msg == "hello tanks" && c.NickName == Client.Instance.SessionInfo.Nickname), 5, "the message back");
 		}
 	}
 }

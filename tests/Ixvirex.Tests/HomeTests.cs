@@ -21,7 +21,7 @@ namespace Ixvirex.Tests
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.SINGLE_MODE_UI));
 
 			Game.Player("click Lobby/m_MainMenu/ChatBtn");
-			Assert.True(ChatManager.Instance.ChatTween.CurrentStateIsShow);
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.CHAT_MANAGER));
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.IAP_MANAGER));
 			Game.Player("click Lobby/m_MainMenu/CrewBtn");

@@ -17,11 +17,13 @@ namespace EnhancedUI.EnhancedScroller
 		public RectTransform container;
 		public IEnhancedScrollerDelegate Delegate;
 		private readonly List<EnhancedScrollerCellView> cellViews = new List<EnhancedScrollerCellView>();
+		private readonly List<EnhancedScrollerCellView> recycled = new List<EnhancedScrollerCellView>();
 
 		public void ReloadData()
 		{
 			foreach (var view in cellViews)
 				view.gameObject.SetActive(false);
+			recycled.AddRange(cellViews);
 			cellViews.Clear();
 			if (Delegate == null)
 				return;
@@ -36,6 +38,17 @@ namespace EnhancedUI.EnhancedScroller
 				view.gameObject.SetActive(true);
 				cellViews.Add(view);
 			}
+		}
+
+		/// <summary>A view of the prefab for the delegate to fill: one the last reload let go, else a new copy.</summary>
+		public EnhancedScrollerCellView GetCellView(EnhancedScrollerCellView cellPrefab)
+		{
+			var view = recycled.Find(v => v.cellIdentifier == cellPrefab.cellIdentifier);
+			if (view != null)
+				recycled.Remove(view);
+			else
+				view = Object.Instantiate(cellPrefab);
+			return view;
 		}
 	}
 }

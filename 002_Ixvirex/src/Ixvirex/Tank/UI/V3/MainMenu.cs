@@ -128,7 +128,7 @@ namespace Ixvirex.Tank.UI.V3 {
 			SoundMgr.ClickSound();
 			SetButtonPress(UIEnum.UI.CHAT_MANAGER);
 
-			ChatManager.Open((int)Channel.World);
+			U_ChatManager.Open(U_ChatManager.SendChannel.World);
 
 			SetChatNotification(false);
 

@@ -224,7 +224,7 @@ namespace Ixvirex.Tank.UI.V3
                 else
                 {
                     GoChat = true;
-                    ChatManager.Open((int)Channel.World);
+                    U_ChatManager.Open(U_ChatManager.SendChannel.World);
                 }
             });
             m_InviteBtn.onClick.AddListener(InviteBtn_Click);
