@@ -69,12 +69,16 @@ namespace Ixvirex.Tests
 			OpenLobby(() => true);
 		}
 
-		// After the login the lobby opens on its announcements (lobby_banner); the player closes them with the back key.
+		// After the login the lobby opens on its announcements (lobby_banner), then on what its queue shows next (a level's
+		// unlocks, the special offer); the player closes each with the back key.
 		static void OpenLobby(Func<bool> loggedIn)
 		{
 			RunUntil(() => Application.loadedLevelName == "NewLobby" && loggedIn() && UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
-			Player("press Escape");
-			Frames(30);
+			for (int i = 0; i < 3 && (i == 0 || UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK) || UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_PETTY_GIFT)); i++)
+			{
+				Player("press Escape");
+				Frames(30);
+			}
 		}
 
 		/// <summary>The player's server account, set up and then logged in again so the client reads it.</summary>

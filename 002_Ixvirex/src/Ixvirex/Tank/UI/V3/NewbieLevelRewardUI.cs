@@ -7,7 +7,7 @@ namespace Ixvirex.Tank.UI.V3
 {
     /// <summary>
     /// The newbie level rewards: one reward per level, from new_role_lv_gift_info
-    /// ([1, [{"lv": level, "flag": 1 once taken}, ...]]). The panel claims the lowest reached
+    /// ([1, [{"lv": level, "flag": 0 not reached, 1 reached, 2 taken}, ...]]). The panel claims the lowest reached
     /// reward not yet taken with new_role_lv_gift_get ["level"], then asks for the list again.
     /// </summary>
     public class NewbieLevelRewardUI : MonoBehaviour, IPopPanel
@@ -47,7 +47,7 @@ namespace Ixvirex.Tank.UI.V3
             LevelRewardList.Clear();
             foreach (Dictionary<string, object> reward in rewards)
             {
-                LevelRewardList.Add(new LevelReward { Level = reward.GetIntValue("lv"), isGetReward = reward.GetIntValue("flag") == 1 });
+                LevelRewardList.Add(new LevelReward { Level = reward.GetIntValue("lv"), isGetReward = reward.GetIntValue("flag") == 2 });
             }
             LevelRewardList.Sort((a, b) => a.Level.CompareTo(b.Level));
             if (mInstance != null)

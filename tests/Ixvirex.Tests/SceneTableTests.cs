@@ -1,0 +1,157 @@
+using System.Linq;
+using Ixvirex.Tank.UI.V3;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ixvirex.Tests
+{
+	// The screens that live only through the start's scene table: the flag selector, new mail, the top bar's reward
+	// panels, the coupon, the login's server list, the inbox's close, the options' move mode and blank art (issue 20).
+	public class SceneTableTests
+	{
+		const string Selector = "Lobby/UITop/U_NationSelector(Clone)/";
+		const string Profile = "Lobby/UITop/U_CreateProfileUI(Clone)/";
+
+		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
+
+		// The flag button opens the selector; a region lists its nations and the nation picked is the flag the profile saves.
+		[Fact]
+		public void TheFlagSelectorListsARegionsNationsAndThePickIsTheSavedFlag()
+		{
+			var account = Game.Relogin(a => a.Cash = 100);
+			Game.Player("click Lobby/m_Info/ProfileBtn1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
+			Game.Player("click " + Profile + "SelectFlagButton");
+			Game.Player("click " + Selector + "RegionPanel/EUROPE");
+			var nations = Engine.FindByPath(Selector + "NationPanel").GetComponentsInChildren<U_NationButton>().Select(b => b.FlagText.text);
+			Assert.Equal(new[] { "Germany", "France", "United Kingdom", "Russia" }, nations);
+
+			Game.Player("click " + Selector + "NationPanel/NationScrollPanel/m_Content/NationButtonPrefab(Clone)");
+			Game.Player("click " + Selector + "ConfirmButton");
+			Assert.Equal("DE.png", U_CreateProfileUI.Instance.Flag.sprite.name);
+			Game.Player("click " + Profile + "RandomNameButton");
+			Game.Player("click " + Profile + "ChangeNameBtn");
+			Game.RunUntil(() => account.Flag == "DE", 5, "the flag saved");
+		}
+
+		// The mailbox's New mail button opens the mail form.
+		[Fact]
+		public void NewMailOpensTheMailForm()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/CommunityBtn");
+			Game.Player("click Lobby/UITop/CommunityUI(Clone)/m_Mailbox/m_NewMailBtn");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.SEND_MAIL));
+		}
+
+		// The top bar's Level reward (a reward reached is taken and shown) and Special offer buttons and the shop's coupon tip open their panels.
+		[Fact]
+		public void TheRewardOfferAndCouponButtonsOpenTheirPanels()
+		{
+			var account = Game.Relogin(a => { a.Level = 5; a.GMoney = 0; });
+			Game.Player("click Lobby/m_Info/LevelRewardBtn");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_LEVEL_REWARD));
+			Assert.Equal("LV.5", Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText"));
+			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_GetBtn");
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.REWARDUI), 5, "the reward shown");
+			Assert.Equal(1000, account.GMoney);
+			Game.RunUntil(() => Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText") == "LV.10", 5, "the next reward");
+			Game.Player("press Escape");
+			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_CloseBtn");
+
+			Game.Player("click Lobby/m_Info/PettyGiftpackBtn");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_PETTY_GIFT));
+			Game.Player("click Lobby/UITop/NewbiePettyGiftUI(Clone)/m_CloseBtn");
+
+			Game.Player("click Lobby/m_MainMenu/BuyBtn");
+			Game.Player("click Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_Button");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.IAP_COUPON));
+		}
+
+		// A level gained since the last lobby opens the list of what it unlocked.
+		[Fact]
+		public void ALevelGainedOpensWhatItUnlocked()
+		{
+			Game.EnterLobby();
+			Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Level = 5;
+			Game.Load("NewLoad");
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
+			Game.Player("press Escape");
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK), 5, "the unlock list");
+			Assert.NotEmpty(Ixvirex.Tank.UI.V3.ContentUnlockUI.Instance.GetComponentsInChildren<Ixvirex.Tank.UI.V3.UnlockItem>());
+		}
+
+		// At the login the server list's pick is the URL the login connects to.
+		[Fact]
+		public void AServerPickedAtTheLoginIsTheOneItLogsInTo()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Sidebar/SettingBtn");
+			Game.Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_LogoutBtn");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLogin", 10, "the login");
+			Game.Frames(10);
+			Game.Player("click SwitchServer/SwitchServerBtn");
+			Game.RunUntil(() => Engine.FindByPath("SwitchServer/ServerListPanel/RU/AccountInfo")?.activeSelf == true, 10, "the servers");
+			Game.Player("click SwitchServer/ServerListPanel/RU/Btn");
+			Game.Player("click Login/m_SelfPanel/CheckBoxUI(Clone)/m_GotoBtn");
+			Assert.Equal("http://ru501.tank-server.example/tank/server.inc.php", SwitchServer.LINK);
+			try
+			{
+				Game.Player("click Login/m_LoginPanel/m_TrialLoginBtn");
+				Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 20, "the lobby");
+			}
+			finally { SwitchServer.LINK = "http://www.tank-server.example/tank/server.inc.php"; }
+		}
+
+		// The inbox's close button closes it.
+		[Fact]
+		public void TheInboxCloses()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Info/RewardBtn");
+			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.INBOX));
+			Game.Player("click Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_CloseBtn");
+			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.INBOX));
+		}
+
+		// Realistic turns Simple off (one group) and is the move mode saved; Simple again is saved back.
+		[Fact]
+		public void TheRealisticMoveModeIsSaved()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Sidebar/SettingBtn");
+			Game.Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_RealisticToggle");
+			Assert.False(Engine.FindByPath("Lobby/UITop/LobbyOptionUI(Clone)/m_SimpleToggle").GetComponent<ToggleEx>().isOn);
+			Assert.Equal(0, PlayerPrefs.GetInt("SimpleMoveMode"));
+			Game.Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_SimpleToggle");
+			Assert.Equal(1, PlayerPrefs.GetInt("SimpleMoveMode"));
+		}
+
+		// Icons that no bundle holds load as blank textures: the shop's icons take their size.
+		[Fact]
+		public void TheShopsMissingIconsLoadAsBlankTextures()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_MainMenu/BuyBtn");
+			Game.Frames(10);
+			var items = Engine.FindByPath("Lobby/UITop/IapUI_uGui(Clone)").GetComponentsInChildren<IapItemUGUI>();
+			Assert.NotEmpty(items);
+			Assert.All(items, i => Assert.True(i.transform.Find("m_AspectRatioIcon").GetComponent<AspectRatioFitter>().enabled));
+		}
+
+		// Paints that no bundle holds show as blank textures, the loading spinner a blank one until then.
+		[Fact]
+		public void ThePaintListsMissingPaintsShowBlankTextures()
+		{
+			Game.Relogin(a => a.Level = 3);
+			Game.Player("click SingleModeUI/Button_DeathMatchMode");
+			Game.RunUntil(() => BattlePrepare.Instance != null && BattlePrepare.Instance.CurrentTank != null, 5, "battle preparation");
+			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/DecalBtn");
+			Game.RunUntil(() => DecalPaint.Instance != null && DecalPaint.Instance.Buttons.Count > 0, 5, "the paints");
+			Game.Frames(10);
+			Assert.All(DecalPaint.Instance.Buttons.Where(b => b.isActiveAndEnabled), b => Assert.NotNull(b.MainTexture.texture));
+		}
+	}
+}
