@@ -598,6 +598,7 @@ public static class UnityPlayer
 			try { if (prop != null && prop.PropertyType == typeof(string)) text += " \"" + prop.GetValue(c) + "\""; }
 			catch (System.Reflection.TargetInvocationException) { }
 			if (c is UnityEngine.UI.Toggle toggle) text += toggle.isOn ? " [on]" : " [off]";
+			if (c is TabButton tab) text += tab.isOn ? " [on]" : " [off]";
 		}
 		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + text);
 		for (int i = 0; i < t.childCount; i++)

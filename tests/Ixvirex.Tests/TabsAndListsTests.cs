@@ -85,6 +85,16 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.DoneMissions.Contains("day_battle"), 5, "the mission given up");
 		}
 
+		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
+		[Fact]
+		public void TheCameraSensitivityTypedIntoItsSliderIsKept()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Sidebar/SettingBtn");
+			Game.Player("type Lobby/UITop/LobbyOptionUI(Clone)/m_CameraSensitivity 0.7");
+			Assert.Equal(0.7f, PlayerPrefs.GetFloat("CameraSensitivity"));
+		}
+
 		// The garage's second tank, picked by its place in the list: too little money is refused, enough unlocks it.
 		[Fact]
 		public void TheSecondTankInTheGarageIsRefusedForMoneyThenUnlocked()
