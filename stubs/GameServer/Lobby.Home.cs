@@ -164,7 +164,7 @@ namespace GameServer
 			var tags = new List<string>();
 			if (a.Inbox.Count > 0) tags.Add("gift_box");
 			if (Achievements(a).Any(m => (int)m["flag"] == 1)) tags.Add("achievement_mission");
-			if (DayMissionList(a).Any(m => (int)m["flag"] == 2)) tags.Add("day_mission");
+			if (DayMissionList(a).Any(m => (int)m["flag"] == 1)) tags.Add("day_mission");
 			if (a.Mails.Any(m => !m.Read)) tags.Add("mail");
 			if (a.Invites.Count > 0) tags.Add("friend_invite");
 			c.Send("exclamation_prompt", new object[] { 1, tags });
@@ -387,14 +387,14 @@ namespace GameServer
 			Money(c);
 		}
 
-		// The daily random missions follow the account's battles and kills; "flag" 0 running, 1 taken, 2 can take.
+		// The daily random missions follow the account's battles and kills; "flag" 0 running, 1 can take, 2 taken (the client's MissionFlag).
 		List<Dictionary<string, object>> DayMissionList(Account a)
 		{
 			var goals = new[] { ("day_battle", 1, a.Battles, 3), ("day_kill", 2, a.Kills, 5), ("day_win", 3, a.Win, 2) };
 			return goals.Select(g => new Dictionary<string, object>
 			{
 				{ "m_id", g.Item1 }, { "difficult", g.Item2 }, { "num", Math.Min(g.Item3, g.Item4) }, { "condition", g.Item4 }, { "money", g.Item2 * 500 },
-				{ "flag", a.DoneMissions.Contains(g.Item1) ? 1 : g.Item3 >= g.Item4 ? 2 : 0 }, { "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+				{ "flag", a.DoneMissions.Contains(g.Item1) ? 2 : g.Item3 >= g.Item4 ? 1 : 0 }, { "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
 				{ "giftbox_id1", "R02" }, { "reset_flag", 0 }, { "link_page", 15 },
 			}).ToList();
 		}
@@ -413,7 +413,7 @@ namespace GameServer
 		void CompleteDayMission(Connection c, JArray args)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
-			if (mission == null || (int)mission["flag"] != 2)
+			if (mission == null || (int)mission["flag"] != 1)
 			{
 				c.Send("complete_day_mission", new object[] { 0, "The mission is not finished." });
 				return;
@@ -428,7 +428,7 @@ namespace GameServer
 		void GiveUpMission(Connection c, JArray args, string reply, int cash)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
-			if (mission == null || (int)mission["flag"] == 1)
+			if (mission == null || (int)mission["flag"] == 2)
 				c.Send(reply, new object[] { 0, "No such mission." });
 			else if (!Pay(c.Account, 1, cash))
 				c.Send(reply, new object[] { 0, NoMoney });

@@ -1,3 +1,4 @@
+using System.Linq;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,24 +66,30 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/m_TitleText") == "Sack of gold", 5, "the gold offers again");
 		}
 
-		// The mission window's lists: an achievement reached is taken for its money, a daily mission given up.
+		// The mission window's row of the mission titled so (the list orders them by state), or null.
+		static string MissionRow(string list, string title) =>
+			Enumerable.Range(0, 3).Select(i => Row(list, i, "")).FirstOrDefault(row => Text(row + "TitleText") == title);
+
+		// The mission window's lists: an achievement reached and a daily mission done are taken for their money, another given up.
 		[Fact]
 		public void TheMissionListsListMissionsToCompleteAndGiveUp()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
-			// Reached achievements are listed first.
-			Game.RunUntil(() => Text(Row(Window + "AchievemnetPanel", 0, "TitleText")) == "ach_level5", 5, "the achievements");
+			Game.RunUntil(() => MissionRow(Window + "AchievemnetPanel", "ach_level5") != null, 5, "the achievements");
 			int money = account.GMoney;
-			Game.Player("click " + Row(Window + "AchievemnetPanel", 0, "Button"));
+			Game.Player("click " + MissionRow(Window + "AchievemnetPanel", "ach_level5") + "Button");
 			Game.RunUntil(() => account.GMoney == money + 1000, 5, "the achievement's money");
 			Game.Player("click " + Window + "TabGroup/Tab2");
-			Game.RunUntil(() => Text(Row(Window + "MissionPanel", 0, "TitleText")) == "day_battle", 5, "the daily missions");
-			Game.Player("click " + Row(Window + "MissionPanel", 0, "Button"));
+			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "day_battle") != null, 5, "the daily missions");
+			Game.Player("click " + MissionRow(Window + "MissionPanel", "day_battle") + "Button");
+			Game.RunUntil(() => account.GMoney == money + 1500, 5, "the daily mission's money");
+			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "day_kill") != null, 5, "the daily missions again");
+			Game.Player("click " + MissionRow(Window + "MissionPanel", "day_kill") + "Button");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the give-up question
-			Game.RunUntil(() => account.DoneMissions.Contains("day_battle"), 5, "the mission given up");
+			Game.RunUntil(() => account.DoneMissions.Contains("day_kill"), 5, "the mission given up");
 		}
 
 		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
