@@ -713,6 +713,7 @@ public static class UnityPlayer
 			try { if (prop != null && prop.PropertyType == typeof(string)) text += " \"" + prop.GetValue(c) + "\""; }
 			catch (System.Reflection.TargetInvocationException) { }
 			if (c is UnityEngine.UI.Toggle toggle) text += toggle.isOn ? " [on]" : " [off]";
+			if (c is TabButton tab) text += tab.isOn ? " [on]" : " [off]";
 		}
 		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
 		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + text);
