@@ -91,8 +91,8 @@ public class ClientObserver : MonoBehaviour
 
 		FriendRoom friendRoom = FriendRoom.Instance;
 		// Reassigned on every judge-ready before the level load, so a true from an earlier
-		// friend-room match never carries over.
-		IsFriendRoomMatch = friendRoom != null && friendRoom.IsActive;
+		// friend-room match never carries over. The V3 lobby's room is MultiRoomUI.
+		IsFriendRoomMatch = friendRoom != null && friendRoom.IsActive || MultiRoomUI.MULTI_MODE_CHECK;
 
         LevelLoader.LazyLoad(Client.Instance.JudgeAddress,
                              Client.Instance.JudgePort, 

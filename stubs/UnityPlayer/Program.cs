@@ -162,11 +162,15 @@ public static class UnityPlayer
 			Child<UnityEngine.UI.Button>(row, "EditBtn"); row.gameObject.SetActive(false); return row; } },
 		// The friend room (V3): each panel's and seat's canvas group on its root, which hides the panel and stops its clicks; the room's seats
 		// (two a side for 2v2, five for 5v5); the number pad's digit buttons (0-9, each labelled with its digit) and the six places of a room number.
+		// The V3 lobby's friend room is MultiRoomUI: the old (DFGUI) lobby's room, which hears the same replies, is not in it.
+		{ "Lobby2.FriendRoom", lobby => Engine.Unset },
 		{ "MultiRoomUI.m_CanvasGroup", RootGroup },
 		{ "NumberPadUI.m_CanvasGroup", RootGroup },
 		{ "RoomKickUI.m_CanvasGroup", RootGroup },
 		{ "RoomInviteUI.m_CanvasGroup", RootGroup },
 		{ "RoomMemberUI.m_Render", RootGroup },
+		{ "RoomMemberUI.m_TweenOpacity", seat => { var fade = Child<DaikonForge.Tween.Components.TweenFloatProperty>(seat, "m_TweenOpacity"); fade.StartValue = 0f; fade.EndValue = 1f;
+			fade.Duration = 0.3f; fade.Target = (Component)RootGroup(seat); fade.MemberName = "alpha"; return fade; } },
 		{ "MultiRoomUI.BluePlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "BluePlayer", 2)) },
 		{ "MultiRoomUI.RedPlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "RedPlayer", 2)) },
 		{ "MultiRoomUI.Blue5Players", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "Blue5Player", 5)) },

@@ -80,8 +80,9 @@ namespace Ixvirex.Tests
 			writer.WriteLine("apply_legion [\"" + Client.Instance.SessionInfo.LegionID + "\",\"3\",\"" + Newtonsoft.Json.Linq.JArray.Parse(reply.Substring(15))[1]["userid"] + "\"]");
 			ChatVO application = null;
 			Game.RunUntil(() => (application = Client.Instance.LegionChatList.Find(c => c.ChatCmdKey == ChatVO.CmdKey.Apply)) != null, 5, "the application");
-			Game.Player("click Lobby/m_MainMenu/ChatBtn");
-			Game.Player("click Lobby/ThisPanel/Strip/Tab1");
+			// The old (DFGUI) chat holds the application's agree; the V3 lobby's chat button opens U_ChatManager, whose rows have none.
+			ChatManager.Open((int)Channel.Legion);
+			Game.Frames(5);
 			Game.Player("click " + Engine.PathOf(Engine.FindByPath("Lobby/ThisPanel/ChannelPanel/ChatItem").GetComponent<ChatItem>().CheckBox.AgreeBtn.gameObject));
 			Game.Frames(10);
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");

@@ -50,6 +50,9 @@ namespace DaikonForge.Tween.Components
 		public T StartValue { get { return startValue; } set { startValue = value; } }
 		public T EndValue { get { return endValue; } set { endValue = value; } }
 		public T CurrentValue { get; private set; }
+		/// <summary>The component and its public member (property or field) that the tween moves, as the Inspector names them; none: the value alone.</summary>
+		public Component Target { get; set; }
+		public string MemberName { get; set; }
 
 		public override bool IsPlaying
 		{
@@ -81,6 +84,14 @@ namespace DaikonForge.Tween.Components
 		protected virtual void Apply(T value)
 		{
 			CurrentValue = value;
+			if (Target != null && !string.IsNullOrEmpty(MemberName))
+			{
+				var property = Target.GetType().GetProperty(MemberName);
+				if (property != null)
+					property.SetValue(Target, value, null);
+				else
+					Target.GetType().GetField(MemberName).SetValue(Target, value);
+			}
 		}
 	}
 
