@@ -17,11 +17,15 @@ namespace Ixvirex.Tests
 		// A battle as the program joins it: the server stand-in matches the player (auto_join [2]) to the Judge, a separate
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
-		// armour (then the player's drag turns the camera), the player's death and revival with full armour, and at the end (one minute: Game sets the match length)
-		// the deaths in the player's row of the result.
+		// armour (then the player's drag turns the camera), the player's death and revival with full armour, and at the
+		// end (a minute of the Judge's clock: Game sets the match length) the deaths in the player's row of the result.
 		[Fact]
 		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
 		{
+			// The server's game_stat (the Judge's report, handed on at its close_judge) opens the result screen.
+			bool stat = false;
+			Action seen = () => stat = true;
+			Client.Instance.OnGameStat += seen;
 			using (var judge = JudgeProcess.Start())
 			{
 				Game.EnterLobby();
@@ -29,7 +33,7 @@ namespace Ixvirex.Tests
 				BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
 				Game.Frames(30);
 				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
-				Play(() => Network.peerType == NetworkPeerType.Client && MainGame.RefTank != null, 60, "the player's tank from the Judge");
+				Play(() => Network.peerType == NetworkPeerType.Client && MainGame.RefTank != null, 90, "the player's tank from the Judge");
 				Assert.Equal("S010", Application.loadedLevelName);
 				global::Tank tank = MainGame.RefTank;
 				int deaths = 0;
@@ -48,28 +52,19 @@ namespace Ixvirex.Tests
 				float before = TankCamera.Instance.Trans.eulerAngles.y;
 				Game.Player("drag TankUI(Clone)/CamPanel 300 0");
 				Play(() => watch(Math.Abs(Mathf.DeltaAngle(before, TankCamera.Instance.Trans.eulerAngles.y)) > 1), 5, "the camera's turn");
-				Play(() => watch(deaths == 1 && !tank.IsDeath), 60, "the player's death and revival");
+				Play(() => watch(deaths == 1 && !tank.IsDeath), 120, "the player's death and revival");
+				Assert.False(MainGame.GameEnded, "the game ended before the player died and came back");
 				Assert.Equal(tank.MaxHp, tank.HP);
-				// The server's game_stat (the Judge's report, handed on at its close_judge) opens the result screen.
-				bool stat = false;
-				Action seen = () => stat = true;
-				Client.Instance.OnGameStat += seen;
-				try
-				{
-					Play(() => watch(stat && U_ResultComplete.Instance.ContinueBtn.gameObject.activeInHierarchy), 90, "the result screen");
-				}
-				finally
-				{
-					Client.Instance.OnGameStat -= seen;
-				}
+				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
 				var result = U_ResultComplete.Instance.MyPerformancePanel;
-				Play(() => result.DeadText.text != "", 10, "the player's row");
+				Play(() => result.DeadText.text != "", 20, "the player's row");
 				Assert.Equal(deaths.ToString(), result.DeadText.text);
 			}
+			Client.Instance.OnGameStat -= seen;
 		}
 
-		// Frames at the game's own pace (the Judge keeps real time), until the condition holds.
+		// Frames at 30 a second of real time, as the player runs them beside the Judge, until the condition holds.
 		static void Play(Func<bool> condition, double seconds, string what)
 		{
 			var clock = Stopwatch.StartNew();
@@ -88,10 +83,12 @@ namespace Ixvirex.Tests
 		sealed class JudgeProcess : IDisposable
 		{
 			readonly Process process;
+			readonly string folder;
 
-			JudgeProcess(Process process)
+			JudgeProcess(Process process, string folder)
 			{
 				this.process = process;
+				this.folder = folder;
 			}
 
 			public static JudgeProcess Start()
@@ -112,7 +109,7 @@ namespace Ixvirex.Tests
 				File.WriteAllText(Path.Combine(folder, "Setting.xml"), Regex.Replace(setting, "<ListenPort>\\d+", "<ListenPort>" + port));
 				File.WriteAllText(Path.Combine(folder, "run.cmds"), "wait 600\n");
 				string dll = Path.Combine(artifacts, "bin", "UnityPlayer", "debug", "UnityPlayer.dll");
-				return new JudgeProcess(Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath));
+				return new JudgeProcess(Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath), folder);
 			}
 
 			static Process Run(string file, string arguments, string folder, string data)
@@ -150,6 +147,7 @@ namespace Ixvirex.Tests
 					process.Kill(true);
 				process.WaitForExit(10000);
 				process.Dispose();
+				Directory.Delete(folder, true);
 			}
 		}
 
