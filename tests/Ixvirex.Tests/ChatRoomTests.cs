@@ -124,6 +124,12 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Seat(other.Account) != null, 5, "the player who joined");
 			Assert.Contains(Seat(other.Account), MultiRoomUI.Instance.RedPlayers);
 			Assert.Equal(other.Nick, Engine.FindByPath(Engine.PathOf(Seat(other.Account).gameObject) + "/m_Nickname").GetComponent<Text>().text);
+			Game.RunUntil(() => Seat(other.Account).GetComponent<CanvasGroup>().alpha == 1f, 5, "the seat shown");
+
+			Game.Player("click " + Room + "m_InviteBtn");
+			Game.Player("click Lobby/UITop/RoomInviteUI(Clone)/WorldBtn");
+			Game.RunUntil(() => Alerted(Localization2.Localize("team013")), 5, "the invite's answer");
+			Assert.False(RoomInviteUI.IsVisible);
 
 			Game.Player("click " + Room + "m_ChangeSideBtn");
 			Game.RunUntil(() => MultiRoomUI.Instance.RedPlayers.Contains(Seat(me)), 5, "the other side");
