@@ -95,7 +95,7 @@ namespace GameServer
 		}
 
 		// data/Accounts.json: the seeded accounts, each with Account's fields, VipDays (a VIP running that many days from the
-		// start) and Tactic (its tactics troop).
+		// start), Tactic (its tactics troop) and Legion (one it leads).
 		void Seed()
 		{
 			var file = Path.Combine(dataPath, "Accounts.json");
@@ -107,6 +107,15 @@ namespace GameServer
 				a.Inbox.ForEach(g => g.Bid = NextBid());
 				if (o["Tactic"] != null) tactics[a.Id] = o["Tactic"].ToObject<Tactic>();
 				accounts[a.Id] = a;
+				if (o["Legion"] != null)
+				{
+					var legion = o["Legion"].ToObject<Legion>();
+					legion.Id = a.LegionId = (++legionCount).ToString();
+					legion.Leader = a.Id;
+					legion.Members.Add(a.Id);
+					legion.Positions[a.Id] = 1;
+					legions[legion.Id] = legion;
+				}
 			}
 		}
 

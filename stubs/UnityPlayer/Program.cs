@@ -154,6 +154,8 @@ public static class UnityPlayer
 		{ "U_PersonalInfoUI.Tab", info => TabStrip(info, "Tab", 2) },
 		// The legion search's own panel (not the legion window) and the search detail's position badge holding its label.
 		{ "U_Search.SearchPanel", search => Child<UGUIContainer>(search, "SearchPanel") },
+		// The legion editor, which the view hides itself to open: beside the view, not in it.
+		{ "U_View.EditorUI", view => Child<U_EditorUI>(view.transform.parent, "EditorUI") },
 		{ "U_LegionSearchDetailUI.CurrentPosition", detail => Child<UnityEngine.UI.Text>(Child<UnityEngine.UI.Image>(detail, "Position"), "CurrentPosition") },
 		// The chat window's tab buttons (world, legion, invite, report) and its channel list with the row tile.
 		{ "ChatManager.Strip", chat => { var strip = Child<dfTabstrip>(((ChatManager)chat).ThisPanel, "Strip"); Children<dfButton>(strip, "Tab", 4); return strip; } },
