@@ -72,11 +72,11 @@ namespace Ixvirex.Tests
 		}
 
 		// After the login the lobby opens on its announcements (lobby_banner), then on what its queue shows next (a level's
-		// unlocks, the special offer); the player closes each with the back key.
+		// unlocks, the special offer, the news page); the player closes each with the back key until the mode cards are on top.
 		static void OpenLobby(Func<bool> loggedIn)
 		{
 			RunUntil(() => Application.loadedLevelName == "NewLobby" && loggedIn() && UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
-			for (int i = 0; i < 3 && (i == 0 || UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK) || UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_PETTY_GIFT)); i++)
+			for (int i = 0; i < 5 && (i == 0 || !UIPanelManager.CheckPopItemIsLast(UIEnum.UI.SINGLE_MODE_UI)); i++)
 			{
 				Player("press Escape");
 				Frames(30);
