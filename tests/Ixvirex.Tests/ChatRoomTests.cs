@@ -139,7 +139,7 @@ namespace Ixvirex.Tests
 			Click(Engine.FindByPath(Engine.PathOf(Seat(other.Account).gameObject) + "/m_KickBtn"));
 			Game.Player("click Lobby/UITop/RoomKickUI(Clone)/m_KickOkBtn");
 			Game.RunUntil(() => Seat(other.Account) == null, 5, "the kicked player gone");
-			Assert.Equal("You were removed from the room.", (string)other.Read("friend_room_to_lobby")[0]);
+			Assert.Equal("30004", (string)other.Read("friend_room_to_lobby")[0]);
 
 			Game.Player("click " + Room + "m_CloseBtn");
 			Assert.False(MultiRoomUI.IsVisible);

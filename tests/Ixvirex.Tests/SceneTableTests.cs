@@ -79,6 +79,10 @@ namespace Ixvirex.Tests
 			Game.Load("NewLoad");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
 			Game.Player("press Escape");
+			Game.Frames(30);
+			// The news page, where one is shown at once, comes before the unlock list.
+			if (UIPanelManager.CheckPopItemIsLast(UIEnum.UI.ANNOUNCE))
+				Game.Player("press Escape");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK), 5, "the unlock list");
 			Assert.NotEmpty(Ixvirex.Tank.UI.V3.ContentUnlockUI.Instance.GetComponentsInChildren<Ixvirex.Tank.UI.V3.UnlockItem>());
 		}
