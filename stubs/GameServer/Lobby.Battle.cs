@@ -235,8 +235,8 @@ namespace GameServer
 			}
 		}
 
-		// The battle room the Judge still runs with the account in it (its game not reported over), or null.
-		Room RunningRoom(Account a) => rooms.Values.FirstOrDefault(r => r.Judge != null && r.Teams.ContainsKey(a.Id) && r.TeamScores.Count == 0);
+		// The battle room a registered Judge still runs with the account in it (its game not reported over), or null.
+		Room RunningRoom(Account a) => rooms.Values.FirstOrDefault(r => judges.Contains(r.Judge) && r.Teams.ContainsKey(a.Id) && r.TeamScores.Count == 0);
 
 		// to_lobby: a player leaving a running battle stays in it (session_status 2, the lobby offers to go back); else it leaves its rooms.
 		void ToLobby(Connection c, JArray args)

@@ -69,12 +69,18 @@ namespace Ixvirex.Tests
 			OpenLobby(() => true);
 		}
 
-		// After the login the lobby opens on its announcements (lobby_banner); the player closes them with the back key.
+		// After the login the lobby opens on its banners (lobby_banner); the player closes them with the back key.
 		static void OpenLobby(Func<bool> loggedIn)
 		{
 			RunUntil(() => Application.loadedLevelName == "NewLobby" && loggedIn() && UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
 			Player("press Escape");
 			Frames(30);
+			// Past the tutorial, its announcement (lobby_announce_new) follows, which the back key closes too.
+			if (UIPanelManager.CheckUIExist(UIEnum.UI.ANNOUNCE))
+			{
+				Player("press Escape");
+				Frames(30);
+			}
 		}
 
 		/// <summary>The player's server account, set up and then logged in again so the client reads it.</summary>
