@@ -143,8 +143,6 @@ public static class UnityPlayer
 		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
 		// The new-user bonus's reward animation, set in the prefab to show that bonus.
 		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
-		// The lobby prompts' button the list copies (a hidden child).
-		{ "Job.m_JobBtnPrefab", job => { var button = new GameObject("JobBtn"); button.SetActive(false); button.transform.SetParent(job.transform, false); button.AddComponent<JobBtn>(); return button; } },
 		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
 		{ "Upgrade2.Tweens", upgrade => new System.Collections.Generic.List<Lobby2TweenPosition> { UpgradeTween(upgrade) } },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
