@@ -73,7 +73,7 @@ namespace GameServer
 				.Where(r => r != null).Sum(r => (int)r["Hp"] + (int)r["Atk"] + (int)r["Def"] + (int)r["Spd"]);
 		}
 
-		// get_stronghold_info ["WM01"]: [1, id, {scores, end_time, best players}, {num, win}].
+		// get_stronghold_info ["wm01"] (the map point's id, "wm" and the point's number, as TacticsMap names it): [1, id, {scores, end_time, best players}, {num, win}].
 		void StrongholdInfo(Connection c, JArray args)
 		{
 			var id = Arg(args, 0);

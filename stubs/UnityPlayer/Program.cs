@@ -174,6 +174,10 @@ public static class UnityPlayer
 		{ "Tactics.FormationSprites", tactics => new Sprite[5] },
 		{ "Tactics.TerrainSprites", tactics => new Sprite[5] },
 		{ "Tactics.Flags", tactics => new[] { new Tactics.FlagSprite { name = "OT" } } },
+		// The war map's points (as WarMap's rows, "wm01" ..): each point named by its number, its collider on a child.
+		{ "TacticsMap.m_BattlePoints", WarMapPoints },
+		{ "TacticsMap.m_FontNumSprites", map => new Sprite[12] },
+		{ "TacticsMapPointPanel.m_NumImages", panel => Children<UnityEngine.UI.Image>(panel, "m_NumImage", 3) },
 		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
@@ -299,6 +303,23 @@ public static class UnityPlayer
 		tween.Control = Child<dfPanel>(upgrade, "Page");
 		tween.Control.IsVisible = false;
 		return tween;
+	}
+
+	// The war map's points (TacticsMap's private BattlePoint): the point "01", "02" .. with an animator, and a collider child that is clicked.
+	static object WarMapPoints(Component map)
+	{
+		var type = map.GetType().GetField("m_BattlePoints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).FieldType.GetElementType();
+		var points = System.Array.CreateInstance(type, 2);
+		for (int i = 0; i < points.Length; i++)
+		{
+			var point = Child<Animator>(map, (i + 1).ToString("00"));
+			var entry = Activator.CreateInstance(type, true);
+			type.GetField("transform").SetValue(entry, point.transform);
+			type.GetField("animator").SetValue(entry, point);
+			type.GetField("collider").SetValue(entry, Child<BoxCollider>(point, "Collider"));
+			points.SetValue(entry, i);
+		}
+		return points;
 	}
 
 	// A child object holding a component that a prefab's list names.
@@ -529,7 +550,7 @@ public static class UnityPlayer
 	{
 		var go = Target(path);
 		if (go == null) return;
-		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current) { pointerPress = go }, ExecuteEvents.pointerClickHandler);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
