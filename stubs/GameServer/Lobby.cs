@@ -16,9 +16,7 @@ namespace GameServer
 	public class Account
 	{
 		public string Id, Password, Nick = "", Flag = "others", Machine, TankNo = "9001", LegionId = "0";
-		// A new account's level: env GAMESERVER_START_LEVEL, default 1 (a run that needs a mode the level opens).
-		public static readonly int StartLevel = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_START_LEVEL"), out var level) ? level : 1;
-		public int Level = StartLevel, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
+		public int Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
 		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, DriverScore, NextSerial = 1, Battles;
 		public bool Trial;
 		public Dictionary<string, Tank> Tanks = new Dictionary<string, Tank> { { "9001", new Tank { Id = "9001" } } };
