@@ -13,12 +13,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ARenameWithoutMoneyOnTheServerAlertsItsError()
 		{
-			Game.EnterLobby();
-			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
-			account.Cash = 100;
-			Game.Load("NewLoad");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Cash == 100, 40, "the lobby");
-			Game.Frames(30);
+			var account = Game.Relogin(a => a.Cash = 100);
 			Game.Player("click Lobby/m_Info/ProfileBtn1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
