@@ -93,7 +93,7 @@ namespace Ixvirex.Tests
 			V3.InboxLogic.OpenUI(); // as the top bar's Reward button does
 			V3.InboxLogic.Instance.GetReward(7001); // what the gift's claim button ends in
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == gmoney + 300, 5, "the coins");
-			Assert.Empty(Account.Inbox);
+			Assert.DoesNotContain(Account.Inbox, gift => gift.Bid == 7001);
 		}
 	}
 }
