@@ -78,16 +78,16 @@ namespace Ixvirex.Tests
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
-			Game.RunUntil(() => MissionRow(Window + "AchievemnetPanel", "ach_level5") != null, 5, "the achievements");
+			Game.RunUntil(() => MissionRow(Window + "AchievemnetPanel", "Reach level 5") != null, 5, "the achievements");
 			int money = account.GMoney;
-			Game.Player("click " + MissionRow(Window + "AchievemnetPanel", "ach_level5") + "Button");
+			Game.Player("click " + MissionRow(Window + "AchievemnetPanel", "Reach level 5") + "Button");
 			Game.RunUntil(() => account.GMoney == money + 1000, 5, "the achievement's money");
 			Game.Player("click " + Window + "TabGroup/Tab2");
-			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "day_battle") != null, 5, "the daily missions");
-			Game.Player("click " + MissionRow(Window + "MissionPanel", "day_battle") + "Button");
+			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "Fight battles") != null, 5, "the daily missions");
+			Game.Player("click " + MissionRow(Window + "MissionPanel", "Fight battles") + "Button");
 			Game.RunUntil(() => account.GMoney == money + 1500, 5, "the daily mission's money");
-			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "day_kill") != null, 5, "the daily missions again");
-			Game.Player("click " + MissionRow(Window + "MissionPanel", "day_kill") + "Button");
+			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "Destroy enemy tanks") != null, 5, "the daily missions again");
+			Game.Player("click " + MissionRow(Window + "MissionPanel", "Destroy enemy tanks") + "Button");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the give-up question
 			Game.RunUntil(() => account.DoneMissions.Contains("day_kill"), 5, "the mission given up");
 		}

@@ -15,7 +15,7 @@ namespace Ixvirex.Tests
 			.Concat(r.GetComponentsInChildren<dfLabel>(true).Select(l => l.Text))).Where(t => t != null && Key.IsMatch(t)).ToArray();
 
 		[Fact]
-		public void TheLobbyBattlePreparationAndProfileShowTextsNotKeys()
+		public void TheLobbyBattlePreparationProfileAndAccountBindingShowTextsNotKeys()
 		{
 			Game.EnterLobby();
 			Game.Player("click SingleModeUI/Button_DeathMatchMode");
@@ -24,6 +24,11 @@ namespace Ixvirex.Tests
 			Game.Player("press Escape");
 			Game.Player("click Lobby/m_Info/ProfileBtn1");
 			Game.RunUntil(() => Object.FindObjectOfType<Ixvirex.Tank.UI.V3.MyStateUI2>()?.BadgeNameText.text.Length > 0, 5, "the profile");
+			Assert.Empty(RawKeys());
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_BindingBtn");
+			Game.RunUntil(() => Object.FindObjectOfType<Ixvirex.Tank.UI.V3.AccountBinding>()?.BindBtn.interactable == true, 5, "the linked logins");
+			Game.Player("click Lobby/UITop/AccountBinding(Clone)/BindBtn");
 			Assert.Empty(RawKeys());
 		}
 	}
