@@ -244,6 +244,24 @@ public static class UnityPlayer
 		{ "TacticsMap.m_BattlePoints", WarMapPoints },
 		{ "TacticsMap.m_FontNumSprites", map => new Sprite[12] },
 		{ "TacticsMapPointPanel.m_NumImages", panel => Children<UnityEngine.UI.Image>(panel, "m_NumImage", 3) },
+		// The stronghold panel's side panels (the two sides' backgrounds, a troop's five tanks) and the buttons the prefabs wire: the menu's
+		// functions, the stronghold's battle, the enemy list's refresh-or-battle button and its competitor toggles.
+		{ "TeamInfoPanel.m_BackgroundSprites", panel => new Sprite[2] },
+		{ "TeamInfoPanel.m_TankDrivers", panel => Children<TankDriverPanel>(panel, "m_TankDriver", 5) },
+		{ "TankDriverPanel.m_TankIcon", panel => Child<uGUILoadTankIcon>(panel, "m_TankIcon") },
+		{ "TankDriverPanel.m_DriverFigure", panel => Child<uGUILoadDriverFigure>(panel, "m_DriverFigure") },
+		{ "MainMenu.m_MenuFunctionPanel", TacticsFunctions },
+		{ "BattlePointInfo.m_BattleButton", info => InspectorButton(info, "m_BattleButton", ((BattlePointInfo)info).StartBattleButton_OnClicked) },
+		{ "MatchPanel.m_BattleButton", match => InspectorButton(match, "m_BattleButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
+		{ "MatchPanel.m_RefreshCompetitorButton", match => InspectorButton(match, "m_RefreshCompetitorButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
+		{ "MatchPanel.m_Competitors", match => System.Array.ConvertAll(Children<Competitor>(match, "m_Competitor", 3), competitor => { var toggle = competitor.gameObject.AddComponent<UnityEngine.UI.Toggle>();
+			toggle.group = match.GetComponentInChildren<UnityEngine.UI.ToggleGroup>(); toggle.onValueChanged.AddListener(on => ((MatchPanel)match).CompetitorToggles_CheckChanged()); return competitor; }) },
+		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
+		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
+		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
+			Child<TacticsBattleReward>(record, "m_RewardPage"), Child<TacticsBattlePower>(record, "m_PowerPage") } },
+		{ "TacticsBattlePower.m_BattlePowerElements", power => Children<BattlePowerElement>(power, "m_BattlePowerElement", 24) },
+		{ "TacticsBattleRanking.m_RankingElementPrefab", ranking => Child<BattleRecordRankingPanel>(ranking, "m_RankingElementPrefab").gameObject },
 		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
@@ -409,6 +427,36 @@ public static class UnityPlayer
 		var child = Child<T>(owner, name);
 		child.gameObject.tag = tag;
 		return child;
+	}
+
+	// The war menu's function panel with its buttons (troops, war record, fuel, secretary, back to the lobby), wired to the menu.
+	static object TacticsFunctions(Component menu)
+	{
+		var main = (MainMenu)menu;
+		var panel = Child<FunctionPanel>(menu, "m_MenuFunctionPanel");
+		InspectorButton(panel, "m_TroopButton", main.Function_TroopButton_OnClicked);
+		InspectorButton(panel, "m_BattleRecordButton", main.Function_BattleRecordButton_OnClicked);
+		InspectorButton(panel, "m_MagnetButton", main.Function_MagnetButton_OnClicked);
+		InspectorButton(panel, "m_SecretaryButton", main.Function_SecretaryButton_OnClicked);
+		InspectorButton(panel, "m_BackButton", main.Function_BackButton_OnClicked);
+		return panel;
+	}
+
+	// The war record's toggles in its toggle group, each wired to its page.
+	static object WarRecordToggles(Component panel)
+	{
+		var record = (TacticsBattleRecord)panel;
+		var changes = new UnityEngine.Events.UnityAction<bool>[] { record.WorldStatusToggle_OnStateChanged, record.TeamRankingToggle_OnStateChanged, record.RewardToggle_OnStateChanged,
+			record.PowerToggle_OnStateChanged, record.PrevBattleResultToggle_OnStateChanged, record.PrevBattleRankingToggle_OnStateChanged };
+		var names = new[] { "WorldStatusToggle", "TeamRankingToggle", "RewardToggle", "PowerToggle", "PrevBattleResultToggle", "PrevBattleRankingToggle" };
+		var group = panel.GetComponentInChildren<UnityEngine.UI.ToggleGroup>();
+		var toggles = new UnityEngine.UI.Toggle[names.Length];
+		for (int i = 0; i < names.Length; i++)
+		{
+			toggles[i] = InspectorToggle(panel, names[i], changes[i]);
+			toggles[i].group = group;
+		}
+		return toggles;
 	}
 
 	// The war map's points (TacticsMap's private BattlePoint): the point "01", "02" .. with an animator, and a collider child that is clicked.
