@@ -256,6 +256,11 @@ public static class UnityPlayer
 		{ "MatchPanel.m_RefreshCompetitorButton", match => InspectorButton(match, "m_RefreshCompetitorButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
 		{ "MatchPanel.m_Competitors", match => System.Array.ConvertAll(Children<Competitor>(match, "m_Competitor", 3), competitor => { var toggle = competitor.gameObject.AddComponent<UnityEngine.UI.Toggle>();
 			toggle.group = match.GetComponentInChildren<UnityEngine.UI.ToggleGroup>(); toggle.onValueChanged.AddListener(on => ((MatchPanel)match).CompetitorToggles_CheckChanged()); return competitor; }) },
+		{ "PointGroundInfoPanel.m_EffectText", panel => Children<UnityEngine.UI.Text>(panel, "m_EffectText", 2) },
+		// The troop screen: a button per formation (FormationTable's two), the formation's five slots and its confirm button.
+		{ "TroopsArrangeUI.m_FormationBtnList", ui => new System.Collections.Generic.List<FormationButtion>(Children<FormationButtion>(ui, "m_FormationBtn", 2)) },
+		{ "TroopsArrangeUI.m_FormationSlotList", ui => new System.Collections.Generic.List<FormationSlotItem>(Children<FormationSlotItem>(ui, "m_FormationSlot", 5)) },
+		{ "TroopsArrangeUI.m_ConfirmBtn", ui => InspectorButton(ui, "m_ConfirmBtn", ((TroopsArrangeUI)ui).OnConfirmBtnClick) },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),

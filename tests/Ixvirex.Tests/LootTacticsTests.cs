@@ -133,5 +133,47 @@ namespace Ixvirex.Tests
 			Assert.Equal(string.Format(Localization2.instance.Get("war106"), "Not enough money."), Label("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText"));
 			Assert.Equal(0, account.Fuel);
 		}
+
+		// A click on the war map's first point (get_stronghold_info) opens the stronghold panel with each side's best troop and the battle button.
+		[Fact]
+		public void AStrongholdShowsEachSidesBestTroop()
+		{
+			EnterTactics(a => { });
+			Game.Player("click TacticWorld/01/Collider");
+			const string east = "TacticsCanvas/BattlePointInfo/m_PointInformationPanel/m_InBattleInfoPanel/m_TeamInfoPanel0/m_TeamInfoPanel";
+			Game.RunUntil(() => Label(east + "/m_SideNameText") == Localization2.instance.Get("war012"), 10, "the stronghold's sides");
+			Assert.Equal(Game.Server.Lobby.FindAccount("rival").Nick, Label(east + "/m_BestTeamNameText"));
+			Assert.True(Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf);
+		}
+
+		// With a battle troop set (set_battle_array), the stronghold's battle button lists the other side's troops (weak_choice_enemy);
+		// the first chosen and the battle button pressed, weak_battle's report names both troops.
+		[Fact]
+		public void ChoosingAnEnemyAndBattlingGetsTheBattlesReport()
+		{
+			var account = EnterTactics(a => a.Fuel = 10);
+			Socket.WriteSocket(string.Format("set_battle_array [[\"F01\",[[\"{0}\",\"0\"]],\"1\"]]", System.Linq.Enumerable.First(account.Tanks.Values).Id));
+			Game.Player("click TacticWorld/01/Collider");
+			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf, 10, "the stronghold");
+			Game.Player("click TacticsCanvas/BattlePointInfo/m_BattleButton");
+			Game.RunUntil(() => Label("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
+			var enemy = Label("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
+			Assert.Contains(enemy, new[] { "Veteran", "Rival" });
+			Game.Player("click TacticsCanvas/MatchPanel/m_Competitor0");
+			Game.Player("click TacticsCanvas/MatchPanel/m_BattleButton");
+			Game.RunUntil(() => Tactics.Instance.PerformDatabase.AllowEnterGame, 10, "the battle");
+			Assert.Equal(new[] { account.Nick, enemy }, System.Array.ConvertAll(Tactics.Instance.PerformDatabase.TeamDataList, team => team.Name));
+		}
+
+		// The war record's ranking toggle (get_weak_rank) lists the players and the player's own row.
+		[Fact]
+		public void TheWarRecordsRankingShowsThePlayersRow()
+		{
+			var account = EnterTactics(a => { });
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_BattleRecordButton");
+			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
+			Game.RunUntil(() => Label("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
+			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
+		}
 	}
 }
