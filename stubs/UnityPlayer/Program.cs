@@ -257,6 +257,12 @@ public static class UnityPlayer
 		{ "MatchPanel.m_Competitors", match => System.Array.ConvertAll(Children<Competitor>(match, "m_Competitor", 3), competitor => { var toggle = competitor.gameObject.AddComponent<UnityEngine.UI.Toggle>();
 			toggle.group = match.GetComponentInChildren<UnityEngine.UI.ToggleGroup>(); toggle.onValueChanged.AddListener(on => ((MatchPanel)match).CompetitorToggles_CheckChanged()); return competitor; }) },
 		{ "PointGroundInfoPanel.m_EffectText", panel => Children<UnityEngine.UI.Text>(panel, "m_EffectText", 2) },
+		{ "PointGroundInfoPanel.m_PointZenPanel", panel => Child<PointZenPanel>(panel, "m_PointZenPanel") },
+		{ "PointZenPanel.m_ZenPanels", panel => Children<PointZenDetailPanel>(panel, "m_ZenPanel", 5) },
+		// The fuel panel's charge button and its confirm window's confirm button.
+		{ "ChargeMagnetPanel.m_ChargeButton", panel => InspectorButton(panel, "m_ChargeButton", ((ChargeMagnetPanel)panel).MagnetCharge_ChargeButton_OnClicked) },
+		{ "ChargeMagnetPanel.m_ConfirmWindowPanel", panel => { var window = Child<PanelEx>(panel, "m_ConfirmWindowPanel");
+			InspectorButton(window, "m_ConfirmButton", ((ChargeMagnetPanel)panel).ConfirmWindow_ConfirmClicked); return window; } },
 		// The troop screen: a button per formation (FormationTable's two), the formation's five slots and its confirm button.
 		{ "TroopsArrangeUI.m_FormationBtnList", ui => new System.Collections.Generic.List<FormationButtion>(Children<FormationButtion>(ui, "m_FormationBtn", 2)) },
 		{ "TroopsArrangeUI.m_FormationSlotList", ui => new System.Collections.Generic.List<FormationSlotItem>(Children<FormationSlotItem>(ui, "m_FormationSlot", 5)) },

@@ -175,5 +175,29 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Label("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
 		}
+
+		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation.
+		[Fact]
+		public void TheTroopButtonOpensTheFormations()
+		{
+			EnterTactics(a => { });
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
+			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
+			Assert.Equal("F01", Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
+		}
+
+		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.
+		[Fact]
+		public void TheFuelButtonsFillTheFuelUp()
+		{
+			var account = EnterTactics(a => { a.Fuel = 2; a.GMoney = 1000; });
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ChargeButton");
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
+			Game.RunUntil(() => Label("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText") == "10/10", 10, "the fuel");
+			Assert.Equal(10, account.Fuel);
+		}
 	}
 }
