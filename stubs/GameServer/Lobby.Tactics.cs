@@ -99,13 +99,14 @@ namespace GameServer
 			return new Dictionary<string, object> { { "nick", accounts[best.Key].Nick }, { "group", group }, { "score", best.Value.Score }, { "tankdriver", (members ?? new string[0][]).Where(m => m[0] != "0").ToArray() } };
 		}
 
-		// weak_choice_enemy: players of the other side with a troop; [type, [{userid, nick, legion_tag, battle_score, tank_driver}]] or [0, message].
+		// weak_choice_enemy: players of the other side with a troop; [type, [{userid, nick, legion_tag, battle_score, tank_driver, reward: a win's score, exp, coin}]] or [0, message].
 		void ChoiceEnemy(Connection c, JArray args)
 		{
 			var me = TacticOf(c.Account);
 			var enemies = tactics.Where(p => p.Value.Group != me.Group && p.Value.BattleArray != "" && accounts.ContainsKey(p.Key)).Take(3)
 				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "battle_score", TroopPower(p.Value, p.Value.BattleArray) },
-					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].FirstOrDefault(m => m[0] != "0") ?? new[] { "", "" } } }).ToArray();
+					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].FirstOrDefault(m => m[0] != "0") ?? new[] { "", "" } },
+					{ "reward", new[] { (int)Row("scoreMatch", "SM01")["Score"], 0, 0 } } }).ToArray();
 			c.Send("weak_choice_enemy", enemies.Length > 0 ? new object[] { 1, enemies } : new object[] { 0, "No enemy troop to fight yet." });
 		}
 

@@ -159,6 +159,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Label("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
 			var enemy = Label("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
 			Assert.Contains(enemy, new[] { "Veteran", "Rival" });
+			Assert.Equal("100", Label("TacticsCanvas/MatchPanel/m_Competitor0/m_ScoreRewardText"));
 			Game.Player("click TacticsCanvas/MatchPanel/m_Competitor0");
 			Game.Player("click TacticsCanvas/MatchPanel/m_BattleButton");
 			Game.RunUntil(() => Tactics.Instance.PerformDatabase.AllowEnterGame, 10, "the battle");
