@@ -177,7 +177,8 @@ namespace Ixvirex.Tests
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
 		}
 
-		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation.
+		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation and the player's tank
+		// with its TeamTable stats.
 		[Fact]
 		public void TheTroopButtonOpensTheFormations()
 		{
@@ -185,6 +186,7 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
 			Assert.Equal("F01", Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
+			Assert.Equal("9001", Tactics.Instance.TacticsDataInfo.OwnTankList[0].TankId);
 		}
 
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.
