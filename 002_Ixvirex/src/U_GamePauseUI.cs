@@ -224,11 +224,13 @@ public class U_GamePauseUI : UGUISingleton<U_GamePauseUI>
     }
 
     /// <summary>
-    /// Every session status, whatever its result, ends the Unity network connection.
+    /// Every session status, whatever its result, ends the Unity network connection and goes back
+    /// to the lobby.
     /// </summary>
     private void Instance_OnSessionStatus(int result, params string[] messages)
     {
         Network.Disconnect();
+        SceneMgr.LoadLevel(SceneMgr.SCENE_LOBBY);
     }
 
     /// <summary>

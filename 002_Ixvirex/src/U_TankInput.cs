@@ -20,6 +20,7 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     public Button SpFireBtn;
     public Button SpSwitchBtn;
     public Button PeriscopeBtn;
+    public Button SettingBtn;
     public RawImage SpFireIcon;
     public Image AttackCoolMask;
     public Image SPAttackCoolMask;
@@ -54,6 +55,8 @@ public class U_TankInput : UGUISingleton<U_TankInput>
         if (SpFireBtn != null) SpFireBtn.onClick.AddListener(() => { if (OnSpAttack != null) OnSpAttack(); Tutorial(t => t.SetSpFireClick()); });
         if (SpSwitchBtn != null) SpSwitchBtn.onClick.AddListener(() => Tutorial(t => t.SetSwitchSpClick()));
         if (PeriscopeBtn != null) PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
+        // The setting button opens the pause screen (settings, resume, quit to the lobby).
+        if (SettingBtn != null) SettingBtn.onClick.AddListener(() => U_GamePauseUI.Open(null));
         // A drag on the camera pad turns the camera.
         if (CamPanel != null) CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
     }

@@ -175,8 +175,8 @@ namespace GameServer
 		// The Judge's judge_ready [account, ip, port]: its scene is ready for that player.
 		void JudgeReady(Connection judge, JArray args)
 		{
-			// A room whose game the Judge has reported is over: a player leaving it is not sent back.
-			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)) && r.TeamScores.Count == 0);
+			// A room whose game the Judge has reported is over, or one the player left for the lobby (until it rejoins): the player is not sent back.
+			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)) && r.TeamScores.Count == 0 && !r.Left.Contains(Arg(args, 0)));
 			if (room != null && online.TryGetValue(Arg(args, 0), out var player))
 				SendJudgeReady(player, room, IntArg(args, 2) > 0 ? IntArg(args, 2) : JudgePort);
 		}

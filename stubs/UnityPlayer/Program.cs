@@ -62,7 +62,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI", "GamePauseAll/U_GamePauseUI" } },
 		// The battle tutorial (BattleTutorialPanel under the HUD's BattleTutorialPanel), its counted steps each on its own child.
 		{ "UGUIPrefab/UI/BattleTutorial", new[] { "BattleTutorialPanel", "TurnTurret/BattleTutorial_TurnTurret", "Controller/BattleTutorial_Controller", "Fire/BattleTutorial_Fire", "SpFire/BattleTutorial_SpFire", "SwitchSp/BattleTutorial_SwitchSp" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
@@ -275,6 +275,11 @@ public static class UnityPlayer
 		{ "U_TankInput.FireBtn", input => Tagged<UnityEngine.UI.Button>(input, "FireBtn", "BattleFire") },
 		{ "U_TankInput.SpFireBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpFireBtn", "BattleSpFire") },
 		{ "U_TankInput.SpSwitchBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpSwitchBtn", "BattleSwitchSp") },
+		{ "U_TankInput.SettingBtn", input => Tagged<UnityEngine.UI.Button>(input, "SettingBtn", "BattleSetting") },
+		// The HUD's pause screen starts closed, its quit dialog and its wait for the lobby too, its settings its own panel (the setting button opens it).
+		{ "U_GamePauseUI.QuitPanel", pause => { ((UGUIContainer)pause).Hide(); return HiddenPanel(pause, "QuitPanel"); } },
+		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
+		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
 		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
 		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
@@ -401,6 +406,14 @@ public static class UnityPlayer
 		var group = Child<CanvasGroup>(owner, "m_SelfPanel");
 		group.alpha = 0f;
 		return group;
+	}
+
+	// A closed uGUI panel of the prefab.
+	static object HiddenPanel(Component owner, string name)
+	{
+		var panel = Child<UGUIContainer>(owner, name);
+		panel.Hide();
+		return panel;
 	}
 
 	// A child with the tag that the code finds it by.

@@ -65,7 +65,7 @@ namespace Ixvirex.Tests
 		}
 
 		// Frames at 30 a second of real time, as the player runs them beside the Judge, until the condition holds.
-		static void Play(Func<bool> condition, double seconds, string what)
+		internal static void Play(Func<bool> condition, double seconds, string what)
 		{
 			var clock = Stopwatch.StartNew();
 			for (long frame = 0; !condition(); frame++)
@@ -80,7 +80,7 @@ namespace Ixvirex.Tests
 
 		// The Judge as the README runs it: its own process (the same code built with -p:Judge=true into artifacts/judge),
 		// in a folder of its own whose Setting.xml points it at the tests' server stand-in and a free port; stopped when disposed.
-		sealed class JudgeProcess : IDisposable
+		internal sealed class JudgeProcess : IDisposable
 		{
 			readonly Process process;
 			readonly string folder;

@@ -1,0 +1,35 @@
+using Ixvirex.Tank.UI.V3;
+using UnityEngine;
+using Xunit;
+
+namespace Ixvirex.Tests
+{
+	public class RejoinTests
+	{
+		// A player who quits a battle the Judge still runs (the HUD's setting button, Quit, confirm) is back in the lobby,
+		// which offers to go back (session_status 2, inf107); its OK rejoins the same battle on the Judge.
+		[Fact]
+		public void APlayerWhoQuitsARunningBattleIsOfferedItAndRejoinsIt()
+		{
+			using (var judge = BattleTests.JudgeProcess.Start())
+			{
+				Game.EnterLobby();
+				judge.WaitUntilRegistered();
+				BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
+				Game.Frames(30);
+				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+				BattleTests.Play(() => MainGame.RefTank != null && U_TankUIManager.Instance.IsVisible, 90, "the player's tank from the Judge");
+				string gid = Client.Instance.SceneGid;
+				Game.Player("click TankUI(Clone)/SettingBtn");
+				Game.Player("click TankUI(Clone)/GamePauseAll/QuitBtn");
+				Game.Player("click TankUI(Clone)/GamePauseAll/QuitConfirmBtn");
+				BattleTests.Play(() => Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn") != null, 40, "the lobby's offer to go back");
+				Assert.Equal(2, Client.Instance.SessionStatusCode);
+				Assert.Equal(dfGuiTools.GetLang("inf107"), Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_Message").GetComponent<UnityEngine.UI.Text>().text);
+				Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+				BattleTests.Play(() => Application.loadedLevelName == "S010" && MainGame.RefTank != null && Network.peerType == NetworkPeerType.Client, 60, "the battle again");
+				Assert.Equal(gid, Client.Instance.SceneGid);
+			}
+		}
+	}
+}
