@@ -111,6 +111,9 @@ namespace GameServer
 		List<Dictionary<string, object>> Prompts(Account a)
 		{
 			var prompts = new List<(string, object[])>();
+			// coupon: [seconds left, gift id, content, description, shop tip, shop tip's sprite, coins, gold, pops up (1), banner] (CouponData).
+			var left = a.Coupon == null ? 0 : (int)(a.Coupon.Start.AddHours(a.Coupon.Hours) - DateTime.Now).TotalSeconds;
+			if (left > 0) prompts.Add(("coupon", new object[] { left, a.Coupon.GiftID, a.Coupon.Content, a.Coupon.Description, a.Coupon.Tip, a.Coupon.BgIcon, a.Coupon.Coin, a.Coupon.Gold, a.Coupon.AutoShow ? 1 : 0, a.Coupon.Banner }));
 			if (a.Inbox.Count > 0) prompts.Add(("gift_box", new object[0]));
 			var days = DayMissionList(a);
 			if (days.Any(m => (int)m["flag"] != 1)) prompts.Add(("mission_day_24", new object[] { 1, days.Count(m => (int)m["flag"] != 0) * 100 / days.Count }));

@@ -38,6 +38,7 @@ namespace GameServer
 		public Loot Loot = new Loot();
 		public bool QuestionnaireDone;
 		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
+		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
@@ -45,6 +46,8 @@ namespace GameServer
 	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
 	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
 	public class Mail { public string MailId, From, Title, Content; public bool Read; public DateTime Time = DateTime.Now; }
+	// Its texts are language keys (Content a format of gold {0} and coins {1}); it runs Hours from the stand-in's start.
+	public class Coupon { public string GiftID = "", Content, Description, Tip, BgIcon = "", Banner = ""; public int Coin, Gold, Hours = 48; public bool AutoShow = true; public DateTime Start = DateTime.Now; }
 
 	public class Connection
 	{

@@ -46,11 +46,12 @@ namespace Ixvirex.Tests
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.SEND_MAIL));
 		}
 
-		// The top bar's Level reward (a reward reached is taken and shown) and Special offer buttons and the shop's coupon tip open their panels.
+		// The top bar's Level reward (a reward reached is taken and shown) and Special offer buttons and the shop's coupon tip (shown
+		// for the coupon the server's lobby prompt sends) open their panels.
 		[Fact]
 		public void TheRewardOfferAndCouponButtonsOpenTheirPanels()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.GMoney = 0; });
+			var account = Game.Relogin(a => { a.Level = 5; a.GMoney = 0; a.Coupon = new GameServer.Coupon { Content = "cpn001", Tip = "cpn003", Coin = 200, Gold = 20, AutoShow = false }; });
 			Game.Player("click Lobby/m_Info/LevelRewardBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_LEVEL_REWARD));
 			Assert.Equal("LV.5", Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText"));
@@ -65,9 +66,12 @@ namespace Ixvirex.Tests
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_PETTY_GIFT));
 			Game.Player("click Lobby/UITop/NewbiePettyGiftUI(Clone)/m_CloseBtn");
 
+			account.Coupon = null;
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
+			Assert.True(Engine.FindByPath("Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_UIPanel").activeInHierarchy);
+			Assert.Equal("Your special offer ends in", Text("Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_ContentText"));
 			Game.Player("click Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_Button");
-			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.IAP_COUPON));
+			Assert.Equal("20 gold and 200 coins for half the price", Text("Lobby/UITop/CouponUGUI(Clone)/m_ContextText"));
 		}
 
 		// A level gained since the last lobby opens the list of what it unlocked.
