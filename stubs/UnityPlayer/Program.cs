@@ -160,10 +160,10 @@ public static class UnityPlayer
 		// The V3 chat's row, hidden, that its scroller copies: the sender, the line and the button opening the option menu.
 		{ "U_ChatManager.m_ChatItemCell", chat => { var row = Child<U_ChatItemCell>(chat, "ChatItemCell"); Child<UnityEngine.UI.Text>(row, "NickName"); Child<UnityEngine.UI.Text>(row, "Message");
 			Child<UnityEngine.UI.Button>(row, "EditBtn"); row.gameObject.SetActive(false); return row; } },
-		// The friend room (V3): each panel's and seat's canvas group on its root, which hides the panel and stops its clicks; the room's seats
-		// (two a side for 2v2, five for 5v5); the number pad's digit buttons (0-9, each labelled with its digit) and the six places of a room number.
 		// The V3 lobby's friend room is MultiRoomUI: the old (DFGUI) lobby's room, which hears the same replies, is not in it.
 		{ "Lobby2.FriendRoom", lobby => Engine.Unset },
+		// The friend room (V3): each panel's and seat's canvas group on its root, which hides the panel and stops its clicks; the room's seats
+		// (two a side for 2v2, five for 5v5); the number pad's digit buttons (0-9, each labelled with its digit) and the six places of a room number.
 		{ "MultiRoomUI.m_CanvasGroup", RootGroup },
 		{ "NumberPadUI.m_CanvasGroup", RootGroup },
 		{ "RoomKickUI.m_CanvasGroup", RootGroup },
