@@ -1,9 +1,5 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,38 +11,6 @@ namespace Ixvirex.Tests
 	{
 		const string Chat = "Lobby/UITop/U_ChatManager(Clone)/";
 		const string Room = "Lobby/UITop/MultiRoomUI(Clone)/";
-
-		// The second player: a trial login on its own connection; Send writes a command, Read returns the next line of a key.
-		sealed class OtherPlayer : IDisposable
-		{
-			readonly TcpClient client = new TcpClient("127.0.0.1", Game.Server.SocketPort);
-			readonly StreamReader reader;
-			readonly StreamWriter writer;
-			public readonly string Account, Nick;
-
-			public OtherPlayer()
-			{
-				reader = new StreamReader(client.GetStream());
-				writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
-				Send("connect_info", "[\"\"]");
-				Send("trial_login", "[\"\"]");
-				Send("session_status", "");
-				var session = Read("session_status")[1];
-				Account = (string)session["userid"];
-				Nick = (string)session["nick"];
-			}
-
-			public void Send(string command, string json) => writer.WriteLine(command + " " + json);
-
-			public JArray Read(string key)
-			{
-				string line;
-				while (!(line = reader.ReadLine()).StartsWith(key + " ")) { }
-				return JArray.Parse(line.Substring(key.Length + 1));
-			}
-
-			public void Dispose() => client.Dispose();
-		}
 
 		static bool Row(string nick, string message) => U_ChatManager.Instance.GetComponentsInChildren<U_ChatItemCell>()
 			.Any(c => c.transform.Find("NickName").GetComponent<Text>().text == nick && c.transform.Find("Message").GetComponent<Text>().text == message);

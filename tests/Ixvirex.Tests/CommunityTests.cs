@@ -1,7 +1,4 @@
-using System.IO;
-using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,34 +10,6 @@ namespace Ixvirex.Tests
 	public class CommunityTests
 	{
 		const string Window = "Lobby/UITop/CommunityUI(Clone)/";
-
-		// A second player: a trial login on its own connection; Send writes a command and returns the reply line of that key.
-		internal sealed class OtherPlayer
-		{
-			readonly StreamReader reader;
-			readonly StreamWriter writer;
-			public readonly string Account, Nick;
-
-			public OtherPlayer()
-			{
-				var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
-				reader = new StreamReader(stream);
-				writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
-				Send("connect_info", "[\"\"]");
-				Send("trial_login", "[\"\"]");
-				var session = JArray.Parse(Send("session_status", "").Substring(15))[1];
-				Account = (string)session["userid"];
-				Nick = (string)session["nick"];
-			}
-
-			public string Send(string command, string json)
-			{
-				writer.WriteLine(command + " " + json);
-				string line;
-				while (!(line = reader.ReadLine()).StartsWith(command + " ")) { }
-				return line;
-			}
-		}
 
 		static CommunityUI OpenCommunity()
 		{
@@ -60,9 +29,9 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Window + "m_Search/m_SearchBtn");
 			Game.RunUntil(() => window.transform.Find("m_Search/m_Nickname").GetComponent<Text>().text == other.Nick, 5, "the search result");
 			Game.Player("click " + Window + "m_Search/m_InviteBtn");
-			Game.RunUntil(() => other.Send("invite_friend_list", "").Contains(Client.Instance.SessionInfo.Account), 5, "the invite");
+			Game.RunUntil(() => other.Ask("invite_friend_list", "").ToString().Contains(Client.Instance.SessionInfo.Account), 5, "the invite");
 
-			other.Send("accept_invite_friend", "[\"" + Client.Instance.SessionInfo.Account + "\"]");
+			other.Ask("accept_invite_friend", "[\"" + Client.Instance.SessionInfo.Account + "\"]");
 			window.GetComponentInChildren<FriendListPage>().Open();
 			Game.RunUntil(() => CommunityData.FriendList.Exists(f => f.Nickname == other.Nick), 5, "the friend in the list");
 		}
@@ -82,7 +51,7 @@ namespace Ixvirex.Tests
 		{
 			var other = new OtherPlayer();
 			var window = OpenCommunity();
-			other.Send("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Meet at the bridge.\"]");
+			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Meet at the bridge.\"]");
 			window.GetComponentInChildren<MailboxPage>().Open();
 			Game.RunUntil(() => window.GetComponentsInChildren<MailItem>().Length > 0, 5, "the mail row");
 			Game.Player("click " + Engine.PathOf(window.GetComponentInChildren<MailItem>().transform.Find("m_MailBtn").gameObject));
@@ -98,8 +67,8 @@ namespace Ixvirex.Tests
 			var other = new OtherPlayer();
 			var account = Game.Relogin(a =>
 			{
-				other.Send("new_mail", "[\"" + a.Nick + "\",\"Hello\",\"Unread.\"]");
-				other.Send("invite_friend", "[\"" + a.Id + "\"]");
+				other.Ask("new_mail", "[\"" + a.Nick + "\",\"Hello\",\"Unread.\"]");
+				other.Ask("invite_friend", "[\"" + a.Id + "\"]");
 			});
 			Game.RunUntil(() => Client.Instance.SessionInfo.MailboxNotification && Client.Instance.SessionInfo.FriendInviteNotification, 5, "the mail and invite prompts");
 			Assert.True(Engine.FindByPath("Lobby/CommunityNotify").GetComponent<Image>().enabled);

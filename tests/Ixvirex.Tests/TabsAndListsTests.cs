@@ -17,14 +17,14 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheCommunityTabsShowInvitesMailAndTheBlacklist()
 		{
-			var other = new CommunityTests.OtherPlayer();
+			var other = new OtherPlayer();
 			Game.EnterLobby();
 			var me = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 			me.Invites.Clear();
 			me.Ignores.Clear();
 			me.Mails.Clear();
-			other.Send("invite_friend", "[\"" + me.Id + "\"]");
-			other.Send("new_mail", "[\"" + me.Id + "\",\"Tabs\",\"Hello\"]");
+			other.Ask("invite_friend", "[\"" + me.Id + "\"]");
+			other.Ask("new_mail", "[\"" + me.Id + "\",\"Tabs\",\"Hello\"]");
 			me.Ignores.Add(other.Account);
 			const string Window = "Lobby/UITop/CommunityUI(Clone)/";
 			Game.Player("click Lobby/CommunityBtn");
