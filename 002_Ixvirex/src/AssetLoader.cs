@@ -76,7 +76,6 @@ public class AssetLoader : MonoBehaviour
 	}
 
 	private static AssetLoader mInstance;
-	private static readonly HashSet<string> mCached = new HashSet<string>();
 
 	public static AssetLoader Instance
 	{
@@ -98,13 +97,22 @@ public class AssetLoader : MonoBehaviour
 		return LOCATIONS[Mathf.Clamp(index, 0, LOCATIONS.Length - 1)];
 	}
 
-	/// <summary>Whether the bundle was downloaded in this run.</summary>
+	/// <summary>Whether the engine's cache holds the bundle, from any location, at the version the list gives.</summary>
 	public static bool IsCached(string type, string name)
 	{
-		return mCached.Contains(AssetLibrary.GetKey(type, name));
+		AssetBundleData data = CsvDownloader.assetBundleData != null ? CsvDownloader.assetBundleData.GetDataByTypeName(type, name) : null;
+		for (int i = 0; i < LocationNum; i++)
+			if (Caching.IsVersionCached(GetBundleURL(i, type, name), data != null ? data.Version : 0))
+				return true;
+		return false;
 	}
 
-	/// <summary>The maps whose bundles are all downloaded.</summary>
+	private static string GetBundleURL(int location, string type, string name)
+	{
+		return string.Format("{0}{1}/{2}.unity3d", GetAssetURL(location), type, name);
+	}
+
+	/// <summary>The maps whose bundles are all in the cache.</summary>
 	public static List<string> GetOwnMaps()
 	{
 		if (CsvDownloader.assetBundleData == null)
@@ -162,7 +170,7 @@ public class AssetLoader : MonoBehaviour
 			int version = data != null ? data.Version : 0;
 			for (int i = 0; i < LocationNum && bundle == null; i++)
 			{
-				string url = string.Format("{0}{1}/{2}.unity3d", GetAssetURL(i), unit.Type, unit.Name);
+				string url = GetBundleURL(i, unit.Type, unit.Name);
 				WWW www = WWW.LoadFromCacheOrDownload(url, version);
 				while (!www.isDone)
 				{
@@ -170,10 +178,7 @@ public class AssetLoader : MonoBehaviour
 					yield return null;
 				}
 				if (string.IsNullOrEmpty(www.error))
-				{
 					bundle = www.assetBundle;
-					mCached.Add(AssetLibrary.GetKey(unit.Type, unit.Name));
-				}
 				else
 				{
 					IssueUtility.IssueDL(IssueUtility.IssueCode.dl_ab_fail, url, new string[] { www.error });

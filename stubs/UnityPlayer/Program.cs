@@ -58,6 +58,8 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/CheckBoxUI", new[] { "Ixvirex.Tank.UI.V3.CheckBoxUI" } },
 		{ "Prefab/UI/LanucherUIManager", new[] { "LanucherUIManager" } },
 		{ "Prefab/Lobby3/RegisterUI/RegisterUI", new[] { "Ixvirex.Tank.UI.V3.RegisterUI" } },
+		// The lobby's map download (V3 Lobby adds it to UITop).
+		{ "Prefab/Lobby3/MapDownloader", new[] { "Ixvirex.Tank.UI.V3.MapDownloader" } },
 		// The battle: the level loader's game flow, camera, HUD and effects, and the network manager the Judge instantiates.
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },

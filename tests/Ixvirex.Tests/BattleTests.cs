@@ -34,7 +34,7 @@ namespace Ixvirex.Tests
 				Game.Frames(30);
 				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
 				Play(() => Network.peerType == NetworkPeerType.Client && MainGame.RefTank != null, 90, "the player's tank from the Judge");
-				Assert.Equal("S010", Application.loadedLevelName);
+				Assert.Equal(Client.Instance.SceneName, Application.loadedLevelName);
 				global::Tank tank = MainGame.RefTank;
 				int deaths = 0;
 				bool dead = false;
@@ -119,6 +119,7 @@ namespace Ixvirex.Tests
 				{
 					start.Environment["IXVIREX_DATA"] = data;
 					start.Environment["UNITY_PLAYER_DATA"] = Path.Combine(folder, "player");
+					start.Environment["http_proxy"] = "http://127.0.0.1:" + Game.Server.HttpPort;
 				}
 				Process process = Process.Start(start);
 				process.OutputDataReceived += (sender, line) => { };

@@ -19,7 +19,7 @@ namespace Ixvirex.Tests
 				Game.Frames(30);
 				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
 				BattleTests.Play(() => MainGame.RefTank != null && U_TankUIManager.Instance.IsVisible, 90, "the player's tank from the Judge");
-				string gid = Client.Instance.SceneGid;
+				string gid = Client.Instance.SceneGid, map = Client.Instance.SceneName;
 				Game.Player("click TankUI(Clone)/SettingBtn");
 				Game.Player("click TankUI(Clone)/GamePauseAll/QuitBtn");
 				Game.Player("click TankUI(Clone)/GamePauseAll/QuitConfirmBtn");
@@ -27,7 +27,7 @@ namespace Ixvirex.Tests
 				Assert.Equal(2, Client.Instance.SessionStatusCode);
 				Assert.Equal(dfGuiTools.GetLang("inf107"), Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_Message").GetComponent<UnityEngine.UI.Text>().text);
 				Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
-				BattleTests.Play(() => Application.loadedLevelName == "S010" && MainGame.RefTank != null && Network.peerType == NetworkPeerType.Client, 60, "the battle again");
+				BattleTests.Play(() => Application.loadedLevelName == map && MainGame.RefTank != null && Network.peerType == NetworkPeerType.Client, 60, "the battle again");
 				Assert.Equal(gid, Client.Instance.SceneGid);
 			}
 		}

@@ -152,7 +152,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => lines.Count(l => l.StartsWith("player_info")) == 2, 40, "the Judge given the player again");
 			Assert.Equal(2, Client.Instance.SessionStatusCode);
 			writer.WriteLine("judge_ready [\"" + account + "\",\"127.0.0.1\",1]");
-			Game.RunUntil(() => Application.loadedLevelName == "S010", 30, "the battle's map");
+			Game.RunUntil(() => Application.loadedLevelName == Client.Instance.SceneName, 30, "the battle's map");
 			writer.WriteLine("close_judge");
 			Game.Frames(10);
 		}

@@ -1,4 +1,5 @@
 // Stand-in for Unity: WWW and WWWForm, real HTTP through HttpClient (its default proxy comes from the http_proxy environment variable); file:// reads a file.
+// Caching: the bundle cache LoadFromCacheOrDownload fills, a file per URL and version in the player's data folder (Engine.PlayerDataPath).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,21 +19,22 @@ namespace UnityEngine
 		string errorText;
 		AssetBundle bundle;
 
-		public WWW(string url) : this(url, null, null) {}
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) {}
+		public WWW(string url) : this(url, null, null, null) {}
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers, null) {}
 
-		WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
 		{
 			this.url = url;
-			Engine.Trace("www " + url);
+			Engine.Trace((File.Exists(cacheFile) ? "www (cached) " : "www ") + url);
 			responseHeaders = new Dictionary<string, string>();
-			task = Task.Run(() => Fetch(postData, headers));
+			task = Task.Run(() => Fetch(postData, headers, cacheFile));
 		}
 
-		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+		async Task Fetch(byte[] postData, Dictionary<string, string> headers, string cacheFile)
 		{
 			try
 			{
+				if (File.Exists(cacheFile)) { data = File.ReadAllBytes(cacheFile); return; }
 				Uri uri = new Uri(url);
 				if (uri.IsFile) { data = File.ReadAllBytes(uri.LocalPath); return; }
 				HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
@@ -47,6 +49,7 @@ namespace UnityEngine
 					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers.Concat(response.Content.Headers))
 						responseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
 					if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
+					else if (cacheFile != null) { Directory.CreateDirectory(Path.GetDirectoryName(cacheFile)); File.WriteAllBytes(cacheFile, data); }
 				}
 			}
 			catch (Exception e) { errorText = (e.InnerException ?? e).Message; }
@@ -68,9 +71,19 @@ namespace UnityEngine
 
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
-		// No cache here: the bundle is downloaded each time.
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		// The bundle of that URL and version from the cache, else downloaded and then kept there.
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, null, Caching.FileOf(url, version)); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
+	}
+
+	public static class Caching
+	{
+		internal static string FileOf(string url, int version)
+		{
+			return Path.Combine(Engine.PlayerDataPath, "Caching", Uri.EscapeDataString(url) + "." + version);
+		}
+
+		public static bool IsVersionCached(string url, int version) { return File.Exists(FileOf(url, version)); }
 	}
 
 	public sealed class WWWForm
