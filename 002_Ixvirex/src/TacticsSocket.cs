@@ -8,7 +8,8 @@ using JsonFx.Json;
 /// Tactics' side of the lobby connection, added by Tactics on its own object. Commands go out over
 /// NetworkManager's connection; NetworkManager hands every reply here too, and the tactics replies
 /// (each a JSON array, given whole to the handler) refresh Tactics' status, data and battle
-/// database, which raise their own events. Other keys are ignored here.
+/// database, which raise their own events; an allowed weak_battle then loads the battle's
+/// playback scene. Other keys are ignored here.
 /// </summary>
 public class TacticsSocket : MonoBehaviour
 {
@@ -33,7 +34,7 @@ public class TacticsSocket : MonoBehaviour
 		mDispatcher.Add("get_world_status", list => mTactics.Status.RefreshBattleLogData(list));
 		mDispatcher.Add("get_fuel_info", list => mTactics.Status.FuelData.Refresh(list));
 		mDispatcher.Add("buy_fuel", list => mTactics.Status.FuelData.ChargeFuel(list));
-		mDispatcher.Add("weak_battle", list => mTactics.PerformDatabase.Refresh(list));
+		mDispatcher.Add("weak_battle", list => { mTactics.PerformDatabase.Refresh(list); TacticSceneLoader.EnterBattleScene(); });
 		mDispatcher.Add("get_weak_array_info", Socket_GetWeakArrayInfo);
 		mDispatcher.Add("set_battle_array", Socket_SetBattleArray);
 	}

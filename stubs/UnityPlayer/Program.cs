@@ -32,6 +32,9 @@ public static class UnityPlayer
 		// The tactics mode: its canvas (the menu and panels), then the war map loaded additively (TacticWorld).
 		("Tactics", new[] { EventSystemRoot, ("TacticsCanvas", false, new[] { "TacticsUI" }) }),
 		("TacticWorld", new[] { ("TacticWorld", false, new[] { "TacticsMap" }) }),
+		// A tactics battle's playback maps (TacticMap001 ..., as the weak_battle's terrain names them): the stage with its camera and areas.
+		("TacticMap001", new[] { ("TacticStage", false, new[] { "TacticStage" }) }),
+		("TacticMap002", new[] { ("TacticStage", false, new[] { "TacticStage" }) }),
 		("Menu", new[] { ("Menu", false, new[] { "MenuUI" }) }),
 		// The Judge (battle server): start it in the folder holding Setting.xml, with --scene Judge.
 		("Judge", new[] { ("Socket", true, new[] { "Ixvirex.Networking.NetworkManager", "JudgeStart" }) }),
@@ -141,6 +144,9 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/LootGame/LootGameRedeem", new[] { "Ixvirex.Tank.UI.V3.LootGameRedeem" } },
 		{ "Prefab/Lobby3/LootGame/BattleReport/LootGameBattleReport", new[] { "Ixvirex.Tank.UI.V3.LootGameBattleReport" } },
 		{ "Tactics/Prefabs/Tactics", new[] { "Tactics" } },
+		// A tactics battle's playback: its manager and its canvas.
+		{ "Tactics/Prefabs/PerformScript", new[] { "TacticPerformManager" } },
+		{ "Tactics/Prefabs/PerformCanvas", new[] { "TacticBattleUIManager" } },
 		{ "Tank/TankTII/TankTII", new[] { "TankParts" } },
 	};
 
@@ -281,6 +287,18 @@ public static class UnityPlayer
 		{ "Secretary.m_Toggles", help => new[] { InspectorToggle(help, "HelpToggle1", ((Secretary)help).HelpToggle1_OnStateChanged), InspectorToggle(help, "HelpToggle2", ((Secretary)help).HelpToggle2_OnStateChanged),
 			InspectorToggle(help, "HelpToggle3", ((Secretary)help).HelpToggle3_OnStateChanged), InspectorToggle(help, "HelpToggle4", ((Secretary)help).HelpToggle4_OnStateChanged) } },
 		{ "Secretary.m_Pages", help => Children<SecretaryPageBase>(help, "m_Page", 4) },
+		// The war menu's final result: its result images (all won, won, draw, lost, all lost).
+		{ "TacticsFinalResult.m_ResultSprites", result => new Sprite[5] },
+		// A tactics battle's stage: the camera (its animator moves it between the areas), the areas (each side's intro, the battle,
+		// the last blow) with each side's spawn points, and the playback canvas's panels for each side (0, 1).
+		{ "TacticStage.m_CamAni", stage => { var camera = Child<Animator>(stage, "Camera"); camera.gameObject.AddComponent<Camera>(); return camera; } },
+		{ "TacticStage.m_Area", stage => Children<TacticArea>(stage, "Area", 4) },
+		{ "TacticArea.m_TeamSpawns", TacticSpawns },
+		{ "TacticBattleUIManager.m_TeamControlUI", ui => TeamPanels<TeamControlUI>(ui, "m_TeamControlUI") },
+		{ "TacticTeamInfoUI.m_PowerRTs", info => Children<RectTransform>(info, "m_PowerRT", 2) },
+		{ "TacticTeamInfoUI.m_DriverRTs", info => Children<RectTransform>(info, "m_DriverRT", 2) },
+		{ "TacticTeamInfoUI.m_TeamPowerUIs", info => TeamPanels<TeamPowerUI>(info, "m_TeamPowerUI") },
+		{ "TacticTeamInfoUI.m_TeamDriverUIs", info => TeamPanels<TeamDriverUI>(info, "m_TeamDriverUI") },
 		{ "StagePositions.mRespawn", TeamSpawns },
 		// The player's tank, which the battle gives the camera (SetTank); the prefab holds none.
 		{ "TankCamera.MyTank", camera => Engine.Unset },
@@ -401,6 +419,31 @@ public static class UnityPlayer
 		return row;
 	}
 
+	// A tactics area's spawn points: six a side (seat 0 to 5), the sides 40 apart facing each other.
+	static object TacticSpawns(Component area)
+	{
+		var spawns = new TacticArea.TeamSpawn[2];
+		for (int team = 0; team < spawns.Length; team++)
+			spawns[team] = new TacticArea.TeamSpawn { SpawnPoints = FacingSpots(area, "Spawn" + team + "_", 6, 8f, team == 0 ? -20f : 20f), Team = team };
+		return spawns;
+	}
+
+	// A side's panel for each of the two sides (name0, name1), its side set in its m_Team before it and its parts wake.
+	static T[] TeamPanels<T>(Component owner, string name) where T : Component
+	{
+		var panels = new T[2];
+		for (int i = 0; i < panels.Length; i++)
+		{
+			var go = new GameObject(name + i);
+			go.SetActive(false);
+			go.transform.SetParent(owner.transform, false);
+			panels[i] = go.AddComponent<T>();
+			typeof(T).GetField("m_Team", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panels[i], i);
+			go.SetActive(true);
+		}
+		return panels;
+	}
+
 	// A map's spawn spots: three per team (0 and 1), the teams 100 apart facing each other.
 	static object TeamSpawns(Component positions)
 	{
@@ -408,16 +451,22 @@ public static class UnityPlayer
 		var teams = new StagePositions.RepawnPositions[2];
 		for (int team = 0; team < teams.Length; team++)
 		{
-			var spots = Children<Transform>(positions, "Respawn" + team + "_", 3);
-			for (int i = 0; i < spots.Length; i++)
-			{
-				spots[i].position = new Vector3((i - 1) * 10f, 0f, team == 0 ? -50f : 50f);
-				spots[i].rotation = Quaternion.Euler(0f, team == 0 ? 0f : 180f, 0f);
-			}
 			teams[team] = new StagePositions.RepawnPositions();
-			field.SetValue(teams[team], spots);
+			field.SetValue(teams[team], FacingSpots(positions, "Respawn" + team + "_", 3, 10f, team == 0 ? -50f : 50f));
 		}
 		return teams;
+	}
+
+	// A side's spots in a row across (spacing apart) at z, facing the other side (the one at -z).
+	static Transform[] FacingSpots(Component owner, string name, int count, float spacing, float z)
+	{
+		var spots = Children<Transform>(owner, name, count);
+		for (int i = 0; i < spots.Length; i++)
+		{
+			spots[i].position = new Vector3((i - (count - 1) / 2f) * spacing, 0f, z);
+			spots[i].rotation = Quaternion.Euler(0f, z < 0f ? 0f : 180f, 0f);
+		}
+		return spots;
 	}
 
 	// The upgrade page's tween: its control (the page) starts hidden, as the page is closed until opened.

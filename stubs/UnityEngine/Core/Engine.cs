@@ -175,10 +175,11 @@ namespace UnityEngine
 			if (pendingSceneOperation != null && !pendingSceneOperation.allowSceneActivation) { pendingSceneOperation.progress = 0.9f; return; }
 			string name = pendingScene;
 			AsyncOperation operation = pendingSceneOperation;
+			bool additive = pendingAdditive;
 			pendingScene = null;
 			pendingSceneOperation = null;
 			Trace("scene " + name);
-			if (!pendingAdditive)
+			if (!additive)
 			{
 				foreach (GameObject root in sceneObjects.Where(go => go.transform.parent == null && !go.dontDestroyOnLoad).ToArray())
 					DestroyNow(root);
@@ -190,7 +191,8 @@ namespace UnityEngine
 			try { scenes[name](); }
 			catch (Exception e) { Debug.LogException(e); }
 			EndDefer();
-			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+			// As in Unity 4, a level loaded additively calls no OnLevelWasLoaded.
+			foreach (MonoBehaviour behaviour in additive ? new MonoBehaviour[0] : behaviours.ToArray())
 				if (!behaviour.destroyed && behaviour.isActiveAndEnabled)   // OnLevelWasLoaded(int level) or OnLevelWasLoaded(), either may be a coroutine
 					Coroutines.StartIfRoutine(behaviour, FindMethod(behaviour.GetType(), "OnLevelWasLoaded", 1) != null
 						? Call(behaviour, "OnLevelWasLoaded", Application.loadedLevel) : Call(behaviour, "OnLevelWasLoaded"), "OnLevelWasLoaded");
