@@ -96,7 +96,7 @@ namespace GameServer
 			var best = tactics.Where(p => p.Value.Group == group && accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).FirstOrDefault();
 			if (best.Value == null) return new Dictionary<string, object>();
 			best.Value.Arrays.TryGetValue(best.Value.BattleArray, out var members);
-			return new Dictionary<string, object> { { "nick", accounts[best.Key].Nick }, { "group", group }, { "score", best.Value.Score }, { "tankdriver", (members ?? new string[0][]).Where(m => m[0] != "0").ToArray() } };
+			return new Dictionary<string, object> { { "nick", accounts[best.Key].Nick }, { "group", group }, { "score", best.Value.Score }, { "tankdriver", (members ?? new string[0][]).Where(m => m[0] != "0").Select(m => new[] { m[0], DriverItem(accounts[best.Key], m[1]) }).ToArray() } };
 		}
 
 		// weak_choice_enemy: players of the other side with a troop; [type, [{userid, nick, legion_tag, battle_score, tank_driver, reward: a win's score, exp, coin}]] or [0, message].
@@ -105,7 +105,7 @@ namespace GameServer
 			var me = TacticOf(c.Account);
 			var enemies = tactics.Where(p => p.Value.Group != me.Group && p.Value.BattleArray != "" && accounts.ContainsKey(p.Key)).Take(3)
 				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "battle_score", TroopPower(p.Value, p.Value.BattleArray) },
-					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].FirstOrDefault(m => m[0] != "0") ?? new[] { "", "" } },
+					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].Where(m => m[0] != "0").Select(m => new[] { m[0], DriverItem(accounts[p.Key], m[1]) }).FirstOrDefault() ?? new[] { "", "" } },
 					{ "reward", new[] { (int)Row("scoreMatch", "SM01")["Score"], 0, 0 } } }).ToArray();
 			c.Send("weak_choice_enemy", enemies.Length > 0 ? new object[] { 1, enemies } : new object[] { 0, "No enemy troop to fight yet." });
 		}
@@ -176,7 +176,8 @@ namespace GameServer
 			c.Send("set_battle_array", new object[] { 1, "" });
 		}
 
-		// weak_battle [enemy, stronghold, battle id]: the stronghold's fuel is paid, the stronger troop wins; [1, {battle script}] or [0, message].
+		// weak_battle [enemy, stronghold, battle id]: the stronghold's fuel is paid and the two battle troops fight it out (Fight);
+		// [1, {the troops, the fight's blows, game_stat: [score, [exp, bonus], [coin, bonus], 2 won or 1 lost]}] or [0, message].
 		void WeakBattle(Connection c, JArray args)
 		{
 			var a = c.Account;
@@ -191,30 +192,65 @@ namespace GameServer
 				return;
 			}
 			a.Fuel -= fuel;
-			int mine = TroopPower(me, me.BattleArray), theirs = TroopPower(enemy, enemy.BattleArray);
-			bool win = mine >= theirs;
+			var owners = new[] { (a, me), (accounts[Arg(args, 0)], enemy) };
+			// Each side's tanks by seat (the place in the formation, from 1), with their stats.
+			var troops = owners.Select(o => o.Item2.Arrays[o.Item2.BattleArray].Select((m, i) => (tank: m[0], driver: DriverItem(o.Item1, m[1]), seat: i + 1, stats: TankStats(o.Item1, m[0])))
+				.Where(m => m.tank != "0").ToArray()).ToArray();
+			var process = Fight(troops.Select(t => t.Select(m => (m.seat, m.stats)).ToArray()).ToArray(), out bool win);
 			int score = (int)Row("scoreMatch", win ? "SM01" : "SM02")["Score"];
 			me.Joins++;
 			if (win) { me.Wins++; me.Score += score + (int)point["OccupiedScore"]; } else me.Score += score;
 			if (!strongholdScores.ContainsKey((string)point["Id"])) strongholdScores[(string)point["Id"]] = new int[2];
 			strongholdScores[(string)point["Id"]][me.Group - 1] += score;
-			var teams = new[] { (a.Nick, me, mine), (accounts[Arg(args, 0)].Nick, enemy, theirs) };
 			c.Send("weak_battle", new object[] { 1, new Dictionary<string, object>
 			{
 				{ "terrain", (string)point["Terrain"] },
-				{ "team_nick", teams.Select(x => x.Item1).ToArray() },
-				{ "team_group", teams.Select(x => x.Item2.Group).ToArray() },
-				{ "team_HP", teams.Select(x => x.Item3).ToArray() },
-				{ "orignal_battle_score", teams.Select(x => x.Item3).ToArray() },
+				{ "team_nick", owners.Select(o => o.Item1.Nick).ToArray() },
+				{ "team_group", owners.Select(o => o.Item2.Group).ToArray() },
+				{ "team_HP", troops.Select(t => t.Sum(m => m.stats["hp"])).ToArray() },
+				{ "orignal_battle_score", owners.Select(o => TroopPower(o.Item2, o.Item2.BattleArray)).ToArray() },
 				{ "array2terrain", new[] { 0, 0 } },
 				{ "array2array", new[] { 0, 0 } },
 				{ "driver_bonus", new[] { new Dictionary<string, object>(), new Dictionary<string, object>() } },
-				{ "battle_array", teams.Select(x => x.Item2.BattleArray).ToArray() },
-				{ "tanks", teams.Select(x => x.Item2.Arrays[x.Item2.BattleArray].Select((m, i) => new Dictionary<string, object> { { "tank_id", m[0] }, { "seat", i + 1 }, { "driver_id", m[1] }, { "each_data", new Dictionary<string, object>() } }).Where(m => (string)m["tank_id"] != "0").ToArray()).ToArray() },
-				// One blow: the winner's first tank takes the loser's whole troop HP.
-				{ "battle_process", new[] { new[] { win ? 0 : 1, 1, win ? 1 : 0, 1, win ? theirs : mine, 0 } } },
-				{ "game_stat", new object[] { score, new[] { 0, 0 }, new[] { 0, 0 }, win ? 1 : 2 } },
+				{ "battle_array", owners.Select(o => o.Item2.BattleArray).ToArray() },
+				{ "tanks", troops.Select(t => t.Select(m => new Dictionary<string, object> { { "tank_id", m.tank }, { "seat", m.seat }, { "driver_id", m.driver }, { "each_data", m.stats } }).ToArray()).ToArray() },
+				{ "battle_process", process },
+				{ "game_stat", new object[] { score, new[] { 0, 0 }, new[] { 0, 0 }, win ? 2 : 1 } },
 			} });
+		}
+
+		// A troop member's driver as the client shows it (its figure): the driver's item id, none for an empty seat.
+		static string DriverItem(Account owner, string serial) => owner.Drivers.TryGetValue(serial, out var driver) ? driver.ItemId : "";
+
+		// A troop tank's stats as the troop screen reckons them (TacticsTankInfo): TeamTable's row plus its maximum times the owner's
+		// four upgrade levels (and 4) over 44; a tank with no row has none.
+		Dictionary<string, int> TankStats(Account owner, string tankId)
+		{
+			var row = Row("TeamTable", "f" + tankId);
+			int levels = (owner.Tanks.TryGetValue(tankId, out var tank) ? tank.Levels.Take(4).Sum() : 0) + 4;
+			return new[] { "Hp", "Atk", "Def", "Spd" }.ToDictionary(stat => stat.ToLower(), stat => row == null ? 0 : (int)((int)row[stat] + (int)row[stat + "Max"] * levels / 44f));
+		}
+
+		// The fight: each round every living tank, the fastest first, fires at the enemy's first living tank for its attack less
+		// half the target's defence (at least 1), until a side has none left (or 200 blows, then the side with more HP left wins).
+		// The blows: [side, seat, target's side, seat, damage, the target's HP left].
+		static List<int[]> Fight((int seat, Dictionary<string, int> stats)[][] sides, out bool firstWins)
+		{
+			var hp = sides.Select(side => side.Select(m => m.stats["hp"]).ToArray()).ToArray();
+			Func<int, bool> alive = side => hp[side].Any(h => h > 0);
+			var order = sides.SelectMany((side, s) => side.Select((m, i) => (s, i))).OrderByDescending(u => sides[u.s][u.i].stats["spd"]).ToList();
+			var blows = new List<int[]>();
+			while (alive(0) && alive(1) && blows.Count < 200)
+				foreach (var (s, i) in order)
+				{
+					int other = 1 - s, target = Array.FindIndex(hp[other], h => h > 0);
+					if (hp[s][i] <= 0 || target < 0 || blows.Count >= 200) continue;
+					int damage = Math.Min(hp[other][target], Math.Max(1, sides[s][i].stats["atk"] - sides[other][target].stats["def"] / 2));
+					hp[other][target] -= damage;
+					blows.Add(new[] { s, sides[s][i].seat, other, sides[other][target].seat, damage, hp[other][target] });
+				}
+			firstWins = alive(0) && (!alive(1) || hp[0].Sum() >= hp[1].Sum());
+			return blows;
 		}
 	}
 }

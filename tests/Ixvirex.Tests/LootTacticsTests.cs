@@ -147,9 +147,11 @@ namespace Ixvirex.Tests
 		}
 
 		// With a battle troop set (set_battle_array), the stronghold's battle button lists the other side's troops (weak_choice_enemy);
-		// the first chosen and the battle button pressed, weak_battle's report names both troops.
+		// the first chosen and the battle button pressed, weak_battle's report names both troops and its playback runs on the
+		// stronghold's map: each side's intro (skipped, as the stand-in runs no camera animation), the blows, then the war menu's
+		// final result.
 		[Fact]
-		public void ChoosingAnEnemyAndBattlingGetsTheBattlesReport()
+		public void ChoosingAnEnemyAndBattlingPlaysTheBattleAndShowsItsResult()
 		{
 			var account = EnterTactics(a => a.Fuel = 10);
 			Socket.WriteSocket(string.Format("set_battle_array [[\"F01\",[[\"{0}\",\"0\"]],\"1\"]]", System.Linq.Enumerable.First(account.Tanks.Values).Id));
@@ -164,6 +166,16 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/MatchPanel/m_BattleButton");
 			Game.RunUntil(() => Tactics.Instance.PerformDatabase.AllowEnterGame, 10, "the battle");
 			Assert.Equal(new[] { account.Nick, enemy }, System.Array.ConvertAll(Tactics.Instance.PerformDatabase.TeamDataList, team => team.Name));
+			const string skip = "PerformCanvas(Clone)/m_ButtonSkip";
+			Game.RunUntil(() => Application.loadedLevelName == "TacticMap001" && Engine.FindByPath(skip)?.activeSelf == true, 20, "the first side's intro");
+			Game.Player("click " + skip);
+			Game.RunUntil(() => Engine.FindByPath(skip).activeSelf, 5, "the second side's intro");
+			Game.Player("click " + skip);
+			bool blows = false;
+			Game.RunUntil(() => (blows |= Engine.FindByPath("PerformCanvas(Clone)/m_DamageHUDManager/m_DamageContainer/m_DamagePrefab(Clone)") != null)
+				&& Application.loadedLevelName == "Tactics" && Label("TacticsCanvas/FinalResult/m_ScoreText") != "", 60, "the final result");
+			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Label("TacticsCanvas/FinalResult/m_ScoreText"));
+			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult/m_Canvas").GetComponent<Canvas>().enabled);
 		}
 
 		// The war record's ranking toggle (get_weak_rank) lists the players and the player's own row.
