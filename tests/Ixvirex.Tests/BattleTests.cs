@@ -178,9 +178,8 @@ namespace Ixvirex.Tests
 			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
 			string room = null;
 			Game.RunUntil(() => (room = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId")?.GetComponent<UnityEngine.UI.Text>().text) is { Length: > 0 }, 5, "the room number");
-			var writer = new System.IO.StreamWriter(new System.Net.Sockets.TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream()) { AutoFlush = true, NewLine = "\n" };
-			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "friend_room_join [\"" + room + "\"]" })
-				writer.WriteLine(line);
+			using var other = new OtherPlayer();
+			other.Send("friend_room_join", "[\"" + room + "\"]");
 			Game.RunUntil(() => info != null && info.Members.Count == 2, 5, "the player who joined");
 			Client.Instance.OnFriendRoomInfo -= seen;
 			Game.Load("S010");

@@ -15,8 +15,6 @@ namespace Ixvirex.Tests
 		static bool Row(string nick, string message) => U_ChatManager.Instance.GetComponentsInChildren<U_ChatItemCell>()
 			.Any(c => c.transform.Find("NickName").GetComponent<Text>().text == nick && c.transform.Find("Message").GetComponent<Text>().text == message);
 
-		static bool Alerted(string message) => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == message);
-
 		static void Click(GameObject target) => Game.Player("click " + Engine.PathOf(target));
 
 		[Fact]
@@ -46,22 +44,22 @@ namespace Ixvirex.Tests
 
 			Click(row.transform.Find("EditBtn").gameObject);
 			Game.Player("click " + Chat + "m_ChatCommunity/m_InviteBtn");
-			Game.RunUntil(() => Alerted(Localization2.Localize("F10026")), 5, "the invite's answer");
+			Game.RunUntil(() => Game.Alerted(Localization2.Localize("F10026")), 5, "the invite's answer");
 			var me = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 			Assert.Contains(me.Id, Game.Server.Lobby.FindAccount(other.Account).Invites);
 
 			Click(row.transform.Find("EditBtn").gameObject);
 			Game.Player("click " + Chat + "m_ChatCommunity/m_BlockBtn");
-			Game.RunUntil(() => Alerted(Localization2.Localize("F10013")), 5, "the block's answer");
+			Game.RunUntil(() => Game.Alerted(Localization2.Localize("F10013")), 5, "the block's answer");
 			Assert.Contains(other.Account, me.Ignores);
 			// The tests share the player: its blacklist is left empty.
 			me.Ignores.Clear();
 		}
 
 		// The mode card for several players, turned to the front and clicked, then battle preparation's Battle.
-		static void OpenMultiMode()
+		internal static void OpenMultiMode(System.Action<GameServer.Account> setUp)
 		{
-			Game.Relogin(a => a.Level = 10);
+			Game.Relogin(a => { a.Level = 10; setUp(a); });
 			Game.RunUntil(() =>
 			{
 				Game.Player("click SingleModeUI/Button_MutliMode");
@@ -77,22 +75,22 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ATwoVsTwoRoomOpensInTheV3RoomWhereSidesReadyAndKickChange()
 		{
-			OpenMultiMode();
+			OpenMultiMode(a => { });
 			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
 			string me = Client.Instance.SessionInfo.Account, room = null;
-			Game.RunUntil(() => MultiRoomUI.IsVisible && (room = Engine.FindByPath(Room + "m_RoomId").GetComponent<Text>().text).Length > 0, 5, "the room");
+			Game.RunUntil(() => MultiRoomUI.IsVisible && (room = Game.Text(Room + "m_RoomId"))?.Length > 0, 5, "the room");
 			Assert.Contains(Seat(me), MultiRoomUI.Instance.BluePlayers);
 
 			using var other = new OtherPlayer();
 			other.Send("friend_room_join", "[\"" + room + "\"]");
 			Game.RunUntil(() => Seat(other.Account) != null, 5, "the player who joined");
 			Assert.Contains(Seat(other.Account), MultiRoomUI.Instance.RedPlayers);
-			Assert.Equal(other.Nick, Engine.FindByPath(Engine.PathOf(Seat(other.Account).gameObject) + "/m_Nickname").GetComponent<Text>().text);
+			Assert.Equal(other.Nick, Game.Text(Engine.PathOf(Seat(other.Account).gameObject) + "/m_Nickname"));
 			Game.RunUntil(() => Seat(other.Account).GetComponent<CanvasGroup>().alpha == 1f, 5, "the seat shown");
 
 			Game.Player("click " + Room + "m_InviteBtn");
 			Game.Player("click Lobby/UITop/RoomInviteUI(Clone)/WorldBtn");
-			Game.RunUntil(() => Alerted(Localization2.Localize("team013")), 5, "the invite's answer");
+			Game.RunUntil(() => Game.Alerted(Localization2.Localize("team013")), 5, "the invite's answer");
 			Assert.False(RoomInviteUI.IsVisible);
 
 			Game.Player("click " + Room + "m_ChangeSideBtn");
@@ -114,7 +112,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ARoomIsJoinedByItsNumberOnThePad()
 		{
-			OpenMultiMode();
+			OpenMultiMode(a => { });
 			using var other = new OtherPlayer();
 			other.Send("friend_room_open", "[\"2\"]");
 			string room = (string)other.Read("friend_room_open")[1]["RoomId"];
@@ -124,7 +122,7 @@ namespace Ixvirex.Tests
 				Game.Player("click Lobby/UITop/NumberPadUI(Clone)/Number" + digit);
 			Game.Player("click Lobby/UITop/NumberPadUI(Clone)/m_JoinBtn");
 			Game.RunUntil(() => MultiRoomUI.IsVisible && Seat(Client.Instance.SessionInfo.Account) != null && Seat(other.Account) != null, 5, "the room joined");
-			Assert.Equal(room, Engine.FindByPath(Room + "m_RoomId").GetComponent<Text>().text);
+			Assert.Equal(room, Game.Text(Room + "m_RoomId"));
 			Assert.False(NumberPadUI.IsVisible);
 		}
 	}

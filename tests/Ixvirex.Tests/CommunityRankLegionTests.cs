@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,10 +12,6 @@ namespace Ixvirex.Tests
 	{
 		const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";
 
-		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
-
-		static bool Alerted(string message) => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == message);
-
 		static void CreateLegion(string name, string tag)
 		{
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
@@ -25,6 +19,16 @@ namespace Ixvirex.Tests
 			Game.Player("type " + LegionWindow + "CreateUI/NameTextbox " + name);
 			Game.Player("type " + LegionWindow + "CreateUI/TagTextbox " + tag);
 			Game.Player("click " + LegionWindow + "CreateUI/CreateBtn");
+		}
+
+		// A player at the legions' level with the money, in no legion, founds a legion named after the tag returned.
+		static string FoundLegion()
+		{
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
+			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; a.LegionId = "0"; });
+			CreateLegion("Legion" + tag, tag);
+			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
+			return tag;
 		}
 
 		[Fact]
@@ -44,12 +48,9 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void CreatingALegionMakesThePlayerItsLeader()
 		{
-			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
-			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; a.LegionId = "0"; });
-			CreateLegion("Legion" + tag, tag);
-			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
+			string tag = FoundLegion();
 			Assert.Equal((int)LegionMemberData.LegionPosition.Leader, Client.Instance.SessionInfo.LegionPosition);
-			Assert.Equal("[" + tag + "] Legion" + tag, Text(LegionWindow + "DetailUI/Name"));
+			Assert.Equal("[" + tag + "] Legion" + tag, Game.Text(LegionWindow + "DetailUI/Name"));
 		}
 
 		[Fact]
@@ -57,7 +58,7 @@ namespace Ixvirex.Tests
 		{
 			Game.Relogin(a => { a.Level = 10; a.GMoney = 100; a.LegionId = "0"; });
 			CreateLegion("Poor" + Guid.NewGuid().ToString("N").Substring(0, 4), "PR");
-			Game.RunUntil(() => Alerted("Not enough coins to found a legion."), 5, "the error");
+			Game.RunUntil(() => Game.Alerted("Not enough coins to found a legion."), 5, "the error");
 			Assert.Equal("0", Client.Instance.SessionInfo.LegionID);
 		}
 
@@ -66,18 +67,9 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AnApplicantAgreedToInTheChatJoinsAndIsPromoted()
 		{
-			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
-			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; a.LegionId = "0"; });
-			CreateLegion("Legion" + tag, tag);
-			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
-			var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
-			var reader = new StreamReader(stream);
-			var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
-			foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status" })
-				writer.WriteLine(line);
-			string reply;
-			while (!(reply = reader.ReadLine()).StartsWith("session_status ")) { }
-			writer.WriteLine("apply_legion [\"" + Client.Instance.SessionInfo.LegionID + "\",\"3\",\"" + Newtonsoft.Json.Linq.JArray.Parse(reply.Substring(15))[1]["userid"] + "\"]");
+			FoundLegion();
+			using var applicant = new OtherPlayer();
+			applicant.Send("apply_legion", "[\"" + Client.Instance.SessionInfo.LegionID + "\",\"3\",\"" + applicant.Account + "\"]");
 			ChatVO application = null;
 			Game.RunUntil(() => (application = Client.Instance.LegionChatList.Find(c => c.ChatCmdKey == ChatVO.CmdKey.Apply)) != null, 5, "the application");
 			// The old (DFGUI) chat holds the application's agree; the V3 lobby's chat button opens U_ChatManager, whose rows have none.
@@ -98,15 +90,10 @@ namespace Ixvirex.Tests
 		public void AJoinedFreeLegionOpensOnItsOwnTab()
 		{
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
-			Game.Server.Lobby.Add("founder" + tag, "password1", "Founder" + tag);
-			var founder = Game.Server.Lobby.FindAccount("founder" + tag);
+			using var other = new OtherPlayer();
+			var founder = Game.Server.Lobby.FindAccount(other.Account);
 			founder.GMoney = 20000;
-			var stream = new TcpClient("127.0.0.1", Game.Server.SocketPort).GetStream();
-			var reader = new StreamReader(stream);
-			var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\n" };
-			foreach (var line in new[] { "connect_info [\"\"]", "login [\"founder" + tag + "\",\"password1\"]", "create_legion [\"0\",\"Free" + tag + "\",\"" + tag + "\",\"\"]" })
-				writer.WriteLine(line);
-			while (!reader.ReadLine().StartsWith("create_legion ")) { }
+			other.Ask("create_legion", "[\"0\",\"Free" + tag + "\",\"" + tag + "\",\"\"]");
 			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
 			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox Free" + tag);
@@ -118,25 +105,16 @@ namespace Ixvirex.Tests
 			Game.Player("click " + LegionWindow + "Tabstrip/Tab0");
 			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID == founder.LegionId, 5, "the legion");
 			Assert.Equal(0, U_Legion.Instance.Tabstrip.NowOpenPage);
-			Assert.Equal("[" + tag + "] Free" + tag, Text(LegionWindow + "DetailUI/Name"));
-		}
-
-		static void OpenMultiMode()
-		{
-			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.MutliMode);
-			Game.Frames(30);
-			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
-			Game.RunUntil(() => MultiModeUI.Instance.IsOpen, 5, "the multi mode window");
+			Assert.Equal("[" + tag + "] Free" + tag, Game.Text(LegionWindow + "DetailUI/Name"));
 		}
 
 		[Fact]
 		public void ALegionBattleRoomNeedsALegion()
 		{
-			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
-			OpenMultiMode();
+			ChatRoomTests.OpenMultiMode(a => a.LegionId = "0");
 			Game.Player("click MultiModeUI/m_LegionBattleBtn");
-			Game.RunUntil(() => Alerted(Localization2.Localize("inf138")), 5, "the alert");
-			Assert.Equal("", Text("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId"));
+			Game.RunUntil(() => Game.Alerted(Localization2.Localize("inf138")), 5, "the alert");
+			Assert.Equal("", Game.Text("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId"));
 		}
 	}
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -100,6 +101,12 @@ namespace Ixvirex.Tests
 			UnityPlayer.Execute(command);
 			Frames(5);
 		}
+
+		/// <summary>The text of the label at the path, or null while there is none.</summary>
+		public static string Text(string path) => Engine.FindByPath(path)?.GetComponent<UnityEngine.UI.Text>()?.text;
+
+		/// <summary>Whether the lobby's alert shows the message.</summary>
+		public static bool Alerted(string message) => LobbyAlertUI.Instance.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == message);
 
 		/// <summary>Loads a scene as the program does, and runs frames until it is there.</summary>
 		public static void Load(string scene)

@@ -10,7 +10,6 @@ namespace Ixvirex.Tests
 	// Battle preparation, the garage and upgrades, the drivers and the recruit (jobs 6 to 9).
 	public class GarageTests
 	{
-		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
 
 		static void OpenGarageAndShow(string tankId)
 		{
@@ -18,8 +17,9 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
 			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/GarageBtn");
 			Game.RunUntil(() => Garage.Instance != null && Garage.Instance.Buttons.Exists(b => b.Id == tankId), 5, "the garage list");
-			Garage.Instance.Buttons.Find(b => b.Id == tankId).Button_Click(true);
-			Game.Frames(5);
+			// The player clicks the tank's row, picked by its place in the list.
+			int place = Garage.Instance.Buttons.Find(b => b.Id == tankId).transform.GetSiblingIndex() + 1;
+			Game.Player("click Lobby/UIRoot/Garage(Clone)/ScrollRect/m_Content/ScrollButtonPrefab(Clone)[" + place + "]/Button");
 		}
 
 		[Fact]
@@ -32,7 +32,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => LobbyData.AllTankInfo.Find(t => t.Id == "9002").Owned, 5, "the tank bought");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == 10000, 5, "the money");
 
-			Assert.Equal("10,000", Text("Lobby/m_Info/TankCoin"));
+			Assert.Equal("10,000", Game.Text("Lobby/m_Info/TankCoin"));
 			Assert.True(account.Tanks.ContainsKey("9002"));
 			Assert.True(Engine.FindByPath("Lobby/UIRoot/Garage(Clone)/AssignButton/NormalBtn").activeSelf);
 		}
@@ -42,9 +42,9 @@ namespace Ixvirex.Tests
 		{
 			Game.Relogin(a => { a.Level = 3; a.GMoney = 1000; a.Tanks.Remove("9002"); });
 			OpenGarageAndShow("9002");
-			Assert.Equal("20,000", Text("Lobby/UIRoot/Garage(Clone)/AssignButton/LockLabel"));
+			Assert.Equal("20,000", Game.Text("Lobby/UIRoot/Garage(Clone)/AssignButton/LockLabel"));
 			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/LockBtn");
-			Assert.Equal(Localization2.Localize("inf066"), Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+			Assert.Equal(Localization2.Localize("inf066"), Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 		}
 
 		[Fact]
@@ -123,7 +123,7 @@ namespace Ixvirex.Tests
 			string[] serials = null;
 			var account = Game.Relogin(a => { serials = GiveDrivers(a, "8002"); a.GMoney = 1000; });
 			OpenDriverList();
-			Assert.Equal("LV.1", Text("Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_Level"));
+			Assert.Equal("LV.1", Game.Text("Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_Level"));
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_DismissBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_DismissCheck/m_ConfirmBtn");
@@ -153,7 +153,7 @@ namespace Ixvirex.Tests
 			OpenDriverList();
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_UpgradeBtn");
-			Assert.Equal("150", Text("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_MaxScore"));
+			Assert.Equal("150", Game.Text("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_MaxScore"));
 			Engine.FindByPath("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_Slider").GetComponent<Slider>().value = 120;
 			Game.Player("click Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_ConfirmBtn");
 			Game.RunUntil(() => LobbyData.AllDrivers[0].Level == 1, 5, "the level up");
@@ -180,7 +180,7 @@ namespace Ixvirex.Tests
 			const string view = "RecruitFlowMgrUGUI(Clone)/m_DriverDetailContainer/RecruitDriverView(Clone)";
 			Game.RunUntil(() => Engine.FindByPath(view) != null, 5, "the new driver");
 			string driverId = account.Drivers.Values.First().ItemId;
-			Assert.Equal(Localization2.Localize(driverId), Text(view + "/m_NameText"));
+			Assert.Equal(Localization2.Localize(driverId), Game.Text(view + "/m_NameText"));
 		}
 
 		const string Prepare = "Lobby/UIRoot/BattlePrepare(Clone)/";

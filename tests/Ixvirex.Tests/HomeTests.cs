@@ -10,7 +10,6 @@ namespace Ixvirex.Tests
 	// The lobby home, the mode select, the account, rewards, tutorials, announcements, invites and options (jobs 3, 4, 5, 13, 25 to 28).
 	public class HomeTests
 	{
-		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
 
 		static bool Opens(string button) => Engine.FindByPath(button)?.GetComponent<Button>().interactable == true;
 
@@ -49,7 +48,7 @@ namespace Ixvirex.Tests
 			Game.Relogin(a => a.Level = 1);
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.LEGION));
-			Assert.Contains("LV.5", new[] { 0, 1, 2, 3 }.Select(i => Text("LobbyAlertUI/Message" + i + "/m_Message")));
+			Assert.Contains("LV.5", new[] { 0, 1, 2, 3 }.Select(i => Game.Text("LobbyAlertUI/Message" + i + "/m_Message")));
 		}
 
 		// Job 5: the card in front opens the battle preparation in its mode.
@@ -59,7 +58,7 @@ namespace Ixvirex.Tests
 			Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; });
 			Game.Player("click SingleModeUI/Button_DeathMatchMode");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
-			Assert.Equal("Death match", Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
+			Assert.Equal("Death match", Game.Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
 		}
 
 		// A card beside the front one turns to the front first and opens on the next click; the experience
@@ -75,11 +74,11 @@ namespace Ixvirex.Tests
 
 			Game.Player("click SingleModeUI/Button_ExperienceMode");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI), 5, "the experience mode");
-			Assert.Equal("Each battle gives:\nEXP 200 Coins 500", Text("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_InfoText"));
+			Assert.Equal("Each battle gives:\nEXP 200 Coins 500", Game.Text("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_InfoText"));
 			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
 			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn");
 			Assert.Equal(5, ExperienceModeUI.Instance.ChoseExpLevel);
-			Assert.Equal("Experience", Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
+			Assert.Equal("Experience", Game.Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
 		}
 
 		// A level that needs more experience cards than the player holds stays shut and says why.
@@ -91,18 +90,19 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
 			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_GoBattleBtn");
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
-			Assert.Equal("Not enough experience cards", Text("Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_TipsText"));
+			Assert.Equal("Not enough experience cards", Game.Text("Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_TipsText"));
 		}
 
 		const string Profile = "Lobby/UITop/U_CreateProfileUI(Clone)/";
 
 		// The player opens the profile from the top bar, its account page and the name and flag change.
-		static void OpenRename(Action<GameServer.Account> setUp)
+		internal static GameServer.Account OpenRename(Action<GameServer.Account> setUp)
 		{
-			Game.Relogin(setUp);
+			var account = Game.Relogin(setUp);
 			Game.Player("click Lobby/m_Info/ProfileBtn1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
+			return account;
 		}
 
 		// Job 3: the profile shows the player; a random name taken for the fee becomes the player's name.
@@ -110,13 +110,13 @@ namespace Ixvirex.Tests
 		public void TheProfileRenamesThePlayerForItsFee()
 		{
 			OpenRename(a => a.Cash = 100);
-			Assert.Equal(Client.Instance.SessionInfo.Nickname, Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText"));
+			Assert.Equal(Client.Instance.SessionInfo.Nickname, Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText"));
 			Game.Player("click " + Profile + "RandomNameButton");
 			string name = U_CreateProfileUI.Instance.Textbox.text;
 			Assert.StartsWith("Tanker", name);
 			Game.Player("click " + Profile + "ChangeNameBtn");
-			Assert.Equal("You are now " + name + "!", Text(Profile + "MessageLabel"));
-			Assert.Equal(name, Text("Lobby/m_Info/Name"));
+			Assert.Equal("You are now " + name + "!", Game.Text(Profile + "MessageLabel"));
+			Assert.Equal(name, Game.Text("Lobby/m_Info/Name"));
 			Assert.Equal(0, Client.Instance.SessionInfo.Cash);
 		}
 
@@ -132,16 +132,28 @@ namespace Ixvirex.Tests
 			Assert.Equal(nick, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Nick);
 		}
 
-		// The server refuses a one-letter name and takes no fee.
+		// The server refuses a one-letter name with a code, which the alert shows as its text, and takes no fee.
 		[Fact]
-		public void AOneLetterNameIsRefused()
+		public void AOneLetterNameIsRefusedWithTheRefusalShown()
 		{
 			OpenRename(a => a.Cash = 100);
 			string nick = Client.Instance.SessionInfo.Nickname;
 			Game.Player("type " + Profile + "Textbox X");
 			Game.Player("click " + Profile + "ChangeNameBtn");
+			Game.RunUntil(() => Game.Alerted("The name must be 2 to 16 characters."), 5, "the refusal");
 			Assert.Equal(nick, Client.Instance.SessionInfo.Nickname);
 			Assert.Equal(100, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Cash);
+		}
+
+		// The client still shows the fee as paid for; the server refuses the rename with its code, which the alert shows as text (issue 14).
+		[Fact]
+		public void ARenameWithoutMoneyOnTheServerAlertsItsError()
+		{
+			var account = OpenRename(a => a.Cash = 100);
+			account.Cash = 0;
+			Game.Player("click " + Profile + "RandomNameButton");
+			Game.Player("click " + Profile + "ChangeNameBtn");
+			Game.RunUntil(() => Game.Alerted("Not enough money."), 5, "the error");
 		}
 
 		const string DailyBonus = "Lobby/UITop/DailyBonusUI(Clone)/";
@@ -191,7 +203,7 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/m_Sidebar/InviteCodeBtn");
 			Game.Player("type " + Invite + "m_InputField nobody");
 			Game.Player("click " + Invite + "m_SubmitBtn");
-			Game.RunUntil(() => Text(Invite + "m_TipMsg") == "That invite code is not valid.", 5, "the error");
+			Game.RunUntil(() => Game.Text(Invite + "m_TipMsg") == "That invite code is not valid.", 5, "the error");
 
 			int coins = Client.Instance.SessionInfo.GMoney;
 			Game.Player("type " + Invite + "m_InputField inviter");
@@ -207,9 +219,9 @@ namespace Ixvirex.Tests
 		public void TheLobbyTutorialLeadsAndCanBeSkipped()
 		{
 			var account = Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; });
-			Game.RunUntil(() => Text(Tutorial + "m_Text") == "Open the garage to fit out your tank.", 5, "the first step");
+			Game.RunUntil(() => Game.Text(Tutorial + "m_Text") == "Open the garage to fit out your tank.", 5, "the first step");
 			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
-			Game.RunUntil(() => Text(Tutorial + "m_Text") == "Open the special weapons.", 5, "the next step");
+			Game.RunUntil(() => Game.Text(Tutorial + "m_Text") == "Open the special weapons.", 5, "the next step");
 			Game.Player("click " + Tutorial + "m_SkipBtn");
 			Game.RunUntil(() => account.TeachStep == -1, 5, "the skip");
 			Assert.False(Engine.FindByPath("Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg").activeInHierarchy);
@@ -223,9 +235,9 @@ namespace Ixvirex.Tests
 		{
 			Game.Restart();
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the announcement");
-			Assert.Equal("News", Text(Announce + "m_TabListPanel/m_TabPrefab(Clone)/m_Title"));
-			Assert.Equal("Welcome, commander!", Text(Announce + "m_AnnounceContent/m_Title"));
-			Assert.StartsWith("Win battles", Text(Announce + "m_AnnounceContent/m_Content"));
+			Assert.Equal("News", Game.Text(Announce + "m_TabListPanel/m_TabPrefab(Clone)/m_Title"));
+			Assert.Equal("Welcome, commander!", Game.Text(Announce + "m_AnnounceContent/m_Title"));
+			Assert.StartsWith("Win battles", Game.Text(Announce + "m_AnnounceContent/m_Content"));
 			Game.Player("click " + Announce + "m_AnnounceContent/m_GotoBtn");
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE));
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.GARAGE_PORTAL));

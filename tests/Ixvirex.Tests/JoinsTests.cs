@@ -39,7 +39,7 @@ namespace Ixvirex.Tests
 			{
 				Game.Restart();
 				Game.RunUntil(() => Find("LanucherUIManager(Clone)/m_ApkDownloadUI/m_LocalDLBtn")?.activeSelf == true, 10, "the APK download screen");
-				Assert.Contains("9.0", Find("LanucherUIManager(Clone)/m_ApkDownloadUI/m_ContentText").GetComponent<Text>().text);
+				Assert.Contains("9.0", Game.Text("LanucherUIManager(Clone)/m_ApkDownloadUI/m_ContentText"));
 				UnityThreadHelper.EnsureHelper(); // the helper object that the restart took (the file is written on its thread)
 				Game.Player("click LanucherUIManager(Clone)/m_ApkDownloadUI/m_LocalDLBtn");
 				Game.RunUntil(() => Find("LanucherUIManager(Clone)/m_ApkDownloadUI/m_ProgressUI/m_SetupBtn").activeSelf, 10, "the downloaded APK");
@@ -60,7 +60,7 @@ namespace Ixvirex.Tests
 			try
 			{
 				Game.Restart();
-				Game.RunUntil(() => Find("Login/m_SelfPanel/CheckBoxUI(Clone)/m_Message")?.GetComponent<Text>().text == Localization2.Localize("lgi015"), 20, "the update message");
+				Game.RunUntil(() => Game.Text("Login/m_SelfPanel/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("lgi015"), 20, "the update message");
 				Game.Frames(30);
 				Assert.Equal("NewLogin", Application.loadedLevelName);
 			}

@@ -37,16 +37,11 @@ namespace Ixvirex.Tests
 			Game.Player("click Login/m_LoginPanel/m_LoginBtn");
 		}
 
-		static string Shown(string path)
-		{
-			var go = Engine.FindByPath(path);
-			return go == null ? null : go.GetComponent<Text>().text;
-		}
-
+		// The seeded veteran of data/Accounts.json (issue 21): its id and password open the lobby, at a level that opens every
+		// mode and the legions.
 		[Fact]
-		public void AccountAndPasswordOpenTheLobby()
+		public void TheSeededVeteransAccountAndPasswordOpenTheLobbyWithEveryMode()
 		{
-			Game.Server.Lobby.Add("pilot", "password1", "Pilot");
 			OpenLoginPanel();
 			// The login reply's session key is kept by the client, not handed to the login screen.
 			string[] messages = null;
@@ -54,16 +49,20 @@ namespace Ixvirex.Tests
 			Client.Instance.OnLogin += handler;
 			try
 			{
-				LogIn("pilot", "password1");
-				Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account == "pilot", 30, "the lobby");
+				LogIn("veteran", "veteran");
+				Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account == "veteran", 40, "the veteran's lobby");
 			}
 			finally
 			{
 				Client.Instance.OnLogin -= handler;
 			}
-			Assert.Equal("Pilot", Client.Instance.SessionInfo.Nickname);
+			Assert.Equal("Veteran", Client.Instance.SessionInfo.Nickname);
+			Assert.Equal(10, Client.Instance.SessionInfo.Level);
 			Assert.Equal(new string[] { null, null, null }, messages);
 			Assert.False(string.IsNullOrEmpty(Client.Instance.SessionKey));
+			Game.Frames(30);
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Game.RunUntil(() => Ixvirex.Tank.UI.V3.U_Legion.Instance != null, 5, "the legions");
 		}
 
 		[Fact]
@@ -72,8 +71,8 @@ namespace Ixvirex.Tests
 			Game.Server.Lobby.Add("pilot2", "password1", "Pilot2");
 			OpenLoginPanel();
 			LogIn("pilot2", "password2");
-			Game.RunUntil(() => Shown(CheckBox + "m_Message") == "Wrong password.", 20, "the error message");
-			Assert.Equal(Localization2.Localize("lgi012"), Shown(CheckBox + "m_Title"));
+			Game.RunUntil(() => Game.Text(CheckBox + "m_Message") == "Wrong password.", 20, "the error message");
+			Assert.Equal(Localization2.Localize("lgi012"), Game.Text(CheckBox + "m_Title"));
 			Assert.Equal("NewLogin", Application.loadedLevelName);
 		}
 
@@ -118,7 +117,7 @@ namespace Ixvirex.Tests
 		{
 			Game.EnterLobby();
 			Game.Server.Lobby.Drop(Client.Instance.SessionInfo.Account);
-			Game.RunUntil(() => Shown(CheckBox + "m_Message") == Localization2.Localize("cnt011"), 20, "the disconnect message");
+			Game.RunUntil(() => Game.Text(CheckBox + "m_Message") == Localization2.Localize("cnt011"), 20, "the disconnect message");
 			Assert.True(MainGame.IsDisconnect);
 			Game.Player("click " + CheckBox + "m_CancelBtn");
 			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 30, "the lobby again");

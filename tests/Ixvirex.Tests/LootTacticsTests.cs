@@ -53,8 +53,8 @@ namespace Ixvirex.Tests
 			var rival = Game.Server.Lobby.FindAccount(enemy.MUID);
 			Assert.Equal(rival.Nick, enemy.Name);
 			Socket.WriteSocket(string.Format("loot_player_detail [\"{0}\"]", enemy.MUID));
-			Game.RunUntil(() => Engine.FindByPath("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText")?.GetComponent<Text>().text == rival.Nick, 5, "the rival's profile");
-			Assert.Equal(rival.Level.ToString(), Label("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/RankText"));
+			Game.RunUntil(() => Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText") == rival.Nick, 5, "the rival's profile");
+			Assert.Equal(rival.Level.ToString(), Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/RankText"));
 		}
 
 		// Another player's won loot attack on the player (auto_join ["5","1",player,""], a Judge's game_report and close_judge) comes to
@@ -63,28 +63,21 @@ namespace Ixvirex.Tests
 		public void ALootAttackWonOnThePlayerShowsInTheDefenseReports()
 		{
 			OpenLootGame();
-			string session;
-			using (var judge = new TcpClient("127.0.0.1", Game.Server.SocketPort))
-			using (var attacker = new TcpClient("127.0.0.1", Game.Server.SocketPort))
-			{
-				var judgeWriter = new StreamWriter(judge.GetStream()) { AutoFlush = true, NewLine = "\n" };
-				var judgeReader = new StreamReader(judge.GetStream());
-				judgeWriter.WriteLine("helo_judge [\"127.0.0.1\"]");
-				var reader = new StreamReader(attacker.GetStream());
-				var writer = new StreamWriter(attacker.GetStream()) { AutoFlush = true, NewLine = "\n" };
-				foreach (var line in new[] { "connect_info [\"\"]", "trial_login [\"\"]", "session_status", "auto_join [\"5\",\"1\",\"" + Client.Instance.SessionInfo.Account + "\",\"\"]" })
-					writer.WriteLine(line);
-				while (!(session = reader.ReadLine()).StartsWith("session_status ")) { }
-				while (!judgeReader.ReadLine().StartsWith("game_start_num ")) { }
-				judgeWriter.WriteLine("game_report [[{\"id\":1,\"name\":\"1\",\"score\":100},{\"id\":0,\"name\":\"0\",\"score\":0}],{}]");
-				judgeWriter.WriteLine("close_judge");
-				while (!reader.ReadLine().StartsWith("game_stat ")) { }
-			}
+			using var judge = new TcpClient("127.0.0.1", Game.Server.SocketPort);
+			var judgeWriter = new StreamWriter(judge.GetStream()) { AutoFlush = true, NewLine = "\n" };
+			var judgeReader = new StreamReader(judge.GetStream());
+			judgeWriter.WriteLine("helo_judge [\"127.0.0.1\"]");
+			using var attacker = new OtherPlayer();
+			attacker.Send("auto_join", "[\"5\",\"1\",\"" + Client.Instance.SessionInfo.Account + "\",\"\"]");
+			while (!judgeReader.ReadLine().StartsWith("game_start_num ")) { }
+			judgeWriter.WriteLine("game_report [[{\"id\":1,\"name\":\"1\",\"score\":100},{\"id\":0,\"name\":\"0\",\"score\":0}],{}]");
+			judgeWriter.WriteLine("close_judge");
+			attacker.Read("game_stat");
 			Game.Player("click Lobby/UITop/LootGame(Clone)/BattleReportBtn");
 			Game.Player("click Lobby/UITop/LootGameBattleReport(Clone)/m_Tab/Tab1");
 			BattleReportItem report = null;
 			Game.RunUntil(() => (report = Engine.FindByPath("Lobby/UITop/LootGameBattleReport(Clone)").GetComponentInChildren<BattleReportItem>()) != null, 5, "the defense report");
-			Assert.Equal(string.Format(Localization2.Localize("loot055"), Newtonsoft.Json.Linq.JArray.Parse(session.Substring(15))[1]["nick"], 100), report.transform.Find("m_Report").GetComponent<Text>().text);
+			Assert.Equal(string.Format(Localization2.Localize("loot055"), attacker.Nick, 100), report.transform.Find("m_Report").GetComponent<Text>().text);
 		}
 
 		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen
@@ -110,15 +103,13 @@ namespace Ixvirex.Tests
 			return account;
 		}
 
-		static string Label(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
-
 		[Fact]
 		public void TheTacticCardOpensTheWarMenuWithTheSessionsFuelAndSide()
 		{
 			EnterTactics(a => a.Fuel = 7);
 			Assert.Equal("TacticWorld", Tactics.Instance.Map.name);
-			Assert.Equal("7/10", Label("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText"));
-			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Label("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
+			Assert.Equal("7/10", Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText"));
+			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
 		}
 
 		// The menu offered the fill-up while the gold sufficed; spent elsewhere since, the server refuses and the panel shows why.
@@ -129,8 +120,8 @@ namespace Ixvirex.Tests
 			account.GMoney = 0;
 			var panel = Engine.FindByPath("TacticsCanvas/MainMenu/m_ChargeMagnetPanel").GetComponent<ChargeMagnetPanel>();
 			panel.ConfirmWindow_ConfirmClicked();
-			Game.RunUntil(() => Label("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") != Localization2.instance.Get("war108"), 10, "the fuel reply");
-			Assert.Equal(string.Format(Localization2.instance.Get("war106"), "Not enough money."), Label("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText"));
+			Game.RunUntil(() => Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") != Localization2.instance.Get("war108"), 10, "the fuel reply");
+			Assert.Equal(string.Format(Localization2.instance.Get("war106"), "Not enough money."), Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText"));
 			Assert.Equal(0, account.Fuel);
 		}
 
@@ -141,8 +132,8 @@ namespace Ixvirex.Tests
 			EnterTactics(a => { });
 			Game.Player("click TacticWorld/01/Collider");
 			const string east = "TacticsCanvas/BattlePointInfo/m_PointInformationPanel/m_InBattleInfoPanel/m_TeamInfoPanel0/m_TeamInfoPanel";
-			Game.RunUntil(() => Label(east + "/m_SideNameText") == Localization2.instance.Get("war012"), 10, "the stronghold's sides");
-			Assert.Equal(Game.Server.Lobby.FindAccount("rival").Nick, Label(east + "/m_BestTeamNameText"));
+			Game.RunUntil(() => Game.Text(east + "/m_SideNameText") == Localization2.instance.Get("war012"), 10, "the stronghold's sides");
+			Assert.Equal(Game.Server.Lobby.FindAccount("rival").Nick, Game.Text(east + "/m_BestTeamNameText"));
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf);
 		}
 
@@ -156,10 +147,10 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticWorld/01/Collider");
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf, 10, "the stronghold");
 			Game.Player("click TacticsCanvas/BattlePointInfo/m_BattleButton");
-			Game.RunUntil(() => Label("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
-			var enemy = Label("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
+			Game.RunUntil(() => Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
+			var enemy = Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
 			Assert.Contains(enemy, new[] { "Veteran", "Rival" });
-			Assert.Equal("100", Label("TacticsCanvas/MatchPanel/m_Competitor0/m_ScoreRewardText"));
+			Assert.Equal("100", Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_ScoreRewardText"));
 			Game.Player("click TacticsCanvas/MatchPanel/m_Competitor0");
 			Game.Player("click TacticsCanvas/MatchPanel/m_BattleButton");
 			Game.RunUntil(() => Tactics.Instance.PerformDatabase.AllowEnterGame, 10, "the battle");
@@ -173,7 +164,7 @@ namespace Ixvirex.Tests
 			var account = EnterTactics(a => { });
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_BattleRecordButton");
 			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
-			Game.RunUntil(() => Label("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
+			Game.RunUntil(() => Game.Text("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
 		}
 
@@ -199,7 +190,7 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ChargeButton");
 			Game.Frames(30);
 			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
-			Game.RunUntil(() => Label("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText") == "10/10", 10, "the fuel");
+			Game.RunUntil(() => Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText") == "10/10", 10, "the fuel");
 			Assert.Equal(10, account.Fuel);
 		}
 	}

@@ -29,17 +29,17 @@ namespace Ixvirex.Tests
 		public void Send(string command, string json) => writer.WriteLine(command + " " + json);
 
 		// Sends a command and returns its reply.
-		public JArray Ask(string command, string json)
+		public JToken Ask(string command, string json)
 		{
 			Send(command, json);
 			return Read(command);
 		}
 
-		public JArray Read(string key)
+		public JToken Read(string key)
 		{
 			string line;
 			while (!(line = reader.ReadLine()).StartsWith(key + " ")) { }
-			return JArray.Parse(line.Substring(key.Length + 1));
+			return JToken.Parse(line.Substring(key.Length + 1));
 		}
 
 		public void Dispose() => client.Dispose();

@@ -25,7 +25,7 @@ namespace Ixvirex.Tests
 				Game.Player("click TankUI(Clone)/GamePauseAll/QuitConfirmBtn");
 				BattleTests.Play(() => Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn") != null, 40, "the lobby's offer to go back");
 				Assert.Equal(2, Client.Instance.SessionStatusCode);
-				Assert.Equal(dfGuiTools.GetLang("inf107"), Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_Message").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.Equal(dfGuiTools.GetLang("inf107"), Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 				Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
 				BattleTests.Play(() => Application.loadedLevelName == "S010" && MainGame.RefTank != null && Network.peerType == NetworkPeerType.Client, 60, "the battle again");
 				Assert.Equal(gid, Client.Instance.SceneGid);

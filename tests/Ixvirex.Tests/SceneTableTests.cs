@@ -13,16 +13,11 @@ namespace Ixvirex.Tests
 		const string Selector = "Lobby/UITop/U_NationSelector(Clone)/";
 		const string Profile = "Lobby/UITop/U_CreateProfileUI(Clone)/";
 
-		static string Text(string path) => Engine.FindByPath(path).GetComponent<Text>().text;
-
 		// The flag button opens the selector; a region lists its nations and the nation picked is the flag the profile saves.
 		[Fact]
 		public void TheFlagSelectorListsARegionsNationsAndThePickIsTheSavedFlag()
 		{
-			var account = Game.Relogin(a => a.Cash = 100);
-			Game.Player("click Lobby/m_Info/ProfileBtn1");
-			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
-			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
+			var account = HomeTests.OpenRename(a => a.Cash = 100);
 			Game.Player("click " + Profile + "SelectFlagButton");
 			Game.Player("click " + Selector + "RegionPanel/EUROPE");
 			var nations = Engine.FindByPath(Selector + "NationPanel").GetComponentsInChildren<U_NationButton>().Select(b => b.FlagText.text);
@@ -54,11 +49,11 @@ namespace Ixvirex.Tests
 			var account = Game.Relogin(a => { a.Level = 5; a.GMoney = 0; a.Coupon = new GameServer.Coupon { Content = "cpn001", Tip = "cpn003", Coin = 200, Gold = 20, AutoShow = false }; });
 			Game.Player("click Lobby/m_Info/LevelRewardBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_LEVEL_REWARD));
-			Assert.Equal("LV.5", Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText"));
+			Assert.Equal("LV.5", Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText"));
 			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_GetBtn");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.REWARDUI), 5, "the reward shown");
 			Assert.Equal(1000, account.GMoney);
-			Game.RunUntil(() => Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText") == "LV.10", 5, "the next reward");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText") == "LV.10", 5, "the next reward");
 			Game.Player("press Escape");
 			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_CloseBtn");
 
@@ -69,9 +64,9 @@ namespace Ixvirex.Tests
 			account.Coupon = null;
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
 			Assert.True(Engine.FindByPath("Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_UIPanel").activeInHierarchy);
-			Assert.Equal("Your special offer ends in", Text("Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_ContentText"));
+			Assert.Equal("Your special offer ends in", Game.Text("Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_ContentText"));
 			Game.Player("click Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_Button");
-			Assert.Equal("20 gold and 200 coins for half the price", Text("Lobby/UITop/CouponUGUI(Clone)/m_ContextText"));
+			Assert.Equal("20 gold and 200 coins for half the price", Game.Text("Lobby/UITop/CouponUGUI(Clone)/m_ContextText"));
 		}
 
 		// A level gained since the last lobby opens the list of what it unlocked.

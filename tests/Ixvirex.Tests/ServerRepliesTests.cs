@@ -12,19 +12,8 @@ using Xunit;
 namespace Ixvirex.Tests
 {
 	// The server stand-in's replies as the client reads them, from the account's state and data/ (issue 21).
-	public class ServerRepliesTests : IDisposable
+	public class ServerRepliesTests
 	{
-		// The next start signs in as the trial player again, as the other tests expect.
-		public void Dispose()
-		{
-			MainGame.IsDisconnect = false;
-			PlayerPrefs.SetInt("loginType", (int)emLoginType.Trial);
-			PlayerPrefs.SetInt("TRIAL_LOGIN_ENABLE", 1);
-		}
-
-		static string Text(string path) => Engine.FindByPath(path)?.GetComponent<Text>()?.text;
-		static bool Alerted(string text) => LobbyAlertUI.Instance.GetComponentsInChildren<Text>(true).Any(t => t.text == text);
-
 		// A battle played since the last gift opens the new-user bonus of the day (flag 2): its Receive button takes it.
 		[Fact]
 		public void TheNewUserBonusOfTheDayIsTakenAfterABattle()
@@ -39,55 +28,15 @@ namespace Ixvirex.Tests
 			Assert.Equal(1, account.LoginGiftDays);
 		}
 
-		// receive_inbox's items open the lucky bag, each with its number.
-		[Fact]
-		public void AnInboxGiftShowsItsItemsInTheLuckyBag()
-		{
-			Game.Relogin(a => a.Inbox.Add(new GameServer.Gift { Bid = 9001, RewardNo = "M01", Num = 500 }));
-			Game.Player("click Lobby/m_Info/RewardBtn");
-			const string Gift = "Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_ClipHelpper/DragPanel/m_Content/Item : 0/m_RewardBtn";
-			Game.RunUntil(() => Engine.FindByPath(Gift) != null, 5, "the gift");
-			Game.Player("click " + Gift);
-			Game.RunUntil(() => Text("Lobby/UITop/InboxUI(Clone)/m_LuckyBagUI/m_ContentPanel/m_LuckyBagItemPrefab(Clone)/m_ItemName") == "X 500", 5, "the lucky bag");
-		}
-
-		// The rename's refusal is a code, which the alert shows as its text.
-		[Fact]
-		public void ATooShortNameShowsTheRefusal()
-		{
-			Game.Relogin(a => a.Cash = 100);
-			Game.Player("click Lobby/m_Info/ProfileBtn1");
-			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
-			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_EditBtn");
-			Game.Player("type Lobby/UITop/U_CreateProfileUI(Clone)/Textbox X");
-			Game.Player("click Lobby/UITop/U_CreateProfileUI(Clone)/ChangeNameBtn");
-			Game.RunUntil(() => Alerted("The name must be 2 to 16 characters."), 5, "the refusal");
-		}
-
 		// The lobby opens on data/LobbyAnnounce.json's announcement (which the back key closes) and lists the prompts of the
 		// account's state; from the eighth battle on, the questionnaire, whose page the stand-in serves, is offered next.
 		[Fact]
 		public void TheLobbyShowsTheAnnouncementThePromptsAndTheQuestionnaire()
 		{
 			Game.Relogin(a => { a.TeachStep = -2; a.Battles = 8; a.QuestionnaireDone = false; a.Inbox.Add(new GameServer.Gift { Bid = 9002, RewardNo = "M01", Num = 10 }); });
-			Assert.Equal("New maps", Text("Lobby/UITop/AnnounceUI(Clone)/m_Title"));
+			Assert.Equal("New maps", Game.Text("Lobby/UITop/AnnounceUI(Clone)/m_Title"));
 			Assert.Contains(Job.PromptData, p => p.Type == PromptType.gift_box);
-			Game.RunUntil(() => Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf145"), 10, "the questionnaire");
-		}
-
-		// A VIP running shows its countdown; a magnet renewal refills the magnets for its gold.
-		[Fact]
-		public void TheVipCountsDownAndTheMagnetsRenew()
-		{
-			var account = Game.Relogin(a => { a.VipExpire = (int)DateTimeOffset.UtcNow.AddHours(2).ToUnixTimeSeconds(); a.Rob = 2; a.Cash = 100; });
-			Game.Player("click Lobby/m_Info/VipBonusBtn");
-			Game.RunUntil(() => Text("Lobby/UITop/VipUI(Clone)/CountdownTimer")?.StartsWith("1h: 59m") == true, 5, "the VIP countdown");
-			Game.Player("press Escape");
-			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
-			Game.Frames(10);
-			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
-			Game.RunUntil(() => Client.Instance.SessionInfo.Rob == account.RobMax, 5, "the magnets");
-			Assert.Equal(90, account.Cash);
+			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf145"), 10, "the questionnaire");
 		}
 
 		// Without the renewal's gold the magnets stay as they are and the store opens.
@@ -100,24 +49,6 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.IAP_MANAGER), 5, "the store");
 			Assert.Equal(2, account.Rob);
-		}
-
-		// The seeded veteran of data/Accounts.json logs in at a level that opens every mode and the legions.
-		[Fact]
-		public void TheSeededVeteranOpensEveryMode()
-		{
-			Game.EnterLobby();
-			Ixvirex.Tank.UI.V3.Login.Logout(false);
-			Game.RunUntil(() => Application.loadedLevelName == "NewLogin" && Ixvirex.Tank.UI.V3.Login.Instance != null, 30, "the login panel");
-			Game.Frames(5);
-			Game.Player("click Login/m_LoginPanel/m_SwitchToIxvirexBtn");
-			Game.Player("type Login/m_LoginPanel/m_IdInputField veteran");
-			Game.Player("type Login/m_LoginPanel/m_PasswordInputField veteran");
-			Game.Player("click Login/m_LoginPanel/m_LoginBtn");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Level == 10, 40, "the veteran's lobby");
-			Game.Frames(30);
-			Game.Player("click Lobby/m_MainMenu/GuildBtn");
-			Game.RunUntil(() => U_Legion.Instance != null, 5, "the legions");
 		}
 
 		// The lobby's map list (tableCRC.csv's Map/ rows) names the four maps, whose blank bundles the stand-in serves.

@@ -63,15 +63,16 @@ namespace Ixvirex.Tests
 			Assert.Equal(cash - 10, Account.Cash);
 		}
 
-		// A VIP player (the session's vip_expire) gets the VIP button, which opens the VIP screen.
+		// A VIP player (the session's vip_expire) gets the VIP button, which opens the VIP screen counting down.
 		[Fact]
 		public void VipButtonOpensTheVipScreenWhileVipLasts()
 		{
-			var account = Game.Relogin(a => a.VipExpire = (int)DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds());
-			account.VipExpire = 0;
+			var account = Game.Relogin(a => a.VipExpire = (int)DateTimeOffset.UtcNow.AddHours(2).ToUnixTimeSeconds());
 			Assert.True(V3.Lobby.Instance.Info.transform.Find("VipBonusBtn").gameObject.activeSelf);
 			Game.Player("click Lobby/m_Info/VipBonusBtn");
 			Assert.True(MonoSingleton<V3.VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
+			Game.RunUntil(() => Game.Text("Lobby/UITop/VipUI(Clone)/CountdownTimer")?.StartsWith("1h: 59m") == true, 5, "the VIP countdown");
+			account.VipExpire = 0;
 		}
 
 		// The daily page shows how many of the day's missions are done: of three battles, five kills and two wins, the
@@ -84,16 +85,20 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => U_Mission.Instance != null && U_Mission.Instance.transform.Find("OneMission/ProgressText").GetComponent<Text>().text == "1/3", 5, "the day's progress");
 		}
 
+		// The top bar's Reward button opens the inbox; a gift's claim (receive_inbox) adds its coins and its items open the lucky bag,
+		// each with its number.
 		[Fact]
-		public void InboxGiftTakenAddsItsCoins()
+		public void InboxGiftTakenAddsItsCoinsAndShowsItsItemsInTheLuckyBag()
 		{
-			Game.EnterLobby();
-			Account.Inbox.Add(new GameServer.Gift { Bid = 7001, RewardNo = "M01", Num = 300 });
-			int gmoney = Account.GMoney;
-			V3.InboxLogic.OpenUI(); // as the top bar's Reward button does
-			V3.InboxLogic.Instance.GetReward(7001); // what the gift's claim button ends in
-			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == gmoney + 300, 5, "the coins");
-			Assert.DoesNotContain(Account.Inbox, gift => gift.Bid == 7001);
+			var account = Game.Relogin(a => { a.Inbox.Clear(); a.Inbox.Add(new GameServer.Gift { Bid = 9001, RewardNo = "M01", Num = 500 }); });
+			int gmoney = account.GMoney;
+			Game.Player("click Lobby/m_Info/RewardBtn");
+			const string Gift = "Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_ClipHelpper/DragPanel/m_Content/Item : 0/m_RewardBtn";
+			Game.RunUntil(() => Engine.FindByPath(Gift) != null, 5, "the gift");
+			Game.Player("click " + Gift);
+			Game.RunUntil(() => Game.Text("Lobby/UITop/InboxUI(Clone)/m_LuckyBagUI/m_ContentPanel/m_LuckyBagItemPrefab(Clone)/m_ItemName") == "X 500", 5, "the lucky bag");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == gmoney + 500, 5, "the coins");
+			Assert.DoesNotContain(account.Inbox, gift => gift.Bid == 9001);
 		}
 	}
 }

@@ -9,7 +9,6 @@ namespace Ixvirex.Tests
 	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment (issue 20), each through the start.
 	public class TabsAndListsTests
 	{
-		static string Text(string path) => Engine.FindByPath(path)?.GetComponent<Text>().text;
 
 		static string Row(string list, int index, string field) => list + "/DragPanel/m_Content/Item : " + index + "/" + field;
 
@@ -29,11 +28,11 @@ namespace Ixvirex.Tests
 			const string Window = "Lobby/UITop/CommunityUI(Clone)/";
 			Game.Player("click Lobby/CommunityBtn");
 			Game.Player("click " + Window + "m_Tab/Tab2");
-			Game.RunUntil(() => Text(Row(Window + "m_FriendInvite/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the invite");
+			Game.RunUntil(() => Game.Text(Row(Window + "m_FriendInvite/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the invite");
 			Game.Player("click " + Window + "m_Tab/Tab3");
-			Game.RunUntil(() => Text(Row(Window + "m_Mailbox/m_Scroll", 0, "m_MailTitle")) == "Tabs", 5, "the mail");
+			Game.RunUntil(() => Game.Text(Row(Window + "m_Mailbox/m_Scroll", 0, "m_MailTitle")) == "Tabs", 5, "the mail");
 			Game.Player("click " + Window + "m_Tab/Tab5");
-			Game.RunUntil(() => Text(Row(Window + "m_Blacklist/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the blacklist");
+			Game.RunUntil(() => Game.Text(Row(Window + "m_Blacklist/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the blacklist");
 		}
 
 		// The sub-weapon list of a new player's tutorial: the weapons are listed and the tutorial leaves step 202.
@@ -45,8 +44,8 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => TeachManager.Guideing && TeachManager.Instance.CompleteCode == 202, 5, "the sub-weapon step");
 			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/SubWeaponBtn");
 			const string List = "Lobby/UIRoot/SubWeaponUI(Clone)/m_ClipHelpper";
-			Game.RunUntil(() => Text(Row(List, 1, "m_Title")) == "Rocket pod", 5, "the weapons");
-			Assert.Equal("Mortar", Text(Row(List, 0, "m_Title")));
+			Game.RunUntil(() => Game.Text(Row(List, 1, "m_Title")) == "Rocket pod", 5, "the weapons");
+			Assert.Equal("Mortar", Game.Text(Row(List, 0, "m_Title")));
 			Assert.False(TeachManager.Guideing && TeachManager.Instance.CompleteCode == 202);
 		}
 
@@ -63,12 +62,12 @@ namespace Ixvirex.Tests
 			Assert.Null(Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)"));
 			Assert.False(Engine.FindByPath(Shop + "m_Tabstrip/Gold").GetComponent<Toggle>().isOn);
 			Game.Player("click " + Shop + "m_Tabstrip/Gold");
-			Game.RunUntil(() => Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/m_TitleText") == "Sack of gold", 5, "the gold offers again");
+			Game.RunUntil(() => Game.Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/m_TitleText") == "Sack of gold", 5, "the gold offers again");
 		}
 
 		// The mission window's row of the mission titled so (the list orders them by state), or null.
 		static string MissionRow(string list, string title) =>
-			Enumerable.Range(0, 3).Select(i => Row(list, i, "")).FirstOrDefault(row => Text(row + "TitleText") == title);
+			Enumerable.Range(0, 3).Select(i => Row(list, i, "")).FirstOrDefault(row => Game.Text(row + "TitleText") == title);
 
 		// The mission window's lists: an achievement reached and a daily mission done are taken for their money, another given up.
 		[Fact]
@@ -100,30 +99,6 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/m_Sidebar/SettingBtn");
 			Game.Player("type Lobby/UITop/LobbyOptionUI(Clone)/m_CameraSensitivity 0.7");
 			Assert.Equal(0.7f, PlayerPrefs.GetFloat("CameraSensitivity"));
-		}
-
-		// The garage's second tank, picked by its place in the list: too little money is refused, enough unlocks it.
-		[Fact]
-		public void TheSecondTankInTheGarageIsRefusedForMoneyThenUnlocked()
-		{
-			const string Garage = "Lobby/UIRoot/Garage(Clone)/";
-			void PickSecondTank()
-			{
-				Game.Player("click Lobby/m_MainMenu/GaragaBtn");
-				Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/GarageBtn");
-				Game.RunUntil(() => Engine.FindByPath(Garage + "ScrollRect/m_Content/ScrollButtonPrefab(Clone)[2]") != null, 5, "the garage list");
-				Game.Player("click " + Garage + "ScrollRect/m_Content/ScrollButtonPrefab(Clone)[2]/Button");
-			}
-			Game.Relogin(a => { a.Level = 3; a.GMoney = 1000; a.TeachStep = -1; a.Tanks.Remove("9002"); });
-			PickSecondTank();
-			Game.Player("click " + Garage + "AssignButton/LockBtn");
-			Assert.Equal(Localization2.Localize("inf066"), Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
-
-			var account = Game.Relogin(a => a.GMoney = 30000);
-			PickSecondTank();
-			Game.Player("click " + Garage + "AssignButton/BuyBtn");
-			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
-			Game.RunUntil(() => account.Tanks.ContainsKey("9002"), 5, "the tank unlocked");
 		}
 	}
 }
