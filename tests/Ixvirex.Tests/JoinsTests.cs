@@ -8,8 +8,6 @@ namespace Ixvirex.Tests
 {
 	public class JoinsTests
 	{
-		static GameObject Find(string path) => Engine.FindByPath(path);
-
 		// The account page's binding opens (do_guestID_info); Facebook there hands the sign-in's token to the binding,
 		// which sends do_guestID_bind and shows the server's answer.
 		[Fact]
@@ -38,11 +36,11 @@ namespace Ixvirex.Tests
 			try
 			{
 				Game.Restart();
-				Game.RunUntil(() => Find("LanucherUIManager(Clone)/m_ApkDownloadUI/m_LocalDLBtn")?.activeSelf == true, 10, "the APK download screen");
+				Game.RunUntil(() => Engine.FindByPath("LanucherUIManager(Clone)/m_ApkDownloadUI/m_LocalDLBtn")?.activeSelf == true, 10, "the APK download screen");
 				Assert.Contains("9.0", Game.Text("LanucherUIManager(Clone)/m_ApkDownloadUI/m_ContentText"));
 				UnityThreadHelper.EnsureHelper(); // the helper object that the restart took (the file is written on its thread)
 				Game.Player("click LanucherUIManager(Clone)/m_ApkDownloadUI/m_LocalDLBtn");
-				Game.RunUntil(() => Find("LanucherUIManager(Clone)/m_ApkDownloadUI/m_ProgressUI/m_SetupBtn").activeSelf, 10, "the downloaded APK");
+				Game.RunUntil(() => Engine.FindByPath("LanucherUIManager(Clone)/m_ApkDownloadUI/m_ProgressUI/m_SetupBtn").activeSelf, 10, "the downloaded APK");
 				Assert.True(File.Exists(Path.Combine(Platform.getPersistentDataPath(), "TankUpgrade", "Tank.apk")));
 				Assert.Equal("NewLoad", Application.loadedLevelName);
 			}
@@ -80,7 +78,7 @@ namespace Ixvirex.Tests
 			StartBattleHud();
 			Assert.True(BattleTutorialPanel.Instance.isFirstTutorial);
 			Assert.True(Step<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
-			Assert.False(Find("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/m_ShowTipBtn").activeSelf);
+			Assert.False(Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/m_ShowTipBtn").activeSelf);
 			MainGame.GameStarted = true; // as the Judge's S2C_GameState says
 			try
 			{
@@ -98,7 +96,7 @@ namespace Ixvirex.Tests
 			StartBattleHud();
 			Assert.False(BattleTutorialPanel.Instance.isFirstTutorial);
 			Assert.False(Step<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
-			Assert.True(Find("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/m_ShowTipBtn").activeSelf);
+			Assert.True(Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/m_ShowTipBtn").activeSelf);
 		}
 
 		// The map, and the HUD set up for the player's own tank (TankNetwork's StartUI).
@@ -111,6 +109,6 @@ namespace Ixvirex.Tests
 		}
 
 		static T Step<T>(string name) where T : Component =>
-			Find("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/" + name).GetComponent<T>();
+			Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/" + name).GetComponent<T>();
 	}
 }

@@ -7,8 +7,8 @@ using V3 = Ixvirex.Tank.UI.V3;
 
 namespace Ixvirex.Tests
 {
-	// Shop / IAP (job 10), magnet top-ups (11), VIP (12), missions (14), inbox (15), against the server stand-in and the
-	// Android host stand-in, whose billing answers unpaid unless the test pays.
+	// Shop / IAP (job 10), magnet top-ups (11), VIP (12), inbox (15) (the missions, 14, in TabsAndListsTests), against the server
+	// stand-in and the Android host stand-in, whose billing answers unpaid unless the test pays.
 	public class ShopTests
 	{
 		const string Shop = "Lobby/UITop/IapUI_uGui(Clone)/";
@@ -73,16 +73,6 @@ namespace Ixvirex.Tests
 			Assert.True(MonoSingleton<V3.VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
 			Game.RunUntil(() => Game.Text("Lobby/UITop/VipUI(Clone)/CountdownTimer")?.StartsWith("1h: 59m") == true, 5, "the VIP countdown");
 			account.VipExpire = 0;
-		}
-
-		// The daily page shows how many of the day's missions are done: of three battles, five kills and two wins, the
-		// three battles.
-		[Fact]
-		public void MissionWindowsDailyPageShowsTheDaysProgress()
-		{
-			Game.Relogin(a => { a.Battles = 3; a.Kills = 0; a.Win = 0; a.DoneMissions.ExceptWith(new[] { "day_battle", "day_kill", "day_win" }); });
-			V3.U_Mission.Open(2); // the daily missions page, as the mode screen's mission button opens it
-			Game.RunUntil(() => U_Mission.Instance != null && U_Mission.Instance.transform.Find("OneMission/ProgressText").GetComponent<Text>().text == "1/3", 5, "the day's progress");
 		}
 
 		// The top bar's Reward button opens the inbox; a gift's claim (receive_inbox) adds its coins and its items open the lucky bag,

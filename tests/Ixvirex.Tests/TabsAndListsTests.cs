@@ -6,7 +6,8 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment (issue 20), each through the start.
+	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment (issue 20), each through the start;
+	// the mission window (job 14).
 	public class TabsAndListsTests
 	{
 
@@ -69,11 +70,12 @@ namespace Ixvirex.Tests
 		static string MissionRow(string list, string title) =>
 			Enumerable.Range(0, 3).Select(i => Row(list, i, "")).FirstOrDefault(row => Game.Text(row + "TitleText") == title);
 
-		// The mission window's lists: an achievement reached and a daily mission done are taken for their money, another given up.
+		// The mission window's lists: an achievement reached and a daily mission done are taken for their money, another given up;
+		// the daily page shows how many of the day's missions are done: of three battles, five kills and two wins, the three battles.
 		[Fact]
-		public void TheMissionListsListMissionsToCompleteAndGiveUp()
+		public void TheMissionWindowShowsTheDaysProgressAndListsMissionsToCompleteAndGiveUp()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
@@ -83,6 +85,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.GMoney == money + 1000, 5, "the achievement's money");
 			Game.Player("click " + Window + "TabGroup/Tab2");
 			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "Fight battles") != null, 5, "the daily missions");
+			Game.RunUntil(() => Game.Text(Window + "OneMission/ProgressText") == "1/3", 5, "the day's progress");
 			Game.Player("click " + MissionRow(Window + "MissionPanel", "Fight battles") + "Button");
 			Game.RunUntil(() => account.GMoney == money + 1500, 5, "the daily mission's money");
 			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "Destroy enemy tanks") != null, 5, "the daily missions again");
