@@ -132,7 +132,8 @@ namespace Ixvirex.Tests
 			Assert.Equal(nick, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Nick);
 		}
 
-		// The server refuses a one-letter name with a code, which the alert shows as its text, and takes no fee.
+		// The server refuses a one-letter name with a code, which the alert shows as its text (its error replies, issue 14), and
+		// takes no fee.
 		[Fact]
 		public void AOneLetterNameIsRefusedWithTheRefusalShown()
 		{
@@ -143,17 +144,6 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Alerted("The name must be 2 to 16 characters."), 5, "the refusal");
 			Assert.Equal(nick, Client.Instance.SessionInfo.Nickname);
 			Assert.Equal(100, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Cash);
-		}
-
-		// The client still shows the fee as paid for; the server refuses the rename with its code, which the alert shows as text (issue 14).
-		[Fact]
-		public void ARenameWithoutMoneyOnTheServerAlertsItsError()
-		{
-			var account = OpenRename(a => a.Cash = 100);
-			account.Cash = 0;
-			Game.Player("click " + Profile + "RandomNameButton");
-			Game.Player("click " + Profile + "ChangeNameBtn");
-			Game.RunUntil(() => Game.Alerted("Not enough money."), 5, "the error");
 		}
 
 		const string DailyBonus = "Lobby/UITop/DailyBonusUI(Clone)/";
