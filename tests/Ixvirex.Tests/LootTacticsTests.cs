@@ -164,8 +164,8 @@ namespace Ixvirex.Tests
 			Game.Player("click " + skip);
 			bool blows = false;
 			Game.RunUntil(() => (blows |= Engine.FindByPath("PerformCanvas(Clone)/m_DamageHUDManager/m_DamageContainer/m_DamagePrefab(Clone)") != null)
-				&& Application.loadedLevelName == "Tactics" && Label("TacticsCanvas/FinalResult/m_ScoreText") != "", 60, "the final result");
-			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Label("TacticsCanvas/FinalResult/m_ScoreText"));
+				&& Application.loadedLevelName == "Tactics" && !string.IsNullOrEmpty(Game.Text("TacticsCanvas/FinalResult/m_ScoreText")), 60, "the final result");
+			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Game.Text("TacticsCanvas/FinalResult/m_ScoreText"));
 			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult/m_Canvas").GetComponent<Canvas>().enabled);
 		}
 
