@@ -219,16 +219,16 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ASubWeaponEquippedBeforeBattleIsSaved()
 		{
-			var account = Game.Relogin(a => { a.Gun2["4002"] = 0; a.Gun2Designate = new[] { "4001", "0", "0" }; });
+			var account = Game.Relogin(a => { a.Gun2["40006"] = 0; a.Gun2Designate = new[] { "40001", "0", "0" }; });
 			OpenBattlePrepare();
 			Game.Player("click " + Prepare + "SubWeaponBtn0/SubWeaponBtn");
 			const string selector = "Lobby/UITop/SubWeaponSelectorUI(Clone)/";
-			Game.RunUntil(() => Engine.FindByPath(selector + "m_ScrollContainer/4002") != null, 5, "the sub-weapons");
-			Game.Player("click " + selector + "m_ScrollContainer/4002/m_FrameBtn");
+			Game.RunUntil(() => Engine.FindByPath(selector + "m_ScrollContainer/40006") != null, 5, "the sub-weapons");
+			Game.Player("click " + selector + "m_ScrollContainer/40006/m_FrameBtn");
 			Game.Player("click " + selector + "m_EquipSubWeaponButton");
 			Game.Player("click " + selector + "m_CloseBtn");
-			Game.RunUntil(() => account.Gun2Designate.Contains("4002"), 5, "the sub-weapons saved");
-			Assert.Contains("4002", Client.Instance.SessionInfo.RecentGun2Id);
+			Game.RunUntil(() => account.Gun2Designate.Contains("40006"), 5, "the sub-weapons saved");
+			Assert.Contains("40006", Client.Instance.SessionInfo.RecentGun2Id);
 		}
 
 		[Fact]

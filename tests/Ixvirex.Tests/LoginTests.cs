@@ -130,9 +130,9 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheSessionReadsTheDesignatedSubWeaponsAndTheNextLevel()
 		{
-			var account = Game.Relogin(a => { a.Level = 3; a.Gun2Designate = new[] { "0", "4001", "0" }; });
-			account.Gun2Designate = new[] { "4001", "0", "0" };
-			Assert.Equal(new[] { "0", "4001", "0" }, Client.Instance.SessionInfo.RecentGun2Id);
+			var account = Game.Relogin(a => { a.Level = 3; a.Gun2Designate = new[] { "0", "40001", "0" }; });
+			account.Gun2Designate = new[] { "40001", "0", "0" };
+			Assert.Equal(new[] { "0", "40001", "0" }, Client.Instance.SessionInfo.RecentGun2Id);
 			Assert.Equal(3000, Client.Instance.SessionInfo.NextLevelExp);
 		}
 	}
