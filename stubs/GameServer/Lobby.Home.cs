@@ -478,10 +478,10 @@ namespace GameServer
 			}
 		}
 
-		// Achievements from the career: "flag" 1 can take, 0 running, 3 taken (the client's MissionFlag.Received).
+		// Achievements from the career and the weapons owned: "flag" 1 can take, 0 running, 3 taken (the client's MissionFlag.Received).
 		List<Dictionary<string, object>> Achievements(Account a)
 		{
-			var goals = new[] { ("ach_level5", a.Level, 5, 1000), ("ach_battle10", a.Battles, 10, 2000), ("ach_kill50", a.Kills, 50, 5000) };
+			var goals = new[] { ("ach_gun2", a.Gun2.Count, 2, 1000), ("ach_level5", a.Level, 5, 1000), ("ach_battle10", a.Battles, 10, 2000), ("ach_kill50", a.Kills, 50, 5000) };
 			return goals.Select((g, i) => new Dictionary<string, object>
 			{
 				{ "m_id", g.Item1 }, { "difficult", i + 1 }, { "num", Math.Min(g.Item2, g.Item3) }, { "condition", g.Item3 }, { "money", g.Item4 },

@@ -20,8 +20,8 @@ namespace GameServer
 		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, DriverScore, NextSerial = 1, Battles;
 		public bool Trial;
 		public Dictionary<string, Tank> Tanks = new Dictionary<string, Tank> { { "9001", new Tank { Id = "9001" } } };
-		public Dictionary<string, int> Gun2 = new Dictionary<string, int> { { "4001", 0 } };
-		public string[] Gun2Designate = { "4001", "0", "0" };
+		public Dictionary<string, int> Gun2 = new Dictionary<string, int> { { "40001", 0 } };
+		public string[] Gun2Designate = { "40001", "0", "0" };
 		public HashSet<string> Decorations = new HashSet<string> { "5001", "7001" };
 		public Dictionary<string, Driver> Drivers = new Dictionary<string, Driver>();
 		public Strengthen TankStrengthen, Gun2Strengthen;
@@ -209,7 +209,7 @@ namespace GameServer
 			if (account == null)
 			{
 				int n = System.Threading.Interlocked.Increment(ref trialCount);
-				account = new Account { Id = "guest" + n, Password = "", Nick = "Guest" + n, Trial = true };
+				account = new Account { Id = "guest" + n, Password = "", Nick = "Guest" + n, Trial = true, Inbox = { WelcomeGift() } };
 				accounts[account.Id] = account;
 			}
 			StartSession(c, account, "trial_login");
@@ -228,11 +228,14 @@ namespace GameServer
 			if (account == null)
 			{
 				int n = System.Threading.Interlocked.Increment(ref trialCount);
-				account = new Account { Id = "player" + n, Password = "", Nick = "Player" + n, SignIn = signIn };
+				account = new Account { Id = "player" + n, Password = "", Nick = "Player" + n, SignIn = signIn, Inbox = { WelcomeGift() } };
 				accounts[account.Id] = account;
 			}
 			StartSession(c, account, reply);
 		}
+
+		// A new account's inbox holds the welcome gift (InboxTable's M01), which the lobby tutorial has the player take.
+		Gift WelcomeGift() => new Gift { Bid = NextBid(), RewardNo = "M01", Num = 500 };
 
 		void StartSession(Connection c, Account account, string reply)
 		{
@@ -317,8 +320,8 @@ namespace GameServer
 		// Refusals of the screens that show numeric codes alone (each an i18n key as above).
 		const string NameLength = "10011", NameTaken = "10012", InviteSelf = "10002", AlreadyFriend = "10003", FriendsFull = "10004", NoInvites = "10005",
 			NotFriend = "10006", NotIgnored = "10007", NoInvite = "10008", NoSuchMail = "10071", NoLevelGift = "10090", RoomUnchangeable = "30001",
-			RoomNotReady = "30002", APFull = "40001", NoSuchItem = "40002", NoCrystals = "40003", NoLegionMission = "20009", NoSuchLegion = "20010",
-			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40004", RoomClosed = "30003", RemovedFromRoom = "30004";
+			RoomNotReady = "30002", APFull = "40101", NoSuchItem = "40102", NoCrystals = "40103", NoLegionMission = "20009", NoSuchLegion = "20010",
+			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40104", RoomClosed = "30003", RemovedFromRoom = "30004";
 		// Where the client shows the reply's message as it is (SubWeaponSelectorUI, ChargeMagnetPanel), the text.
 		const string NoMoneyText = "Not enough money.";
 	}

@@ -163,7 +163,9 @@ public static class UnityPlayer
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
-		{ "U_Mission.TabGroup", mission => TabStrip(mission, "TabGroup", 3) },
+		// The achievements' tab and the window's return button carry the lobby tutorial's tags.
+		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); Tagged<UnityEngine.UI.UGUITabButton>(strip, "Tab1", "AchievementBtn");
+			Tagged<ReturnButton>(mission, "ReturnBtn", "MissionReturnBtn"); return strip; } },
 		// The new-user bonus's reward animation, set in the prefab to show that bonus.
 		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
 		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
@@ -179,7 +181,7 @@ public static class UnityPlayer
 		// The login's server list: a button per server location, in the list panel that opens hidden.
 		{ "SwitchServer.ServerBtns", ServerButtons },
 		// Buttons whose handler the prefab wires: the inbox's close.
-		{ "InboxUI.m_CloseBtn", inbox => InspectorButton(inbox, "m_CloseBtn", () => inbox.GetComponentInParent<Ixvirex.Tank.UI.V3.InboxLogic>().CloseUI()) },
+		{ "InboxUI.m_CloseBtn", inbox => Tagged<ReturnButton>(inbox, "m_CloseBtn", "InboxReturnBtn") },
 		// The options' radio groups (quality; move mode), each one ToggleGroup.
 		{ "LobbyOptionUI.m_LowToggle", options => GroupToggle(options, "m_LowToggle", "QualityGroup") },
 		{ "LobbyOptionUI.m_MediumToggle", options => GroupToggle(options, "m_MediumToggle", "QualityGroup") },
@@ -305,6 +307,14 @@ public static class UnityPlayer
 		{ "U_TankInput.SpFireBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpFireBtn", "BattleSpFire") },
 		{ "U_TankInput.SpSwitchBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpSwitchBtn", "BattleSwitchSp") },
 		{ "U_TankInput.SettingBtn", input => Tagged<UnityEngine.UI.Button>(input, "SettingBtn", "BattleSetting") },
+		// The lobby tutorial's targets carry the tags it finds them by (TeachScript's steps).
+		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
+		{ "Info.MissionBtn", info => Tagged<UnityEngine.UI.Button>(info, "MissionBtn", "MissionBtn") },
+		{ "Info.RewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "RewardBtn", "RewardBtn") },
+		{ "U_RewardUI.Img", reward => { Tagged<ReturnButton>(reward, "CloseBtn", "RewardCloseBtn"); return Child<UnityEngine.UI.Image>(reward, "Img"); } },
+		{ "SubWeaponSelectorUI.m_UnEquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_UnEquipSubWeaponButton", "SbSelector_UnEquipBtn") },
+		{ "SubWeaponSelectorUI.m_EquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_EquipSubWeaponButton", "SbSelector_EquipBtn") },
+		{ "SubWeaponSelectorUI.m_CloseBtn", selector => Tagged<UnityEngine.UI.Button>(selector, "m_CloseBtn", "SbSelector_BackBtn") },
 		// The HUD's pause screen starts closed, its quit dialog and its wait for the lobby too, its settings its own panel (the setting button opens it).
 		{ "U_GamePauseUI.QuitPanel", pause => { ((UGUIContainer)pause).Hide(); return HiddenPanel(pause, "QuitPanel"); } },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
@@ -316,7 +326,8 @@ public static class UnityPlayer
 			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },
 		// Battle preparation's crew seats and sub-weapon slots.
 		{ "BattlePrepare.DriverBtns", prepare => new System.Collections.Generic.List<GarageDriverBtn>(Children<GarageDriverBtn>(prepare, "DriverBtn", 3)) },
-		{ "BattlePrepare.SubWeaponBtns", prepare => new System.Collections.Generic.List<GarageSubWeaponBtn>(Children<GarageSubWeaponBtn>(prepare, "SubWeaponBtn", 3)) },
+		{ "BattlePrepare.SubWeaponBtns", prepare => { var slots = Children<GarageSubWeaponBtn>(prepare, "SubWeaponBtn", 3);
+			slots[2].SubWeaponBtn.tag = "SubWeaponSlotBtn2"; return new System.Collections.Generic.List<GarageSubWeaponBtn>(slots); } },
 		// The scrolling lists' row template and a grid row's cells (the row's own children).
 		{ "UGUIClipHelpper.AddPrefabItem", RowTemplate },
 		{ "ScrollItemRow.m_RowList", row => row.transform },
@@ -628,6 +639,7 @@ public static class UnityPlayer
 			var mode = card.AddComponent<SingleModeObj>();
 			mode.Id = id;
 			mode.ObjLinkID = links[id];
+			if (id == 0) card.tag = "DeathMathcMode"; // as the lobby tutorial finds the death match card
 			cards.Add(card);
 		}
 		return cards;

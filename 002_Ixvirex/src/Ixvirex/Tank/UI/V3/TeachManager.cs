@@ -410,7 +410,7 @@ namespace Ixvirex.Tank.UI.V3
             UseInputModule(InputType.BuiltIn);
             Close();
 
-            // Ending at curriculum 2 with no steps left clears the whole waiting queue. Any other
+            // Ending at curriculum 3 with no steps left clears the whole waiting queue. Any other
             // end only closes this UI's entry.
             if (isBattle)
             {
@@ -430,8 +430,8 @@ namespace Ixvirex.Tank.UI.V3
 
         private bool IsBattle()
         {
-            // True only when curriculum index 2 has used up all its steps.
-            return mTeachData.Index == 2 && !mTeachData.HasRemain;
+            // True only when curriculum index 3, which ends on the battle button, has used up all its steps.
+            return mTeachData.Index == 3 && !mTeachData.HasRemain;
         }
 
         #region 指引處理
