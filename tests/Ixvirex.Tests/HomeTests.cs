@@ -215,6 +215,37 @@ namespace Ixvirex.Tests
 			Assert.False(Engine.FindByPath("Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg").activeInHierarchy);
 		}
 
+		// Job 25: a new player follows the lobby tutorial's finger from the garage through the weapon bought (step 203), the
+		// achievement, the inbox gift and the weapon fitted to the battle button, where it ends.
+		[Fact]
+		public void TheLobbyTutorialRunsToItsEnd()
+		{
+			var account = Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; a.GMoney = 5000; a.Gun2 = new() { { "40001", 0 } }; a.Gun2Designate = new[] { "40001", "0", "0" };
+				a.DoneMissions.Remove("ach_gun2"); a.Inbox.Add(new GameServer.Gift { Bid = 9101, RewardNo = "M01", Num = 500 }); });
+			const string Selector = "Lobby/UITop/SubWeaponSelectorUI(Clone)/", Inbox = "Lobby/UITop/InboxUI(Clone)/m_InboxUI/";
+			var steps = new (int code, string click)[]
+			{
+				(201, "Lobby/m_MainMenu/GaragaBtn"), (202, "Lobby/UIRoot/GaragePortal(Clone)/SubWeaponBtn"),
+				(203, "Lobby/UIRoot/SubWeaponUI(Clone)/m_ClipHelpper/DragPanel/m_Content/Item : 1/m_ActionButton/m_BuyBtn"),
+				(1, "Lobby/m_Info/HomeBtn"), (1, "Lobby/m_Info/HomeBtn"), (301, "Lobby/m_Info/MissionBtn"), (302, "Lobby/UITop/Mission(Clone)/TabGroup/Tab1"),
+				(303, "Lobby/UITop/Mission(Clone)/AchievemnetPanel/DragPanel/m_Content/Item : 0/Button"), (1, "Lobby/UITop/U_RewardUI(Clone)/CloseBtn"),
+				(1, "Lobby/UITop/Mission(Clone)/ReturnBtn"), (401, "Lobby/m_Info/RewardBtn"), (402, Inbox + "m_ClipHelpper/DragPanel/m_Content/Item : 0/m_RewardBtn"),
+				(1, Inbox + "m_CloseBtn"), (403, "SingleModeUI/Button_DeathMatchMode"), (404, "Lobby/UIRoot/BattlePrepare(Clone)/SubWeaponBtn2/SubWeaponBtn"),
+				(405, Selector + "m_ScrollContainer/40001/m_FrameBtn"), (406, Selector + "m_UnEquipSubWeaponButton"), (407, Selector + "m_ScrollContainer/40006/m_FrameBtn"),
+				(408, Selector + "m_EquipSubWeaponButton"), (409, Selector + "m_CloseBtn"), (410, "Lobby/UIRoot/BattlePrepare(Clone)/BattleBtn"),
+			};
+			foreach (var (code, click) in steps)
+			{
+				// The mode cards take clicks once they are back in the lobby and their opening animation is over.
+				Game.RunUntil(() => TeachManager.Guideing && TeachManager.Instance.CompleteCode == code && Engine.FindByPath(click)?.activeInHierarchy == true
+					&& (code != 403 || SingleModeUI.Instance.IsOpen && !SingleModeUI.Instance.ShowAnimation), 5, "step " + code);
+				Game.Player("click " + click);
+			}
+			Game.RunUntil(() => !TeachManager.Guideing, 5, "the tutorial's end");
+			Assert.Equal(4, account.TeachStep);
+			Assert.Equal(new[] { "40006" }, account.Gun2Designate);
+		}
+
 		const string Announce = "Lobby/UITop/NewAnnounceUI(Clone)/";
 
 		// Job 26: after the login the lobby opens on the server's announcement (lobby_banner), a tab and its page; its button follows its link.
