@@ -311,6 +311,10 @@ public static class UnityPlayer
 		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
 		{ "Info.MissionBtn", info => Tagged<UnityEngine.UI.Button>(info, "MissionBtn", "MissionBtn") },
 		{ "Info.RewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "RewardBtn", "RewardBtn") },
+		{ "Info.NewUserBonusBtn", info => Tagged<UnityEngine.UI.Button>(info, "NewUserBonusBtn", "NewUserBonus_Btn") },
+		{ "NewUserBonusUI.m_ReceieveRewardBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_ReceieveRewardBtn", "NewUserBonus_ReceiveBtn") },
+		{ "NewUserBonusUI.m_CloseBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_CloseBtn", "NewUserBonus_CloseBtn") },
+		{ "ExperienceModeItem.m_GoBattleBtn", item => item.name == "Level1" ? Tagged<UnityEngine.UI.Button>(item, "m_GoBattleBtn", "ExpLevel1Btn") : Child<UnityEngine.UI.Button>(item, "m_GoBattleBtn") },
 		{ "U_RewardUI.Img", reward => { Tagged<ReturnButton>(reward, "CloseBtn", "RewardCloseBtn"); return Child<UnityEngine.UI.Image>(reward, "Img"); } },
 		{ "SubWeaponSelectorUI.m_UnEquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_UnEquipSubWeaponButton", "SbSelector_UnEquipBtn") },
 		{ "SubWeaponSelectorUI.m_EquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_EquipSubWeaponButton", "SbSelector_EquipBtn") },
@@ -639,7 +643,8 @@ public static class UnityPlayer
 			var mode = card.AddComponent<SingleModeObj>();
 			mode.Id = id;
 			mode.ObjLinkID = links[id];
-			if (id == 0) card.tag = "DeathMathcMode"; // as the lobby tutorial finds the death match card
+			if (id == 0) card.tag = "DeathMathcMode"; // as the lobby tutorial finds the death match and experience cards
+			if (id == 5) card.tag = "ExperienceMode";
 			cards.Add(card);
 		}
 		return cards;

@@ -234,16 +234,35 @@ namespace Ixvirex.Tests
 				(405, Selector + "m_ScrollContainer/40001/m_FrameBtn"), (406, Selector + "m_UnEquipSubWeaponButton"), (407, Selector + "m_ScrollContainer/40006/m_FrameBtn"),
 				(408, Selector + "m_EquipSubWeaponButton"), (409, Selector + "m_CloseBtn"), (410, "Lobby/UIRoot/BattlePrepare(Clone)/BattleBtn"),
 			};
+			FollowTutorial(steps);
+			Assert.Equal(4, account.TeachStep);
+			Assert.Equal(new[] { "40006" }, account.Gun2Designate);
+		}
+
+		// From level 3 the rest follows (a battle since the last sign-in gift opens it): the gift, the experience mode's first level and
+		// the battle button end the whole tutorial on the server.
+		[Fact]
+		public void TheLobbyTutorialsLastPartsEndItForGood()
+		{
+			var account = Game.Relogin(a => { a.Level = 3; a.TeachStep = 4; a.Battles = 1; a.BattlesAtLoginGift = 0; a.LastLoginGift = DateTime.MinValue; a.LoginGiftDays = 0; });
+			FollowTutorial(new (int, string)[] { (501, "Lobby/m_Info/NewUserBonusBtn"), (502, "Lobby/UITop/NewUserBonusUI(Clone)/m_ReceieveRewardBtn"),
+				(503, "Lobby/UITop/NewUserBonusUI(Clone)/m_CloseBtn"), (1101, "SingleModeUI/Button_ExperienceMode"),
+				(1102, "Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), (410, "Lobby/UIRoot/BattlePrepare(Clone)/BattleBtn") });
+			Game.RunUntil(() => account.TeachStep == -2, 5, "the tutorial finished");
+		}
+
+		// Clicks each step's target once the tutorial points at it: shown and interactable, a mode card once the cards are back in the
+		// lobby and their opening animation is over. The tutorial then ends.
+		static void FollowTutorial((int code, string click)[] steps)
+		{
 			foreach (var (code, click) in steps)
 			{
-				// The mode cards take clicks once they are back in the lobby and their opening animation is over.
 				Game.RunUntil(() => TeachManager.Guideing && TeachManager.Instance.CompleteCode == code && Engine.FindByPath(click)?.activeInHierarchy == true
-					&& (code != 403 || SingleModeUI.Instance.IsOpen && !SingleModeUI.Instance.ShowAnimation), 5, "step " + code);
+					&& Engine.FindByPath(click).GetComponent<Button>()?.interactable != false
+					&& (!click.StartsWith("SingleModeUI/") || SingleModeUI.Instance.IsOpen && !SingleModeUI.Instance.ShowAnimation), 5, "step " + code);
 				Game.Player("click " + click);
 			}
 			Game.RunUntil(() => !TeachManager.Guideing, 5, "the tutorial's end");
-			Assert.Equal(4, account.TeachStep);
-			Assert.Equal(new[] { "40006" }, account.Gun2Designate);
 		}
 
 		const string Announce = "Lobby/UITop/NewAnnounceUI(Clone)/";
