@@ -37,7 +37,8 @@ namespace GameServer
 				{ "new_role_login_gift_get", LoginGiftGet },
 				{ "login_reward_info", (c, a) => c.Send("login_reward_info", new object[] { 1, LoginRewardDays(c.Account) }) },
 				{ "login_accept_reward", LoginAcceptReward },
-				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { 0, 0 }) },
+				// [the beginner first-purchase gift boxes offered: until the account's first purchase, the petty gift pack (none on sale)].
+				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { c.Account.Paid ? 0 : 1, 0 }) },
 				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
 				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", Announcements()) },
 				{ "lobby_banner", (c, a) => c.Send("lobby_banner", Banners()) },

@@ -23,17 +23,18 @@ namespace GameServer
 		readonly ConcurrentDictionary<Account, string[]> billOptions = new ConcurrentDictionary<Account, string[]>();
 		readonly ConcurrentDictionary<string, Bill> bills = new ConcurrentDictionary<string, Bill>();
 
-		// request_bill_options [bits]: set_bill_options [offer ids] of the shown offers whose channel the bits open.
+		// request_bill_options [bits]: set_bill_options [offer ids] of the offers whose channel the bits open (the shop lists the shown
+		// ones; the beginner gift boxes are not shown there).
 		void BillOptions(Connection c, JArray args)
 		{
 			int bits = IntArg(args, 0);
 			SendOffers(c, "set_bill_options", scheme => SchemeBits.Any(s => s.scheme == scheme && (bits & s.bit) != 0));
 		}
 
-		// The ids of the shown offers sold through the channels given, kept for begin_bill.
+		// The ids of the offers sold through the channels given, kept for begin_bill.
 		void SendOffers(Connection c, string reply, System.Func<int, bool> sold)
 		{
-			var ids = Table("Iap2Table").Values.Where(r => (bool)r["Show"] && sold((int)r["PaymentSchemeId"])).Select(r => (string)r["Id"]).ToArray();
+			var ids = Table("Iap2Table").Values.Where(r => sold((int)r["PaymentSchemeId"])).Select(r => (string)r["Id"]).ToArray();
 			billOptions[c.Account] = ids;
 			c.Send(reply, ids);
 		}
@@ -85,6 +86,7 @@ namespace GameServer
 			var offer = bill.Offer;
 			var goods = Table("IapTable").Values.FirstOrDefault(r => (string)r["Icon"] == (string)offer["ProductIcon"] && (int)r["Type"] == (int)offer["Type"]);
 			int coin = goods == null ? 0 : (int)goods["Coin"];
+			c.Account.Paid = true;
 			if ((int)offer["Type"] == 1) c.Account.Cash += coin;
 			else c.Account.GMoney += coin;
 			Money(c);

@@ -180,6 +180,12 @@ public static class UnityPlayer
 		{ "SwitchServer.ServerBtns", ServerButtons },
 		// Buttons whose handler the prefab wires: the inbox's close.
 		{ "InboxUI.m_CloseBtn", inbox => InspectorButton(inbox, "m_CloseBtn", () => inbox.GetComponentInParent<Ixvirex.Tank.UI.V3.InboxLogic>().CloseUI()) },
+		// The close buttons (m_CloseBtn, beside the canvas) of the mail form, the unlock list and the first-purchase gift boxes.
+		{ "SendMailUI.m_Canvas", ui => CloseButton(ui, ((SendMailUI)ui).CloseUI) },
+		{ "ContentUnlockUI.m_Canvas", ui => CloseButton(ui, ((Ixvirex.Tank.UI.V3.ContentUnlockUI)ui).CloseUI) },
+		{ "FirstStoreRewardUI.m_Canvas", ui => CloseButton(ui, ((FirstStoreRewardUI)ui).CloseUI) },
+		// The coupon's shop button label, a text key the prefab's TextLocalizer turns into its text.
+		{ "CouponUGUI.m_RightBtnText", coupon => { var label = Child<UnityEngine.UI.Text>(coupon, "m_RightBtnText"); label.text = "btn005"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
 		// The options' radio groups (quality; move mode), each one ToggleGroup.
 		{ "LobbyOptionUI.m_LowToggle", options => GroupToggle(options, "m_LowToggle", "QualityGroup") },
 		{ "LobbyOptionUI.m_MediumToggle", options => GroupToggle(options, "m_MediumToggle", "QualityGroup") },
@@ -595,6 +601,13 @@ public static class UnityPlayer
 		var toggle = Child<UnityEngine.UI.ToggleEx>(owner, name);
 		toggle.group = holder != null ? holder.GetComponent<UnityEngine.UI.ToggleGroup>() : Child<UnityEngine.UI.ToggleGroup>(owner, group);
 		return toggle;
+	}
+
+	// A screen's close button, wired to its CloseUI; the canvas the field names stays a blank placeholder.
+	static object CloseButton(Component screen, UnityEngine.Events.UnityAction close)
+	{
+		InspectorButton(screen, "m_CloseBtn", close);
+		return null;
 	}
 
 	// A button whose click the prefab wires in the inspector.

@@ -36,14 +36,38 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.Flag == "DE", 5, "the flag saved");
 		}
 
-		// The mailbox's New mail button opens the mail form.
+		// The mailbox's New mail button opens the mail form; its close button closes it.
 		[Fact]
-		public void NewMailOpensTheMailForm()
+		public void NewMailOpensTheMailFormAndItsCloseButtonClosesIt()
 		{
 			Game.EnterLobby();
 			Game.Player("click Lobby/CommunityBtn");
 			Game.Player("click Lobby/UITop/CommunityUI(Clone)/m_Mailbox/m_NewMailBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.SEND_MAIL));
+			Game.Player("click Lobby/UITop/SendMailUI(Clone)/m_CloseBtn");
+			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.SEND_MAIL));
+		}
+
+		// Until its first purchase the account is offered the first-purchase gift boxes (giftpack_info): the top bar's button
+		// opens them, their close button closes them, and a gift box paid for adds its gold and closes them.
+		[Fact]
+		public void TheFirstPurchaseGiftBoxesAreOfferedAndPaidForFromTheTopBar()
+		{
+			var account = Game.Relogin(a => a.Paid = false);
+			Assert.True(Engine.FindByPath("Lobby/m_Info/NewbieGiftpackBtn").activeSelf);
+			Game.Player("click Lobby/m_Info/NewbieGiftpackBtn");
+			Assert.True(FirstStoreRewardUI.IsShow);
+			Game.Player("click Lobby/UITop/FirstStoreRewardUI(Clone)/m_CloseBtn");
+			Assert.False(FirstStoreRewardUI.IsShow);
+
+			int cash = account.Cash;
+			Game.Player("click Lobby/m_Info/NewbieGiftpackBtn");
+			Game.RunUntil(() => Ixvirex.Tank.UI.V3.IapDatabase.HasData, 5, "the offers");
+			AndroidBilling.PayNextPurchaseForTest();
+			Game.Player("click Lobby/UITop/FirstStoreRewardUI(Clone)/m_RewardBtn1");
+			Game.RunUntil(() => !FirstStoreRewardUI.IsShow, 5, "the gift box paid");
+			Assert.Equal(cash + 60, account.Cash);
+			Assert.False(Engine.FindByPath("Lobby/m_Info/NewbieGiftpackBtn").activeSelf);
 		}
 
 		// The top bar's Level reward (a reward reached is taken and shown) and Special offer buttons and the shop's coupon tip (shown
@@ -72,11 +96,12 @@ namespace Ixvirex.Tests
 			Assert.Equal("Your special offer ends in", Text("Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_ContentText"));
 			Game.Player("click Lobby/UITop/IapUI_uGui(Clone)/m_IapCouponTip/m_Button");
 			Assert.Equal("20 gold and 200 coins for half the price", Text("Lobby/UITop/CouponUGUI(Clone)/m_ContextText"));
+			Assert.Equal("Buy", Text("Lobby/UITop/CouponUGUI(Clone)/m_RightBtnText"));
 		}
 
-		// A level gained since the last lobby opens the list of what it unlocked.
+		// A level gained since the last lobby opens the list of what it unlocked; its close button closes it.
 		[Fact]
-		public void ALevelGainedOpensWhatItUnlocked()
+		public void ALevelGainedOpensWhatItUnlockedUntilClosed()
 		{
 			Game.EnterLobby();
 			Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Level = 5;
@@ -89,6 +114,8 @@ namespace Ixvirex.Tests
 				Game.Player("press Escape");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK), 5, "the unlock list");
 			Assert.NotEmpty(Ixvirex.Tank.UI.V3.ContentUnlockUI.Instance.GetComponentsInChildren<Ixvirex.Tank.UI.V3.UnlockItem>());
+			Game.Player("click Lobby/UITop/ContentUnlockUI(Clone)/m_CloseBtn");
+			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK));
 		}
 
 		// At the login the server list's pick is the URL the login connects to.
