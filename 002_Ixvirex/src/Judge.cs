@@ -76,6 +76,9 @@ public class Judge
 
     private Dictionary<string, SocketDeleagte> mSocketDispatcher;
 
+    /// <summary>The battle's announcements (first blood, kill streaks, a streak broken) made from the kills it records.</summary>
+    public readonly BattleLoudspeaker Loudspeaker = new BattleLoudspeaker();
+
     #endregion
 
     #region Proporties
@@ -604,6 +607,7 @@ public class Judge
 
             if (OnPlayerLeft != null)
                 OnPlayerLeft(info);
+            Loudspeaker.RemovePlayer(account);
 
         }
     }

@@ -673,7 +673,7 @@ public class Tank : ManagedObject, IFire
 	/// <summary>
 	/// Judge: the killer's team scores the kill by this tank's class (a tank of no class scores as a
 	/// light one), and every peer gets the team scores. A killing tank's player gains the mode's
-	/// experience for a kill and for its kill streak.
+	/// experience for a kill and for its kill streak; the loudspeaker announces the kill to the players.
 	/// </summary>
 	public void KilledByOnServer(IFire firer)
 	{
@@ -683,6 +683,8 @@ public class Tank : ManagedObject, IFire
 		report.AddScore(ExpCalculator.GetKillTeamScore(Type == TankType.Null ? TankType.Light : Type));
 		RPCManager.Instance.SyncScore();
 		Tank killer = firer as Tank;
+		if (killer != null)
+			Judge.Instance.Loudspeaker.Record(killer, this);
 		PlayerReport player;
 		if (killer != null && Judge.Instance.GetPlayerReport(killer.Account, out player))
 			player.AddExp(PlayerReport.KILL_ONE_EXP + PlayerReport.GetComboExp(ref PlayerReport.COMBO_EXP, killer.mComboCount));

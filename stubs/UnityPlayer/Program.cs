@@ -62,7 +62,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI", "GamePauseAll/U_GamePauseUI" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "BattleMsg/U_BattleMsgManager", "DfRespawnUI", "U_GameInfoUI", "GamePauseAll/U_GamePauseUI" } },
 		// The battle tutorial (BattleTutorialPanel under the HUD's BattleTutorialPanel), its counted steps each on its own child.
 		{ "UGUIPrefab/UI/BattleTutorial", new[] { "BattleTutorialPanel", "TurnTurret/BattleTutorial_TurnTurret", "Controller/BattleTutorial_Controller", "Fire/BattleTutorial_Fire", "SpFire/BattleTutorial_SpFire", "SwitchSp/BattleTutorial_SwitchSp" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
@@ -315,6 +315,11 @@ public static class UnityPlayer
 		{ "U_GamePauseUI.QuitPanel", pause => { ((UGUIContainer)pause).Hide(); return HiddenPanel(pause, "QuitPanel"); } },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
 		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
+		// The HUD's battle messages: each its own panel (expressions, rewards, messages, the loudspeaker's broadcasts), not the HUD.
+		{ "U_BattleMsgManager.Expression_Container", manager => Child<UGUIContainer>(manager, "Expression_Container") },
+		{ "U_BattleMsgManager.Reward_Container", manager => Child<UGUIContainer>(manager, "Reward_Container") },
+		{ "U_BattleMsgManager.Message_Container", manager => Child<UGUIContainer>(manager, "Message_Container") },
+		{ "U_BattleMsgManager.BroadcastContainer", manager => Child<UGUIContainer>(manager, "BroadcastContainer") },
 		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
 		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.

@@ -17,8 +17,9 @@ namespace Ixvirex.Tests
 		// A battle as the program joins it: the server stand-in matches the player (auto_join [2]) to the Judge, a separate
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
-		// armour (then the player's drag turns the camera), the player's death and revival with full armour, and at the
-		// end (a minute of the Judge's clock: Game sets the match length) the deaths in the player's row of the result.
+		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
+		// revival with full armour, and at the end (a minute of the Judge's clock: Game sets the match length) the deaths in
+		// the player's row of the result.
 		[Fact]
 		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
 		{
@@ -55,6 +56,8 @@ namespace Ixvirex.Tests
 				Play(() => watch(deaths == 1 && !tank.IsDeath), 120, "the player's death and revival");
 				Assert.False(MainGame.GameEnded, "the game ended before the player died and came back");
 				Assert.Equal(tank.MaxHp, tank.HP);
+				// The Judge's loudspeaker announced the battle's first kill on the HUD.
+				Assert.Equal("<color=#ff0000>AI</color> drew first blood!", MonoSingleton<U_BattleMsgManager>.Instance.BroadcastLabel.text);
 				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
 				var result = U_ResultComplete.Instance.MyPerformancePanel;
