@@ -67,7 +67,7 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/MatchUI/BattleMatchUI", new[] { "Ixvirex.Tank.UI.V3.BattleMatchUI" } },
 		{ "Prefab/GameFlowMgr", new[] { "GameFlowMgr" } },
 		{ "Prefab/TankCamera", new[] { "TankCamera" } },
-		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "DfRespawnUI", "U_GameInfoUI", "GamePauseAll/U_GamePauseUI" } },
+		{ "UGUIPrefab/TankUI", new[] { "U_TankUIManager", "U_TankInput", "TankUIMgr", "FrontSight/U_FrontSight", "U_BattleAlertManager", "BattleInfoInGame/U_BattleInfoInGame", "ScreenIconContainer/U_ScreenIconContainer", "U_UIHitManager", "U_BattleKillMsgManager", "BattleMsg/U_BattleMsgManager", "DfRespawnUI", "U_GameInfoUI", "GamePauseAll/U_GamePauseUI" } },
 		// The battle tutorial (BattleTutorialPanel under the HUD's BattleTutorialPanel), its counted steps each on its own child.
 		{ "UGUIPrefab/UI/BattleTutorial", new[] { "BattleTutorialPanel", "TurnTurret/BattleTutorial_TurnTurret", "Controller/BattleTutorial_Controller", "Fire/BattleTutorial_Fire", "SpFire/BattleTutorial_SpFire", "SwitchSp/BattleTutorial_SwitchSp" } },
 		{ "Prefab/GameEffectMgr", new[] { "GameEffectMgr" } },
@@ -190,6 +190,12 @@ public static class UnityPlayer
 		{ "SwitchServer.ServerBtns", ServerButtons },
 		// Buttons whose handler the prefab wires: the inbox's close.
 		{ "InboxUI.m_CloseBtn", inbox => Tagged<ReturnButton>(inbox, "m_CloseBtn", "InboxReturnBtn") },
+		// The close buttons (m_CloseBtn, beside the canvas) of the mail form, the unlock list and the first-purchase gift boxes.
+		{ "SendMailUI.m_Canvas", ui => CloseButton(ui, ((SendMailUI)ui).CloseUI) },
+		{ "ContentUnlockUI.m_Canvas", ui => CloseButton(ui, ((Ixvirex.Tank.UI.V3.ContentUnlockUI)ui).CloseUI) },
+		{ "FirstStoreRewardUI.m_Canvas", ui => CloseButton(ui, ((FirstStoreRewardUI)ui).CloseUI) },
+		// The coupon's shop button label, a text key the prefab's TextLocalizer turns into its text.
+		{ "CouponUGUI.m_RightBtnText", coupon => { var label = Child<UnityEngine.UI.Text>(coupon, "m_RightBtnText"); label.text = "btn005"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
 		// The options' radio groups (quality; move mode), each one ToggleGroup.
 		{ "LobbyOptionUI.m_LowToggle", options => GroupToggle(options, "m_LowToggle", "QualityGroup") },
 		{ "LobbyOptionUI.m_MediumToggle", options => GroupToggle(options, "m_MediumToggle", "QualityGroup") },
@@ -343,6 +349,11 @@ public static class UnityPlayer
 		{ "U_GamePauseUI.QuitPanel", pause => { ((UGUIContainer)pause).Hide(); return HiddenPanel(pause, "QuitPanel"); } },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
 		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
+		// The HUD's battle messages: each its own panel (expressions, rewards, messages, the loudspeaker's broadcasts), not the HUD.
+		{ "U_BattleMsgManager.Expression_Container", manager => Child<UGUIContainer>(manager, "Expression_Container") },
+		{ "U_BattleMsgManager.Reward_Container", manager => Child<UGUIContainer>(manager, "Reward_Container") },
+		{ "U_BattleMsgManager.Message_Container", manager => Child<UGUIContainer>(manager, "Message_Container") },
+		{ "U_BattleMsgManager.BroadcastContainer", manager => Child<UGUIContainer>(manager, "BroadcastContainer") },
 		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
 		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
@@ -661,6 +672,13 @@ public static class UnityPlayer
 		var toggle = Child<UnityEngine.UI.ToggleEx>(owner, name);
 		toggle.group = holder != null ? holder.GetComponent<UnityEngine.UI.ToggleGroup>() : Child<UnityEngine.UI.ToggleGroup>(owner, group);
 		return toggle;
+	}
+
+	// A screen's close button, wired to its CloseUI; the canvas the field names stays a blank placeholder.
+	static object CloseButton(Component screen, UnityEngine.Events.UnityAction close)
+	{
+		InspectorButton(screen, "m_CloseBtn", close);
+		return null;
 	}
 
 	// A button whose click the prefab wires in the inspector.
