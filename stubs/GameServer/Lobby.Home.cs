@@ -60,7 +60,7 @@ namespace GameServer
 				{ "get_day_mission_info", DayMissions },
 				{ "complete_day_mission", CompleteDayMission },
 				{ "give_up_mission", (c, a) => GiveUpMission(c, a, "give_up_mission", 0) },
-				{ "finish_give_up_mission_by_cash", (c, a) => GiveUpMission(c, a, "finish_give_up_mission_by_cash", 5) },
+				{ "finish_give_up_mission_by_cash", (c, a) => GiveUpMission(c, a, "finish_give_up_mission_by_cash", MissionCash) },
 				{ "get_achievement_info", (c, a) => c.Send("get_achievement_info", new object[] { 1, Achievements(c.Account) }) },
 				{ "finish_achievement", FinishAchievement },
 				{ "get_activity_info", (c, a) => SendCompressed(c, "get_activity_info", new object[] { 1, new object[0] }) },
@@ -415,35 +415,53 @@ namespace GameServer
 			}
 			a.Inbox.Remove(gift);
 			var row = Row("InboxTable", gift.RewardNo);
-			string tip = (string)row?["RewardTip"];
-			if (tip == "coin") a.GMoney += gift.Num;
-			else if (tip == "gold") a.Cash += gift.Num;
-			else if (tip == "fuel") a.Fuel += gift.Num;
-			// The items the gift gave, as InboxLuckyBagUI reads them: icon, days (-1 a count), type (MonthlyBonusTable's: 1 cash, 2 gmoney, 5 fuel), number.
-			int type = tip == "coin" ? 2 : tip == "gold" ? 1 : tip == "fuel" ? 5 : 0;
+			int type = GrantInbox(a, row, gift.Num);
+			// The items the gift gave, as InboxLuckyBagUI reads them: icon, days (-1 a count), type, number.
 			var items = type == 0 ? new object[0] : new object[] { new Dictionary<string, object> { { "item_id", (string)row["BigIcon"] }, { "item_time", -1 }, { "item_type", type }, { "item_num", gift.Num } } };
 			c.Send("receive_inbox", new object[] { 1, items });
+			Money(c);
+		}
+
+		// Gives what an InboxTable row's RewardTip names (coin, gold or fuel), num of it; returns its type as MonthlyBonusTable's (1 cash, 2 gmoney, 5 fuel), else 0.
+		static int GrantInbox(Account a, JObject row, int num)
+		{
+			string tip = (string)row?["RewardTip"];
+			if (tip == "coin") a.GMoney += num;
+			else if (tip == "gold") a.Cash += num;
+			else if (tip == "fuel") a.Fuel += num;
+			return tip == "coin" ? 2 : tip == "gold" ? 1 : tip == "fuel" ? 5 : 0;
+		}
+
+		// A mission's reward: its InboxTable row (giftbox_id1, which the mission screen shows), the row's Num of it.
+		void GrantMission(Connection c, Dictionary<string, object> mission)
+		{
+			var row = Row("InboxTable", (string)mission["giftbox_id1"]);
+			GrantInbox(c.Account, row, (int)row["Num"]);
 			Money(c);
 		}
 
 		// The daily random missions follow the account's battles and kills; "flag" 0 running, 1 can take, 2 taken (the client's MissionFlag).
 		List<Dictionary<string, object>> DayMissionList(Account a)
 		{
-			var goals = new[] { ("day_battle", 1, a.Battles, 3), ("day_kill", 2, a.Kills, 5), ("day_win", 3, a.Win, 2) };
+			var goals = new[] { ("day_battle", 1, a.Battles, 3, "M03"), ("day_kill", 2, a.Kills, 5, "M04"), ("day_win", 3, a.Win, 2, "M05") };
 			return goals.Select(g => new Dictionary<string, object>
 			{
-				{ "m_id", g.Item1 }, { "difficult", g.Item2 }, { "num", Math.Min(g.Item3, g.Item4) }, { "condition", g.Item4 }, { "money", g.Item2 * 500 },
+				{ "m_id", g.Item1 }, { "difficult", g.Item2 }, { "num", Math.Min(g.Item3, g.Item4) }, { "condition", g.Item4 }, { "money", MissionCash },
 				{ "flag", a.DoneMissions.Contains(g.Item1) ? 2 : g.Item3 >= g.Item4 ? 1 : 0 }, { "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
-				{ "giftbox_id1", "R02" }, { "reset_flag", 0 }, { "link_page", 15 },
+				{ "giftbox_id1", g.Item5 }, { "reset_flag", 0 }, { "link_page", 15 },
 			}).ToList();
 		}
 
 		void DayMissions(Connection c, JArray args)
 		{
 			var list = DayMissionList(c.Account);
+			// The day's reward (InboxTable's M08) comes to the inbox once all the day's missions are reached.
+			int finish = list.Count(m => (int)m["num"] >= (int)m["condition"]);
+			if (finish == list.Count && c.Account.DoneMissions.Add("day_all"))
+				c.Account.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = "M08", Num = (int)Row("InboxTable", "M08")["Num"] });
 			var day = new Dictionary<string, object>
 			{
-				{ "reward", new[] { "R02" } }, { "finish", list.Count(m => (int)m["flag"] != 0) }, { "condition", list.Count },
+				{ "reward", new[] { "M08" } }, { "finish", finish }, { "condition", list.Count },
 				{ "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
 			};
 			c.Send("get_day_mission_info", new object[] { 1, list, day });
@@ -458,12 +476,12 @@ namespace GameServer
 				return;
 			}
 			c.Account.DoneMissions.Add((string)mission["m_id"]);
-			c.Account.GMoney += (int)mission["money"];
 			c.Send("complete_day_mission", new object[] { 1, "" });
-			Money(c);
+			GrantMission(c, mission);
 		}
 
-		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash.
+		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money").
+		const int MissionCash = 5;
 		void GiveUpMission(Connection c, JArray args, string reply, int cash)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
@@ -482,11 +500,11 @@ namespace GameServer
 		// Achievements from the career and the weapons owned: "flag" 1 can take, 0 running, 3 taken (the client's MissionFlag.Received).
 		List<Dictionary<string, object>> Achievements(Account a)
 		{
-			var goals = new[] { ("ach_gun2", a.Gun2.Count, 2, 1000), ("ach_level5", a.Level, 5, 1000), ("ach_battle10", a.Battles, 10, 2000), ("ach_kill50", a.Kills, 50, 5000) };
+			var goals = new[] { ("ach_gun2", a.Gun2.Count, 2, "M04"), ("ach_level5", a.Level, 5, "M04"), ("ach_battle10", a.Battles, 10, "M06"), ("ach_kill50", a.Kills, 50, "M07") };
 			return goals.Select((g, i) => new Dictionary<string, object>
 			{
-				{ "m_id", g.Item1 }, { "difficult", i + 1 }, { "num", Math.Min(g.Item2, g.Item3) }, { "condition", g.Item3 }, { "money", g.Item4 },
-				{ "flag", a.DoneMissions.Contains(g.Item1) ? 3 : g.Item2 >= g.Item3 ? 1 : 0 }, { "giftbox_id1", "R02" }, { "link_page", 15 },
+				{ "m_id", g.Item1 }, { "difficult", i + 1 }, { "num", Math.Min(g.Item2, g.Item3) }, { "condition", g.Item3 },
+				{ "flag", a.DoneMissions.Contains(g.Item1) ? 3 : g.Item2 >= g.Item3 ? 1 : 0 }, { "giftbox_id1", g.Item4 }, { "link_page", 15 },
 			}).ToList();
 		}
 
@@ -499,9 +517,8 @@ namespace GameServer
 				return;
 			}
 			c.Account.DoneMissions.Add(Arg(args, 0));
-			c.Account.GMoney += (int)mission["money"];
 			c.Send("finish_achievement", new object[] { 1, Arg(args, 0) });
-			Money(c);
+			GrantMission(c, mission);
 		}
 
 		// An invite code is another player's account; each account may enter one, once, for a gift to both. Refusals are the client's text keys.

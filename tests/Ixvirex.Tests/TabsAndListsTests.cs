@@ -70,8 +70,13 @@ namespace Ixvirex.Tests
 		static string MissionRow(string list, string title) =>
 			Enumerable.Range(0, 3).Select(i => Row(list, i, "")).FirstOrDefault(row => Game.Text(row + "TitleText") == title);
 
-		// The mission window's lists: an achievement reached and a daily mission done are taken for their money, another given up;
-		// the daily page shows how many of the day's missions are done: of three battles, five kills and two wins, the three battles.
+		// A mission row shows its reward: the icon and the amount of its InboxTable row.
+		static bool ShowsReward(string row, string amount) =>
+			Game.Text(row + "RewardText") == amount && Engine.FindByPath(row).GetComponent<U_MissionItem>().RewardImage.IsActive();
+
+		// The mission window's lists: an achievement reached and a daily mission done show their rewards and are taken for that money,
+		// another given up; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
+		// the three battles, and the day's reward.
 		[Fact]
 		public void TheMissionWindowShowsTheDaysProgressAndListsMissionsToCompleteAndGiveUp()
 		{
@@ -81,11 +86,14 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Window + "TabGroup/Tab1");
 			Game.RunUntil(() => MissionRow(Window + "AchievemnetPanel", "Reach level 5") != null, 5, "the achievements");
 			int money = account.GMoney;
+			Assert.True(ShowsReward(MissionRow(Window + "AchievemnetPanel", "Reach level 5"), "x1000"));
 			Game.Player("click " + MissionRow(Window + "AchievemnetPanel", "Reach level 5") + "Button");
 			Game.RunUntil(() => account.GMoney == money + 1000, 5, "the achievement's money");
 			Game.Player("click " + Window + "TabGroup/Tab2");
 			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "Fight battles") != null, 5, "the daily missions");
 			Game.RunUntil(() => Game.Text(Window + "OneMission/ProgressText") == "1/3", 5, "the day's progress");
+			Assert.Equal("X10", Game.Text(Window + "OneMission/InfoItemPanel/InfoPrefab(Clone)/ItemLabel"));
+			Assert.True(ShowsReward(MissionRow(Window + "MissionPanel", "Fight battles"), "x500"));
 			Game.Player("click " + MissionRow(Window + "MissionPanel", "Fight battles") + "Button");
 			Game.RunUntil(() => account.GMoney == money + 1500, 5, "the daily mission's money");
 			Game.RunUntil(() => MissionRow(Window + "MissionPanel", "Destroy enemy tanks") != null, 5, "the daily missions again");
