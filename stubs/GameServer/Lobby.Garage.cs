@@ -147,6 +147,7 @@ namespace GameServer
 			else
 			{
 				c.Account.Gun2[id] = 0;
+				GarageGun2Number(c, new JArray(id));
 				c.Send("open_lock_gun2", new object[] { 1, id });
 				Money(c);
 			}
@@ -279,15 +280,18 @@ namespace GameServer
 					c.Send("finish_strengthen_by_cash", new object[] { 0, job.Id, job.Part, NoMoney });
 					return;
 				}
-				ApplyStrengthen(a, job);
+				ApplyStrengthen(c, job);
 				c.Send("finish_strengthen_by_cash", new object[] { 1, job.Id, job.Part, job.Level, cash });
 				Money(c);
 			}
 		}
 
-		void ApplyStrengthen(Account a, Strengthen job)
+		// The client reads a sub-weapon's ownership, level and stats from its get_garage_gun2_number data: sent before the reply
+		// (open_lock_gun2, finish_strengthen, finish_strengthen_by_cash) on which its screens redraw.
+		void ApplyStrengthen(Connection c, Strengthen job)
 		{
-			if (IsGun2Part(job.Part)) { a.Gun2[job.Id] = job.Level; a.Gun2Strengthen = null; }
+			var a = c.Account;
+			if (IsGun2Part(job.Part)) { a.Gun2[job.Id] = job.Level; a.Gun2Strengthen = null; GarageGun2Number(c, new JArray(job.Id)); }
 			else { a.Tanks[job.Id].Levels[job.Part] = job.Level; a.TankStrengthen = null; }
 		}
 
@@ -297,7 +301,7 @@ namespace GameServer
 			foreach (var job in new[] { c.Account.TankStrengthen, c.Account.Gun2Strengthen })
 				if (job != null && job.Finish <= DateTime.Now)
 				{
-					ApplyStrengthen(c.Account, job);
+					ApplyStrengthen(c, job);
 					c.Send("finish_strengthen", new object[] { 1, job.Id, job.Part, job.Level });
 				}
 		}
