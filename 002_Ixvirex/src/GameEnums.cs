@@ -124,12 +124,12 @@ public enum TankWeaponType
 
 /// <summary>
 /// Upgradable parts beyond the four tank parts (TankComponent 1 to 4), numbered as do_strengthen
-/// sends them.
+/// sends them: the sub-weapon is part 5 under both names (TankComponent.SubWeapon, SessionInfo.ClearStrengthenData).
 /// </summary>
 public enum emTankComponent
 {
 	SubWeapon = 5,
-	Gun2 = 6
+	Gun2 = 5
 }
 
 public static class Define

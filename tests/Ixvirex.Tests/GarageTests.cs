@@ -84,6 +84,23 @@ namespace Ixvirex.Tests
 			Assert.Equal(1, account.Tanks["9001"].Levels[(int)TankComponent.Gun]);
 		}
 
+		// A sub-weapon upgrade takes its GrowTime; once its time is up the list offers the next level's upgrade (GrowCost's 1600).
+		[Fact]
+		public void ASubWeaponUpgradeThatTookItsTimeOffersTheNextLevel()
+		{
+			var account = Game.Relogin(a => { a.Level = 6; a.GMoney = 5000; a.Gun2 = new() { { "40001", 0 } }; a.Gun2Strengthen = null; });
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/SubWeaponBtn");
+			const string Mortar = "Lobby/UIRoot/SubWeaponUI(Clone)/m_ClipHelpper/DragPanel/m_Content/Item : 0/m_ActionButton/";
+			Game.RunUntil(() => Game.Text(Mortar + "m_UpgradeBtnText") == "800", 5, "the upgrade's cost");
+			Game.Player("click " + Mortar + "m_UpgradeBtn");
+			Game.RunUntil(() => Engine.FindByPath(Mortar + "m_FinishBtn").activeSelf, 5, "the upgrade running");
+			account.Gun2Strengthen.Finish = DateTime.Now;
+			Game.RunUntil(() => account.Gun2Strengthen == null && Engine.FindByPath(Mortar + "m_UpgradeBtn").activeSelf, 20, "the next level offered");
+			Assert.Equal("1600", Game.Text(Mortar + "m_UpgradeBtnText"));
+			Assert.Equal(1, account.Gun2["40001"]);
+		}
+
 		[Fact]
 		public void RepairingBeforeBattleSpendsTankCoinsAndRestoresTheTank()
 		{
