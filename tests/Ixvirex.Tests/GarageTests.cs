@@ -233,16 +233,19 @@ namespace Ixvirex.Tests
 			Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(0, 4).Select(i => Engine.FindByPath(rows + "/Item : 1/Cell" + i).activeSelf));
 		}
 
+		// A sub-weapon bought on the selector is fitted at once (the lobby tutorial fits one with the equip button).
 		[Fact]
-		public void ASubWeaponEquippedBeforeBattleIsSaved()
+		public void ASubWeaponBoughtBeforeBattleIsFittedAndSaved()
 		{
-			var account = Game.Relogin(a => { a.Gun2["40006"] = 0; a.Gun2Designate = new[] { "40001", "0", "0" }; });
+			var account = Game.Relogin(a => { a.GMoney = 5000; a.Gun2 = new() { { "40001", 0 } }; a.Gun2Designate = new[] { "40001", "0", "0" }; });
 			OpenBattlePrepare();
 			Game.Player("click " + Prepare + "SubWeaponBtn0/SubWeaponBtn");
 			const string selector = "Lobby/UITop/SubWeaponSelectorUI(Clone)/";
 			Game.RunUntil(() => Engine.FindByPath(selector + "m_ScrollContainer/40006") != null, 5, "the sub-weapons");
 			Game.Player("click " + selector + "m_ScrollContainer/40006/m_FrameBtn");
-			Game.Player("click " + selector + "m_EquipSubWeaponButton");
+			Game.Player("click " + selector + "m_BuySubWeaponButton");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+			Game.RunUntil(() => Engine.FindByPath(selector + "m_UnEquipSubWeaponButton").activeSelf, 5, "40006 fitted");
 			Game.Player("click " + selector + "m_CloseBtn");
 			Game.RunUntil(() => account.Gun2Designate.Contains("40006"), 5, "the sub-weapons saved");
 			Assert.Contains("40006", Client.Instance.SessionInfo.RecentGun2Id);
