@@ -57,9 +57,11 @@ namespace GameServer
 				{ "get_legion_by_id", (c, a) => c.Send("get_legion_by_id", legions.TryGetValue(Arg(a, 0), out var l) ? new object[] { 1, LegionData(l) } : new object[] { 0, NoSuchLegion }) },
 				{ "legion_personnel_changes", LegionPersonnel },
 				{ "check_legion_apply", CheckLegionApply },
-				{ "legion_rank_content_page", (c, a) => c.Send("legion_rank_content_page", new object[] { 1, LegionRanking() }) },
-				{ "legion_rank_explain_page", (c, a) => c.Send("legion_rank_explain_page", new object[] { 1, "Legions rank by their members' total score." }) },
-				{ "legion_rank_show_message", (c, a) => c.Send("legion_rank_show_message", new object[] { 1, LegionRanking().FirstOrDefault() }) },
+				{ "legion_rank_content_page", (c, a) => c.Send("legion_rank_content_page", new object[] { 1, new Dictionary<string, object> { { "last_update_time", 0 },
+					{ "rank", LegionRanking() }, { "self_data", OwnLegionRank(c.Account) } } }) },
+				{ "legion_rank_explain_page", LegionRankExplain },
+				{ "legion_rank_show_message", (c, a) => c.Send("legion_rank_show_message", new object[] { 1, new Dictionary<string, object> { { "decal", "" },
+					{ "rank", new[] { "rank", "lv", "score" }.Select(k => { string v = OwnLegionRank(c.Account)?[k].ToString() ?? "0"; return new[] { v, v }; }).ToArray() } } }) },
 				{ "legion_mission_show_info", (c, a) => c.Send("legion_mission_show_info", new object[] { 1, new object[0] }) },
 				{ "legion_mission_get_reward", (c, a) => c.Send("legion_mission_get_reward", new object[] { 0, NoLegionMission }) },
 				{ "rank_button", RankButton },
@@ -427,7 +429,25 @@ namespace GameServer
 		object[] LegionRanking()
 		{
 			return legions.Values.OrderByDescending(l => l.Members.Sum(m => accounts[m].BestScore))
-				.Select((l, i) => (object)new Dictionary<string, object> { { "rank", i + 1 }, { "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "score", l.Members.Sum(m => accounts[m].BestScore) } }).ToArray();
+				.Select((l, i) => (object)new Dictionary<string, object> { { "rank", i + 1 }, { "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "score", l.Members.Sum(m => accounts[m].BestScore) }, { "lv", "0" } }).ToArray();
+		}
+
+		// The player's legion's row of the ranking (rank, name, score, lv), null without a legion.
+		Dictionary<string, object> OwnLegionRank(Account a) =>
+			LegionRanking().Cast<Dictionary<string, object>>().FirstOrDefault(r => (string)r["id"] == a.LegionId);
+
+		// The tournament page: the rewards of each place and score tier (level2score; the stand-in holds no tournament rewards), the player's legion's
+		// score, today's score and the time to the next update (midnight).
+		void LegionRankExplain(Connection c, JArray a)
+		{
+			var own = OwnLegionRank(c.Account);
+			int score = own == null ? 0 : (int)own["score"];
+			c.Send("legion_rank_explain_page", new object[] { 1, new Dictionary<string, object>
+			{
+				{ "level2score", new object[0] },
+				{ "legion_all_score", score }, { "left_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+				{ "legion_day_score", new object[] { new Dictionary<string, object> { { "start_time", new DateTimeOffset(DateTime.Today).ToUnixTimeSeconds() }, { "score", score } } } },
+			} });
 		}
 
 		// The three rankings of rank_button: its key, the table naming the event, and the score players rank by.

@@ -31,6 +31,18 @@ namespace Ixvirex.Tests
 			return tag;
 		}
 
+		// The legion's rank page (legion_rank_content_page, legion_rank_show_message) and its tournament page (legion_rank_explain_page) show the player's legion.
+		[Fact]
+		public void TheLegionsRankAndTournamentPagesShowThePlayersLegion()
+		{
+			string tag = FoundLegion();
+			Game.Player("click " + LegionWindow + "Tabstrip/Tab1");
+			Game.RunUntil(() => Game.Text(LegionWindow + "RankManager/MyLegionInfo/LegionName") == "Legion" + tag, 5, "the rank page");
+			string score = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).BestScore.ToString();
+			Game.Player("click " + LegionWindow + "Tabstrip/Tab2");
+			Game.RunUntil(() => Game.Text(LegionWindow + "Tournament/MyLegionScore") == score, 5, "the tournament page");
+		}
+
 		[Fact]
 		public void TheHighScoreRankingShowsThePlayersPlaceAndScore()
 		{
