@@ -170,6 +170,9 @@ public static class UnityPlayer
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
+		// The recruit's unlock bar: its pointer down and up go through a UIEventReceiver to the screen.
+		{ "RecruitFlowMgrUGUI.m_Slider", flow => { var slider = Child<UnityEngine.UI.Slider>(flow, "m_Slider"); slider.gameObject.AddComponent<UIEventReceiver>(); return slider; } },
+		{ "UIEventReceiver.m_TargetGo", receiver => receiver.transform.parent.gameObject },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		// The achievements' tab and the window's return button carry the lobby tutorial's tags.
 		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); Tagged<UnityEngine.UI.UGUITabButton>(strip, "Tab1", "AchievementBtn");
@@ -863,10 +866,13 @@ public static class UnityPlayer
 	{
 		var go = Target(string.Join(" ", words, 1, words.Length - 3));
 		if (go == null) return;
-		var data = new PointerEventData(EventSystem.current) { pointerDrag = go, dragging = true,
+		var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerDrag = go, dragging = true,
 			delta = new Vector2(float.Parse(words[^2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[^1], System.Globalization.CultureInfo.InvariantCulture)) };
+		// As Unity sends them: the press, the drag, the release, then the drag's end.
+		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
 		ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
 		ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
+		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 		ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
 	}
 

@@ -189,9 +189,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.Drivers.Count == 1, 5, "the recruit");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Recruitment == 2, 5, "the recruit points");
 			// The player drags the unlock bar to its end and lets go, then skips the airship's flight to the new driver.
-			Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_Slider").GetComponent<Slider>().value = 1f;
-			RecruitFlowMgrUGUI.Instance.OnPointerDown(null);
-			RecruitFlowMgrUGUI.Instance.OnPointerUp(null);
+			Game.Player("drag RecruitFlowMgrUGUI(Clone)/m_Slider 1000 0");
 			Game.RunUntil(() => Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_SkipBtn").activeSelf, 5, "the airship");
 			Game.Player("click RecruitFlowMgrUGUI(Clone)/m_SkipBtn");
 			const string view = "RecruitFlowMgrUGUI(Clone)/m_DriverDetailContainer/RecruitDriverView(Clone)";

@@ -1,10 +1,10 @@
-// Stand-in for Unity: Slider and Scrollbar (clamped value, change events; no dragging, nothing drawn; a typed number sets a Slider's value).
+// Stand-in for Unity: Slider and Scrollbar (clamped value, change events; a drag moves a Slider left to right, nothing drawn; a typed number sets a Slider's value).
 using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-	public class Slider : Selectable, EventSystems.ITypeTextHandler
+	public class Slider : Selectable, EventSystems.ITypeTextHandler, EventSystems.IDragHandler
 	{
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> {}
@@ -34,6 +34,13 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public void OnTypeText(string text) { value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture); }
+
+		/// <summary>As the pointer moves along the slider: the value moves by the drag's share of its width.</summary>
+		public virtual void OnDrag(EventSystems.PointerEventData eventData)
+		{
+			float width = ((RectTransform)transform).rect.width;
+			if (IsInteractable() && width > 0f) normalizedValue += eventData.delta.x / width;
+		}
 
 		/// <summary>Clamps to the range (rounded for whole numbers) and sends the change event when the value moves.</summary>
 		protected virtual void Set(float input, bool sendCallback = true)
