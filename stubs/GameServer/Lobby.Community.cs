@@ -1,6 +1,7 @@
 // Stand-in for the game's server: friends, blacklist, player mail, chat, legions and rankings.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -62,8 +63,8 @@ namespace GameServer
 				{ "legion_rank_explain_page", LegionRankExplain },
 				{ "legion_rank_show_message", (c, a) => { var own = OwnLegionRank(c.Account); c.Send("legion_rank_show_message", new object[] { 1, new Dictionary<string, object> { { "decal", "" },
 					{ "rank", new[] { "rank", "lv", "score" }.Select(k => { string v = own?[k].ToString() ?? "0"; return new[] { v, v }; }).ToArray() } } }); } },
-				{ "legion_mission_show_info", (c, a) => c.Send("legion_mission_show_info", new object[] { 1, new object[0] }) },
-				{ "legion_mission_get_reward", (c, a) => c.Send("legion_mission_get_reward", new object[] { 0, NoLegionMission }) },
+				{ "legion_mission_show_info", (c, a) => c.Send("legion_mission_show_info", new object[] { 1, LegionMissions(c.Account) }) },
+				{ "legion_mission_get_reward", (c, a) => TakeGoal(c, a, "legion_mission_get_reward", LegionMissions(c.Account), NoLegionMission) },
 				{ "rank_button", RankButton },
 				{ "rank_HighScore", (c, a) => RankOne(c, "HighScore") },
 				{ "rank_groups", (c, a) => RankOne(c, "groups") },
@@ -72,6 +73,15 @@ namespace GameServer
 				{ "get_rank_list", GetRankList },
 			};
 			foreach (var command in community) commands[command.Key] = command.Value;
+		}
+
+		// Every legion's missions (data/LegionMissions.json), reached by the sum of its members' fields; none outside a legion.
+		List<Dictionary<string, object>> LegionMissions(Account a)
+		{
+			var file = Path.Combine(dataPath, "LegionMissions.json");
+			if (a.LegionId == "0" || !File.Exists(file)) return new List<Dictionary<string, object>>();
+			var members = legions[a.LegionId].Members.Select(m => accounts[m]).ToList();
+			return Goals(a, JArray.Parse(File.ReadAllText(file)).ToObject<List<Goal>>(), s => members.Sum(m => Stat(m, s)), 2);
 		}
 
 		// A player as the friend, invite, blacklist and search pages read one (FriendData).

@@ -63,8 +63,8 @@ namespace GameServer
 				{ "finish_give_up_mission_by_cash", (c, a) => GiveUpMission(c, a, "finish_give_up_mission_by_cash", MissionCash) },
 				{ "get_achievement_info", (c, a) => c.Send("get_achievement_info", new object[] { 1, Achievements(c.Account) }) },
 				{ "finish_achievement", FinishAchievement },
-				{ "get_activity_info", (c, a) => SendCompressed(c, "get_activity_info", new object[] { 1, new object[0] }) },
-				{ "receive_activity_reward", (c, a) => c.Send("receive_activity_reward", new object[] { 0, "No activity is running." }) },
+				{ "get_activity_info", (c, a) => SendCompressed(c, "get_activity_info", new object[] { 1, Activities(c.Account) }) },
+				{ "receive_activity_reward", (c, a) => TakeGoal(c, a, "receive_activity_reward", Activities(c.Account), "The activity is not reached.") },
 				{ "input_invite_code", InputInviteCode },
 				{ "get_user_data", (c, a) => c.Send("get_user_data", new object[] { 1, c.Account.Id, c.Account.Nick, c.Account.Flag, c.Account.Level, c.Account.Message }) },
 				{ "set_user_data", (c, a) => { c.Account.Message = Arg(a, 7); c.Send("set_user_data", new object[] { 1, "" }); } },
@@ -199,6 +199,8 @@ namespace GameServer
 			if (a.Inbox.Count > 0) tags.Add("gift_box");
 			if (Achievements(a).Any(m => (int)m["flag"] == 1)) tags.Add("achievement_mission");
 			if (DayMissionList(a).Any(m => (int)m["flag"] == 1)) tags.Add("day_mission");
+			if (Activities(a).Any(m => (int)m["flag"] == 1)) tags.Add("activity_mission");
+			if (LegionMissions(a).Any(m => (int)m["flag"] == 1)) tags.Add("legion_mission");
 			if (a.Mails.Any(m => !m.Read)) tags.Add("mail");
 			if (a.Invites.Count > 0) tags.Add("friend_invite");
 			c.Send("exclamation_prompt", new object[] { 1, tags });
@@ -519,6 +521,34 @@ namespace GameServer
 			c.Account.DoneMissions.Add(Arg(args, 0));
 			c.Send("finish_achievement", new object[] { 1, Arg(args, 0) });
 			GrantMission(c, mission);
+		}
+
+		// Seeded goals as the mission screen reads them: "flag" 1 can take, 0 running, taken (3 an activity's, 2 a legion mission's) once paid.
+		List<Dictionary<string, object>> Goals(Account a, List<Goal> goals, Func<string, int> progress, int taken)
+		{
+			return goals.Select((g, i) => new Dictionary<string, object>
+			{
+				{ "m_id", g.Id }, { "difficult", i + 1 }, { "num", Math.Min(progress(g.Stat), g.Condition) }, { "condition", g.Condition },
+				{ "flag", a.DoneMissions.Contains(g.Id) ? taken : progress(g.Stat) >= g.Condition ? 1 : 0 }, { "giftbox_id1", g.Reward },
+			}).ToList();
+		}
+
+		static int Stat(Account a, string stat) => (int)typeof(Account).GetField(stat).GetValue(a);
+
+		List<Dictionary<string, object>> Activities(Account a) => Goals(a, a.Activities, s => Stat(a, s), 3);
+
+		// receive_activity_reward and legion_mission_get_reward [id]: a reached goal pays its reward once, [1, ""]; else [0, refusal].
+		void TakeGoal(Connection c, JArray args, string reply, List<Dictionary<string, object>> goals, string refusal)
+		{
+			var goal = goals.FirstOrDefault(m => (string)m["m_id"] == Arg(args, 0));
+			if (goal == null || (int)goal["flag"] != 1)
+			{
+				c.Send(reply, new object[] { 0, refusal });
+				return;
+			}
+			c.Account.DoneMissions.Add(Arg(args, 0));
+			c.Send(reply, new object[] { 1, "" });
+			GrantMission(c, goal);
 		}
 
 		// An invite code is another player's account; each account may enter one, once, for a gift to both. Refusals are the client's text keys.

@@ -40,12 +40,15 @@ namespace GameServer
 		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
 		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 		public bool Paid; // a bill was paid: the first purchase is made
+		public List<Goal> Activities = new List<Goal>(); // the activities the mission window's first page lists
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
 	public class Driver { public string Serial, ItemId; public int Level, Exp, LevelPlus; public bool Locked; } // Level counts from 0 (the client shows LV.1), Exp in all
 	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
 	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
+	// An activity or a legion mission: reached when the account's field Stat (a legion's: its members' sum) comes to Condition; Reward is an InboxTable row.
+	public class Goal { public string Id, Stat, Reward; public int Condition; }
 	public class Mail { public string MailId, From, Title, Content; public bool Read; public DateTime Time = DateTime.Now; }
 	// Its texts are language keys (Content a format of gold {0} and coins {1}); it runs Hours from the stand-in's start.
 	public class Coupon { public string GiftID = "", Content, Description, Tip, BgIcon = "", Banner = ""; public int Coin, Gold, Hours = 48; public bool AutoShow = true; public DateTime Start = DateTime.Now; }

@@ -43,6 +43,23 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Text(LegionWindow + "Tournament/MyLegionScore") == score, 5, "the tournament page");
 		}
 
+		// The legion's missions page lists every legion's missions (data/LegionMissions.json); one its members reached pays its reward.
+		[Fact]
+		public void TheLegionsMissionsPageListsItsMissionsAndPaysAReachedOne()
+		{
+			FoundLegion();
+			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			account.Battles = 5;
+			account.DoneMissions.Clear();
+			int money = account.GMoney;
+			const string Row = LegionWindow + "MissionClip/DragPanel/m_Content/Item : 0/";
+			Game.Player("click " + LegionWindow + "Tabstrip/Tab3");
+			Game.RunUntil(() => Game.Text(Row + "TitleText") == "Legion: fight 5 battles together", 5, "the legion's missions");
+			Assert.Equal("5/5", Game.Text(Row + "ProgressText"));
+			Game.Player("click " + Row + "Button");
+			Game.RunUntil(() => account.GMoney == money + 1500, 5, "the mission's money");
+		}
+
 		[Fact]
 		public void TheHighScoreRankingShowsThePlayersPlaceAndScore()
 		{

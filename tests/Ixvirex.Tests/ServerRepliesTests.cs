@@ -14,7 +14,7 @@ namespace Ixvirex.Tests
 	// The server stand-in's replies as the client reads them, from the account's state and data/ (issue 21).
 	public class ServerRepliesTests
 	{
-		// A battle played since the last gift opens the new-user bonus of the day (flag 2): its Receive button takes it.
+		// A battle played since the last gift opens the new-user bonus of the day (flag 2): its Receive button takes it; the days' counted rewards read as counts.
 		[Fact]
 		public void TheNewUserBonusOfTheDayIsTakenAfterABattle()
 		{
@@ -23,6 +23,8 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Engine.FindByPath("Lobby/m_Info/NewUserBonusBtn").activeInHierarchy, 5, "the bonus button");
 			Game.Player("click Lobby/m_Info/NewUserBonusBtn");
 			Game.Frames(10);
+			// Day 3's reward (InboxTable's M03, Time -1) reads as a count.
+			Assert.Equal("X 500", Game.Text("Lobby/UITop/NewUserBonusUI(Clone)/m_ScrollContainer/NewUserBonusItem(Clone)[3]/m_ObjNameText"));
 			Game.Player("click Lobby/UITop/NewUserBonusUI(Clone)/m_ReceieveRewardBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney > gmoney, 5, "the gift");
 			Assert.Equal(1, account.LoginGiftDays);

@@ -106,6 +106,23 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.DoneMissions.Contains("day_kill"), 5, "the mission given up");
 		}
 
+		// The mission window opens on the activities (veteran's, data/Accounts.json): a reached one shows its reward and pays it once.
+		[Fact]
+		public void TheMissionWindowsActivitiesPayAReachedOneOnce()
+		{
+			var account = Game.Relogin(a => { a.Activities = Game.Server.Lobby.FindAccount("veteran").Activities; a.Battles = 10; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			const string List = "Lobby/UITop/Mission(Clone)/AcitityPanel";
+			int money = account.GMoney;
+			Game.Player("click Lobby/m_Info/MissionBtn");
+			Game.RunUntil(() => MissionRow(List, "Event: fight 10 battles") != null, 5, "the activities");
+			Assert.True(ShowsReward(MissionRow(List, "Event: fight 10 battles"), "x2000"));
+			Game.Player("click " + MissionRow(List, "Event: fight 10 battles") + "Button");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == money + 2000, 5, "the activity's money");
+			Game.Player("click Lobby/UITop/U_RewardUI(Clone)/CloseBtn");
+			Game.RunUntil(() => Engine.FindByPath(MissionRow(List, "Event: fight 10 battles") + "Done").activeSelf, 5, "the activity taken");
+			Assert.False(Engine.FindByPath(MissionRow(List, "Event: fight 10 battles") + "Button").activeSelf);
+		}
+
 		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
 		[Fact]
 		public void TheCameraSensitivityTypedIntoItsSliderIsKept()
