@@ -57,7 +57,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "gmoney", a.GMoney }, { "cash", a.Cash }, { "userid", a.Id }, { "nick", a.Nick }, { "legion", a.LegionId }, { "group", t.Group },
-				{ "battle_score", TroopPower(t, t.BattleArray) }, { "exp", a.Exp }, { "array_no", t.BattleArray }, { "war_finish", WarSecondsLeft() }, { "w_id", WarId() },
+				{ "battle_score", TroopPower(a, t, t.BattleArray) }, { "exp", a.Exp }, { "array_no", t.BattleArray }, { "war_finish", WarSecondsLeft() }, { "w_id", WarId() },
 				{ "fuel_info", FuelInfo(a) },
 				{ "map_info", Table("WarMap").Values.Select(m => new Dictionary<string, object> { { "id", (string)m["Id"] }, { "name", (string)m["Name"] }, { "status", 1 }, { "group", (int)m["Team"] } }).ToArray() },
 			};
@@ -65,12 +65,32 @@ namespace GameServer
 
 		static object[] FuelInfo(Account a) => new object[] { a.Fuel, FuelMax, 0, FuelSeconds, 1, FuelPerBuy, FuelGold };
 
-		// A troop's power: each placed tank's TeamTable stats.
-		int TroopPower(Tactic t, string formation)
+		// A troop's power as the troop screen reckons it (TroopsArrangeInfo.GetTroopsValue): each placed tank's stats (TankStats) and its
+		// driver's, times the formation's bonuses (FormationTable, in 1/10000), summed; hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2, 0 for none.
+		int TroopPower(Account owner, Tactic t, string formation)
 		{
-			if (!t.Arrays.TryGetValue(formation, out var members)) return 0;
-			return members.Select(m => Table("TeamTable").Values.FirstOrDefault(r => (string)r["TankId"] == m[0]))
-				.Where(r => r != null).Sum(r => (int)r["Hp"] + (int)r["Atk"] + (int)r["Def"] + (int)r["Spd"]);
+			var bonus = Row("FormationTable", formation);
+			if (bonus == null || !t.Arrays.TryGetValue(formation, out var members)) return 0;
+			var sum = new int[4];
+			foreach (var m in members.Where(m => m[0] != "0"))
+			{
+				var tank = TankStats(owner, m[0]);
+				var driver = DriverStats(owner, m[1], formation);
+				for (int i = 0; i < 4; i++)
+					sum[i] += (tank[Stats[i].ToLower()] + driver[i]) * (int)bonus[Stats[i] + "Plus"] / 10000;
+			}
+			return sum.All(v => v == 0) ? 0 : sum[0] * 2 / 10 + sum[1] * 4 + sum[2] * 2 + (sum[3] + 120) * 2;
+		}
+
+		// A troop driver's hp, attack, defence and speed (none) as the troop screen reckons them (TacticsDriverInfo): from its DriverTable
+		// rank and its power and armour grown to its level, times its FormationNum (1/10000) in the formation it fits.
+		int[] DriverStats(Account owner, string serial, string formation)
+		{
+			var row = owner.Drivers.TryGetValue(serial, out var d) ? Row("DriverTable", d.ItemId) : null;
+			if (row == null) return new int[4];
+			int plus = (string)row["FormationFit"] == formation && (int)row["FormationNum"] != 0 ? (int)row["FormationNum"] : 10000;
+			int Grown(string stat) => (int)Enumerable.Range(0, d.Level).Sum(i => Grow("GrowDriverTable", (string)row["Grow" + stat], i)) + (int)row[stat];
+			return new[] { ((int)row["Rank"] + 1) * (d.Level + 1) * 19 * plus / 10000, Grown("Power") * 8 * plus / 10000, Grown("Armor") * 3 * plus / 10000, 0 };
 		}
 
 		// get_stronghold_info ["wm01"] (the map point's id, "wm" and the point's number, as TacticsMap names it): [1, id, {scores, end_time, best players}, {num, win}].
@@ -104,7 +124,7 @@ namespace GameServer
 		{
 			var me = TacticOf(c.Account);
 			var enemies = tactics.Where(p => p.Value.Group != me.Group && p.Value.BattleArray != "" && accounts.ContainsKey(p.Key)).Take(3)
-				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "battle_score", TroopPower(p.Value, p.Value.BattleArray) },
+				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "battle_score", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) },
 					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].Where(m => m[0] != "0").Select(m => new[] { m[0], DriverItem(accounts[p.Key], m[1]) }).FirstOrDefault() ?? new[] { "", "" } },
 					{ "reward", new[] { (int)Row("scoreMatch", "SM01")["Score"], 0, 0 } } }).ToArray();
 			c.Send("weak_choice_enemy", enemies.Length > 0 ? new object[] { 1, enemies } : new object[] { 0, "No enemy troop to fight yet." });
@@ -115,7 +135,7 @@ namespace GameServer
 		{
 			var order = tactics.Where(p => accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).ToList();
 			Func<KeyValuePair<string, Tactic>, Dictionary<string, object>> row = p => new Dictionary<string, object>
-				{ { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "flag", accounts[p.Key].Flag }, { "score", p.Value.Score }, { "fighting_ability", TroopPower(p.Value, p.Value.BattleArray) } };
+				{ { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "flag", accounts[p.Key].Flag }, { "score", p.Value.Score }, { "fighting_ability", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) } };
 			int from = IntArg(args, 1), count = IntArg(args, 2) > 0 ? IntArg(args, 2) : 20;
 			TacticOf(c.Account);
 			int mine = order.FindIndex(p => p.Key == c.Account.Id);
@@ -208,7 +228,7 @@ namespace GameServer
 				{ "team_nick", owners.Select(o => o.Item1.Nick).ToArray() },
 				{ "team_group", owners.Select(o => o.Item2.Group).ToArray() },
 				{ "team_HP", troops.Select(t => t.Sum(m => m.stats["hp"])).ToArray() },
-				{ "orignal_battle_score", owners.Select(o => TroopPower(o.Item2, o.Item2.BattleArray)).ToArray() },
+				{ "orignal_battle_score", owners.Select(o => TroopPower(o.Item1, o.Item2, o.Item2.BattleArray)).ToArray() },
 				{ "array2terrain", new[] { 0, 0 } },
 				{ "array2array", new[] { 0, 0 } },
 				{ "driver_bonus", new[] { new Dictionary<string, object>(), new Dictionary<string, object>() } },
@@ -222,13 +242,15 @@ namespace GameServer
 		// A troop member's driver as the client shows it (its figure): the driver's item id, none for an empty seat.
 		static string DriverItem(Account owner, string serial) => owner.Drivers.TryGetValue(serial, out var driver) ? driver.ItemId : "";
 
+		static readonly string[] Stats = { "Hp", "Atk", "Def", "Spd" };
+
 		// A troop tank's stats as the troop screen reckons them (TacticsTankInfo): TeamTable's row plus its maximum times the owner's
 		// four upgrade levels (and 4) over 44; a tank with no row has none.
 		Dictionary<string, int> TankStats(Account owner, string tankId)
 		{
 			var row = Row("TeamTable", "f" + tankId);
 			int levels = (owner.Tanks.TryGetValue(tankId, out var tank) ? tank.Levels.Take(4).Sum() : 0) + 4;
-			return new[] { "Hp", "Atk", "Def", "Spd" }.ToDictionary(stat => stat.ToLower(), stat => row == null ? 0 : (int)((int)row[stat] + (int)row[stat + "Max"] * levels / 44f));
+			return Stats.ToDictionary(stat => stat.ToLower(), stat => row == null ? 0 : (int)((int)row[stat] + (int)row[stat + "Max"] * levels / 44f));
 		}
 
 		// The fight: each round every living tank, the fastest first, fires at the enemy's first living tank for its attack less

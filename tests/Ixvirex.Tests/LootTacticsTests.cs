@@ -192,6 +192,22 @@ namespace Ixvirex.Tests
 			Assert.Equal("9001", Tactics.Instance.TacticsDataInfo.OwnTankList[0].TankId);
 		}
 
+		// A tank placed in a formation's slot on the troop screen gives the troop its stats and troop value (FormationTable's
+		// bonuses in units of 1/10000).
+		[Fact]
+		public void ATankPlacedOnTheTroopScreenGivesTheTroopItsStatsAndValue()
+		{
+			EnterTactics(a => { });
+			const string troops = "TacticsCanvas/TroopsArrangeUI/";
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
+			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
+			Game.Player("click " + troops + "m_FormationBtn1");
+			Game.Player("click " + troops + "m_FormationSlot1");
+			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[1]");
+			foreach (var stat in new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" })
+				Assert.NotEqual("0", Game.Text(troops + "m_TroopsArrangeInfo/" + stat));
+		}
+
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.
 		[Fact]
 		public void TheFuelButtonsFillTheFuelUp()
