@@ -54,7 +54,7 @@ namespace Ixvirex.Tests
 			Assert.False(Engine.FindByPath(Row(List, 1, "m_ActionButton/m_BuyBtn")).activeSelf);
 		}
 
-		// The shop's tabs: another tab's toggle takes the strip over and its list replaces the gold offers.
+		// The shop's tabs: another tab's toggle takes the strip over and its list (Iap2Table's offers of its type) replaces the last.
 		[Fact]
 		public void TheShopTabsSwitch()
 		{
@@ -62,9 +62,11 @@ namespace Ixvirex.Tests
 			const string Shop = "Lobby/UITop/IapUI_uGui(Clone)/m_IapMenu/";
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
 			Game.RunUntil(() => Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)") != null, 5, "the gold offers");
-			Game.Player("click " + Shop + "m_Tabstrip/TankCoin");
-			Game.Frames(5);
-			Assert.Null(Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)"));
+			foreach (var (tab, title) in new[] { ("TankCoin", "Chest of coins"), ("Vip", "VIP pass"), ("Magent", "Magnet pack") })
+			{
+				Game.Player("click " + Shop + "m_Tabstrip/" + tab);
+				Assert.Equal(title, Game.Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_TitleText"));
+			}
 			Assert.False(Engine.FindByPath(Shop + "m_Tabstrip/Gold").GetComponent<Toggle>().isOn);
 			Game.Player("click " + Shop + "m_Tabstrip/Gold");
 			Game.RunUntil(() => Game.Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/m_TitleText") == "Sack of gold", 5, "the gold offers again");
