@@ -37,9 +37,10 @@ namespace GameServer
 				{ "new_role_login_gift_get", LoginGiftGet },
 				{ "login_reward_info", (c, a) => c.Send("login_reward_info", new object[] { 1, LoginRewardDays(c.Account) }) },
 				{ "login_accept_reward", LoginAcceptReward },
-				// [the beginner first-purchase gift boxes offered: until the account's first purchase, the petty gift pack (none on sale)].
-				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { c.Account.Paid ? 0 : 1, 0 }) },
-				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
+				// [the beginner first-purchase gift boxes offered: until the account's first purchase, the petty gift pack: while it is on sale].
+				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { c.Account.Paid ? 0 : 1, PettyGiftLeft(c.Account) > 0 ? 1 : 0 }) },
+				// [seconds the petty gift pack is still on sale, its banner] or [0, message].
+				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", PettyGiftLeft(c.Account) > 0 ? new object[] { PettyGiftLeft(c.Account), "" } : new object[] { 0, "No gift pack is on sale." }) },
 				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", Announcements()) },
 				{ "lobby_banner", (c, a) => c.Send("lobby_banner", Banners()) },
 				{ "show_lobby_banner", (c, a) => c.Send("show_lobby_banner", new object[] { 0 }) },
@@ -103,6 +104,9 @@ namespace GameServer
 			var last = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).LastOrDefault() : null;
 			return last == null ? new JToken[0] : new[] { new JArray(last["Id"], last["Title"], last["Content"], last["Id"]), last["Type"], last["Url"], last["Button"], 0, last["Initiative"] };
 		}
+
+		// The petty gift pack (Iap2Table's fourth beginner gift) is on sale until the account's PettyGiftEnd or its first purchase.
+		static int PettyGiftLeft(Account a) => a.Paid ? 0 : Math.Max(0, (int)(a.PettyGiftEnd - DateTime.Now).TotalSeconds);
 
 		// The questionnaire's page, served by the HTTP side (Program.cs).
 		public string QuestionnaireUrl(Account a) => "http://127.0.0.1:" + HttpPort + "/questionnaire.php?userid=" + Uri.EscapeDataString(a.Id);

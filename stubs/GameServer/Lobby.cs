@@ -40,6 +40,7 @@ namespace GameServer
 		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
 		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 		public bool Paid; // a bill was paid: the first purchase is made
+		public DateTime PettyGiftEnd = DateTime.Now.AddDays(1); // the petty gift pack is on sale until then (a day from the account's start) while nothing is paid
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }

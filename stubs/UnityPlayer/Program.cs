@@ -336,6 +336,8 @@ public static class UnityPlayer
 		{ "U_TankInput.SpFireBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpFireBtn", "BattleSpFire") },
 		{ "U_TankInput.SpSwitchBtn", input => Tagged<UnityEngine.UI.Button>(input, "SpSwitchBtn", "BattleSwitchSp") },
 		{ "U_TankInput.SettingBtn", input => Tagged<UnityEngine.UI.Button>(input, "SettingBtn", "BattleSetting") },
+		// The petty gift pack's button fades with its own canvas group while the pack is not on sale.
+		{ "Info.PettyGiftpackBtnVisible", info => RootGroup(info.transform.Find("PettyGiftpackBtn")) },
 		// The lobby tutorial's targets carry the tags it finds them by (TeachScript's steps).
 		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
 		{ "Info.MissionBtn", info => Tagged<UnityEngine.UI.Button>(info, "MissionBtn", "MissionBtn") },

@@ -43,12 +43,12 @@ namespace Ixvirex.Tests
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.SEND_MAIL));
 		}
 
-		// Until its first purchase the account is offered the first-purchase gift boxes (giftpack_info): the top bar's button
+		// Until its first purchase, once the petty gift pack is off sale, the account is offered the first-purchase gift boxes (giftpack_info): the top bar's button
 		// opens them, their close button closes them, and a gift box paid for adds its gold and closes them.
 		[Fact]
 		public void TheFirstPurchaseGiftBoxesAreOfferedAndPaidForFromTheTopBar()
 		{
-			var account = Game.Relogin(a => a.Paid = false);
+			var account = Game.Relogin(a => { a.Paid = false; a.PettyGiftEnd = System.DateTime.Now; });
 			Assert.True(Engine.FindByPath("Lobby/m_Info/NewbieGiftpackBtn").activeSelf);
 			Game.Player("click Lobby/m_Info/NewbieGiftpackBtn");
 			Assert.True(FirstStoreRewardUI.IsShow);

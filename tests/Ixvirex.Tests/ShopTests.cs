@@ -50,6 +50,32 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
 		}
 
+		// Until its first purchase, for a day from its start, the account is offered the petty gift pack (giftpack_info, coin_giftpack):
+		// the top bar's button counts down and opens it; bought unpaid, it stays on sale; paid, it is gone.
+		[Fact]
+		public void ThePettyGiftPackIsOfferedUntilItIsBought()
+		{
+			var account = Game.Relogin(a => { a.Paid = false; a.PettyGiftEnd = DateTime.Now.AddHours(2); });
+			const string Gift = "Lobby/UITop/NewbiePettyGiftUI(Clone)/";
+			Game.RunUntil(() => Game.Text("Lobby/m_Info/PettyGiftpackCountdown")?.StartsWith("1h: 59m") == true, 5, "the petty gift's countdown");
+			Game.Player("click Lobby/m_Info/PettyGiftpackBtn");
+			Assert.True(V3.NewbiePettyGiftUI.isOpen);
+			Game.RunUntil(() => V3.IapDatabase.HasData, 5, "the offers");
+			int cash = account.Cash;
+			Game.Player("click " + Gift + "m_BuyBtn");
+			Game.Frames(30);
+			Assert.False(account.Paid);
+			Assert.True(V3.NewbiePettyGiftUI.isOpen);
+
+			Game.Player("click " + Gift + "m_CloseBtn");
+			Game.Player("click Lobby/m_Info/PettyGiftpackBtn");
+			AndroidBilling.PayNextPurchaseForTest();
+			Game.Player("click " + Gift + "m_BuyBtn");
+			Game.RunUntil(() => !V3.NewbiePettyGiftUI.isOpen, 5, "the petty gift paid");
+			Assert.Equal(cash + 60, account.Cash);
+			Assert.Equal(0f, Engine.FindByPath("Lobby/m_Info/PettyGiftpackBtn").GetComponent<CanvasGroup>().alpha);
+		}
+
 		// The player's magnets are short (as the session says); the player refills them from the top bar, which costs cash.
 		[Fact]
 		public void MagnetRefillPaysCashAndFillsTheMagnets()
