@@ -268,7 +268,7 @@ namespace GameServer
 				{ "Member", r.Teams.ToDictionary(m => m.Key, m => (object)new Dictionary<string, object>
 				{
 					{ "flag", accounts[m.Key].Flag }, { "lv", accounts[m.Key].Level }, { "tank_no", accounts[m.Key].TankNo }, { "nick", accounts[m.Key].Nick },
-					{ "legion_tag", accounts[m.Key].LegionId == "0" ? "" : legions[accounts[m.Key].LegionId].Tag }, { "designate_gun2_ids", accounts[m.Key].Gun2Designate },
+					{ "legion_tag", "[" + LegionTag(accounts[m.Key]) + "]" }, { "designate_gun2_ids", accounts[m.Key].Gun2Designate },
 					{ "team", m.Value }, { "open_room_type", r.OpenType }, { "ready", r.Ready.Contains(m.Key) ? 1 : 0 },
 				}) },
 			};
@@ -298,12 +298,13 @@ namespace GameServer
 
 		int RoomSize(Room r) => r.OpenType == 2 ? 4 : 10;
 
+		// friend_room_join [number]: [1, number, ""], or a refusal [0, "", code] (Client reads the room second, the error third).
 		void FriendRoomJoin(Connection c, JArray args)
 		{
 			if (!friendRooms.TryGetValue(Arg(args, 0), out var room))
-				c.Send("friend_room_join", new object[] { 0, "No such room." });
+				c.Send("friend_room_join", new object[] { 0, "", NoSuchRoom });
 			else if (room.Teams.Count >= RoomSize(room))
-				c.Send("friend_room_join", new object[] { 0, "The room is full." });
+				c.Send("friend_room_join", new object[] { 0, "", RoomFull });
 			else
 			{
 				LeaveFriendRoom(c.Account.Id, null);

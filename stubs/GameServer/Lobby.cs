@@ -322,7 +322,8 @@ namespace GameServer
 		const string NameLength = "10011", NameTaken = "10012", InviteSelf = "10002", AlreadyFriend = "10003", FriendsFull = "10004", NoInvites = "10005",
 			NotFriend = "10006", NotIgnored = "10007", NoInvite = "10008", NoSuchMail = "10071", NoLevelGift = "10090", RoomUnchangeable = "30001",
 			RoomNotReady = "30002", APFull = "40101", NoSuchItem = "40102", NoCrystals = "40103", NoLegionMission = "20009", NoSuchLegion = "20010",
-			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40104", RoomClosed = "30003", RemovedFromRoom = "30004";
+			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40104", RoomClosed = "30003", RemovedFromRoom = "30004",
+			NoSuchRoom = "30005", RoomFull = "30006";
 		// Where the client shows the reply's message as it is (SubWeaponSelectorUI, ChargeMagnetPanel), the text.
 		const string NoMoneyText = "Not enough money.";
 	}

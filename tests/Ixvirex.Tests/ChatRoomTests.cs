@@ -109,21 +109,32 @@ namespace Ixvirex.Tests
 			Assert.Equal(0, (int)other.Read("friend_room_join")[0]);
 		}
 
+		// A wrong number (rooms are 100000 to 999999) gets the refusal on the pad; cleared and typed again, the room's number joins it,
+		// where the seat of a player in a legion shows its tag in brackets before the name.
 		[Fact]
 		public void ARoomIsJoinedByItsNumberOnThePad()
 		{
 			OpenMultiMode(a => { });
 			using var other = new OtherPlayer();
+			string tag = System.Guid.NewGuid().ToString("N").Substring(0, 4);
+			Game.Server.Lobby.FindAccount(other.Account).GMoney = 20000;
+			other.Ask("create_legion", "[\"0\",\"Room" + tag + "\",\"" + tag + "\",\"\"]");
 			other.Send("friend_room_open", "[\"2\"]");
 			string room = (string)other.Read("friend_room_open")[1]["RoomId"];
 
 			Game.Player("click MultiModeUI/m_InviteBtn");
+			foreach (char digit in "000000")
+				Game.Player("click Lobby/UITop/NumberPadUI(Clone)/Number" + digit);
+			Game.Player("click Lobby/UITop/NumberPadUI(Clone)/m_JoinBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/NumberPadUI(Clone)/m_TipsText") == "No such room.", 5, "the refusal");
+			Game.Player("click Lobby/UITop/NumberPadUI(Clone)/m_ClearBtn");
 			foreach (char digit in room)
 				Game.Player("click Lobby/UITop/NumberPadUI(Clone)/Number" + digit);
 			Game.Player("click Lobby/UITop/NumberPadUI(Clone)/m_JoinBtn");
 			Game.RunUntil(() => MultiRoomUI.IsVisible && Seat(Client.Instance.SessionInfo.Account) != null && Seat(other.Account) != null, 5, "the room joined");
 			Assert.Equal(room, Game.Text(Room + "m_RoomId"));
 			Assert.False(NumberPadUI.IsVisible);
+			Assert.Equal("[" + tag + "]" + other.Nick, Game.Text(Engine.PathOf(Seat(other.Account).gameObject) + "/m_Nickname"));
 		}
 	}
 }
