@@ -198,6 +198,29 @@ namespace Ixvirex.Tests
 			Assert.Equal(Localization2.Localize(driverId), Game.Text(view + "/m_NameText"));
 		}
 
+		// A recruit costs what its check dialog shows: ten elite ones (990 gold) are refused to a player with less, one normal
+		// recruit takes its 2,000 tank coins.
+		[Fact]
+		public void ARecruitCostsWhatItsDialogShowsAndTooLittleGoldIsRefused()
+		{
+			const string check = "Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/";
+			var account = Game.Relogin(a => { a.Level = 10; a.Cash = 450; a.GMoney = 5000; a.Drivers.Clear(); });
+			Game.Player("click Lobby/m_MainMenu/CrewBtn");
+			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_EliteBtn_x10");
+			Assert.Equal("990", Game.Text(check + "CostText"));
+			Game.Player("click " + check + "m_SubmitBtn");
+			Game.RunUntil(() => Game.Alerted(Localization2.Localize("10023")), 5, "the refusal");
+			Assert.Empty(account.Drivers);
+			Assert.Equal(450, account.Cash);
+
+			Game.Player("press Escape");
+			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_NormalBtn_x1");
+			Assert.Equal("2000", Game.Text(check + "CostText"));
+			Game.Player("click " + check + "m_SubmitBtn");
+			Game.RunUntil(() => account.Drivers.Count == 1, 5, "the recruit");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == 3000, 5, "the money");
+		}
+
 		const string Prepare = "Lobby/UIRoot/BattlePrepare(Clone)/";
 
 		static void OpenBattlePrepare()
