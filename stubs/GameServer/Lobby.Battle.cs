@@ -193,7 +193,7 @@ namespace GameServer
 			}
 		}
 
-		// The Judge's close_judge ends its rooms: each player gets game_stat, the reward and the money push.
+		// The Judge's close_judge ends its rooms: each player gets game_stat, the reward, the money push and its session.
 		void CloseJudge(Connection judge, JArray args)
 		{
 			foreach (var room in rooms.Values.Where(r => r.Judge == judge).ToList())
@@ -231,6 +231,8 @@ namespace GameServer
 					{
 						player.Send("game_stat", stat);
 						Money(player);
+						// The session after the game (its level and experience), which the result screen waits for before its quit button.
+						player.Send("session_status", new object[] { 1, SessionInfo(player.Account) });
 					}
 			}
 		}

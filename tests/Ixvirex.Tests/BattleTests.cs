@@ -19,7 +19,8 @@ namespace Ixvirex.Tests
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
 		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
 		// revival with full armour, and at the end (a minute of the Judge's clock: Game sets the match length) the deaths in
-		// the player's row of the result.
+		// the player's row of the result. The player is the seeded rival, a battle's experience short of level 10: back in the
+		// lobby, the level's unlocks show after its announcement.
 		[Fact]
 		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
 		{
@@ -29,7 +30,7 @@ namespace Ixvirex.Tests
 			Client.Instance.OnGameStat += seen;
 			using (var judge = JudgeProcess.Start())
 			{
-				Game.EnterLobby();
+				Game.LogIn("rival", "rival");
 				judge.WaitUntilRegistered();
 				BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
 				Game.Frames(30);
@@ -63,6 +64,11 @@ namespace Ixvirex.Tests
 				var result = U_ResultComplete.Instance.MyPerformancePanel;
 				Play(() => result.DeadText.text != "", 20, "the player's row");
 				Assert.Equal(deaths.ToString(), result.DeadText.text);
+				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.QuitBattleBtn.gameObject));
+				Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.ANNOUNCE), 40, "the lobby's announcement");
+				Game.Player("press Escape");
+				Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK), 5, "the level's unlocks");
+				Assert.Equal("You reached level 10: First Sergeant!", Game.Text("Lobby/UITop/ContentUnlockUI(Clone)/m_CongratulationText"));
 			}
 			Client.Instance.OnGameStat -= seen;
 		}

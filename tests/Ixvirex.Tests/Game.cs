@@ -84,6 +84,24 @@ namespace Ixvirex.Tests
 			}
 		}
 
+		/// <summary>Starts the program afresh, logs out from the lobby's options and logs in with the id and password; the next start
+		/// signs in as the trial player again, as the other tests expect.</summary>
+		public static void LogIn(string id, string password)
+		{
+			EnterLobby();
+			Player("click Lobby/m_Sidebar/SettingBtn");
+			Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_LogoutBtn");
+			RunUntil(() => Engine.FindByPath("Login/m_LoginPanel/m_SwitchToIxvirexBtn") != null, 30, "the login panel");
+			Frames(5);
+			Player("click Login/m_LoginPanel/m_SwitchToIxvirexBtn");
+			Player("type Login/m_LoginPanel/m_IdInputField " + id);
+			Player("type Login/m_LoginPanel/m_PasswordInputField " + password);
+			Player("click Login/m_LoginPanel/m_LoginBtn");
+			OpenLobby(() => Client.Instance.SessionInfo.Account == id);
+			PlayerPrefs.SetInt("loginType", (int)emLoginType.Trial);
+			PlayerPrefs.SetInt("TRIAL_LOGIN_ENABLE", 1);
+		}
+
 		/// <summary>The player's server account, set up and then logged in again so the client reads it.</summary>
 		public static GameServer.Account Relogin(Action<GameServer.Account> setUp)
 		{
