@@ -13,12 +13,14 @@ namespace GameServer
 		public List<string> Members = new List<string>(), Applicants = new List<string>();
 		// 1 the leader, 3 a member (legion_personnel_changes' default).
 		public Dictionary<string, int> Positions = new Dictionary<string, int>();
+		public Dictionary<string, DateTime> Applied = new Dictionary<string, DateTime>();
 		public int Position(string account) => Positions.GetValueOrDefault(account, 3);
 	}
 
 	public partial class Lobby
 	{
-		const int MaxFriends = 50, LegionCreateGMoney = 10000, MaxLegionMembers = 30;
+		// An application waits a day for the leader's answer, then lapses.
+		const int MaxFriends = 50, LegionCreateGMoney = 10000, MaxLegionMembers = 30, ApplicationSeconds = 86400;
 		readonly Dictionary<string, Legion> legions = new Dictionary<string, Legion>();
 		int mailCount, legionCount;
 
@@ -241,16 +243,21 @@ namespace GameServer
 		(int Status, Legion Legion) LegionStatus(Account a)
 		{
 			if (a.LegionId != "0") return (2, legions[a.LegionId]);
+			foreach (var l in legions.Values) l.Applicants.RemoveAll(p => p == a.Id && ApplicationLeft(l, p) <= 0);
 			var applied = legions.Values.FirstOrDefault(l => l.Applicants.Contains(a.Id));
 			if (applied == null && a.RejectedBy != null && legions.TryGetValue(a.RejectedBy, out var refused)) return (5, refused);
 			return applied == null ? (1, null) : (3, applied);
 		}
 
-		// get_legion_info: [status, legion] (an empty one when in none).
+		int ApplicationLeft(Legion l, string account) => ApplicationSeconds - (int)(DateTime.Now - l.Applied[account]).TotalSeconds;
+
+		// get_legion_info: [status, legion] (an empty one when in none; an application's with its seconds left as "time").
 		void GetLegionInfo(Connection c, JArray args)
 		{
 			var (status, legion) = LegionStatus(c.Account);
-			c.Send("get_legion_info", new object[] { status, legion == null ? new Dictionary<string, object>() : LegionData(legion) });
+			var data = legion == null ? new Dictionary<string, object>() : LegionData(legion);
+			if (status == 3) data["time"] = ApplicationLeft(legion, c.Account.Id);
+			c.Send("get_legion_info", new object[] { status, data });
 		}
 
 		// create_legion [type, name, tag, info].
@@ -321,7 +328,7 @@ namespace GameServer
 				if (error != null) { c.Send("apply_legion", new object[] { 0, action, account, error }); return; }
 				player.RejectedBy = null;
 				if (l.Type == 0) Join(l, player);
-				else if (!l.Applicants.Contains(account)) { l.Applicants.Add(account); LegionNotice(l, 1, player); }
+				else if (!l.Applicants.Contains(account)) { l.Applicants.Add(account); l.Applied[account] = DateTime.Now; LegionNotice(l, 1, player); }
 			}
 			else if (action == 4)
 			{

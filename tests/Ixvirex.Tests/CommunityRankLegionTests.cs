@@ -120,6 +120,33 @@ namespace Ixvirex.Tests
 			Assert.Equal("[" + tag + "] Free" + tag, Game.Text(LegionWindow + "DetailUI/Name"));
 		}
 
+		// A player who applies to a legion that vets its applicants waits on the application's countdown, and asks for the legion once.
+		[Fact]
+		public void AnApplicationWaitsOnItsCountdown()
+		{
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
+			using var other = new OtherPlayer();
+			Game.Server.Lobby.FindAccount(other.Account).GMoney = 20000;
+			other.Ask("create_legion", "[\"1\",\"Vet" + tag + "\",\"" + tag + "\",\"\"]");
+			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox Vet" + tag);
+			Game.Player("click " + LegionWindow + "SearchUI/SearchBtn");
+			U_LegionSearchItem row = null;
+			Game.RunUntil(() => (row = U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>().FirstOrDefault()) != null, 5, "the legion found");
+			Game.Player("click " + Engine.PathOf(row.Btn.gameObject));
+			int asked = 0;
+			Client.DelegateGetLegionInfo seen = (code, error, data) => asked++;
+			Client.Instance.OnGetLegionInfo += seen;
+			Game.Player("click " + LegionWindow + "SearchUI/DetailUI/JoinBtn");
+			Game.Frames(60);
+			Client.Instance.OnGetLegionInfo -= seen;
+			Assert.Equal(1, asked);
+			Assert.StartsWith("23h", Game.Text(LegionWindow + "VerifyingUI/Countdown"));
+			Game.Player("click " + LegionWindow + "VerifyingUI/CancelBtn");
+			Game.RunUntil(() => U_Legion.Instance.LegionStatus == LegionStatus.NoLegion, 5, "the application withdrawn");
+		}
+
 		[Fact]
 		public void ALegionBattleRoomNeedsALegion()
 		{

@@ -142,12 +142,14 @@ namespace UnityEngine
 
 		public Component GetComponentInParent(Type type)
 		{
-			// One that the object or one above holds; only when none is there does a blank placeholder add it.
+			// One that the object or one above holds; only when none is there, nor one elsewhere under the same root (as Unity,
+			// which finds none then), does a blank placeholder add it.
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				Component c = t.gameObject.components.FirstOrDefault(held => type.IsInstanceOfType(held) && !held.destroyed);
 				if (c != null) return c;
 			}
+			if (transform.root.gameObject.GetComponentsInChildren(type, true).Length > 0) return null;
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				Component c = t.gameObject.GetComponent(type);
