@@ -73,8 +73,8 @@ public class MissionVO {
 				, LinkPage = tItem.GetIntValue("link_page")
 			};
             // Flag 3 is outside the documented values 0 to 2, so readers of Flag must handle it
-            // for daily and legion missions.
-            if (tVO.MissionType == MissionType.RandomMission || tVO.MissionType == MissionType.Legion)
+            // for activity and legion missions.
+            if (tVO.MissionType == MissionType.Activity || tVO.MissionType == MissionType.Legion)
             {
                 if (tVO.Flag == 2)
                 {

@@ -480,18 +480,20 @@ namespace GameServer
 			GrantMission(c, mission);
 		}
 
-		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money").
+		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money") for a
+		// new one in the place of one taken or given up (the goal running again).
 		const int MissionCash = 5;
 		void GiveUpMission(Connection c, JArray args, string reply, int cash)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
-			if (mission == null || (int)mission["flag"] == 2)
+			if (mission == null || ((int)mission["flag"] == 2) != (cash > 0))
 				c.Send(reply, new object[] { 0, "No such mission." });
 			else if (!Pay(c.Account, 1, cash))
 				c.Send(reply, new object[] { 0, NoMoney });
 			else
 			{
-				c.Account.DoneMissions.Add((string)mission["m_id"]);
+				if (cash > 0) c.Account.DoneMissions.Remove((string)mission["m_id"]);
+				else c.Account.DoneMissions.Add((string)mission["m_id"]);
 				c.Send(reply, new object[] { 1, "" });
 				if (cash > 0) Money(c);
 			}

@@ -79,12 +79,12 @@ namespace Ixvirex.Tests
 			Game.Text(row + "RewardText") == amount && Engine.FindByPath(row).GetComponent<U_MissionItem>().RewardImage.IsActive();
 
 		// The mission window's lists: an achievement reached and a daily mission done show their rewards and are taken for that money,
-		// another given up; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
+		// another given up, its new one counted down and offered for gold; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
 		// the three battles, and the day's reward.
 		[Fact]
 		public void TheMissionWindowShowsTheDaysProgressAndListsMissionsToCompleteAndGiveUp()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.Cash = 0; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
@@ -104,6 +104,12 @@ namespace Ixvirex.Tests
 			Game.Player("click " + MissionRow(Window + "MissionPanel", "Destroy enemy tanks") + "Button");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the give-up question
 			Game.RunUntil(() => account.DoneMissions.Contains("day_kill"), 5, "the mission given up");
+			string waiting = null;
+			Game.RunUntil(() => (waiting = MissionRow(Window + "MissionPanel", "New mission in ")) != null, 5, "the new mission's countdown");
+			Assert.Matches("[0-9]+s$", Game.Text(waiting + "RefreshTime"));
+			Assert.Equal("Finish now for 5 gold", Game.Text(waiting + "ButtonText"));
+			Game.Player("click " + waiting + "Button");
+			Assert.Equal("Not enough gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 		}
 
 		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
