@@ -112,6 +112,19 @@ namespace Ixvirex.Tests
 			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
 		}
 
+		// Back in the lobby, a player in the war gets the weak battle's prompt (weak_battle_group); its Go opens Tactics.
+		[Fact]
+		public void TheWeakBattlePromptGoesToTactics()
+		{
+			EnterTactics(a => { });
+			Game.EnterLobby();
+			int row = 0;
+			Game.RunUntil(() => (row = 1 + Array.FindIndex(Engine.FindByPath("Lobby/m_Job/m_ScrollContent").GetComponentsInChildren<JobBtn>(true), b => b.Prompt?.Type == PromptType.weak_battle_group)) > 0, 10, "the prompt");
+			Game.Player("click Lobby/m_Job/m_ScrollContent/m_JobBtnPrefab(Clone)[" + row + "]/m_Btn");
+			Game.Player("click Lobby/m_Job/m_GotoBtn");
+			Game.RunUntil(() => Tactics.Instance != null && Tactics.Instance.Status.GId != null, 30, "the war menu");
+		}
+
 		// The menu offered the fill-up while the gold sufficed; spent elsewhere since, the server refuses and the panel shows why.
 		[Fact]
 		public void BuyingFuelWithoutTheGoldShowsTheRefusal()

@@ -502,6 +502,8 @@ namespace Ixvirex.Tank.UI.V3
         }
         public static void DirectOpenTacticMode()
         {
+            // The driver check's reply opens Tactics only for the current card.
+            MonoSingleton<SingleModeUI>.Instance.SetNowButton("Button_TacticMode");
             MonoSingleton<SingleModeUI>.Instance.OnModeChose(SingleModeUI.GameMode.TacticMode);
         }
 
