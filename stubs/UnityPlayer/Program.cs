@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the start. It holds the scene table (each scene's root objects and their
 // components, as the scenes that the first commit does not ship would hold them), loads the first scene,
-// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY [SECONDS], drag PATH DX DY, wait SECONDS, dump, quit.
+// runs the frame loop and reads typed input: click PATH, type PATH TEXT, press KEY [SECONDS], drag PATH DX DY, submit, wait SECONDS, dump, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -828,7 +828,7 @@ public static class UnityPlayer
 	}
 
 	/// <summary>Runs one typed command: click PATH, type PATH TEXT, press KEY [SECONDS] (a KeyCode name, held for the seconds),
-	/// drag PATH DX DY (a drag on the object by DX, DY pixels) or dump.</summary>
+	/// drag PATH DX DY (a drag on the object by DX, DY pixels), submit (the web view's page) or dump.</summary>
 	public static void Execute(string line)
 	{
 		// As in Unity, what was added since the last frame has started before the input is read.
@@ -842,6 +842,7 @@ public static class UnityPlayer
 			case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 			case "press": Input.Press(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 0f); break;
 			case "drag": Drag(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
+			case "submit": AndroidHost.SubmitPage(); break;
 			default: Console.WriteLine("player: unknown command " + parts[0]); break;
 		}
 	}

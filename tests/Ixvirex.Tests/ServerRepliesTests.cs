@@ -29,14 +29,19 @@ namespace Ixvirex.Tests
 		}
 
 		// The lobby opens on data/LobbyAnnounce.json's announcement (which the back key closes) and lists the prompts of the
-		// account's state; from the eighth battle on, the questionnaire, whose page the stand-in serves, is offered next.
+		// account's state; from the eighth battle on, the questionnaire, whose page the stand-in serves, is offered next: answered
+		// (the page's submit), it is done on the server and thanked for.
 		[Fact]
 		public void TheLobbyShowsTheAnnouncementThePromptsAndTheQuestionnaire()
 		{
-			Game.Relogin(a => { a.TeachStep = -2; a.Battles = 8; a.QuestionnaireDone = false; a.Inbox.Add(new GameServer.Gift { Bid = 9002, RewardNo = "M01", Num = 10 }); });
+			var account = Game.Relogin(a => { a.TeachStep = -2; a.Battles = 8; a.QuestionnaireDone = false; a.Inbox.Add(new GameServer.Gift { Bid = 9002, RewardNo = "M01", Num = 10 }); });
 			Assert.Equal("New maps", Game.Text("Lobby/UITop/AnnounceUI(Clone)/m_Title"));
 			Assert.Contains(Job.PromptData, p => p.Type == PromptType.gift_box);
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf145"), 10, "the questionnaire");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+			Game.Player("submit");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf146"), 10, "the thanks");
+			Assert.True(account.QuestionnaireDone);
 		}
 
 		// Without the renewal's gold the magnets stay as they are and the store opens.

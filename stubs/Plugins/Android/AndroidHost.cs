@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -55,8 +56,18 @@ public static class AndroidHost
 		}
 		if (className == WebViewDialog)
 		{
-			// No web view here: what it was asked is printed.
+			// What the web view was asked is printed; it loads the page at an address and keeps what it shows.
 			Console.WriteLine("android: webview " + method + " " + string.Join(" ", args.Select(Text)));
+			switch (method)
+			{
+				case "setWebViewClientListener": webListener = (AndroidJavaProxy)args[0]; break;
+				case "addJavaScriptInterface": webInterfaces.Add((string)args[0]); break;
+				case "removeJavaScriptInterface": webInterfaces.Remove((string)args[0]); break;
+				case "show": webShown = true; break;
+				case "dismiss": webShown = false; break;
+				case "loadContent": webPage = (string)args[0]; break;
+				case "loadUrl": LoadPage((string)args[0]); break;
+			}
 			return null;
 		}
 		switch (className + "." + method)
@@ -155,6 +166,37 @@ public static class AndroidHost
 				AndroidBilling.FinishBill(Text(obj));
 				break;
 		}
+	}
+
+	static AndroidJavaProxy webListener;
+	static readonly HashSet<string> webInterfaces = new HashSet<string>();
+	static string webPage;
+	static bool webShown;
+
+	// The web view fetches the page (through the proxy setting, as the engine's WWW) and tells the listener it started and finished.
+	static void LoadPage(string url)
+	{
+		webListener?.Invoke("onPageStarted", new object[] { url });
+		try { webPage = new System.Net.Http.HttpClient().GetStringAsync(url).Result; }
+		catch (Exception e) { webPage = ""; Console.WriteLine("android: webview cannot load " + url + ": " + e.GetBaseException().Message); }
+		Console.WriteLine("android: webview page: " + Regex.Replace(Regex.Replace(webPage, "<[^>]*>", " "), @"\s+", " ").Trim());
+		webListener?.Invoke("onPageFinished", new object[] { url });
+	}
+
+	/// <summary>The user submits the page shown (the typed `submit`): the page's call into a JavaScript interface the program added,
+	/// NAME.postMessage(JSON.stringify("TEXT")) or NAME.postMessage("TEXT"), reaches the program's listener as the device's web view hands it on.</summary>
+	public static void SubmitPage()
+	{
+		Match call = Regex.Match(webShown ? webPage ?? "" : "", @"(\w+)\.postMessage\((JSON\.stringify\()?(""[^""]*""|'[^']*')");
+		if (!call.Success || !webInterfaces.Contains(call.Groups[1].Value))
+		{
+			Console.WriteLine("android: webview shows no page that posts to the program");
+			return;
+		}
+		string text = call.Groups[3].Value.Substring(1, call.Groups[3].Value.Length - 2);
+		string data = call.Groups[2].Success ? JsonConvert.SerializeObject(text) : text;
+		Console.WriteLine("android: webview submit: " + call.Groups[1].Value + ".postMessage " + data);
+		webListener?.Invoke("onHandleJavaScript", new object[] { call.Groups[1].Value, data });
 	}
 
 	/// <summary>UnitySendMessage("Socket", method, argument): delivered on the main thread in a coming frame.</summary>
