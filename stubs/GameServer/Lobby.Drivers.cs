@@ -8,7 +8,7 @@ namespace GameServer
 {
 	public partial class Lobby
 	{
-		const int DriverSpaceCash = 50, NormalRecruitGMoney = 1000, EliteRecruitCash = 30, RecruitPoints = 10;
+		const int DriverSpaceCash = 10, NormalRecruitGMoney = 1000, EliteRecruitCash = 30, RecruitPoints = 10;
 		readonly Random lottery = new Random();
 
 		void AddDrivers()

@@ -214,6 +214,8 @@ namespace GameServer
 		}
 
 		// Upgrades: parts 1 to 4 of a tank (levels 1..4), 5 and up a sub-weapon. Cost and time come from the row's GrowCost and GrowTime.
+		// Paid in gold, an upgrade costs its coins over this rate, rounded up (sent as the session's strengthen_rate).
+		const int StrengthenRate = 100;
 		static bool IsGun2Part(int part) => part >= 5;
 
 		Strengthen Pending(Account a, int part) => IsGun2Part(part) ? a.Gun2Strengthen : a.TankStrengthen;
@@ -241,7 +243,7 @@ namespace GameServer
 			int maxLevel = gun2 ? (Row("GrowGun2Table", (string)row?["GrowGun2"])?["GrowGunList"] as JArray)?.Count ?? 0 : 10;
 			int cost = row == null ? 0 : (int)Grow("GrowCostTable", (string)row["GrowCost"], level);
 			string error = row == null || level < 0 ? "You do not own that." : Pending(a, part) != null ? "An upgrade is already running." :
-				level >= maxLevel ? "It is at the top level." : !Pay(a, moneyType, moneyType == 1 ? Math.Max(1, cost / 100) : cost) ? NoMoney : null;
+				level >= maxLevel ? "It is at the top level." : !Pay(a, moneyType, moneyType == 1 ? (int)Math.Ceiling((double)cost / StrengthenRate) : cost) ? NoMoney : null;
 			if (error != null)
 			{
 				c.Send("do_strengthen", new object[] { 0, id, part, moneyType, error });

@@ -27,7 +27,9 @@ public static class UnityPlayer
 		("NewLogin", new[] { EventSystemRoot, ("Login", false, new[] { "Ixvirex.Tank.UI.V3.Login" }), ("SwitchServer", false, new[] { "Ixvirex.Tank.UI.V3.SwitchServer" }) }),
 		("NewLobby", new[] { EventSystemRoot, ("SceneRoot", false, new[] { "UnityEngine.Animator" }), ("Main Camera", false, new[] { "UnityEngine.Camera", "ScreenOverlay" }),
 			("MultiModeUI", false, new[] { "Ixvirex.Tank.UI.V3.MultiModeUI" }),
-			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }), ("Lobby2", false, new[] { "Lobby2", "Ixvirex.Tank.UI.V3.Lobby2Blocker", "Ixvirex.Tank.UI.Driver.Filter.DriverFilterBtn" }) }),
+			("LobbyScene", false, new[] { "Ixvirex.Tank.UI.V3.LobbySceneAnimator", "Ixvirex.Tank.UI.V3.Reborn" }), ("UGuiCamOrbit", false, new[] { "UGuiCamOrbit" }), ("Lobby", false, new[] { "Ixvirex.Tank.UI.V3.Lobby", "Ixvirex.Tank.UI.V3.WaitingProcessManager", "ChatManager", "Ixvirex.Tank.UI.V3.CommunityMenu" }), ("UIPanelManager", false, new[] { "Ixvirex.Tank.UI.V3.UIPanelManager" }), ("SingleModeUI", false, new[] { "Ixvirex.Tank.UI.V3.SingleModeUI" }), ("LobbyAlertUI", false, new[] { "Ixvirex.Tank.UI.V3.LobbyAlertUI" }), ("Lobby2", false, new[] { "Lobby2", "Ixvirex.Tank.UI.V3.Lobby2Blocker", "Ixvirex.Tank.UI.Driver.Filter.DriverFilterBtn" }),
+			// The old (DFGUI) lobby's alert, whose messages Lobby2's parts (Driver2, ChatManager) still send.
+			("LobbyAlert", false, new[] { "LobbyAlert" }) }),
 		("Transition", new[] { ("Transition", false, new[] { "Transition" }) }),
 		// The tactics mode: its canvas (the menu and panels), then the war map loaded additively (TacticWorld).
 		("Tactics", new[] { EventSystemRoot, ("TacticsCanvas", false, new[] { "TacticsUI" }) }),
@@ -59,6 +61,7 @@ public static class UnityPlayer
 	static readonly System.Collections.Generic.Dictionary<string, string[]> Prefabs = new System.Collections.Generic.Dictionary<string, string[]>
 	{
 		{ "Prefab/Lobby3/CheckBoxUI", new[] { "Ixvirex.Tank.UI.V3.CheckBoxUI" } },
+		{ "Prefab/Lobby3/ProcessUI/ProcessUI", new[] { "Ixvirex.Tank.UI.V3.ProcessUI" } },
 		{ "Prefab/UI/LanucherUIManager", new[] { "LanucherUIManager" } },
 		{ "Prefab/Lobby3/RegisterUI/RegisterUI", new[] { "Ixvirex.Tank.UI.V3.RegisterUI" } },
 		// The lobby's map download (V3 Lobby adds it to UITop).
@@ -166,6 +169,8 @@ public static class UnityPlayer
 		{ "SingleModeObj.m_Rect", card => card.transform },
 		{ "ExperienceModeUI.ModeList", ui => new System.Collections.Generic.List<ExperienceModeItem> { ExperienceLevel(ui, 1), ExperienceLevel(ui, 2), ExperienceLevel(ui, 3) } },
 		{ "LobbyAlertUI.Messages", alerts => new System.Collections.Generic.List<Ixvirex.Tank.UI.V3.LobbyAlertMessage> { Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message0"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message1"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message2"), Child<Ixvirex.Tank.UI.V3.LobbyAlertMessage>(alerts, "Message3") } },
+		{ "LobbyAlert.Messages", alerts => new System.Collections.Generic.List<LobbyAlertMessage>(Children<LobbyAlertMessage>(alerts, "Message", 4)) },
+		{ "LobbyAlert.IapDialog", alerts => { var dialog = Child<dfControl>(alerts, "IapDialog"); dialog.IsVisible = false; return dialog; } },
 		{ "CheckBoxUI.m_CancelBtn", box => InspectorButton(box, "m_CancelBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnCancelBtnClick) },
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
@@ -181,6 +186,11 @@ public static class UnityPlayer
 		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
 		{ "Garage2.Tweens", garage => new System.Collections.Generic.List<Lobby2TweenPosition> { Child<Lobby2TweenPosition>(garage, "Tween") } },
 		{ "Upgrade2.Tweens", upgrade => new System.Collections.Generic.List<Lobby2TweenPosition> { UpgradeTween(upgrade) } },
+		// The upgrade page's gold button with the prefab's sprite (Refresh sets only the coin button's); the finish dialog starts closed.
+		{ "Upgrade.UpgradeByCashBtn", upgrade => { var image = Child<UnityEngine.UI.Image>(upgrade, "UpgradeByCashBtn"); image.ChangerSprite("Common-btn_use"); return image.gameObject.AddComponent<UnityEngine.UI.Button>(); } },
+		{ "FinishUpgradeDialog.m_Canvas", dialog => { var canvas = Child<Canvas>(dialog, "m_Canvas"); canvas.enabled = false; return canvas; } },
+		// The garage's skin slots (a tank holds up to two skins).
+		{ "SkinManager.Buttons", skins => skins is Ixvirex.Tank.UI.V3.SkinManager ? new System.Collections.Generic.List<Ixvirex.Tank.UI.V3.SkinButton>(Children<Ixvirex.Tank.UI.V3.SkinButton>(skins, "SkinButton", 2)) : null },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
@@ -214,6 +224,8 @@ public static class UnityPlayer
 		{ "ChatManager.Strip", chat => { var strip = Child<dfTabstrip>(((ChatManager)chat).ThisPanel, "Strip"); Children<dfButton>(strip, "Tab", 4); return strip; } },
 		{ "ChatManager.ChannelPanel", ChatChannel },
 		{ "ChatItem.ThisPanel", item => Engine.Unset },
+		// The mail and friend rows' option menu, closed until a row's option button opens it.
+		{ "CommunityOptionPanel.m_CanvasGroup", panel => { var group = (CanvasGroup)RootGroup(panel); group.alpha = 0f; group.interactable = group.blocksRaycasts = false; return group; } },
 		// The V3 chat's row, hidden, that its scroller copies: the sender, the line and the button opening the option menu.
 		{ "U_ChatManager.m_ChatItemCell", chat => { var row = Child<U_ChatItemCell>(chat, "ChatItemCell"); Child<UnityEngine.UI.Text>(row, "NickName"); Child<UnityEngine.UI.Text>(row, "Message");
 			Child<UnityEngine.UI.Button>(row, "EditBtn"); row.gameObject.SetActive(false); return row; } },
@@ -418,6 +430,7 @@ public static class UnityPlayer
 		{ "SubWeaponUI", ("Ixvirex.Tank.UI.V3.SubWeaponItem", 0) },
 		{ "U_Mission", ("Ixvirex.Tank.UI.V3.U_MissionItem", 0) },
 		{ "U_Legion", ("Ixvirex.Tank.UI.V3.U_MissionItem", 0) },
+		{ "U_LegionRankManager", ("Ixvirex.Tank.UI.V3.U_LegionRankItem", 0) },
 		{ "DriverCombineUI", ("Ixvirex.Tank.UI.V3.DriverCombineItem", 4) },
 		{ "DriverManagerUI", ("Ixvirex.Tank.UI.V3.DriverManagerItem", 5) },
 		{ "DriverPreviewUI", ("Ixvirex.Tank.UI.V3.DriverPreviewItem", 5) },

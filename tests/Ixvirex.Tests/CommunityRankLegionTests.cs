@@ -38,6 +38,7 @@ namespace Ixvirex.Tests
 			string tag = FoundLegion();
 			Game.Player("click " + LegionWindow + "Tabstrip/Tab1");
 			Game.RunUntil(() => Game.Text(LegionWindow + "RankManager/MyLegionInfo/LegionName") == "Legion" + tag, 5, "the rank page");
+			Assert.Contains(Engine.FindByPath(LegionWindow + "RankManager/ClipHelpper").GetComponentsInChildren<U_LegionRankItem>(), row => row.LegionName.text == "Raiders");
 			string score = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).BestScore.ToString();
 			Game.Player("click " + LegionWindow + "Tabstrip/Tab2");
 			Game.RunUntil(() => Game.Text(LegionWindow + "Tournament/MyLegionScore") == score, 5, "the tournament page");

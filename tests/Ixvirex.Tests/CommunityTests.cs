@@ -60,6 +60,23 @@ namespace Ixvirex.Tests
 			Assert.StartsWith(System.DateTime.Now.ToString("yyyy / MM / dd"), content.transform.Find("m_SendTime").GetComponent<Text>().text);
 		}
 
+		// A mail row's option menu opens on the first click; its Delete deletes that mail.
+		[Fact]
+		public void AMailDeletedFromItsRowsOptionMenuLeavesTheMailbox()
+		{
+			var other = new OtherPlayer();
+			var window = OpenCommunity();
+			var mails = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Mails;
+			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Delete me.\"]");
+			int count = mails.Count;
+			window.GetComponentInChildren<MailboxPage>().Open();
+			Game.RunUntil(() => window.GetComponentsInChildren<MailItem>().Length > 0, 5, "the mail row");
+			Game.Player("click " + Engine.PathOf(window.GetComponentInChildren<MailItem>().transform.Find("m_OptionBtn").gameObject));
+			Assert.True(Engine.FindByPath(Window + "m_Mailbox/m_OptionPanel").GetComponent<CommunityOptionPanel>().isOpen);
+			Game.Player("click " + Window + "m_Mailbox/m_DeleteBtn");
+			Game.RunUntil(() => mails.Count == count - 1 && CommunityData.MailboxList.Count == count - 1, 5, "the mail deleted");
+		}
+
 		// An unread mail and a friend's invitation waiting at login light the lobby's community dot (exclamation_prompt's mail, friend_invite).
 		[Fact]
 		public void UnreadMailAndAnInviteLightTheCommunityDot()

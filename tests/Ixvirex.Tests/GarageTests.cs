@@ -84,6 +84,21 @@ namespace Ixvirex.Tests
 			Assert.Equal(1, account.Tanks["9001"].Levels[(int)TankComponent.Gun]);
 		}
 
+		// Coins short, the gold button pays the coin cost over the strengthen rate (500 / 100).
+		[Fact]
+		public void AnUpgradePaidInGoldWhenCoinsAreShortRaisesThePartsLevel()
+		{
+			var account = Game.Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 100; a.Cash = 100; });
+			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
+			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
+			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/UpgradeBtn");
+			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/GunBtn");
+			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradeByCashBtn");
+			Game.RunUntil(() => account.TankStrengthen != null && Client.Instance.SessionInfo.Cash == 95, 5, "the upgrade started");
+			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradingFinishBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UIRoot/Upgrade(Clone)/GunLevel") == "Lv.2", 5, "the new level");
+		}
+
 		// A sub-weapon upgrade takes its GrowTime; once its time is up the list offers the next level's upgrade (GrowCost's 1600).
 		[Fact]
 		public void ASubWeaponUpgradeThatTookItsTimeOffersTheNextLevel()
@@ -99,6 +114,20 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => account.Gun2Strengthen == null && Engine.FindByPath(Mortar + "m_UpgradeBtn").activeSelf, 20, "the next level offered");
 			Assert.Equal("1600", Game.Text(Mortar + "m_UpgradeBtnText"));
 			Assert.Equal(1, account.Gun2["40001"]);
+		}
+
+		// Scout's two skins show in the garage; the second, bought, is the tank's.
+		[Fact]
+		public void ASkinBoughtInTheGarageIsOwned()
+		{
+			var account = Game.Relogin(a => { a.Level = 3; a.Cash = 100; a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.Decorations.Remove("7002"); });
+			OpenGarageAndShow("9001");
+			const string skins = "Lobby/UIRoot/Garage(Clone)/SkinManager/";
+			Assert.Equal(Localization2.Localize("7001"), Game.Text(skins + "SkinButton0/SkinNameLabel"));
+			Game.Player("click " + skins + "SkinButton1/NormalBtn");
+			Game.Player("click " + skins + "SkinButton1/BuyBtn");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+			Game.RunUntil(() => account.Decorations.Contains("7002") && Client.Instance.SessionInfo.Cash == 50, 5, "the skin bought");
 		}
 
 		[Fact]
@@ -196,6 +225,21 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Engine.FindByPath(view) != null, 5, "the new driver");
 			string driverId = account.Drivers.Values.First().ItemId;
 			Assert.Equal(Localization2.Localize(driverId), Game.Text(view + "/m_NameText"));
+		}
+
+		// A full driver list offers more space: bought, Driver2's success text shows and the wait closes.
+		[Fact]
+		public void DriverSpaceBoughtWhenTheListIsFullShowsItsSuccess()
+		{
+			var account = Game.Relogin(a => { a.Level = 10; a.Cash = 100; a.DriverSpace = 1; GiveDrivers(a, "8001"); });
+			RecruitMenuUGUI.OpenAfterRemoveAll();
+			Game.Frames(5);
+			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_NormalBtn_x1");
+			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
+			Game.RunUntil(() => Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn")?.activeInHierarchy == true, 5, "the full list's offer");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn");
+			Game.RunUntil(() => account.DriverSpace == 6 && Engine.FindByPath("LobbyAlert/Message0/Label").GetComponent<dfLabel>().Text == Localization2.GetLang("drv053"), 5, "the space bought");
+			Assert.False(Ixvirex.Tank.UI.V3.ProcessUI.IsEnable);
 		}
 
 		const string Prepare = "Lobby/UIRoot/BattlePrepare(Clone)/";
