@@ -99,10 +99,11 @@ namespace UnityEngine
 			return SceneObjects().Where(go => go.transform.parent == null).ToArray();
 		}
 
-		/// <summary>The game's data/ folder: env IXVIREX_DATA, else the nearest data/ up from the current directory or the app's folder.</summary>
+		/// <summary>The game's data/ folder: env IXVIREX_DATA, else the nearest data/ with bundles up from the current directory or the app's folder,
+		/// else the project's beside this source file (as the server stand-in finds it).</summary>
 		public static string DataPath
 		{
-			get { return dataPath ?? (dataPath = Environment.GetEnvironmentVariable("IXVIREX_DATA") ?? FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory) ?? Path.GetFullPath("data")); }
+			get { return dataPath ?? (dataPath = Environment.GetEnvironmentVariable("IXVIREX_DATA") ?? FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory) ?? ProjectData()); }
 			set { dataPath = value; }
 		}
 
@@ -116,8 +117,13 @@ namespace UnityEngine
 		static string FindUp(string directory)
 		{
 			for (DirectoryInfo d = new DirectoryInfo(directory); d != null; d = d.Parent)
-				if (Directory.Exists(Path.Combine(d.FullName, "data"))) return Path.Combine(d.FullName, "data");
+				if (Directory.Exists(Path.Combine(d.FullName, "data", "bundles"))) return Path.Combine(d.FullName, "data");
 			return null;
+		}
+
+		static string ProjectData([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "..", "data"));
 		}
 
 		/// <summary>Adds a scene to the table Application.LoadLevel reads; build makes its root objects.</summary>
