@@ -118,17 +118,19 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheMissionWindowsActivitiesPayAReachedOneOnce()
 		{
-			var account = Game.Relogin(a => { a.Activities = Game.Server.Lobby.FindAccount("veteran").Activities; a.Battles = 10; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			// Under eight battles, so that the lobby does not offer the questionnaire (ServerRepliesTests answers it).
+			var account = Game.Relogin(a => { a.Activities = Game.Server.Lobby.FindAccount("veteran").Activities; a.Battles = 3; a.Kills = 100; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string List = "Lobby/UITop/Mission(Clone)/AcitityPanel";
-			int money = account.GMoney;
+			const string Activity = "Event: destroy 100 enemy tanks";
+			int cash = account.Cash;
 			Game.Player("click Lobby/m_Info/MissionBtn");
-			Game.RunUntil(() => MissionRow(List, "Event: fight 10 battles") != null, 5, "the activities");
-			Assert.True(ShowsReward(MissionRow(List, "Event: fight 10 battles"), "x2000"));
-			Game.Player("click " + MissionRow(List, "Event: fight 10 battles") + "Button");
-			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == money + 2000, 5, "the activity's money");
+			Game.RunUntil(() => MissionRow(List, Activity) != null, 5, "the activities");
+			Assert.True(ShowsReward(MissionRow(List, Activity), "x10"));
+			Game.Player("click " + MissionRow(List, Activity) + "Button");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 10, 5, "the activity's gold");
 			Game.Player("click Lobby/UITop/U_RewardUI(Clone)/CloseBtn");
-			Game.RunUntil(() => Engine.FindByPath(MissionRow(List, "Event: fight 10 battles") + "Done").activeSelf, 5, "the activity taken");
-			Assert.False(Engine.FindByPath(MissionRow(List, "Event: fight 10 battles") + "Button").activeSelf);
+			Game.RunUntil(() => Engine.FindByPath(MissionRow(List, Activity) + "Done").activeSelf, 5, "the activity taken");
+			Assert.False(Engine.FindByPath(MissionRow(List, Activity) + "Button").activeSelf);
 		}
 
 		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
