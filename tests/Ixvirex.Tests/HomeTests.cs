@@ -109,7 +109,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheProfileRenamesThePlayerForItsFee()
 		{
-			OpenRename(a => a.Cash = 100);
+			OpenRename(a => { a.Cash = 100; a.LegionId = "0"; }); // out of a legion: the profile shows the bare name
 			Assert.Equal(Client.Instance.SessionInfo.Nickname, Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText"));
 			Game.Player("click " + Profile + "RandomNameButton");
 			string name = U_CreateProfileUI.Instance.Textbox.text;
