@@ -398,7 +398,7 @@ public class RecruitMenuUI : MonoBehaviour, IPopBecameTop
         CheckBoxUI.OpenCheckBox(lang.Get(DRIVER_FULL_CODE),
             lang.Get("drv014"),
             ExtendSpace,
-            () => AchievementLink.OpenLink(AchievementLink.Link.DriverList));
+            Ixvirex.Tank.UI.V3.RecruitMenuUGUI.MarshalDriver);
         CheckBoxUI.CancelBackCallback();
         CheckBoxUI.ChangeBtnText(lang.Get("drv015"), lang.Get("drv055"));
     }

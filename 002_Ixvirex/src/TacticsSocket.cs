@@ -34,7 +34,7 @@ public class TacticsSocket : MonoBehaviour
 		mDispatcher.Add("get_world_status", list => mTactics.Status.RefreshBattleLogData(list));
 		mDispatcher.Add("get_fuel_info", list => mTactics.Status.FuelData.Refresh(list));
 		mDispatcher.Add("buy_fuel", list => mTactics.Status.FuelData.ChargeFuel(list));
-		mDispatcher.Add("weak_battle", list => { mTactics.PerformDatabase.Refresh(list); TacticSceneLoader.EnterBattleScene(); });
+		mDispatcher.Add("weak_battle", Socket_WeakBattle);
 		mDispatcher.Add("get_weak_array_info", Socket_GetWeakArrayInfo);
 		mDispatcher.Add("set_battle_array", Socket_SetBattleArray);
 	}
@@ -74,6 +74,15 @@ public class TacticsSocket : MonoBehaviour
 		mTactics.TacticsDataInfo.Refresh(Utility.GetDictionaryValue(list, 1));
 		if (TroopsArrangeUI.Instance != null)
 			TroopsArrangeUI.Instance.UIInitial();
+	}
+
+	/// <summary>
+	/// The stronghold battle's report: its playback's data, then the battle's scene.
+	/// </summary>
+	void Socket_WeakBattle(List<object> list)
+	{
+		mTactics.PerformDatabase.Refresh(list);
+		TacticSceneLoader.EnterBattleScene();
 	}
 
 	/// <summary>

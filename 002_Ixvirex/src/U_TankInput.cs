@@ -51,14 +51,62 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     protected override void Awake()
     {
         base.Awake();
-        if (FireBtn != null) FireBtn.onClick.AddListener(() => { if (OnFire != null) OnFire(); Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Fire)); });
-        if (SpFireBtn != null) SpFireBtn.onClick.AddListener(() => { if (OnSpAttack != null) OnSpAttack(); Tutorial(t => t.SetSpFireClick()); });
-        if (SpSwitchBtn != null) SpSwitchBtn.onClick.AddListener(() => Tutorial(t => t.SetSwitchSpClick()));
+        if (FireBtn != null)
+        {
+            FireBtn.onClick.AddListener(FireBtn_Click);
+        }
+
+        if (SpFireBtn != null)
+        {
+            SpFireBtn.onClick.AddListener(SpFireBtn_Click);
+        }
+
+        if (SpSwitchBtn != null)
+        {
+            SpSwitchBtn.onClick.AddListener(SpSwitchBtn_Click);
+        }
+
         if (PeriscopeBtn != null) PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
-        // The setting button opens the pause screen (settings, resume, quit to the lobby).
-        if (SettingBtn != null) SettingBtn.onClick.AddListener(() => U_GamePauseUI.Open(null));
+        if (SettingBtn != null)
+        {
+            SettingBtn.onClick.AddListener(SettingBtn_Click);
+        }
+
         // A drag on the camera pad turns the camera.
         if (CamPanel != null) CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
+    }
+
+    private void FireBtn_Click()
+    {
+        if (OnFire != null)
+        {
+            OnFire();
+        }
+
+        Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Fire));
+    }
+
+    private void SpFireBtn_Click()
+    {
+        if (OnSpAttack != null)
+        {
+            OnSpAttack();
+        }
+
+        Tutorial(t => t.SetSpFireClick());
+    }
+
+    private void SpSwitchBtn_Click()
+    {
+        Tutorial(t => t.SetSwitchSpClick());
+    }
+
+    /// <summary>
+    /// The setting button opens the pause screen (settings, resume, quit to the lobby).
+    /// </summary>
+    private void SettingBtn_Click()
+    {
+        U_GamePauseUI.Open(null);
     }
 
     private void PeriscopeBtn_Click()
@@ -72,7 +120,11 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     /// </summary>
     public void DragMove(Vector2 dir, bool press)
     {
-        if (press) Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Controller));
+        if (press)
+        {
+            Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Controller));
+        }
+
         if (OnPressMove != null) OnPressMove(press);
         if (OnDragMove != null) OnDragMove(dir);
     }
@@ -98,10 +150,16 @@ public class U_TankInput : UGUISingleton<U_TankInput>
         if (OnDragCam != null) OnDragCam(delta);
     }
 
-    // The battle tutorial's steps hear the controls they teach: the turret turned, the tank moved, a shot, a special shot, a switch.
+    /// <summary>
+    /// The battle tutorial's steps hear the controls they teach: the turret turned, the tank
+    /// moved, a shot, a special shot, a switch.
+    /// </summary>
     private static void Tutorial(Action<BattleTutorialPanel> done)
     {
-        if (BattleTutorialPanel.isOpen) done(BattleTutorialPanel.Instance);
+        if (BattleTutorialPanel.isOpen)
+        {
+            done(BattleTutorialPanel.Instance);
+        }
     }
 
     public void AttackCooling(float percent)

@@ -205,6 +205,10 @@ public static class UnityPlayer
 		{ "LobbyOptionUI.m_HighToggle", options => GroupToggle(options, "m_HighToggle", "QualityGroup") },
 		{ "LobbyOptionUI.m_SimpleToggle", options => GroupToggle(options, "m_SimpleToggle", "MoveModeGroup") },
 		{ "LobbyOptionUI.m_RealisticToggle", options => GroupToggle(options, "m_RealisticToggle", "MoveModeGroup") },
+		// The legion create page's join choice (verify, free, closed), one radio group.
+		{ "U_Create.VerifyCheckbox", page => GroupToggle(page, "VerifyCheckbox", "JoinGroup") },
+		{ "U_Create.FreeCheckbox", page => GroupToggle(page, "FreeCheckbox", "JoinGroup") },
+		{ "U_Create.CloseCheckbox", page => GroupToggle(page, "CloseCheckbox", "JoinGroup") },
 		// The legion search's own panel (not the legion window) and the search detail's position badge holding its label.
 		{ "U_Search.SearchPanel", search => Child<UGUIContainer>(search, "SearchPanel") },
 		// The legion editor, which the view hides itself to open: beside the view, not in it.
@@ -286,6 +290,9 @@ public static class UnityPlayer
 		{ "TroopsArrangeUI.m_FormationBtnList", ui => new System.Collections.Generic.List<FormationButtion>(Children<FormationButtion>(ui, "m_FormationBtn", 2)) },
 		{ "TroopsArrangeUI.m_FormationSlotList", ui => new System.Collections.Generic.List<FormationSlotItem>(Children<FormationSlotItem>(ui, "m_FormationSlot", 5)) },
 		{ "TroopsArrangeUI.m_ConfirmBtn", ui => InspectorButton(ui, "m_ConfirmBtn", ((TroopsArrangeUI)ui).OnConfirmBtnClick) },
+		// Its help and its tank purchase tip start closed (their canvases off): the back key closes an open one before it saves.
+		{ "TroopsArrangeUI.m_HelpCanvas", ui => ClosedCanvas(ui, "m_HelpCanvas") },
+		{ "TroopsArrangeUI.m_BuyTankTipCanvas", ui => ClosedCanvas(ui, "m_BuyTankTipCanvas") },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
@@ -586,6 +593,13 @@ public static class UnityPlayer
 		var go = new GameObject(name);
 		go.transform.SetParent(owner.transform, false);
 		return go.AddComponent<T>();
+	}
+
+	static Canvas ClosedCanvas(Component owner, string name)
+	{
+		var canvas = Child<Canvas>(owner, name);
+		canvas.enabled = false;
+		return canvas;
 	}
 
 	// The tank model's parts, which TankParts finds by name (so the field stays empty): hull, turret, launch points, effects, tracks, collider.

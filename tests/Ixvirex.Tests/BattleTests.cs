@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Ixvirex.Tank.UI.V3;
@@ -19,7 +18,8 @@ namespace Ixvirex.Tests
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
 		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
 		// revival with full armour, and at the end (a minute of the Judge's clock: Game sets the match length) the deaths in
-		// the player's row of the result.
+		// the player's row of the result. It is a new account's first battle: the HUD opens the battle tutorial on its turret
+		// step, which the camera's turn ends for the move's.
 		[Fact]
 		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
 		{
@@ -27,15 +27,19 @@ namespace Ixvirex.Tests
 			bool stat = false;
 			Action seen = () => stat = true;
 			Client.Instance.OnGameStat += seen;
+			// The device's trial account handed to no one, its next start makes a new account (the device gets its own back at the end).
+			Game.EnterLobby();
+			var device = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			string machine = device.Machine;
+			device.Machine = "";
 			using (var judge = JudgeProcess.Start())
 			{
 				Game.EnterLobby();
 				judge.WaitUntilRegistered();
-				BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
-				Game.Frames(30);
-				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+				StartDeathMatch();
 				Play(() => Network.peerType == NetworkPeerType.Client && MainGame.RefTank != null, 90, "the player's tank from the Judge");
 				Assert.Equal(Client.Instance.SceneName, Application.loadedLevelName);
+				Assert.True(TutorialStep<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
 				global::Tank tank = MainGame.RefTank;
 				int deaths = 0;
 				bool dead = false;
@@ -53,6 +57,8 @@ namespace Ixvirex.Tests
 				float before = TankCamera.Instance.Trans.eulerAngles.y;
 				Game.Player("drag TankUI(Clone)/CamPanel 300 0");
 				Play(() => watch(Math.Abs(Mathf.DeltaAngle(before, TankCamera.Instance.Trans.eulerAngles.y)) > 1), 5, "the camera's turn");
+				Assert.False(TutorialStep<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
+				Assert.True(TutorialStep<BattleTutorial_Controller>("Controller").isOpen);
 				Play(() => watch(deaths == 1 && !tank.IsDeath), 120, "the player's death and revival");
 				Assert.False(MainGame.GameEnded, "the game ended before the player died and came back");
 				Assert.Equal(tank.MaxHp, tank.HP);
@@ -65,6 +71,19 @@ namespace Ixvirex.Tests
 				Assert.Equal(deaths.ToString(), result.DeadText.text);
 			}
 			Client.Instance.OnGameStat -= seen;
+			Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Machine = "";
+			device.Machine = machine;
+		}
+
+		static T TutorialStep<T>(string name) where T : Component =>
+			Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/" + name).GetComponent<T>();
+
+		// The death match card and its preparation's Battle button, as the player starts a battle.
+		internal static void StartDeathMatch()
+		{
+			Game.Player("click SingleModeUI/Button_DeathMatchMode");
+			Game.RunUntil(() => BattlePrepare.Instance != null && BattlePrepare.Instance.CurrentTank != null, 5, "battle preparation");
+			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/BattleBtn");
 		}
 
 		// Frames at 30 a second of real time, as the player runs them beside the Judge, until the condition holds.
@@ -85,13 +104,16 @@ namespace Ixvirex.Tests
 		// in a folder of its own whose Setting.xml points it at the tests' server stand-in and a free port; stopped when disposed.
 		internal sealed class JudgeProcess : IDisposable
 		{
-			readonly Process process;
+			Process process;
 			readonly string folder;
+			// The server stand-in's console, which says when a Judge has greeted it (helo_judge), kept from the Judge's start on.
+			readonly TextWriter console = Console.Out, server;
+			readonly StringWriter said = new StringWriter();
 
-			JudgeProcess(Process process, string folder)
+			JudgeProcess(string folder)
 			{
-				this.process = process;
 				this.folder = folder;
+				Console.SetOut(server = TextWriter.Synchronized(said));
 			}
 
 			public static JudgeProcess Start()
@@ -112,7 +134,9 @@ namespace Ixvirex.Tests
 				File.WriteAllText(Path.Combine(folder, "Setting.xml"), Regex.Replace(setting, "<ListenPort>\\d+", "<ListenPort>" + port));
 				File.WriteAllText(Path.Combine(folder, "run.cmds"), "wait 600\n");
 				string dll = Path.Combine(artifacts, "bin", "UnityPlayer", "debug", "UnityPlayer.dll");
-				return new JudgeProcess(Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath), folder);
+				var judge = new JudgeProcess(folder);
+				judge.process = Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath);
+				return judge;
 			}
 
 			static Process Run(string file, string arguments, string folder, string data)
@@ -135,17 +159,18 @@ namespace Ixvirex.Tests
 			// Until the Judge has greeted the server stand-in (helo_judge), which then hands it the next battle.
 			public void WaitUntilRegistered()
 			{
-				var judges = (System.Collections.ICollection)typeof(GameServer.Lobby).GetField("judges", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.Server.Lobby);
 				Game.RunUntil(() =>
 				{
 					Assert.False(process.HasExited, "the Judge stopped");
-					lock (Game.Server.Lobby)
-						return judges.Count > 0;
+					lock (server)
+						return said.ToString().Contains("game server stand-in: judge at ");
 				}, 60, "the Judge's greeting");
 			}
 
 			public void Dispose()
 			{
+				Console.SetOut(console);
+				console.Write(said.ToString());
 				Network.Disconnect();
 				if (!process.HasExited)
 					process.Kill(true);

@@ -12,21 +12,24 @@ namespace Ixvirex.Tests
 	{
 		const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";
 
-		static void CreateLegion(string name, string tag)
+		// The create page's name and tag, and its choice of who may join (choice: its toggle, else the page's own).
+		static void CreateLegion(string name, string tag, string choice = null)
 		{
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
 			Game.Player("click " + LegionWindow + "Tabstrip/Tab0");
+			if (choice != null)
+				Game.Player("click " + LegionWindow + "CreateUI/" + choice);
 			Game.Player("type " + LegionWindow + "CreateUI/NameTextbox " + name);
 			Game.Player("type " + LegionWindow + "CreateUI/TagTextbox " + tag);
 			Game.Player("click " + LegionWindow + "CreateUI/CreateBtn");
 		}
 
 		// A player at the legions' level with the money, in no legion, founds a legion named after the tag returned.
-		static string FoundLegion()
+		static string FoundLegion(string choice = null)
 		{
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
 			Game.Relogin(a => { a.Level = 10; a.GMoney = 20000; a.LegionId = "0"; });
-			CreateLegion("Legion" + tag, tag);
+			CreateLegion("Legion" + tag, tag, choice);
 			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID != "0", 5, "the legion");
 			return tag;
 		}
@@ -74,24 +77,19 @@ namespace Ixvirex.Tests
 			Assert.Equal("0", Client.Instance.SessionInfo.LegionID);
 		}
 
-		// The application comes to the leader's legion chat; the leader's agree there (check_legion_apply) adds the member,
-		// whom the leader then promotes in the member list.
+		// A free legion (its Free choice at the founding) takes a player who applies at once; the leader's member list shows the member,
+		// whose manage button and promotion (legion_personnel_changes) make them co-leader.
 		[Fact]
-		public void AnApplicantAgreedToInTheChatJoinsAndIsPromoted()
+		public void AMemberOfAFreeLegionIsPromotedInTheMemberList()
 		{
-			FoundLegion();
+			FoundLegion("FreeCheckbox");
 			using var applicant = new OtherPlayer();
 			applicant.Send("apply_legion", "[\"" + Client.Instance.SessionInfo.LegionID + "\",\"3\",\"" + applicant.Account + "\"]");
-			ChatVO application = null;
-			Game.RunUntil(() => (application = Client.Instance.LegionChatList.Find(c => c.ChatCmdKey == ChatVO.CmdKey.Apply)) != null, 5, "the application");
-			// The old (DFGUI) chat holds the application's agree; the V3 lobby's chat button opens U_ChatManager, whose rows have none.
-			ChatManager.Open((int)Channel.Legion);
-			Game.Frames(5);
-			Game.Player("click " + Engine.PathOf(Engine.FindByPath("Lobby/ThisPanel/ChannelPanel/ChatItem").GetComponent<ChatItem>().CheckBox.AgreeBtn.gameObject));
-			Game.Frames(10);
+			Game.RunUntil(() => Game.Server.Lobby.FindAccount(applicant.Account).LegionId == Client.Instance.SessionInfo.LegionID, 5, "the new member");
+			Game.Player("press Escape");
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");
 			U_LegionMemberItem row = null;
-			Game.RunUntil(() => (row = U_Legion.Instance.DetailUI.GetComponentsInChildren<U_LegionMemberItem>().FirstOrDefault(i => i.Name.text == application.NickName)) != null, 5, "the new member");
+			Game.RunUntil(() => (row = U_Legion.Instance.DetailUI.GetComponentsInChildren<U_LegionMemberItem>().FirstOrDefault(i => i.Name.text == applicant.Nick)) != null, 5, "the member's row");
 			Game.Player("click " + Engine.PathOf(row.ManageBtn.gameObject));
 			Game.Player("click " + Engine.PathOf(U_MemberManagement.Instance.PromotionBtn.gameObject));
 			Game.RunUntil(() => row.Position.text == Localization2.GetLang("lgn038"), 5, "the co-leader");

@@ -132,7 +132,7 @@ namespace Ixvirex.Tests
 			Assert.Equal(nick, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Nick);
 		}
 
-		// The server refuses a one-letter name with a code, which the alert shows as its text (its error replies, issue 14), and
+		// The server refuses a one-letter name with a code, which the alert shows as its text (the server's error replies), and
 		// takes no fee.
 		[Fact]
 		public void AOneLetterNameIsRefusedWithTheRefusalShown()

@@ -1,7 +1,6 @@
 using System.IO;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Ixvirex.Tests
@@ -67,48 +66,5 @@ namespace Ixvirex.Tests
 				Game.Server.Lobby.ClientVersion = null;
 			}
 		}
-
-		// The battle HUD's start opens the battle tutorial: an account with no battle yet gets its steps, the turret's
-		// first and then, once the camera is turned in the started game, the move's; a later battle only its tips.
-		[Fact]
-		public void AFirstBattleShowsTheTutorialStepsAndALaterOneItsTips()
-		{
-			Game.Relogin(a => a.Battles = 0);
-			AccountPrefs.SetInt(ClientObserver.FULL_GAME_PLAY_COUNT, 0);
-			StartBattleHud();
-			Assert.True(BattleTutorialPanel.Instance.isFirstTutorial);
-			Assert.True(Step<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
-			Assert.False(Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/m_ShowTipBtn").activeSelf);
-			MainGame.GameStarted = true; // as the Judge's S2C_GameState says
-			try
-			{
-				Game.Player("drag TankUI(Clone)/CamPanel 300 0");
-				Game.Frames(3);
-				Assert.False(Step<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
-				Assert.True(Step<BattleTutorial_Controller>("Controller").isOpen);
-			}
-			finally
-			{
-				MainGame.GameStarted = false;
-			}
-
-			Game.Relogin(a => a.Battles = 1);
-			StartBattleHud();
-			Assert.False(BattleTutorialPanel.Instance.isFirstTutorial);
-			Assert.False(Step<BattleTutorial_TurnTurret>("TurnTurret").isOpen);
-			Assert.True(Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/m_ShowTipBtn").activeSelf);
-		}
-
-		// The map, and the HUD set up for the player's own tank (TankNetwork's StartUI).
-		static void StartBattleHud()
-		{
-			Game.Load("S010");
-			Object.Instantiate(Resources.Load("UGUIPrefab/TankUI"));
-			U_TankUIManager.Instance.StartUI();
-			Game.Frames(2);
-		}
-
-		static T Step<T>(string name) where T : Component =>
-			Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/" + name).GetComponent<T>();
 	}
 }

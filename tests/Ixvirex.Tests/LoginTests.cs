@@ -37,7 +37,7 @@ namespace Ixvirex.Tests
 			Game.Player("click Login/m_LoginPanel/m_LoginBtn");
 		}
 
-		// The seeded veteran of data/Accounts.json (issue 21): its id and password open the lobby, at a level that opens every
+		// The seeded veteran of data/Accounts.json: its id and password open the lobby, at a level that opens every
 		// mode and the legions.
 		[Fact]
 		public void TheSeededVeteransAccountAndPasswordOpenTheLobbyWithEveryMode()

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Net.Sockets;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,78 +6,9 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The loot game (job 23) and the tactics war (job 24). In the live lobby no screen opens either
-	// (UnRealTimeModeUI, the loot game's only opener, is opened by nothing), so they start from their own entries.
+	// The tactics war (job 24), from the lobby's Tactic card. The loot game (job 23) has no place in the live lobby (README).
 	public class LootTacticsTests
 	{
-		static LootGame OpenLootGame()
-		{
-			Game.EnterLobby();
-			LootGame.Initial(Lobby.Instance.UITop);
-			Game.RunUntil(() => LootGame.Instance.LootGameInfo != null, 10, "the loot game status");
-			return LootGame.Instance;
-		}
-
-		[Fact]
-		public void LootGameShowsTheSeasonAndTheAPOfAGame()
-		{
-			var loot = OpenLootGame();
-			Assert.Equal(5, loot.LootGameInfo.APNow);
-			Assert.True(loot.BattleBtn.enabled);
-			Assert.Equal(string.Format(Localization2.GetLang("loot015"), 1), loot.BattleBtn.GetComponentInChildren<UnityEngine.UI.Text>().text);
-		}
-
-		[Fact]
-		public void BuyingAPIsNotOfferedWhenTheAPIsFull()
-		{
-			var loot = OpenLootGame();
-			LootGameBuyAP.Initial(loot.LootGameInfo);
-			Game.Frames(2);
-			Assert.False(LootGameBuyAP.Instance.BuyBtn.gameObject.activeSelf);
-			Assert.Equal("0", LootGameBuyAP.Instance.Cost.text);
-		}
-
-		// The enemy list's row names the rival; the row's detail button (loot_player_detail) opens the rival's profile.
-		[Fact]
-		public void ALootEnemyRowNamesTheRivalAndItsDetailShowsTheirLevel()
-		{
-			Game.Server.Lobby.Add("rival" + Guid.NewGuid().ToString("N").Substring(0, 6), "password1", "Rival");
-			OpenLootGame();
-			System.Collections.Generic.List<object> enemies = null;
-			Client.Instance.OnLootEnemyList += (result, group, list, error) => enemies = list;
-			Socket.WriteSocket("loot_enemy_list [\"1\"]");
-			Game.RunUntil(() => enemies != null, 5, "the enemy list");
-			var enemy = LootGameEnemy.Parse(enemies)[0];
-			var rival = Game.Server.Lobby.FindAccount(enemy.MUID);
-			Assert.Equal(rival.Nick, enemy.Name);
-			Socket.WriteSocket(string.Format("loot_player_detail [\"{0}\"]", enemy.MUID));
-			Game.RunUntil(() => Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText") == rival.Nick, 5, "the rival's profile");
-			Assert.Equal(rival.Level.ToString(), Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/RankText"));
-		}
-
-		// Another player's won loot attack on the player (auto_join ["5","1",player,""], a Judge's game_report and close_judge) comes to
-		// the player's battle report, on its defense tab, as a lost defense.
-		[Fact]
-		public void ALootAttackWonOnThePlayerShowsInTheDefenseReports()
-		{
-			OpenLootGame();
-			using var judge = new TcpClient("127.0.0.1", Game.Server.SocketPort);
-			var judgeWriter = new StreamWriter(judge.GetStream()) { AutoFlush = true, NewLine = "\n" };
-			var judgeReader = new StreamReader(judge.GetStream());
-			judgeWriter.WriteLine("helo_judge [\"127.0.0.1\"]");
-			using var attacker = new OtherPlayer();
-			attacker.Send("auto_join", "[\"5\",\"1\",\"" + Client.Instance.SessionInfo.Account + "\",\"\"]");
-			while (!judgeReader.ReadLine().StartsWith("game_start_num ")) { }
-			judgeWriter.WriteLine("game_report [[{\"id\":1,\"name\":\"1\",\"score\":100},{\"id\":0,\"name\":\"0\",\"score\":0}],{}]");
-			judgeWriter.WriteLine("close_judge");
-			attacker.Read("game_stat");
-			Game.Player("click Lobby/UITop/LootGame(Clone)/BattleReportBtn");
-			Game.Player("click Lobby/UITop/LootGameBattleReport(Clone)/m_Tab/Tab1");
-			BattleReportItem report = null;
-			Game.RunUntil(() => (report = Engine.FindByPath("Lobby/UITop/LootGameBattleReport(Clone)").GetComponentInChildren<BattleReportItem>()) != null, 5, "the defense report");
-			Assert.Equal(string.Format(Localization2.Localize("loot055"), attacker.Nick, 100), report.transform.Find("m_Report").GetComponent<Text>().text);
-		}
-
 		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen
 		// (check_driver_bag_overflow), then the Tactics scene, its world map and weak_session_status.
 		static GameServer.Account EnterTactics(Action<GameServer.Account> setUp)
@@ -137,7 +66,8 @@ namespace Ixvirex.Tests
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf);
 		}
 
-		// With a battle troop set (set_battle_array), the stronghold's battle button lists the other side's troops (weak_choice_enemy);
+		// The battle troop set on the troop screen (a formation, a slot, the player's tank from the list, the formation sent to battle,
+		// the back key's save: set_battle_array), the stronghold's battle button lists the other side's troops (weak_choice_enemy);
 		// the first chosen and the battle button pressed, weak_battle's report names both troops and its playback runs on the
 		// stronghold's map: each side's intro (skipped, as the stand-in runs no camera animation), the blows, then the war menu's
 		// final result.
@@ -145,7 +75,15 @@ namespace Ixvirex.Tests
 		public void ChoosingAnEnemyAndBattlingPlaysTheBattleAndShowsItsResult()
 		{
 			var account = EnterTactics(a => a.Fuel = 10);
-			Socket.WriteSocket(string.Format("set_battle_array [[\"F01\",[[\"{0}\",\"0\"]],\"1\"]]", System.Linq.Enumerable.First(account.Tanks.Values).Id));
+			const string troops = "TacticsCanvas/TroopsArrangeUI/";
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
+			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn0").GetComponent<FormationButtion>().FormationId == "F01", 10, "the formations");
+			// The list's first tank is the player's 9001; another formation and back again leave no slot chosen, so the confirm shows.
+			foreach (var click in new[] { "m_FormationBtn0", "m_FormationSlot1", "m_ScrollContent/m_TankImagePrefab(Clone)[1]", "m_FormationBtn1", "m_FormationBtn0",
+				"m_ConfirmBtn" })
+				Game.Player("click " + troops + click);
+			Game.Player("press Escape");
+			Game.RunUntil(() => Tactics.Instance.Status.TroopName == "F01", 5, "the battle troop saved");
 			Game.Player("click TacticWorld/01/Collider");
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf, 10, "the stronghold");
 			Game.Player("click TacticsCanvas/BattlePointInfo/m_BattleButton");

@@ -14,9 +14,7 @@ namespace Ixvirex.Tests
 		{
 			Game.EnterLobby();
 			Assert.Equal(new[] { "S011", "S013", "S014", "S015" }, AssetLoader.GetOwnMaps());
-			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
-			Game.Frames(30);
-			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+			BattleTests.StartDeathMatch();
 			Game.RunUntil(() => Application.loadedLevelName == "S011", 30, "the battle's map");
 			Assert.Equal("S011", Client.Instance.SceneName);
 			Network.Disconnect();

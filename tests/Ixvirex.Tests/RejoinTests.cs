@@ -15,9 +15,7 @@ namespace Ixvirex.Tests
 			{
 				Game.EnterLobby();
 				judge.WaitUntilRegistered();
-				BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
-				Game.Frames(30);
-				Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
+				BattleTests.StartDeathMatch();
 				BattleTests.Play(() => MainGame.RefTank != null && U_TankUIManager.Instance.IsVisible, 90, "the player's tank from the Judge");
 				string gid = Client.Instance.SceneGid, map = Client.Instance.SceneName;
 				Game.Player("click TankUI(Clone)/SettingBtn");

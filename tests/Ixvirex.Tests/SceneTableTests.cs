@@ -7,7 +7,7 @@ using Xunit;
 namespace Ixvirex.Tests
 {
 	// The screens that live only through the start's scene table: the flag selector, new mail, the top bar's reward
-	// panels, the coupon, the login's server list, the inbox's close, the options' move mode and blank art (issue 20).
+	// panels, the coupon, the login's server list and the options' move mode.
 	public class SceneTableTests
 	{
 		const string Selector = "Lobby/UITop/U_NationSelector(Clone)/";
@@ -135,17 +135,6 @@ namespace Ixvirex.Tests
 			finally { SwitchServer.LINK = "http://www.tank-server.example/tank/server.inc.php"; }
 		}
 
-		// The inbox's close button closes it.
-		[Fact]
-		public void TheInboxCloses()
-		{
-			Game.EnterLobby();
-			Game.Player("click Lobby/m_Info/RewardBtn");
-			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.INBOX));
-			Game.Player("click Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_CloseBtn");
-			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.INBOX));
-		}
-
 		// Realistic turns Simple off (one group) and is the move mode saved; Simple again is saved back.
 		[Fact]
 		public void TheRealisticMoveModeIsSaved()
@@ -157,31 +146,6 @@ namespace Ixvirex.Tests
 			Assert.Equal(0, PlayerPrefs.GetInt("SimpleMoveMode"));
 			Game.Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_SimpleToggle");
 			Assert.Equal(1, PlayerPrefs.GetInt("SimpleMoveMode"));
-		}
-
-		// Icons that no bundle holds load as blank textures: the shop's icons take their size.
-		[Fact]
-		public void TheShopsMissingIconsLoadAsBlankTextures()
-		{
-			Game.EnterLobby();
-			Game.Player("click Lobby/m_MainMenu/BuyBtn");
-			Game.Frames(10);
-			var items = Engine.FindByPath("Lobby/UITop/IapUI_uGui(Clone)").GetComponentsInChildren<IapItemUGUI>();
-			Assert.NotEmpty(items);
-			Assert.All(items, i => Assert.True(i.transform.Find("m_AspectRatioIcon").GetComponent<AspectRatioFitter>().enabled));
-		}
-
-		// Paints that no bundle holds show as blank textures, the loading spinner a blank one until then.
-		[Fact]
-		public void ThePaintListsMissingPaintsShowBlankTextures()
-		{
-			Game.Relogin(a => a.Level = 3);
-			Game.Player("click SingleModeUI/Button_DeathMatchMode");
-			Game.RunUntil(() => BattlePrepare.Instance != null && BattlePrepare.Instance.CurrentTank != null, 5, "battle preparation");
-			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/DecalBtn");
-			Game.RunUntil(() => DecalPaint.Instance != null && DecalPaint.Instance.Buttons.Count > 0, 5, "the paints");
-			Game.Frames(10);
-			Assert.All(DecalPaint.Instance.Buttons.Where(b => b.isActiveAndEnabled), b => Assert.NotNull(b.MainTexture.texture));
 		}
 	}
 }

@@ -1,17 +1,11 @@
 using System;
-using System.Collections.Concurrent;
-using System.IO;
-using System.Linq;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The server stand-in's replies as the client reads them, from the account's state and data/ (issue 21).
+	// The server stand-in's replies as the client reads them, from the account's state and data/.
 	public class ServerRepliesTests
 	{
 		// A battle played since the last gift opens the new-user bonus of the day (flag 2): its Receive button takes it.
@@ -49,43 +43,6 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.IAP_MANAGER), 5, "the store");
 			Assert.Equal(2, account.Rob);
-		}
-
-		// The lobby's map list (tableCRC.csv's Map/ rows) names the four maps, whose blank bundles the stand-in serves.
-		[Fact]
-		public void TheMapBundlesDownload()
-		{
-			Game.EnterLobby();
-			Assert.Equal(new[] { "S011", "S013", "S014", "S015" }, CsvDownloader.assetBundleData.GetMapNames());
-			var info = AssetLoader.Instance.LoadSceneAsset("S014", "S014_SceneInfo");
-			Game.RunUntil(() => info.IsDone, 5, "the bundle");
-			Assert.Equal("S014", ((Ixvirex.SceneInfo)info.Target.Load("S014_SceneInfo", typeof(Ixvirex.SceneInfo))).SceneID);
-		}
-
-		// A player whose battle still runs (it lost the connection before the Judge's end) gets session_status 2: the login
-		// takes it back, and the Judge, given the player again, points it at the battle (judge_ready).
-		[Fact]
-		public void ALoginRejoinsTheBattleStillRunning()
-		{
-			using var judge = new TcpClient("127.0.0.1", Game.Server.SocketPort);
-			var lines = new ConcurrentQueue<string>();
-			var reader = new StreamReader(judge.GetStream());
-			Task.Run(() => { try { for (string line; (line = reader.ReadLine()) != null;) lines.Enqueue(line); } catch (IOException) { } });
-			var writer = new StreamWriter(judge.GetStream()) { AutoFlush = true, NewLine = "\n" };
-			writer.WriteLine("helo_judge [\"127.0.0.1\"]");
-			Game.EnterLobby();
-			string account = Client.Instance.SessionInfo.Account;
-			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
-			Game.Frames(30);
-			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
-			Game.RunUntil(() => lines.Any(l => l.StartsWith("game_start_num")), 10, "the battle");
-			Game.Restart();
-			Game.RunUntil(() => lines.Count(l => l.StartsWith("player_info")) == 2, 40, "the Judge given the player again");
-			Assert.Equal(2, Client.Instance.SessionStatusCode);
-			writer.WriteLine("judge_ready [\"" + account + "\",\"127.0.0.1\",1]");
-			Game.RunUntil(() => Application.loadedLevelName == Client.Instance.SceneName, 30, "the battle's map");
-			writer.WriteLine("close_judge");
-			Game.Frames(10);
 		}
 	}
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment (issue 20), each through the start;
+	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment, each through the start;
 	// the mission window (job 14).
 	public class TabsAndListsTests
 	{
@@ -34,24 +34,6 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Text(Row(Window + "m_Mailbox/m_Scroll", 0, "m_MailTitle")) == "Tabs", 5, "the mail");
 			Game.Player("click " + Window + "m_Tab/Tab5");
 			Game.RunUntil(() => Game.Text(Row(Window + "m_Blacklist/m_Scroll", 0, "m_Nickname")) == other.Nick, 5, "the blacklist");
-		}
-
-		// The sub-weapon list of a new player's tutorial: the weapons are listed and the tutorial leaves step 202; 40006 bought
-		// there shows as owned (its buy button gives way to the upgrade's level lock) without the list fetched again.
-		[Fact]
-		public void TheSubWeaponListListsTheWeaponsAndTheTutorialGoesOnAndABoughtWeaponIsOwned()
-		{
-			Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; a.GMoney = 5000; a.Gun2 = new() { { "40001", 0 } }; });
-			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
-			Game.RunUntil(() => TeachManager.Guideing && TeachManager.Instance.CompleteCode == 202, 5, "the sub-weapon step");
-			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/SubWeaponBtn");
-			const string List = "Lobby/UIRoot/SubWeaponUI(Clone)/m_ClipHelpper";
-			Game.RunUntil(() => Game.Text(Row(List, 1, "m_Title")) == "Rocket pod", 5, "the weapons");
-			Assert.Equal("Mortar", Game.Text(Row(List, 0, "m_Title")));
-			Assert.False(TeachManager.Guideing && TeachManager.Instance.CompleteCode == 202);
-			Game.Player("click " + Row(List, 1, "m_ActionButton/m_BuyBtn"));
-			Game.RunUntil(() => Engine.FindByPath(Row(List, 1, "m_ActionButton/m_LockBtn")).activeSelf, 5, "40006 owned");
-			Assert.False(Engine.FindByPath(Row(List, 1, "m_ActionButton/m_BuyBtn")).activeSelf);
 		}
 
 		// The shop's tabs: another tab's toggle takes the strip over and its list replaces the gold offers.

@@ -381,7 +381,7 @@ namespace Ixvirex.Tank.UI.V3
 			ProcessUI.CloseUI();
 		}
 
-		private void MarshalDriver()
+		public static void MarshalDriver()
 		{
 			AchievementLink.OpenLink(AchievementLink.Link.DriverList);
 		}
