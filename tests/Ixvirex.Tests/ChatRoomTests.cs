@@ -59,7 +59,7 @@ namespace Ixvirex.Tests
 		// The mode card for several players, turned to the front and clicked, then battle preparation's Battle.
 		internal static void OpenMultiMode(System.Action<GameServer.Account> setUp)
 		{
-			Game.Relogin(a => { a.Level = 10; setUp(a); });
+			Game.Relogin(a => { a.Level = 10; a.TeachStep = -2; setUp(a); });
 			Game.RunUntil(() =>
 			{
 				Game.Player("click SingleModeUI/Button_MutliMode");

@@ -98,8 +98,8 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ALevelGainedOpensWhatItUnlockedUntilClosed()
 		{
-			Game.EnterLobby();
-			Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Level = 5;
+			// From level 1, past the lobby tutorial (whose later parts would come first).
+			Game.Relogin(a => { a.Level = 1; a.TeachStep = -2; }).Level = 5;
 			Game.Load("NewLoad");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
 			Game.Player("press Escape");
