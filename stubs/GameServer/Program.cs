@@ -107,7 +107,7 @@ namespace GameServer
 				case "machine.php": text = Lobby.MachineUsers(query["machineid"]); break;
 				case "check_version.php": text = Lobby.CheckVersion(query["ver"], url); break;
 				case "Tank.apk": text = ""; break; // the app update the version check offers: a blank placeholder
-				case "last_play_userid.php": text = Lobby.MachineUsers(query["machineid"]); break;
+				case "last_play_userid.php": text = Lobby.LastPlayed(query["machineid"]); break;
 				case "user.php": text = "Terms of use."; break;
 				// The questionnaire page (check_usual_questionare): its send button calls the game's "questionare" interface.
 				case "questionnaire.php": text = "<html><body><h1>Player questionnaire</h1><p>How do you like the game?</p><textarea></textarea>"

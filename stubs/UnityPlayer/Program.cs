@@ -286,6 +286,8 @@ public static class UnityPlayer
 		{ "TroopsArrangeUI.m_FormationBtnList", ui => new System.Collections.Generic.List<FormationButtion>(Children<FormationButtion>(ui, "m_FormationBtn", 2)) },
 		{ "TroopsArrangeUI.m_FormationSlotList", ui => new System.Collections.Generic.List<FormationSlotItem>(Children<FormationSlotItem>(ui, "m_FormationSlot", 5)) },
 		{ "TroopsArrangeUI.m_ConfirmBtn", ui => InspectorButton(ui, "m_ConfirmBtn", ((TroopsArrangeUI)ui).OnConfirmBtnClick) },
+		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
+		{ "TroopsArrangeUI.m_ConfirmTipText", ui => { var label = Child<UnityEngine.UI.Text>(ui, "m_ConfirmTipText"); label.text = "war081"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
