@@ -37,9 +37,10 @@ namespace GameServer
 				{ "new_role_login_gift_get", LoginGiftGet },
 				{ "login_reward_info", (c, a) => c.Send("login_reward_info", new object[] { 1, LoginRewardDays(c.Account) }) },
 				{ "login_accept_reward", LoginAcceptReward },
-				// [the beginner first-purchase gift boxes offered: until the account's first purchase, the petty gift pack (none on sale)].
-				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { c.Account.Paid ? 0 : 1, 0 }) },
-				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", new object[] { 0, "No gift pack is on sale." }) },
+				// [the beginner first-purchase gift boxes offered: until the account's first purchase, the petty gift pack: while it is on sale].
+				{ "giftpack_info", (c, a) => c.Send("giftpack_info", new object[] { c.Account.Paid ? 0 : 1, PettyGiftLeft(c.Account) > 0 ? 1 : 0 }) },
+				// [seconds the petty gift pack is still on sale, its banner] or [0, message].
+				{ "coin_giftpack", (c, a) => c.Send("coin_giftpack", PettyGiftLeft(c.Account) > 0 ? new object[] { PettyGiftLeft(c.Account), "" } : new object[] { 0, "No gift pack is on sale." }) },
 				{ "lobby_announce_new", (c, a) => c.Send("lobby_announce_new", Announcements()) },
 				{ "lobby_banner", (c, a) => c.Send("lobby_banner", Banners()) },
 				{ "show_lobby_banner", (c, a) => c.Send("show_lobby_banner", new object[] { 0 }) },
@@ -63,8 +64,8 @@ namespace GameServer
 				{ "finish_give_up_mission_by_cash", (c, a) => GiveUpMission(c, a, "finish_give_up_mission_by_cash", MissionCash) },
 				{ "get_achievement_info", (c, a) => c.Send("get_achievement_info", new object[] { 1, Achievements(c.Account) }) },
 				{ "finish_achievement", FinishAchievement },
-				{ "get_activity_info", (c, a) => SendCompressed(c, "get_activity_info", new object[] { 1, new object[0] }) },
-				{ "receive_activity_reward", (c, a) => c.Send("receive_activity_reward", new object[] { 0, "No activity is running." }) },
+				{ "get_activity_info", (c, a) => SendCompressed(c, "get_activity_info", new object[] { 1, Activities(c.Account) }) },
+				{ "receive_activity_reward", (c, a) => TakeGoal(c, a, "receive_activity_reward", Activities(c.Account), "The activity is not reached.") },
 				{ "input_invite_code", InputInviteCode },
 				{ "get_user_data", (c, a) => c.Send("get_user_data", new object[] { 1, c.Account.Id, c.Account.Nick, c.Account.Flag, c.Account.Level, c.Account.Message }) },
 				{ "set_user_data", (c, a) => { c.Account.Message = Arg(a, 7); c.Send("set_user_data", new object[] { 1, "" }); } },
@@ -103,6 +104,9 @@ namespace GameServer
 			var last = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).LastOrDefault() : null;
 			return last == null ? new JToken[0] : new[] { new JArray(last["Id"], last["Title"], last["Content"], last["Id"]), last["Type"], last["Url"], last["Button"], 0, last["Initiative"] };
 		}
+
+		// The petty gift pack (Iap2Table's fourth beginner gift) is on sale until the account's PettyGiftEnd or its first purchase.
+		static int PettyGiftLeft(Account a) => a.Paid ? 0 : Math.Max(0, (int)(a.PettyGiftEnd - DateTime.Now).TotalSeconds);
 
 		// The questionnaire's page, served by the HTTP side (Program.cs).
 		public string QuestionnaireUrl(Account a) => "http://127.0.0.1:" + HttpPort + "/questionnaire.php?userid=" + Uri.EscapeDataString(a.Id);
@@ -199,6 +203,8 @@ namespace GameServer
 			if (a.Inbox.Count > 0) tags.Add("gift_box");
 			if (Achievements(a).Any(m => (int)m["flag"] == 1)) tags.Add("achievement_mission");
 			if (DayMissionList(a).Any(m => (int)m["flag"] == 1)) tags.Add("day_mission");
+			if (Activities(a).Any(m => (int)m["flag"] == 1)) tags.Add("activity_mission");
+			if (LegionMissions(a).Any(m => (int)m["flag"] == 1)) tags.Add("legion_mission");
 			if (a.Mails.Any(m => !m.Read)) tags.Add("mail");
 			if (a.Invites.Count > 0) tags.Add("friend_invite");
 			c.Send("exclamation_prompt", new object[] { 1, tags });
@@ -480,18 +486,20 @@ namespace GameServer
 			GrantMission(c, mission);
 		}
 
-		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money").
+		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money") for a
+		// new one in the place of one taken or given up (the goal running again).
 		const int MissionCash = 5;
 		void GiveUpMission(Connection c, JArray args, string reply, int cash)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
-			if (mission == null || (int)mission["flag"] == 2)
+			if (mission == null || ((int)mission["flag"] == 2) != (cash > 0))
 				c.Send(reply, new object[] { 0, "No such mission." });
 			else if (!Pay(c.Account, 1, cash))
 				c.Send(reply, new object[] { 0, NoMoney });
 			else
 			{
-				c.Account.DoneMissions.Add((string)mission["m_id"]);
+				if (cash > 0) c.Account.DoneMissions.Remove((string)mission["m_id"]);
+				else c.Account.DoneMissions.Add((string)mission["m_id"]);
 				c.Send(reply, new object[] { 1, "" });
 				if (cash > 0) Money(c);
 			}
@@ -519,6 +527,34 @@ namespace GameServer
 			c.Account.DoneMissions.Add(Arg(args, 0));
 			c.Send("finish_achievement", new object[] { 1, Arg(args, 0) });
 			GrantMission(c, mission);
+		}
+
+		// Seeded goals as the mission screen reads them: "flag" 1 can take, 0 running, taken (3 an activity's, 2 a legion mission's) once paid.
+		List<Dictionary<string, object>> Goals(Account a, List<Goal> goals, Func<string, int> progress, int taken)
+		{
+			return goals.Select((g, i) => new Dictionary<string, object>
+			{
+				{ "m_id", g.Id }, { "difficult", i + 1 }, { "num", Math.Min(progress(g.Stat), g.Condition) }, { "condition", g.Condition },
+				{ "flag", a.DoneMissions.Contains(g.Id) ? taken : progress(g.Stat) >= g.Condition ? 1 : 0 }, { "giftbox_id1", g.Reward },
+			}).ToList();
+		}
+
+		static int Stat(Account a, string stat) => (int)typeof(Account).GetField(stat).GetValue(a);
+
+		List<Dictionary<string, object>> Activities(Account a) => Goals(a, a.Activities, s => Stat(a, s), 3);
+
+		// receive_activity_reward and legion_mission_get_reward [id]: a reached goal pays its reward once, [1, ""]; else [0, refusal].
+		void TakeGoal(Connection c, JArray args, string reply, List<Dictionary<string, object>> goals, string refusal)
+		{
+			var goal = goals.FirstOrDefault(m => (string)m["m_id"] == Arg(args, 0));
+			if (goal == null || (int)goal["flag"] != 1)
+			{
+				c.Send(reply, new object[] { 0, refusal });
+				return;
+			}
+			c.Account.DoneMissions.Add(Arg(args, 0));
+			c.Send(reply, new object[] { 1, "" });
+			GrantMission(c, goal);
 		}
 
 		// An invite code is another player's account; each account may enter one, once, for a gift to both. Refusals are the client's text keys.

@@ -40,12 +40,16 @@ namespace GameServer
 		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
 		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 		public bool Paid; // a bill was paid: the first purchase is made
+		public List<Goal> Activities = new List<Goal>(); // the activities the mission window's first page lists
+		public DateTime PettyGiftEnd = DateTime.Now.AddDays(1); // the petty gift pack is on sale until then (a day from the account's start) while nothing is paid
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
 	public class Driver { public string Serial, ItemId; public int Level, Exp, LevelPlus; public bool Locked; } // Level counts from 0 (the client shows LV.1), Exp in all
 	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
 	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
+	// An activity or a legion mission: reached when the account's field Stat (a legion's: its members' sum) comes to Condition; Reward is an InboxTable row.
+	public class Goal { public string Id, Stat, Reward; public int Condition; }
 	public class Mail { public string MailId, From, Title, Content; public bool Read; public DateTime Time = DateTime.Now; }
 	// Its texts are language keys (Content a format of gold {0} and coins {1}); it runs Hours from the stand-in's start.
 	public class Coupon { public string GiftID = "", Content, Description, Tip, BgIcon = "", Banner = ""; public int Coin, Gold, Hours = 48; public bool AutoShow = true; public DateTime Start = DateTime.Now; }
@@ -329,7 +333,8 @@ namespace GameServer
 		const string NameLength = "10011", NameTaken = "10012", InviteSelf = "10002", AlreadyFriend = "10003", FriendsFull = "10004", NoInvites = "10005",
 			NotFriend = "10006", NotIgnored = "10007", NoInvite = "10008", NoSuchMail = "10071", NoLevelGift = "10090", RoomUnchangeable = "30001",
 			RoomNotReady = "30002", APFull = "40101", NoSuchItem = "40102", NoCrystals = "40103", NoLegionMission = "20009", NoSuchLegion = "20010",
-			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40104", RoomClosed = "30003", RemovedFromRoom = "30004";
+			LegionClosed = "20011", LegionFull = "20012", NoSuchReport = "40104", RoomClosed = "30003", RemovedFromRoom = "30004",
+			NoSuchRoom = "30005", RoomFull = "30006";
 		// Where the client shows the reply's message as it is (SubWeaponSelectorUI, ChargeMagnetPanel), the text.
 		const string NoMoneyText = "Not enough money.";
 	}

@@ -112,6 +112,19 @@ namespace Ixvirex.Tests
 			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
 		}
 
+		// Back in the lobby, a player in the war gets the weak battle's prompt (weak_battle_group); its Go opens Tactics.
+		[Fact]
+		public void TheWeakBattlePromptGoesToTactics()
+		{
+			EnterTactics(a => { });
+			Game.EnterLobby();
+			int row = 0;
+			Game.RunUntil(() => (row = 1 + Array.FindIndex(Engine.FindByPath("Lobby/m_Job/m_ScrollContent").GetComponentsInChildren<JobBtn>(true), b => b.Prompt?.Type == PromptType.weak_battle_group)) > 0, 10, "the prompt");
+			Game.Player("click Lobby/m_Job/m_ScrollContent/m_JobBtnPrefab(Clone)[" + row + "]/m_Btn");
+			Game.Player("click Lobby/m_Job/m_GotoBtn");
+			Game.RunUntil(() => Tactics.Instance != null && Tactics.Instance.Status.GId != null, 30, "the war menu");
+		}
+
 		// The menu offered the fill-up while the gold sufficed; spent elsewhere since, the server refuses and the panel shows why.
 		[Fact]
 		public void BuyingFuelWithoutTheGoldShowsTheRefusal()
@@ -190,6 +203,22 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
 			Assert.Equal("F01", Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
 			Assert.Equal("9001", Tactics.Instance.TacticsDataInfo.OwnTankList[0].TankId);
+		}
+
+		// A tank placed in a formation's slot on the troop screen gives the troop its stats and troop value (FormationTable's
+		// bonuses in units of 1/10000).
+		[Fact]
+		public void ATankPlacedOnTheTroopScreenGivesTheTroopItsStatsAndValue()
+		{
+			EnterTactics(a => { });
+			const string troops = "TacticsCanvas/TroopsArrangeUI/";
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
+			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
+			Game.Player("click " + troops + "m_FormationBtn1");
+			Game.Player("click " + troops + "m_FormationSlot1");
+			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[1]");
+			foreach (var stat in new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" })
+				Assert.NotEqual("0", Game.Text(troops + "m_TroopsArrangeInfo/" + stat));
 		}
 
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.

@@ -14,7 +14,7 @@ namespace Ixvirex.Tests
 	// The server stand-in's replies as the client reads them, from the account's state and data/ (issue 21).
 	public class ServerRepliesTests
 	{
-		// A battle played since the last gift opens the new-user bonus of the day (flag 2): its Receive button takes it.
+		// A battle played since the last gift opens the new-user bonus of the day (flag 2): its Receive button takes it; the days' counted rewards read as counts.
 		[Fact]
 		public void TheNewUserBonusOfTheDayIsTakenAfterABattle()
 		{
@@ -23,20 +23,27 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Engine.FindByPath("Lobby/m_Info/NewUserBonusBtn").activeInHierarchy, 5, "the bonus button");
 			Game.Player("click Lobby/m_Info/NewUserBonusBtn");
 			Game.Frames(10);
+			// Day 3's reward (InboxTable's M03, Time -1) reads as a count.
+			Assert.Equal("X 500", Game.Text("Lobby/UITop/NewUserBonusUI(Clone)/m_ScrollContainer/NewUserBonusItem(Clone)[3]/m_ObjNameText"));
 			Game.Player("click Lobby/UITop/NewUserBonusUI(Clone)/m_ReceieveRewardBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney > gmoney, 5, "the gift");
 			Assert.Equal(1, account.LoginGiftDays);
 		}
 
 		// The lobby opens on data/LobbyAnnounce.json's announcement (which the back key closes) and lists the prompts of the
-		// account's state; from the eighth battle on, the questionnaire, whose page the stand-in serves, is offered next.
+		// account's state; from the eighth battle on, the questionnaire, whose page the stand-in serves, is offered next: answered
+		// (the page's submit), it is done on the server and thanked for.
 		[Fact]
 		public void TheLobbyShowsTheAnnouncementThePromptsAndTheQuestionnaire()
 		{
-			Game.Relogin(a => { a.TeachStep = -2; a.Battles = 8; a.QuestionnaireDone = false; a.Inbox.Add(new GameServer.Gift { Bid = 9002, RewardNo = "M01", Num = 10 }); });
+			var account = Game.Relogin(a => { a.TeachStep = -2; a.Battles = 8; a.QuestionnaireDone = false; a.Inbox.Add(new GameServer.Gift { Bid = 9002, RewardNo = "M01", Num = 10 }); });
 			Assert.Equal("New maps", Game.Text("Lobby/UITop/AnnounceUI(Clone)/m_Title"));
 			Assert.Contains(Job.PromptData, p => p.Type == PromptType.gift_box);
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf145"), 10, "the questionnaire");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
+			Game.Player("submit");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf146"), 10, "the thanks");
+			Assert.True(account.QuestionnaireDone);
 		}
 
 		// Without the renewal's gold the magnets stay as they are and the store opens.

@@ -54,7 +54,7 @@ namespace Ixvirex.Tests
 			Assert.False(Engine.FindByPath(Row(List, 1, "m_ActionButton/m_BuyBtn")).activeSelf);
 		}
 
-		// The shop's tabs: another tab's toggle takes the strip over and its list replaces the gold offers.
+		// The shop's tabs: another tab's toggle takes the strip over and its list (Iap2Table's offers of its type) replaces the last.
 		[Fact]
 		public void TheShopTabsSwitch()
 		{
@@ -62,9 +62,11 @@ namespace Ixvirex.Tests
 			const string Shop = "Lobby/UITop/IapUI_uGui(Clone)/m_IapMenu/";
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
 			Game.RunUntil(() => Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)") != null, 5, "the gold offers");
-			Game.Player("click " + Shop + "m_Tabstrip/TankCoin");
-			Game.Frames(5);
-			Assert.Null(Engine.FindByPath(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)"));
+			foreach (var (tab, title) in new[] { ("TankCoin", "Chest of coins"), ("Vip", "VIP pass"), ("Magent", "Magnet pack") })
+			{
+				Game.Player("click " + Shop + "m_Tabstrip/" + tab);
+				Assert.Equal(title, Game.Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_TitleText"));
+			}
 			Assert.False(Engine.FindByPath(Shop + "m_Tabstrip/Gold").GetComponent<Toggle>().isOn);
 			Game.Player("click " + Shop + "m_Tabstrip/Gold");
 			Game.RunUntil(() => Game.Text(Shop + "m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/m_TitleText") == "Sack of gold", 5, "the gold offers again");
@@ -79,12 +81,12 @@ namespace Ixvirex.Tests
 			Game.Text(row + "RewardText") == amount && Engine.FindByPath(row).GetComponent<U_MissionItem>().RewardImage.IsActive();
 
 		// The mission window's lists: an achievement reached and a daily mission done show their rewards and are taken for that money,
-		// another given up; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
+		// another given up, its new one counted down and offered for gold; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
 		// the three battles, and the day's reward.
 		[Fact]
 		public void TheMissionWindowShowsTheDaysProgressAndListsMissionsToCompleteAndGiveUp()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.Cash = 0; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
@@ -104,6 +106,29 @@ namespace Ixvirex.Tests
 			Game.Player("click " + MissionRow(Window + "MissionPanel", "Destroy enemy tanks") + "Button");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the give-up question
 			Game.RunUntil(() => account.DoneMissions.Contains("day_kill"), 5, "the mission given up");
+			string waiting = null;
+			Game.RunUntil(() => (waiting = MissionRow(Window + "MissionPanel", "New mission in ")) != null, 5, "the new mission's countdown");
+			Assert.Matches("[0-9]+s$", Game.Text(waiting + "RefreshTime"));
+			Assert.Equal("Finish now for 5 gold", Game.Text(waiting + "ButtonText"));
+			Game.Player("click " + waiting + "Button");
+			Assert.Equal("Not enough gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+		}
+
+		// The mission window opens on the activities (veteran's, data/Accounts.json): a reached one shows its reward and pays it once.
+		[Fact]
+		public void TheMissionWindowsActivitiesPayAReachedOneOnce()
+		{
+			var account = Game.Relogin(a => { a.Activities = Game.Server.Lobby.FindAccount("veteran").Activities; a.Battles = 10; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			const string List = "Lobby/UITop/Mission(Clone)/AcitityPanel";
+			int money = account.GMoney;
+			Game.Player("click Lobby/m_Info/MissionBtn");
+			Game.RunUntil(() => MissionRow(List, "Event: fight 10 battles") != null, 5, "the activities");
+			Assert.True(ShowsReward(MissionRow(List, "Event: fight 10 battles"), "x2000"));
+			Game.Player("click " + MissionRow(List, "Event: fight 10 battles") + "Button");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == money + 2000, 5, "the activity's money");
+			Game.Player("click Lobby/UITop/U_RewardUI(Clone)/CloseBtn");
+			Game.RunUntil(() => Engine.FindByPath(MissionRow(List, "Event: fight 10 battles") + "Done").activeSelf, 5, "the activity taken");
+			Assert.False(Engine.FindByPath(MissionRow(List, "Event: fight 10 battles") + "Button").activeSelf);
 		}
 
 		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
