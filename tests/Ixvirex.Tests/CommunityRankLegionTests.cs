@@ -160,6 +160,7 @@ namespace Ixvirex.Tests
 			Client.Instance.OnGetLegionInfo -= seen;
 			Assert.Equal(1, asked);
 			Assert.StartsWith("23h", Game.Text(LegionWindow + "VerifyingUI/Countdown"));
+			Assert.Empty(TextsTests.RawKeys());
 			Game.Player("click " + LegionWindow + "VerifyingUI/CancelBtn");
 			Game.RunUntil(() => U_Legion.Instance.LegionStatus == LegionStatus.NoLegion, 5, "the application withdrawn");
 		}

@@ -172,6 +172,7 @@ namespace Ixvirex.Tests
 			Assert.Equal(new[] { account.Nick, enemy }, System.Array.ConvertAll(Tactics.Instance.PerformDatabase.TeamDataList, team => team.Name));
 			const string skip = "PerformCanvas(Clone)/m_ButtonSkip";
 			Game.RunUntil(() => Application.loadedLevelName == "TacticMap001" && Engine.FindByPath(skip)?.activeSelf == true, 20, "the first side's intro");
+			Assert.Empty(TextsTests.RawKeys()); // the loading tip
 			Game.Player("click " + skip);
 			Game.RunUntil(() => Engine.FindByPath(skip).activeSelf, 5, "the second side's intro");
 			Game.Player("click " + skip);
@@ -215,6 +216,7 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
 			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
 			Game.Player("click " + troops + "m_FormationBtn1");
+			Assert.Empty(TextsTests.RawKeys()); // the empty formation's tip
 			Game.Player("click " + troops + "m_FormationSlot1");
 			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[1]");
 			foreach (var stat in new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" })
