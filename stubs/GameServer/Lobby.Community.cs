@@ -92,7 +92,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "muid", p.Id }, { "name", p.Nick }, { "flag", p.Flag }, { "legion_name", LegionName(p) }, { "msg", p.Message },
-				{ "tank", p.TankNo }, { "last_play", 0 }, { "status", online.ContainsKey(p.Id) ? 1 : 0 }, { "level", p.Level }, { "best_score", p.BestScore },
+				{ "tank", p.TankNo }, { "last_play", p.LastPlay }, { "status", online.ContainsKey(p.Id) ? 1 : 0 }, { "level", p.Level }, { "best_score", p.BestScore },
 			};
 		}
 

@@ -40,6 +40,7 @@ namespace GameServer
 		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
 		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 		public bool Paid; // a bill was paid: the first purchase is made
+		public int LastPlay; // the unix time of its last login, a friend row's last online
 		public List<Goal> Activities = new List<Goal>(); // the activities the mission window's first page lists
 		public DateTime PettyGiftEnd = DateTime.Now.AddDays(1); // the petty gift pack is on sale until then (a day from the account's start) while nothing is paid
 	}
@@ -252,6 +253,7 @@ namespace GameServer
 		void StartSession(Connection c, Account account, string reply)
 		{
 			account.Machine = c.Machine;
+			account.LastPlay = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			c.Account = account;
 			online[account.Id] = c;
 			c.SessionKey = Guid.NewGuid().ToString("N");
