@@ -253,8 +253,6 @@ public static class UnityPlayer
 		{ "LootGameLeaderboard.m_Tab", board => TabGroup(board, "m_Tab", 5) },
 		// The community's pages (CommunityUI.TabType: friends, rank, invites, mail, search, blacklist) and the sub-weapon list's (all, remote, short, support).
 		{ "CommunityUI.m_Tab", community => TabGroup(community, "m_Tab", 6) },
-		// A community row's option panel (its delete, block ...), closed as the prefab leaves it: its first click opens it.
-		{ "CommunityOptionPanel.m_CanvasGroup", panel => { var group = Child<CanvasGroup>(panel, "m_CanvasGroup"); group.alpha = 0f; return group; } },
 		{ "SubWeaponUI.m_Tab", weapons => TabGroup(weapons, "m_Tab", 4) },
 		// The driver gallery's pages (DriverGalleryUI.TabType but None), battle preparation's tips (MakeMoneyType, PowerUpType).
 		{ "DriverGalleryUI.m_Tab", gallery => TabGroup(gallery, "m_Tab", 6) },
