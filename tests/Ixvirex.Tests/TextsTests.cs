@@ -50,7 +50,7 @@ namespace Ixvirex.Tests
 			Assert.Empty(RawKeys());
 		}
 
-		// A recruit with the driver list full offers more space or the list; a driver chosen with the tank's seat taken is refused.
+		// A recruit with the driver list full offers more space (bought) or the list; a driver chosen with the tank's seat taken is refused.
 		[Fact]
 		public void TheFullDriverListAndTheTakenSeatShowTextsNotKeys()
 		{
@@ -70,6 +70,9 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
 			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
 			Game.RunUntil(() => Game.Text(box) == Localization2.Localize("drv014"), 5, "the full driver list");
+			Assert.Empty(RawKeys());
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn");
+			Game.RunUntil(() => Engine.FindByPath("LobbyAlert/Message0/Label")?.GetComponent<dfLabel>().Text.Length > 0, 5, "the space bought");
 			Assert.Empty(RawKeys());
 			account.DriverSpace = 10;
 			Game.EnterLobby();
