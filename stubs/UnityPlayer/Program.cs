@@ -305,6 +305,8 @@ public static class UnityPlayer
 		// Its help and its tank purchase tip start closed (their canvases off): the back key closes an open one before it saves.
 		{ "TroopsArrangeUI.m_HelpCanvas", ui => ClosedCanvas(ui, "m_HelpCanvas") },
 		{ "TroopsArrangeUI.m_BuyTankTipCanvas", ui => ClosedCanvas(ui, "m_BuyTankTipCanvas") },
+		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
+		{ "TroopsArrangeUI.m_ConfirmTipText", ui => { var label = Child<UnityEngine.UI.Text>(ui, "m_ConfirmTipText"); label.text = "war081"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
