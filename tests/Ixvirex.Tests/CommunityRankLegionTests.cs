@@ -113,6 +113,21 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => row.Position.text == Localization2.GetLang("lgn038"), 5, "the co-leader");
 		}
 
+		// The other player founds a legion of the type (0 free, 1 vetting its applicants); the player, out of a legion, finds it
+		// by name in the legion window's search and opens its detail.
+		static void OpenOthersLegion(OtherPlayer other, string type, string name, string tag)
+		{
+			Game.Server.Lobby.FindAccount(other.Account).GMoney = 20000;
+			other.Ask("create_legion", "[\"" + type + "\",\"" + name + tag + "\",\"" + tag + "\",\"\"]");
+			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox " + name + tag);
+			Game.Player("click " + LegionWindow + "SearchUI/SearchBtn");
+			U_LegionSearchItem row = null;
+			Game.RunUntil(() => (row = U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>().FirstOrDefault(i => i.Name.text.EndsWith(name + tag))) != null, 5, "the legion found");
+			Game.Player("click " + Engine.PathOf(row.Btn.gameObject));
+		}
+
 		// A player who found a free legion and joined it (the search detail's join) and opens the legion tab sees the legion, not the search.
 		[Fact]
 		public void AJoinedFreeLegionOpensOnItsOwnTab()
@@ -120,15 +135,7 @@ namespace Ixvirex.Tests
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
 			using var other = new OtherPlayer();
 			var founder = Game.Server.Lobby.FindAccount(other.Account);
-			founder.GMoney = 20000;
-			other.Ask("create_legion", "[\"0\",\"Free" + tag + "\",\"" + tag + "\",\"\"]");
-			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
-			Game.Player("click Lobby/m_MainMenu/GuildBtn");
-			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox Free" + tag);
-			Game.Player("click " + LegionWindow + "SearchUI/SearchBtn");
-			U_LegionSearchItem row = null;
-			Game.RunUntil(() => (row = U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>().FirstOrDefault(i => i.Name.text.EndsWith("Free" + tag))) != null, 5, "the legion found");
-			Game.Player("click " + Engine.PathOf(row.Btn.gameObject));
+			OpenOthersLegion(other, "0", "Free", tag);
 			Game.Player("click " + LegionWindow + "SearchUI/DetailUI/JoinBtn");
 			Game.Player("click " + LegionWindow + "Tabstrip/Tab0");
 			Game.RunUntil(() => Client.Instance.SessionInfo.LegionID == founder.LegionId, 5, "the legion");
@@ -140,17 +147,8 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AnApplicationWaitsOnItsCountdown()
 		{
-			string tag = Guid.NewGuid().ToString("N").Substring(0, 4);
 			using var other = new OtherPlayer();
-			Game.Server.Lobby.FindAccount(other.Account).GMoney = 20000;
-			other.Ask("create_legion", "[\"1\",\"Vet" + tag + "\",\"" + tag + "\",\"\"]");
-			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
-			Game.Player("click Lobby/m_MainMenu/GuildBtn");
-			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox Vet" + tag);
-			Game.Player("click " + LegionWindow + "SearchUI/SearchBtn");
-			U_LegionSearchItem row = null;
-			Game.RunUntil(() => (row = U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>().FirstOrDefault()) != null, 5, "the legion found");
-			Game.Player("click " + Engine.PathOf(row.Btn.gameObject));
+			OpenOthersLegion(other, "1", "Vet", Guid.NewGuid().ToString("N").Substring(0, 4));
 			int asked = 0;
 			Client.DelegateGetLegionInfo seen = (code, error, data) => asked++;
 			Client.Instance.OnGetLegionInfo += seen;
