@@ -97,8 +97,11 @@ namespace Ixvirex.Tests
 			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Meet at the bridge.\"]");
 			Game.Player("click Lobby/CommunityBtn");
 			Game.Player("click " + window + "m_Tab/Tab2");
-			Game.RunUntil(() => Engine.FindByPath(window + "m_FriendInvite/m_Scroll/DragPanel/m_Content/Item : 0") != null, 5, "the invite");
-			Game.Player("click " + window + "m_FriendInvite/m_Scroll/DragPanel/m_Content/Item : 0/m_AgreeBtn");
+			// The other player's row (an earlier test's invite may still wait in the list).
+			string invite = null;
+			Game.RunUntil(() => (invite = Enumerable.Range(0, 10).Select(i => window + "m_FriendInvite/m_Scroll/DragPanel/m_Content/Item : " + i + "/")
+				.FirstOrDefault(row => Game.Text(row + "m_Nickname") == other.Nick)) != null, 5, "the invite");
+			Game.Player("click " + invite + "m_AgreeBtn");
 			Game.Player("click " + window + "m_Tab/Tab0");
 			Game.RunUntil(() => CommunityData.FriendList.Exists(f => f.Nickname == other.Nick), 5, "the friend");
 			Game.Player("click " + window + "m_Tab/Tab3");
