@@ -196,14 +196,10 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AFriendRoomsSidesHaveSpawnPoints()
 		{
-			Game.Relogin(a => a.Level = 10);
 			Ixvirex.Tank.UI.FriendRoom.FriendRoomInfo info = null;
 			System.Action<Ixvirex.Tank.UI.FriendRoom.FriendRoomInfo> seen = i => info = i;
+			ChatRoomTests.OpenMultiMode(a => { });
 			Client.Instance.OnFriendRoomInfo += seen;
-			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.MutliMode);
-			Game.Frames(30);
-			Game.Player("click " + Engine.PathOf(BattlePrepare.Instance.BattleBtn.gameObject));
-			Game.RunUntil(() => MultiModeUI.Instance.IsOpen, 5, "the multi mode window");
 			Game.Player("click MultiModeUI/m_TwoVsTwoBtn");
 			string room = null;
 			Game.RunUntil(() => (room = Engine.FindByPath("Lobby/UITop/MultiRoomUI(Clone)/m_RoomId")?.GetComponent<UnityEngine.UI.Text>().text) is { Length: > 0 }, 5, "the room number");

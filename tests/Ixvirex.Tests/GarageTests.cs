@@ -134,7 +134,7 @@ namespace Ixvirex.Tests
 		public void RepairingBeforeBattleSpendsTankCoinsAndRestoresTheTank()
 		{
 			var account = Game.Relogin(a => { a.Tanks["9001"].Durability = 50; a.GMoney = 5000; });
-			BattlePrepare.Initial(Lobby.Instance.UIRoot, SingleModeUI.GameMode.DeathMatchMode);
+			Game.Player("click SingleModeUI/Button_DeathMatchMode");
 			Game.RunUntil(() => Engine.FindByPath("Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn")?.activeSelf == true, 5, "the repair button");
 			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/RepairBtn");
 			Game.RunUntil(() => account.Tanks["9001"].Durability == 100, 5, "the repair");

@@ -59,9 +59,12 @@ namespace Ixvirex.Tests
 		public void BuyingFuelWithoutTheGoldShowsTheRefusal()
 		{
 			var account = EnterTactics(a => a.Fuel = 0);
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ChargeButton");
+			Game.Frames(30);
 			account.GMoney = 0;
-			var panel = Engine.FindByPath("TacticsCanvas/MainMenu/m_ChargeMagnetPanel").GetComponent<ChargeMagnetPanel>();
-			panel.ConfirmWindow_ConfirmClicked();
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") != Localization2.instance.Get("war108"), 10, "the fuel reply");
 			Assert.Equal(string.Format(Localization2.instance.Get("war106"), "Not enough money."), Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText"));
 			Assert.Equal(0, account.Fuel);
