@@ -65,6 +65,7 @@ namespace Ixvirex.Tests
 					a.Drivers[a.NextSerial.ToString()] = new GameServer.Driver { Serial = (a.NextSerial++).ToString(), ItemId = id };
 				a.DriverSpace = 2;
 				a.Recruitment = 12;
+				a.Cash = 100; // the space's gold
 			});
 			Game.Player("click Lobby/m_MainMenu/CrewBtn");
 			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
