@@ -142,11 +142,11 @@ namespace GameServer
 			if (online.TryGetValue(account, out var c)) c.Close();
 		}
 
-		// last_play_userid.php: this machine's account that is no trial, as [id, time, login type (2 an id, 3 Facebook, 4 Twitter), nickname, level], or [].
+		// last_play_userid.php: this machine's account that is no trial and logged in last, as [id, time, login type (2 an id, 3 Facebook, 4 Twitter), nickname, level], or [].
 		public string LastPlayed(string machine)
 		{
-			var a = accounts.Values.LastOrDefault(x => machine != null && x.Machine == machine && !x.Trial);
-			return JsonConvert.SerializeObject(a == null ? new object[0] : new object[] { a.Id, 0, a.SignIn == null ? 2 : a.SignIn.StartsWith("facebook") ? 3 : 4, a.Nick, a.Level });
+			var a = accounts.Values.Where(x => machine != null && x.Machine == machine && !x.Trial).MaxBy(x => x.LastPlay);
+			return JsonConvert.SerializeObject(a == null ? new object[0] : new object[] { a.Id, a.LastPlay, a.SignIn == null ? 2 : a.SignIn.StartsWith("facebook") ? 3 : 4, a.Nick, a.Level });
 		}
 
 		// machine.php: the accounts last played on this machine, as [[id], ...].

@@ -65,8 +65,8 @@ namespace Ixvirex.Tests
 			Assert.False(Engine.FindByPath("Lobby/m_Info/NewbieGiftpackBtn").activeSelf);
 		}
 
-		// The top bar's Level reward (a reward reached is taken and shown) and Special offer buttons and the shop's coupon tip (shown
-		// for the coupon the server's lobby prompt sends) open their panels.
+		// The top bar's Level reward button (a reward reached is taken and shown) and the shop's coupon tip (shown for the coupon
+		// the server's lobby prompt sends) open their panels; ShopTests opens the petty gift's.
 		[Fact]
 		public void TheRewardOfferAndCouponButtonsOpenTheirPanels()
 		{
@@ -80,10 +80,6 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText") == "LV.10", 5, "the next reward");
 			Game.Player("press Escape");
 			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_CloseBtn");
-
-			Game.Player("click Lobby/m_Info/PettyGiftpackBtn");
-			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_PETTY_GIFT));
-			Game.Player("click Lobby/UITop/NewbiePettyGiftUI(Clone)/m_CloseBtn");
 
 			account.Coupon = null;
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
