@@ -69,14 +69,21 @@ namespace Ixvirex.Tests
 			Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, Camera.main.transform.eulerAngles.y)) > 10f);
 		}
 
-		[Fact]
-		public void AnUpgradeFinishedByCashRaisesThePartsLevel()
+		// The garage's upgrade page on the gun of a fresh tank 9001, with the player's coins and 100 gold.
+		static GameServer.Account OpenGunUpgrade(int gmoney)
 		{
-			var account = Game.Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 5000; a.Cash = 100; });
+			var account = Game.Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = gmoney; a.Cash = 100; });
 			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
 			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
 			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/UpgradeBtn");
 			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/GunBtn");
+			return account;
+		}
+
+		[Fact]
+		public void AnUpgradeFinishedByCashRaisesThePartsLevel()
+		{
+			var account = OpenGunUpgrade(5000);
 			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradeByCoinBtn");
 			Game.RunUntil(() => account.TankStrengthen != null && Client.Instance.SessionInfo.GMoney == 4500, 5, "the upgrade started");
 			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradingFinishBtn");
@@ -88,11 +95,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void AnUpgradePaidInGoldWhenCoinsAreShortRaisesThePartsLevel()
 		{
-			var account = Game.Relogin(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.TankStrengthen = null; a.GMoney = 100; a.Cash = 100; });
-			Game.Player("click Lobby/m_MainMenu/GaragaBtn");
-			Game.RunUntil(() => GaragePortal.Instance != null, 5, "the garage portal");
-			Game.Player("click Lobby/UIRoot/GaragePortal(Clone)/UpgradeBtn");
-			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/GunBtn");
+			var account = OpenGunUpgrade(100);
 			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradeByCashBtn");
 			Game.RunUntil(() => account.TankStrengthen != null && Client.Instance.SessionInfo.Cash == 95, 5, "the upgrade started");
 			Game.Player("click Lobby/UIRoot/Upgrade(Clone)/UpgradingFinishBtn");
