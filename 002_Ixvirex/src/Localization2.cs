@@ -16,7 +16,8 @@ using UnityEngine;
 /// Texts may hold string.Format placeholders ({0}); a line break inside a text is written as a
 /// quoted newline. The language used is en_US when the table has it, else the first language
 /// column; an empty cell falls back to the first language column. A key with no text gives the
-/// key itself.
+/// key itself. Until the bundle comes, the texts are the app's own (Resources/Csv/i18n, the same
+/// format): those shown before the tables are downloaded, as the loading screen's.
 /// </summary>
 public class Localization2
 {
@@ -29,7 +30,12 @@ public class Localization2
 		get
 		{
 			if (mInstance == null)
+			{
 				mInstance = new Localization2();
+				TextAsset own = Resources.Load<TextAsset>("Csv/i18n");
+				if (own != null)
+					mInstance.Seti18n(own.text);
+			}
 			return mInstance;
 		}
 	}

@@ -37,6 +37,7 @@ namespace GameServer
 		public string RejectedBy; // the legion that refused this account's last application
 		public Loot Loot = new Loot();
 		public bool QuestionnaireDone;
+		public int Invited; // the players who entered its invite code
 		public int BattlesAtLoginGift; // Battles when the last new-player login gift was taken: a battle since opens the next
 		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 		public bool Paid; // a bill was paid: the first purchase is made
@@ -283,7 +284,7 @@ namespace GameServer
 				{ "lv_exp_start_end", new[] { a.Exp, a.Level * 1000 } }, { "cash", a.Cash }, { "gmoney", a.GMoney }, { "fuel", a.Fuel },
 				{ "rob", a.Rob }, { "rob_max", a.RobMax }, { "rob_recover_time", 150 }, { "vip_expire", a.VipExpire },
 				{ "tank", a.Tanks.Keys.ToArray() }, { "tank_no", a.TankNo }, { "designate_gun2_ids", a.Gun2Designate },
-				{ "strengthen_data", StrengthenData(a) }, { "strengthen_rate", StrengthenRate }, { "invite_code", a.Id }, { "invite_code_used", a.DoneMissions.Contains("invite") ? 1 : 0 }, { "input_times", new[] { 0, 5 } },
+				{ "strengthen_data", StrengthenData(a) }, { "strengthen_rate", StrengthenRate }, { "invite_code", a.Id }, { "invite_code_used", a.DoneMissions.Contains("invite") ? 1 : 0 }, { "input_times", new[] { a.Invited, 5 } },
 				{ "career_info", new[] { a.Battles * 300, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
 				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, 0 } },
 				{ "recruitment", a.Recruitment }, { "driver_score", a.DriverScore }, { "driver_space", a.DriverSpace },

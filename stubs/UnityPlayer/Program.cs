@@ -116,7 +116,8 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/ContentUnlockUI/ContentUnlockUI", new[] { "Ixvirex.Tank.UI.V3.ContentUnlockUI" } },
 		{ "Prefab/Lobby3/ItemDetailUI", new[] { "Ixvirex.Tank.UI.V3.ItemDetailUI" } },
 		{ "Prefab/Lobby3/LobbyOptionUI/LobbyOptionUI", new[] { "Ixvirex.Tank.UI.V3.LobbyOptionUI" } },
-		{ "Prefab/Lobby3/InviteUI/InviteUI", new[] { "Ixvirex.Tank.UI.V3.InviteUI", "Ixvirex.Tank.UI.V3.InvitePage2" } },
+		// The invite window's two pages: the player's own code and its shares, and entering a friend's code.
+		{ "Prefab/Lobby3/InviteUI/InviteUI", new[] { "Ixvirex.Tank.UI.V3.InviteUI", "InvitePage1/Ixvirex.Tank.UI.V3.InvitePage1", "InvitePage2/Ixvirex.Tank.UI.V3.InvitePage2" } },
 		{ "Prefab/Lobby3/LobbyTutorial/LobbyTutorial", new[] { "Ixvirex.Tank.UI.V3.TeachManager" } },
 		{ "Prefab/UI/Iap/uGui/IapUI_uGui", new[] { "Ixvirex.Tank.UI.V3.IapManagerUGUI" } },
 		{ "Prefab/Lobby3/SupplementUI/SupplementUI", new[] { "Ixvirex.Tank.UI.V3.SupplementUI" } },
@@ -207,8 +208,24 @@ public static class UnityPlayer
 		{ "SendMailUI.m_Canvas", ui => CloseButton(ui, ((SendMailUI)ui).CloseUI) },
 		{ "ContentUnlockUI.m_Canvas", ui => CloseButton(ui, ((Ixvirex.Tank.UI.V3.ContentUnlockUI)ui).CloseUI) },
 		{ "FirstStoreRewardUI.m_Canvas", ui => CloseButton(ui, ((FirstStoreRewardUI)ui).CloseUI) },
+		// The invite window's tabs, each showing its page (the second hidden until its tab is on), and the first page's three reward steps.
+		{ "InviteUI.m_Tab", invite => { var strip = (UnityEngine.UI.UGUITab)TabStrip(invite, "m_Tab", 2); invite.transform.Find("InvitePage2").gameObject.SetActive(false);
+			foreach (var tab in strip.Tabs) { var page = invite.transform.Find("InvitePage" + (tab.PageNum + 1)).gameObject; tab.onValueChanged.AddListener(page.SetActive); } return strip; } },
+		{ "InvitePage1.m_StepList", page => System.Array.ConvertAll(Children<UnityEngine.UI.Image>(page, "m_Step", 3), step => { var reward = new Ixvirex.Tank.UI.V3.InvitePage1.StepReward();
+			typeof(Ixvirex.Tank.UI.V3.InvitePage1.StepReward).GetField("m_CheckSp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reward, Child<UnityEngine.UI.Image>(step, "m_CheckSp")); return reward; }) },
 		// The coupon's shop button label, a text key the prefab's TextLocalizer turns into its text.
 		{ "CouponUGUI.m_RightBtnText", coupon => { var label = Child<UnityEngine.UI.Text>(coupon, "m_RightBtnText"); label.text = "btn005"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
+		// Labels the code turns on whose text the prefab holds as a text key: the register form's errors, the search's and the empty friend
+		// list's tips, the room pad's opening tip, the empty inbox's, the troop screen's line shown when the formation goes to battle.
+		{ "RegisterUI.m_PasswordError", form => LocalizedLabel(form, "m_PasswordError", "lgi016") },
+		{ "RegisterUI.m_ConfirmError", form => LocalizedLabel(form, "m_ConfirmError", "lgi017") },
+		{ "RegisterUI.m_eMailError", form => LocalizedLabel(form, "m_eMailError", "lgi018") },
+		{ "RegisterUI.m_DateError", form => LocalizedLabel(form, "m_DateError", "lgi019") },
+		{ "SearchPage.m_NoPlayerTip", page => LocalizedLabel(page, "m_NoPlayerTip", "F10050") },
+		{ "FriendListPage.m_NoFriendTip", page => LocalizedLabel(page, "m_NoFriendTip", "F10051") },
+		{ "NumberPadUI.m_TipsText", pad => LocalizedLabel(pad, "m_TipsText", "inf090") },
+		{ "InboxUI.m_NoMessageText", inbox => LocalizedLabel(inbox, "m_NoMessageText", "inb004") },
+		{ "TroopsArrangeUI.m_ConfirmText", ui => LocalizedLabel(ui, "m_ConfirmText", "war082") },
 		// The options' radio groups (quality; move mode), each one ToggleGroup.
 		{ "LobbyOptionUI.m_LowToggle", options => GroupToggle(options, "m_LowToggle", "QualityGroup") },
 		{ "LobbyOptionUI.m_MediumToggle", options => GroupToggle(options, "m_MediumToggle", "QualityGroup") },
@@ -555,6 +572,15 @@ public static class UnityPlayer
 		var child = Child<T>(owner, name);
 		child.gameObject.tag = tag;
 		return child;
+	}
+
+	// A label whose text the prefab holds as a text key, which its TextLocalizer turns into the text.
+	static UnityEngine.UI.Text LocalizedLabel(Component owner, string name, string key)
+	{
+		var label = Child<UnityEngine.UI.Text>(owner, name);
+		label.text = key;
+		label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>();
+		return label;
 	}
 
 	// The war menu's function panel with its buttons (troops, war record, fuel, secretary, back to the lobby), wired to the menu.
@@ -933,6 +959,7 @@ public static class UnityPlayer
 			catch (System.Reflection.TargetInvocationException) { }
 			if (c is UnityEngine.UI.Toggle toggle) text += toggle.isOn ? " [on]" : " [off]";
 			if (c is TabButton tab) text += tab.isOn ? " [on]" : " [off]";
+			if (c is UnityEngine.UI.Graphic graphic && !graphic.enabled) text += " (off)";
 		}
 		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
 		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + text);

@@ -43,7 +43,7 @@ namespace Ixvirex.Tests
 			window.GetComponentInChildren<SearchPage>().Open();
 			Game.Player("type " + Window + "m_Search/m_InputField NobodyByThisName");
 			Game.Player("click " + Window + "m_Search/m_SearchBtn");
-			Game.RunUntil(() => window.transform.Find("m_Search/m_NoPlayerTip").GetComponent<Text>().enabled, 5, "the no-player tip");
+			Game.RunUntil(() => TextsTests.Shows(Window + "m_Search/m_NoPlayerTip", "F10050"), 5, "the no-player tip");
 		}
 
 		[Fact]

@@ -191,15 +191,36 @@ namespace Ixvirex.Tests
 			Game.Server.Lobby.Add("inviter", "password1", "Inviter");
 			Game.Relogin(a => a.DoneMissions.Remove("invite"));
 			Game.Player("click Lobby/m_Sidebar/InviteCodeBtn");
-			Game.Player("type " + Invite + "m_InputField nobody");
-			Game.Player("click " + Invite + "m_SubmitBtn");
-			Game.RunUntil(() => Game.Text(Invite + "m_TipMsg") == "That invite code is not valid.", 5, "the error");
+			Game.Player("click " + Invite + "m_Tab/Tab1");
+			const string page = Invite + "InvitePage2/";
+			Game.Player("type " + page + "m_InputField nobody");
+			Game.Player("click " + page + "m_SubmitBtn");
+			Game.RunUntil(() => Game.Text(page + "m_TipMsg") == "That invite code is not valid.", 5, "the error");
 
 			int coins = Client.Instance.SessionInfo.GMoney;
-			Game.Player("type " + Invite + "m_InputField inviter");
-			Game.Player("click " + Invite + "m_SubmitBtn");
+			Game.Player("type " + page + "m_InputField inviter");
+			Game.Player("click " + page + "m_SubmitBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == coins + 1000, 5, "the gift");
-			Assert.False(Engine.FindByPath(Invite + "m_SubmitBtn").activeSelf);
+			Assert.False(Engine.FindByPath(page + "m_SubmitBtn").activeSelf);
+		}
+
+		// Job 27: the invite window opens on the player's own code and the count of players who entered it (a friend's entry counts),
+		// its first reward step reached at 3; its Facebook and Line shares reach the Android host with the code.
+		[Fact]
+		public void TheInviteWindowOpensOnTheOwnCodeAndSharesIt()
+		{
+			var account = Game.Relogin(a => { a.Invited = 2; using var friend = new OtherPlayer(); friend.Ask("input_invite_code", "[\"" + a.Id + "\"]"); });
+			Game.Player("click Lobby/m_Sidebar/InviteCodeBtn");
+			const string page = Invite + "InvitePage1/";
+			Assert.True(Engine.FindByPath(Invite + "m_Tab/Tab0").GetComponent<Toggle>().isOn);
+			Assert.Equal(account.Id, Game.Text(page + "m_InviteCodeLabel"));
+			Assert.Equal("3", Game.Text(page + "m_InviteTimesLabel"));
+			Assert.Equal(new[] { true, false }, new[] { 0, 1 }.Select(i => Engine.FindByPath(page + "m_Step" + i + "/m_CheckSp").GetComponent<Image>().enabled));
+			string message = Uri.EscapeDataString(string.Format(Localization2.Localize("inf080"), account.Id));
+			Game.Player("click " + page + "m_FacebookBtn");
+			Assert.EndsWith("sharer.php?quote=" + message, AndroidHost.Records.Last());
+			Game.Player("click " + page + "m_LineBtn");
+			Assert.EndsWith(message + "%0A" + Uri.EscapeDataString(Localization2.Localize("10051")), AndroidHost.Records.Last());
 		}
 
 		const string Tutorial = "Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/";

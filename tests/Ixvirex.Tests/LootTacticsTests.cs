@@ -98,6 +98,7 @@ namespace Ixvirex.Tests
 			foreach (var click in new[] { "m_FormationBtn0", "m_FormationSlot1", "m_ScrollContent/m_TankImagePrefab(Clone)[1]", "m_FormationBtn1", "m_FormationBtn0",
 				"m_ConfirmBtn" })
 				Game.Player("click " + troops + click);
+			Assert.True(TextsTests.Shows(troops + "m_ConfirmText", "war082"));
 			Game.Player("press Escape");
 			Game.RunUntil(() => Tactics.Instance.Status.TroopName == "F01", 5, "the battle troop saved");
 			Game.Player("click TacticWorld/01/Collider");

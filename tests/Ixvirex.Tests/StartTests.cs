@@ -16,6 +16,15 @@ namespace Ixvirex.Tests
 			Assert.NotEqual("cnt001", Localization2.instance.Get("cnt001"));
 		}
 
+		// The loading screen's first text is the app's own (its Resources): on a first start no table is downloaded yet.
+		[Fact]
+		public void TheLoadingScreenShowsItsTextBeforeTheTablesCome()
+		{
+			typeof(Localization2).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			Game.Restart();
+			Assert.Equal("Loading...", Game.Text("Load/m_LoadingProgressLabel"));
+		}
+
 		[Fact]
 		public void FirstRunLogsInAsTrialAndOpensTheLobby()
 		{

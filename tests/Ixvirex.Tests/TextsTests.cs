@@ -87,6 +87,29 @@ namespace Ixvirex.Tests
 			Assert.Empty(RawKeys());
 		}
 
+		// Labels the code turns on show the text the prefab holds: the register form's errors, the empty friend list's and inbox's tips.
+		[Fact]
+		public void TheErrorsAndTipsTheCodeTurnsOnShowTheirTexts()
+		{
+			Game.Relogin(a => { a.Friends.Clear(); a.Inbox.Clear(); });
+			Game.Player("click Lobby/m_Info/ProfileBtn1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_RegisterBtn");
+			Game.Player("click Lobby/UITop/RegisterUI(Clone)/m_SignUpBtn");
+			foreach (var (error, key) in new[] { ("m_PasswordError", "lgi016"), ("m_ConfirmError", "lgi017"), ("m_eMailError", "lgi018"), ("m_DateError", "lgi019") })
+				Assert.True(Shows("Lobby/UITop/RegisterUI(Clone)/" + error, key), error);
+			Game.EnterLobby();
+			Game.Player("click Lobby/CommunityBtn");
+			Game.RunUntil(() => Shows("Lobby/UITop/CommunityUI(Clone)/m_FriendList/m_NoFriendTip", "F10051"), 5, "the empty friend list's tip");
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Info/RewardBtn");
+			Game.RunUntil(() => Shows("Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_NoMessageText", "inb004"), 5, "the empty inbox's tip");
+		}
+
+		// The label at the path is on and shows the key's text.
+		internal static bool Shows(string path, string key) => Engine.FindByPath(path)?.GetComponent<Text>() is Text label && label.enabled
+			&& label.gameObject.activeInHierarchy && label.text == Localization2.Localize(key) && label.text != key;
+
 		// With a friend online who sent a mail: the friend's status, the mail's delete tip and its deletion, and an empty search.
 		[Fact]
 		public void TheCommunityPagesShowTextsNotKeys()
