@@ -32,8 +32,9 @@ namespace Ixvirex.Tests
 			var device = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 			string machine = device.Machine;
 			device.Machine = "";
-			using (var judge = JudgeProcess.Start())
+			try
 			{
+				using var judge = JudgeProcess.Start();
 				Game.EnterLobby();
 				judge.WaitUntilRegistered();
 				StartDeathMatch();
@@ -70,9 +71,12 @@ namespace Ixvirex.Tests
 				Play(() => result.DeadText.text != "", 20, "the player's row");
 				Assert.Equal(deaths.ToString(), result.DeadText.text);
 			}
-			Client.Instance.OnGameStat -= seen;
-			Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Machine = "";
-			device.Machine = machine;
+			finally
+			{
+				Client.Instance.OnGameStat -= seen;
+				Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Machine = "";
+				device.Machine = machine;
+			}
 		}
 
 		static T TutorialStep<T>(string name) where T : Component =>
@@ -135,7 +139,15 @@ namespace Ixvirex.Tests
 				File.WriteAllText(Path.Combine(folder, "run.cmds"), "wait 600\n");
 				string dll = Path.Combine(artifacts, "bin", "UnityPlayer", "debug", "UnityPlayer.dll");
 				var judge = new JudgeProcess(folder);
-				judge.process = Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath);
+				try
+				{
+					judge.process = Run("dotnet", "\"" + dll + "\" --scene Judge run.cmds", folder, Game.Server.DataPath);
+				}
+				catch
+				{
+					Console.SetOut(judge.console);
+					throw;
+				}
 				return judge;
 			}
 
@@ -188,6 +200,7 @@ namespace Ixvirex.Tests
 			StagePositions positions = GameObject.Find("SceneRoot").GetComponent<Stage>().Positions;
 			Transform first = positions.GetRespawn2("a", 1, GameMode.Destroy), second = positions.GetRespawn2("b", 1, GameMode.Destroy);
 			Assert.NotNull(first);
+			Assert.NotNull(second);
 			Assert.NotSame(first, second);
 		}
 

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The V3 chat (job 17) and the V3 friend room (job 20), with a second player on a raw socket speaking the line protocol.
+	// The V3 chat and the V3 friend room, with a second player on a raw socket speaking the line protocol.
 	public class ChatRoomTests
 	{
 		const string Chat = "Lobby/UITop/U_ChatManager(Clone)/";

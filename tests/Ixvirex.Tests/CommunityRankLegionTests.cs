@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// Leaderboards (job 18), legions (19) and friend rooms (20) against the server stand-in.
+	// Leaderboards, legions and friend rooms against the server stand-in.
 	public class CommunityRankLegionTests
 	{
 		const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// Community (job 16): the lobby's community window against the server stand-in (the chat is in ChatRoomTests),
+	// Community: the lobby's community window against the server stand-in (the chat is in ChatRoomTests),
 	// with a second player on a raw socket speaking the line protocol.
 	public class CommunityTests
 	{
@@ -24,7 +24,7 @@ namespace Ixvirex.Tests
 		{
 			var other = new OtherPlayer();
 			var window = OpenCommunity();
-			window.GetComponentInChildren<SearchPage>().Open();
+			Game.Player("click " + Window + "m_Tab/Tab4");
 			Game.Player("type " + Window + "m_Search/m_InputField " + other.Nick);
 			Game.Player("click " + Window + "m_Search/m_SearchBtn");
 			Game.RunUntil(() => window.transform.Find("m_Search/m_Nickname").GetComponent<Text>().text == other.Nick, 5, "the search result");
@@ -32,7 +32,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => other.Ask("invite_friend_list", "").ToString().Contains(Client.Instance.SessionInfo.Account), 5, "the invite");
 
 			other.Ask("accept_invite_friend", "[\"" + Client.Instance.SessionInfo.Account + "\"]");
-			window.GetComponentInChildren<FriendListPage>().Open();
+			Game.Player("click " + Window + "m_Tab/Tab0");
 			Game.RunUntil(() => CommunityData.FriendList.Exists(f => f.Nickname == other.Nick), 5, "the friend in the list");
 		}
 
@@ -40,7 +40,7 @@ namespace Ixvirex.Tests
 		public void SearchingAnUnknownNameShowsTheNoPlayerTip()
 		{
 			var window = OpenCommunity();
-			window.GetComponentInChildren<SearchPage>().Open();
+			Game.Player("click " + Window + "m_Tab/Tab4");
 			Game.Player("type " + Window + "m_Search/m_InputField NobodyByThisName");
 			Game.Player("click " + Window + "m_Search/m_SearchBtn");
 			Game.RunUntil(() => window.transform.Find("m_Search/m_NoPlayerTip").GetComponent<Text>().enabled, 5, "the no-player tip");
@@ -52,7 +52,7 @@ namespace Ixvirex.Tests
 			var other = new OtherPlayer();
 			var window = OpenCommunity();
 			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Meet at the bridge.\"]");
-			window.GetComponentInChildren<MailboxPage>().Open();
+			Game.Player("click " + Window + "m_Tab/Tab3");
 			Game.RunUntil(() => window.GetComponentsInChildren<MailItem>().Length > 0, 5, "the mail row");
 			Game.Player("click " + Engine.PathOf(window.GetComponentInChildren<MailItem>().transform.Find("m_MailBtn").gameObject));
 			var content = window.GetComponentInChildren<MailContent>();
@@ -60,7 +60,7 @@ namespace Ixvirex.Tests
 			Assert.StartsWith(System.DateTime.Now.ToString("yyyy / MM / dd"), content.transform.Find("m_SendTime").GetComponent<Text>().text);
 		}
 
-		// A mail row's option menu opens on the first click; its Delete deletes that mail.
+		// A mail row's option menu opens on the first click with the mail's days left; its Delete deletes that mail and says so.
 		[Fact]
 		public void AMailDeletedFromItsRowsOptionMenuLeavesTheMailbox()
 		{
@@ -69,12 +69,14 @@ namespace Ixvirex.Tests
 			var mails = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Mails;
 			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Delete me.\"]");
 			int count = mails.Count;
-			window.GetComponentInChildren<MailboxPage>().Open();
+			Game.Player("click " + Window + "m_Tab/Tab3");
 			Game.RunUntil(() => window.GetComponentsInChildren<MailItem>().Length > 0, 5, "the mail row");
 			Game.Player("click " + Engine.PathOf(window.GetComponentInChildren<MailItem>().transform.Find("m_OptionBtn").gameObject));
 			Assert.True(Engine.FindByPath(Window + "m_Mailbox/m_OptionPanel").GetComponent<CommunityOptionPanel>().isOpen);
+			Assert.Equal(string.Format(Localization2.Localize("F10023"), 30), Game.Text(Window + "m_Mailbox/m_DeleteTip"));
 			Game.Player("click " + Window + "m_Mailbox/m_DeleteBtn");
-			Game.RunUntil(() => mails.Count == count - 1 && CommunityData.MailboxList.Count == count - 1, 5, "the mail deleted");
+			Game.RunUntil(() => mails.Count == count - 1 && CommunityData.MailboxList.Count == count - 1 && Game.Alerted(Localization2.Localize("F10046")), 5, "the mail deleted");
+			Assert.Empty(TextsTests.RawKeys());
 		}
 
 		// An unread mail and a friend's invitation waiting at login light the lobby's community dot (exclamation_prompt's mail, friend_invite).

@@ -84,20 +84,38 @@ namespace Ixvirex.Tests
 			}
 		}
 
-		/// <summary>Starts the program afresh, logs out from the lobby's options and logs in with the id and password; the next start
-		/// signs in as the trial player again, as the other tests expect.</summary>
-		public static void LogIn(string id, string password)
+		/// <summary>Starts the program afresh and logs out from the lobby's options, up to the login panel.</summary>
+		public static void LogOut()
 		{
 			EnterLobby();
 			Player("click Lobby/m_Sidebar/SettingBtn");
 			Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_LogoutBtn");
 			RunUntil(() => Engine.FindByPath("Login/m_LoginPanel/m_SwitchToIxvirexBtn") != null, 30, "the login panel");
 			Frames(5);
+		}
+
+		/// <summary>Types the id and password on the login panel and clicks its login button.</summary>
+		public static void TypeIdAndPassword(string id, string password)
+		{
 			Player("click Login/m_LoginPanel/m_SwitchToIxvirexBtn");
 			Player("type Login/m_LoginPanel/m_IdInputField " + id);
 			Player("type Login/m_LoginPanel/m_PasswordInputField " + password);
 			Player("click Login/m_LoginPanel/m_LoginBtn");
+		}
+
+		/// <summary>Starts the program afresh, logs out from the lobby's options and logs in with the id and password; the next start
+		/// signs in as the trial player again, as the other tests expect.</summary>
+		public static void LogIn(string id, string password)
+		{
+			LogOut();
+			TypeIdAndPassword(id, password);
 			OpenLobby(() => Client.Instance.SessionInfo.Account == id);
+			NextStartAsTrial();
+		}
+
+		/// <summary>The next start signs in as the trial player again, as the other tests expect.</summary>
+		public static void NextStartAsTrial()
+		{
 			PlayerPrefs.SetInt("loginType", (int)emLoginType.Trial);
 			PlayerPrefs.SetInt("TRIAL_LOGIN_ENABLE", 1);
 		}

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// Battle preparation, the garage and upgrades, the drivers and the recruit (jobs 6 to 9).
+	// Battle preparation, the garage and upgrades, the drivers and the recruit.
 	public class GarageTests
 	{
 
@@ -64,8 +64,7 @@ namespace Ixvirex.Tests
 			var orbit = Engine.FindByPath("UGuiCamOrbit");
 			Game.RunUntil(() => orbit.activeSelf && orbit.GetComponent<UGuiCamOrbit>().IsInitialized, 5, "the garage camera");
 			float yaw = Camera.main.transform.eulerAngles.y;
-			UnityEngine.EventSystems.ExecuteEvents.Execute(orbit, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { delta = new Vector2(10f, 0f) }, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
-			Game.Frames(3);
+			Game.Player("drag UGuiCamOrbit 10 0");
 			Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, Camera.main.transform.eulerAngles.y)) > 10f);
 		}
 
@@ -146,7 +145,7 @@ namespace Ixvirex.Tests
 		}
 
 		// The account's drivers, new from the recruit, with their serials in the order given.
-		static string[] GiveDrivers(GameServer.Account account, params string[] itemIds)
+		internal static string[] GiveDrivers(GameServer.Account account, params string[] itemIds)
 		{
 			account.Drivers.Clear();
 			foreach (var tank in account.Tanks.Values) tank.Drivers.Clear();
@@ -203,7 +202,7 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_UpgradeBtn");
 			Assert.Equal("150", Game.Text("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_MaxScore"));
-			Engine.FindByPath("Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_Slider").GetComponent<Slider>().value = 120;
+			Game.Player("type Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_Slider 120");
 			Game.Player("click Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_ConfirmBtn");
 			Game.RunUntil(() => LobbyData.AllDrivers[0].Level == 1, 5, "the level up");
 			Game.RunUntil(() => Client.Instance.SessionInfo.DriverScore == 30, 5, "the score spent");
@@ -261,9 +260,11 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_NormalBtn_x1");
 			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
 			Game.RunUntil(() => Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn")?.activeInHierarchy == true, 5, "the full list's offer");
+			Assert.Empty(TextsTests.RawKeys());
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn");
 			Game.RunUntil(() => account.DriverSpace == 6 && Engine.FindByPath("LobbyAlert/Message0/Label").GetComponent<dfLabel>().Text == Localization2.GetLang("drv053"), 5, "the space bought");
 			Assert.False(Ixvirex.Tank.UI.V3.ProcessUI.IsEnable);
+			Assert.Empty(TextsTests.RawKeys());
 		}
 
 		const string Prepare = "Lobby/UIRoot/BattlePrepare(Clone)/";
@@ -324,7 +325,8 @@ namespace Ixvirex.Tests
 			OpenBattlePrepare();
 			Game.Player("click " + Prepare + "DecalBtn");
 			Game.RunUntil(() => DecalPaint.Instance != null && DecalPaint.Instance.Buttons.Exists(b => b.Id == "6001"), 5, "the decals");
-			DecalPaint.Instance.Buttons.Find(b => b.Id == "6001").Button_Click(true);
+			int place = DecalPaint.Instance.Buttons.Find(b => b.Id == "6001").transform.GetSiblingIndex() + 1;
+			Game.Player("click Lobby/UITop/DecalPaint(Clone)/ScrollRect/m_Content/ScrollButtonPrefab(Clone)[" + place + "]/Button");
 			const string assign = "Lobby/UITop/DecalPaint(Clone)/DecorationAssignButton/";
 			Game.Player("click " + assign + "BuyBtn");
 			Game.RunUntil(() => Engine.FindByPath(assign + "NormalBtn").activeSelf, 5, "the decal bought");

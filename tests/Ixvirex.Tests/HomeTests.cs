@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The lobby home, the mode select, the account, rewards, tutorials, announcements, invites and options (jobs 3, 4, 5, 13, 25 to 28).
+	// The lobby home, the mode select, the account, rewards, tutorials, announcements, invites and options.
 	public class HomeTests
 	{
 
@@ -51,7 +51,7 @@ namespace Ixvirex.Tests
 			Assert.Contains("LV.5", new[] { 0, 1, 2, 3 }.Select(i => Game.Text("LobbyAlertUI/Message" + i + "/m_Message")));
 		}
 
-		// Job 5: the card in front opens the battle preparation in its mode.
+		// The card in front opens the battle preparation in its mode.
 		[Fact]
 		public void ClickingTheFrontModeCardOpensItsBattlePreparation()
 		{
@@ -62,11 +62,12 @@ namespace Ixvirex.Tests
 		}
 
 		// A card beside the front one turns to the front first and opens on the next click; the experience
-		// mode then shows what each level gives (exp_battle_info) and its first level leads to the preparation.
+		// mode then shows what each level gives (exp_battle_info); a level that needs more experience cards than the player
+		// holds stays shut and says why, the first level leads to the preparation.
 		[Fact]
 		public void ASideModeCardTurnsToTheFrontBeforeItOpens()
 		{
-			Game.Relogin(a => { a.Level = 2; a.TeachStep = -1; });
+			Game.Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
 			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 3, 5, "the modes");
 			Game.Player("click SingleModeUI/Button_ExperienceMode");
 			Game.Frames(30);
@@ -76,21 +77,12 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI), 5, "the experience mode");
 			Assert.Equal("Each battle gives:\nEXP 200 Coins 500", Game.Text("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_InfoText"));
 			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
-			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn");
-			Assert.Equal(5, ExperienceModeUI.Instance.ChoseExpLevel);
-			Assert.Equal("Experience", Game.Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
-		}
-
-		// A level that needs more experience cards than the player holds stays shut and says why.
-		[Fact]
-		public void AnExperienceLevelWithoutEnoughCardsStaysShut()
-		{
-			Game.Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
-			SingleModeUI.Instance.GotoTargetMode(SingleModeUI.GameMode.ExperienceMode, true, false);
-			Game.RunUntil(() => Opens("Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn"), 5, "the levels");
 			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_GoBattleBtn");
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
 			Assert.Equal("Not enough experience cards", Game.Text("Lobby/UITop/ExperienceModeUI(Clone)/Level2/m_TipsText"));
+			Game.Player("click Lobby/UITop/ExperienceModeUI(Clone)/Level1/m_GoBattleBtn");
+			Assert.Equal(5, ExperienceModeUI.Instance.ChoseExpLevel);
+			Assert.Equal("Experience", Game.Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
 		}
 
 		const string Profile = "Lobby/UITop/U_CreateProfileUI(Clone)/";
@@ -105,12 +97,21 @@ namespace Ixvirex.Tests
 			return account;
 		}
 
-		// Job 3: the profile shows the player; a random name taken for the fee becomes the player's name.
+		// The profile shows the player. The server refuses a one-letter name with a code, which the alert shows as its text (the
+		// server's error replies), and takes no fee; a random name taken for the fee becomes the player's name; without the fee
+		// the client asks to buy gold and sends nothing.
 		[Fact]
 		public void TheProfileRenamesThePlayerForItsFee()
 		{
-			OpenRename(a => { a.Cash = 100; a.LegionId = "0"; }); // out of a legion: the profile shows the bare name
-			Assert.Equal(Client.Instance.SessionInfo.Nickname, Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText"));
+			var account = OpenRename(a => { a.Cash = 100; a.LegionId = "0"; }); // out of a legion: the profile shows the bare name
+			string nick = Client.Instance.SessionInfo.Nickname;
+			Assert.Equal(nick, Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText"));
+			Game.Player("type " + Profile + "Textbox X");
+			Game.Player("click " + Profile + "ChangeNameBtn");
+			Game.RunUntil(() => Game.Alerted("The name must be 2 to 16 characters."), 5, "the refusal");
+			Assert.Equal(nick, Client.Instance.SessionInfo.Nickname);
+			Assert.Equal(100, account.Cash);
+
 			Game.Player("click " + Profile + "RandomNameButton");
 			string name = U_CreateProfileUI.Instance.Textbox.text;
 			Assert.StartsWith("Tanker", name);
@@ -118,37 +119,16 @@ namespace Ixvirex.Tests
 			Assert.Equal("You are now " + name + "!", Game.Text(Profile + "MessageLabel"));
 			Assert.Equal(name, Game.Text("Lobby/m_Info/Name"));
 			Assert.Equal(0, Client.Instance.SessionInfo.Cash);
-		}
 
-		// Without the fee the client asks to buy gold and sends nothing.
-		[Fact]
-		public void RenamingWithoutTheFeeOffersTheShop()
-		{
-			OpenRename(a => a.Cash = 99);
-			string nick = Client.Instance.SessionInfo.Nickname;
 			Game.Player("click " + Profile + "RandomNameButton");
 			Game.Player("click " + Profile + "ChangeNameBtn");
-			Assert.Equal("Not enough gold. Buy more?", Ixvirex.Tank.UI.V3.CheckBoxUI.Instance.transform.Find("m_Message").GetComponent<Text>().text);
-			Assert.Equal(nick, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Nick);
-		}
-
-		// The server refuses a one-letter name with a code, which the alert shows as its text (the server's error replies), and
-		// takes no fee.
-		[Fact]
-		public void AOneLetterNameIsRefusedWithTheRefusalShown()
-		{
-			OpenRename(a => a.Cash = 100);
-			string nick = Client.Instance.SessionInfo.Nickname;
-			Game.Player("type " + Profile + "Textbox X");
-			Game.Player("click " + Profile + "ChangeNameBtn");
-			Game.RunUntil(() => Game.Alerted("The name must be 2 to 16 characters."), 5, "the refusal");
-			Assert.Equal(nick, Client.Instance.SessionInfo.Nickname);
-			Assert.Equal(100, Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Cash);
+			Assert.Equal("Not enough gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+			Assert.Equal(name, account.Nick);
 		}
 
 		const string DailyBonus = "Lobby/UITop/DailyBonusUI(Clone)/";
 
-		// Job 13: taking today's daily bonus adds its reward; logged in again the same day, the calendar offers no second take.
+		// Taking today's daily bonus adds its reward; logged in again the same day, the calendar offers no second take.
 		[Fact]
 		public void TheDailyBonusIsTakenOnceADay()
 		{
@@ -167,7 +147,7 @@ namespace Ixvirex.Tests
 
 		const string Options = "Lobby/UITop/LobbyOptionUI(Clone)/";
 
-		// Job 28: a setting changed on the options screen is kept in PlayerPrefs and shown again by the next lobby's screen.
+		// A setting changed on the options screen is kept in PlayerPrefs and shown again by the next lobby's screen.
 		[Fact]
 		public void AnOptionChangedIsKept()
 		{
@@ -184,7 +164,7 @@ namespace Ixvirex.Tests
 
 		const string Invite = "Lobby/UITop/InviteUI(Clone)/";
 
-		// Job 27: a friend's invite code gives the player's gift once; a code that is no account gets the client's error text.
+		// A friend's invite code gives the player's gift once; a code that is no account gets the client's error text.
 		[Fact]
 		public void AnInviteCodeIsTakenOnce()
 		{
@@ -204,7 +184,7 @@ namespace Ixvirex.Tests
 
 		const string Tutorial = "Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/";
 
-		// Job 25: a new player's lobby tutorial leads step by step from the server's step; skipping it ends it on the server for good.
+		// A new player's lobby tutorial leads step by step from the server's step; skipping it ends it on the server for good.
 		[Fact]
 		public void TheLobbyTutorialLeadsAndCanBeSkipped()
 		{
@@ -217,7 +197,7 @@ namespace Ixvirex.Tests
 			Assert.False(Engine.FindByPath("Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg").activeInHierarchy);
 		}
 
-		// Job 25: a new player follows the lobby tutorial's finger from the garage through the weapon bought (step 203), the
+		// A new player follows the lobby tutorial's finger from the garage through the weapon bought (step 203), the
 		// achievement, the inbox gift and the weapon fitted to the battle button, where it ends.
 		[Fact]
 		public void TheLobbyTutorialRunsToItsEnd()
@@ -269,7 +249,7 @@ namespace Ixvirex.Tests
 
 		const string Announce = "Lobby/UITop/NewAnnounceUI(Clone)/";
 
-		// Job 26: after the login the lobby opens on the server's announcement (lobby_banner), a tab and its page; its button follows its link.
+		// After the login the lobby opens on the server's announcement (lobby_banner), a tab and its page; its button follows its link.
 		[Fact]
 		public void TheLobbyOpensOnTheAnnouncementWhoseButtonFollowsItsLink()
 		{

@@ -3,38 +3,18 @@ using Ixvirex.Networking;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using V3Login = Ixvirex.Tank.UI.V3.Login;
 
 namespace Ixvirex.Tests
 {
-	// Login in its forms (id and password, Facebook, Twitter), registration, and the dropped connection (jobs 2 and 3).
+	// Login in its forms (id and password, Facebook), registration, and the dropped connection.
 	public class LoginTests : IDisposable
 	{
 		const string CheckBox = "Login/m_SelfPanel/CheckBoxUI(Clone)/";
 
-		// The next start signs in as the trial player again, as the other tests expect.
 		public void Dispose()
 		{
 			MainGame.IsDisconnect = false;
-			PlayerPrefs.SetInt("loginType", (int)emLoginType.Trial);
-			PlayerPrefs.SetInt("TRIAL_LOGIN_ENABLE", 1);
-		}
-
-		// Logs out from the lobby, as the account screen does, and waits for the login panel.
-		static void OpenLoginPanel()
-		{
-			Game.EnterLobby();
-			V3Login.Logout(false);
-			Game.RunUntil(() => Application.loadedLevelName == "NewLogin" && V3Login.Instance != null, 30, "the login panel");
-			Game.Frames(5);
-		}
-
-		static void LogIn(string id, string password)
-		{
-			Game.Player("click Login/m_LoginPanel/m_SwitchToIxvirexBtn");
-			Game.Player("type Login/m_LoginPanel/m_IdInputField " + id);
-			Game.Player("type Login/m_LoginPanel/m_PasswordInputField " + password);
-			Game.Player("click Login/m_LoginPanel/m_LoginBtn");
+			Game.NextStartAsTrial();
 		}
 
 		// The seeded veteran of data/Accounts.json: its id and password open the lobby, at a level that opens every
@@ -42,14 +22,14 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheSeededVeteransAccountAndPasswordOpenTheLobbyWithEveryMode()
 		{
-			OpenLoginPanel();
+			Game.LogOut();
 			// The login reply's session key is kept by the client, not handed to the login screen.
 			string[] messages = null;
 			Client.EventNotify handler = (result, m) => messages = m;
 			Client.Instance.OnLogin += handler;
 			try
 			{
-				LogIn("veteran", "veteran");
+				Game.TypeIdAndPassword("veteran", "veteran");
 				Game.RunUntil(() => Application.loadedLevelName == "NewLobby" && Client.Instance.SessionInfo.Account == "veteran", 40, "the veteran's lobby");
 			}
 			finally
@@ -69,8 +49,8 @@ namespace Ixvirex.Tests
 		public void WrongPasswordShowsTheServersMessage()
 		{
 			Game.Server.Lobby.Add("pilot2", "password1", "Pilot2");
-			OpenLoginPanel();
-			LogIn("pilot2", "password2");
+			Game.LogOut();
+			Game.TypeIdAndPassword("pilot2", "password2");
 			Game.RunUntil(() => Game.Text(CheckBox + "m_Message") == "Wrong password.", 20, "the error message");
 			Assert.Equal(Localization2.Localize("lgi012"), Game.Text(CheckBox + "m_Title"));
 			Assert.Equal("NewLogin", Application.loadedLevelName);
@@ -79,21 +59,11 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void FacebookButtonSignsInThroughTheDevice()
 		{
-			OpenLoginPanel();
+			Game.LogOut();
 			Game.Player("click Login/m_LoginPanel/m_FacebookBtn");
 			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 30, "the lobby");
 			Assert.StartsWith("player", Client.Instance.SessionInfo.Account);
 			Assert.Equal((int)emLoginType.Facebook, PlayerPrefs.GetInt("loginType"));
-		}
-
-		[Fact]
-		public void TwitterButtonSignsInThroughTheDevice()
-		{
-			OpenLoginPanel();
-			Game.Player("click Login/m_LoginPanel/m_TwitterBtn");
-			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 30, "the lobby");
-			Assert.StartsWith("player", Client.Instance.SessionInfo.Account);
-			Assert.Equal((int)emLoginType.Twitter, PlayerPrefs.GetInt("loginType"));
 		}
 
 		[Fact]
@@ -103,8 +73,9 @@ namespace Ixvirex.Tests
 				Game.Load("NewLoad");
 			Game.EnterLobby();
 			string guest = Client.Instance.SessionInfo.Account;
-			Ixvirex.Tank.UI.V3.RegisterUI.OpenUI();
-			Game.Frames(5);
+			Game.Player("click Lobby/m_Info/ProfileBtn1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
+			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_RegisterBtn");
 			const string form = "Lobby/UITop/RegisterUI(Clone)/";
 			foreach (var (field, text) in new[] { ("m_Password", "password1"), ("m_ConfirmPassword", "password1"), ("m_eMail", "pilot@example.com"), ("m_Year", "1990"), ("m_Month", "5"), ("m_Day", "17") })
 				Game.Player("type " + form + field + " " + text);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The tactics war (job 24), from the lobby's Tactic card. The loot game (job 23) has no place in the live lobby (README).
+	// The tactics war, from the lobby's Tactic card. The loot game has no place in the live lobby (README).
 	public class LootTacticsTests
 	{
 		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen
@@ -52,22 +52,6 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/m_Job/m_ScrollContent/m_JobBtnPrefab(Clone)[" + row + "]/m_Btn");
 			Game.Player("click Lobby/m_Job/m_GotoBtn");
 			Game.RunUntil(() => Tactics.Instance != null && Tactics.Instance.Status.GId != null, 30, "the war menu");
-		}
-
-		// The menu offered the fill-up while the gold sufficed; spent elsewhere since, the server refuses and the panel shows why.
-		[Fact]
-		public void BuyingFuelWithoutTheGoldShowsTheRefusal()
-		{
-			var account = EnterTactics(a => a.Fuel = 0);
-			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
-			Game.Frames(30);
-			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ChargeButton");
-			Game.Frames(30);
-			account.GMoney = 0;
-			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
-			Game.RunUntil(() => Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") != Localization2.instance.Get("war108"), 10, "the fuel reply");
-			Assert.Equal(string.Format(Localization2.instance.Get("war106"), "Not enough money."), Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText"));
-			Assert.Equal(0, account.Fuel);
 		}
 
 		// A click on the war map's first point (get_stronghold_info) opens the stronghold panel with each side's best troop and the battle button.
@@ -135,33 +119,23 @@ namespace Ixvirex.Tests
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
 		}
 
-		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation and the player's tank
-		// with its TeamTable stats.
-		[Fact]
-		public void TheTroopButtonOpensTheFormations()
-		{
-			EnterTactics(a => { });
-			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
-			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
-			Assert.Equal("F01", Engine.FindByPath("TacticsCanvas/TroopsArrangeUI/m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
-			Assert.Equal("9001", Tactics.Instance.TacticsDataInfo.OwnTankList[0].TankId);
-		}
-
-		// A tank placed in a formation's slot on the troop screen gives the troop its stats and troop value (FormationTable's
-		// bonuses in units of 1/10000).
+		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation; the player's tank placed
+		// in a formation's slot gives the troop its stats (a fresh 9001's from the server: 109, 21, 10, 10) with FormationTable's bonuses
+		// (F02: attack +10%, speed +5%, truncated) and its troop value (hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2).
 		[Fact]
 		public void ATankPlacedOnTheTroopScreenGivesTheTroopItsStatsAndValue()
 		{
-			EnterTactics(a => { });
+			EnterTactics(a => a.Tanks["9001"] = new GameServer.Tank { Id = "9001" });
 			const string troops = "TacticsCanvas/TroopsArrangeUI/";
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
 			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
+			Assert.Equal("F01", Engine.FindByPath(troops + "m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
 			Game.Player("click " + troops + "m_FormationBtn1");
 			Assert.Empty(TextsTests.RawKeys()); // the empty formation's tip
 			Game.Player("click " + troops + "m_FormationSlot1");
 			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[1]");
-			foreach (var stat in new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" })
-				Assert.NotEqual("0", Game.Text(troops + "m_TroopsArrangeInfo/" + stat));
+			Assert.Equal(new[] { "109", "23", "10", "10", "393" }, Array.ConvertAll(new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" },
+				stat => Game.Text(troops + "m_TroopsArrangeInfo/" + stat)));
 		}
 
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.

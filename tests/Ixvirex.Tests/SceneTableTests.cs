@@ -109,26 +109,33 @@ namespace Ixvirex.Tests
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.CONTENT_UNLOCK));
 		}
 
-		// At the login the server list's pick is the URL the login connects to.
+		// At the login the server list names the regular account played last on this machine, with its level and nickname
+		// (last_play_userid); the list's pick is the URL the login connects to.
 		[Fact]
 		public void AServerPickedAtTheLoginIsTheOneItLogsInTo()
 		{
-			Game.EnterLobby();
+			Game.LogIn("veteran", "veteran");
 			Game.Player("click Lobby/m_Sidebar/SettingBtn");
 			Game.Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_LogoutBtn");
 			Game.RunUntil(() => Application.loadedLevelName == "NewLogin", 10, "the login");
 			Game.Frames(10);
-			Game.Player("click SwitchServer/SwitchServerBtn");
-			Game.RunUntil(() => Engine.FindByPath("SwitchServer/ServerListPanel/RU/AccountInfo")?.activeSelf == true, 10, "the servers");
-			Game.Player("click SwitchServer/ServerListPanel/RU/Btn");
-			Game.Player("click Login/m_SelfPanel/CheckBoxUI(Clone)/m_GotoBtn");
-			Assert.Equal("http://ru501.tank-server.example/tank/server.inc.php", SwitchServer.LINK);
 			try
 			{
+				Game.Player("click SwitchServer/SwitchServerBtn");
+				Game.RunUntil(() => Engine.FindByPath("SwitchServer/ServerListPanel/RU/AccountInfo")?.activeSelf == true && Game.Text("SwitchServer/ServerListPanel/TW/AccountInfo")?.Length > 0, 10, "the servers");
+				Assert.Contains("Veteran", Game.Text("SwitchServer/ServerListPanel/TW/AccountInfo"));
+				Assert.Empty(TextsTests.RawKeys());
+				Game.Player("click SwitchServer/ServerListPanel/RU/Btn");
+				Game.Player("click Login/m_SelfPanel/CheckBoxUI(Clone)/m_GotoBtn");
+				Assert.Equal("http://ru501.tank-server.example/tank/server.inc.php", SwitchServer.LINK);
 				Game.Player("click Login/m_LoginPanel/m_TrialLoginBtn");
 				Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 20, "the lobby");
 			}
-			finally { SwitchServer.LINK = "http://www.tank-server.example/tank/server.inc.php"; }
+			finally
+			{
+				SwitchServer.LINK = "http://www.tank-server.example/tank/server.inc.php";
+				Game.NextStartAsTrial();
+			}
 		}
 
 		// Realistic turns Simple off (one group) and is the move mode saved; Simple again is saved back.

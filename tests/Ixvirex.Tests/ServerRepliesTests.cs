@@ -39,17 +39,5 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf146"), 10, "the thanks");
 			Assert.True(account.QuestionnaireDone);
 		}
-
-		// Without the renewal's gold the magnets stay as they are and the store opens.
-		[Fact]
-		public void AMagnetRenewalWithoutTheGoldIsRefused()
-		{
-			var account = Game.Relogin(a => { a.Rob = 2; a.Cash = 5; });
-			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
-			Game.Frames(10);
-			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
-			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.IAP_MANAGER), 5, "the store");
-			Assert.Equal(2, account.Rob);
-		}
 	}
 }

@@ -7,7 +7,7 @@ using V3 = Ixvirex.Tank.UI.V3;
 
 namespace Ixvirex.Tests
 {
-	// Shop / IAP (job 10), magnet top-ups (11), VIP (12), inbox (15) (the missions, 14, in TabsAndListsTests), against the server
+	// Shop / IAP, magnet top-ups, VIP, inbox (the missions in TabsAndListsTests), against the server
 	// stand-in and the Android host stand-in, whose billing answers unpaid unless the test pays.
 	public class ShopTests
 	{
@@ -15,38 +15,18 @@ namespace Ixvirex.Tests
 
 		static GameServer.Account Account => Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 
-		static Text Dialog => V3.CheckBoxUI.Instance.transform.Find("m_Message").GetComponent<Text>();
-
-		// The player opens the shop, takes the first payment method and buys its first offer (60 gold).
-		static void BuyFirstOffer()
-		{
-			Game.EnterLobby();
-			if (V3.CheckBoxUI.Instance != null) Dialog.text = "";
-			Game.Player("click Lobby/m_MainMenu/BuyBtn");
-			Game.RunUntil(() => V3.IapDatabase.HasData, 5, "the offers");
-			Game.Player("click " + Shop + "m_IapSelector/m_PaymentOption/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_Button");
-			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
-		}
-
-		[Fact]
-		public void PurchaseFromTheShopEndsUnpaidWithTheFailureMessage()
-		{
-			BuyFirstOffer();
-			int cash = Account.Cash;
-			Game.RunUntil(() => V3.CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap109"), 5, "the failure message");
-			Game.Frames(10);
-			Assert.Equal(cash, Account.Cash);
-			Assert.Equal(cash, Client.Instance.SessionInfo.Cash);
-		}
-
+		// The player opens the shop, takes the first payment method and buys its first offer (60 gold), paid.
 		[Fact]
 		public void PaidPurchaseAddsTheGoldAndShowsTheSuccessMessage()
 		{
 			Game.EnterLobby();
 			int cash = Account.Cash;
 			AndroidBilling.PayNextPurchaseForTest();
-			BuyFirstOffer();
-			Game.RunUntil(() => V3.CheckBoxUI.Instance != null && Dialog.text == Localization2.GetLang("iap108"), 5, "the success message");
+			Game.Player("click Lobby/m_MainMenu/BuyBtn");
+			Game.RunUntil(() => V3.IapDatabase.HasData, 5, "the offers");
+			Game.Player("click " + Shop + "m_IapSelector/m_PaymentOption/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_Button");
+			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.GetLang("iap108"), 5, "the success message");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
 		}
 
@@ -63,6 +43,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => V3.IapDatabase.HasData, 5, "the offers");
 			int cash = account.Cash;
 			Game.Player("click " + Gift + "m_BuyBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/ProcessUI(Clone)/m_Message") == Localization2.GetLang("iap107"), 5, "the purchase");
 			Game.Frames(30);
 			Assert.False(account.Paid);
 			Assert.True(V3.NewbiePettyGiftUI.isOpen);

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Ixvirex.Tests
 {
-	// The start: V3 Load downloads the tables, V3 Login logs in, the lobby opens (jobs 1 and 2).
+	// The start: V3 Load downloads the tables, V3 Login logs in, the lobby opens.
 	public class StartTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Ixvirex.Tests
 {
 	// The scene table's tab groups and list rows, and the typed input's Name[n] path segment, each through the start;
-	// the mission window (job 14).
+	// the mission window.
 	public class TabsAndListsTests
 	{
 

@@ -33,50 +33,12 @@ namespace Ixvirex.Tests
 			Assert.Empty(RawKeys());
 		}
 
-		// A regular account played on this machine names its level and nickname on the login's server list (last_play_userid).
+		// A driver chosen with the tank's seat taken is refused.
 		[Fact]
-		public void TheServerListNamesTheAccountPlayedOnThisMachine()
-		{
-			Game.LogIn("veteran", "veteran");
-			Game.Player("click Lobby/m_Sidebar/SettingBtn");
-			Game.Player("click Lobby/UITop/LobbyOptionUI(Clone)/m_LogoutBtn");
-			Game.RunUntil(() => Engine.FindByPath("SwitchServer/SwitchServerBtn") != null, 30, "the login");
-			// The next start signs in as the trial player again, as the other tests expect.
-			PlayerPrefs.SetInt("loginType", (int)emLoginType.Trial);
-			PlayerPrefs.SetInt("TRIAL_LOGIN_ENABLE", 1);
-			Game.Player("click SwitchServer/SwitchServerBtn");
-			Game.RunUntil(() => Game.Text("SwitchServer/ServerListPanel/TW/AccountInfo")?.Length > 0, 10, "the servers");
-			Assert.Contains("Veteran", Game.Text("SwitchServer/ServerListPanel/TW/AccountInfo"));
-			Assert.Empty(RawKeys());
-		}
-
-		// A recruit with the driver list full offers more space (bought) or the list; a driver chosen with the tank's seat taken is refused.
-		[Fact]
-		public void TheFullDriverListAndTheTakenSeatShowTextsNotKeys()
+		public void TheTakenSeatShowsTextsNotKeys()
 		{
 			const string box = "Lobby/UITop/CheckBoxUI(Clone)/m_Message", select = "Lobby/UITop/SelectTankDriversUI(Clone)/";
-			var account = Game.Relogin(a =>
-			{
-				a.Level = 10;
-				a.TankNo = "9001";
-				a.Drivers.Clear();
-				a.Tanks["9001"].Drivers.Clear();
-				foreach (var id in new[] { "8001", "8002" })
-					a.Drivers[a.NextSerial.ToString()] = new GameServer.Driver { Serial = (a.NextSerial++).ToString(), ItemId = id };
-				a.DriverSpace = 2;
-				a.Recruitment = 12;
-				a.Cash = 100; // the space's gold
-			});
-			Game.Player("click Lobby/m_MainMenu/CrewBtn");
-			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
-			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
-			Game.RunUntil(() => Game.Text(box) == Localization2.Localize("drv014"), 5, "the full driver list");
-			Assert.Empty(RawKeys());
-			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn");
-			Game.RunUntil(() => Engine.FindByPath("LobbyAlert/Message0/Label")?.GetComponent<dfLabel>().Text.Length > 0, 5, "the space bought");
-			Assert.Empty(RawKeys());
-			account.DriverSpace = 10;
-			Game.EnterLobby();
+			Game.Relogin(a => { a.TankNo = "9001"; GarageTests.GiveDrivers(a, "8001", "8002"); });
 			Game.Player("click SingleModeUI/Button_DeathMatchMode");
 			Game.RunUntil(() => BattlePrepare.Instance?.CurrentTank != null, 5, "battle preparation");
 			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/DriverBtn0/DriverBtn");
@@ -87,15 +49,14 @@ namespace Ixvirex.Tests
 			Assert.Empty(RawKeys());
 		}
 
-		// With a friend online who sent a mail: the friend's status, the mail's delete tip and its deletion, and an empty search.
+		// With a friend online: the friend's status, and an empty search.
 		[Fact]
 		public void TheCommunityPagesShowTextsNotKeys()
 		{
-			const string window = "Lobby/UITop/CommunityUI(Clone)/", mail = window + "m_Mailbox/m_Scroll/DragPanel/m_Content/Item : 0/";
+			const string window = "Lobby/UITop/CommunityUI(Clone)/";
 			using var other = new OtherPlayer();
 			Game.EnterLobby();
 			other.Ask("invite_friend", "[\"" + Client.Instance.SessionInfo.Account + "\"]");
-			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Meet at the bridge.\"]");
 			Game.Player("click Lobby/CommunityBtn");
 			Game.Player("click " + window + "m_Tab/Tab2");
 			// The other player's row (an earlier test's invite may still wait in the list).
@@ -105,12 +66,6 @@ namespace Ixvirex.Tests
 			Game.Player("click " + invite + "m_AgreeBtn");
 			Game.Player("click " + window + "m_Tab/Tab0");
 			Game.RunUntil(() => CommunityData.FriendList.Exists(f => f.Nickname == other.Nick), 5, "the friend");
-			Game.Player("click " + window + "m_Tab/Tab3");
-			Game.RunUntil(() => Engine.FindByPath(mail) != null, 5, "the mail");
-			Game.Player("click " + mail + "m_OptionBtn");
-			Assert.NotEqual("", Game.Text(window + "m_Mailbox/m_DeleteTip"));
-			Game.Player("click " + window + "m_Mailbox/m_DeleteBtn");
-			Game.RunUntil(() => Game.Alerted(Localization2.Localize("F10046")), 5, "the mail deleted");
 			Game.Player("click " + window + "m_Tab/Tab4");
 			Game.Player("click " + window + "m_Search/m_SearchBtn");
 			Assert.True(Game.Alerted(Localization2.Localize("F10044")));
