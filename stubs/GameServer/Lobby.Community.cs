@@ -77,13 +77,15 @@ namespace GameServer
 			foreach (var command in community) commands[command.Key] = command.Value;
 		}
 
-		// Every legion's missions (data/LegionMissions.json), reached by the sum of its members' fields; none outside a legion.
+		// Every legion's missions (data/LegionMissions.json, read once), reached by the sum of its members' counters; none outside a legion.
+		List<Goal> legionMissions;
 		List<Dictionary<string, object>> LegionMissions(Account a)
 		{
 			var file = Path.Combine(dataPath, "LegionMissions.json");
-			if (a.LegionId == "0" || !File.Exists(file)) return new List<Dictionary<string, object>>();
+			legionMissions ??= File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).ToObject<List<Goal>>() : new List<Goal>();
+			if (a.LegionId == "0") return new List<Dictionary<string, object>>();
 			var members = legions[a.LegionId].Members.Select(m => accounts[m]).ToList();
-			return Goals(a, JArray.Parse(File.ReadAllText(file)).ToObject<List<Goal>>(), s => members.Sum(m => Stat(m, s)), 2);
+			return Goals(a, legionMissions, s => members.Sum(m => Counter(m, s)), 2);
 		}
 
 		// A player as the friend, invite, blacklist and search pages read one (FriendData).

@@ -179,6 +179,7 @@ namespace GameServer
 				{
 					l.Members = l.Members.Select(m => m == a.Id ? id : m).ToList();
 					l.Applicants = l.Applicants.Select(m => m == a.Id ? id : m).ToList();
+					if (l.Applied.Remove(a.Id, out var applied)) l.Applied[id] = applied;
 					if (l.Leader == a.Id) l.Leader = id;
 					if (l.Positions.Remove(a.Id, out int position)) l.Positions[id] = position;
 				}
@@ -487,19 +488,22 @@ namespace GameServer
 		}
 
 		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money") for a
-		// new one in the place of one taken or given up (the goal running again).
+		// new one in the place of one given up (the goal running again). One whose reward was taken is not given again.
 		const int MissionCash = 5;
 		void GiveUpMission(Connection c, JArray args, string reply, int cash)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
-			if (mission == null || ((int)mission["flag"] == 2) != (cash > 0))
+			string id = (string)mission?["m_id"], givenUp = id + " given up";
+			// Finished by cash: only a mission given up; given up: one neither taken nor given up.
+			bool open = mission != null && (cash > 0 ? c.Account.DoneMissions.Contains(givenUp) : (int)mission["flag"] != 2);
+			if (!open)
 				c.Send(reply, new object[] { 0, "No such mission." });
 			else if (!Pay(c.Account, 1, cash))
 				c.Send(reply, new object[] { 0, NoMoney });
 			else
 			{
-				if (cash > 0) c.Account.DoneMissions.Remove((string)mission["m_id"]);
-				else c.Account.DoneMissions.Add((string)mission["m_id"]);
+				if (cash > 0) c.Account.DoneMissions.ExceptWith(new[] { id, givenUp });
+				else c.Account.DoneMissions.UnionWith(new[] { id, givenUp });
 				c.Send(reply, new object[] { 1, "" });
 				if (cash > 0) Money(c);
 			}
@@ -539,9 +543,10 @@ namespace GameServer
 			}).ToList();
 		}
 
-		static int Stat(Account a, string stat) => (int)typeof(Account).GetField(stat).GetValue(a);
+		// The account's counter that a goal's Stat names: its battles, wins or kills; another name counts none.
+		static int Counter(Account a, string name) => name switch { "Battles" => a.Battles, "Win" => a.Win, "Kills" => a.Kills, _ => 0 };
 
-		List<Dictionary<string, object>> Activities(Account a) => Goals(a, a.Activities, s => Stat(a, s), 3);
+		List<Dictionary<string, object>> Activities(Account a) => Goals(a, a.Activities, s => Counter(a, s), 3);
 
 		// receive_activity_reward and legion_mission_get_reward [id]: a reached goal pays its reward once, [1, ""]; else [0, refusal].
 		void TakeGoal(Connection c, JArray args, string reply, List<Dictionary<string, object>> goals, string refusal)

@@ -82,8 +82,9 @@ namespace GameServer
 			return sum.All(v => v == 0) ? 0 : sum[0] * 2 / 10 + sum[1] * 4 + sum[2] * 2 + (sum[3] + 120) * 2;
 		}
 
-		// A troop driver's hp, attack, defence and speed (none) as the troop screen reckons them (TacticsDriverInfo): from its DriverTable
-		// rank and its power and armour grown to its level, times its FormationNum (1/10000) in the formation it fits.
+		// A troop driver's hp, attack, defence and speed (none) as the troop screen reckons them (TroopsArrangeInfo's DriverHp, DriverAtk and
+		// DriverDef: (rank + 1) * (level + 1) * 19, power * 8, armour * 3): from its DriverTable rank and its power and armour grown to its
+		// level, times its FormationNum (1/10000) in the formation it fits.
 		int[] DriverStats(Account owner, string serial, string formation)
 		{
 			var row = owner.Drivers.TryGetValue(serial, out var d) ? Row("DriverTable", d.ItemId) : null;

@@ -50,7 +50,7 @@ namespace GameServer
 	public class Driver { public string Serial, ItemId; public int Level, Exp, LevelPlus; public bool Locked; } // Level counts from 0 (the client shows LV.1), Exp in all
 	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
 	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
-	// An activity or a legion mission: reached when the account's field Stat (a legion's: its members' sum) comes to Condition; Reward is an InboxTable row.
+	// An activity or a legion mission: reached when the account's counter Stat names (Battles, Win or Kills; a legion's: its members' sum) comes to Condition; Reward is an InboxTable row.
 	public class Goal { public string Id, Stat, Reward; public int Condition; }
 	public class Mail { public string MailId, From, Title, Content; public bool Read; public DateTime Time = DateTime.Now; }
 	// Its texts are language keys (Content a format of gold {0} and coins {1}); it runs Hours from the stand-in's start.
@@ -286,7 +286,8 @@ namespace GameServer
 				{ "tank", a.Tanks.Keys.ToArray() }, { "tank_no", a.TankNo }, { "designate_gun2_ids", a.Gun2Designate },
 				{ "strengthen_data", StrengthenData(a) }, { "strengthen_rate", StrengthenRate }, { "invite_code", a.Id }, { "invite_code_used", a.DoneMissions.Contains("invite") ? 1 : 0 }, { "input_times", new[] { a.Invited, 5 } },
 				{ "career_info", new[] { a.Battles * 300, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
-				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, 0 } },
+				// The top scores, four league places (none here) and the place on the global board (0 reads "Not ranked").
+				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, Ranked(Rankings.First(r => r.Key == "global").Score).IndexOf(a) + 1 } },
 				{ "recruitment", a.Recruitment }, { "driver_score", a.DriverScore }, { "driver_space", a.DriverSpace },
 				{ "own_driver_num", a.Drivers.Count }, { "legion", a.LegionId }, { "legion_position", a.LegionId == "0" ? 0 : legions[a.LegionId].Position(a.Id) },
 				{ "legion_tag", a.LegionId == "0" ? "" : legions[a.LegionId].Tag },
