@@ -10,7 +10,7 @@ namespace Ixvirex.Tests
 	// Leaderboards, legions and friend rooms against the server stand-in.
 	public class CommunityRankLegionTests
 	{
-		const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";
+		internal const string LegionWindow = "Lobby/UITop/LegionContainer(Clone)/";
 
 		// The create page's name and tag, and its choice of who may join (choice: its toggle, else the page's own).
 		static void CreateLegion(string name, string tag, string choice = null)
@@ -78,6 +78,22 @@ namespace Ixvirex.Tests
 			Assert.Equal("#2", information.RankLabel.text);
 		}
 
+		// A player's row of the global ranking opens his profile (rank_player_info), whose world rank is his place there.
+		[Fact]
+		public void AProfileOpenedFromTheGlobalRankingShowsItsPlace()
+		{
+			Game.Relogin(a => a.Level = 10);
+			const string Board = "Lobby/UIRoot/Leaderboard(Clone)/";
+			Game.Player("click Lobby/m_MainMenu/RankingBtn");
+			Game.Player("click " + Board + "GlobalLeaderboardBtn/SelectBtn");
+			Game.Player("click " + Board + "Tab/Tab1");
+			Ixvirex.Tank.UI.V3.Leaderboard.RankScrollItem row = null;
+			Game.RunUntil(() => (row = Engine.FindByPath(Board + "RankTab").GetComponentsInChildren<Ixvirex.Tank.UI.V3.Leaderboard.RankScrollItem>().FirstOrDefault(r => r.Name.text.EndsWith("Rival"))) != null, 5, "rival's row");
+			Game.Player("click " + Engine.PathOf(row.gameObject));
+			Game.RunUntil(() => Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/NickNameText") == "Rival", 5, "rival's profile");
+			Assert.Equal(row.Rank.text, "#" + Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/MyStateUI/WorldRankText"));
+		}
+
 		[Fact]
 		public void CreatingALegionMakesThePlayerItsLeader()
 		{
@@ -115,7 +131,7 @@ namespace Ixvirex.Tests
 
 		// The other player founds a legion of the type (0 free, 1 vetting its applicants); the player, out of a legion, finds it
 		// by name in the legion window's search and opens its detail.
-		static void OpenOthersLegion(OtherPlayer other, string type, string name, string tag)
+		internal static void OpenOthersLegion(OtherPlayer other, string type, string name, string tag)
 		{
 			Game.Server.Lobby.FindAccount(other.Account).GMoney = 20000;
 			other.Ask("create_legion", "[\"" + type + "\",\"" + name + tag + "\",\"" + tag + "\",\"\"]");

@@ -66,12 +66,16 @@ namespace Ixvirex.Tests
 			Assert.Equal((int)emLoginType.Facebook, PlayerPrefs.GetInt("loginType"));
 		}
 
+		// A trial player who applied to a legion that vets its applicants registers from the profile's account page; the legion
+		// window still shows the application to the new account.
 		[Fact]
 		public void RegistrationTurnsTheTrialIntoAnAccount()
 		{
-			if (!Client.Instance.IsTrialLogin)
-				Game.Load("NewLoad");
-			Game.EnterLobby();
+			using var other = new OtherPlayer();
+			CommunityRankLegionTests.OpenOthersLegion(other, "1", "Vet", Guid.NewGuid().ToString("N").Substring(0, 4));
+			Game.Player("click " + CommunityRankLegionTests.LegionWindow + "SearchUI/DetailUI/JoinBtn");
+			Game.RunUntil(() => Ixvirex.Tank.UI.V3.U_Legion.Instance.LegionStatus == LegionStatus.WaitForVerifing, 5, "the application");
+			Game.Player("press Escape");
 			string guest = Client.Instance.SessionInfo.Account;
 			Game.Player("click Lobby/m_Info/ProfileBtn1");
 			Game.Player("click Lobby/UITop/PersonalInfoUI(Clone)/Tab/Tab1");
@@ -81,6 +85,10 @@ namespace Ixvirex.Tests
 				Game.Player("type " + form + field + " " + text);
 			Game.Player("click " + form + "m_SignUpBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Account == guest + "@an", 20, "the new account");
+			Game.Player("press Escape");
+			Game.Player("press Escape");
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Game.RunUntil(() => Game.Text(CommunityRankLegionTests.LegionWindow + "VerifyingUI/Countdown")?.StartsWith("23h") == true && !MainGame.IsDisconnect, 5, "the application");
 		}
 
 		[Fact]

@@ -39,5 +39,18 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.Localize("inf146"), 10, "the thanks");
 			Assert.True(account.QuestionnaireDone);
 		}
+
+		// A gift in the inbox gives the job bar its prompt (gift_box), which tells of the gift; its Go opens the inbox.
+		[Fact]
+		public void TheGiftPromptTellsOfTheInboxGiftAndGoesToTheInbox()
+		{
+			Game.Relogin(a => { a.TeachStep = -2; a.Battles = 0; a.Inbox.Clear(); a.Inbox.Add(new GameServer.Gift { Bid = 9003, RewardNo = "M01", Num = 10 }); });
+			int row = 0;
+			Game.RunUntil(() => (row = 1 + Array.FindIndex(Engine.FindByPath("Lobby/m_Job/m_ScrollContent").GetComponentsInChildren<JobBtn>(true), b => b.Prompt?.Type == PromptType.gift_box)) > 0, 10, "the prompt");
+			Game.Player("click Lobby/m_Job/m_ScrollContent/m_JobBtnPrefab(Clone)[" + row + "]/m_Btn");
+			Assert.Equal(Client.Instance.SessionInfo.Nickname + ", a gift waits in your inbox.", Game.Text("Lobby/m_Job/m_UpperText"));
+			Game.Player("click Lobby/m_Job/m_GotoBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_ClipHelpper/DragPanel/m_Content/Item : 0/m_Title") == Localization2.Localize("inb001"), 5, "the inbox's gift");
+		}
 	}
 }

@@ -64,11 +64,11 @@ namespace Ixvirex.Tests
 
 		// The mission window's lists: an achievement reached and a daily mission done show their rewards and are taken for that money,
 		// another given up, its new one counted down and offered for gold; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
-		// the three battles, and the day's reward.
+		// the three battles, and the day's reward. Only the given-up one's new mission is sold (a taken reward is not paid again).
 		[Fact]
 		public void TheMissionWindowShowsTheDaysProgressAndListsMissionsToCompleteAndGiveUp()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.Cash = 0; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.Cash = 10; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
@@ -88,11 +88,22 @@ namespace Ixvirex.Tests
 			Game.Player("click " + MissionRow(Window + "MissionPanel", "Destroy enemy tanks") + "Button");
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the give-up question
 			Game.RunUntil(() => account.DoneMissions.Contains("day_kill"), 5, "the mission given up");
-			string waiting = null;
-			Game.RunUntil(() => (waiting = MissionRow(Window + "MissionPanel", "New mission in ")) != null, 5, "the new mission's countdown");
-			Assert.Matches("[0-9]+s$", Game.Text(waiting + "RefreshTime"));
-			Assert.Equal("Finish now for 5 gold", Game.Text(waiting + "ButtonText"));
-			Game.Player("click " + waiting + "Button");
+			// The rows keep the missions' order: the taken battles' first, then the given-up kills'.
+			string taken = Row(Window + "MissionPanel", 0, ""), givenUp = Row(Window + "MissionPanel", 1, "");
+			Game.RunUntil(() => Game.Text(givenUp + "TitleText") == "New mission in ", 5, "the new mission's countdown");
+			Assert.Matches("[0-9]+s$", Game.Text(givenUp + "RefreshTime"));
+			Assert.Equal("Finish now for 5 gold", Game.Text(taken + "ButtonText"));
+			foreach (var row in new[] { taken, givenUp })
+			{
+				Game.Player("click " + row + "Button");
+				Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the question
+			}
+			Game.RunUntil(() => !account.DoneMissions.Contains("day_kill"), 5, "the given-up mission running again");
+			Assert.Equal(5, account.Cash);
+			Assert.Contains("day_battle", account.DoneMissions);
+			Assert.Equal(money + 1500, account.GMoney);
+			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == 5, 5, "the gold paid");
+			Game.Player("click " + taken + "Button");
 			Assert.Equal("Not enough gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 		}
 
