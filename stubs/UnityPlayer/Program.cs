@@ -189,7 +189,7 @@ public static class UnityPlayer
 		{ "Upgrade2.Tweens", upgrade => new System.Collections.Generic.List<Lobby2TweenPosition> { UpgradeTween(upgrade) } },
 		// The upgrade page's gold button with the prefab's sprite (Refresh sets only the coin button's); the finish dialog starts closed.
 		{ "Upgrade.UpgradeByCashBtn", upgrade => { var image = Child<UnityEngine.UI.Image>(upgrade, "UpgradeByCashBtn"); image.ChangerSprite("Common-btn_use"); return image.gameObject.AddComponent<UnityEngine.UI.Button>(); } },
-		{ "FinishUpgradeDialog.m_Canvas", dialog => { var canvas = Child<Canvas>(dialog, "m_Canvas"); canvas.enabled = false; return canvas; } },
+		{ "FinishUpgradeDialog.m_Canvas", dialog => { var canvas = (Canvas)RootWidget(dialog, "m_Canvas"); canvas.enabled = false; return canvas; } },
 		// The garage's skin slots (a tank holds up to two skins).
 		{ "SkinManager.Buttons", skins => skins is Ixvirex.Tank.UI.V3.SkinManager ? new System.Collections.Generic.List<Ixvirex.Tank.UI.V3.SkinButton>(Children<Ixvirex.Tank.UI.V3.SkinButton>(skins, "SkinButton", 2)) : null },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
@@ -204,7 +204,7 @@ public static class UnityPlayer
 		{ "SwitchServer.ServerBtns", ServerButtons },
 		// Buttons whose handler the prefab wires: the inbox's close.
 		{ "InboxUI.m_CloseBtn", inbox => Tagged<ReturnButton>(inbox, "m_CloseBtn", "InboxReturnBtn") },
-		// The close buttons (m_CloseBtn, beside the canvas) of the mail form, the unlock list and the first-purchase gift boxes.
+		// The close buttons (m_CloseBtn, under the canvas) of the mail form, the unlock list and the first-purchase gift boxes.
 		{ "SendMailUI.m_Canvas", ui => CloseButton(ui, ((SendMailUI)ui).CloseUI) },
 		{ "ContentUnlockUI.m_Canvas", ui => CloseButton(ui, ((Ixvirex.Tank.UI.V3.ContentUnlockUI)ui).CloseUI) },
 		{ "FirstStoreRewardUI.m_Canvas", ui => CloseButton(ui, ((FirstStoreRewardUI)ui).CloseUI) },
@@ -259,8 +259,7 @@ public static class UnityPlayer
 		{ "RoomKickUI.m_CanvasGroup", RootGroup },
 		{ "RoomInviteUI.m_CanvasGroup", RootGroup },
 		{ "RoomMemberUI.m_Render", RootGroup },
-		{ "RoomMemberUI.m_TweenOpacity", seat => { var fade = Child<DaikonForge.Tween.Components.TweenFloatProperty>(seat, "m_TweenOpacity"); fade.StartValue = 0f; fade.EndValue = 1f;
-			fade.Duration = 0.3f; fade.Target = (Component)RootGroup(seat); fade.MemberName = "alpha"; return fade; } },
+		{ "RoomMemberUI.m_TweenOpacity", seat => Fade(seat, "m_TweenOpacity") },
 		{ "MultiRoomUI.BluePlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "BluePlayer", 2)) },
 		{ "MultiRoomUI.RedPlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "RedPlayer", 2)) },
 		{ "MultiRoomUI.Blue5Players", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "Blue5Player", 5)) },
@@ -426,6 +425,26 @@ public static class UnityPlayer
 
 	// A panel's canvas group on its own root.
 	static object RootGroup(Component panel) => panel.GetComponent<CanvasGroup>() ?? panel.gameObject.AddComponent<CanvasGroup>();
+
+	// A screen's own canvas, its raycaster and its canvas group (m_Canvas, m_GraphicEx or m_EventRaycaster, m_CanvasGroup) are on its root,
+	// as its prefab held them: turning one off closes the screen to the pointer.
+	static object RootWidget(Component screen, string field) => field switch
+	{
+		"m_Canvas" => screen.GetComponent<Canvas>() ?? screen.gameObject.AddComponent<Canvas>(),
+		"m_GraphicEx" or "m_EventRaycaster" => screen.GetComponent<UnityEngine.UI.GraphicRaycasterEx>() ?? screen.gameObject.AddComponent<UnityEngine.UI.GraphicRaycasterEx>(),
+		"m_CanvasGroup" => RootGroup(screen),
+		"m_ShowHideTween" when screen is PanelEx => Fade(screen, field),
+		_ => null,
+	};
+
+	// A panel's fade in (backwards: out), its root canvas group's alpha from 0 to 1.
+	static object Fade(Component panel, string name)
+	{
+		var fade = Child<DaikonForge.Tween.Components.TweenFloatProperty>(panel, name);
+		fade.StartValue = 0f; fade.EndValue = 1f; fade.Duration = 0.3f;
+		fade.Target = (Component)RootGroup(panel); fade.MemberName = "alpha";
+		return fade;
+	}
 
 	// An old (DFGUI) panel's root control, hidden as the scene leaves it.
 	static object HiddenControl(Component panel)
@@ -734,11 +753,11 @@ public static class UnityPlayer
 		return toggle;
 	}
 
-	// A screen's close button, wired to its CloseUI; the canvas the field names stays a blank placeholder.
+	// A screen's close button, wired to its CloseUI, under the screen's canvas (its root) that the field names.
 	static object CloseButton(Component screen, UnityEngine.Events.UnityAction close)
 	{
 		InspectorButton(screen, "m_CloseBtn", close);
-		return null;
+		return RootWidget(screen, "m_Canvas");
 	}
 
 	// A button whose click the prefab wires in the inspector.
@@ -800,7 +819,7 @@ public static class UnityPlayer
 		Engine.ConcreteType = type => ConcreteTypes.TryGetValue(type, out var concrete) ? concrete : null;
 		Engine.SceneAsset = (type, field, fieldType) =>
 			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
-		Engine.SceneValue = (component, field) => SceneValues.TryGetValue(component.GetType().Name + "." + field, out var make) ? make(component) : null;
+		Engine.SceneValue = (component, field) => SceneValues.TryGetValue(component.GetType().Name + "." + field, out var make) ? make(component) : RootWidget(component, field);
 		Engine.PrefabComponents = path => Prefabs.TryGetValue(path, out var names)
 			? System.Array.ConvertAll(names, name => (name.Contains('/') ? name.Split('/')[0] : null, FindType(name.Substring(name.IndexOf('/') + 1)))) : null;
 		foreach (var (scene, roots) in Scenes)
@@ -911,9 +930,39 @@ public static class UnityPlayer
 		return go;
 	}
 
-	static void Click(string path)
+	// The object a pointer's raycast hits: active, its own collider (NGUI's, a 3D object's) on, under no canvas group that lets
+	// raycasts through (up to one ignoring its parents or an overriding canvas), no canvas off, and its canvas's raycaster handling them.
+	static GameObject PointerTarget(string path)
 	{
 		var go = Target(path);
+		if (go == null || TakesPointer(go)) return go;
+		Console.WriteLine("player: the object at " + path + " takes no pointer");
+		return null;
+	}
+
+	static bool TakesPointer(GameObject go)
+	{
+		var collider = go.GetComponent<Collider>();
+		if (!go.activeInHierarchy || (collider != null && !collider.enabled)) return false;
+		bool groups = true, raycaster = false;
+		for (var t = go.transform; t != null; t = t.parent)
+		{
+			foreach (var group in t.GetComponents<CanvasGroup>())
+				if (groups && !group.blocksRaycasts) return false;
+				else if (group.ignoreParentGroups) groups = false;
+			var canvas = t.GetComponent<Canvas>();
+			if (canvas != null && !canvas.enabled) return false;
+			if (canvas != null && canvas.overrideSorting) groups = false;
+			var caster = raycaster ? null : t.GetComponent<UnityEngine.UI.GraphicRaycaster>();
+			if (caster != null && (!caster.enabled || (caster is UnityEngine.UI.GraphicRaycasterEx ex && !ex.handleRaycast))) return false;
+			raycaster |= caster != null;
+		}
+		return true;
+	}
+
+	static void Click(string path)
+	{
+		var go = PointerTarget(path);
 		if (go == null) return;
 		ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current) { pointerPress = go }, ExecuteEvents.pointerClickHandler);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
@@ -922,7 +971,7 @@ public static class UnityPlayer
 	// drag PATH DX DY: the path may hold spaces; the last two words are the drag in pixels.
 	static void Drag(string[] words)
 	{
-		var go = Target(string.Join(" ", words, 1, words.Length - 3));
+		var go = PointerTarget(string.Join(" ", words, 1, words.Length - 3));
 		if (go == null) return;
 		var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerDrag = go, dragging = true,
 			delta = new Vector2(float.Parse(words[^2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[^1], System.Globalization.CultureInfo.InvariantCulture)) };

@@ -139,6 +139,18 @@ namespace Ixvirex.Tests
 				stat => Game.Text(troops + "m_TroopsArrangeInfo/" + stat)));
 		}
 
+		// The confirm window, faded until the charge button opens it, takes no click: no buy_fuel reaches the server.
+		[Fact]
+		public void TheFadedFuelConfirmTakesNoClick()
+		{
+			var account = EnterTactics(a => { a.Fuel = 2; a.GMoney = 1000; });
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
+			Game.Frames(60);
+			Assert.Equal(2, account.Fuel);
+		}
+
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.
 		[Fact]
 		public void TheFuelButtonsFillTheFuelUp()
