@@ -1011,7 +1011,8 @@ public static class UnityPlayer
 			if (c is UnityEngine.UI.Graphic graphic && !graphic.enabled) text += " (off)";
 		}
 		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
-		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + text);
+		var closed = t.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled;
+		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + (closed ? " (closed)" : "") + text);
 		for (int i = 0; i < t.childCount; i++)
 			Dump(t.GetChild(i), indent + "  ");
 	}

@@ -87,11 +87,13 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Tactics.Instance.Status.TroopName == "F01", 5, "the battle troop saved");
 			Game.Player("click TacticWorld/01/Collider");
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf, 10, "the stronghold");
+			Game.Frames(30);
 			Game.Player("click TacticsCanvas/BattlePointInfo/m_BattleButton");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
 			var enemy = Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
 			Assert.Contains(enemy, new[] { "Veteran", "Rival" });
 			Assert.Equal("100", Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_ScoreRewardText"));
+			Game.Frames(30);
 			Game.Player("click TacticsCanvas/MatchPanel/m_Competitor0");
 			Game.Player("click TacticsCanvas/MatchPanel/m_BattleButton");
 			Game.RunUntil(() => Tactics.Instance.PerformDatabase.AllowEnterGame, 10, "the battle");
@@ -106,7 +108,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => (blows |= Engine.FindByPath("PerformCanvas(Clone)/m_DamageHUDManager/m_DamageContainer/m_DamagePrefab(Clone)") != null)
 				&& Application.loadedLevelName == "Tactics" && !string.IsNullOrEmpty(Game.Text("TacticsCanvas/FinalResult/m_ScoreText")), 60, "the final result");
 			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Game.Text("TacticsCanvas/FinalResult/m_ScoreText"));
-			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult/m_Canvas").GetComponent<Canvas>().enabled);
+			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult").GetComponent<Canvas>().enabled);
 		}
 
 		// The war record's ranking toggle (get_weak_rank) lists the players and the player's own row.
@@ -115,6 +117,7 @@ namespace Ixvirex.Tests
 		{
 			var account = EnterTactics(a => { });
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_BattleRecordButton");
+			Game.Frames(30);
 			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);

@@ -77,7 +77,7 @@ namespace Ixvirex.Tests
 			var account = Game.Relogin(a => a.VipExpire = (int)DateTimeOffset.UtcNow.AddHours(2).ToUnixTimeSeconds());
 			Assert.True(V3.Lobby.Instance.Info.transform.Find("VipBonusBtn").gameObject.activeSelf);
 			Game.Player("click Lobby/m_Info/VipBonusBtn");
-			Assert.True(MonoSingleton<V3.VipUI>.Instance.transform.Find("m_Canvas").GetComponent<Canvas>().enabled);
+			Assert.True(MonoSingleton<V3.VipUI>.Instance.GetComponent<Canvas>().enabled);
 			Game.RunUntil(() => Game.Text("Lobby/UITop/VipUI(Clone)/CountdownTimer")?.StartsWith("1h: 59m") == true, 5, "the VIP countdown");
 			account.VipExpire = 0;
 		}
