@@ -427,7 +427,7 @@ public static class UnityPlayer
 	static object RootGroup(Component panel) => panel.GetComponent<CanvasGroup>() ?? panel.gameObject.AddComponent<CanvasGroup>();
 
 	// A screen's own canvas, its raycaster and its canvas group (m_Canvas, m_GraphicEx or m_EventRaycaster, m_CanvasGroup) are on its root,
-	// as its prefab held them: turning one off closes the screen to the pointer.
+	// as its prefab held them: turning one off closes the screen to the pointer; a PanelEx's show-hide tween fades that group.
 	static object RootWidget(Component screen, string field) => field switch
 	{
 		"m_Canvas" => screen.GetComponent<Canvas>() ?? screen.gameObject.AddComponent<Canvas>(),
