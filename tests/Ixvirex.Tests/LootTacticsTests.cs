@@ -87,11 +87,13 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Tactics.Instance.Status.TroopName == "F01", 5, "the battle troop saved");
 			Game.Player("click TacticWorld/01/Collider");
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf, 10, "the stronghold");
+			Game.Frames(30);
 			Game.Player("click TacticsCanvas/BattlePointInfo/m_BattleButton");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
 			var enemy = Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
 			Assert.Contains(enemy, new[] { "Veteran", "Rival" });
 			Assert.Equal("100", Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_ScoreRewardText"));
+			Game.Frames(30);
 			Game.Player("click TacticsCanvas/MatchPanel/m_Competitor0");
 			Game.Player("click TacticsCanvas/MatchPanel/m_BattleButton");
 			Game.RunUntil(() => Tactics.Instance.PerformDatabase.AllowEnterGame, 10, "the battle");
@@ -106,7 +108,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => (blows |= Engine.FindByPath("PerformCanvas(Clone)/m_DamageHUDManager/m_DamageContainer/m_DamagePrefab(Clone)") != null)
 				&& Application.loadedLevelName == "Tactics" && !string.IsNullOrEmpty(Game.Text("TacticsCanvas/FinalResult/m_ScoreText")), 60, "the final result");
 			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Game.Text("TacticsCanvas/FinalResult/m_ScoreText"));
-			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult/m_Canvas").GetComponent<Canvas>().enabled);
+			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult").GetComponent<Canvas>().enabled);
 		}
 
 		// The war record's ranking toggle (get_weak_rank) lists the players and the player's own row.
@@ -115,6 +117,7 @@ namespace Ixvirex.Tests
 		{
 			var account = EnterTactics(a => { });
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_BattleRecordButton");
+			Game.Frames(30);
 			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
@@ -137,6 +140,18 @@ namespace Ixvirex.Tests
 			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[1]");
 			Assert.Equal(new[] { "109", "23", "10", "10", "393" }, Array.ConvertAll(new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" },
 				stat => Game.Text(troops + "m_TroopsArrangeInfo/" + stat)));
+		}
+
+		// The confirm window, faded until the charge button opens it, takes no click: no buy_fuel reaches the server.
+		[Fact]
+		public void TheFadedFuelConfirmTakesNoClick()
+		{
+			var account = EnterTactics(a => { a.Fuel = 2; a.GMoney = 1000; });
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
+			Game.Frames(60);
+			Assert.Equal(2, account.Fuel);
 		}
 
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.
