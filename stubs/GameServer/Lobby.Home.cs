@@ -211,16 +211,11 @@ namespace GameServer
 			c.Send("exclamation_prompt", new object[] { 1, tags });
 		}
 
-		// The mode buttons (SingleModeUI ids: 0 death match .. 5 experience) the player's level opens.
+		// The mode buttons (SingleModeUI ids: 0 death match .. 5 experience) the server runs; a card above the player's level shows
+		// its lock from cmd_lock_lv's levels.
 		void LobbyBattleOpen(Connection c, JArray args)
 		{
-			int level = c.Account.Level;
-			var modes = new List<string> { "0", "1" };
-			if (level >= UnlockLevels["18"]) modes.Add("2");
-			if (level >= UnlockLevels["901"]) modes.Add("3");
-			if (level >= UnlockLevels["902"]) modes.Add("4");
-			if (level >= UnlockLevels["904"]) modes.Add("5");
-			c.Send("lobby_battle_open", new object[] { modes });
+			c.Send("lobby_battle_open", new object[] { new List<string> { "0", "1", "2", "3", "4", "5" } });
 		}
 
 		// The experience battle's three levels: the exp and gmoney each gives, and the battles needed to open the next.

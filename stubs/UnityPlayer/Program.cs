@@ -176,6 +176,14 @@ public static class UnityPlayer
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
+		// The recruited driver's view: the one canvas on its root, which it opens and closes and whose state the recruit waits on,
+		// and its close button (a back button: the recruit locks the back key).
+		{ "RecruitDriverView.m_UICanvas", RootCanvas },
+		{ "RecruitDriverView.m_Canvas", view => { Child<ReturnButton>(view, "CloseBtn"); return RootCanvas(view); } },
+		// The loading screen's download warning starts hidden (a failed download shows it), with its texts.
+		{ "Warning.m_CanvasGroup", ClosedGroup },
+		{ "Warning.m_TitleLabel", warning => PlainLabel(warning, "m_TitleLabel", "Download failed") },
+		{ "Warning.m_MessageLabel", warning => PlainLabel(warning, "m_MessageLabel", "The game data could not be downloaded. Check the connection and try again.") },
 		// The recruit's unlock bar: its pointer down and up go through a UIEventReceiver to the screen.
 		{ "RecruitFlowMgrUGUI.m_Slider", flow => { var slider = Child<UnityEngine.UI.Slider>(flow, "m_Slider"); slider.gameObject.AddComponent<UIEventReceiver>(); return slider; } },
 		{ "UIEventReceiver.m_TargetGo", receiver => receiver.transform.parent.gameObject },
@@ -246,7 +254,7 @@ public static class UnityPlayer
 		{ "ChatManager.ChannelPanel", ChatChannel },
 		{ "ChatItem.ThisPanel", item => Engine.Unset },
 		// The mail and friend rows' option menu, closed until a row's option button opens it.
-		{ "CommunityOptionPanel.m_CanvasGroup", panel => { var group = (CanvasGroup)RootGroup(panel); group.alpha = 0f; group.interactable = group.blocksRaycasts = false; return group; } },
+		{ "CommunityOptionPanel.m_CanvasGroup", ClosedGroup },
 		// The V3 chat's row, hidden, that its scroller copies: the sender, the line and the button opening the option menu.
 		{ "U_ChatManager.m_ChatItemCell", chat => { var row = Child<U_ChatItemCell>(chat, "ChatItemCell"); Child<UnityEngine.UI.Text>(row, "NickName"); Child<UnityEngine.UI.Text>(row, "Message");
 			Child<UnityEngine.UI.Button>(row, "EditBtn"); row.gameObject.SetActive(false); return row; } },
@@ -322,6 +330,19 @@ public static class UnityPlayer
 		// Its help and its tank purchase tip start closed (their canvases off): the back key closes an open one before it saves.
 		{ "TroopsArrangeUI.m_HelpCanvas", ui => ClosedCanvas(ui, "m_HelpCanvas") },
 		{ "TroopsArrangeUI.m_BuyTankTipCanvas", ui => ClosedCanvas(ui, "m_BuyTankTipCanvas") },
+		// The troop screen itself starts closed: its canvas off, its raycasts and back key off until it opens.
+		{ "TroopsArrangeUI.m_Canvas", ClosedRootCanvas },
+		{ "TroopsArrangeUI.m_CanvasGroup", panel => { var group = (CanvasGroup)RootGroup(panel); group.blocksRaycasts = false; return group; } },
+		{ "TroopsArrangeUI.m_GraphicEvent", ClosedRaycaster },
+		// The panels that open over a screen start closed too: the sub-weapon's detail, the inbox's receiving and lucky bag, the options' button layout.
+		{ "SubWeaponDetail.m_Canvas", ClosedRootCanvas },
+		{ "SubWeaponDetail.m_GraphicEx", ClosedRaycaster },
+		{ "InboxReceivingUI.m_Canvas", ClosedRootCanvas },
+		{ "InboxReceivingUI.m_GraphicEx", ClosedRaycaster },
+		{ "InboxLuckyBagUI.m_Canvas", ClosedRootCanvas },
+		{ "InboxLuckyBagUI.m_GraphicEx", ClosedRaycaster },
+		{ "OptionButtonPosition.m_Canvas", ClosedRootCanvas },
+		{ "OptionButtonPosition.m_GraphicEx", ClosedRaycaster },
 		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
 		{ "TroopsArrangeUI.m_ConfirmTipText", ui => { var label = Child<UnityEngine.UI.Text>(ui, "m_ConfirmTipText"); label.text = "war081"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
@@ -426,6 +447,41 @@ public static class UnityPlayer
 
 	// A panel's canvas group on its own root.
 	static object RootGroup(Component panel) => panel.GetComponent<CanvasGroup>() ?? panel.gameObject.AddComponent<CanvasGroup>();
+
+	// A closed panel's canvas group: faded, taking no clicks.
+	static object ClosedGroup(Component panel)
+	{
+		var group = (CanvasGroup)RootGroup(panel);
+		group.alpha = 0f;
+		group.interactable = group.blocksRaycasts = false;
+		return group;
+	}
+
+	// A panel's canvas on its own root.
+	static object RootCanvas(Component panel) => panel.GetComponent<Canvas>() ?? panel.gameObject.AddComponent<Canvas>();
+
+	// A closed panel's canvas and raycaster on its root: off until the panel opens them.
+	static object ClosedRootCanvas(Component panel)
+	{
+		var canvas = (Canvas)RootCanvas(panel);
+		canvas.enabled = false;
+		return canvas;
+	}
+
+	static object ClosedRaycaster(Component panel)
+	{
+		var raycaster = panel.GetComponent<UnityEngine.UI.GraphicRaycasterEx>() ?? panel.gameObject.AddComponent<UnityEngine.UI.GraphicRaycasterEx>();
+		raycaster.handleRaycast = false;
+		return raycaster;
+	}
+
+	// A label with the text the prefab holds.
+	static UnityEngine.UI.Text PlainLabel(Component owner, string name, string text)
+	{
+		var label = Child<UnityEngine.UI.Text>(owner, name);
+		label.text = text;
+		return label;
+	}
 
 	// An old (DFGUI) panel's root control, hidden as the scene leaves it.
 	static object HiddenControl(Component panel)

@@ -209,23 +209,28 @@ namespace Ixvirex.Tests
 			Assert.Equal(120, account.Drivers[serials[0]].Exp);
 		}
 
+		// Two recruits in a row, each with a recruit point: each shows its new driver until the view's close button ends the recruit.
 		[Fact]
 		public void ARecruitWithARecruitPointAddsADriver()
 		{
-			var account = Game.Relogin(a => { a.Recruitment = 12; a.Drivers.Clear(); });
+			var account = Game.Relogin(a => { a.Recruitment = 22; a.Drivers.Clear(); });
 			Game.Player("click Lobby/m_MainMenu/CrewBtn");
-			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
-			Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
-			Game.RunUntil(() => account.Drivers.Count == 1, 5, "the recruit");
-			Game.RunUntil(() => Client.Instance.SessionInfo.Recruitment == 2, 5, "the recruit points");
-			// The player drags the unlock bar to its end and lets go, then skips the airship's flight to the new driver.
-			Game.Player("drag RecruitFlowMgrUGUI(Clone)/m_Slider 1000 0");
-			Game.RunUntil(() => Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_SkipBtn").activeSelf, 5, "the airship");
-			Game.Player("click RecruitFlowMgrUGUI(Clone)/m_SkipBtn");
 			const string view = "RecruitFlowMgrUGUI(Clone)/m_DriverDetailContainer/RecruitDriverView(Clone)";
-			Game.RunUntil(() => Engine.FindByPath(view) != null, 5, "the new driver");
-			string driverId = account.Drivers.Values.First().ItemId;
-			Assert.Equal(Localization2.Localize(driverId), Game.Text(view + "/m_NameText"));
+			for (int recruits = 1; recruits <= 2; recruits++)
+			{
+				Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_RecruitBtn_x1");
+				Game.Player("click Lobby/UIRoot/RecruitCheckDialogUGUI(Clone)/m_SubmitBtn");
+				Game.RunUntil(() => account.Drivers.Count == recruits, 5, "the recruit");
+				// The player drags the unlock bar to its end and lets go, then skips the airship's flight to the new driver.
+				Game.Player("drag RecruitFlowMgrUGUI(Clone)/m_Slider 1000 0");
+				Game.RunUntil(() => Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_SkipBtn").activeSelf, 5, "the airship");
+				Game.Player("click RecruitFlowMgrUGUI(Clone)/m_SkipBtn");
+				Game.RunUntil(() => Engine.FindByPath(view)?.GetComponent<Canvas>().enabled == true, 5, "the new driver");
+				Assert.Equal(Localization2.Localize(account.Drivers.Values.Last().ItemId), Game.Text(view + "/m_NameText"));
+				Game.Player("click " + view + "/CloseBtn");
+				Game.RunUntil(() => !Engine.FindByPath("RecruitFlowMgrUGUI(Clone)/m_UICanvas").GetComponent<Canvas>().enabled, 5, "the recruit's end");
+			}
+			Assert.Equal(2, Client.Instance.SessionInfo.Recruitment);
 		}
 
 		// A recruit costs what its check dialog shows: ten elite ones (990 gold) are refused to a player with less, one normal

@@ -34,12 +34,23 @@ namespace Ixvirex.Tests
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.GARAGE_PORTAL));
 		}
 
+		// Every mode the server runs has its card; one above the player's level shows the level it opens at, and in front its click says so.
 		[Fact]
-		public void TheModeSelectShowsTheModesTheServerOpensAtThePlayersLevel()
+		public void ALockedModeCardShowsItsLevelAndItsClickInFrontSaysIt()
 		{
-			Game.Relogin(a => a.Level = 4);
-			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 5, 5, "the modes");
-			Assert.Equal(new[] { 0, 1, 2, 4, 5 }, SingleModeUI.Instance.ButtonList.Select(b => b.Id));
+			Game.Relogin(a => { a.Level = 1; a.TeachStep = -1; });
+			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 6 && !SingleModeUI.Instance.ShowAnimation, 5, "the modes");
+			Assert.Equal("LV.4", Game.Text("SingleModeUI/Button_TacticMode/m_LockLevel"));
+			Assert.Equal("", Game.Text("SingleModeUI/Button_TeamMatchMode/m_LockLevel"));
+			foreach (var card in new[] { "Button_TeamMatchMode", "Button_TacticMode" })
+			{
+				Game.Player("click SingleModeUI/" + card);
+				Game.RunUntil(() => Engine.FindByPath("SingleModeUI/" + card + "/m_SelectGrowImage").activeSelf && !SingleModeUI.Instance.ShowAnimation, 5, "the card in front");
+			}
+			Game.Frames(30);
+			Game.Player("click SingleModeUI/Button_TacticMode");
+			Assert.True(Game.Alerted("LV.4"));
+			Assert.Equal("NewLobby", Application.loadedLevelName);
 		}
 
 		[Fact]
@@ -68,7 +79,7 @@ namespace Ixvirex.Tests
 		public void ASideModeCardTurnsToTheFrontBeforeItOpens()
 		{
 			Game.Relogin(a => { a.Level = 2; a.TeachStep = -1; a.Items.Remove("3003"); });
-			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 3, 5, "the modes");
+			Game.RunUntil(() => SingleModeUI.Instance.ModeCount == 6, 5, "the modes");
 			Game.Player("click SingleModeUI/Button_ExperienceMode");
 			Game.Frames(30);
 			Assert.False(UIPanelManager.CheckUIExist(UIEnum.UI.EXPERIENCE_MODE_UI));

@@ -41,6 +41,19 @@ namespace Ixvirex.Tests
 			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
 		}
 
+		// The back key in the war menu before the troop screen was ever opened: the closed screen takes no key (its save would throw).
+		[Fact]
+		public void TheBackKeyBeforeTheTroopScreenOpenedThrowsNothing()
+		{
+			EnterTactics(a => { });
+			var output = new System.IO.StringWriter();
+			var console = Console.Out;
+			Console.SetOut(output);
+			try { Game.Player("press Escape"); }
+			finally { Console.SetOut(console); }
+			Assert.DoesNotContain("Exception", output.ToString());
+		}
+
 		// Back in the lobby, a player in the war gets the weak battle's prompt (weak_battle_group); its Go opens Tactics.
 		[Fact]
 		public void TheWeakBattlePromptGoesToTactics()

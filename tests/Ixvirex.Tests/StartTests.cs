@@ -16,13 +16,17 @@ namespace Ixvirex.Tests
 			Assert.NotEqual("cnt001", Localization2.instance.Get("cnt001"));
 		}
 
-		// The loading screen's first text is the app's own (its Resources): on a first start no table is downloaded yet.
+		// The loading screen's first text is the app's own (its Resources): on a first start no table is downloaded yet. Its download
+		// warning waits hidden, with its texts, for a download that fails.
 		[Fact]
 		public void TheLoadingScreenShowsItsTextBeforeTheTablesCome()
 		{
 			typeof(Localization2).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			Game.Restart();
 			Assert.Equal("Loading...", Game.Text("Load/m_LoadingProgressLabel"));
+			Assert.Equal(0f, Engine.FindByPath("Load/m_Warning").GetComponent<CanvasGroup>().alpha);
+			Assert.NotEqual("", Game.Text("Load/m_Warning/m_TitleLabel"));
+			Assert.NotEqual("", Game.Text("Load/m_Warning/m_MessageLabel"));
 		}
 
 		[Fact]
