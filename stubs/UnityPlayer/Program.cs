@@ -327,7 +327,10 @@ public static class UnityPlayer
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
 			Child<TacticsBattleReward>(record, "m_RewardPage"), Child<TacticsBattlePower>(record, "m_PowerPage") } },
-		{ "TacticsBattlePower.m_BattlePowerElements", power => Children<BattlePowerElement>(power, "m_BattlePowerElement", 24) },
+		// Each power tier's row with its tier in its m_Index, woken again to read it.
+		{ "TacticsBattlePower.m_BattlePowerElements", power => { var rows = Children<BattlePowerElement>(power, "m_BattlePowerElement", 24); for (int i = 0; i < rows.Length; i++)
+			{ typeof(BattlePowerElement).GetField("m_Index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rows[i], i); rows[i].gameObject.SetActive(false); rows[i].gameObject.SetActive(true); }
+			return rows; } },
 		{ "TacticsBattleRanking.m_RankingElementPrefab", ranking => Child<BattleRecordRankingPanel>(ranking, "m_RankingElementPrefab").gameObject },
 		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },

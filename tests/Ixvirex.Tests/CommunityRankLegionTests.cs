@@ -76,6 +76,7 @@ namespace Ixvirex.Tests
 			var information = UnityEngine.Object.FindObjectOfType<Ixvirex.Tank.UI.V3.Leaderboard.Information>();
 			Game.RunUntil(() => information.ScoreLabel.text == "1900000", 5, "the player's score");
 			Assert.Equal("#2", information.RankLabel.text);
+			Assert.Equal("50", Game.Text("Lobby/UIRoot/Leaderboard(Clone)/InformationTab/Group1/m_Amount"));
 		}
 
 		// A player's row of the global ranking opens his profile (rank_player_info), whose world rank is his place there.

@@ -60,17 +60,19 @@ namespace Ixvirex.Tests
 			Assert.StartsWith(System.DateTime.Now.ToString("yyyy / MM / dd"), content.transform.Find("m_SendTime").GetComponent<Text>().text);
 		}
 
-		// A mail row's option menu opens on the first click with the mail's days left; its Delete deletes that mail and says so.
+		// A mail row (this one's title left empty) opens its option menu on the first click with the mail's days left; its Delete
+		// deletes that mail and says so.
 		[Fact]
 		public void AMailDeletedFromItsRowsOptionMenuLeavesTheMailbox()
 		{
 			var other = new OtherPlayer();
 			var window = OpenCommunity();
 			var mails = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).Mails;
-			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Hello\",\"Delete me.\"]");
+			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"\",\"Delete me.\"]");
 			int count = mails.Count;
 			Game.Player("click " + Window + "m_Tab/Tab3");
 			Game.RunUntil(() => window.GetComponentsInChildren<MailItem>().Length > 0, 5, "the mail row");
+			Assert.Empty(TextsTests.RawKeys());
 			Game.Player("click " + Engine.PathOf(window.GetComponentInChildren<MailItem>().transform.Find("m_OptionBtn").gameObject));
 			Assert.True(Engine.FindByPath(Window + "m_Mailbox/m_OptionPanel").GetComponent<CommunityOptionPanel>().isOpen);
 			Assert.Equal(string.Format(Localization2.Localize("F10023"), 30), Game.Text(Window + "m_Mailbox/m_DeleteTip"));

@@ -45,6 +45,7 @@ namespace Ixvirex.Tests
 			Assert.Equal("20,000", Game.Text("Lobby/UIRoot/Garage(Clone)/AssignButton/LockLabel"));
 			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/LockBtn");
 			Assert.Equal(Localization2.Localize("inf066"), Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+			Assert.Contains("coins", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 		}
 
 		[Fact]
@@ -128,6 +129,7 @@ namespace Ixvirex.Tests
 			Assert.Equal(Localization2.Localize("7001"), Game.Text(skins + "SkinButton0/SkinNameLabel"));
 			Game.Player("click " + skins + "SkinButton1/NormalBtn");
 			Game.Player("click " + skins + "SkinButton1/BuyBtn");
+			Assert.Empty(TextsTests.RawKeys());
 			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn");
 			Game.RunUntil(() => account.Decorations.Contains("7002") && Client.Instance.SessionInfo.Cash == 50, 5, "the skin bought");
 		}

@@ -122,7 +122,7 @@ namespace Ixvirex.Tests
 
 			Game.Player("click " + Profile + "RandomNameButton");
 			Game.Player("click " + Profile + "ChangeNameBtn");
-			Assert.Equal("Not enough gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+			Assert.Equal("Not enough coins or gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 			Assert.Equal(name, account.Nick);
 		}
 
@@ -135,8 +135,10 @@ namespace Ixvirex.Tests
 			var account = Game.Relogin(a => { a.TeachStep = -1; a.LoginDays = 0; a.LastLoginReward = DateTime.MinValue; });
 			int coins = Client.Instance.SessionInfo.GMoney;
 			Game.Player("click Lobby/m_Info/DailyBonusBtn");
+			Assert.Equal("X 500", Game.Text(DailyBonus + "m_ScrollPanel/m_ItemPrefab(Clone)/m_Message"));
 			Game.Player("click " + DailyBonus + "m_ReceieveBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == coins + 500, 5, "the day's coins");
+			Game.RunUntil(() => Game.Text(DailyBonus + "m_ReceieveAnimate/m_ItemMessage") == "X 500", 5, "the reward's count");
 			Assert.Equal(1, account.LoginDays);
 
 			Game.Relogin(a => { });

@@ -121,15 +121,20 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
+			// The power page lists each tier's threshold (scoreMatch's FFP rows), the highest first.
+			Game.Player("click TacticsCanvas/BattleRecord/PowerToggle");
+			Assert.Equal("4000", Game.Text("TacticsCanvas/BattleRecord/m_PowerPage/m_BattlePowerElement0/m_BattlePowerValueText"));
+			Assert.Equal("3600", Game.Text("TacticsCanvas/BattleRecord/m_PowerPage/m_BattlePowerElement1/m_BattlePowerValueText"));
 		}
 
 		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation; the player's tank placed
 		// in a formation's slot gives the troop its stats (a fresh 9001's from the server: 109, 21, 10, 10) with FormationTable's bonuses
-		// (F02: attack +10%, speed +5%, truncated) and its troop value (hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2).
+		// (F02: attack +10%, speed +5%, truncated) and its troop value (hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2). A tank the
+		// player lacks offers its purchase.
 		[Fact]
 		public void ATankPlacedOnTheTroopScreenGivesTheTroopItsStatsAndValue()
 		{
-			EnterTactics(a => a.Tanks["9001"] = new GameServer.Tank { Id = "9001" });
+			EnterTactics(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.Tanks.Remove("9003"); });
 			const string troops = "TacticsCanvas/TroopsArrangeUI/";
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
 			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
@@ -140,6 +145,10 @@ namespace Ixvirex.Tests
 			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[1]");
 			Assert.Equal(new[] { "109", "23", "10", "10", "393" }, Array.ConvertAll(new[] { "m_HPValue", "m_AttackValue", "m_DefenseValue", "m_SpeedValue", "m_TroopsValue" },
 				stat => Game.Text(troops + "m_TroopsArrangeInfo/" + stat)));
+			var tanks = Engine.FindByPath(troops + "m_ScrollContent").GetComponentsInChildren<TankImageItem>();
+			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[" + (Array.FindIndex(tanks, t => t.TankId == "9003") + 1) + "]");
+			Assert.Contains(Localization2.Localize("9003"), Game.Text(troops + "m_BuyTankTipText"));
+			Assert.Empty(TextsTests.RawKeys());
 		}
 
 		// The confirm window, faded until the charge button opens it, takes no click: no buy_fuel reaches the server.

@@ -28,6 +28,8 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.GetLang("iap108"), 5, "the success message");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
+			// The second offer's bonus (its InboxTable row) shows its icon.
+			Game.RunUntil(() => Engine.FindByPath(Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/item_repair")?.GetComponent<RawImage>().texture != null, 5, "the bonus icon");
 		}
 
 		// Until its first purchase, for a day from its start, the account is offered the petty gift pack (giftpack_info, coin_giftpack):

@@ -104,7 +104,7 @@ namespace Ixvirex.Tests
 			Assert.Equal(money + 1500, account.GMoney);
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == 5, 5, "the gold paid");
 			Game.Player("click " + taken + "Button");
-			Assert.Equal("Not enough gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+			Assert.Equal("Not enough coins or gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 		}
 
 		// The mission window opens on the activities (veteran's, data/Accounts.json): a reached one shows its reward and pays it once.

@@ -72,7 +72,7 @@ namespace Ixvirex.Tests
 		internal static bool Shows(string path, string key) => Engine.FindByPath(path)?.GetComponent<Text>() is Text label && label.enabled
 			&& label.gameObject.activeInHierarchy && label.text == Localization2.Localize(key) && label.text != key;
 
-		// With a friend online: the friend's status, and an empty search.
+		// With a friend online: the friend's status and its delete confirm, an empty search and a search finding the friend.
 		[Fact]
 		public void TheCommunityPagesShowTextsNotKeys()
 		{
@@ -89,9 +89,19 @@ namespace Ixvirex.Tests
 			Game.Player("click " + invite + "m_AgreeBtn");
 			Game.Player("click " + window + "m_Tab/Tab0");
 			Game.RunUntil(() => CommunityData.FriendList.Exists(f => f.Nickname == other.Nick), 5, "the friend");
+			string friend = Enumerable.Range(0, 10).Select(i => window + "m_FriendList/m_Scroll/DragPanel/m_Content/Item : " + i + "/")
+				.First(row => Game.Text(row + "m_Nickname") == other.Nick);
+			Game.Player("click " + friend + "m_OptionBtn");
+			Game.Player("click " + window + "m_FriendList/m_DeleteBtn");
+			Assert.Contains(other.Nick, Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+			Assert.Empty(RawKeys());
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn");
 			Game.Player("click " + window + "m_Tab/Tab4");
 			Game.Player("click " + window + "m_Search/m_SearchBtn");
 			Assert.True(Game.Alerted(Localization2.Localize("F10044")));
+			Game.Player("type " + window + "m_Search/m_InputField " + other.Nick);
+			Game.Player("click " + window + "m_Search/m_SearchBtn");
+			Game.RunUntil(() => Engine.FindByPath(window + "m_Search/m_Tip").GetComponent<Text>().enabled, 5, "the friend found");
 			Assert.Empty(RawKeys());
 		}
 	}
