@@ -20,7 +20,8 @@ public class GunRotate : MonoBehaviour
     {
         get
         {
-            if (mTurretObj == null && TankBehaviour != null && TankBehaviour.TurretTrans != null)
+            // Made again once the tank's model is replaced: the new model's turret is another transform.
+            if (TankBehaviour != null && TankBehaviour.TurretTrans != null && (mTurretObj == null || mTurretObj.TurretTrans != TankBehaviour.TurretTrans))
             {
                 Transform gun = TankBehaviour.GetPart(Tank.Part.Turret);
                 mTurretObj = new TurretObecjt(TankBehaviour.Trans, TankBehaviour.TurretTrans, gun != null ? gun : TankBehaviour.TurretTrans,

@@ -594,6 +594,7 @@ public class Tank : ManagedObject, IFire
 		{
 
 			UGUISingleton<U_TankInput>.Instance.enabled = true;
+			UGUISingleton<U_TankInput>.Instance.SwitchUIBtn(true);
 			TankCamera.Instance.SetFollow(null, 0);
 
 			NetworkBehaviour.SendingEnabled = true;

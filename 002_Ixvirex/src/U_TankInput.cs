@@ -44,7 +44,10 @@ public class U_TankInput : UGUISingleton<U_TankInput>
         set
         {
             mPeriscopeOpen = value;
-            if (PeriscopeScreenMask != null) PeriscopeScreenMask.SetActive(value);
+            if (PeriscopeScreenMask != null)
+            {
+                PeriscopeScreenMask.SetActive(value);
+            }
         }
     }
 
@@ -66,14 +69,21 @@ public class U_TankInput : UGUISingleton<U_TankInput>
             SpSwitchBtn.onClick.AddListener(SpSwitchBtn_Click);
         }
 
-        if (PeriscopeBtn != null) PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
+        if (PeriscopeBtn != null)
+        {
+            PeriscopeBtn.onClick.AddListener(PeriscopeBtn_Click);
+        }
+
         if (SettingBtn != null)
         {
             SettingBtn.onClick.AddListener(SettingBtn_Click);
         }
 
         // A drag on the camera pad turns the camera.
-        if (CamPanel != null) CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
+        if (CamPanel != null)
+        {
+            CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
+        }
     }
 
     private void FireBtn_Click()
@@ -112,7 +122,10 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     private void PeriscopeBtn_Click()
     {
         PeriscopeOpen = !PeriscopeOpen;
-        if (OnPeriscopeClick != null) OnPeriscopeClick(PeriscopeOpen);
+        if (OnPeriscopeClick != null)
+        {
+            OnPeriscopeClick(PeriscopeOpen);
+        }
     }
 
     /// <summary>
@@ -125,8 +138,15 @@ public class U_TankInput : UGUISingleton<U_TankInput>
             Tutorial(t => t.CompleteStep(BattleTutorialPanel.TutorialType.Controller));
         }
 
-        if (OnPressMove != null) OnPressMove(press);
-        if (OnDragMove != null) OnDragMove(dir);
+        if (OnPressMove != null)
+        {
+            OnPressMove(press);
+        }
+
+        if (OnDragMove != null)
+        {
+            OnDragMove(dir);
+        }
     }
 
     /// <summary>
@@ -136,7 +156,9 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     {
         Vector2 dir = new Vector2(KeyAxis(KeyCode.LeftArrow, KeyCode.RightArrow), KeyAxis(KeyCode.DownArrow, KeyCode.UpArrow));
         if (dir != mKeyMove)
+        {
             DragMove(mKeyMove = dir, dir != Vector2.zero);
+        }
     }
 
     private static float KeyAxis(KeyCode minus, KeyCode plus)
@@ -147,7 +169,10 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     public void DragCam(Vector2 delta)
     {
         Tutorial(t => t.SetTurnTurret());
-        if (OnDragCam != null) OnDragCam(delta);
+        if (OnDragCam != null)
+        {
+            OnDragCam(delta);
+        }
     }
 
     /// <summary>
@@ -164,17 +189,26 @@ public class U_TankInput : UGUISingleton<U_TankInput>
 
     public void AttackCooling(float percent)
     {
-        if (AttackCoolMask != null) AttackCoolMask.fillAmount = percent;
+        if (AttackCoolMask != null)
+        {
+            AttackCoolMask.fillAmount = percent;
+        }
     }
 
     public void SPAttackCooling(float percent)
     {
-        if (SPAttackCoolMask != null) SPAttackCoolMask.fillAmount = percent;
+        if (SPAttackCoolMask != null)
+        {
+            SPAttackCoolMask.fillAmount = percent;
+        }
     }
 
     public void SpChangeCooling(float percent)
     {
-        if (SpChangeCoolMask != null) SpChangeCoolMask.fillAmount = percent;
+        if (SpChangeCoolMask != null)
+        {
+            SpChangeCoolMask.fillAmount = percent;
+        }
     }
 
     /// <summary>
@@ -182,20 +216,33 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     /// </summary>
     public void SetControlVisible(bool move, bool fire)
     {
-        if (MovePanel != null) MovePanel.SetActive(move);
-        if (FirePanel != null) FirePanel.SetActive(fire);
+        if (MovePanel != null)
+        {
+            MovePanel.SetActive(move);
+        }
+
+        if (FirePanel != null)
+        {
+            FirePanel.SetActive(fire);
+        }
     }
 
     public void OpenAllControlPanel()
     {
         SetControlVisible(true, true);
-        if (CamPanel != null) CamPanel.SetActive(true);
+        if (CamPanel != null)
+        {
+            CamPanel.SetActive(true);
+        }
     }
 
     public void HideAllControlPanel()
     {
         SetControlVisible(false, false);
-        if (CamPanel != null) CamPanel.SetActive(false);
+        if (CamPanel != null)
+        {
+            CamPanel.SetActive(false);
+        }
     }
 
     /// <summary>
@@ -205,18 +252,27 @@ public class U_TankInput : UGUISingleton<U_TankInput>
     {
         foreach (Button btn in new[] { FireBtn, SpFireBtn, SpSwitchBtn, PeriscopeBtn })
         {
-            if (btn != null) btn.interactable = enable;
+            if (btn != null)
+            {
+                btn.interactable = enable;
+            }
         }
     }
 
     public void ShowBeginnerTip(BeginnerInstruction.MissionType type)
     {
-        if (BeginnerTip != null) BeginnerTip.SetActive(type != BeginnerInstruction.MissionType.None);
+        if (BeginnerTip != null)
+        {
+            BeginnerTip.SetActive(type != BeginnerInstruction.MissionType.None);
+        }
     }
 
     public void SetMagnetNum(int num)
     {
-        if (MagnetText != null) MagnetText.text = num.ToString();
+        if (MagnetText != null)
+        {
+            MagnetText.text = num.ToString();
+        }
     }
 
     public void ShowBattleUI(bool visible)

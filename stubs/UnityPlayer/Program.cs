@@ -376,6 +376,8 @@ public static class UnityPlayer
 		{ "StagePositions.mRespawn", TeamSpawns },
 		// The player's tank, which the battle gives the camera (SetTank); the prefab holds none.
 		{ "TankCamera.MyTank", camera => Engine.Unset },
+		// The camera rig's agent is the battle's main camera (the drag turns the rig, the gun aims where its centre ray hits).
+		{ "TankCamera.m_AgentTs", camera => { var main = Child<Camera>(camera, "Main Camera"); main.tag = "MainCamera"; return main.transform; } },
 		// The camera manager added at run time (CameraMgr.Initialize) holds no orbits: SetCamOrbit takes the scene's.
 		{ "CameraMgr.m_UGuiCamOrbit", manager => Engine.Unset },
 		{ "CameraMgr.m_CamOrbit", manager => Engine.Unset },
@@ -883,9 +885,9 @@ public static class UnityPlayer
 			? System.Array.ConvertAll(names, name => (name.Contains('/') ? name.Split('/')[0] : null, FindType(name.Substring(name.IndexOf('/') + 1)))) : null;
 		foreach (var (scene, roots) in Scenes)
 			Engine.RegisterScene(scene, () => Build(roots));
-		// The map scenes (S010, ...): the main camera, the spawn positions and the stage root; the level loader (Prefab/LevelLoaderV3) comes with the match.
+		// The map scenes (S010, ...): the spawn positions and the stage root; the level loader (Prefab/LevelLoaderV3) comes with the match, the main camera with its camera rig.
 		foreach (var map in new[] { "S001", "S010", "S011", "S013", "S014", "S015" })
-			Engine.RegisterScene(map, () => Build(new[] { ("Main Camera", false, new[] { "UnityEngine.Camera" }), ("Position", false, new string[0]), ("SceneRoot", false, new[] { "Stage" }) }));
+			Engine.RegisterScene(map, () => Build(new[] { ("Position", false, new string[0]), ("SceneRoot", false, new[] { "Stage" }) }));
 	}
 
 	public static int Main(string[] args)

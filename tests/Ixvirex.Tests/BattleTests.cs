@@ -17,7 +17,7 @@ namespace Ixvirex.Tests
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
 		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
-		// revival with full armour, and at the end (a minute of the Judge's clock: Game sets the match length) the deaths in
+		// revival with full armour, after which its sub-weapon and its gun fire again and a shot hits the AI, and at the end (a minute of the Judge's clock: Game sets the match length) the deaths in
 		// the player's row of the result. It is a new account's first battle: the HUD opens the battle tutorial on its turret
 		// step, which the camera's turn ends for the move's.
 		[Fact]
@@ -65,6 +65,32 @@ namespace Ixvirex.Tests
 				Assert.Equal(tank.MaxHp, tank.HP);
 				// The Judge's loudspeaker announced the battle's first kill on the HUD.
 				Assert.Equal("<color=#ff0000>AI</color> drew first blood!", MonoSingleton<U_BattleMsgManager>.Instance.BroadcastLabel.text);
+				// The revived tank fires again: the sub-weapon's shot takes one of its three (the respawn screen's count).
+				dfLabel count = Engine.FindByPath("TankUI(Clone)/m_Slot0/m_ItemPrefab(Clone)/SpWeapoNum").GetComponent<dfLabel>();
+				Assert.Equal("3 / 3", count.Text);
+				Game.Player("click TankUI(Clone)/SpFireBtn");
+				Play(() => watch(count.Text == "2 / 3"), 5, "the sub-weapon's shot");
+				// The player drags the camera onto the AI (0.3 degrees a pixel) and fires while the screen's centre, where the gun
+				// turns to, is on it, until a shot hits: the Judge takes the AI's armour down.
+				global::Tank enemy = Array.Find(UnityEngine.Object.FindObjectsOfType<global::Tank>(), other => other != tank);
+				float turned = 0f;
+				Play(() =>
+				{
+					if (tank.IsAlive && Time.time > turned)
+					{
+						Vector3 to = enemy.Trans.position - TankCamera.Instance.Trans.position;
+						int pixels = Mathf.RoundToInt(Mathf.DeltaAngle(TankCamera.Instance.Trans.eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg) / 0.3f);
+						if (Vector3.Distance(TankCamera.Instance.CameraRaycastPoint, enemy.Trans.position) < 1f)
+						{
+							if (tank.FireBehaviour.FillComplete)
+								Game.Player("click TankUI(Clone)/FireBtn");
+						}
+						else
+							Game.Player("drag TankUI(Clone)/CamPanel " + pixels + " 0");
+						turned = Time.time + 0.5f;
+					}
+					return watch(enemy.HP < enemy.MaxHp);
+				}, 30, "the player's hit on the AI");
 				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
 				var result = U_ResultComplete.Instance.MyPerformancePanel;
