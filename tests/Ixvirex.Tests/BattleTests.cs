@@ -17,9 +17,10 @@ namespace Ixvirex.Tests
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
 		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
-		// revival with full armour, after which its sub-weapon and its gun fire again and a shot hits the AI, and at the end (a minute of the Judge's clock: Game sets the match length) the deaths in
-		// the player's row of the result. It is a new account's first battle: the HUD opens the battle tutorial on its turret
-		// step, which the camera's turn ends for the move's.
+		// revival with full armour, after which its sub-weapon and its gun fire again and a shot hits the AI, and at the end
+		// (a minute of the Judge's clock: Game sets the match length) the deaths in the player's row of the result. It is a
+		// new account's first battle: the HUD opens the battle tutorial on its turret step, which the camera's turn ends for
+		// the move's.
 		[Fact]
 		public void ABattleWithTheJudgeEndsWithItsFiguresInTheResultRow()
 		{
