@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The uGUI battle HUD root: hidden until the player's own tank is set up (TankNetwork calls
-/// StartUI, which also starts the battle tutorial), with the panels that the battle tutorial prompts are added to.
+/// StartUI, which sets up its parts and starts the battle tutorial), with the panels that the battle tutorial prompts are added to.
 /// </summary>
 public class U_TankUIManager : UGUISingleton<U_TankUIManager>
 {
@@ -18,6 +18,8 @@ public class U_TankUIManager : UGUISingleton<U_TankUIManager>
     public void StartUI()
     {
         ObjectEnable = true;
+        foreach (I_BattleUIBase part in GetComponentsInChildren<I_BattleUIBase>(true))
+            part.Initial();
         // The battle tutorial, once a battle: its steps in an account's first battle (no play time on the
         // session's career and no game played since), its tips in a later one.
         if (!global::BattleTutorialPanel.isOpen)

@@ -55,6 +55,8 @@ namespace Ixvirex.Tests
 				Play(() => watch(tank.HP < tank.MaxHp), 60, "a hit from the AI");
 				TankDataElement ai = GameDataDownloader.TankData["9001"];
 				Assert.Equal(ai.Armor - (int)ai.Power, tank.HP);
+				// The HUD's match timer counts down the minute.
+				Assert.Matches("^00:[0-5][0-9]$", UGUISingleton<U_GameInfoUI>.Instance.GameTimeUI.TimeText.text);
 				// A drag on the HUD's camera pad turns the player's camera.
 				float before = TankCamera.Instance.Trans.eulerAngles.y;
 				Game.Player("drag TankUI(Clone)/CamPanel 300 0");
@@ -72,11 +74,13 @@ namespace Ixvirex.Tests
 				Game.Player("click TankUI(Clone)/SpFireBtn");
 				Play(() => watch(count.Text == "2 / 3"), 5, "the sub-weapon's shot");
 				// The player drags the camera onto the AI (0.3 degrees a pixel) and fires while the screen's centre, where the gun
-				// turns to, is on it, until a shot hits: the Judge takes the AI's armour down.
+				// turns to, is on it, until a shot hits: the Judge takes the AI's armour down. The crosshair shows while the gun is on it.
 				global::Tank enemy = Array.Find(UnityEngine.Object.FindObjectsOfType<global::Tank>(), other => other != tank);
 				float turned = 0f;
+				bool sighted = false;
 				Play(() =>
 				{
+					sighted |= UGUISingleton<U_FrontSight>.Instance.IsVisible;
 					if (tank.IsAlive && Time.time > turned)
 					{
 						Vector3 to = enemy.Trans.position - TankCamera.Instance.Trans.position;
@@ -92,6 +96,7 @@ namespace Ixvirex.Tests
 					}
 					return watch(enemy.HP < enemy.MaxHp);
 				}, 30, "the player's hit on the AI");
+				Assert.True(sighted, "the crosshair on the AI");
 				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
 				var result = U_ResultComplete.Instance.MyPerformancePanel;

@@ -65,7 +65,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		readonly List<Vector3> points = new List<Vector3>();
+		// A new line has two points, as in Unity.
+		readonly List<Vector3> points = new List<Vector3> { Vector3.zero, Vector3.zero };
 
 		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
