@@ -17,8 +17,8 @@ namespace Ixvirex.Tests
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
 		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
-		// revival with full armour, after which its sub-weapon and its gun fire again and a shot hits the AI, and at the end
-		// (a minute of the Judge's clock: Game sets the match length) the deaths in the player's row of the result. It is a
+		// revival with full armour, after which its sub-weapon and its gun fire again and its shots kill the AI, and at the end
+		// (a minute of the Judge's clock: Game sets the match length) the deaths, the kill and its score in the player's row of the result. It is a
 		// new account's first battle: the HUD opens the battle tutorial on its turret step, which the camera's turn ends for
 		// the move's.
 		[Fact]
@@ -78,7 +78,7 @@ namespace Ixvirex.Tests
 				global::Tank enemy = Array.Find(UnityEngine.Object.FindObjectsOfType<global::Tank>(), other => other != tank);
 				float turned = 0f;
 				bool sighted = false;
-				Play(() =>
+				Func<Func<bool>, Func<bool>> aimUntil = done => () =>
 				{
 					sighted |= UGUISingleton<U_FrontSight>.Instance.IsVisible;
 					if (tank.IsAlive && Time.time > turned)
@@ -94,14 +94,19 @@ namespace Ixvirex.Tests
 							Game.Player("drag TankUI(Clone)/CamPanel " + pixels + " 0");
 						turned = Time.time + 0.5f;
 					}
-					return watch(enemy.HP < enemy.MaxHp);
-				}, 30, "the player's hit on the AI");
+					return watch(done());
+				};
+				Play(aimUntil(() => enemy.HP < enemy.MaxHp), 30, "the player's hit on the AI");
 				Assert.True(sighted, "the crosshair on the AI");
+				// More hits kill the AI: the kill is the player's score in its row.
+				Play(aimUntil(() => enemy.IsDeath), 30, "the player's kill of the AI");
 				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
 				var result = U_ResultComplete.Instance.MyPerformancePanel;
 				Play(() => result.DeadText.text != "", 20, "the player's row");
 				Assert.Equal(deaths.ToString(), result.DeadText.text);
+				Assert.Equal("1", result.KillText.text);
+				Assert.NotEqual("0", result.ScoreText.text);
 			}
 			finally
 			{
