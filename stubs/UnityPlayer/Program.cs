@@ -353,6 +353,10 @@ public static class UnityPlayer
 			{ typeof(BattlePowerElement).GetField("m_Index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rows[i], i); rows[i].gameObject.SetActive(false); rows[i].gameObject.SetActive(true); }
 			return rows; } },
 		{ "TacticsBattleRanking.m_RankingElementPrefab", ranking => Child<BattleRecordRankingPanel>(ranking, "m_RankingElementPrefab").gameObject },
+		// The pages' own retry windows and tip: each page hides them when it is switched off, and the record above is none of them.
+		{ "TacticsBattleResult.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
+		{ "TacticsBattleRanking.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
+		{ "TacticsBattleReward.m_TipPanel", page => Child<PanelEx>(page, "m_TipPanel") },
 		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },

@@ -134,8 +134,9 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/BattleRecord/m_RankingPage/m_MyRankingPanel/m_PlayerNameText") == account.Nick, 10, "the ranking");
 			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_RankingPage").GetComponentsInChildren<BattleRecordRankingPanel>().Length > 1);
-			// The power page lists each tier's threshold (scoreMatch's FFP rows), the highest first.
+			// The power page, the record still open, lists each tier's threshold (scoreMatch's FFP rows), the highest first.
 			Game.Player("click TacticsCanvas/BattleRecord/PowerToggle");
+			Assert.True(Engine.FindByPath("TacticsCanvas/BattleRecord/m_PowerPage").GetComponent<Canvas>().enabled);
 			Assert.Equal("4000", Game.Text("TacticsCanvas/BattleRecord/m_PowerPage/m_BattlePowerElement0/m_BattlePowerValueText"));
 			Assert.Equal("3600", Game.Text("TacticsCanvas/BattleRecord/m_PowerPage/m_BattlePowerElement1/m_BattlePowerValueText"));
 		}
