@@ -224,7 +224,7 @@ public static class UnityPlayer
 		{ "InvitePage1.m_StepList", page => System.Array.ConvertAll(Children<UnityEngine.UI.Image>(page, "m_Step", 3), step => { var reward = new Ixvirex.Tank.UI.V3.InvitePage1.StepReward();
 			typeof(Ixvirex.Tank.UI.V3.InvitePage1.StepReward).GetField("m_CheckSp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reward, Child<UnityEngine.UI.Image>(step, "m_CheckSp")); return reward; }) },
 		// The coupon's shop button label, a text key the prefab's TextLocalizer turns into its text.
-		{ "CouponUGUI.m_RightBtnText", coupon => { var label = Child<UnityEngine.UI.Text>(coupon, "m_RightBtnText"); label.text = "btn005"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
+		{ "CouponUGUI.m_RightBtnText", coupon => LocalizedLabel(coupon, "m_RightBtnText", "btn005") },
 		// Labels the code turns on whose text the prefab holds as a text key: the register form's errors, the search's and the empty friend
 		// list's tips, the room pad's opening tip, the empty inbox's, the troop screen's line shown when the formation goes to battle.
 		{ "RegisterUI.m_PasswordError", form => LocalizedLabel(form, "m_PasswordError", "lgi016") },
@@ -345,7 +345,7 @@ public static class UnityPlayer
 		{ "OptionButtonPosition.m_Canvas", ClosedRootCanvas },
 		{ "OptionButtonPosition.m_GraphicEx", ClosedRaycaster },
 		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
-		{ "TroopsArrangeUI.m_ConfirmTipText", ui => { var label = Child<UnityEngine.UI.Text>(ui, "m_ConfirmTipText"); label.text = "war081"; label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>(); return label; } },
+		{ "TroopsArrangeUI.m_ConfirmTipText", ui => LocalizedLabel(ui, "m_ConfirmTipText", "war081") },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
