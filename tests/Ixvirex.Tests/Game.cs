@@ -73,7 +73,8 @@ namespace Ixvirex.Tests
 		}
 
 		// After the login the lobby opens on its announcements (lobby_banner), then on what its queue shows next (a level's
-		// unlocks, the special offer, the news page); the player closes each with the back key until the mode cards are on top.
+		// unlocks, the special offer, the news page); the player closes each with the back key until the mode cards are on top, and
+		// waits for the cards to come in (a click during their show animation does nothing).
 		static void OpenLobby(Func<bool> loggedIn)
 		{
 			RunUntil(() => Application.loadedLevelName == "NewLobby" && loggedIn() && UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
@@ -82,6 +83,7 @@ namespace Ixvirex.Tests
 				Player("press Escape");
 				Frames(30);
 			}
+			RunUntil(() => !SingleModeUI.Instance.IsOpen || !SingleModeUI.Instance.ShowAnimation, 5, "the mode cards");
 		}
 
 		/// <summary>Starts the program afresh and logs out from the lobby's options, up to the login panel.</summary>
