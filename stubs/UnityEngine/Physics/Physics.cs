@@ -126,11 +126,11 @@ namespace UnityEngine
 		}
 		public static bool GetIgnoreCollision(Collider collider1, Collider collider2) { return ignoredPairs.Contains((collider1, collider2)); }
 
-		// The nearest hit of a ray that skips the colliders belonging to one body.
-		internal static bool RaycastExcept(Rigidbody body, Ray ray, float maxDistance, out RaycastHit hitInfo)
+		// The nearest hit of a ray on ground: a collider of no body (a body, as a dead tank parked under the map, carries none).
+		internal static bool RaycastGround(Ray ray, float maxDistance, out RaycastHit hitInfo)
 		{
 			List<RaycastHit> hits = Cast(ray, 0f, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
-			hits.RemoveAll(h => h.collider.attachedRigidbody == body);
+			hits.RemoveAll(h => h.collider.attachedRigidbody != null);
 			return First(hits, out hitInfo);
 		}
 

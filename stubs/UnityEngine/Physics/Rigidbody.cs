@@ -53,14 +53,14 @@ namespace UnityEngine
 		public void WakeUp() { sleeping = false; }
 		public bool IsSleeping() { return sleeping; }
 
-		// One physics step: forces, gravity (only over something to land on), drag, then the move.
+		// One physics step: forces, gravity (only over ground to land on), drag, then the move.
 		internal void Step(float deltaTime)
 		{
 			if (isKinematic || sleeping || !gameObject.activeInHierarchy) { pendingAcceleration = Vector3.zero; return; }
 			Vector3 v = velocity + pendingAcceleration * deltaTime;
 			pendingAcceleration = Vector3.zero;
 			RaycastHit ground = new RaycastHit();
-			bool groundBelow = useGravity && Physics.RaycastExcept(this, new Ray(transform.position, Vector3.down), float.PositiveInfinity, out ground);
+			bool groundBelow = useGravity && Physics.RaycastGround(new Ray(transform.position, Vector3.down), float.PositiveInfinity, out ground);
 			if (groundBelow) v += Physics.gravity * deltaTime;
 			v *= Mathf.Clamp01(1f - drag * deltaTime);
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
