@@ -55,8 +55,9 @@ namespace Ixvirex.Tests
 				Play(() => watch(tank.HP < tank.MaxHp), 60, "a hit from the AI");
 				TankDataElement ai = GameDataDownloader.TankData["9001"];
 				Assert.Equal(ai.Armor - (int)ai.Power, tank.HP);
-				// The HUD's match timer counts down the minute.
+				// The HUD's match timer counts down the minute, and its titles name the teams.
 				Assert.Matches("^00:[0-5][0-9]$", UGUISingleton<U_GameInfoUI>.Instance.GameTimeUI.TimeText.text);
+				Assert.Equal("Enemy team", UGUISingleton<U_GameInfoUI>.Instance.OtherGameInfo.TitleText.text);
 				// A drag on the HUD's camera pad turns the player's camera.
 				float before = TankCamera.Instance.Trans.eulerAngles.y;
 				Game.Player("drag TankUI(Clone)/CamPanel 300 0");
