@@ -350,10 +350,8 @@ public static class UnityPlayer
 		{ "TacticsBattleRecord.m_Toggles", WarRecordToggles },
 		{ "TacticsBattleRecord.m_TogglePages", record => new PanelEx[] { Child<TacticsBattleResult>(record, "m_WorldStatusPage"), Child<TacticsBattleRanking>(record, "m_RankingPage"),
 			Child<TacticsBattleReward>(record, "m_RewardPage"), Child<TacticsBattlePower>(record, "m_PowerPage") } },
-		// Each power tier's row with its tier in its m_Index, woken again to read it.
-		{ "TacticsBattlePower.m_BattlePowerElements", power => { var rows = Children<BattlePowerElement>(power, "m_BattlePowerElement", 24); for (int i = 0; i < rows.Length; i++)
-			{ typeof(BattlePowerElement).GetField("m_Index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rows[i], i); rows[i].gameObject.SetActive(false); rows[i].gameObject.SetActive(true); }
-			return rows; } },
+		// Each power tier's row with its tier in its m_Index.
+		{ "TacticsBattlePower.m_BattlePowerElements", power => IndexedChildren<BattlePowerElement>(power, "m_BattlePowerElement", 24, "m_Index") },
 		{ "TacticsBattleRanking.m_RankingElementPrefab", ranking => Child<BattleRecordRankingPanel>(ranking, "m_RankingElementPrefab").gameObject },
 		// The pages' own retry windows and tip: each page hides them when it is switched off, and the record above is none of them.
 		{ "TacticsBattleResult.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
@@ -586,21 +584,24 @@ public static class UnityPlayer
 		return spawns;
 	}
 
-	// A side's panel for each of the two sides (name0, name1), its side set in its m_Team before it and its parts wake.
-	static T[] TeamPanels<T>(Component owner, string name) where T : Component
+	// A prefab's list of like children (name0, name1, ...), each one's place set in its field before it and its parts wake.
+	static T[] IndexedChildren<T>(Component owner, string name, int count, string field) where T : Component
 	{
-		var panels = new T[2];
+		var panels = new T[count];
 		for (int i = 0; i < panels.Length; i++)
 		{
 			var go = new GameObject(name + i);
 			go.SetActive(false);
 			go.transform.SetParent(owner.transform, false);
 			panels[i] = go.AddComponent<T>();
-			typeof(T).GetField("m_Team", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panels[i], i);
+			typeof(T).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panels[i], i);
 			go.SetActive(true);
 		}
 		return panels;
 	}
+
+	// A side's panel for each of the two sides (name0, name1), its side in its m_Team.
+	static T[] TeamPanels<T>(Component owner, string name) where T : Component => IndexedChildren<T>(owner, name, 2, "m_Team");
 
 	// A map's spawn spots: three per team (0 and 1), the teams 100 apart facing each other.
 	static object TeamSpawns(Component positions)
@@ -663,8 +664,7 @@ public static class UnityPlayer
 	// A label whose text the prefab holds as a text key, which its TextLocalizer turns into the text.
 	static UnityEngine.UI.Text LocalizedLabel(Component owner, string name, string key)
 	{
-		var label = Child<UnityEngine.UI.Text>(owner, name);
-		label.text = key;
+		var label = PlainLabel(owner, name, key);
 		label.gameObject.AddComponent<UnityEngine.UI.TextLocalizer>();
 		return label;
 	}
