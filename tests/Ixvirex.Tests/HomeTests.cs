@@ -197,7 +197,7 @@ namespace Ixvirex.Tests
 			Assert.False(Engine.FindByPath(page + "m_SubmitBtn").activeSelf);
 		}
 
-		// Job 27: the invite window opens on the player's own code and the count of players who entered it (a friend's entry counts),
+		// The invite window opens on the player's own code and the count of players who entered it (a friend's entry counts),
 		// its first reward step reached at 3; its Facebook and Line shares reach the Android host with the code.
 		[Fact]
 		public void TheInviteWindowOpensOnTheOwnCodeAndSharesIt()
