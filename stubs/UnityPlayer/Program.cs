@@ -231,6 +231,9 @@ public static class UnityPlayer
 		{ "RegisterUI.m_ConfirmError", form => LocalizedLabel(form, "m_ConfirmError", "lgi017") },
 		{ "RegisterUI.m_eMailError", form => LocalizedLabel(form, "m_eMailError", "lgi018") },
 		{ "RegisterUI.m_DateError", form => LocalizedLabel(form, "m_DateError", "lgi019") },
+		// The register form's gender (male, female), one radio group.
+		{ "RegisterUI.m_Male", form => GroupToggle(form, "m_Male", "SexGroup") },
+		{ "RegisterUI.m_Female", form => GroupToggle(form, "m_Female", "SexGroup") },
 		{ "SearchPage.m_NoPlayerTip", page => LocalizedLabel(page, "m_NoPlayerTip", "F10050") },
 		{ "FriendListPage.m_NoFriendTip", page => LocalizedLabel(page, "m_NoFriendTip", "F10051") },
 		{ "NumberPadUI.m_TipsText", pad => LocalizedLabel(pad, "m_TipsText", "inf090") },
