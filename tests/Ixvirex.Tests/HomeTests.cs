@@ -109,8 +109,8 @@ namespace Ixvirex.Tests
 		}
 
 		// The profile shows the player. The server refuses a one-letter name with a code, which the alert shows as its text (the
-		// server's error replies), and takes no fee; a random name taken for the fee becomes the player's name; without the fee
-		// the client asks to buy gold and sends nothing.
+		// server's error replies), and takes no fee; a random name taken for the fee becomes the player's name (the account page
+		// behind shows it too); without the fee the client asks to buy gold and sends nothing.
 		[Fact]
 		public void TheProfileRenamesThePlayerForItsFee()
 		{
@@ -129,6 +129,7 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Profile + "ChangeNameBtn");
 			Assert.Equal("You are now " + name + "!", Game.Text(Profile + "MessageLabel"));
 			Assert.Equal(name, Game.Text("Lobby/m_Info/Name"));
+			Assert.Equal(name, Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_NicknameText"));
 			Assert.Equal(0, Client.Instance.SessionInfo.Cash);
 
 			Game.Player("click " + Profile + "RandomNameButton");

@@ -66,8 +66,8 @@ namespace Ixvirex.Tests
 			Assert.Equal((int)emLoginType.Facebook, PlayerPrefs.GetInt("loginType"));
 		}
 
-		// A trial player who applied to a legion that vets its applicants registers from the profile's account page; the legion
-		// window still shows the application to the new account.
+		// A trial player who applied to a legion that vets its applicants registers from the profile's account page, which then shows
+		// the new account with no Register button; the legion window still shows the application to the new account.
 		[Fact]
 		public void RegistrationTurnsTheTrialIntoAnAccount()
 		{
@@ -85,6 +85,8 @@ namespace Ixvirex.Tests
 				Game.Player("type " + form + field + " " + text);
 			Game.Player("click " + form + "m_SignUpBtn");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Account == guest + "@an", 20, "the new account");
+			Assert.Equal(guest + "@an", Game.Text("Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_AccountText"));
+			Assert.False(Engine.FindByPath("Lobby/UITop/PersonalInfoUI(Clone)/AccountUI/m_RegisterBtn").activeSelf);
 			Game.Player("press Escape");
 			Game.Player("press Escape");
 			Game.Player("click Lobby/m_MainMenu/GuildBtn");

@@ -23,6 +23,31 @@ namespace Ixvirex.Tank.UI.V3
             m_LogoutBtn.onClick.AddListener(() => { SoundMgr.ClickSound(); Logout(); });
             // The name and flag change, as the old account page's edit button opened it.
             m_EditBtn.onClick.AddListener(() => { SoundMgr.ClickSound(); U_CreateProfileUI.Open(); });
+            // The page follows a rename and a registration made while it is open, as the old account page did.
+            Client.Instance.OnUpdateNameAndFlag += OnUpdateNameAndFlag;
+            Client.Instance.OnTrialToRegular += TrialToRegularHandler;
+        }
+
+        private void OnDestroy()
+        {
+            Client.Instance.OnUpdateNameAndFlag -= OnUpdateNameAndFlag;
+            Client.Instance.OnTrialToRegular -= TrialToRegularHandler;
+        }
+
+        private void OnUpdateNameAndFlag(bool success, string nickName, string flag, string errMsg)
+        {
+            if (success)
+                m_NicknameText.text = nickName;
+        }
+
+        private void TrialToRegularHandler(bool success, string msg, string account, string status)
+        {
+            if (!success)
+                return;
+            // No trial any more, so the page shown again keeps its Register button hidden.
+            Client.Instance.IsTrialLogin = false;
+            m_AccountText.text = account;
+            Utility.SetActive(m_RegisterBtn, false);
         }
 
         /// <summary>Fills the page; openBinding also opens the account binding panel.</summary>
