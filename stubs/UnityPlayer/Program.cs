@@ -234,6 +234,10 @@ public static class UnityPlayer
 		// The register form's gender (male, female), one radio group.
 		{ "RegisterUI.m_Male", form => GroupToggle(form, "m_Male", "SexGroup") },
 		{ "RegisterUI.m_Female", form => GroupToggle(form, "m_Female", "SexGroup") },
+		// The binding page's line shown once a login is linked, and the update download screen's title (shown before the tables
+		// download: the app's own text).
+		{ "AccountBinding.AccountIsBound", binding => LocalizedLabel(binding, "AccountIsBound", "inf209") },
+		{ "ApkDownloadUI.m_TitleText", ui => LocalizedLabel(ui, "m_TitleText", "lgi014") },
 		{ "SearchPage.m_NoPlayerTip", page => LocalizedLabel(page, "m_NoPlayerTip", "F10050") },
 		{ "FriendListPage.m_NoFriendTip", page => LocalizedLabel(page, "m_NoFriendTip", "F10051") },
 		{ "NumberPadUI.m_TipsText", pad => LocalizedLabel(pad, "m_TipsText", "inf090") },
