@@ -12,7 +12,7 @@ using UnityEngine;
 /// one column per language, named as dfLanguageCode names them (en_US, zh_TW, th_TH, RU), e.g.
 ///     key,en_US,zh_TW
 ///     cnt001,Loading,讀取中
-///     tip004,"Tip: aim for the tracks, they break first",...
+///     tip004,"Aim for the tracks, they break first",...
 /// Texts may hold string.Format placeholders ({0}); a line break inside a text is written as a
 /// quoted newline. The language used is en_US when the table has it, else the first language
 /// column; an empty cell falls back to the first language column. A key with no text gives the
