@@ -16,17 +16,22 @@ namespace Ixvirex.Tests
 			Assert.NotEqual("cnt001", Localization2.instance.Get("cnt001"));
 		}
 
-		// The loading screen's first text is the app's own (its Resources): on a first start no table is downloaded yet. Its download
-		// warning waits hidden, with its texts, for a download that fails.
+		// With no connection the table list's download fails and the loading screen shows its warning; its button retries, and
+		// with the connection back the tables come and the login opens.
 		[Fact]
-		public void TheLoadingScreenShowsItsTextBeforeTheTablesCome()
+		public void AFailedTableDownloadShowsTheWarningWhoseButtonRetries()
 		{
-			typeof(Localization2).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			Game.Restart();
-			Assert.Equal("Loading...", Game.Text("Load/m_LoadingProgressLabel"));
-			Assert.Equal(0f, Engine.FindByPath("Load/m_Warning").GetComponent<CanvasGroup>().alpha);
-			Assert.NotEqual("", Game.Text("Load/m_Warning/m_TitleLabel"));
-			Assert.NotEqual("", Game.Text("Load/m_Warning/m_MessageLabel"));
+			var server = new System.Uri("http://127.0.0.1:" + Game.Server.HttpPort);
+			var proxy = (System.Net.WebProxy)System.Net.Http.HttpClient.DefaultProxy;
+			proxy.Address = new System.Uri("http://127.0.0.1:1");
+			try
+			{
+				Game.Restart();
+				Game.RunUntil(() => Engine.FindByPath("Load/m_Warning")?.GetComponent<CanvasGroup>().alpha == 1f, 10, "the warning");
+			}
+			finally { proxy.Address = server; }
+			Game.Player("click Load/m_Warning/m_Button");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLogin", 30, "the login scene");
 		}
 
 		[Fact]
