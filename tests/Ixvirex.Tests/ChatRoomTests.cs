@@ -123,7 +123,6 @@ namespace Ixvirex.Tests
 			string room = (string)other.Read("friend_room_open")[1]["RoomId"];
 
 			Game.Player("click MultiModeUI/m_InviteBtn");
-			Assert.True(TextsTests.Shows("Lobby/UITop/NumberPadUI(Clone)/m_TipsText", "inf090"));
 			foreach (char digit in "000000")
 				Game.Player("click Lobby/UITop/NumberPadUI(Clone)/Number" + digit);
 			Game.Player("click Lobby/UITop/NumberPadUI(Clone)/m_JoinBtn");

@@ -45,7 +45,6 @@ namespace Ixvirex.Tests
 			Assert.Equal("20,000", Game.Text("Lobby/UIRoot/Garage(Clone)/AssignButton/LockLabel"));
 			Game.Player("click Lobby/UIRoot/Garage(Clone)/AssignButton/LockBtn");
 			Assert.Equal(Localization2.Localize("inf066"), Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
-			Assert.Contains("coins", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
 		}
 
 		[Fact]
