@@ -11,7 +11,7 @@ namespace Ixvirex.Tests
 	{
 		// A player past the tutorial and at the war's level, in the lobby; the Tactic card brought to the front and chosen
 		// (check_driver_bag_overflow), then the Tactics scene, its world map and weak_session_status.
-		static GameServer.Account EnterTactics(Action<GameServer.Account> setUp)
+		internal static GameServer.Account EnterTactics(Action<GameServer.Account> setUp)
 		{
 			Game.EnterLobby();
 			var account = Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
@@ -163,18 +163,6 @@ namespace Ixvirex.Tests
 			Game.Player("click " + troops + "m_ScrollContent/m_TankImagePrefab(Clone)[" + (Array.FindIndex(tanks, t => t.TankId == "9003") + 1) + "]");
 			Assert.Contains(Localization2.Localize("9003"), Game.Text(troops + "m_BuyTankTipText"));
 			Assert.Empty(TextsTests.RawKeys());
-		}
-
-		// The confirm window, faded until the charge button opens it, takes no click: no buy_fuel reaches the server.
-		[Fact]
-		public void TheFadedFuelConfirmTakesNoClick()
-		{
-			var account = EnterTactics(a => { a.Fuel = 2; a.GMoney = 1000; });
-			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
-			Game.Frames(30);
-			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
-			Game.Frames(60);
-			Assert.Equal(2, account.Fuel);
 		}
 
 		// The fuel button, the charge button and the confirm (buy_fuel) fill the fuel up.

@@ -72,6 +72,35 @@ namespace Ixvirex.Tests
 			Assert.Equal(cash - 10, Account.Cash);
 		}
 
+		// Refused purchases change nothing: the war's fuel, its gold spent elsewhere since the fill-up was offered, shows the server's
+		// reason (war106); the magnets' renewal without the gold opens the store instead; there the web page's purchase left unpaid
+		// shows the failure (iap109).
+		[Fact]
+		public void RefusedPurchasesShowWhyAndChangeNothing()
+		{
+			var account = LootTacticsTests.EnterTactics(a => { a.Fuel = 0; a.GMoney = 1000; });
+			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_MagnetButton");
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ChargeButton");
+			Game.Frames(30);
+			account.GMoney = 0;
+			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
+			Game.RunUntil(() => Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") == string.Format(Localization2.instance.Get("war106"), "Not enough money."), 10, "the fuel refusal");
+			Assert.Equal(0, account.Fuel);
+
+			account = Game.Relogin(a => { a.Rob = 2; a.Cash = 5; });
+			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
+			Game.RunUntil(() => V3.SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the renewal's price");
+			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
+			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.IAP_MANAGER) && V3.IapDatabase.HasData, 5, "the store");
+			Game.Player("click " + Shop + "m_IapSelector/m_PaymentOption/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_Button");
+			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.GetLang("iap109"), 5, "the unpaid purchase");
+			Game.Frames(10);
+			Assert.Equal(2, account.Rob);
+			Assert.Equal(5, account.Cash);
+		}
+
 		// A VIP player (the session's vip_expire) gets the VIP button, which opens the VIP screen counting down.
 		[Fact]
 		public void VipButtonOpensTheVipScreenWhileVipLasts()
