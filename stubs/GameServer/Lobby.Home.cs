@@ -442,15 +442,17 @@ namespace GameServer
 			Money(c);
 		}
 
-		// The daily random missions follow the account's battles and kills; "flag" 0 running, 1 can take, 2 taken (the client's MissionFlag).
+		// The daily random missions follow the account's battles, kills and wins (its Counter) since each started (MissionStart);
+		// "flag" 0 running, 1 can take, 2 taken or given up (the client's MissionFlag.WaitNewMission).
+		static readonly (string Id, int Difficult, string Stat, int Condition, string Reward)[] DayGoals =
+			{ ("day_battle", 1, "Battles", 3, "M03"), ("day_kill", 2, "Kills", 5, "M04"), ("day_win", 3, "Win", 2, "M05") };
 		List<Dictionary<string, object>> DayMissionList(Account a)
 		{
-			var goals = new[] { ("day_battle", 1, a.Battles, 3, "M03"), ("day_kill", 2, a.Kills, 5, "M04"), ("day_win", 3, a.Win, 2, "M05") };
-			return goals.Select(g => new Dictionary<string, object>
+			return DayGoals.Select(g => (g, num: Counter(a, g.Stat) - a.MissionStart.GetValueOrDefault(g.Id))).Select(m => new Dictionary<string, object>
 			{
-				{ "m_id", g.Item1 }, { "difficult", g.Item2 }, { "num", Math.Min(g.Item3, g.Item4) }, { "condition", g.Item4 }, { "money", MissionCash },
-				{ "flag", a.DoneMissions.Contains(g.Item1) ? 2 : g.Item3 >= g.Item4 ? 1 : 0 }, { "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
-				{ "giftbox_id1", g.Item5 }, { "reset_flag", 0 }, { "link_page", 15 },
+				{ "m_id", m.g.Id }, { "difficult", m.g.Difficult }, { "num", Math.Min(m.num, m.g.Condition) }, { "condition", m.g.Condition }, { "money", MissionCash },
+				{ "flag", a.DoneMissions.Contains(m.g.Id) ? 2 : m.num >= m.g.Condition ? 1 : 0 }, { "time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+				{ "giftbox_id1", m.g.Reward }, { "reset_flag", 0 }, { "link_page", 15 },
 			}).ToList();
 		}
 
@@ -483,22 +485,26 @@ namespace GameServer
 		}
 
 		// Giving a mission up marks it taken without its reward; finish_give_up_mission_by_cash costs cash (a mission's "money") for a
-		// new one in the place of one given up (the goal running again). One whose reward was taken is not given again.
+		// new one in the place of one waiting (given up or taken), counting from then.
 		const int MissionCash = 5;
 		void GiveUpMission(Connection c, JArray args, string reply, int cash)
 		{
 			var mission = DayMissionList(c.Account).FirstOrDefault(m => (int)m["difficult"] == IntArg(args, 0));
-			string id = (string)mission?["m_id"], givenUp = id + " given up";
-			// Finished by cash: only a mission given up; given up: one neither taken nor given up.
-			bool open = mission != null && (cash > 0 ? c.Account.DoneMissions.Contains(givenUp) : (int)mission["flag"] != 2);
+			string id = (string)mission?["m_id"];
+			// Finished by cash: a mission waiting; given up: one neither taken nor given up.
+			bool open = mission != null && (cash > 0) == ((int)mission["flag"] == 2);
 			if (!open)
 				c.Send(reply, new object[] { 0, "No such mission." });
 			else if (!Pay(c.Account, 1, cash))
 				c.Send(reply, new object[] { 0, NoMoney });
 			else
 			{
-				if (cash > 0) c.Account.DoneMissions.ExceptWith(new[] { id, givenUp });
-				else c.Account.DoneMissions.UnionWith(new[] { id, givenUp });
+				if (cash == 0) c.Account.DoneMissions.Add(id);
+				else
+				{
+					c.Account.DoneMissions.Remove(id);
+					c.Account.MissionStart[id] = Counter(c.Account, DayGoals.First(g => g.Id == id).Stat);
+				}
 				c.Send(reply, new object[] { 1, "" });
 				if (cash > 0) Money(c);
 			}

@@ -44,6 +44,7 @@ namespace GameServer
 		public int LastPlay; // the unix time of its last login, a friend row's last online
 		public List<Goal> Activities = new List<Goal>(); // the activities the mission window's first page lists
 		public DateTime PettyGiftEnd = DateTime.Now.AddDays(1); // the petty gift pack is on sale until then (a day from the account's start) while nothing is paid
+		public Dictionary<string, int> MissionStart = new Dictionary<string, int>(); // a day mission started anew: its counter then, which it counts from
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }

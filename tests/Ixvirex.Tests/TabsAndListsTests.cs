@@ -64,11 +64,11 @@ namespace Ixvirex.Tests
 
 		// The mission window's lists: an achievement reached and a daily mission done show their rewards and are taken for that money,
 		// another given up, its new one counted down and offered for gold; the daily page shows how many of the day's missions are done: of three battles, five kills and two wins,
-		// the three battles, and the day's reward. Only the given-up one's new mission is sold (a taken reward is not paid again).
+		// the three battles, and the day's reward.
 		[Fact]
 		public void TheMissionWindowShowsTheDaysProgressAndListsMissionsToCompleteAndGiveUp()
 		{
-			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.Cash = 10; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Level = 5; a.Battles = 3; a.Kills = 0; a.Win = 0; a.Cash = 10; a.TeachStep = -1; a.DoneMissions.Clear(); a.MissionStart.Clear(); });
 			const string Window = "Lobby/UITop/Mission(Clone)/";
 			Game.Player("click Lobby/m_Info/MissionBtn");
 			Game.Player("click " + Window + "TabGroup/Tab1");
@@ -93,11 +93,8 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Game.Text(givenUp + "TitleText") == "New mission in ", 5, "the new mission's countdown");
 			Assert.Matches("[0-9]+s$", Game.Text(givenUp + "RefreshTime"));
 			Assert.Equal("Finish now for 5 gold", Game.Text(taken + "ButtonText"));
-			foreach (var row in new[] { taken, givenUp })
-			{
-				Game.Player("click " + row + "Button");
-				Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the question
-			}
+			Game.Player("click " + givenUp + "Button");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the question
 			Game.RunUntil(() => !account.DoneMissions.Contains("day_kill"), 5, "the given-up mission running again");
 			Assert.Equal(5, account.Cash);
 			Assert.Contains("day_battle", account.DoneMissions);
@@ -105,6 +102,25 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == 5, 5, "the gold paid");
 			Game.Player("click " + taken + "Button");
 			Assert.Equal("Not enough coins or gold. Buy more?", Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
+		}
+
+		// A daily mission whose reward was taken is finished now for 5 gold: a new one runs, counted from then.
+		[Fact]
+		public void ATakenDailyMissionFinishedNowStartsANewOneFromNought()
+		{
+			var account = Game.Relogin(a => { a.Battles = 3; a.Cash = 10; a.TeachStep = -1; a.DoneMissions.Clear(); a.MissionStart.Clear(); });
+			const string List = "Lobby/UITop/Mission(Clone)/MissionPanel";
+			Game.Player("click Lobby/m_Info/MissionBtn");
+			Game.Player("click Lobby/UITop/Mission(Clone)/TabGroup/Tab2");
+			Game.RunUntil(() => MissionRow(List, "Fight battles") != null, 5, "the daily missions");
+			Game.Player("click " + MissionRow(List, "Fight battles") + "Button");
+			Game.RunUntil(() => Engine.FindByPath("Lobby/UITop/U_RewardUI(Clone)/CloseBtn") != null, 5, "the reward");
+			Game.Player("click Lobby/UITop/U_RewardUI(Clone)/CloseBtn");
+			Game.RunUntil(() => MissionRow(List, "New mission in ") != null, 5, "the mission taken");
+			Game.Player("click " + MissionRow(List, "New mission in ") + "Button");
+			Game.Player("click Lobby/UITop/CheckBoxUI(Clone)/m_CancelBtn"); // the one button of the question
+			Game.RunUntil(() => Game.Text(MissionRow(List, "Fight battles") + "ProgressText") == "0/3", 5, "the new mission");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == 5, 5, "the gold paid");
 		}
 
 		// The mission window opens on the activities (veteran's, data/Accounts.json): a reached one shows its reward and pays it once.
