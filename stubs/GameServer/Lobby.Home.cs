@@ -281,17 +281,18 @@ namespace GameServer
 			a.LoginGiftDays++;
 			a.LastLoginGift = DateTime.Today;
 			a.BattlesAtLoginGift = a.Battles;
-			a.GMoney += (int)LoginGiftRows()[a.LoginGiftDays - 1]["Num"];
+			var row = LoginGiftRows()[a.LoginGiftDays - 1];
+			GrantInbox(a, row, (int)row["Num"]);
 			c.Send("new_role_login_gift_get", new object[] { 1 });
 			Money(c);
 		}
 
 		List<JObject> MonthlyRewards() => Table("MonthlyBonusTable").Values.ToList();
 
-		// The seven days' gifts are InboxTable rows (the client shows them from that table), taken in turn.
+		// The seven days' gifts are InboxTable rows (the client shows them from that table), its rewards by count (Time -1) taken in turn.
 		List<JObject> LoginGiftRows()
 		{
-			var rows = Table("InboxTable").Values.ToList();
+			var rows = Table("InboxTable").Values.Where(r => (int)r["Time"] == -1).ToList();
 			return Enumerable.Range(0, 7).Select(i => rows[i % rows.Count]).ToList();
 		}
 
@@ -424,14 +425,17 @@ namespace GameServer
 			Money(c);
 		}
 
-		// Gives what an InboxTable row's RewardTip names (coin, gold or fuel), num of it; returns its type as MonthlyBonusTable's (1 cash, 2 gmoney, 5 fuel), else 0.
-		static int GrantInbox(Account a, JObject row, int num)
+		// Gives what an InboxTable row's RewardTip names (coin, gold, fuel or an ItemTable item), num of it; returns its type as MonthlyBonusTable's
+		// (1 cash, 2 gmoney, 4 an item, 5 fuel), else 0.
+		int GrantInbox(Account a, JObject row, int num)
 		{
 			string tip = (string)row?["RewardTip"];
+			bool item = Row("ItemTable", tip) != null;
 			if (tip == "coin") a.GMoney += num;
 			else if (tip == "gold") a.Cash += num;
 			else if (tip == "fuel") a.Fuel += num;
-			return tip == "coin" ? 2 : tip == "gold" ? 1 : tip == "fuel" ? 5 : 0;
+			else if (item) a.Items[tip] = a.Items.GetValueOrDefault(tip) + num;
+			return tip == "coin" ? 2 : tip == "gold" ? 1 : tip == "fuel" ? 5 : item ? 4 : 0;
 		}
 
 		// A mission's reward: its InboxTable row (giftbox_id1, which the mission screen shows), the row's Num of it.

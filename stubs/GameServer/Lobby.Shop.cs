@@ -78,7 +78,8 @@ namespace GameServer
 			c.Send("iapp_bill_consume", paid ? new object[] { new[] { (string)purchase["productId"] } } : new object[0]);
 		}
 
-		// Closes the account's open bill and adds what its offer sells: the IapTable row of its icon (Type 1 cash, 2 gmoney).
+		// Closes the account's open bill and adds what its offer sells: the IapTable row of its icon (Type 1 cash, 2 gmoney), and its bonus
+		// (LargessId, an InboxTable row) to the inbox.
 		bool PayBill(Connection c, string id)
 		{
 			if (!bills.TryGetValue(id, out var bill) || bill.Account != c.Account || !bills.TryRemove(id, out _))
@@ -89,6 +90,8 @@ namespace GameServer
 			c.Account.Paid = true;
 			if ((int)offer["Type"] == 1) c.Account.Cash += coin;
 			else c.Account.GMoney += coin;
+			var largess = Row("InboxTable", (string)offer["LargessId"]);
+			if (largess != null) c.Account.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = (string)largess["Id"], Num = (int)largess["Num"] });
 			Money(c);
 			return true;
 		}

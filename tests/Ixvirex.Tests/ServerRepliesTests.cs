@@ -17,10 +17,10 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Engine.FindByPath("Lobby/m_Info/NewUserBonusBtn").activeInHierarchy, 5, "the bonus button");
 			Game.Player("click Lobby/m_Info/NewUserBonusBtn");
 			Game.Frames(10);
-			// Day 3's reward (InboxTable's M03, Time -1) reads as a count.
-			Assert.Equal("X 500", Game.Text("Lobby/UITop/NewUserBonusUI(Clone)/m_ScrollContainer/NewUserBonusItem(Clone)[3]/m_ObjNameText"));
+			// Day 1's reward (InboxTable's first counted row, M03, Time -1) reads as a count, and its claim pays it.
+			Assert.Equal("X 500", Game.Text("Lobby/UITop/NewUserBonusUI(Clone)/m_ScrollContainer/NewUserBonusItem(Clone)[1]/m_ObjNameText"));
 			Game.Player("click Lobby/UITop/NewUserBonusUI(Clone)/m_ReceieveRewardBtn");
-			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney > gmoney, 5, "the gift");
+			Game.RunUntil(() => Client.Instance.SessionInfo.GMoney == gmoney + 500, 5, "the gift");
 			Assert.Equal(1, account.LoginGiftDays);
 		}
 

@@ -15,7 +15,7 @@ namespace Ixvirex.Tests
 
 		static GameServer.Account Account => Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 
-		// The player opens the shop, takes the first payment method and buys its first offer (60 gold), paid.
+		// The player opens the shop, takes the first payment method and buys its second offer (330 gold and a repair kit), paid.
 		[Fact]
 		public void PaidPurchaseAddsTheGoldAndShowsTheSuccessMessage()
 		{
@@ -25,11 +25,13 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
 			Game.RunUntil(() => V3.IapDatabase.HasData, 5, "the offers");
 			Game.Player("click " + Shop + "m_IapSelector/m_PaymentOption/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_Button");
-			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
+			const string Offer = Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/";
+			// Its bonus (its InboxTable row) shows its icon.
+			Game.RunUntil(() => Engine.FindByPath(Offer + "item_repair")?.GetComponent<RawImage>().texture != null, 5, "the bonus icon");
+			Game.Player("click " + Offer + "m_BuyBtn");
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.GetLang("iap108"), 5, "the success message");
-			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 60, 5, "the gold");
-			// The second offer's bonus (its InboxTable row) shows its icon.
-			Game.RunUntil(() => Engine.FindByPath(Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)[2]/item_repair")?.GetComponent<RawImage>().texture != null, 5, "the bonus icon");
+			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 330, 5, "the gold");
+			Assert.Contains(Account.Inbox, gift => gift.RewardNo == "M09");
 		}
 
 		// Until its first purchase, for a day from its start, the account is offered the petty gift pack (giftpack_info, coin_giftpack):
