@@ -579,7 +579,7 @@ namespace GameServer
 			{
 				a.DoneMissions.Add("invite");
 				a.GMoney += 1000;
-				inviter.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = "M01", Num = 500 });
+				inviter.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = "M10", Num = (int)Row("InboxTable", "M10")["Num"] });
 				inviter.Invited++;
 				c.Send("input_invite_code", new object[] { 1 });
 				Money(c);
