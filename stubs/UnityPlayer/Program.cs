@@ -426,8 +426,8 @@ public static class UnityPlayer
 		{ "U_BattleMsgManager.Reward_Container", manager => Child<UGUIContainer>(manager, "Reward_Container") },
 		{ "U_BattleMsgManager.Message_Container", manager => Child<UGUIContainer>(manager, "Message_Container") },
 		{ "U_BattleMsgManager.BroadcastContainer", manager => Child<UGUIContainer>(manager, "BroadcastContainer") },
-		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
-		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
+		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen, closed until the result opens it.
+		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); ClosedGroup(panel.gameObject.AddComponent<U_ResultComplete>()); return panel; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
 		{ "U_ResultComplete.MyPerformancePanel", screen => { var row = Child<U_MyPerformancePanel>(screen, "MyPerformancePanel"); row.NormalPanel = Child<UGUIContainer>(row, "NormalPanel");
 			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },
