@@ -417,8 +417,10 @@ public static class UnityPlayer
 		{ "SubWeaponSelectorUI.m_UnEquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_UnEquipSubWeaponButton", "SbSelector_UnEquipBtn") },
 		{ "SubWeaponSelectorUI.m_EquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_EquipSubWeaponButton", "SbSelector_EquipBtn") },
 		{ "SubWeaponSelectorUI.m_CloseBtn", selector => Tagged<UnityEngine.UI.Button>(selector, "m_CloseBtn", "SbSelector_BackBtn") },
-		// The HUD's pause screen starts closed, its quit dialog and its wait for the lobby too, its settings its own panel (the setting button opens it).
+		// The HUD's pause screen starts closed, its quit dialog (holding its confirm and cancel) and its wait for the lobby too, its settings its own panel (the setting button opens it).
 		{ "U_GamePauseUI.QuitPanel", pause => { ((UGUIContainer)pause).Hide(); return HiddenPanel(pause, "QuitPanel"); } },
+		{ "U_GamePauseUI.QuitConfirmBtn", pause => Child<UnityEngine.UI.Button>(((U_GamePauseUI)pause).QuitPanel, "QuitConfirmBtn") },
+		{ "U_GamePauseUI.QuitCancelBtn", pause => Child<UnityEngine.UI.Button>(((U_GamePauseUI)pause).QuitPanel, "QuitCancelBtn") },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
 		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
 		// The HUD's battle messages: each its own panel (expressions, rewards, messages, the loudspeaker's broadcasts), not the HUD.

@@ -26,7 +26,7 @@ namespace Ixvirex.Tests
 				string gid = Client.Instance.SceneGid, map = Client.Instance.SceneName;
 				Game.Player("click TankUI(Clone)/SettingBtn");
 				Game.Player("click TankUI(Clone)/GamePauseAll/QuitBtn");
-				Game.Player("click TankUI(Clone)/GamePauseAll/QuitConfirmBtn");
+				Game.Player("click TankUI(Clone)/GamePauseAll/QuitPanel/QuitConfirmBtn");
 				BattleTests.Play(() => Engine.FindByPath("Lobby/UITop/CheckBoxUI(Clone)/m_GotoBtn") != null, 40, "the lobby's offer to go back");
 				Assert.Equal(2, Client.Instance.SessionStatusCode);
 				Assert.Equal(dfGuiTools.GetLang("inf107"), Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message"));
