@@ -357,8 +357,10 @@ public static class UnityPlayer
 		{ "TacticsBattleResult.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
 		{ "TacticsBattleRanking.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
 		{ "TacticsBattleReward.m_TipPanel", page => Child<PanelEx>(page, "m_TipPanel") },
-		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
-		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },
+		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby), its countdown and its tip, inside its panel.
+		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(((DfRespawnUI)ui).SelfPanel, "m_Slot", 3) },
+		{ "DfRespawnUI.m_TimerLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TimerLabel") },
+		{ "DfRespawnUI.m_TipLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TipLabel") },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
 		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
 		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },

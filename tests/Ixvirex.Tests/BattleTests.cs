@@ -69,11 +69,12 @@ namespace Ixvirex.Tests
 				Assert.Equal(tank.MaxHp, tank.HP);
 				// The Judge's loudspeaker announced the battle's first kill on the HUD.
 				Assert.Equal("<color=#ff0000>AI</color> drew first blood!", MonoSingleton<U_BattleMsgManager>.Instance.BroadcastLabel.text);
-				// The revived tank fires again: the sub-weapon's shot takes one of its three (the respawn screen's count).
-				dfLabel count = Engine.FindByPath("TankUI(Clone)/m_Slot0/m_ItemPrefab(Clone)/SpWeapoNum").GetComponent<dfLabel>();
-				Assert.Equal("3 / 3", count.Text);
+				// The revived tank fires again: the sub-weapon's shot takes one of its three (the count the respawn screen shows).
+				var left = DfRespawnUI.Instance.RespqwnCurrentAmount;
+				string sub = DfRespawnUI.Instance.SubId;
+				Assert.Equal(3, left[sub]);
 				Game.Player("click TankUI(Clone)/SpFireBtn");
-				Play(() => watch(count.Text == "2 / 3"), 5, "the sub-weapon's shot");
+				Play(() => watch(left[sub] == 2), 5, "the sub-weapon's shot");
 				// The player drags the camera onto the AI (0.3 degrees a pixel) and fires while the screen's centre, where the gun
 				// turns to, is on it, until a shot hits: the Judge takes the AI's armour down. The crosshair shows while the gun is on it.
 				global::Tank enemy = Array.Find(UnityEngine.Object.FindObjectsOfType<global::Tank>(), other => other != tank);
