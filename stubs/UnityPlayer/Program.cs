@@ -364,8 +364,10 @@ public static class UnityPlayer
 		{ "TacticsBattleResult.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
 		{ "TacticsBattleRanking.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
 		{ "TacticsBattleReward.m_TipPanel", page => Child<PanelEx>(page, "m_TipPanel") },
-		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby).
-		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(ui, "m_Slot", 3) },
+		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby), its countdown and its tip, inside its panel.
+		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(((DfRespawnUI)ui).SelfPanel, "m_Slot", 3) },
+		{ "DfRespawnUI.m_TimerLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TimerLabel") },
+		{ "DfRespawnUI.m_TipLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TipLabel") },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
 		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
 		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },
@@ -424,8 +426,10 @@ public static class UnityPlayer
 		{ "SubWeaponSelectorUI.m_UnEquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_UnEquipSubWeaponButton", "SbSelector_UnEquipBtn") },
 		{ "SubWeaponSelectorUI.m_EquipSubWeaponButton", selector => Tagged<UnityEngine.UI.Button>(selector, "m_EquipSubWeaponButton", "SbSelector_EquipBtn") },
 		{ "SubWeaponSelectorUI.m_CloseBtn", selector => Tagged<UnityEngine.UI.Button>(selector, "m_CloseBtn", "SbSelector_BackBtn") },
-		// The HUD's pause screen starts closed, its quit dialog and its wait for the lobby too, its settings its own panel (the setting button opens it).
+		// The HUD's pause screen starts closed, its quit dialog (holding its confirm and cancel) and its wait for the lobby too, its settings its own panel (the setting button opens it).
 		{ "U_GamePauseUI.QuitPanel", pause => { ((UGUIContainer)pause).Hide(); return HiddenPanel(pause, "QuitPanel"); } },
+		{ "U_GamePauseUI.QuitConfirmBtn", pause => Child<UnityEngine.UI.Button>(((U_GamePauseUI)pause).QuitPanel, "QuitConfirmBtn") },
+		{ "U_GamePauseUI.QuitCancelBtn", pause => Child<UnityEngine.UI.Button>(((U_GamePauseUI)pause).QuitPanel, "QuitCancelBtn") },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
 		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
 		// The HUD's battle messages: each its own panel (expressions, rewards, messages, the loudspeaker's broadcasts), not the HUD.
@@ -433,8 +437,8 @@ public static class UnityPlayer
 		{ "U_BattleMsgManager.Reward_Container", manager => Child<UGUIContainer>(manager, "Reward_Container") },
 		{ "U_BattleMsgManager.Message_Container", manager => Child<UGUIContainer>(manager, "Message_Container") },
 		{ "U_BattleMsgManager.BroadcastContainer", manager => Child<UGUIContainer>(manager, "BroadcastContainer") },
-		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen.
-		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); panel.gameObject.AddComponent<U_ResultComplete>(); return panel; } },
+		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen, closed until the result opens it.
+		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); ClosedGroup(panel.gameObject.AddComponent<U_ResultComplete>()); return panel; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
 		{ "U_ResultComplete.MyPerformancePanel", screen => { var row = Child<U_MyPerformancePanel>(screen, "MyPerformancePanel"); row.NormalPanel = Child<UGUIContainer>(row, "NormalPanel");
 			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },
