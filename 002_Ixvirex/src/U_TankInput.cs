@@ -84,6 +84,20 @@ public class U_TankInput : UGUISingleton<U_TankInput>
         {
             CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
         }
+
+        // The controls stand where the options' button layout (OptionButtonPosition) saved them.
+        Place(MovePanel, Option.ControlButtonX, Option.ControlButtonY);
+        Place(FireBtn, Option.FireButtonX, Option.FireButtonY);
+        Place(SpFireBtn, Option.SeconderyButtonX, Option.SeconderyButtonY);
+        Place(PeriscopeBtn, Option.TelescopeX, Option.TelescopeY);
+    }
+
+    private static void Place(Component control, float x, float y)
+    {
+        if (control != null)
+        {
+            ((RectTransform)control.transform).anchoredPosition = new Vector2(x, y);
+        }
     }
 
     private void FireBtn_Click()

@@ -342,8 +342,15 @@ public static class UnityPlayer
 		{ "InboxReceivingUI.m_GraphicEx", ClosedRaycaster },
 		{ "InboxLuckyBagUI.m_Canvas", ClosedRootCanvas },
 		{ "InboxLuckyBagUI.m_GraphicEx", ClosedRaycaster },
-		{ "OptionButtonPosition.m_Canvas", ClosedRootCanvas },
+		// The button layout, a screen of its own, spans the screen (its buttons are kept inside it).
+		{ "OptionButtonPosition.m_Canvas", layout => { ((RectTransform)layout.transform).sizeDelta = new Vector2(Screen.width, Screen.height); return ClosedRootCanvas(layout); } },
 		{ "OptionButtonPosition.m_GraphicEx", ClosedRaycaster },
+		// Each of its buttons drags; the fire, telescope and sub-weapon ones (the sub-weapon panel kept in by its right edge) on the right, where none may cover another.
+		{ "OptionButtonPosition.m_CheckSpFire", layout => layout.transform.Find("m_SpFirePanel").gameObject },
+		{ "OptionButtonPosition.m_EventBtnList", layout => new System.Collections.Generic.List<PointerEventEx>(System.Array.ConvertAll(new[] { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" },
+			name => layout.transform.Find(name).gameObject.AddComponent<PointerEventEx>())) },
+		{ "OptionButtonPosition.m_RightList", layout => new System.Collections.Generic.List<RectTransform> { (RectTransform)layout.transform.Find("m_MainFireBtn"),
+			(RectTransform)layout.transform.Find("m_TelescopeBtn"), (RectTransform)layout.transform.Find("m_SpFirePanel") } },
 		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
 		{ "TroopsArrangeUI.m_ConfirmTipText", ui => LocalizedLabel(ui, "m_ConfirmTipText", "war081") },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
@@ -998,7 +1005,7 @@ public static class UnityPlayer
 	}
 
 	// The object a pointer's raycast hits: active, its own collider (NGUI's, a 3D object's) on, under no canvas group that lets
-	// raycasts through (up to one ignoring its parents or an overriding canvas), no canvas off, and its canvas's raycaster handling them.
+	// raycasts through (up to one ignoring its parents or an overriding canvas), no canvas off up to its nearest canvas, and its canvas's raycaster handling them.
 	static GameObject PointerTarget(string path)
 	{
 		var go = Target(path);
@@ -1011,21 +1018,27 @@ public static class UnityPlayer
 	{
 		var collider = go.GetComponent<Collider>();
 		if (!go.activeInHierarchy || (collider != null && !collider.enabled)) return false;
-		bool groups = true, raycaster = false;
+		bool groups = true, raycaster = false, drawn = false;
 		for (var t = go.transform; t != null; t = t.parent)
 		{
 			foreach (var group in t.GetComponents<CanvasGroup>())
 				if (groups && !group.blocksRaycasts) return false;
 				else if (group.ignoreParentGroups) groups = false;
-			var canvas = t.GetComponent<Canvas>();
-			if (canvas != null && !canvas.enabled) return false;
+			// As in Unity, the object draws on its nearest canvas that is on and is hit by that canvas's raycaster: a canvas turned off
+			// above them (a closed screen holding a screen of its own, as the options hold their button layout) hides it no more.
+			var canvas = Own<Canvas>(t);
+			if (canvas != null && !canvas.enabled && !drawn) return false;
 			if (canvas != null && canvas.overrideSorting) groups = false;
-			var caster = raycaster ? null : t.GetComponent<UnityEngine.UI.GraphicRaycaster>();
+			var caster = raycaster ? null : Own<UnityEngine.UI.GraphicRaycaster>(t);
 			if (caster != null && (!caster.enabled || (caster is UnityEngine.UI.GraphicRaycasterEx ex && !ex.handleRaycast))) return false;
 			raycaster |= caster != null;
+			drawn |= canvas != null && raycaster;
 		}
 		return true;
 	}
+
+	// The component the object holds (a placeholder's GetComponent would add one).
+	static T Own<T>(Transform t) where T : Component => t.GetComponents<T>() is { Length: > 0 } own ? own[0] : null;
 
 	static void Click(string path)
 	{
@@ -1040,8 +1053,10 @@ public static class UnityPlayer
 	{
 		var go = PointerTarget(string.Join(" ", words, 1, words.Length - 3));
 		if (go == null) return;
-		var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerDrag = go, dragging = true,
-			delta = new Vector2(float.Parse(words[^2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[^1], System.Globalization.CultureInfo.InvariantCulture)) };
+		var delta = new Vector2(float.Parse(words[^2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[^1], System.Globalization.CultureInfo.InvariantCulture));
+		// Pressed on the object's place on the screen, released DX, DY away.
+		var press = new Vector2(go.transform.position.x, go.transform.position.y);
+		var data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerDrag = go, dragging = true, delta = delta, pressPosition = press, position = press + delta };
 		// As Unity sends them: the press, the drag, the release, then the drag's end.
 		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
 		ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
@@ -1078,7 +1093,7 @@ public static class UnityPlayer
 			if (c is UnityEngine.UI.Graphic graphic && !graphic.enabled) text += " (off)";
 		}
 		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
-		var closed = t.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled;
+		var closed = Own<Canvas>(t) is Canvas canvas && !canvas.enabled;
 		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + (closed ? " (closed)" : "") + text);
 		for (int i = 0; i < t.childCount; i++)
 			Dump(t.GetChild(i), indent + "  ");

@@ -175,6 +175,25 @@ namespace Ixvirex.Tests
 			Assert.Equal(!music, Engine.FindByPath(Options + "m_MusicToggle").GetComponent<ToggleEx>().isOn);
 		}
 
+		const string Layout = Options + "m_ButtionEditPanel/";
+
+		// The options' button layout: after Reset, the fire button dragged and confirmed opens again where it was dropped (the
+		// battle HUD places it from the same saved layout), the unmoved telescope where it was.
+		[Fact]
+		public void AButtonDraggedInTheLayoutIsKeptWhereDropped()
+		{
+			Game.EnterLobby();
+			Game.Player("click Lobby/m_Sidebar/SettingBtn");
+			Game.Player("click " + Options + "m_ButtonPositionBtn");
+			Game.Player("click " + Layout + "m_ResetBtn");
+			Game.Player("drag " + Layout + "m_MainFireBtn -50 -40");
+			Game.Player("click " + Layout + "m_ConfirmBtn");
+
+			Game.Player("click " + Options + "m_ButtonPositionBtn");
+			Assert.Equal(new Vector2(95, 190), ((RectTransform)Engine.FindByPath(Layout + "m_MainFireBtn").transform).anchoredPosition);
+			Assert.Equal(new Vector2(285, 210), ((RectTransform)Engine.FindByPath(Layout + "m_TelescopeBtn").transform).anchoredPosition);
+		}
+
 		const string Invite = "Lobby/UITop/InviteUI(Clone)/";
 
 		// A friend's invite code gives the player's gift once; a code that is no account gets the client's error text.
