@@ -1067,7 +1067,7 @@ public static class UnityPlayer
 
 	static void TypeText(string path, string text)
 	{
-		var go = Target(path);
+		var go = PointerTarget(path);
 		if (go == null) return;
 		foreach (var handler in go.GetComponents<ITypeTextHandler>())
 			handler.OnTypeText(text);
