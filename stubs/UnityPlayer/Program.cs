@@ -375,6 +375,8 @@ public static class UnityPlayer
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(((DfRespawnUI)ui).SelfPanel, "m_Slot", 3) },
 		{ "DfRespawnUI.m_TimerLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TimerLabel") },
 		{ "DfRespawnUI.m_TipLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TipLabel") },
+		// Each slot's item lights its own highlight when picked (not the item itself, which stays shown).
+		{ "RespawmItem.HighLight", item => Child<dfControl>(item, "HighLight") },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
 		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
 		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },
@@ -1029,6 +1031,9 @@ public static class UnityPlayer
 	{
 		var collider = go.GetComponent<Collider>();
 		if (!go.activeInHierarchy || (collider != null && !collider.enabled)) return false;
+		// A DFGUI control is hit by DFGUI's own input, which no uGUI canvas group, canvas or raycaster reaches (the respawn screen
+		// takes its pick while the faded HUD around it waits for the tank).
+		if (Own<dfControl>(go.transform) != null) return true;
 		bool groups = true, raycaster = false, drawn = false;
 		for (var t = go.transform; t != null; t = t.parent)
 		{
