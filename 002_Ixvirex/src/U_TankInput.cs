@@ -85,7 +85,7 @@ public class U_TankInput : UGUISingleton<U_TankInput>
             CamPanel.GetComponent<PointerEventEx>().OnObjectDrag += e => DragCam(e.delta);
         }
 
-        // The controls stand where the options' button layout (OptionButtonPosition) saved them.
+        // The controls stand where the options' button layout (OptionButtonPosition) saved them, at the opacity it saved.
         Place(MovePanel, Option.ControlButtonX, Option.ControlButtonY);
         Place(FireBtn, Option.FireButtonX, Option.FireButtonY);
         Place(SpFireBtn, Option.SeconderyButtonX, Option.SeconderyButtonY);
@@ -97,6 +97,8 @@ public class U_TankInput : UGUISingleton<U_TankInput>
         if (control != null)
         {
             ((RectTransform)control.transform).anchoredPosition = new Vector2(x, y);
+            CanvasGroup group = control.GetComponent<CanvasGroup>();
+            (group != null ? group : control.gameObject.AddComponent<CanvasGroup>()).alpha = Option.ButtonOpacity;
         }
     }
 

@@ -358,6 +358,9 @@ public static class UnityPlayer
 			name => layout.transform.Find(name).gameObject.AddComponent<PointerEventEx>())) },
 		{ "OptionButtonPosition.m_RightList", layout => new System.Collections.Generic.List<RectTransform> { (RectTransform)layout.transform.Find("m_MainFireBtn"),
 			(RectTransform)layout.transform.Find("m_TelescopeBtn"), (RectTransform)layout.transform.Find("m_SpFirePanel") } },
+		// Each of its buttons fades with its own canvas group as the opacity slider previews.
+		{ "OptionButtonPosition.m_BtnCanvasGroupList", layout => new System.Collections.Generic.List<CanvasGroup>(System.Array.ConvertAll(new[] { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" },
+			name => (CanvasGroup)RootGroup(layout.transform.Find(name)))) },
 		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
 		{ "TroopsArrangeUI.m_ConfirmTipText", ui => LocalizedLabel(ui, "m_ConfirmTipText", "war081") },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
@@ -1108,9 +1111,12 @@ public static class UnityPlayer
 			if (c is TabButton tab) text += tab.isOn ? " [on]" : " [off]";
 			if (c is UnityEngine.UI.Graphic graphic && !graphic.enabled) text += " (off)";
 		}
-		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
+		var alpha = System.Array.ConvertAll(t.GetComponents<CanvasGroup>(), group => group.alpha);
+		var faded = System.Array.Exists(alpha, a => a == 0f);
+		var seeThrough = System.Array.Find(alpha, a => a > 0f && a < 1f);
 		var closed = Own<Canvas>(t) is Canvas canvas && !canvas.enabled;
-		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + (closed ? " (closed)" : "") + text);
+		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + (seeThrough > 0f ? " (alpha " + seeThrough.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" : "")
+			+ (closed ? " (closed)" : "") + text);
 		for (int i = 0; i < t.childCount; i++)
 			Dump(t.GetChild(i), indent + "  ");
 	}
