@@ -358,6 +358,9 @@ public static class UnityPlayer
 			name => layout.transform.Find(name).gameObject.AddComponent<PointerEventEx>())) },
 		{ "OptionButtonPosition.m_RightList", layout => new System.Collections.Generic.List<RectTransform> { (RectTransform)layout.transform.Find("m_MainFireBtn"),
 			(RectTransform)layout.transform.Find("m_TelescopeBtn"), (RectTransform)layout.transform.Find("m_SpFirePanel") } },
+		// Each of its buttons fades with its own canvas group as the opacity slider previews.
+		{ "OptionButtonPosition.m_BtnCanvasGroupList", layout => new System.Collections.Generic.List<CanvasGroup>(System.Array.ConvertAll(new[] { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" },
+			name => (CanvasGroup)RootGroup(layout.transform.Find(name)))) },
 		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
 		{ "TroopsArrangeUI.m_ConfirmTipText", ui => LocalizedLabel(ui, "m_ConfirmTipText", "war081") },
 		// The war record's pages (world status, ranking, rewards, power; the previous war's status and ranking on the first two) and their toggles.
@@ -375,6 +378,8 @@ public static class UnityPlayer
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(((DfRespawnUI)ui).SelfPanel, "m_Slot", 3) },
 		{ "DfRespawnUI.m_TimerLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TimerLabel") },
 		{ "DfRespawnUI.m_TipLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TipLabel") },
+		// Each slot's item lights its own highlight when picked (not the item itself, which stays shown).
+		{ "RespawmItem.HighLight", item => Child<dfControl>(item, "HighLight") },
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
 		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
 		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },
@@ -1029,6 +1034,9 @@ public static class UnityPlayer
 	{
 		var collider = go.GetComponent<Collider>();
 		if (!go.activeInHierarchy || (collider != null && !collider.enabled)) return false;
+		// A DFGUI control is hit by DFGUI's own input, which no uGUI canvas group, canvas or raycaster reaches (the respawn screen
+		// takes its pick while the faded HUD around it waits for the tank).
+		if (Own<dfControl>(go.transform) != null) return true;
 		bool groups = true, raycaster = false, drawn = false;
 		for (var t = go.transform; t != null; t = t.parent)
 		{
@@ -1103,9 +1111,12 @@ public static class UnityPlayer
 			if (c is TabButton tab) text += tab.isOn ? " [on]" : " [off]";
 			if (c is UnityEngine.UI.Graphic graphic && !graphic.enabled) text += " (off)";
 		}
-		var faded = System.Array.Exists(t.GetComponents<Component>(), c => c is CanvasGroup group && group.alpha == 0f);
+		var alpha = System.Array.ConvertAll(t.GetComponents<CanvasGroup>(), group => group.alpha);
+		var faded = System.Array.Exists(alpha, a => a == 0f);
+		var seeThrough = System.Array.Find(alpha, a => a > 0f && a < 1f);
 		var closed = Own<Canvas>(t) is Canvas canvas && !canvas.enabled;
-		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + (closed ? " (closed)" : "") + text);
+		Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (hidden)") + (faded ? " (faded)" : "") + (seeThrough > 0f ? " (alpha " + seeThrough.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" : "")
+			+ (closed ? " (closed)" : "") + text);
 		for (int i = 0; i < t.childCount; i++)
 			Dump(t.GetChild(i), indent + "  ");
 	}
