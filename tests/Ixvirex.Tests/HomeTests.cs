@@ -179,7 +179,7 @@ namespace Ixvirex.Tests
 		const string Layout = Options + "m_ButtionEditPanel/";
 
 		// The options' button layout: after Reset, the fire button dragged and confirmed opens again where it was dropped (the
-		// battle HUD places it from the same saved layout), the unmoved telescope where it was.
+		// battle HUD places it from the same saved layout), the unmoved telescope where it was, the buttons at the opacity typed.
 		[Fact]
 		public void AButtonDraggedInTheLayoutIsKeptWhereDropped()
 		{
@@ -188,11 +188,13 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Options + "m_ButtonPositionBtn");
 			Game.Player("click " + Layout + "m_ResetBtn");
 			Game.Player("drag " + Layout + "m_MainFireBtn -50 -40");
+			Game.Player("type " + Layout + "m_Opacity 0.4");
 			Game.Player("click " + Layout + "m_ConfirmBtn");
 
 			Game.Player("click " + Options + "m_ButtonPositionBtn");
 			Assert.Equal(new Vector2(95, 190), ((RectTransform)Engine.FindByPath(Layout + "m_MainFireBtn").transform).anchoredPosition);
 			Assert.Equal(new Vector2(285, 210), ((RectTransform)Engine.FindByPath(Layout + "m_TelescopeBtn").transform).anchoredPosition);
+			Assert.Equal(0.4f, Engine.FindByPath(Layout + "m_MainFireBtn").GetComponent<CanvasGroup>().alpha, 3);
 		}
 
 		const string Invite = "Lobby/UITop/InviteUI(Clone)/";
