@@ -298,14 +298,19 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs the Start of every behaviour that has not started yet (the frame loop does this first each frame).</summary>
+		/// <summary>Runs the Start of every behaviour that has not started yet (the frame loop does this first each frame), and of those
+		/// these Starts make, as Unity starts them before the frame's Update.</summary>
 		public static void CallStarts()
 		{
-			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+			for (bool called = true; called; )
 			{
-				if (behaviour.started || behaviour.destroyed || !behaviour.isActiveAndEnabled) continue;
-				behaviour.started = true;
-				Coroutines.StartIfRoutine(behaviour, Call(behaviour, "Start"), "Start");
+				called = false;
+				foreach (MonoBehaviour behaviour in behaviours.ToArray())
+				{
+					if (behaviour.started || behaviour.destroyed || !behaviour.isActiveAndEnabled) continue;
+					behaviour.started = called = true;
+					Coroutines.StartIfRoutine(behaviour, Call(behaviour, "Start"), "Start");
+				}
 			}
 		}
 
