@@ -9,7 +9,8 @@ using JsonFx.Json;
 /// NetworkManager's connection; NetworkManager hands every reply here too, and the tactics replies
 /// (each a JSON array, given whole to the handler) refresh Tactics' status, data and battle
 /// database, which raise their own events; an allowed weak_battle then loads the battle's
-/// playback scene. Other keys are ignored here.
+/// playback scene, and session_status (Tactics.End's) the lobby, as the battle's GotoLobby does.
+/// Other keys are ignored here.
 /// </summary>
 public class TacticsSocket : MonoBehaviour
 {
@@ -37,6 +38,7 @@ public class TacticsSocket : MonoBehaviour
 		mDispatcher.Add("weak_battle", Socket_WeakBattle);
 		mDispatcher.Add("get_weak_array_info", Socket_GetWeakArrayInfo);
 		mDispatcher.Add("set_battle_array", Socket_SetBattleArray);
+		mDispatcher.Add("session_status", list => SceneMgr.LoadLevel(SceneMgr.SCENE_LOBBY));
 	}
 
 	void OnDestroy()

@@ -312,6 +312,11 @@ public static class UnityPlayer
 		{ "TankDriverPanel.m_TankIcon", panel => Child<uGUILoadTankIcon>(panel, "m_TankIcon") },
 		{ "TankDriverPanel.m_DriverFigure", panel => Child<uGUILoadDriverFigure>(panel, "m_DriverFigure") },
 		{ "MainMenu.m_MenuFunctionPanel", TacticsFunctions },
+		// The menu's exit window (the back key's) beside the menu, which its Show hides: leave goes back to the lobby, stay closes it. The panel
+		// shown when the way back to the lobby times out, with its confirm (back to the login).
+		{ "FunctionPanel.m_ExitWindowPanel", panel => { var window = Child<ExitWindowPanel>(panel.transform.parent, "m_ExitWindowPanel");
+			InspectorButton(window, "m_LeaveButton", panel.GetComponentInParent<MainMenu>().Function_BackButton_OnClicked); InspectorButton(window, "m_StayButton", () => window.Hide()); return window; } },
+		{ "MainMenu.m_ToLoginPanel", menu => { var panel = Child<PanelEx>(menu, "m_ToLoginPanel"); InspectorButton(panel, "m_ConfirmButton", ((MainMenu)menu).ToLobby_ConfirmButton_OnClick); return panel; } },
 		{ "BattlePointInfo.m_BattleButton", info => InspectorButton(info, "m_BattleButton", ((BattlePointInfo)info).StartBattleButton_OnClicked) },
 		{ "MatchPanel.m_BattleButton", match => InspectorButton(match, "m_BattleButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
 		{ "MatchPanel.m_RefreshCompetitorButton", match => InspectorButton(match, "m_RefreshCompetitorButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
@@ -328,9 +333,10 @@ public static class UnityPlayer
 		{ "TroopsArrangeUI.m_FormationBtnList", ui => new System.Collections.Generic.List<FormationButtion>(Children<FormationButtion>(ui, "m_FormationBtn", 2)) },
 		{ "TroopsArrangeUI.m_FormationSlotList", ui => new System.Collections.Generic.List<FormationSlotItem>(Children<FormationSlotItem>(ui, "m_FormationSlot", 5)) },
 		{ "TroopsArrangeUI.m_ConfirmBtn", ui => InspectorButton(ui, "m_ConfirmBtn", ((TroopsArrangeUI)ui).OnConfirmBtnClick) },
-		// Its help and its tank purchase tip start closed (their canvases off): the back key closes an open one before it saves.
+		// Its help and its tank purchase tip start closed (their canvases off): the back key closes an open one before it saves. The tip's Go
+		// leaves for the lobby's tank purchase.
 		{ "TroopsArrangeUI.m_HelpCanvas", ui => ClosedCanvas(ui, "m_HelpCanvas") },
-		{ "TroopsArrangeUI.m_BuyTankTipCanvas", ui => ClosedCanvas(ui, "m_BuyTankTipCanvas") },
+		{ "TroopsArrangeUI.m_BuyTankTipCanvas", ui => { var tip = ClosedCanvas(ui, "m_BuyTankTipCanvas"); InspectorButton(tip, "m_GoBtn", ((TroopsArrangeUI)ui).OnGoBtnClick); return tip; } },
 		// The troop screen itself starts closed: its canvas off, its raycasts and back key off until it opens.
 		{ "TroopsArrangeUI.m_Canvas", ClosedRootCanvas },
 		{ "TroopsArrangeUI.m_CanvasGroup", panel => { var group = (CanvasGroup)RootGroup(panel); group.blocksRaycasts = false; return group; } },

@@ -41,17 +41,30 @@ namespace Ixvirex.Tests
 			Assert.Equal(Localization2.instance.Get(Tactics.Instance.Status.Team == 1 ? "war012" : "war013"), Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TeamText"));
 		}
 
-		// The back key in the war menu before the troop screen was ever opened: the closed screen takes no key (its save would throw).
+		// The back key in the war menu, the troop screen never opened, shows the exit window with the menu hidden; its stay button and the
+		// back key close it, and its leave (session_status) goes back to the lobby. The war entered twice: a first visit opens the secretary,
+		// which the back key closes too.
 		[Fact]
-		public void TheBackKeyBeforeTheTroopScreenOpenedThrowsNothing()
+		public void TheExitWindowStaysOrLeavesForTheLobby()
 		{
 			EnterTactics(a => { });
-			var output = new System.IO.StringWriter();
-			var console = Console.Out;
-			Console.SetOut(output);
-			try { Game.Player("press Escape"); }
-			finally { Console.SetOut(console); }
-			Assert.DoesNotContain("Exception", output.ToString());
+			EnterTactics(a => { });
+			const string menu = "TacticsCanvas/MainMenu/";
+			var window = Engine.FindByPath(menu + "m_ExitWindowPanel").GetComponent<Canvas>();
+			var functions = Engine.FindByPath(menu + "m_MenuFunctionPanel").GetComponent<Canvas>();
+			foreach (var stay in new[] { "click " + menu + "m_ExitWindowPanel/m_StayButton", "press Escape" })
+			{
+				Game.Player("press Escape");
+				Game.Frames(30);
+				Assert.True(window.enabled && !functions.enabled, "the exit window over the hidden menu");
+				Game.Player(stay);
+				Game.Frames(30);
+				Assert.True(!window.enabled && functions.enabled, "the menu again");
+			}
+			Game.Player("press Escape");
+			Game.Frames(30);
+			Game.Player("click " + menu + "m_ExitWindowPanel/m_LeaveButton");
+			Game.RunUntil(() => Application.loadedLevelName == "NewLobby", 10, "the lobby");
 		}
 
 		// Back in the lobby, a player in the war gets the weak battle's prompt (weak_battle_group); its Go opens Tactics.
