@@ -39,10 +39,6 @@ namespace Ixvirex.Tests
 				Game.EnterLobby();
 				judge.WaitUntilRegistered();
 				StartDeathMatch();
-				// The respawn screen opens before the tank, the HUD around it still faded: a click on a slot picks that sub-weapon at once.
-				Play(() => DfRespawnUI.Instance != null && DfRespawnUI.Instance.SelfPanel.IsVisible, 60, "the respawn screen");
-				Game.Player("click TankUI(Clone)/m_SelfPanel/m_Slot0");
-				Assert.False(DfRespawnUI.Instance.SelfPanel.IsVisible, "the slot's pick");
 				Play(() => Network.peerType == NetworkPeerType.Client && MainGame.RefTank != null, 90, "the player's tank from the Judge");
 				Assert.Equal(Client.Instance.SceneName, Application.loadedLevelName);
 				Assert.True(TutorialStep<BattleTutorial_TurnTurret>("TurnTurret").isOpen);

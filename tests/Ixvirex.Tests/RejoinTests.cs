@@ -22,6 +22,10 @@ namespace Ixvirex.Tests
 				Game.LogIn("rival", "rival");
 				judge.WaitUntilRegistered();
 				BattleTests.StartDeathMatch();
+				// The respawn screen opens before the tank, the HUD around it still faded: a click on a slot picks that sub-weapon at once.
+				BattleTests.Play(() => DfRespawnUI.Instance != null && DfRespawnUI.Instance.SelfPanel.IsVisible, 60, "the respawn screen");
+				Game.Player("click TankUI(Clone)/m_SelfPanel/m_Slot0");
+				Assert.False(DfRespawnUI.Instance.SelfPanel.IsVisible, "the slot's pick");
 				BattleTests.Play(() => MainGame.RefTank != null && U_TankUIManager.Instance.IsVisible, 90, "the player's tank from the Judge");
 				string gid = Client.Instance.SceneGid, map = Client.Instance.SceneName;
 				Game.Player("click TankUI(Clone)/SettingBtn");
