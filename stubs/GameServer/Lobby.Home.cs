@@ -466,7 +466,7 @@ namespace GameServer
 			// The day's reward (InboxTable's M08) comes to the inbox once all the day's missions are reached.
 			int finish = list.Count(m => (int)m["num"] >= (int)m["condition"]);
 			if (finish == list.Count && c.Account.DoneMissions.Add("day_all"))
-				c.Account.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = "M08", Num = (int)Row("InboxTable", "M08")["Num"] });
+				c.Account.Inbox.Add(InboxGift(Row("InboxTable", "M08")));
 			var day = new Dictionary<string, object>
 			{
 				{ "reward", new[] { "M08" } }, { "finish", finish }, { "condition", list.Count },
@@ -579,7 +579,7 @@ namespace GameServer
 			{
 				a.DoneMissions.Add("invite");
 				a.GMoney += 1000;
-				inviter.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = "M10", Num = (int)Row("InboxTable", "M10")["Num"] });
+				inviter.Inbox.Add(InboxGift(Row("InboxTable", "M10")));
 				inviter.Invited++;
 				c.Send("input_invite_code", new object[] { 1 });
 				Money(c);

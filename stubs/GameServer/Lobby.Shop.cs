@@ -91,7 +91,7 @@ namespace GameServer
 			if ((int)offer["Type"] == 1) c.Account.Cash += coin;
 			else c.Account.GMoney += coin;
 			var largess = Row("InboxTable", (string)offer["LargessId"]);
-			if (largess != null) c.Account.Inbox.Add(new Gift { Bid = NextBid(), RewardNo = (string)largess["Id"], Num = (int)largess["Num"] });
+			if (largess != null) c.Account.Inbox.Add(InboxGift(largess));
 			Money(c);
 			return true;
 		}

@@ -165,6 +165,9 @@ public static class UnityPlayer
 	};
 
 	// Serialized values that the scenes' objects hold beyond blank placeholders: "Type.field" -> the value, made for the component.
+	// The options' button layout's buttons: the move pad, then the right-hand fire, telescope and sub-weapon ones.
+	static readonly string[] LayoutButtons = { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" };
+
 	static readonly System.Collections.Generic.Dictionary<string, Func<Component, object>> SceneValues = new System.Collections.Generic.Dictionary<string, Func<Component, object>>
 	{
 		{ "SingleModeUI.OriginButtonList", ModeCards },
@@ -360,12 +363,12 @@ public static class UnityPlayer
 		{ "OptionButtonPosition.m_GraphicEx", ClosedRaycaster },
 		// Each of its buttons drags; the fire, telescope and sub-weapon ones (the sub-weapon panel kept in by its right edge) on the right, where none may cover another.
 		{ "OptionButtonPosition.m_CheckSpFire", layout => layout.transform.Find("m_SpFirePanel").gameObject },
-		{ "OptionButtonPosition.m_EventBtnList", layout => new System.Collections.Generic.List<PointerEventEx>(System.Array.ConvertAll(new[] { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" },
+		{ "OptionButtonPosition.m_EventBtnList", layout => new System.Collections.Generic.List<PointerEventEx>(System.Array.ConvertAll(LayoutButtons,
 			name => layout.transform.Find(name).gameObject.AddComponent<PointerEventEx>())) },
-		{ "OptionButtonPosition.m_RightList", layout => new System.Collections.Generic.List<RectTransform> { (RectTransform)layout.transform.Find("m_MainFireBtn"),
-			(RectTransform)layout.transform.Find("m_TelescopeBtn"), (RectTransform)layout.transform.Find("m_SpFirePanel") } },
+		{ "OptionButtonPosition.m_RightList", layout => new System.Collections.Generic.List<RectTransform>(System.Array.ConvertAll(LayoutButtons[1..],
+			name => (RectTransform)layout.transform.Find(name))) },
 		// Each of its buttons fades with its own canvas group as the opacity slider previews.
-		{ "OptionButtonPosition.m_BtnCanvasGroupList", layout => new System.Collections.Generic.List<CanvasGroup>(System.Array.ConvertAll(new[] { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" },
+		{ "OptionButtonPosition.m_BtnCanvasGroupList", layout => new System.Collections.Generic.List<CanvasGroup>(System.Array.ConvertAll(LayoutButtons,
 			name => (CanvasGroup)RootGroup(layout.transform.Find(name)))) },
 		// The tip shown instead of the confirm button when the formation holds no tank, a text key the prefab's TextLocalizer turns into its text.
 		{ "TroopsArrangeUI.m_ConfirmTipText", ui => LocalizedLabel(ui, "m_ConfirmTipText", "war081") },
