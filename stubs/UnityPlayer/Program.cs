@@ -189,6 +189,8 @@ public static class UnityPlayer
 		{ "Warning.m_CanvasGroup", ClosedGroup },
 		{ "Warning.m_TitleLabel", warning => PlainLabel(warning, "m_TitleLabel", "Download failed") },
 		{ "Warning.m_MessageLabel", warning => PlainLabel(warning, "m_MessageLabel", "The game data could not be downloaded. Check the connection and try again.") },
+		// The drivers' dismiss confirmation starts hidden (a Dismiss opens it).
+		{ "DismissCheck.m_CanvasGroup", ClosedGroup },
 		// The recruit's unlock bar: its pointer down and up go through a UIEventReceiver to the screen.
 		{ "RecruitFlowMgrUGUI.m_Slider", flow => { var slider = Child<UnityEngine.UI.Slider>(flow, "m_Slider"); slider.gameObject.AddComponent<UIEventReceiver>(); return slider; } },
 		{ "UIEventReceiver.m_TargetGo", receiver => receiver.transform.parent.gameObject },

@@ -174,6 +174,7 @@ namespace Ixvirex.Tests
 			OpenDriverList();
 			Assert.Equal("LV.1", Game.Text("Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_Level"));
 			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
+			Assert.Equal(0f, Engine.FindByPath("Lobby/UITop/DriverListDetailUI(Clone)/m_DismissCheck").GetComponent<CanvasGroup>().alpha);
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_DismissBtn");
 			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_DismissCheck/m_ConfirmBtn");
 			Game.RunUntil(() => LobbyData.AllDrivers.Count == 0, 5, "the driver sold");
