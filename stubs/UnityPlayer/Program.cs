@@ -179,6 +179,8 @@ public static class UnityPlayer
 		{ "LobbyAlert.IapDialog", alerts => { var dialog = Child<dfControl>(alerts, "IapDialog"); dialog.IsVisible = false; return dialog; } },
 		{ "CheckBoxUI.m_CancelBtn", box => InspectorButton(box, "m_CancelBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnCancelBtnClick) },
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
+		// The recruit menu's own canvas, on its root, which it turns off to close: a closed menu's buttons take no pointer.
+		{ "RecruitMenuUGUI.m_UICanvas", RootCanvas },
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		// The recruited driver's view: the one canvas on its root, which it opens and closes and whose state the recruit waits on,

@@ -234,8 +234,8 @@ namespace Ixvirex.Tests
 			Assert.Equal(2, Client.Instance.SessionInfo.Recruitment);
 		}
 
-		// A recruit costs what its check dialog shows: ten elite ones (990 gold) are refused to a player with less, one normal
-		// recruit takes its 2,000 tank coins.
+		// A recruit costs what its check dialog shows: ten elite ones (990 gold) are refused to a player with less; Escape then closes
+		// the menu, and reopened, one normal recruit takes its 2,000 tank coins.
 		[Fact]
 		public void ARecruitCostsWhatItsDialogShowsAndTooLittleGoldIsRefused()
 		{
@@ -250,6 +250,8 @@ namespace Ixvirex.Tests
 			Assert.Equal(450, account.Cash);
 
 			Game.Player("press Escape");
+			Assert.False(Engine.FindByPath("Lobby/UIRoot/RecruitMenuUGUI(Clone)").GetComponent<Canvas>().enabled);
+			Game.Player("click Lobby/m_MainMenu/CrewBtn");
 			Game.Player("click Lobby/UIRoot/RecruitMenuUGUI(Clone)/m_NormalBtn_x1");
 			Assert.Equal("2000", Game.Text(check + "CostText"));
 			Game.Player("click " + check + "m_SubmitBtn");
