@@ -395,8 +395,8 @@ public static class UnityPlayer
 		{ "Secretary.m_Toggles", help => new[] { InspectorToggle(help, "HelpToggle1", ((Secretary)help).HelpToggle1_OnStateChanged), InspectorToggle(help, "HelpToggle2", ((Secretary)help).HelpToggle2_OnStateChanged),
 			InspectorToggle(help, "HelpToggle3", ((Secretary)help).HelpToggle3_OnStateChanged), InspectorToggle(help, "HelpToggle4", ((Secretary)help).HelpToggle4_OnStateChanged) } },
 		{ "Secretary.m_Pages", help => Children<SecretaryPageBase>(help, "m_Page", 4) },
-		// The war menu's final result: its result images (all won, won, draw, lost, all lost).
-		{ "TacticsFinalResult.m_ResultSprites", result => new Sprite[5] },
+		// The war menu's final result: its result images (all won, won, draw, lost, all lost), and its close button, which hides it.
+		{ "TacticsFinalResult.m_ResultSprites", result => { InspectorButton(result, "m_CloseButton", () => ((PanelEx)result).Hide()); return new Sprite[5]; } },
 		// A tactics battle's stage: the camera (its animator moves it between the areas), the areas (each side's intro, the battle,
 		// the last blow) with each side's spawn points, and the playback canvas's panels for each side (0, 1).
 		{ "TacticStage.m_CamAni", stage => { var camera = Child<Animator>(stage, "Camera"); camera.gameObject.AddComponent<Camera>(); return camera; } },

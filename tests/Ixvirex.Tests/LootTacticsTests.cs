@@ -96,7 +96,7 @@ namespace Ixvirex.Tests
 		// the back key's save: set_battle_array), the stronghold's battle button lists the other side's troops (weak_choice_enemy);
 		// the first chosen and the battle button pressed, weak_battle's report names both troops and its playback runs on the
 		// stronghold's map: each side's intro (skipped, as the stand-in runs no camera animation), the blows, then the war menu's
-		// final result.
+		// final result, which its close button closes.
 		[Fact]
 		public void ChoosingAnEnemyAndBattlingPlaysTheBattleAndShowsItsResult()
 		{
@@ -135,6 +135,9 @@ namespace Ixvirex.Tests
 				&& Application.loadedLevelName == "Tactics" && !string.IsNullOrEmpty(Game.Text("TacticsCanvas/FinalResult/m_ScoreText")), 60, "the final result");
 			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Game.Text("TacticsCanvas/FinalResult/m_ScoreText"));
 			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult").GetComponent<Canvas>().enabled);
+			Game.Frames(30);
+			Game.Player("click TacticsCanvas/FinalResult/m_CloseButton");
+			Game.RunUntil(() => !Engine.FindByPath("TacticsCanvas/FinalResult").GetComponent<Canvas>().enabled, 5, "the final result closed");
 		}
 
 		// The war record's ranking toggle (get_weak_rank) lists the players and the player's own row.
