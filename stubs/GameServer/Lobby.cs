@@ -250,7 +250,7 @@ namespace GameServer
 		}
 
 		// A new account's inbox holds the welcome gift (InboxTable's M01), which the lobby tutorial has the player take.
-		Gift WelcomeGift() => new Gift { Bid = NextBid(), RewardNo = "M01", Num = 500 };
+		Gift WelcomeGift() => InboxGift(Row("InboxTable", "M01"));
 
 		// A gift of an InboxTable row: its count (Num) of what it names.
 		Gift InboxGift(JObject row) => new Gift { Bid = NextBid(), RewardNo = (string)row["Id"], Num = (int)row["Num"] };

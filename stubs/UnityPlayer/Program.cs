@@ -164,10 +164,10 @@ public static class UnityPlayer
 		{ typeof(DaikonForge.Tween.Components.TweenComponentBase), typeof(DaikonForge.Tween.Components.TweenFloatProperty) },
 	};
 
-	// Serialized values that the scenes' objects hold beyond blank placeholders: "Type.field" -> the value, made for the component.
 	// The options' button layout's buttons: the move pad, then the right-hand fire, telescope and sub-weapon ones.
 	static readonly string[] LayoutButtons = { "m_MoveBtn", "m_MainFireBtn", "m_TelescopeBtn", "m_SpFirePanel" };
 
+	// Serialized values that the scenes' objects hold beyond blank placeholders: "Type.field" -> the value, made for the component.
 	static readonly System.Collections.Generic.Dictionary<string, Func<Component, object>> SceneValues = new System.Collections.Generic.Dictionary<string, Func<Component, object>>
 	{
 		{ "SingleModeUI.OriginButtonList", ModeCards },

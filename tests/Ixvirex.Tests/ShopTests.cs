@@ -15,11 +15,12 @@ namespace Ixvirex.Tests
 
 		static GameServer.Account Account => Game.Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
 
-		// The player opens the shop, takes the first payment method and buys its second offer (330 gold and a repair kit), paid.
+		// The player opens the shop, takes the first payment method and buys its second offer (330 gold and a repair kit), paid;
+		// the repair kit waits in the inbox.
 		[Fact]
 		public void PaidPurchaseAddsTheGoldAndShowsTheSuccessMessage()
 		{
-			Game.EnterLobby();
+			Game.Relogin(a => a.Inbox.Clear());
 			int cash = Account.Cash;
 			AndroidBilling.PayNextPurchaseForTest();
 			Game.Player("click Lobby/m_MainMenu/BuyBtn");
@@ -31,7 +32,11 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Offer + "m_BuyBtn");
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.GetLang("iap108"), 5, "the success message");
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == cash + 330, 5, "the gold");
-			Assert.Contains(Account.Inbox, gift => gift.RewardNo == "M09");
+			Game.Player("press Escape");
+			Game.Player("press Escape");
+			Game.Player("click Lobby/m_Info/RewardBtn");
+			const string Row = "Lobby/UITop/InboxUI(Clone)/m_InboxUI/m_ClipHelpper/DragPanel/m_Content/Item : 0";
+			Game.RunUntil(() => Game.Text(Row + "/m_Description") == "x 1", 5, "the bonus in the inbox");
 		}
 
 		// Until its first purchase, for a day from its start, the account is offered the petty gift pack (giftpack_info, coin_giftpack):
@@ -88,9 +93,9 @@ namespace Ixvirex.Tests
 			account.GMoney = 0;
 			Game.Player("click TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_ConfirmWindowPanel/m_ConfirmButton");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/MainMenu/m_ChargeMagnetPanel/m_LoadingPanelText") == string.Format(Localization2.instance.Get("war106"), "Not enough money."), 10, "the fuel refusal");
-			Assert.Equal(0, account.Fuel);
+			Assert.Equal("0/10", Game.Text("TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_FuelCountText"));
 
-			account = Game.Relogin(a => { a.Rob = 2; a.Cash = 5; });
+			Game.Relogin(a => { a.Rob = 2; a.Cash = 5; });
 			Game.Player("click Lobby/m_Info/MagnetPlusBtn");
 			Game.RunUntil(() => V3.SupplementUI.Instance.transform.Find("m_BuyBtn").gameObject.activeSelf, 5, "the renewal's price");
 			Game.Player("click Lobby/UITop/SupplementUI(Clone)/m_BuyBtn");
@@ -99,8 +104,8 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Shop + "m_IapMenu/m_Content/m_ScrollRect/m_Content/m_ItemPrefab(Clone)/m_BuyBtn");
 			Game.RunUntil(() => Game.Text("Lobby/UITop/CheckBoxUI(Clone)/m_Message") == Localization2.GetLang("iap109"), 5, "the unpaid purchase");
 			Game.Frames(10);
-			Assert.Equal(2, account.Rob);
-			Assert.Equal(5, account.Cash);
+			Assert.Equal(2, Client.Instance.SessionInfo.Rob);
+			Assert.Equal(5, Client.Instance.SessionInfo.Cash);
 		}
 
 		// A VIP player (the session's vip_expire) gets the VIP button, which opens the VIP screen counting down.
