@@ -182,6 +182,24 @@ namespace Ixvirex.Tests
 			Assert.Empty(account.Drivers);
 		}
 
+		// The dismiss tab sells a chosen driver after the driver's detail page was opened and closed: the closed page stays as it
+		// is, and the tab, its sale done, has none chosen.
+		[Fact]
+		public void TheDismissTabSellsADriverAfterItsDetailPageWasClosed()
+		{
+			Game.Relogin(a => GiveDrivers(a, "8002", "8001"));
+			OpenDriverList();
+			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
+			Game.Player("press Escape");
+			Game.Player("click Lobby/UITop/DriverPortal(Clone)/DismissBtn");
+			const string Manager = "Lobby/UIRoot/DriverManagerUI(Clone)/";
+			Game.Player("click " + Manager + "m_Scroll/DragPanel/m_Content/Item : 0/Cell0/m_ClickBtn");
+			Game.Player("click " + Manager + "m_ActionButton");
+			Game.Player("click " + Manager + "m_DismissCheck/m_ConfirmBtn");
+			Game.RunUntil(() => LobbyData.AllDrivers.Count == 1, 5, "the driver sold");
+			Game.RunUntil(() => Game.Text(Manager + "m_Title") == string.Format(Localization2.Localize("drv068"), 0), 5, "the tab's choice emptied");
+		}
+
 		[Fact]
 		public void ALockedDriverCannotBeSold()
 		{

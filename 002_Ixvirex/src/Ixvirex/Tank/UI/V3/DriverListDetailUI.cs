@@ -450,7 +450,8 @@ namespace Ixvirex.Tank.UI.V3
         #region Socket Response
         /// <summary>
         /// On failure, the first list entry is used as the error code and not as a serial id. The
-        /// success alert appears only while the panel is visible.
+        /// success alert and the close happen only while the panel is visible (a sale from the
+        /// drivers' manager leaves a closed panel as it is).
         /// </summary>
         private void Instance_OnSellDriver(bool success, List<string> serialID)
         {
@@ -458,8 +459,10 @@ namespace Ixvirex.Tank.UI.V3
             if (success)
             {
                 if (m_Canvas.enabled)
+                {
                     LobbyAlertUI.AddMessage(Localization2.Localize("drv047"));
-                CloseUI();
+                    CloseUI();
+                }
             }
             else
             {
