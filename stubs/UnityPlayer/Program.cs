@@ -14,8 +14,9 @@ public static class UnityPlayer
 {
 	const float FrameSeconds = 1f / 30f;
 
+	// A scene's event system with the input modules a Unity scene of the time held (the mouse's, then the touch screen's).
 	static readonly (string, bool, string[]) EventSystemRoot =
-		("EventSystem", false, new[] { "UnityEngine.EventSystems.EventSystem", "UnityEngine.EventSystems.StandaloneInputModule" });
+		("EventSystem", false, new[] { "UnityEngine.EventSystems.EventSystem", "UnityEngine.EventSystems.StandaloneInputModule", "UnityEngine.EventSystems.TouchInputModule" });
 
 	// Scene name -> its root objects, each with its components (game types named as the scene would hold them).
 	static readonly (string scene, (string root, bool persistent, string[] components)[] roots)[] Scenes =
@@ -35,8 +36,8 @@ public static class UnityPlayer
 		("Tactics", new[] { EventSystemRoot, ("TacticsCanvas", false, new[] { "TacticsUI" }) }),
 		("TacticWorld", new[] { ("TacticWorld", false, new[] { "TacticsMap" }) }),
 		// A tactics battle's playback maps (TacticMap001 ..., as the weak_battle's terrain names them): the stage with its camera and areas.
-		("TacticMap001", new[] { ("TacticStage", false, new[] { "TacticStage" }) }),
-		("TacticMap002", new[] { ("TacticStage", false, new[] { "TacticStage" }) }),
+		("TacticMap001", new[] { EventSystemRoot, ("TacticStage", false, new[] { "TacticStage" }) }),
+		("TacticMap002", new[] { EventSystemRoot, ("TacticStage", false, new[] { "TacticStage" }) }),
 		("Menu", new[] { ("Menu", false, new[] { "MenuUI" }) }),
 		// The Judge (battle server): start it in the folder holding Setting.xml, with --scene Judge.
 		("Judge", new[] { ("Socket", true, new[] { "Ixvirex.Networking.NetworkManager", "JudgeStart" }) }),
@@ -198,7 +199,7 @@ public static class UnityPlayer
 		{ "UIEventReceiver.m_TargetGo", receiver => receiver.transform.parent.gameObject },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		// The achievements' tab and the window's return button carry the lobby tutorial's tags.
-		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); Tagged<UnityEngine.UI.UGUITabButton>(strip, "Tab1", "AchievementBtn");
+		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); strip.transform.Find("Tab1").gameObject.tag = "AchievementBtn";
 			Tagged<ReturnButton>(mission, "ReturnBtn", "MissionReturnBtn"); return strip; } },
 		// The new-user bonus's reward animation, set in the prefab to show that bonus.
 		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
@@ -929,7 +930,7 @@ public static class UnityPlayer
 			Engine.RegisterScene(scene, () => Build(roots));
 		// The map scenes (S010, ...): the spawn positions and the stage root; the level loader (Prefab/LevelLoaderV3) comes with the match, the main camera with its camera rig.
 		foreach (var map in new[] { "S001", "S010", "S011", "S013", "S014", "S015" })
-			Engine.RegisterScene(map, () => Build(new[] { ("Position", false, new string[0]), ("SceneRoot", false, new[] { "Stage" }) }));
+			Engine.RegisterScene(map, () => Build(new[] { EventSystemRoot, ("Position", false, new string[0]), ("SceneRoot", false, new[] { "Stage" }) }));
 	}
 
 	public static int Main(string[] args)
@@ -1038,9 +1039,20 @@ public static class UnityPlayer
 	static GameObject PointerTarget(string path)
 	{
 		var go = Target(path);
-		if (go == null || TakesPointer(go)) return go;
-		Console.WriteLine("player: the object at " + path + " takes no pointer");
+		if (go == null) return null;
+		if (!TakesPointer(go)) Console.WriteLine("player: the object at " + path + " takes no pointer");
+		else if (!ModuleLetsThrough(go)) Console.WriteLine("player: the input module lets no press through to " + path);
+		else return go;
 		return null;
+	}
+
+	// As in Unity, a press reaches the object through the event system's current input module (none on, none goes through), which
+	// may let fewer through (the lobby tutorial's, only its targets); DFGUI's own input does not go through it.
+	static bool ModuleLetsThrough(GameObject go)
+	{
+		if (Own<dfControl>(go.transform) != null) return true;
+		var module = EventSystem.current == null ? null : EventSystem.current.currentInputModule;
+		return module != null && module.LetsPressThrough(go);
 	}
 
 	static bool TakesPointer(GameObject go)

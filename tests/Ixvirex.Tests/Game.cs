@@ -70,6 +70,9 @@ namespace Ixvirex.Tests
 		{
 			Restart();
 			OpenLobby(() => true);
+			// A new player's lobby tutorial takes no click off its own targets: the player skips it.
+			Frames(10);
+			if (TeachManager.Guideing) Player("click Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/m_SkipBtn");
 		}
 
 		// After the login the lobby opens on its announcements (lobby_banner), then on what its queue shows next (a level's

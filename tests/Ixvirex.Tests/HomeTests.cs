@@ -66,7 +66,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void ClickingTheFrontModeCardOpensItsBattlePreparation()
 		{
-			Game.Relogin(a => { a.Level = 1; a.TeachStep = 0; });
+			Game.Relogin(a => { a.Level = 1; a.TeachStep = -1; });
 			Game.Player("click SingleModeUI/Button_DeathMatchMode");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.BATTLE_PREPARE));
 			Assert.Equal("Death match", Game.Text("Lobby/UIRoot/BattlePrepare(Clone)/GameModeText"));
@@ -272,6 +272,10 @@ namespace Ixvirex.Tests
 				(405, Selector + "m_ScrollContainer/40001/m_FrameBtn"), (406, Selector + "m_UnEquipSubWeaponButton"), (407, Selector + "m_ScrollContainer/40006/m_FrameBtn"),
 				(408, Selector + "m_EquipSubWeaponButton"), (409, Selector + "m_CloseBtn"), (410, "Lobby/UIRoot/BattlePrepare(Clone)/BattleBtn"),
 			};
+			// While it points at the garage, a button off its list (Missions) takes no click.
+			Game.RunUntil(() => TeachManager.Guideing && TeachManager.Instance.CompleteCode == 201, 5, "the tutorial");
+			Game.Player("click Lobby/m_Info/MissionBtn");
+			Assert.Null(Engine.FindByPath("Lobby/UITop/Mission(Clone)"));
 			FollowTutorial(steps);
 			Assert.Equal(4, account.TeachStep);
 			Assert.Equal(new[] { "40006" }, account.Gun2Designate);

@@ -57,7 +57,12 @@ namespace UnityEngine.EventSystems
 		protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
 	}
 
-	public abstract class BaseInputModule : UIBehaviour {}
+	public abstract class BaseInputModule : UIBehaviour
+	{
+		/// <summary>Whether this module sends a press on the object on to it: the player stand-in's pointer reaches the scene through the
+		/// event system's current module, as Unity's does. Unity's own modules let every press through.</summary>
+		public virtual bool LetsPressThrough(GameObject pressed) { return true; }
+	}
 
 	public class StandaloneInputModule : BaseInputModule {}
 

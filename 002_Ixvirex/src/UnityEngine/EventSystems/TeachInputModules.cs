@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace UnityEngine.EventSystems
 {
     /// <summary>
-    /// The objects the tutorial lets the player press, kept by the tutorial input modules.
+    /// The objects the tutorial lets the player press, kept by the tutorial input modules, which let a press through only to them.
     /// </summary>
     public class TeachAllowList
     {
@@ -27,6 +27,19 @@ namespace UnityEngine.EventSystems
             mAllowList.Clear();
         }
 
+        /// <summary>Whether the object pressed is on the list or inside an object on it.</summary>
+        public bool Allows(GameObject pressed)
+        {
+            for (Transform t = pressed != null ? pressed.transform : null; t != null; t = t.parent)
+            {
+                if (mAllowList.Contains(t.gameObject))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void Log()
         {
             Debug.Log("Teach allow list: " + string.Join(", ", mAllowList.ConvertAll(go => go != null ? go.name : "null").ToArray()));
@@ -45,6 +58,9 @@ namespace UnityEngine.EventSystems
         public void ClearAllowList() { AllowList.Clear(); }
 
         public void DebugAllowList() { AllowList.Log(); }
+
+        /// <summary>While the tutorial uses this module, a press reaches only the objects on its list.</summary>
+        public override bool LetsPressThrough(GameObject pressed) { return AllowList.Allows(pressed); }
     }
 
     /// <summary>The touch input module the tutorial uses.</summary>
@@ -59,5 +75,8 @@ namespace UnityEngine.EventSystems
         public void ClearAllowList() { AllowList.Clear(); }
 
         public void DebugAllowList() { AllowList.Log(); }
+
+        /// <summary>While the tutorial uses this module, a press reaches only the objects on its list.</summary>
+        public override bool LetsPressThrough(GameObject pressed) { return AllowList.Allows(pressed); }
     }
 }
