@@ -234,12 +234,12 @@ namespace GameServer
 			c.Send("exp_battle_info", new object[] { 1, info });
 		}
 
-		// Level gifts: a gmoney gift at each fifth level up to the player's; "flag" 1 can be taken, 2 was taken.
+		// Level gifts: a gmoney gift at level 2 (the level-up tutorial's) and at each fifth level; "flag" 1 can be taken, 2 was taken.
 		List<Dictionary<string, object>> LevelGifts(Account a)
 		{
-			return Enumerable.Range(1, 4).Select(i => new Dictionary<string, object>
+			return new[] { 2, 5, 10, 15, 20 }.Select(lv => new Dictionary<string, object>
 			{
-				{ "lv", i * 5 }, { "gmoney", i * 1000 }, { "flag", a.DoneMissions.Contains("lv" + i * 5) ? 2 : a.Level >= i * 5 ? 1 : 0 },
+				{ "lv", lv }, { "gmoney", lv * 200 }, { "flag", a.DoneMissions.Contains("lv" + lv) ? 2 : a.Level >= lv ? 1 : 0 },
 			}).ToList();
 		}
 

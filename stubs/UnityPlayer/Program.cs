@@ -442,6 +442,9 @@ public static class UnityPlayer
 		{ "Info.PettyGiftpackBtnVisible", info => RootGroup(info.transform.Find("PettyGiftpackBtn")) },
 		// The lobby tutorial's targets carry the tags it finds them by (TeachScript's steps).
 		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
+		{ "Info.LevelRewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "LevelRewardBtn", "LevelReward_Btn") },
+		{ "NewbieLevelRewardUI.m_GetBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_GetBtn", "LevelReward_ReceiveBtn") },
+		{ "NewbieLevelRewardUI.m_CloseBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_CloseBtn", "LevelReward_CloseBtn") },
 		{ "Info.MissionBtn", info => Tagged<UnityEngine.UI.Button>(info, "MissionBtn", "MissionBtn") },
 		{ "Info.RewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "RewardBtn", "RewardBtn") },
 		{ "Info.NewUserBonusBtn", info => Tagged<UnityEngine.UI.Button>(info, "NewUserBonusBtn", "NewUserBonus_Btn") },

@@ -73,11 +73,11 @@ namespace Ixvirex.Tests
 			var account = Game.Relogin(a => { a.Level = 5; a.GMoney = 0; a.Coupon = new GameServer.Coupon { Content = "cpn001", Tip = "cpn003", Coin = 200, Gold = 20, AutoShow = false }; });
 			Game.Player("click Lobby/m_Info/LevelRewardBtn");
 			Assert.True(UIPanelManager.CheckUIExist(UIEnum.UI.NEWBIE_LEVEL_REWARD));
-			Assert.Equal("LV.5", Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText"));
+			Assert.Equal("LV.2", Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText"));
 			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_GetBtn");
 			Game.RunUntil(() => UIPanelManager.CheckUIExist(UIEnum.UI.REWARDUI), 5, "the reward shown");
-			Assert.Equal(1000, account.GMoney);
-			Game.RunUntil(() => Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText") == "LV.10", 5, "the next reward");
+			Assert.Equal(400, account.GMoney);
+			Game.RunUntil(() => Game.Text("Lobby/UITop/NewbieLevelRewardUI(Clone)/m_LevelText") == "LV.5", 5, "the next reward");
 			Game.Player("press Escape");
 			Game.Player("click Lobby/UITop/NewbieLevelRewardUI(Clone)/m_CloseBtn");
 

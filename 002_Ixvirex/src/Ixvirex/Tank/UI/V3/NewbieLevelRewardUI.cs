@@ -8,7 +8,8 @@ namespace Ixvirex.Tank.UI.V3
     /// <summary>
     /// The newbie level rewards: one reward per level, from new_role_lv_gift_info
     /// ([1, [{"lv": level, "flag": 0 not reached, 1 reached, 2 taken}, ...]]). The panel claims the lowest reached
-    /// reward not yet taken with new_role_lv_gift_get ["level"], then asks for the list again.
+    /// reward not yet taken with new_role_lv_gift_get ["level"], then asks for the list again. The level-up tutorial's steps
+    /// (TeachScript.TEACH_0_LEVEL_REWARD) end as it opens (101), takes a reward (102) and closes (103).
     /// </summary>
     public class NewbieLevelRewardUI : MonoBehaviour, IPopPanel
     {
@@ -71,12 +72,14 @@ namespace Ixvirex.Tank.UI.V3
             Refresh();
             m_Canvas.enabled = true;
             m_Graphic.enabled = true;
+            TeachManager.StepEndGoNext(101);
         }
 
         public void ClosePopUI()
         {
             m_Canvas.enabled = false;
             m_Graphic.enabled = false;
+            TeachManager.StepEndGoNext(103);
         }
 
         private static LevelReward ClaimableReward()
@@ -119,7 +122,9 @@ namespace Ixvirex.Tank.UI.V3
         {
             if (success)
             {
-                U_RewardUI.Open(null, string.Empty);
+                // The level-up tutorial's next step closes this panel, so it shows no reward popup (as the new-user bonus shows no animation).
+                if (!TeachManager.Guideing)
+                    U_RewardUI.Open(null, string.Empty);
                 NetworkManager.Instance.WriteSocket("new_role_lv_gift_info");
             }
             else
@@ -127,6 +132,7 @@ namespace Ixvirex.Tank.UI.V3
                 LobbyAlertUI.AddSocketError(errMsg);
                 Refresh();
             }
+            TeachManager.StepEndGoNext(102);
         }
     }
 }
