@@ -218,8 +218,16 @@ public static class UnityPlayer
 		// The flag selector: a button per region (wired to ShowNationsInRegion), the nation list inside the nation page.
 		{ "U_NationSelector.RegionPanel", NationRegions },
 		{ "U_NationSelector.NationScrollPanel", selector => Child<UnityEngine.UI.ScrollRect>(((U_NationSelector)selector).NationPanel, "NationScrollPanel") },
-		// The login's server list: a button per server location, in the list panel that opens hidden.
+		// The login's server list: a button per server location, in the list panel that opens hidden; each row's five signal bars and
+		// its recommendation's label, the list's ping label; the server button and the list name the current server.
 		{ "SwitchServer.ServerBtns", ServerButtons },
+		{ "SwitchServerBtn.Signals", row => System.Array.ConvertAll(new[] { 1, 2, 3, 4, 5 }, i => Child<UnityEngine.UI.Image>(row, "Signal" + i)) },
+		{ "SwitchServerBtn.Recommendation", row => PlainLabel(row, "Recommendation", "Recommended") },
+		{ "SwitchServer.InTesting", switcher => PlainLabel(((SwitchServer)switcher).ServerListPanel.transform, "InTesting", "Testing the connection...") },
+		{ "SwitchServer.BtnText", switcher => PlainLabel(((SwitchServer)switcher).SwitchServerBtn, "BtnText", ServerName()) },
+		{ "SwitchServer.CurText", switcher => PlainLabel(((SwitchServer)switcher).ServerListPanel.transform, "CurText", ServerName()) },
+		// The login's maintenance panel starts closed (session_status 9 shows it).
+		{ "Login.m_MaintenancePanel", login => ClosedGroup(Child<RectTransform>(login, "m_MaintenancePanel")) },
 		// Buttons whose handler the prefab wires: the inbox's close.
 		{ "InboxUI.m_CloseBtn", inbox => Tagged<ReturnButton>(inbox, "m_CloseBtn", "InboxReturnBtn") },
 		// The close buttons (m_CloseBtn, under the canvas) of the mail form, the unlock list and the first-purchase gift boxes.
@@ -692,6 +700,9 @@ public static class UnityPlayer
 		panel.Hide();
 		return panel;
 	}
+
+	// The name of the server the login connects to, as SwitchServer.SelectServer names it.
+	static string ServerName() => Localization2.GetLang(SwitchServer.Location == PingTester.Location.RU ? "inf178" : "inf177");
 
 	// A child with the tag that the code finds it by.
 	static T Tagged<T>(Component owner, string name, string tag) where T : Component
