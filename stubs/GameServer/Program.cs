@@ -113,6 +113,15 @@ namespace GameServer
 				case "questionnaire.php": text = "<html><body><h1>Player questionnaire</h1><p>How do you like the game?</p><textarea></textarea>"
 					+ "<button onclick='questionare.postMessage(JSON.stringify(\"finish_questionare\"))'>Send</button></body></html>"; break;
 			}
+			// The publisher's mobile pages, which the login and the options open in the web view: the forgotten password's and the game center.
+			if (path == "/mobile/")
+				text = query["op"] switch
+				{
+					"forgot" => "<html><body><h1>Forgot password</h1><p>Enter the e-mail address of your account and we will send you a new password.</p>"
+						+ "<input type='email'><button>Send</button></body></html>",
+					"gamecenter" => "<html><body><h1>Game center</h1><p>News, events and help for your account.</p></body></html>",
+					_ => null,
+				};
 			if (text != null)
 				return ("200 OK", Encoding.UTF8.GetBytes(text), "text/plain; charset=utf-8");
 			// The table list and the bundles: tableCRC.csv, and <Type>/<Name>.unity3d from data/bundles/<Type>/<Name>.json.

@@ -160,6 +160,15 @@ public static class AndroidHost
 			case 0x10000020: // TWITTER_LOGIN: [id, password]
 				SendToSocket("getTwitterString", JsonConvert.SerializeObject(new[] { "tw-" + DeviceId, DeviceId }));
 				break;
+			// GameInstance's web view shows the page at the URL (arg1 0) or the content (1), as the forgot-password and terms pages.
+			case 0x1000000: // WEBVIEW_REFRESH
+				if (arg1 == 0) FetchPage((string)obj); else webPage = (string)obj;
+				webShown = true;
+				break;
+			case 0x40000000: // SHOW_QUARITEC_GAMECENTER: the publisher's game center page for the session, in the web view
+				FetchPage("http://www.game-portal.example/mobile/?op=gamecenter&view=" + arg1 + "&session=" + UrlEncode(Text(obj)));
+				webShown = true;
+				break;
 			case 0x20000000: // PURCHASE_START
 			case 0x60000001: // PURCHASE_2_MEASY
 			case 0x60000002: // PURCHASE_2_WEB
@@ -177,10 +186,16 @@ public static class AndroidHost
 	static void LoadPage(string url)
 	{
 		webListener?.Invoke("onPageStarted", new object[] { url });
+		FetchPage(url);
+		webListener?.Invoke("onPageFinished", new object[] { url });
+	}
+
+	// The page the web view shows, printed as its text.
+	static void FetchPage(string url)
+	{
 		try { webPage = new System.Net.Http.HttpClient().GetStringAsync(url).Result; }
 		catch (Exception e) { webPage = ""; Console.WriteLine("android: webview cannot load " + url + ": " + e.GetBaseException().Message); }
 		Console.WriteLine("android: webview page: " + Regex.Replace(Regex.Replace(webPage, "<[^>]*>", " "), @"\s+", " ").Trim());
-		webListener?.Invoke("onPageFinished", new object[] { url });
 	}
 
 	/// <summary>The user submits the page shown (the typed `submit`): the page's call into a JavaScript interface the program added,
