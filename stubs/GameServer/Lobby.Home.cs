@@ -598,7 +598,8 @@ namespace GameServer
 
 		void GuestIdInfo(Connection c, JArray args) => c.Send("do_guestID_info", new object[] { 1, GuestIds(c.Account) });
 
-		// Binding keeps the token as the account's id at that provider; switching logs in to the account bound to it.
+		// Binding keeps the token as the account's id at that provider; switching logs in to the account bound to it. Each answers
+		// with the provider's id, which the binding page shows.
 		void GuestIdBind(Connection c, JArray args)
 		{
 			string type = Arg(args, 0), token = Arg(args, 1), binding = type + ":" + token;
@@ -621,7 +622,7 @@ namespace GameServer
 			{
 				online.TryRemove(c.Account.Id, out _);
 				StartSession(c, bound, "login");
-				c.Send("do_guestID_switch", new object[] { 1, type, bound.Id });
+				c.Send("do_guestID_switch", new object[] { 1, type, Arg(args, 1) });
 			}
 		}
 
