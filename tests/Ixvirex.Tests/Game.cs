@@ -70,9 +70,11 @@ namespace Ixvirex.Tests
 		{
 			Restart();
 			OpenLobby(() => true);
-			// A new player's lobby tutorial takes no click off its own targets: the player skips it.
+			// A new player's lobby tutorial takes no click off its own targets: the player skips it and closes what follows.
 			Frames(10);
-			if (TeachManager.Guideing) Player("click Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/m_SkipBtn");
+			if (!TeachManager.Guideing) return;
+			Player("click Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/m_SkipBtn");
+			CloseToModeCards();
 		}
 
 		// After the login the lobby opens on its announcements (lobby_banner), then on what its queue shows next (a level's
@@ -81,6 +83,11 @@ namespace Ixvirex.Tests
 		static void OpenLobby(Func<bool> loggedIn)
 		{
 			RunUntil(() => Application.loadedLevelName == "NewLobby" && loggedIn() && UIPanelManager.CheckUIExist(UIEnum.UI.NEW_ANNOUNCE), 40, "the lobby");
+			CloseToModeCards();
+		}
+
+		static void CloseToModeCards()
+		{
 			for (int i = 0; i < 5 && (i == 0 || !UIPanelManager.CheckPopItemIsLast(UIEnum.UI.SINGLE_MODE_UI)); i++)
 			{
 				Player("press Escape");
