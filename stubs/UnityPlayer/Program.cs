@@ -54,6 +54,10 @@ public static class UnityPlayer
 		{ "LevelLoader.GameEffectPrefab", "Prefab/GameEffectMgr" },
 		{ "GameFlowMgr.NetworkManagerPrefab", "Prefab/NetworkManager" },
 		{ "RecruitFlowMgrUGUI.m_AirshipPrefab", "Prefab/RecruitUI/RecruitAirship" },
+		// The rows the drivers' filter, skill overview and buff list add: an ability's checkbox, a skill's row, a buff's row.
+		{ "DriverFilter.EffectCheckboxPrefab", "Prefab/Lobby3/DriverEffectCheckbox" },
+		{ "DriverSkillOverviewUI.m_SkillPrefab", "Prefab/Lobby3/DriverSkillOverviewUI/SkillItem" },
+		{ "DriverBuffInfo.m_ItemPrefab", "Prefab/Lobby3/DriverBuffInfoItem" },
 	};
 
 	// The prefabs under data/Resources that no file holds, with the game components the shipped prefab carries
@@ -98,6 +102,13 @@ public static class UnityPlayer
 		{ "Prefab/Lobby3/DriverScoreUpgradeUI/DriverScoreUpgradeUI", new[] { "Ixvirex.Tank.UI.V3.DriverScoreUpgradeUI" } },
 		{ "Prefab/Lobby3/DriverGalleryUI/DriverGalleryUI", new[] { "Ixvirex.Tank.UI.V3.DriverGalleryUI" } },
 		{ "Prefab/Lobby3/DriverPreviewUI/DriverPreviewUI", new[] { "Ixvirex.Tank.UI.V3.DriverPreviewUI" } },
+		{ "Prefab/Lobby3/DriverGalleryDetailUI/DriverGalleryDetailUI", new[] { "Ixvirex.Tank.UI.V3.DriverGalleryDetailUI" } },
+		{ "Prefab/Lobby3/DriverFilter", new[] { "Ixvirex.Tank.UI.V3.DriverFilter" } },
+		{ "Prefab/Lobby3/DriverEffectCheckbox", new[] { "Ixvirex.Tank.UI.V3.DriverEffectCheckbox" } },
+		{ "Prefab/Lobby3/DriverSkillOverviewUI/DriverSkillOverviewUI", new[] { "Ixvirex.Tank.UI.V3.DriverSkillOverviewUI" } },
+		{ "Prefab/Lobby3/DriverSkillOverviewUI/SkillItem", new[] { "Ixvirex.Tank.UI.V3.SkillItem" } },
+		{ "Prefab/Lobby3/DriverBuffInfo", new[] { "Ixvirex.Tank.UI.V3.DriverBuffInfo" } },
+		{ "Prefab/Lobby3/DriverBuffInfoItem", new[] { "Ixvirex.Tank.UI.V3.DriverBuffInfoItem" } },
 		{ "Prefab/Lobby3/MakeMoneyTipUI/MakeMoneyTipUI", new[] { "Ixvirex.Tank.UI.V3.MakeMoneyTipUI" } },
 		{ "Prefab/Lobby3/PowerUpTipUI/PowerUpTipUI", new[] { "Ixvirex.Tank.UI.V3.PowerUpTipUI" } },
 		{ "Prefab/RecruitUI/RecruitMenuUGUI", new[] { "Ixvirex.Tank.UI.V3.RecruitMenuUGUI" } },
@@ -181,6 +192,9 @@ public static class UnityPlayer
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
 		// The recruit menu's own canvas, on its root, which it turns off to close: a closed menu's buttons take no pointer.
 		{ "RecruitMenuUGUI.m_UICanvas", RootCanvas },
+		// The recruit's check dialog's canvas too, and the drivers' hub's canvas group: closed or faded, they take no click.
+		{ "RecruitCheckDialogUGUI.m_UICanvas", RootCanvas },
+		{ "DriverPortal.RootCanvasGroup", RootGroup },
 		{ "RecruitCheckDialogUGUI.m_CardInfo", dialog => new RecruitCheckDialogUGUI.CardInfo { CardGo = Child<Transform>(dialog, "CardGo").gameObject } },
 		{ "RecruitDriverView.m_AbilityItems", view => new[] { Ability(view, 1), Ability(view, 2), Ability(view, 3) } },
 		// The recruited driver's view: the one canvas on its root, which it opens and closes and whose state the recruit waits on,
@@ -209,6 +223,26 @@ public static class UnityPlayer
 		{ "FinishUpgradeDialog.m_Canvas", ClosedRootCanvas },
 		// The garage's skin slots (a tank holds up to two skins).
 		{ "SkinManager.Buttons", skins => skins is Ixvirex.Tank.UI.V3.SkinManager ? new System.Collections.Generic.List<Ixvirex.Tank.UI.V3.SkinButton>(Children<Ixvirex.Tank.UI.V3.SkinButton>(skins, "SkinButton", 2)) : null },
+		// The tank's stars: a frame and a fill per star, a tank's Star (1 to 5) and four more for its upgrades.
+		{ "TankInfoUI.StarFrames", info => info is global::TankInfoUI ? null : Children<UnityEngine.UI.Image>(info, "StarFrame", 9) },
+		{ "TankInfoUI.Stars", info => info is global::TankInfoUI ? null : Children<UnityEngine.UI.Image>(info, "Star", 9) },
+		// Its buff list opens the buffs' page on a tap and scrolls on a drag.
+		{ "TankInfoUI.DriverBuffs", info => { if (info is global::TankInfoUI) return null; var buffs = Child<UnityEngine.UI.Text>(info, "DriverBuffs"); var trigger = buffs.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+			trigger.delegates.Add(TriggerEntry(UnityEngine.EventSystems.EventTriggerType.PointerClick, data => ((Ixvirex.Tank.UI.V3.TankInfoUI)info).EventTriggerClick()));
+			trigger.delegates.Add(TriggerEntry(UnityEngine.EventSystems.EventTriggerType.Drag, ((Ixvirex.Tank.UI.V3.TankInfoUI)info).EventTriggerDrag)); return buffs; } },
+		// The drivers' filter is its own root (closed, GetData keeps its last choice); its orders (OrderBy), in one radio group, and its ranks 1 to 5.
+		{ "DriverFilter.RootContainer", filter => filter.transform },
+		{ "DriverFilter.OrderByCheckboxes", filter => filter is DriverFilter ? FilterOrders(filter) : null },
+		{ "DriverFilter.RankCheckboxes", filter => { if (!(filter is DriverFilter)) return null; var ranks = Children<UnityEngine.UI.Toggle>(filter, "Rank", 5);
+			for (int i = 0; i < ranks.Length; i++) Child<UnityEngine.UI.Text>(ranks[i], "Label").text = (i + 1).ToString(); return new System.Collections.Generic.List<UnityEngine.UI.Toggle>(ranks); } },
+		// An ability's checkbox, its label inside its toggle.
+		{ "DriverEffectCheckbox.CheckBox", item => { if (!(item is DriverEffectCheckbox)) return null; var toggle = Child<UnityEngine.UI.Toggle>(item, "CheckBox"); Child<UnityEngine.UI.Text>(toggle, "Label"); return toggle; } },
+		// The skill overview's crew figures and a skill row's points, a slot for each of up to four drivers (SkillInfo.PointList).
+		{ "DriverSkillOverviewUI.m_DriverImage", ui => Children<UnityEngine.UI.Image>(ui, "m_DriverImage", 4) },
+		{ "SkillItem.m_SkillPoint", item => Children<UnityEngine.UI.Text>(item, "m_SkillPoint", 4) },
+		// Stars lit by a number: a sub-weapon's detail (its level) and a recruit's rating bar (the driver's rank), five each.
+		{ "SubWeaponDetail.m_StarList", detail => Children<UnityEngine.UI.Image>(detail, "Star", 5) },
+		{ "RatingBarUGUI.m_Stars", bar => Children<UnityEngine.UI.Image>(bar, "Star", 5) },
 		{ "TankInfoUI.Tweens", info => new System.Collections.Generic.List<TweenRectTransformAnchoredPosition> { Child<TweenRectTransformAnchoredPosition>(info, "Tween") } },
 		{ "LeaderboardBtn.GroupSprites", button => new Sprite[5] },
 		{ "Leaderboard.Tab", board => TabStrip(board, "Tab", 2) },
@@ -486,6 +520,43 @@ public static class UnityPlayer
 		var tile = new GameObject("ChatItem");
 		tile.AddComponent<ChatItem>().ThisPanel = tile.AddComponent<dfPanel>();
 		tile.transform.SetParent(panel.transform, false);
+		return panel;
+	}
+
+	// An event trigger's entry, wired in the inspector.
+	static UnityEngine.EventSystems.EventTrigger.Entry TriggerEntry(UnityEngine.EventSystems.EventTriggerType id, UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData> call)
+	{
+		var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = id };
+		entry.callback.AddListener(call);
+		return entry;
+	}
+
+	// The drivers' filter's orders, each labelled with its text key (drv025 to drv029) and in one toggle group.
+	static object FilterOrders(Component filter)
+	{
+		var group = Child<UnityEngine.UI.ToggleGroup>(filter, "OrderGroup");
+		var keys = new[] { "drv025", "drv026", "drv027", "drv028", "drv029" };
+		var orders = new System.Collections.Generic.List<DriverOrderByCheckbox>();
+		foreach (OrderBy order in Enum.GetValues(typeof(OrderBy)))
+		{
+			var box = Child<DriverOrderByCheckbox>(filter, order.ToString());
+			box.OrderByOption = order;
+			box.CheckBox.group = group;
+			LocalizedLabel(box.CheckBox, "Label", keys[(int)order]);
+			orders.Add(box);
+		}
+		return orders;
+	}
+
+	// Rank and level stars (a driver's rank, a sub-weapon's level, 1 to 5) in a star panel, which uGUITools.SetStar lights by their number.
+	static readonly string[] StarPanels = { "SelectDriver.m_StarPanel", "SelectDriverDetail.m_StarPanel", "GalleryItem.m_RankStarPanel", "DriverLevelUpUI.m_StarPanel",
+		"DriverPreviewItem.m_RankStarPanel", "DriverCombineDetail.m_StarPanel", "DriverCombineItem.m_StarPanel", "DriverManagerItem.m_StarPanel", "DriverGalleryDetailUI.m_StarPanel",
+		"DriverListItem.m_StarPanel", "DriverListLeftDetail.m_StarPanel", "ScoreUpgradeInfo.m_StarPanel", "SubWeaponItem.m_StarPanel", "Driver_View.StarList", "U_RecruitCardItem.StarPanel" };
+
+	static object StarPanel(Component owner, string name)
+	{
+		var panel = Child<RectTransform>(owner, name);
+		Children<UnityEngine.UI.Image>(panel, "Star", 5);
 		return panel;
 	}
 
@@ -922,6 +993,8 @@ public static class UnityPlayer
 		Engine.ConcreteType = type => ConcreteTypes.TryGetValue(type, out var concrete) ? concrete : null;
 		Engine.SceneAsset = (type, field, fieldType) =>
 			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
+		foreach (var key in StarPanels)
+			SceneValues[key] = owner => StarPanel(owner, key.Substring(key.IndexOf('.') + 1));
 		Engine.SceneValue = (component, field) => SceneValues.TryGetValue(component.GetType().Name + "." + field, out var make) ? make(component) : RootWidget(component, field);
 		Engine.PrefabComponents = path => Prefabs.TryGetValue(path, out var names)
 			? System.Array.ConvertAll(names, name => (name.Contains('/') ? name.Split('/')[0] : null, FindType(name.Substring(name.IndexOf('/') + 1)))) : null;
@@ -1123,6 +1196,8 @@ public static class UnityPlayer
 			if (c is UnityEngine.UI.Toggle toggle) text += toggle.isOn ? " [on]" : " [off]";
 			if (c is TabButton tab) text += tab.isOn ? " [on]" : " [off]";
 			if (c is UnityEngine.UI.Graphic graphic && !graphic.enabled) text += " (off)";
+			// An image or label drawn see-through, as a star not reached (uGUITools.SetStar).
+			else if (c is UnityEngine.UI.Graphic seen && seen.color.a < 1f) text += " (alpha " + seen.color.a.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")";
 		}
 		var alpha = System.Array.ConvertAll(t.GetComponents<CanvasGroup>(), group => group.alpha);
 		var faded = System.Array.Exists(alpha, a => a == 0f);
