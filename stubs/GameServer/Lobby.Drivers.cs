@@ -9,6 +9,8 @@ namespace GameServer
 	public partial class Lobby
 	{
 		const int DriverSpaceCash = 10, NormalRecruitGMoney = 2000, EliteRecruitCash = 99, RecruitPoints = 10;
+		// The recruit guarantee: each elite driver recruited counts toward it for a week from the first; the tenth is of the best rank, and the count starts over.
+		const int GuaranteeCount = 10, GuaranteeDays = 7;
 		readonly Random lottery = new Random();
 
 		void AddDrivers()
@@ -28,7 +30,9 @@ namespace GameServer
 				{ "lottery_content", (c, a) => c.Send("lottery_content", new object[] { 1, LotteryPool(Arg(a, 0)) }) },
 				// [1, [elite banner urls], [normal banner urls]]: no recruit event is running, so no banners.
 				{ "lottery_activity_open", (c, a) => c.Send("lottery_activity_open", new object[] { 1, new[] { new[] { "" }, new[] { "" } } }) },
-				{ "driver_guarantee_page", (c, a) => c.Send("driver_guarantee_page", new object[] { 1, c.Account.Drivers.Count % 10, 10, 0 }) },
+				// [1, elite drivers counted, the count that guarantees, seconds left]: none counted once the time is up.
+				{ "driver_guarantee_page", (c, a) => { int left = Math.Max(0, (int)(c.Account.GuaranteeEnd - DateTime.Now).TotalSeconds);
+					c.Send("driver_guarantee_page", new object[] { 1, left > 0 ? c.Account.Guarantee : 0, GuaranteeCount, left }); } },
 			};
 			foreach (var command in drivers) commands[command.Key] = command.Value;
 		}
@@ -38,7 +42,7 @@ namespace GameServer
 		{
 			return new Dictionary<string, object>
 			{
-				{ "Did", d.Serial }, { "item_id", d.ItemId }, { "get_time", 0 }, { "level", d.Level }, { "exp", d.Exp }, { "lv_plus", d.LevelPlus },
+				{ "Did", d.Serial }, { "item_id", d.ItemId }, { "get_time", new DateTimeOffset(d.Got).ToUnixTimeSeconds() }, { "level", d.Level }, { "exp", d.Exp }, { "lv_plus", d.LevelPlus },
 				{ "lock_flag", d.Locked ? 1 : 0 }, { "tanks", a.Tanks.Values.Where(t => t.Drivers.Contains(d.Serial)).Select(t => t.Id).ToArray() },
 			};
 		}
@@ -208,6 +212,11 @@ namespace GameServer
 			for (int i = 0; i < count; i++)
 			{
 				string id = pool[lottery.Next(pool.Count)];
+				if (elite)
+				{
+					if (a.GuaranteeEnd <= DateTime.Now) { a.Guarantee = 0; a.GuaranteeEnd = DateTime.Now.AddDays(GuaranteeDays); }
+					if (++a.Guarantee == GuaranteeCount) { id = pool.OrderByDescending(p => (int)Row("DriverTable", p)["Rank"]).First(); a.Guarantee = 0; }
+				}
 				drivers.Add(new Dictionary<string, int> { { id, a.Drivers.Values.Any(d => d.ItemId == id) ? 0 : 1 } });
 				NewDriver(a, id);
 			}

@@ -18,6 +18,7 @@ namespace GameServer
 		public string Id, Password, Nick = "", Flag = "others", Machine, TankNo = "9001", LegionId = "0";
 		public int Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
 		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, DriverScore, NextSerial = 1, Battles;
+		public int Guarantee; public DateTime GuaranteeEnd; // the elite drivers recruited toward the recruit guarantee, until its end
 		public bool Trial;
 		public Dictionary<string, Tank> Tanks = new Dictionary<string, Tank> { { "9001", new Tank { Id = "9001" } } };
 		public Dictionary<string, int> Gun2 = new Dictionary<string, int> { { "40001", 0 } };
@@ -48,7 +49,7 @@ namespace GameServer
 	}
 
 	public class Tank { public string Id, Skin = "0", Paint = "0", Decal = "0"; public int[] Levels = new int[5]; public int Durability = 100; public List<string> Drivers = new List<string>(); }
-	public class Driver { public string Serial, ItemId; public int Level, Exp, LevelPlus; public bool Locked; } // Level counts from 0 (the client shows LV.1), Exp in all
+	public class Driver { public string Serial, ItemId; public int Level, Exp, LevelPlus; public bool Locked; public DateTime Got = DateTime.Now; } // Level counts from 0 (the client shows LV.1), Exp in all; Got its recruit time
 	public class Strengthen { public string Id; public int Part, Level; public DateTime Finish; }
 	public class Gift { public int Bid; public string RewardNo; public int Num; public DateTime Time = DateTime.Now; }
 	// An activity or a legion mission: reached when the account's counter Stat names (Battles, Win or Kills; a legion's: its members' sum) comes to Condition; Reward is an InboxTable row.
