@@ -241,12 +241,12 @@ namespace Ixvirex.Tank.UI.V3
                     dictValue = "none";
                 }
                 galleryList.Add(dictValue);
-                if (!string.IsNullOrEmpty(dictValue))
+                if (!string.IsNullOrEmpty(dictValue) && dictValue != "none")
                 {
                     curOwn++;
                 }
             }
-            SetGalleryTip(curOwn, driverList.Count);
+            SetGalleryTip(curOwn, driverList.FindAll(id => id != "0").Count);
 
             List<List<object>> loadList = new List<List<object>>();
 
