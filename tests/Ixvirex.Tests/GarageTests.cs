@@ -357,6 +357,7 @@ namespace Ixvirex.Tests
 			const string assign = "Lobby/UITop/DecalPaint(Clone)/DecorationAssignButton/";
 			Game.Player("click " + assign + "BuyBtn");
 			Game.RunUntil(() => Engine.FindByPath(assign + "NormalBtn").activeSelf, 5, "the decal bought");
+			Assert.Equal(Localization2.Localize("inf050"), Game.Text("Lobby/UITop/DecalPaint(Clone)/ExpireCountdown"));
 			Game.Player("click " + assign + "NormalBtn");
 			Game.RunUntil(() => account.Tanks["9001"].Decal == "6001", 5, "the decal put on");
 			Assert.Equal(3000, Client.Instance.SessionInfo.GMoney);
