@@ -103,14 +103,14 @@ namespace Ixvirex.Tests
 			var account = EnterTactics(a => a.Fuel = 10);
 			const string troops = "TacticsCanvas/TroopsArrangeUI/";
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
-			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn0").GetComponent<FormationButtion>().FormationId == "F01", 10, "the formations");
+			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn0").GetComponent<FormationButtion>().FormationId == "armyATK", 10, "the formations");
 			// The list's first tank is the player's 9001; another formation and back again leave no slot chosen, so the confirm shows.
 			foreach (var click in new[] { "m_FormationBtn0", "m_FormationSlot1", "m_ScrollContent/m_TankImagePrefab(Clone)[1]", "m_FormationBtn1", "m_FormationBtn0",
 				"m_ConfirmBtn" })
 				Game.Player("click " + troops + click);
 			Assert.True(TextsTests.Shows(troops + "m_ConfirmText", "war082"));
 			Game.Player("press Escape");
-			Game.RunUntil(() => Tactics.Instance.Status.TroopName == "F01", 5, "the battle troop saved");
+			Game.RunUntil(() => Tactics.Instance.Status.TroopName == "armyATK", 5, "the battle troop saved");
 			Game.Player("click TacticWorld/01/Collider");
 			Game.RunUntil(() => Engine.FindByPath("TacticsCanvas/BattlePointInfo/m_BattleButton").activeSelf, 10, "the stronghold");
 			Game.Frames(30);
@@ -159,7 +159,7 @@ namespace Ixvirex.Tests
 
 		// The menu's troop button (get_weak_array_info) opens the troop screen with a button per formation; the player's tank placed
 		// in a formation's slot gives the troop its stats (a fresh 9001's from the server: 109, 21, 10, 10) with FormationTable's bonuses
-		// (F02: attack +10%, speed +5%, truncated) and its troop value (hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2). A tank the
+		// (armyAVG: attack +10%, speed +5%, truncated) and its troop value (hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2). A tank the
 		// player lacks offers its purchase.
 		[Fact]
 		public void ATankPlacedOnTheTroopScreenGivesTheTroopItsStatsAndValue()
@@ -167,8 +167,8 @@ namespace Ixvirex.Tests
 			EnterTactics(a => { a.Tanks["9001"] = new GameServer.Tank { Id = "9001" }; a.Tanks.Remove("9003"); });
 			const string troops = "TacticsCanvas/TroopsArrangeUI/";
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_TroopButton");
-			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "F02", 10, "the formations");
-			Assert.Equal("F01", Engine.FindByPath(troops + "m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
+			Game.RunUntil(() => Engine.FindByPath(troops + "m_FormationBtn1").GetComponent<FormationButtion>().FormationId == "armyAVG", 10, "the formations");
+			Assert.Equal("armyATK", Engine.FindByPath(troops + "m_FormationBtn0").GetComponent<FormationButtion>().FormationId);
 			Game.Player("click " + troops + "m_FormationBtn1");
 			Assert.Empty(TextsTests.RawKeys()); // the empty formation's tip
 			Game.Player("click " + troops + "m_FormationSlot1");
