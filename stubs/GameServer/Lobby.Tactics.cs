@@ -7,7 +7,12 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-	public class Tactic { public int Group, Score, Joins, Wins; public string BattleArray = ""; public Dictionary<string, string[][]> Arrays = new Dictionary<string, string[][]>(); }
+	public class Tactic
+	{
+		public int Group, Score, Joins, Wins; public string BattleArray = ""; public Dictionary<string, string[][]> Arrays = new Dictionary<string, string[][]>();
+		public Dictionary<string, int[]> Strongholds = new Dictionary<string, int[]>(); // stronghold -> battles, wins, score there
+		public DateTime FuelSince = DateTime.UtcNow; // when the fuel last came back (or was last full)
+	}
 
 	public partial class Lobby
 	{
@@ -15,6 +20,8 @@ namespace GameServer
 		const int FuelMax = 10, FuelSeconds = 600, FuelPerBuy = 5, FuelGold = 10;
 		readonly Dictionary<string, Tactic> tactics = new Dictionary<string, Tactic>();
 		readonly Dictionary<string, int[]> strongholdScores = new Dictionary<string, int[]>(); // stronghold -> east, west score
+		// The war's battles: when, the winner's side, 1 when the attacker won or 2 when the stronghold held, the stronghold's name and its best troop's player.
+		readonly List<(int time, int group, int how, string stronghold, string best)> warLog = new List<(int, int, int, string, string)>();
 
 		void AddTactics()
 		{
@@ -24,7 +31,7 @@ namespace GameServer
 				{ "get_stronghold_info", StrongholdInfo },
 				{ "weak_choice_enemy", ChoiceEnemy },
 				{ "get_weak_rank", WeakRank },
-				{ "get_world_status", (c, a) => c.Send("get_world_status", new object[] { IntArg(a, 0) == 2 ? 2 : 1, new Dictionary<string, object>(), 0, 0 }) },
+				{ "get_world_status", WorldStatus },
 				{ "get_fuel_info", (c, a) => c.Send("get_fuel_info", new object[] { 1, FuelInfo(c.Account) }) },
 				{ "buy_fuel", BuyFuel },
 				{ "weak_battle", WeakBattle },
@@ -63,24 +70,45 @@ namespace GameServer
 			};
 		}
 
-		static object[] FuelInfo(Account a) => new object[] { a.Fuel, FuelMax, 0, FuelSeconds, 1, FuelPerBuy, FuelGold };
+		// [fuel, max, seconds toward the next point, FuelSeconds, 1 a point, FuelPerBuy, FuelGold]: the points that came back since FuelSince first.
+		object[] FuelInfo(Account a)
+		{
+			var t = TacticOf(a);
+			var now = DateTime.UtcNow;
+			int back = (int)((now - t.FuelSince).TotalSeconds / FuelSeconds);
+			if (a.Fuel >= FuelMax) t.FuelSince = now;
+			else if (back > 0)
+			{
+				a.Fuel = Math.Min(FuelMax, a.Fuel + back);
+				t.FuelSince = a.Fuel >= FuelMax ? now : t.FuelSince.AddSeconds(back * FuelSeconds);
+			}
+			return new object[] { a.Fuel, FuelMax, a.Fuel >= FuelMax ? 0 : (int)(now - t.FuelSince).TotalSeconds, FuelSeconds, 1, FuelPerBuy, FuelGold };
+		}
 
 		// A troop's power as the troop screen reckons it (TroopsArrangeInfo.GetTroopsValue): each placed tank's stats (TankStats) and its
 		// driver's, times the formation's bonuses (FormationTable, in 1/10000), summed; hp / 5 + attack * 4 + defence * 2 + (speed + 120) * 2, 0 for none.
 		int TroopPower(Account owner, Tactic t, string formation)
 		{
-			var bonus = Row("FormationTable", formation);
-			if (bonus == null || !t.Arrays.TryGetValue(formation, out var members)) return 0;
+			if (Row("FormationTable", formation) == null || !t.Arrays.TryGetValue(formation, out var members)) return 0;
 			var sum = new int[4];
 			foreach (var m in members.Where(m => m[0] != "0"))
 			{
-				var tank = TankStats(owner, m[0]);
-				var driver = DriverStats(owner, m[1], formation);
-				for (int i = 0; i < 4; i++)
-					sum[i] += (tank[Stats[i].ToLower()] + driver[i]) * (int)bonus[Stats[i] + "Plus"] / 10000;
+				var seat = SeatStats(owner, m, formation);
+				for (int i = 0; i < 4; i++) sum[i] += seat[i];
 			}
-			return sum.All(v => v == 0) ? 0 : sum[0] * 2 / 10 + sum[1] * 4 + sum[2] * 2 + (sum[3] + 120) * 2;
+			return sum.All(v => v == 0) ? 0 : Power(sum) + 240;
 		}
+
+		// A troop member's hp, attack, defence and speed as the troop screen reckons them: its tank's and driver's, times the formation's bonuses.
+		int[] SeatStats(Account owner, string[] member, string formation)
+		{
+			var bonus = Row("FormationTable", formation);
+			var tank = TankStats(owner, member[0]);
+			var driver = DriverStats(owner, member[1], formation);
+			return Enumerable.Range(0, 4).Select(i => (tank[Stats[i].ToLower()] + driver[i]) * (int)bonus[Stats[i] + "Plus"] / 10000).ToArray();
+		}
+
+		static int Power(int[] stats) => stats[0] * 2 / 10 + stats[1] * 4 + stats[2] * 2 + stats[3] * 2;
 
 		// A troop driver's hp, attack, defence and speed (none) as the troop screen reckons them (TroopsArrangeInfo's DriverHp, DriverAtk and
 		// DriverDef: (rank + 1) * (level + 1) * 19, power * 8, armour * 3): from its DriverTable rank and its power and armour grown to its
@@ -94,7 +122,8 @@ namespace GameServer
 			return new[] { ((int)row["Rank"] + 1) * (d.Level + 1) * 19 * plus / 10000, Grown("Power") * 8 * plus / 10000, Grown("Armor") * 3 * plus / 10000, 0 };
 		}
 
-		// get_stronghold_info ["wm01"] (the map point's id, "wm" and the point's number, as TacticsMap names it): [1, id, {scores, end_time, best players}, {num, win}].
+		// get_stronghold_info ["wm01"] (the map point's id, "wm" and the point's number, as TacticsMap names it): [1, id, {the player's and the sides' scores, end_time,
+		// each side's best troop there}, {the player's battles and wins there}].
 		void StrongholdInfo(Connection c, JArray args)
 		{
 			var id = Arg(args, 0);
@@ -107,17 +136,33 @@ namespace GameServer
 			strongholdScores.TryGetValue(id, out var scores);
 			scores = scores ?? new int[2];
 			c.Send("get_stronghold_info", new object[] { 1, id,
-				new Dictionary<string, object> { { "my_score", t.Score }, { "east_score", scores[0] }, { "west_score", scores[1] }, { "end_time", WarSecondsLeft() },
-					{ "east_best", BestOf(1) }, { "west_best", BestOf(2) } },
-				new Dictionary<string, object> { { "num", t.Joins }, { "win", t.Wins } } });
+				new Dictionary<string, object> { { "my_score", Here(t, id)[2] }, { "east_score", scores[0] }, { "west_score", scores[1] }, { "end_time", WarSecondsLeft() },
+					{ "east_best", BestOf(1, id) }, { "west_best", BestOf(2, id) } },
+				new Dictionary<string, object> { { "num", Here(t, id)[0] }, { "win", Here(t, id)[1] } } });
 		}
 
-		Dictionary<string, object> BestOf(int group)
+		static int[] Here(Tactic t, string stronghold) => t.Strongholds.TryGetValue(stronghold, out var here) ? here : t.Strongholds[stronghold] = new int[3];
+
+		// A side's best troop at a stronghold: the player of that side with the highest score there.
+		Dictionary<string, object> BestOf(int group, string stronghold)
 		{
-			var best = tactics.Where(p => p.Value.Group == group && accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).FirstOrDefault();
+			var best = tactics.Where(p => p.Value.Group == group && accounts.ContainsKey(p.Key) && p.Value.Strongholds.ContainsKey(stronghold)).OrderByDescending(p => p.Value.Strongholds[stronghold][2]).FirstOrDefault();
 			if (best.Value == null) return new Dictionary<string, object>();
 			best.Value.Arrays.TryGetValue(best.Value.BattleArray, out var members);
-			return new Dictionary<string, object> { { "nick", accounts[best.Key].Nick }, { "group", group }, { "score", best.Value.Score }, { "tankdriver", (members ?? new string[0][]).Where(m => m[0] != "0").Select(m => new[] { m[0], DriverItem(accounts[best.Key], m[1]) }).ToArray() } };
+			return new Dictionary<string, object> { { "nick", accounts[best.Key].Nick }, { "group", group }, { "score", best.Value.Strongholds[stronghold][2] }, { "tankdriver", (members ?? new string[0][]).Where(m => m[0] != "0").Select(m => new[] { m[0], DriverItem(accounts[best.Key], m[1]) }).ToArray() } };
+		}
+
+		// get_world_status [type]: the war's battles, [1, {day: [{group, v_type, stronghold, best}, ..]}, east wins, west wins]; the previous war (2) has none.
+		void WorldStatus(Connection c, JArray args)
+		{
+			if (IntArg(args, 0) == 2)
+			{
+				c.Send("get_world_status", new object[] { 2, new Dictionary<string, object>(), 0, 0 });
+				return;
+			}
+			var days = warLog.GroupBy(b => (b.time / 86400 * 86400).ToString()).ToDictionary(d => d.Key, d => (object)d.Select(b => new Dictionary<string, object>
+				{ { "group", b.group }, { "v_type", b.how }, { "stronghold", b.stronghold }, { "best", b.best } }).ToArray());
+			c.Send("get_world_status", new object[] { 1, days, warLog.Count(b => b.group == 1), warLog.Count(b => b.group == 2) });
 		}
 
 		// weak_choice_enemy: players of the other side with a troop; [type, [{userid, nick, legion_tag, battle_score, tank_driver, reward: a win's score, exp, coin}]] or [0, message].
@@ -125,9 +170,9 @@ namespace GameServer
 		{
 			var me = TacticOf(c.Account);
 			var enemies = tactics.Where(p => p.Value.Group != me.Group && p.Value.BattleArray != "" && accounts.ContainsKey(p.Key)).Take(3)
-				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "battle_score", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) },
+				.Select(p => new Dictionary<string, object> { { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", LegionTag(accounts[p.Key]) }, { "battle_score", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) },
 					{ "tank_driver", p.Value.Arrays[p.Value.BattleArray].Where(m => m[0] != "0").Select(m => new[] { m[0], DriverItem(accounts[p.Key], m[1]) }).FirstOrDefault() ?? new[] { "", "" } },
-					{ "reward", new[] { (int)Row("scoreMatch", "SM01")["Score"], 0, 0 } } }).ToArray();
+					{ "reward", new[] { (int)Row("scoreMatch", "SM01")["Score"], (int)Row("scoreMatch", "SM01")["Exp"], (int)Row("scoreMatch", "SM01")["Coin"] } } }).ToArray();
 			c.Send("weak_choice_enemy", enemies.Length > 0 ? new object[] { 1, enemies } : new object[] { 0, "No enemy troop to fight yet." });
 		}
 
@@ -136,7 +181,7 @@ namespace GameServer
 		{
 			var order = tactics.Where(p => accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).ToList();
 			Func<KeyValuePair<string, Tactic>, Dictionary<string, object>> row = p => new Dictionary<string, object>
-				{ { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", "" }, { "flag", accounts[p.Key].Flag }, { "score", p.Value.Score }, { "fighting_ability", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) } };
+				{ { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", LegionTag(accounts[p.Key]) }, { "flag", accounts[p.Key].Flag }, { "score", p.Value.Score }, { "fighting_ability", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) } };
 			int from = IntArg(args, 1), count = IntArg(args, 2) > 0 ? IntArg(args, 2) : 20;
 			TacticOf(c.Account);
 			int mine = order.FindIndex(p => p.Key == c.Account.Id);
@@ -197,12 +242,14 @@ namespace GameServer
 			c.Send("set_battle_array", new object[] { 1, "" });
 		}
 
-		// weak_battle [enemy, stronghold, battle id]: the stronghold's fuel is paid and the two battle troops fight it out (Fight);
-		// [1, {the troops, the fight's blows, game_stat: [score, [exp, bonus], [coin, bonus], 2 won or 1 lost]}] or [0, message].
+		// weak_battle [enemy, stronghold, battle id]: the stronghold's fuel is paid and the two battle troops fight it out (Fight) with their
+		// bonuses; the result's score, exp and coins (scoreMatch's victory or defeat row) go to the account and the war's log;
+		// [1, {the troops, the bonuses, the fight's blows, game_stat: [score, [exp, bonus], [coin, bonus], 2 won or 1 lost]}] or [0, message].
 		void WeakBattle(Connection c, JArray args)
 		{
 			var a = c.Account;
 			var me = TacticOf(a);
+			FuelInfo(a);
 			var point = Row("WarMap", Arg(args, 1));
 			tactics.TryGetValue(Arg(args, 0), out var enemy);
 			int fuel = point == null ? 0 : (int)point["FuelConsume"];
@@ -214,15 +261,29 @@ namespace GameServer
 			}
 			a.Fuel -= fuel;
 			var owners = new[] { (a, me), (accounts[Arg(args, 0)], enemy) };
-			// Each side's tanks by seat (the place in the formation, from 1), with their stats.
-			var troops = owners.Select(o => o.Item2.Arrays[o.Item2.BattleArray].Select((m, i) => (tank: m[0], driver: DriverItem(o.Item1, m[1]), seat: i + 1, stats: TankStats(o.Item1, m[0])))
-				.Where(m => m.tank != "0").ToArray()).ToArray();
+			var terrain = Row("TerrainTable", (string)point["Terrain"]);
+			// Each side's tanks by seat (the place in the formation, from 1), with their stats in this battle and the power the terrain,
+			// the formations and the drivers add (Bonuses).
+			var sides = owners.Select((o, side) => Bonuses(o.Item1, o.Item2.BattleArray, owners[1 - side].Item2.BattleArray, terrain)).ToArray();
+			var troops = sides.Select(s => s.seats).ToArray();
 			var process = Fight(troops.Select(t => t.Select(m => (m.seat, m.stats)).ToArray()).ToArray(), out bool win);
-			int score = (int)Row("scoreMatch", win ? "SM01" : "SM02")["Score"];
+			var result = Row("scoreMatch", win ? "SM01" : "SM02");
+			int score = (int)result["Score"], exp = (int)result["Exp"], coin = (int)result["Coin"];
 			me.Joins++;
-			if (win) { me.Wins++; me.Score += score + (int)point["OccupiedScore"]; } else me.Score += score;
+			var here = Here(me, (string)point["Id"]);
+			here[0]++;
+			if (win) { me.Wins++; here[1]++; me.Score += score + (int)point["OccupiedScore"]; here[2] += score + (int)point["OccupiedScore"]; } else { me.Score += score; here[2] += score; }
+			// The stronghold's mission (MissionType 1: battles there, else wins) reached by this battle sends its MissionReward (an InboxTable row) to the inbox.
+			bool counted = (int)point["MissionType"] == 1 || win;
+			if (counted && here[(int)point["MissionType"] == 1 ? 0 : 1] == (int)point["MissionCondition"] && Row("InboxTable", (string)point["MissionReward"]) is JObject reward)
+				a.Inbox.Add(InboxGift(reward));
 			if (!strongholdScores.ContainsKey((string)point["Id"])) strongholdScores[(string)point["Id"]] = new int[2];
 			strongholdScores[(string)point["Id"]][me.Group - 1] += score;
+			int winner = win ? me.Group : enemy.Group;
+			warLog.Add(((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), winner, win ? 1 : 2, (string)point["Name"], (string)BestOf(winner, (string)point["Id"]).GetValueOrDefault("nick", "")));
+			a.GMoney += coin;
+			a.Exp += exp;
+			while (a.Exp >= a.Level * 1000) a.Exp -= a.Level++ * 1000;
 			c.Send("weak_battle", new object[] { 1, new Dictionary<string, object>
 			{
 				{ "terrain", (string)point["Terrain"] },
@@ -230,14 +291,43 @@ namespace GameServer
 				{ "team_group", owners.Select(o => o.Item2.Group).ToArray() },
 				{ "team_HP", troops.Select(t => t.Sum(m => m.stats["hp"])).ToArray() },
 				{ "orignal_battle_score", owners.Select(o => TroopPower(o.Item1, o.Item2, o.Item2.BattleArray)).ToArray() },
-				{ "array2terrain", new[] { 0, 0 } },
-				{ "array2array", new[] { 0, 0 } },
-				{ "driver_bonus", new[] { new Dictionary<string, object>(), new Dictionary<string, object>() } },
+				{ "array2terrain", sides.Select(s => s.terrain).ToArray() },
+				{ "array2array", sides.Select(s => s.arrange).ToArray() },
+				{ "driver_bonus", sides.Select(s => s.drivers).ToArray() },
 				{ "battle_array", owners.Select(o => o.Item2.BattleArray).ToArray() },
 				{ "tanks", troops.Select(t => t.Select(m => new Dictionary<string, object> { { "tank_id", m.tank }, { "seat", m.seat }, { "driver_id", m.driver }, { "each_data", m.stats } }).ToArray()).ToArray() },
 				{ "battle_process", process },
-				{ "game_stat", new object[] { score, new[] { 0, 0 }, new[] { 0, 0 }, win ? 2 : 1 } },
+				{ "game_stat", new object[] { score, new[] { exp, 0 }, new[] { coin, 0 }, win ? 2 : 1 } },
 			} });
+			Money(c);
+		}
+
+		// A troop's seats in a battle on a terrain against a formation: each member's stats as the troop screen reckons them (SeatStats), times
+		// the terrain's ArmyUp for the troop's kind (TerrainTable's Army1-3), then the formation's offer (OfferMath, OfferVariable) on its stat
+		// when it breaks the enemy's (BreakArmy1-2), then 1 + the driver's TerrainNum on its TerrainFit; with the power (Power) each step adds:
+		// the troop's terrain and formation bonuses, each driver's bonus by its item id.
+		(int terrain, int arrange, Dictionary<string, int> drivers, (string tank, string driver, int seat, Dictionary<string, int> stats)[] seats)
+			Bonuses(Account owner, string formation, string enemyFormation, JObject terrain)
+		{
+			var row = Row("FormationTable", formation);
+			double up = Enumerable.Range(1, 3).Where(i => (string)terrain?["Army" + i] == formation).Select(i => (double)terrain["ArmyUp" + i]).FirstOrDefault(1);
+			var offer = Enumerable.Range(1, 2).Where(i => (string)row["BreakArmy" + i] == enemyFormation && enemyFormation != "").Select(i => ((string)row["Offer" + i], (string)row["OfferMath" + i], (double)row["OfferVariable" + i])).FirstOrDefault();
+			int terrainGain = 0, arrangeGain = 0;
+			var drivers = new Dictionary<string, int>();
+			var seats = TacticOf(owner).Arrays[formation].Select((m, i) => (member: m, seat: i + 1)).Where(m => m.member[0] != "0").Select(m =>
+			{
+				var stats = SeatStats(owner, m.member, formation);
+				var onTerrain = stats.Select(v => (int)(v * up)).ToArray();
+				var offered = onTerrain.Select((v, i) => offer.Item1 != null && Stats[i].ToLower() == offer.Item1 ? (int)(offer.Item2 == "+" ? v + offer.Item3 : v * offer.Item3) : v).ToArray();
+				var driver = owner.Drivers.TryGetValue(m.member[1], out var d) ? Row("DriverTable", d.ItemId) : null;
+				double fit = driver != null && (string)driver["TerrainFit"] == (string)terrain?["Id"] ? 1 + (double)driver["TerrainNum"] : 1;
+				var final = offered.Select(v => (int)(v * fit)).ToArray();
+				terrainGain += Power(onTerrain) - Power(stats);
+				arrangeGain += Power(offered) - Power(onTerrain);
+				if (driver != null) drivers[d.ItemId] = drivers.GetValueOrDefault(d.ItemId) + Power(final) - Power(offered);
+				return (tank: m.member[0], driver: DriverItem(owner, m.member[1]), m.seat, stats: Enumerable.Range(0, 4).ToDictionary(i => Stats[i].ToLower(), i => final[i]));
+			}).ToArray();
+			return (terrainGain, arrangeGain, drivers, seats);
 		}
 
 		// A troop member's driver as the client shows it (its figure): the driver's item id, none for an empty seat.

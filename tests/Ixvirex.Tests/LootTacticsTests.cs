@@ -96,7 +96,7 @@ namespace Ixvirex.Tests
 		// the back key's save: set_battle_array), the stronghold's battle button lists the other side's troops (weak_choice_enemy);
 		// the first chosen and the battle button pressed, weak_battle's report names both troops and its playback runs on the
 		// stronghold's map: each side's intro (skipped, as the stand-in runs no camera animation), the blows, then the war menu's
-		// final result, which its close button closes.
+		// final result (its score and exp, scoreMatch's), which its close button closes.
 		[Fact]
 		public void ChoosingAnEnemyAndBattlingPlaysTheBattleAndShowsItsResult()
 		{
@@ -134,6 +134,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => (blows |= Engine.FindByPath("PerformCanvas(Clone)/m_DamageHUDManager/m_DamageContainer/m_DamagePrefab(Clone)") != null)
 				&& Application.loadedLevelName == "Tactics" && !string.IsNullOrEmpty(Game.Text("TacticsCanvas/FinalResult/m_ScoreText")), 60, "the final result");
 			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.Score.ToString(), Game.Text("TacticsCanvas/FinalResult/m_ScoreText"));
+			Assert.Equal(Tactics.Instance.PerformDatabase.ResultInfo.ResultType == TacticsPerformDatabase.WarResult.TEAM_VICTORY ? "+60" : "+20", Game.Text("TacticsCanvas/FinalResult/m_ExpText"));
 			Assert.True(Engine.FindByPath("TacticsCanvas/FinalResult").GetComponent<Canvas>().enabled);
 			Game.Frames(30);
 			Game.Player("click TacticsCanvas/FinalResult/m_CloseButton");
