@@ -332,6 +332,9 @@ public static class UnityPlayer
 			InspectorButton(window, "m_LeaveButton", panel.GetComponentInParent<MainMenu>().Function_BackButton_OnClicked); InspectorButton(window, "m_StayButton", () => window.Hide()); return window; } },
 		{ "MainMenu.m_ToLoginPanel", menu => { var panel = Child<PanelEx>(menu, "m_ToLoginPanel"); InspectorButton(panel, "m_ConfirmButton", ((MainMenu)menu).ToLobby_ConfirmButton_OnClick); return panel; } },
 		{ "BattlePointInfo.m_BattleButton", info => InspectorButton(info, "m_BattleButton", ((BattlePointInfo)info).StartBattleButton_OnClicked) },
+		// The stronghold's information and detail toggles, one radio group, each showing its page.
+		{ "BattlePointInfo.m_InfoToggle", info => { var toggle = GroupToggle(info, "m_InfoToggle", "m_ToggleGroup"); toggle.onValueChanged.AddListener(((BattlePointInfo)info).InformationToggle_OnStageChanged); return toggle; } },
+		{ "BattlePointInfo.m_DetailToggle", info => { var toggle = GroupToggle(info, "m_DetailToggle", "m_ToggleGroup"); toggle.onValueChanged.AddListener(((BattlePointInfo)info).DetailToggle_OnStateChanged); return toggle; } },
 		{ "MatchPanel.m_BattleButton", match => InspectorButton(match, "m_BattleButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
 		{ "MatchPanel.m_RefreshCompetitorButton", match => InspectorButton(match, "m_RefreshCompetitorButton", ((MatchPanel)match).ChangeCompetitorButton_OnClicked) },
 		{ "MatchPanel.m_Competitors", match => System.Array.ConvertAll(Children<Competitor>(match, "m_Competitor", 3), competitor => { var toggle = competitor.gameObject.AddComponent<UnityEngine.UI.Toggle>();
@@ -347,6 +350,14 @@ public static class UnityPlayer
 		{ "TroopsArrangeUI.m_FormationBtnList", ui => new System.Collections.Generic.List<FormationButtion>(Children<FormationButtion>(ui, "m_FormationBtn", 2)) },
 		{ "TroopsArrangeUI.m_FormationSlotList", ui => new System.Collections.Generic.List<FormationSlotItem>(Children<FormationSlotItem>(ui, "m_FormationSlot", 5)) },
 		{ "TroopsArrangeUI.m_ConfirmBtn", ui => InspectorButton(ui, "m_ConfirmBtn", ((TroopsArrangeUI)ui).OnConfirmBtnClick) },
+		// Its help button; the chosen slot's driver panel, whose button opens the driver picker, and the picker's confirm; a listed tank's detail button.
+		{ "TroopsArrangeUI.m_HelpBtn", ui => InspectorButton(ui, "m_HelpBtn", ((TroopsArrangeUI)ui).OnHelpBtnClick) },
+		{ "TroopsArrangeUI.m_DriverInfo", ui => { var info = Child<TroopsArrangeDriverInfo>(ui, "m_DriverInfo"); InspectorButton(info, "m_DriverBtn", ((TroopsArrangeUI)ui).OnDriverClick); return info; } },
+		{ "TroopsArrangeUI.m_TroopsSelectDriver", ui => { var picker = Child<TroopsSelectDriver>(ui, "m_TroopsSelectDriver"); InspectorButton(picker, "m_ConfirmBtn", ((TroopsArrangeUI)ui).OnDriverSelectConfirmClick); return picker; } },
+		// The driver picker and a tank's detail start closed (their canvases off) until their buttons open them.
+		{ "TroopsSelectDriver.m_Canvas", ClosedRootCanvas },
+		{ "TankDetailInfo.m_Canvas", ClosedRootCanvas },
+		{ "TankImageItem.m_NameText", item => { InspectorButton(item, "m_DetailBtn", ((TankImageItem)item).OnDetailClick); return Child<UnityEngine.UI.Text>(item, "m_NameText"); } },
 		// Its help and its tank purchase tip start closed (their canvases off): the back key closes an open one before it saves. The tip's Go
 		// leaves for the lobby's tank purchase.
 		{ "TroopsArrangeUI.m_HelpCanvas", ui => ClosedCanvas(ui, "m_HelpCanvas") },
@@ -382,11 +393,16 @@ public static class UnityPlayer
 			Child<TacticsBattleReward>(record, "m_RewardPage"), Child<TacticsBattlePower>(record, "m_PowerPage") } },
 		// Each power tier's row with its tier in its m_Index.
 		{ "TacticsBattlePower.m_BattlePowerElements", power => IndexedChildren<BattlePowerElement>(power, "m_BattlePowerElement", 24, "m_Index") },
+		// A tier's highlight, off until the player's tier turns it on.
+		{ "BattlePowerElement.m_BackgroundImage", element => Off(Child<UnityEngine.UI.Image>(element, "m_BackgroundImage")) },
 		{ "TacticsBattleRanking.m_RankingElementPrefab", ranking => Child<BattleRecordRankingPanel>(ranking, "m_RankingElementPrefab").gameObject },
 		// The pages' own retry windows and tip: each page hides them when it is switched off, and the record above is none of them.
 		{ "TacticsBattleResult.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
 		{ "TacticsBattleRanking.m_RetryWindow", page => Child<PanelEx>(page, "m_RetryWindow") },
 		{ "TacticsBattleReward.m_TipPanel", page => Child<PanelEx>(page, "m_TipPanel") },
+		// A reward row's win and loss rewards: three slots each, an icon holding its text and tip marker (off until a tip gift turns it on).
+		{ "BattleRecordRewardPanel.m_WinRewardPanel", row => RewardSlots(row, "m_WinRewardPanel") },
+		{ "BattleRecordRewardPanel.m_LoseRewardPanel", row => RewardSlots(row, "m_LoseRewardPanel") },
 		// The respawn screen's sub-weapon slots (SubWeaponSlotBtn0 to 2 in the lobby), its countdown and its tip, inside its panel.
 		{ "DfRespawnUI.m_SlotList", ui => Children<dfPanel>(((DfRespawnUI)ui).SelfPanel, "m_Slot", 3) },
 		{ "DfRespawnUI.m_TimerLabel", ui => Child<dfLabel>(((DfRespawnUI)ui).SelfPanel, "m_TimerLabel") },
@@ -396,9 +412,13 @@ public static class UnityPlayer
 		{ "InBattleInfoPanel.m_TeamProgresses", panel => Children<UnityEngine.UI.Slider>(panel, "m_TeamProgress", 2) },
 		{ "InBattleInfoPanel.m_TeamProgressText", panel => Children<UnityEngine.UI.Text>(panel, "m_TeamProgressText", 2) },
 		{ "InBattleInfoPanel.m_TeamInfoPanels", panel => Children<InBattleTeamInfoPanel>(panel, "m_TeamInfoPanel", 2) },
-		{ "Secretary.m_Toggles", help => new[] { InspectorToggle(help, "HelpToggle1", ((Secretary)help).HelpToggle1_OnStateChanged), InspectorToggle(help, "HelpToggle2", ((Secretary)help).HelpToggle2_OnStateChanged),
-			InspectorToggle(help, "HelpToggle3", ((Secretary)help).HelpToggle3_OnStateChanged), InspectorToggle(help, "HelpToggle4", ((Secretary)help).HelpToggle4_OnStateChanged) } },
+		// The help's page toggles, one radio group, its pages (the second's and third's texts the prefab's, text keys), and its action button.
+		{ "Secretary.m_Toggles", help => System.Array.ConvertAll(new[] { InspectorToggle(help, "HelpToggle1", ((Secretary)help).HelpToggle1_OnStateChanged), InspectorToggle(help, "HelpToggle2", ((Secretary)help).HelpToggle2_OnStateChanged),
+			InspectorToggle(help, "HelpToggle3", ((Secretary)help).HelpToggle3_OnStateChanged), InspectorToggle(help, "HelpToggle4", ((Secretary)help).HelpToggle4_OnStateChanged) },
+			toggle => { toggle.group = help.transform.Find("m_ToogleGroup").GetComponent<UnityEngine.UI.ToggleGroup>(); return toggle; }) },
 		{ "Secretary.m_Pages", help => Children<SecretaryPageBase>(help, "m_Page", 4) },
+		{ "SecretaryPageBase.m_Text", page => page.name == "m_Page1" ? LocalizedLabel(page, "m_Text", "war017") : page.name == "m_Page2" ? LocalizedLabel(page, "m_Text", "war019") : PlainLabel(page, "m_Text", "") },
+		{ "Secretary.m_ActionButton", help => InspectorButton(help, "m_ActionButton", ((Secretary)help).ActionButton_OnClicked) },
 		// The war menu's final result: its result images (all won, won, draw, lost, all lost), and its close button, which hides it.
 		{ "TacticsFinalResult.m_ResultSprites", result => { InspectorButton(result, "m_CloseButton", () => ((PanelEx)result).Hide()); return new Sprite[5]; } },
 		// A tactics battle's stage: the camera (its animator moves it between the areas), the areas (each side's intro, the battle,
@@ -635,6 +655,14 @@ public static class UnityPlayer
 		}
 		return panels;
 	}
+
+	static T Off<T>(T behaviour) where T : Behaviour { behaviour.enabled = false; return behaviour; }
+
+	static BattleRecordRewardPanel.WinLoseRewardPanel RewardSlots(Component row, string name) => new BattleRecordRewardPanel.WinLoseRewardPanel
+	{
+		Elements = System.Array.ConvertAll(Children<UnityEngine.UI.RawImage>(Child<RectTransform>(row, name), "m_Reward", 3), icon => new BattleRecordRewardPanel.RewardElement
+			{ RewardIconImage = icon, RewardText = Child<UnityEngine.UI.Text>(icon, "RewardText"), RewardTipImage = Off(Child<UnityEngine.UI.Image>(icon, "RewardTipImage")) }),
+	};
 
 	// A side's panel for each of the two sides (name0, name1), its side in its m_Team.
 	static T[] TeamPanels<T>(Component owner, string name) where T : Component => IndexedChildren<T>(owner, name, 2, "m_Team");
