@@ -141,7 +141,7 @@ namespace GameServer
 				new Dictionary<string, object> { { "num", Here(t, id)[0] }, { "win", Here(t, id)[1] } } });
 		}
 
-		static int[] Here(Tactic t, string stronghold) => t.Strongholds.TryGetValue(stronghold, out var here) ? here : t.Strongholds[stronghold] = new int[3];
+		static int[] Here(Tactic t, string stronghold) => t.Strongholds.TryGetValue(stronghold, out var here) ? here : new int[3];
 
 		// A side's best troop at a stronghold: the player of that side with the highest score there.
 		Dictionary<string, object> BestOf(int group, string stronghold)
@@ -270,7 +270,7 @@ namespace GameServer
 			var result = Row("scoreMatch", win ? "SM01" : "SM02");
 			int score = (int)result["Score"], exp = (int)result["Exp"], coin = (int)result["Coin"];
 			me.Joins++;
-			var here = Here(me, (string)point["Id"]);
+			var here = me.Strongholds[(string)point["Id"]] = Here(me, (string)point["Id"]);
 			here[0]++;
 			if (win) { me.Wins++; here[1]++; me.Score += score + (int)point["OccupiedScore"]; here[2] += score + (int)point["OccupiedScore"]; } else { me.Score += score; here[2] += score; }
 			// The stronghold's mission (MissionType 1: battles there, else wins) reached by this battle sends its MissionReward (an InboxTable row) to the inbox.

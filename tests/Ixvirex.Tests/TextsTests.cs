@@ -10,7 +10,7 @@ namespace Ixvirex.Tests
 	// The texts of the live screens come from the i18n table; a key missing from it shows as the key itself.
 	public class TextsTests
 	{
-		static readonly Regex Key = new Regex(@"\b[a-z]{3}\d{3}|\blv_\d\d\b|\bF\d{5}\b");
+		static readonly Regex Key = new Regex(@"(?<!#)\b[a-z]{3}\d{3}|\blv_\d\d\b|\bF\d{5}\b");
 
 		internal static string[] RawKeys() => Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Text>(true).Select(t => t.text)
 			.Concat(r.GetComponentsInChildren<dfLabel>(true).Select(l => l.Text))).Where(t => t != null && Key.IsMatch(t)).ToArray();
