@@ -231,8 +231,9 @@ namespace GameServer
 					{
 						player.Send("game_stat", stat);
 						Money(player);
-						// The session after the game (its level and experience), which the result screen waits for before its quit button.
+						// The session after the game (its level and experience), which the result screen waits for before its quit button, and the day's sign-in as at login.
 						player.Send("session_status", new object[] { 1, SessionInfo(player.Account) });
+						LoginReward(player);
 					}
 			}
 		}

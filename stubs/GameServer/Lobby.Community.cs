@@ -81,8 +81,7 @@ namespace GameServer
 		List<Goal> legionMissions;
 		List<Dictionary<string, object>> LegionMissions(Account a)
 		{
-			var file = Path.Combine(dataPath, "LegionMissions.json");
-			legionMissions ??= File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).ToObject<List<Goal>>() : new List<Goal>();
+			legionMissions ??= ReadGoals("LegionMissions.json");
 			if (a.LegionId == "0") return new List<Dictionary<string, object>>();
 			var members = legions[a.LegionId].Members.Select(m => accounts[m]).ToList();
 			return Goals(a, legionMissions, s => members.Sum(m => Counter(m, s)), 2);

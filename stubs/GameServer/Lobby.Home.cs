@@ -121,13 +121,20 @@ namespace GameServer
 			if (left > 0) prompts.Add(("coupon", new object[] { left, a.Coupon.GiftID, a.Coupon.Content, a.Coupon.Description, a.Coupon.Tip, a.Coupon.BgIcon, a.Coupon.Coin, a.Coupon.Gold, a.Coupon.AutoShow ? 1 : 0, a.Coupon.Banner }));
 			if (a.Inbox.Count > 0) prompts.Add(("gift_box", new object[0]));
 			var days = DayMissionList(a);
-			if (days.Any(m => (int)m["flag"] != 1)) prompts.Add(("mission_day_24", new object[] { 1, days.Count(m => (int)m["flag"] != 0) * 100 / days.Count }));
+			// mission_day_24: [hours until the day's missions start over, the share of them reached].
+			if (days.Any(m => (int)m["flag"] != 1)) prompts.Add(("mission_day_24", new object[] { (int)Math.Ceiling((DateTime.Today.AddDays(1) - DateTime.Now).TotalHours), days.Count(m => (int)m["flag"] != 0) * 100 / days.Count }));
 			var achievements = Achievements(a);
 			if (achievements.Any(m => (int)m["flag"] == 1)) prompts.Add(("mission_achievement", new object[] { achievements.Count(m => (int)m["flag"] != 0) * 100 / achievements.Count }));
 			if (a.LegionId != "0") prompts.Add(("legion", new object[] { LegionData(legions[a.LegionId])["rank"] }));
 			if (a.LegionId != "0" && legions[a.LegionId].Leader == a.Id && legions[a.LegionId].Applicants.Count > 0)
 				prompts.Add(("legion_message", new object[] { accounts[legions[a.LegionId].Applicants[0]].Nick }));
 			if (tactics.TryGetValue(a.Id, out var tactic)) prompts.Add(("weak_battle_group", new object[] { tactic.Group }));
+			// The recruit tickets while they pay a recruit, the lowest level of the current tank's four parts once above 0,
+			// and the league of a player placed on the group ranking by its wins.
+			if (a.Recruitment >= RecruitPoints) prompts.Add(("recruitment", new object[] { a.Recruitment }));
+			int tankLevel = a.Tanks[a.TankNo].Levels.Skip(1).Min();
+			if (tankLevel > 0) prompts.Add(("tank_level", new object[] { tankLevel }));
+			if (a.Win > 0 && Ranked(p => p.Win).Take(5).Contains(a)) prompts.Add(("group_rank", new object[] { 1 }));
 			return prompts.Select(p => new Dictionary<string, object> { { "key", p.Item1 }, { "value", p.Item2 } }).ToList();
 		}
 
@@ -257,23 +264,24 @@ namespace GameServer
 			Money(c);
 		}
 
-		// The new player's seven-day login gift, as NewUserBonusUI reads it: the day (from 1), its gifts and the flag: 0 today's was
-		// taken (update_time counts to the next), 1 play a battle first, 2 can take (a battle was played since the last), 3 all seven taken.
+		// The new player's eight-day login gift, as NewUserBonusUI reads it: the next day to take (from 1; the days before it are taken), its
+		// gifts and the flag: 0 today's was taken (update_time counts to the next), 1 play a battle first, 2 can take (a battle was played
+		// since the last); once all are taken, none (the client hides its button).
 		Dictionary<string, object> LoginGift(Account a)
 		{
-			bool taken = a.LastLoginGift.Date == DateTime.Today;
+			if (a.LoginGiftDays >= LoginGiftIds.Length) return new Dictionary<string, object>();
 			return new Dictionary<string, object>
 			{
-				{ "day", taken || a.LoginGiftDays >= 7 ? a.LoginGiftDays : a.LoginGiftDays + 1 },
-				{ "flag", a.LoginGiftDays >= 7 ? 3 : taken ? 0 : a.Battles > a.BattlesAtLoginGift ? 2 : 1 },
-				{ "gift", LoginGiftRows().Select(r => (string)r["Id"]).ToArray() }, { "update_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
+				{ "day", a.LoginGiftDays + 1 },
+				{ "flag", a.LastLoginGift.Date == DateTime.Today ? 0 : a.Battles > a.BattlesAtLoginGift ? 2 : 1 },
+				{ "gift", LoginGiftIds }, { "update_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
 			};
 		}
 
 		void LoginGiftGet(Connection c, JArray args)
 		{
 			var a = c.Account;
-			if ((int)LoginGift(a)["flag"] != 2)
+			if ((int?)LoginGift(a).GetValueOrDefault("flag") != 2)
 			{
 				c.Send("new_role_login_gift_get", new object[] { 0, "Today's gift was taken." });
 				return;
@@ -281,7 +289,7 @@ namespace GameServer
 			a.LoginGiftDays++;
 			a.LastLoginGift = DateTime.Today;
 			a.BattlesAtLoginGift = a.Battles;
-			var row = LoginGiftRows()[a.LoginGiftDays - 1];
+			var row = Row("InboxTable", LoginGiftIds[a.LoginGiftDays - 1]);
 			GrantInbox(a, row, (int)row["Num"]);
 			c.Send("new_role_login_gift_get", new object[] { 1 });
 			Money(c);
@@ -289,12 +297,9 @@ namespace GameServer
 
 		List<JObject> MonthlyRewards() => Table("MonthlyBonusTable").Values.ToList();
 
-		// The seven days' gifts are InboxTable rows (the client shows them from that table), its rewards by count (Time -1) taken in turn.
-		List<JObject> LoginGiftRows()
-		{
-			var rows = Table("InboxTable").Values.Where(r => (int)r["Time"] == -1).ToList();
-			return Enumerable.Range(0, 7).Select(i => rows[i % rows.Count]).ToList();
-		}
+		// The eight days' gifts are InboxTable rows (the client shows them from that table): counts of coins and gold, day 4 the bonus chest
+		// and day 8 the four-star chest (the tiles the client frames in gold).
+		static readonly string[] LoginGiftIds = { "M03", "M04", "M05", "M11", "M06", "M07", "M08", "M12" };
 
 		// A MonthlyBonusTable row's reward: Type 1 cash, 2 gmoney, 4 an item (by icon), 5 fuel.
 		void Grant(Account a, JObject reward)
@@ -514,14 +519,16 @@ namespace GameServer
 			}
 		}
 
-		// Achievements from the career and the weapons owned: "flag" 1 can take, 0 running, 3 taken (the client's MissionFlag.Received).
+		// Achievements from the career, the weapons owned and the questionnaire answered: "flag" 1 can take, 0 running, 3 taken (the client's
+		// MissionFlag.Received); each one's Go opens its AchievementLink page (5 the special weapons, 15 the battle, 25 the questionnaire).
 		List<Dictionary<string, object>> Achievements(Account a)
 		{
-			var goals = new[] { ("ach_gun2", a.Gun2.Count, 2, "M04"), ("ach_level5", a.Level, 5, "M04"), ("ach_battle10", a.Battles, 10, "M06"), ("ach_kill50", a.Kills, 50, "M07") };
+			var goals = new[] { ("ach_gun2", a.Gun2.Count, 2, "M04", 5), ("ach_level5", a.Level, 5, "M04", 15), ("ach_battle10", a.Battles, 10, "M06", 15),
+				("ach_kill50", a.Kills, 50, "M07", 15), ("ach_questionnaire", a.QuestionnaireDone ? 1 : 0, 1, "M08", 25) };
 			return goals.Select((g, i) => new Dictionary<string, object>
 			{
 				{ "m_id", g.Item1 }, { "difficult", i + 1 }, { "num", Math.Min(g.Item2, g.Item3) }, { "condition", g.Item3 },
-				{ "flag", a.DoneMissions.Contains(g.Item1) ? 3 : g.Item2 >= g.Item3 ? 1 : 0 }, { "giftbox_id1", g.Item4 }, { "link_page", 15 },
+				{ "flag", a.DoneMissions.Contains(g.Item1) ? 3 : g.Item2 >= g.Item3 ? 1 : 0 }, { "giftbox_id1", g.Item4 }, { "link_page", g.Item5 },
 			}).ToList();
 		}
 
@@ -551,7 +558,16 @@ namespace GameServer
 		// The account's counter that a goal's Stat names: its battles, wins or kills; another name counts none.
 		static int Counter(Account a, string name) => name switch { "Battles" => a.Battles, "Win" => a.Win, "Kills" => a.Kills, _ => 0 };
 
-		List<Dictionary<string, object>> Activities(Account a) => Goals(a, a.Activities, s => Counter(a, s), 3);
+		// The server's current events (data/Activities.json, read once), every account's with its own progress.
+		List<Goal> activities;
+		List<Dictionary<string, object>> Activities(Account a) => Goals(a, activities ??= ReadGoals("Activities.json"), s => Counter(a, s), 3);
+
+		// A data file's goals, none when it is missing.
+		List<Goal> ReadGoals(string name)
+		{
+			var file = Path.Combine(dataPath, name);
+			return File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).ToObject<List<Goal>>() : new List<Goal>();
+		}
 
 		// receive_activity_reward and legion_mission_get_reward [id]: a reached goal pays its reward once, [1, ""]; else [0, refusal].
 		void TakeGoal(Connection c, JArray args, string reply, List<Dictionary<string, object>> goals, string refusal)

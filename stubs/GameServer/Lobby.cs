@@ -42,7 +42,6 @@ namespace GameServer
 		public Coupon Coupon; // a timed offer the lobby's coupon prompt shows, or none
 		public bool Paid; // a bill was paid: the first purchase is made
 		public int LastPlay; // the unix time of its last login, a friend row's last online
-		public List<Goal> Activities = new List<Goal>(); // the activities the mission window's first page lists
 		public DateTime PettyGiftEnd = DateTime.Now.AddDays(1); // the petty gift pack is on sale until then (a day from the account's start) while nothing is paid
 		public Dictionary<string, int> MissionStart = new Dictionary<string, int>(); // a day mission started anew: its counter then, which it counts from
 	}

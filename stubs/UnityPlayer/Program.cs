@@ -198,7 +198,7 @@ public static class UnityPlayer
 		{ "UIEventReceiver.m_TargetGo", receiver => receiver.transform.parent.gameObject },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
 		// The achievements' tab and the window's return button carry the lobby tutorial's tags.
-		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); Tagged<UnityEngine.UI.UGUITabButton>(strip, "Tab1", "AchievementBtn");
+		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); strip.transform.Find("Tab1").gameObject.tag = "AchievementBtn";
 			Tagged<ReturnButton>(mission, "ReturnBtn", "MissionReturnBtn"); return strip; } },
 		// The new-user bonus's reward animation, set in the prefab to show that bonus.
 		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
@@ -443,6 +443,11 @@ public static class UnityPlayer
 		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
 		{ "Info.MissionBtn", info => Tagged<UnityEngine.UI.Button>(info, "MissionBtn", "MissionBtn") },
 		{ "Info.RewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "RewardBtn", "RewardBtn") },
+		// The home page's top rank panel holds the lobby's mini ranking (the group ranking's top five).
+		{ "TopInfoManager.m_RankAni", top => { var rank = Child<Animator>(top, "m_RankAni"); Child<Ixvirex.Tank.UI.V3.MiniRank>(rank, "MiniRank"); return rank; } },
+		{ "MiniRank.Ranks", rank => Children<UnityEngine.UI.Text>(rank, "Rank", 5) },
+		{ "MiniRank.Flags", rank => Children<UnityEngine.UI.Image>(rank, "Flag", 5) },
+		{ "MiniRank.Names", rank => Children<UnityEngine.UI.Text>(rank, "Name", 5) },
 		{ "Info.NewUserBonusBtn", info => Tagged<UnityEngine.UI.Button>(info, "NewUserBonusBtn", "NewUserBonus_Btn") },
 		{ "NewUserBonusUI.m_ReceieveRewardBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_ReceieveRewardBtn", "NewUserBonus_ReceiveBtn") },
 		{ "NewUserBonusUI.m_CloseBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_CloseBtn", "NewUserBonus_CloseBtn") },

@@ -123,12 +123,12 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == 5, 5, "the gold paid");
 		}
 
-		// The mission window opens on the activities (veteran's, data/Accounts.json): a reached one shows its reward and pays it once.
+		// The mission window opens on the activities (the server's, data/Activities.json): a reached one shows its reward and pays it once.
 		[Fact]
 		public void TheMissionWindowsActivitiesPayAReachedOneOnce()
 		{
 			// Under eight battles, so that the lobby does not offer the questionnaire (ServerRepliesTests answers it).
-			var account = Game.Relogin(a => { a.Activities = Game.Server.Lobby.FindAccount("veteran").Activities; a.Battles = 3; a.Kills = 100; a.TeachStep = -1; a.DoneMissions.Clear(); });
+			var account = Game.Relogin(a => { a.Battles = 3; a.Kills = 100; a.TeachStep = -1; a.DoneMissions.Clear(); });
 			const string List = "Lobby/UITop/Mission(Clone)/AcitityPanel";
 			const string Activity = "Event: destroy 100 enemy tanks";
 			int cash = account.Cash;

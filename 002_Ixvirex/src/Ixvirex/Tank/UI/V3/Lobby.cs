@@ -92,7 +92,7 @@ namespace Ixvirex.Tank.UI.V3
                 NetworkManager.Instance.WriteSocket(string.Format("new_role [\"{0}\",\"{1}\"]", Client.Instance.SessionInfo.Nickname, Client.Instance.SessionInfo.Country));
             }
 
-            NetworkManager.Instance.WriteSocket("exclamation_prompt");
+            GetExclamationPrompt();
 
             NetworkManager.Instance.WriteSocket("get_tank_own_info");
         }
@@ -173,6 +173,7 @@ namespace Ixvirex.Tank.UI.V3
 
         public static void GetExclamationPrompt()
         {
+            NetworkManager.Instance.WriteSocket("exclamation_prompt");
         }
 
         private void CheckCoupon()
