@@ -450,6 +450,8 @@ public static class UnityPlayer
 		{ "MiniRank.Names", rank => Children<UnityEngine.UI.Text>(rank, "Name", 5) },
 		{ "Info.NewUserBonusBtn", info => Tagged<UnityEngine.UI.Button>(info, "NewUserBonusBtn", "NewUserBonus_Btn") },
 		{ "NewUserBonusUI.m_ReceieveRewardBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_ReceieveRewardBtn", "NewUserBonus_ReceiveBtn") },
+		// The new-user bonus's completion text, shown once the last day is taken.
+		{ "NewUserBonusUI.m_MissionCompleteTxt", bonus => { var done = LocalizedLabel(bonus, "m_MissionCompleteTxt", "sign027"); done.gameObject.SetActive(false); return done; } },
 		{ "NewUserBonusUI.m_CloseBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_CloseBtn", "NewUserBonus_CloseBtn") },
 		{ "ExperienceModeItem.m_GoBattleBtn", item => item.name == "Level1" ? Tagged<UnityEngine.UI.Button>(item, "m_GoBattleBtn", "ExpLevel1Btn") : Child<UnityEngine.UI.Button>(item, "m_GoBattleBtn") },
 		{ "U_RewardUI.Img", reward => { Tagged<ReturnButton>(reward, "CloseBtn", "RewardCloseBtn"); return Child<UnityEngine.UI.Image>(reward, "Img"); } },
