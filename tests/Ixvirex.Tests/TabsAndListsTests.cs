@@ -123,7 +123,7 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => Client.Instance.SessionInfo.Cash == 5, 5, "the gold paid");
 		}
 
-		// The mission window opens on the activities (the server's, data/Activities.json): a reached one shows its reward and pays it once.
+		// The mission window opens on the activities (the server's, data/Activities.json): a reached one shows its reward and pays it once, and its badge goes.
 		[Fact]
 		public void TheMissionWindowsActivitiesPayAReachedOneOnce()
 		{
@@ -140,6 +140,7 @@ namespace Ixvirex.Tests
 			Game.Player("click Lobby/UITop/U_RewardUI(Clone)/CloseBtn");
 			Game.RunUntil(() => Engine.FindByPath(MissionRow(List, Activity) + "Done").activeSelf, 5, "the activity taken");
 			Assert.False(Engine.FindByPath(MissionRow(List, Activity) + "Button").activeSelf);
+			Game.RunUntil(() => !Engine.FindByPath("Lobby/UITop/Mission(Clone)/AcitityNotification").GetComponent<Image>().enabled, 5, "the activities' badge off");
 		}
 
 		// The settings' camera sensitivity, a slider set by the typed value, is kept in the player's settings.
