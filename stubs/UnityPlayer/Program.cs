@@ -509,8 +509,15 @@ public static class UnityPlayer
 		{ "NewbieLevelRewardUI.m_CloseBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_CloseBtn", "LevelReward_CloseBtn") },
 		{ "Info.MissionBtn", info => Tagged<UnityEngine.UI.Button>(info, "MissionBtn", "MissionBtn") },
 		{ "Info.RewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "RewardBtn", "RewardBtn") },
+		// The home page's top rank panel holds the lobby's mini ranking (the group ranking's top five).
+		{ "TopInfoManager.m_RankAni", top => { var rank = Child<Animator>(top, "m_RankAni"); Child<Ixvirex.Tank.UI.V3.MiniRank>(rank, "MiniRank"); return rank; } },
+		{ "MiniRank.Ranks", rank => Children<UnityEngine.UI.Text>(rank, "Rank", 5) },
+		{ "MiniRank.Flags", rank => Children<UnityEngine.UI.Image>(rank, "Flag", 5) },
+		{ "MiniRank.Names", rank => Children<UnityEngine.UI.Text>(rank, "Name", 5) },
 		{ "Info.NewUserBonusBtn", info => Tagged<UnityEngine.UI.Button>(info, "NewUserBonusBtn", "NewUserBonus_Btn") },
 		{ "NewUserBonusUI.m_ReceieveRewardBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_ReceieveRewardBtn", "NewUserBonus_ReceiveBtn") },
+		// The new-user bonus's completion text, shown once the last day is taken.
+		{ "NewUserBonusUI.m_MissionCompleteTxt", bonus => { var done = LocalizedLabel(bonus, "m_MissionCompleteTxt", "sign027"); done.gameObject.SetActive(false); return done; } },
 		{ "NewUserBonusUI.m_CloseBtn", bonus => Tagged<UnityEngine.UI.Button>(bonus, "m_CloseBtn", "NewUserBonus_CloseBtn") },
 		{ "ExperienceModeItem.m_GoBattleBtn", item => item.name == "Level1" ? Tagged<UnityEngine.UI.Button>(item, "m_GoBattleBtn", "ExpLevel1Btn") : Child<UnityEngine.UI.Button>(item, "m_GoBattleBtn") },
 		{ "U_RewardUI.Img", reward => { Tagged<ReturnButton>(reward, "CloseBtn", "RewardCloseBtn"); return Child<UnityEngine.UI.Image>(reward, "Img"); } },
