@@ -711,6 +711,10 @@ public class NetworkFoo : MonoBehaviour
 			}
 		}
 		SyncGameState();
+		if (Judge.Instance.InGameMode == GameMode.BloodyBattle)
+		{
+			SyncTeamEnergy();
+		}
 		InvokeRepeating("SyncInGameState", 0f, 3f);
 	}
 
@@ -758,7 +762,8 @@ public class NetworkFoo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Judge: the game ends when its time is up or a team reaches the room's close_point.
+	/// Judge: the game ends when its time is up, a team reaches the room's close_point or, in the bloody battle, a team's
+	/// reserve is empty.
 	/// </summary>
 	private void Update()
 	{
@@ -769,7 +774,7 @@ public class NetworkFoo : MonoBehaviour
 		bool end = Time.realtimeSinceStartup >= MainGame.FinishTime;
 		foreach (TeamReport report in Judge.Instance.GetAllTeamReports())
 		{
-			end |= report.Score >= MainGame.FinishScore;
+			end |= report.Score >= MainGame.FinishScore || (Judge.Instance.InGameMode == GameMode.BloodyBattle && report.BloodlyLife <= 0);
 		}
 		if (end)
 		{
@@ -1110,6 +1115,19 @@ public class NetworkFoo : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// Judge: each team's reserve in the bloody battle (its report's life, of the room's blood_team_life) to the players.
+	/// </summary>
+	public void SyncTeamEnergy()
+	{
+		List<object> teams = new List<object>();
+		foreach (TeamReport report in Judge.Instance.GetAllTeamReports())
+		{
+			teams.Add(new Dictionary<string, object> { { "team", report.Team }, { "energy", report.BloodlyLife }, { "max_energy", Judge.Instance.BloodyMaxLife } });
+		}
+		mNetworkView.RPC("S2C_SyncTeamEnergy", RPCMode.Others, Utility.ToJson(teams));
 	}
 
 	[RPC]

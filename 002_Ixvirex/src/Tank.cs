@@ -674,10 +674,18 @@ public class Tank : ManagedObject, IFire
 	/// <summary>
 	/// Judge: the killer's team scores the kill by this tank's class (a tank of no class scores as a
 	/// light one), and every peer gets the team scores. A killing tank's player gains the mode's
-	/// experience for a kill and for its kill streak; the loudspeaker announces the kill to the players.
+	/// experience for a kill and for its kill streak; the loudspeaker announces the kill to the players. In the bloody
+	/// battle the dead tank's team loses one of its reserve, and every peer gets the reserves.
 	/// </summary>
 	public void KilledByOnServer(IFire firer)
 	{
+		if (Judge.Instance.InGameMode == GameMode.BloodyBattle)
+		{
+			TeamReport own = Array.Find(Judge.Instance.GetAllTeamReports(), r => r.Team == TeamId);
+			if (own != null)
+				own.AddBloodyLife(-1);
+			GameFlowMgr.Instance.NetworkFooBehaviour.SyncTeamEnergy();
+		}
 		TeamReport report = firer == null ? null : Array.Find(Judge.Instance.GetAllTeamReports(), r => r.Team == firer.TeamID);
 		if (report == null)
 			return;

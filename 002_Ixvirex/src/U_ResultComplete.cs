@@ -313,8 +313,8 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
                 if (item.Key == MainGame.TeamID)
                 {
                     // In BloodyBattle, the remaining team HP replaces the score.
-                    if (MainGame.InGameMode == GameMode.BloodyBattle && GameInfoUI.Instance != null)
-                        MyScore = GameInfoUI.Instance.TeamUI.MyTeamHP;
+                    if (MainGame.InGameMode == GameMode.BloodyBattle && U_GameInfoUI.Instance != null)
+                        MyScore = U_GameInfoUI.Instance.TeamUI.MyTeamHP;
                     else
                         MyScore = item.Value;
 
@@ -322,8 +322,8 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
                 }
                 else
                 {
-                    if (MainGame.InGameMode == GameMode.BloodyBattle && GameInfoUI.Instance != null)
-                        EnemyScore = GameInfoUI.Instance.TeamUI.EnemyTeamHP;
+                    if (MainGame.InGameMode == GameMode.BloodyBattle && U_GameInfoUI.Instance != null)
+                        EnemyScore = U_GameInfoUI.Instance.TeamUI.EnemyTeamHP;
                     else
                         EnemyScore = item.Value;
 

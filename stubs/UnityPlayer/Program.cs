@@ -412,6 +412,12 @@ public static class UnityPlayer
 		{ "TacticTeamInfoUI.m_TeamPowerUIs", info => TeamPanels<TeamPowerUI>(info, "m_TeamPowerUI") },
 		{ "TacticTeamInfoUI.m_TeamDriverUIs", info => TeamPanels<TeamDriverUI>(info, "m_TeamDriverUI") },
 		{ "StagePositions.mRespawn", TeamSpawns },
+		{ "StagePositions.mMeleeRespawn", MeleeSpawns },
+		// The battle HUD's score panels (each side's, the bloody battle's team reserves), each its own object that its mode shows or hides.
+		{ "U_GameInfoUI.MyGameInfo", ui => GameInfoPanel(ui, "MyGameInfo") },
+		{ "U_GameInfoUI.OtherGameInfo", ui => GameInfoPanel(ui, "OtherGameInfo") },
+		{ "U_GameInfoUI.TeamUI", ui => { var bars = Child<UGUIContainer>(ui, "TeamUI"); return new U_GameInfoUI.TeamHPUI { Container = bars, MyTeamUI = Child<U_TeamHPUILayout>(bars, "MyTeamUI"),
+			EnemyTeamUI = Child<U_TeamHPUILayout>(bars, "EnemyTeamUI"), TweenPos = Child<DaikonForge.Tween.Components.TweenVector3Property>(bars, "TweenPos") }; } },
 		// The player's tank, which the battle gives the camera (SetTank); the prefab holds none.
 		{ "TankCamera.MyTank", camera => Engine.Unset },
 		// The camera rig's agent is the battle's main camera (the drag turns the rig, the gun aims where its centre ray hits).
@@ -650,6 +656,27 @@ public static class UnityPlayer
 			field.SetValue(teams[team], FacingSpots(positions, "Respawn" + team + "_", 3, 10f, team == 0 ? -50f : 50f));
 		}
 		return teams;
+	}
+
+	// A map's spots for the team match, where each player is a side of its own (the first spawn takes its side's spot, a revival any): six around
+	// the map's middle, 50 from it and facing it, each odd one across from the one before.
+	static Transform[] MeleeSpawns(Component positions)
+	{
+		var spots = Children<Transform>(positions, "MeleeRespawn", 6);
+		for (int i = 0; i < spots.Length; i++)
+		{
+			spots[i].rotation = Quaternion.Euler(0f, i / 2 * 60f + i % 2 * 180f, 0f);
+			spots[i].position = spots[i].rotation * Vector3.back * 50f;
+		}
+		return spots;
+	}
+
+	// A side's score panel of the battle HUD: its title, score and rank icon, and the base's energy bar.
+	static U_GameInfoUI.InfoUI GameInfoPanel(Component ui, string name)
+	{
+		var panel = Child<UGUIContainer>(ui, name);
+		return new U_GameInfoUI.InfoUI { Container = panel, ScoreText = Child<UnityEngine.UI.Text>(panel, "ScoreText"), TitleText = Child<UnityEngine.UI.Text>(panel, "TitleText"),
+			RankIcon = Child<UnityEngine.UI.Image>(panel, "RankIcon"), BaseEnergyImage = Child<UnityEngine.UI.Image>(panel, "BaseEnergyImage") };
 	}
 
 	// A side's spots in a row across (spacing apart) at z, facing the other side (the one at -z).
