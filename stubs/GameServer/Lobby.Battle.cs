@@ -28,6 +28,8 @@ namespace GameServer
 		static readonly int JudgePort = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_JUDGE_PORT"), out var port) ? port : 12345;
 		// A battle's length in minutes (room_info game_minute): env GAMESERVER_GAME_MINUTES, default 5.
 		static readonly int GameMinutes = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_GAME_MINUTES"), out var minutes) ? minutes : 5;
+		// Each team's reserve in the bloody battle (room_info blood_team_life): env GAMESERVER_BLOOD_TEAM_LIFE, default 15.
+		static readonly int BloodTeamLife = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_BLOOD_TEAM_LIFE"), out var life) ? life : 15;
 		const int WinGMoney = 500, BattleExp = 100, LootAPCash = 5;
 		readonly List<Connection> judges = new List<Connection>();
 		readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>(), friendRooms = new Dictionary<string, Room>();
@@ -164,7 +166,7 @@ namespace GameServer
 			room.Judge?.Send("room_info", new object[] { 1, new Dictionary<string, object>
 			{
 				{ "gid", room.Gid }, { "type", room.Type }, { "mode", room.Mode }, { "scene", room.Scene }, { "game_minute", GameMinutes }, { "close_room_minute", 1 },
-				{ "player_num", room.Teams.Count }, { "room_userids", room.Teams.Keys.ToArray() }, { "close_point", 300 },
+				{ "player_num", room.Teams.Count }, { "room_userids", room.Teams.Keys.ToArray() }, { "close_point", 300 }, { "blood_team_life", BloodTeamLife },
 				{ "mode_type_info", new Dictionary<string, object> { { "get_exp", 10 }, { "continu_kill", new[] { 0, 5, 10, 20 } } } },
 			} });
 		}

@@ -470,6 +470,9 @@ public static class UnityPlayer
 		{ "U_BattleMsgManager.BroadcastContainer", manager => Child<UGUIContainer>(manager, "BroadcastContainer") },
 		// The HUD's other panel, which closing the battle controls leaves open (U_ResultComplete.CloseAllTankInputUI): the result screen, closed until the result opens it.
 		{ "U_TankUIManager.OtherPanel", manager => { var panel = Child<RectTransform>(manager, "OhterPanel"); ClosedGroup(panel.gameObject.AddComponent<U_ResultComplete>()); return panel; } },
+		// The result's knockout show: its animator on its own object, whose clip calls AnimationComplete at its end (the prefab's animation event).
+		{ "U_BattleKOShow.Animat", show => { var clip = new AnimationClip { name = "KO", length = 2f }; clip.AddEvent(new AnimationEvent { functionName = "AnimationComplete", time = 2f });
+			var animator = show.gameObject.AddComponent<Animator>(); animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip } }; return animator; } },
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
 		{ "U_ResultComplete.MyPerformancePanel", screen => { var row = Child<U_MyPerformancePanel>(screen, "MyPerformancePanel"); row.NormalPanel = Child<UGUIContainer>(row, "NormalPanel");
 			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },

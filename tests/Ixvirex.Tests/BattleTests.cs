@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -118,13 +119,53 @@ namespace Ixvirex.Tests
 			}
 		}
 
+		// The team match (the card beside the death match's): each player a side of its own, the Judge spawns the player's tank and
+		// the AI's on the map's melee spots, the HUD titles the player's score, and the result shows the player's place.
+		[Fact]
+		public void ATeamMatchWithTheJudgeEndsOnThePlayersPlace()
+		{
+			using var judge = JudgeProcess.Start();
+			Game.Relogin(a => { a.Level = 10; a.TeachStep = -1; });
+			judge.WaitUntilRegistered();
+			StartBattle("Button_TeamMatchMode");
+			Play(() => MainGame.RefTank != null && UnityEngine.Object.FindObjectsOfType<global::Tank>().Length == 2, 90, "both tanks from the Judge");
+			Assert.Equal("My score", UGUISingleton<U_GameInfoUI>.Instance.MyGameInfo.TitleText.text);
+			Play(() => U_ResultComplete.Instance != null && U_ResultComplete.Instance.ResultMsgImage.sprite != null, 240, "the result screen");
+			Assert.Matches("^resault_(1st|2nd).png$", U_ResultComplete.Instance.ResultMsgImage.sprite.name);
+		}
+
+		// The bloody battle (three cards round from the death match's): the HUD shows each team's reserve, a death drains its
+		// team's, and the result sets the reserves left against each other.
+		[Fact]
+		public void ABloodyBattleWithTheJudgeDrainsTheReserves()
+		{
+			using var judge = JudgeProcess.Start();
+			Game.Relogin(a => { a.Level = 10; a.TeachStep = -1; });
+			judge.WaitUntilRegistered();
+			StartBattle("Button_ExperienceMode", "Button_MutliMode", "Button_BloodyBattleMode");
+			Func<U_GameInfoUI.TeamHPUI> reserves = () => U_GameInfoUI.Instance?.TeamUI;
+			Play(() => reserves()?.MyTeamUI.HPLabel.text == "15/15" && reserves().EnemyTeamUI.HPLabel.text == "15/15", 90, "both reserves");
+			Play(() => reserves().MyTeamUI.HPLabel.text == "14/15" || reserves().EnemyTeamUI.HPLabel.text == "14/15", 60, "a death");
+			Play(() => U_ResultComplete.Instance != null && U_ResultComplete.Instance.MScoreText.text != "0", 240, "the result screen");
+			Assert.Equal(reserves().MyTeamUI.HPLabel.text + " " + reserves().EnemyTeamUI.HPLabel.text, U_ResultComplete.Instance.MScoreText.text + "/15 " + U_ResultComplete.Instance.EScoreText.text + "/15");
+		}
+
 		static T TutorialStep<T>(string name) where T : Component =>
 			Engine.FindByPath("TankUI(Clone)/BattleTutorialPanel/BattleTutorial(Clone)/" + name).GetComponent<T>();
 
 		// The death match card and its preparation's Battle button, as the player starts a battle.
-		internal static void StartDeathMatch()
+		internal static void StartDeathMatch() => StartBattle("Button_DeathMatchMode");
+
+		// The cards turned to the front one after another (a click turns the one beside the front card to it), then the last card
+		// clicked in front, and its preparation's Battle button.
+		static void StartBattle(params string[] cards)
 		{
-			Game.Player("click SingleModeUI/Button_DeathMatchMode");
+			foreach (string card in cards.Where(card => !Engine.FindByPath("SingleModeUI/" + card + "/m_SelectGrowImage").activeSelf))
+			{
+				Game.Player("click SingleModeUI/" + card);
+				Game.RunUntil(() => Engine.FindByPath("SingleModeUI/" + card + "/m_SelectGrowImage").activeSelf && !SingleModeUI.Instance.ShowAnimation, 5, "the card in front");
+			}
+			Game.Player("click SingleModeUI/" + cards[^1]);
 			Game.RunUntil(() => BattlePrepare.Instance != null && BattlePrepare.Instance.CurrentTank != null, 5, "battle preparation");
 			Game.Player("click Lobby/UIRoot/BattlePrepare(Clone)/BattleBtn");
 		}

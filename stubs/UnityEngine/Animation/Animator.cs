@@ -1,15 +1,28 @@
-// Stand-in for Unity: Animator (parameters and the current state kept; no controller runs) and Animation.
+// Stand-in for Unity: Animator (parameters and the current state kept; no curves run: a trigger plays the controller's clip,
+// the one state a stand-in controller holds, whose events call their functions on the Animator's object at their times) and Animation.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+	}
+
+	public class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
+	}
 
 	public class AnimationClip : Object
 	{
+		readonly List<AnimationEvent> clipEvents = new List<AnimationEvent>();
 		public float length { get; set; }
 		public bool legacy { get; set; }
 		public WrapMode wrapMode { get; set; }
+		public AnimationEvent[] events { get { return clipEvents.ToArray(); } set { clipEvents.Clear(); clipEvents.AddRange(value); } }
+		public void AddEvent(AnimationEvent evt) { clipEvents.Add(evt); }
 	}
 
 	public struct AnimatorStateInfo
@@ -57,7 +70,34 @@ namespace UnityEngine
 		T Get<T>(int id) { object value; return parameters.TryGetValue(id, out value) && value is T ? (T)value : default(T); }
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { parameters[id] = true; }
+		public void SetTrigger(int id)
+		{
+			parameters[id] = true;
+			if (runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) return;
+			playing = runtimeAnimatorController.animationClips[0];
+			playedTime = 0f;
+			if (!players.Contains(this)) players.Add(this);
+		}
+
+		static readonly List<Animator> players = new List<Animator>();
+		AnimationClip playing;
+		float playedTime;
+
+		// Called once a frame by the engine's loop: each playing clip's events reached in the frame call their functions.
+		internal static void StepAll(float deltaTime)
+		{
+			players.RemoveAll(a => a == null || a.playing == null);
+			foreach (Animator animator in players.ToArray())
+			{
+				if (!animator.isActiveAndEnabled) continue;
+				AnimationClip clip = animator.playing;
+				float from = animator.playedTime, to = animator.playedTime += deltaTime * animator.speed;
+				if (to >= clip.length) animator.playing = null;
+				foreach (AnimationEvent evt in clip.events)
+					if (evt.time >= from && (evt.time < to || to >= clip.length))
+						animator.gameObject.SendMessage(evt.functionName, SendMessageOptions.DontRequireReceiver);
+			}
+		}
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { parameters[id] = false; }
 		public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }

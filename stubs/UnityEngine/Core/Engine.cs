@@ -149,6 +149,7 @@ namespace UnityEngine
 			Time.EndFixed();
 			ForEachRunning("Update");
 			NavMeshAgent.StepAll(Time.deltaTime);
+			Animator.StepAll(Time.deltaTime);
 			MonoBehaviour.RunInvokes();
 			Coroutines.Resume(Coroutines.Phase.Update);
 			ForEachRunning("LateUpdate");
