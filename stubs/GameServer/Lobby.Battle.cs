@@ -133,7 +133,8 @@ namespace GameServer
 				return;
 			}
 			if (loot) { if (c.Account.Loot.AP >= LootAPMax) c.Account.Loot.APSince = DateTime.Now; c.Account.Loot.AP -= LootGameAP; }
-			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = loot ? 0 : IntArg(args, 1), LootEnemy = loot ? Arg(args, 2) : null };
+			// An experience level's code (ExperienceModeUI's 5, 6, 7) is the battle's type, its Level_1 to Level_3.
+			var room = new Room { Gid = Guid.NewGuid().ToString("N").Substring(0, 8), Mode = IntArg(args, 0), Type = loot || IntArg(args, 1) < 5 ? 0 : IntArg(args, 1) - 4, LootEnemy = loot ? Arg(args, 2) : null };
 			room.Teams[c.Account.Id] = 1;
 			StartBattle(room);
 		}
