@@ -193,6 +193,8 @@ public static class UnityPlayer
 		{ "CheckBoxUI.m_GotoBtn", box => InspectorButton(box, "m_GotoBtn", ((Ixvirex.Tank.UI.V3.CheckBoxUI)box).OnGotoBtnClick) },
 		// The recruit menu's own canvas, on its root, which it turns off to close: a closed menu's buttons take no pointer.
 		{ "RecruitMenuUGUI.m_UICanvas", RootCanvas },
+		// Its drag panel's two pages: the elite recruit (0) and the normal one (1), which a link opens (AchievementLink).
+		{ "DragPanel.m_Panels", drag => Children<RectTransform>(drag, "Page", 2) },
 		// The recruit's check dialog's canvas too, and the drivers' hub's canvas group: closed or faded, they take no click.
 		{ "RecruitCheckDialogUGUI.m_UICanvas", RootCanvas },
 		{ "DriverPortal.RootCanvasGroup", RootGroup },
