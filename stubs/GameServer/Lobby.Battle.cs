@@ -18,6 +18,7 @@ namespace GameServer
 		public JObject Players; // the Judge's game_report: account -> the player's figures
 		public string LootEnemy; // the player a loot attack raids
 		public HashSet<string> Left = new HashSet<string>(); // players who left the running battle (they may rejoin it)
+		public DateTime? Start; // the Judge's first judge_ready: the battle's start
 	}
 
 	public class Loot { public int AP = 5, Crystal, Score; public List<Dictionary<string, object>> Logs = new List<Dictionary<string, object>>(); public string Defender = "", DriverSerial = ""; public DateTime APSince = DateTime.Now, DefenderUntil; }
@@ -177,6 +178,7 @@ namespace GameServer
 		{
 			// A room whose game the Judge has reported is over, or one the player left for the lobby (until it rejoins): the player is not sent back.
 			var room = rooms.Values.FirstOrDefault(r => r.Judge == judge && r.Teams.ContainsKey(Arg(args, 0)) && r.TeamScores.Count == 0 && !r.Left.Contains(Arg(args, 0)));
+			if (room != null) room.Start ??= DateTime.Now;
 			if (room != null && online.TryGetValue(Arg(args, 0), out var player))
 				SendJudgeReady(player, room, IntArg(args, 2) > 0 ? IntArg(args, 2) : JudgePort);
 		}
@@ -208,6 +210,14 @@ namespace GameServer
 					int Stat(string key) => (int?)room.Players?[id]?[key] ?? 0;
 					int oldLevel = a.Level, oldExp = a.Exp, exp = BattleExp + Stat("score");
 					a.Battles++;
+					// The career: a win or a loss by the team scores, the kills, deaths, the best and summed score and the battle's time.
+					int own = room.TeamScores.GetValueOrDefault(room.Teams[id]), best = room.TeamScores.Where(t => t.Key != room.Teams[id]).Select(t => t.Value).DefaultIfEmpty().Max();
+					if (own > best) a.Win++; else if (own < best) a.Lose++;
+					a.Kills += Stat("kill");
+					a.Deaths += Stat("dead");
+					a.BestScore = Math.Max(a.BestScore, Stat("score"));
+					a.Score += Stat("score");
+					a.PlayTime += (int)(DateTime.Now - (room.Start ?? DateTime.Now)).TotalSeconds;
 					a.GMoney += WinGMoney;
 					a.Exp += exp;
 					while (a.Exp >= a.Level * 1000) a.Exp -= a.Level++ * 1000;

@@ -88,13 +88,13 @@ namespace GameServer
 			return Goals(a, legionMissions, s => members.Sum(m => Counter(m, s)), 2);
 		}
 
-		// A player as the friend, invite, blacklist and search pages read one (FriendData).
+		// A player as the friend, invite, blacklist and search pages read one (FriendData): its legion's tag, its status 0 offline, 1 online, 2 in a battle.
 		Dictionary<string, object> PlayerEntry(Account p)
 		{
 			return new Dictionary<string, object>
 			{
-				{ "muid", p.Id }, { "name", p.Nick }, { "flag", p.Flag }, { "legion_name", LegionName(p) }, { "msg", p.Message },
-				{ "tank", p.TankNo }, { "last_play", p.LastPlay }, { "status", online.ContainsKey(p.Id) ? 1 : 0 }, { "level", p.Level }, { "best_score", p.BestScore },
+				{ "muid", p.Id }, { "name", p.Nick }, { "flag", p.Flag }, { "legion_name", LegionTag(p) }, { "msg", p.Message },
+				{ "tank", p.TankNo }, { "last_play", p.LastPlay }, { "status", !online.ContainsKey(p.Id) ? 0 : RunningRoom(p)?.Left.Contains(p.Id) == false ? 2 : 1 }, { "level", p.Level }, { "best_score", p.BestScore },
 			};
 		}
 
@@ -447,15 +447,26 @@ namespace GameServer
 
 		object[] LegionRanking()
 		{
-			return legions.Values.OrderByDescending(l => l.Members.Sum(m => accounts[m].BestScore))
-				.Select((l, i) => (object)new Dictionary<string, object> { { "rank", i + 1 }, { "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "score", l.Members.Sum(m => accounts[m].BestScore) }, { "lv", "0" } }).ToArray();
+			return legions.Values.OrderByDescending(LegionScore)
+				.Select((l, i) => (object)new Dictionary<string, object> { { "rank", i + 1 }, { "id", l.Id }, { "name", l.Name }, { "tag", l.Tag }, { "score", LegionScore(l) }, { "lv", LegionTier(LegionScore(l)) } }).ToArray();
 		}
+
+		// The legion tournament's rewards (data/LegionTournament.json, read once): Places' rows [place, reward] and Tiers' rows [tier, reward, score], the highest first.
+		JObject tournament;
+		JObject Tournament()
+		{
+			var file = Path.Combine(dataPath, "LegionTournament.json");
+			return tournament ??= File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject { { "Places", new JArray() }, { "Tiers", new JArray() } };
+		}
+
+		// The highest tier a legion's score reaches, "0" for none.
+		string LegionTier(int score) => (string)Tournament()["Tiers"].FirstOrDefault(t => score >= (int)t[2])?[0] ?? "0";
 
 		// The player's legion's row of the ranking (rank, name, score, lv), null without a legion.
 		Dictionary<string, object> OwnLegionRank(Account a) =>
 			LegionRanking().Cast<Dictionary<string, object>>().FirstOrDefault(r => (string)r["id"] == a.LegionId);
 
-		// The tournament page: the rewards of each place and score tier (level2score; the stand-in holds no tournament rewards), the player's legion's
+		// The tournament page: the rewards of each place and score tier (level2score), the player's legion's
 		// score, today's score and the time to the next update (midnight).
 		void LegionRankExplain(Connection c, JArray a)
 		{
@@ -463,7 +474,7 @@ namespace GameServer
 			int score = own == null ? 0 : (int)own["score"];
 			c.Send("legion_rank_explain_page", new object[] { 1, new Dictionary<string, object>
 			{
-				{ "level2score", new object[0] },
+				{ "level2score", new[] { Tournament()["Places"], Tournament()["Tiers"] } },
 				{ "legion_all_score", score }, { "left_time", (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds },
 				{ "legion_day_score", new object[] { new Dictionary<string, object> { { "start_time", new DateTimeOffset(DateTime.Today).ToUnixTimeSeconds() }, { "score", score } } } },
 			} });
@@ -472,7 +483,7 @@ namespace GameServer
 		// The three rankings of rank_button: its key, the table naming the event, and the score players rank by.
 		static readonly (string Key, string Table, Func<Account, int> Score)[] Rankings =
 		{
-			("HighScore", "SingleScoreRank", p => p.BestScore), ("groups", "RankEvent", p => p.Win), ("global", "GlobalRank", p => p.Exp + p.Level * 1000),
+			("HighScore", "SingleScoreRank", p => p.BestScore), ("groups", "RankEvent", p => p.Score), ("global", "GlobalRank", p => p.Exp + p.Level * 1000),
 		};
 
 		List<Account> Ranked(Func<Account, int> score) => accounts.Values.Where(p => p.Nick != "").OrderByDescending(score).ToList();
@@ -496,7 +507,7 @@ namespace GameServer
 		// mini_rank_2Team: mini_rank_show [1, {league, groups, rank_list: [[rank, flag, nick, legion tag], ...]}], the group ranking's top five.
 		void MiniRank(Connection c, JArray args)
 		{
-			var rows = Ranked(p => p.Win).Take(5).Select((p, i) => new object[] { i + 1, p.Flag, p.Nick, p.LegionId == "0" ? "" : legions[p.LegionId].Tag }).ToArray();
+			var rows = Ranked(Rankings.First(r => r.Key == "groups").Score).Take(5).Select((p, i) => new object[] { i + 1, p.Flag, p.Nick, p.LegionId == "0" ? "" : legions[p.LegionId].Tag }).ToArray();
 			c.Send("mini_rank_show", new object[] { 1, new Dictionary<string, object> { { "league", 1 }, { "groups", 1 }, { "rank_list", rows } } });
 		}
 

@@ -18,6 +18,7 @@ namespace GameServer
 		public string Id, Password, Nick = "", Flag = "others", Machine, TankNo = "9001", LegionId = "0";
 		public int Level = 1, Exp, Cash = 100, GMoney = 5000, Fuel = 10, Rob = 10, RobMax = 10, VipExpire, TeachStep;
 		public int Win, Lose, Kills, Deaths, BestScore, DriverSpace = 10, Recruitment = 3, DriverScore, NextSerial = 1, Battles;
+		public int Score, PlayTime; // the battles' summed score (the weekly board's) and their time in seconds
 		public bool Trial;
 		public Dictionary<string, Tank> Tanks = new Dictionary<string, Tank> { { "9001", new Tank { Id = "9001" } } };
 		public Dictionary<string, int> Gun2 = new Dictionary<string, int> { { "40001", 0 } };
@@ -289,12 +290,12 @@ namespace GameServer
 				{ "rob", a.Rob }, { "rob_max", a.RobMax }, { "rob_recover_time", 150 }, { "vip_expire", a.VipExpire },
 				{ "tank", a.Tanks.Keys.ToArray() }, { "tank_no", a.TankNo }, { "designate_gun2_ids", a.Gun2Designate },
 				{ "strengthen_data", StrengthenData(a) }, { "strengthen_rate", StrengthenRate }, { "invite_code", a.Id }, { "invite_code_used", a.DoneMissions.Contains("invite") ? 1 : 0 }, { "input_times", new[] { a.Invited, 5 } },
-				{ "career_info", new[] { a.Battles * 300, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
+				{ "career_info", new[] { a.PlayTime, a.Win, a.Lose, a.Kills, 0, 0, 0, a.Deaths, a.BestScore } },
 				// The top scores, four league places (none here) and the place on the global board (0 reads "Not ranked").
 				{ "rank_career_info", new object[] { new Dictionary<string, int> { { "0", a.BestScore }, { "1", 0 } }, 0, 0, 0, 0, Ranked(Rankings.First(r => r.Key == "global").Score).IndexOf(a) + 1 } },
 				{ "recruitment", a.Recruitment }, { "driver_score", a.DriverScore }, { "driver_space", a.DriverSpace },
 				{ "own_driver_num", a.Drivers.Count }, { "legion", a.LegionId }, { "legion_position", a.LegionId == "0" ? 0 : legions[a.LegionId].Position(a.Id) },
-				{ "legion_tag", a.LegionId == "0" ? "" : legions[a.LegionId].Tag },
+				{ "legion_tag", a.LegionId == "0" ? "" : "[" + legions[a.LegionId].Tag + "]" },
 				{ "designate_driver", tank.Drivers.Select(s => new Dictionary<string, object> { { "id", a.Drivers[s].ItemId }, { "lv", a.Drivers[s].Level } }).ToArray() },
 			};
 		}
