@@ -288,8 +288,15 @@ public static class UnityPlayer
 		{ "MultiRoomUI.RedPlayers", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "RedPlayer", 2)) },
 		{ "MultiRoomUI.Blue5Players", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "Blue5Player", 5)) },
 		{ "MultiRoomUI.Red5Players", room => new System.Collections.Generic.List<RoomMemberUI>(Children<RoomMemberUI>(room, "Red5Player", 5)) },
-		{ "NumberPadUI.m_NumberBtns", pad => new System.Collections.Generic.List<UnityEngine.UI.Button>(System.Array.ConvertAll(Children<UnityEngine.UI.Button>(pad, "Number", 10),
-			button => { Child<UnityEngine.UI.Text>(button, "Text").text = button.name.Substring(6); return button; })) },
+		{ "NumberPadUI.m_NumberBtns", DigitButtons },
+		// A seat's special-weapon icons (friend_room_info_gun2's three).
+		{ "RoomMemberUI.SubWeapons", seat => new System.Collections.Generic.List<UnityEngine.UI.RawImage>(Children<UnityEngine.UI.RawImage>(seat, "SubWeapon", 3)) },
+		// The invite's legion page: its pad of digit buttons, the legion ID typed, its clear and invite buttons, hint, error and countdown.
+		{ "RoomInviteUI.m_Legion", invite => { var page = Child<RectTransform>(invite, "m_LegionInviteUI"); return new LegionInvite { m_LegionInviteUI = page.gameObject, NumberBtns = DigitButtons(page),
+			ClearBtn = Child<UnityEngine.UI.Button>(page, "ClearBtn"), InviteBtn = Child<UnityEngine.UI.Button>(page, "InviteBtn"), InviteHint = Child<UnityEngine.UI.Image>(page, "InviteHint"),
+			InviteLegionId = Child<UnityEngine.UI.Text>(page, "InviteLegionId"), InviteError = Child<UnityEngine.UI.Text>(page, "InviteError"), LegionCountdown = Child<CountdownText>(page, "LegionCountdown") }; } },
+		// The profile's special-weapon icons (designate_gun2_ids' three).
+		{ "MyStateUI2.WeaponIconList", profile => new System.Collections.Generic.List<UnityEngine.UI.RawImage>(Children<UnityEngine.UI.RawImage>(profile, "WeaponIcon", 3)) },
 		{ "NumberPadUI.m_NumberLabels", pad => new System.Collections.Generic.List<UnityEngine.UI.Text>(Children<UnityEngine.UI.Text>(pad, "Digit", 6)) },
 		// The loot game's tab groups (enemy groups; reports: attack, defense, message; leaderboard: friends, world and three rewards, its own buttons).
 		{ "LootGameChooseEnemy.Tab", enemy => TabGroup(enemy, "Tab", 3) },
@@ -788,6 +795,10 @@ public static class UnityPlayer
 	// One of RecruitDriverView's three ability rows: its name and value texts.
 	static RecruitDriverView.AbilityItem Ability(Component view, int n) =>
 		new RecruitDriverView.AbilityItem { NameText = Child<UnityEngine.UI.Text>(view, "Ability" + n + "Name"), ValueText = Child<UnityEngine.UI.Text>(view, "Ability" + n + "Value") };
+
+	// A number pad's digit buttons (Number0 to Number9), each labelled with its digit.
+	static System.Collections.Generic.List<UnityEngine.UI.Button> DigitButtons(Component pad) => new System.Collections.Generic.List<UnityEngine.UI.Button>(System.Array.ConvertAll(
+		Children<UnityEngine.UI.Button>(pad, "Number", 10), button => { Child<UnityEngine.UI.Text>(button, "Text").text = button.name.Substring(6); return button; }));
 
 	// A prefab's list of like children (name0, name1, ...).
 	static T[] Children<T>(Component owner, string name, int count) where T : Component

@@ -42,10 +42,13 @@ namespace UnityEngine
 			if (c is Transform) return;
 			foreach (FieldInfo f in Fields(c.GetType()))
 			{
-				if (!IsSerialized(f) || f.GetValue(c) != null) continue;
+				// An empty list or array a field's initializer made stands unless the scene gives the field its own value, as Unity's serialized one replaces it.
+				object current = IsSerialized(f) ? f.GetValue(c) : null;
+				if (!IsSerialized(f) || (current != null && !(current is ICollection { Count: 0 }))) continue;
 				object given = Engine.SceneValue != null ? Engine.SceneValue(c, f.Name) : null;
 				if (given == Engine.Unset) continue;
 				if (given != null) { f.SetValue(c, given); continue; }
+				if (current != null) continue;
 				Type type = f.FieldType;
 				// An abstract widget type stands for whichever concrete one the scene held: the player names it.
 				if (type.IsAbstract && Engine.ConcreteType != null) type = Engine.ConcreteType(type) ?? type;
