@@ -384,13 +384,18 @@ namespace GameServer
 			StartBattle(battle);
 		}
 
-		// battle_invite [kind, room, legion, room type, players]: 1 world, 2 friends, 3 the legion, as a chat line naming the room.
+		// battle_invite [kind, room, legion, room type, players]: 1 world, 2 the player's legion, 3 the legion whose ID was typed, as a chat line naming the room.
 		void BattleInvite(Connection c, JArray args)
 		{
 			int kind = IntArg(args, 0);
-			var listeners = kind == 3 ? online.Values.Where(o => o.Account != null && o.Account.LegionId == c.Account.LegionId && c.Account.LegionId != "0")
-				: kind == 2 ? online.Values.Where(o => o.Account != null && c.Account.Friends.Contains(o.Account.Id)) : online.Values;
-			Chat(c, kind == 3 ? 1 : 0, "room " + Arg(args, 1), listeners);
+			string legion = kind == 3 ? Arg(args, 2) : c.Account.LegionId;
+			if (kind != 1 && !legions.ContainsKey(legion))
+			{
+				c.Send("battle_invite", new object[] { 0, NoSuchLegion });
+				return;
+			}
+			var listeners = kind == 1 ? online.Values : online.Values.Where(o => o.Account?.LegionId == legion);
+			Chat(c, kind == 1 ? 0 : 1, "room " + Arg(args, 1), listeners);
 			c.Send("battle_invite", new object[] { 1, Arg(args, 1) });
 		}
 
