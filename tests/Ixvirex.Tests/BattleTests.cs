@@ -109,6 +109,7 @@ namespace Ixvirex.Tests
 				Assert.Equal(deaths.ToString(), result.DeadText.text);
 				Assert.Equal("1", result.KillText.text);
 				Assert.NotEqual("0", result.ScoreText.text);
+				Play(() => Client.Instance.SessionInfo.DestroyNum == 1 && Client.Instance.SessionInfo.DeathNum == deaths, 20, "the profile's career after the battle");
 			}
 			finally
 			{
