@@ -214,8 +214,12 @@ public static class UnityPlayer
 		{ "RecruitFlowMgrUGUI.m_Slider", flow => { var slider = Child<UnityEngine.UI.Slider>(flow, "m_Slider"); slider.gameObject.AddComponent<UIEventReceiver>(); return slider; } },
 		{ "UIEventReceiver.m_TargetGo", receiver => receiver.transform.parent.gameObject },
 		{ "RecruitCheckDialogUGUI.m_CostInfo", dialog => new RecruitCheckDialogUGUI.CostInfo { Icon = Child<UnityEngine.UI.Image>(dialog, "Icon"), CostText = Child<UnityEngine.UI.Text>(dialog, "CostText") } },
-		// The achievements' tab and the window's return button carry the lobby tutorial's tags.
-		{ "U_Mission.TabGroup", mission => { var strip = (Component)TabStrip(mission, "TabGroup", 3); strip.transform.Find("Tab1").gameObject.tag = "AchievementBtn";
+		// The achievements' tab and the window's return button carry the lobby tutorial's tags; each tab shows its page (the activities,
+		// the achievements, the daily missions) and hides the others.
+		{ "U_Mission.TabGroup", mission => { var strip = (UnityEngine.UI.UGUITab)TabStrip(mission, "TabGroup", 3); strip.transform.Find("Tab1").gameObject.tag = "AchievementBtn";
+			var window = (Ixvirex.Tank.UI.V3.U_Mission)mission;
+			foreach (var tab in strip.Tabs) { int page = tab.PageNum; tab.onValueChanged.AddListener(on => { if (!on) return; window.AcitityPanel.gameObject.SetActive(page == 0);
+				window.AchievemnetPanel.gameObject.SetActive(page == 1); window.MissionPanel.gameObject.SetActive(page == 2); }); }
 			Tagged<ReturnButton>(mission, "ReturnBtn", "MissionReturnBtn"); return strip; } },
 		// The new-user bonus's reward animation, set in the prefab to show that bonus.
 		{ "NewUserBonusUI.m_ReceieveAnimate", ui => { var animate = Child<ReceieveAnimate>(ui, "m_ReceieveAnimate"); animate.m_ReceieveType = ReceieveAnimate.ReceieveType.NewUserBonus; return animate; } },
