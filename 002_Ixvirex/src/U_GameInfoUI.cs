@@ -275,8 +275,8 @@ public class U_GameInfoUI : UGUISingleton<U_GameInfoUI>, I_BattleUIBase
         //第一名與第二
         if (rank == 1)
         {
-            // Rank is our rank: at 1 the rival gets the second-place icon and ours is hidden,
-            // otherwise the rival is first.
+            // Rank is the rival's: at 1 the rival gets the first-place icon and ours is hidden,
+            // otherwise the rival is second and ours first.
             UGUISpriteTool.ChangerSprite(OtherGameInfo.RankIcon, RANK_ICON1ST);
             MyGameInfo.RankIcon.enabled = false;
         }

@@ -120,7 +120,7 @@ namespace Ixvirex.Tests
 		}
 
 		// The team match (the card beside the death match's): each player a side of its own, the Judge spawns the player's tank and
-		// the AI's on the map's melee spots, the HUD titles the player's score, and the result shows the player's place.
+		// the AI's on the map's melee spots, the HUD titles the player's score and names the rival, and the result shows the player's place.
 		[Fact]
 		public void ATeamMatchWithTheJudgeEndsOnThePlayersPlace()
 		{
@@ -132,6 +132,7 @@ namespace Ixvirex.Tests
 			Assert.Equal("My score", UGUISingleton<U_GameInfoUI>.Instance.MyGameInfo.TitleText.text);
 			Play(() => U_ResultComplete.Instance != null && U_ResultComplete.Instance.ResultMsgImage.sprite != null, 240, "the result screen");
 			Assert.Matches("^resault_(1st|2nd).png$", U_ResultComplete.Instance.ResultMsgImage.sprite.name);
+			Assert.Equal("AI", UGUISingleton<U_GameInfoUI>.Instance.OtherGameInfo.TitleText.text);
 		}
 
 		// The bloody battle (three cards round from the death match's): the HUD shows each team's reserve, a death drains its
