@@ -70,9 +70,10 @@ namespace Ixvirex.Tests
 		{
 			Restart();
 			OpenLobby(() => true);
-			// A new player's lobby tutorial takes no click off its own targets: the player skips it and closes what follows.
-			Frames(10);
-			if (!TeachManager.Guideing) return;
+			// A new player's lobby tutorial (the server's teach step 0) takes no click off its own targets: the player skips it and
+			// closes what follows.
+			if (Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account).TeachStep != 0) return;
+			RunUntil(() => TeachManager.Guideing, 10, "the lobby tutorial");
 			Player("click Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/m_SkipBtn");
 			CloseToModeCards();
 		}
