@@ -477,6 +477,10 @@ public static class UnityPlayer
 		{ "Secretary.m_ActionButton", help => InspectorButton(help, "m_ActionButton", ((Secretary)help).ActionButton_OnClicked) },
 		// The war menu's final result: its result images (all won, won, draw, lost, all lost), and its close button, which hides it.
 		{ "TacticsFinalResult.m_ResultSprites", result => { InspectorButton(result, "m_CloseButton", () => ((PanelEx)result).Hide()); return new Sprite[5]; } },
+		// Its titles beside the experience bonus, the coins and the coin bonus.
+		{ "TacticsFinalResult.m_ExpBonusTitleText", result => LocalizedLabel(result, "m_ExpBonusTitleText", "war124") },
+		{ "TacticsFinalResult.m_RewardTitleText", result => LocalizedLabel(result, "m_RewardTitleText", "coin") },
+		{ "TacticsFinalResult.m_RewardBonusTitleText", result => LocalizedLabel(result, "m_RewardBonusTitleText", "war125") },
 		// A tactics battle's stage: the camera (its animator moves it between the areas), the areas (each side's intro, the battle,
 		// the last blow) with each side's spawn points, and the playback canvas's panels for each side (0, 1).
 		{ "TacticStage.m_CamAni", stage => { var camera = Child<Animator>(stage, "Camera"); camera.gameObject.AddComponent<Camera>(); return camera; } },
