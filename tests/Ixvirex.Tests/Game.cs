@@ -138,6 +138,7 @@ namespace Ixvirex.Tests
 		{
 			EnterLobby();
 			var account = Server.Lobby.FindAccount(Client.Instance.SessionInfo.Account);
+			account.TeachStep = -2; // past the tutorials (a test that runs one sets its step), whatever step the last test left
 			setUp(account);
 			Load("NewLoad");
 			OpenLobby(() => Client.Instance.SessionInfo.Level == account.Level);
