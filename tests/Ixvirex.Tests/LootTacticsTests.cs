@@ -117,7 +117,8 @@ namespace Ixvirex.Tests
 			Game.Player("click TacticsCanvas/BattlePointInfo/m_BattleButton");
 			Game.RunUntil(() => Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText") != "", 10, "the enemy list");
 			var enemy = Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_PlayerNicknameText");
-			Assert.Contains(enemy, new[] { "Veteran", "Rival" });
+			Assert.Contains(enemy, new[] { "Veteran", "RDR Rival" }); // a legion's tag before the nickname (Rival leads Raiders, RDR)
+			enemy = enemy.Substring(enemy.IndexOf(' ') + 1);
 			Assert.Equal("100", Game.Text("TacticsCanvas/MatchPanel/m_Competitor0/m_ScoreRewardText"));
 			Game.Frames(30);
 			Game.Player("click TacticsCanvas/MatchPanel/m_Competitor0");
