@@ -100,9 +100,9 @@ namespace Ixvirex.Tests
 					return watch(done());
 				};
 				Play(aimUntil(() => enemy.HP < enemy.MaxHp), 30, "the player's hit on the AI");
-				Assert.True(sighted, "the crosshair on the AI");
-				// More hits kill the AI: the kill is the player's score in its row.
+				// More hits kill the AI: the kill is the player's score in its row; the crosshair showed on the AI while the player aimed.
 				Play(aimUntil(() => enemy.IsDeath), 30, "the player's kill of the AI");
+				Assert.True(sighted, "the crosshair on the AI");
 				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
 				var result = U_ResultComplete.Instance.MyPerformancePanel;
