@@ -121,8 +121,8 @@ namespace GameServer
 			if (left > 0) prompts.Add(("coupon", new object[] { left, a.Coupon.GiftID, a.Coupon.Content, a.Coupon.Description, a.Coupon.Tip, a.Coupon.BgIcon, a.Coupon.Coin, a.Coupon.Gold, a.Coupon.AutoShow ? 1 : 0, a.Coupon.Banner }));
 			if (a.Inbox.Count > 0) prompts.Add(("gift_box", new object[0]));
 			var days = DayMissionList(a);
-			// mission_day_24: [hours until the day's missions start over, the share of them reached].
-			if (days.Any(m => (int)m["flag"] != 1)) prompts.Add(("mission_day_24", new object[] { (int)Math.Ceiling((DateTime.Today.AddDays(1) - DateTime.Now).TotalHours), days.Count(m => (int)m["flag"] != 0) * 100 / days.Count }));
+			// mission_day_24, while a day mission is not taken: [hours until the day's missions start over, the share of them reached].
+			if (days.Any(m => (int)m["flag"] != 2)) prompts.Add(("mission_day_24", new object[] { (int)Math.Ceiling((DateTime.Today.AddDays(1) - DateTime.Now).TotalHours), days.Count(m => (int)m["flag"] != 0) * 100 / days.Count }));
 			var achievements = Achievements(a);
 			if (achievements.Any(m => (int)m["flag"] == 1)) prompts.Add(("mission_achievement", new object[] { achievements.Count(m => (int)m["flag"] != 0) * 100 / achievements.Count }));
 			if (a.LegionId != "0") prompts.Add(("legion", new object[] { LegionData(legions[a.LegionId])["rank"] }));
