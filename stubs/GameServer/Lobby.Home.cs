@@ -129,11 +129,12 @@ namespace GameServer
 			if (a.LegionId != "0" && legions[a.LegionId].Leader == a.Id && legions[a.LegionId].Applicants.Count > 0)
 				prompts.Add(("legion_message", new object[] { accounts[legions[a.LegionId].Applicants[0]].Nick }));
 			if (tactics.TryGetValue(a.Id, out var tactic)) prompts.Add(("weak_battle_group", new object[] { tactic.Group }));
-			// The recruit tickets while they pay a recruit, the lowest level of the current tank's four parts once above 0,
+			// The recruit tickets while they pay a recruit, the lowest level of the current tank's four parts (as the garage shows it,
+			// from 1) once above 1,
 			// and the league (the stand-in's one, as mini_rank_show's) of a legion among the legion ranking's top five.
 			if (a.Recruitment >= RecruitPoints) prompts.Add(("recruitment", new object[] { a.Recruitment }));
 			int tankLevel = a.Tanks[a.TankNo].Levels.Skip(1).Min();
-			if (tankLevel > 0) prompts.Add(("tank_level", new object[] { tankLevel }));
+			if (tankLevel > 0) prompts.Add(("tank_level", new object[] { tankLevel + 1 }));
 			if (a.LegionId != "0" && (int)LegionData(legions[a.LegionId])["rank"] <= 5) prompts.Add(("group_rank", new object[] { 1 }));
 			return prompts.Select(p => new Dictionary<string, object> { { "key", p.Item1 }, { "value", p.Item2 } }).ToList();
 		}
