@@ -211,7 +211,9 @@ namespace GameServer
 					var a = accounts[id];
 					// The Judge's figures for the player: its score (the battle's experience), kills and deaths.
 					int Stat(string key) => (int?)room.Players?[id]?[key] ?? 0;
-					int oldLevel = a.Level, oldExp = a.Exp, exp = BattleExp + Stat("score");
+					// An experience battle (its type the level) pays what its level's card showed.
+					int oldLevel = a.Level, oldExp = a.Exp;
+					var (exp, gmoney) = room.Type > 0 ? ExpBattlePay(a, room.Type) : (BattleExp + Stat("score"), WinGMoney);
 					a.Battles++;
 					// The career: a win or a loss by the team scores, the kills, deaths, the best and summed score and the battle's time.
 					int own = room.TeamScores.GetValueOrDefault(room.Teams[id]), best = room.TeamScores.Where(t => t.Key != room.Teams[id]).Select(t => t.Value).DefaultIfEmpty().Max();
@@ -221,7 +223,7 @@ namespace GameServer
 					a.BestScore = Math.Max(a.BestScore, Stat("score"));
 					a.Score += Stat("score");
 					a.PlayTime += (int)(DateTime.Now - (room.Start ?? DateTime.Now)).TotalSeconds;
-					a.GMoney += WinGMoney;
+					a.GMoney += gmoney;
 					a.Exp += exp;
 					while (a.Exp >= a.Level * 1000) a.Exp -= a.Level++ * 1000;
 					a.Tanks[a.TankNo].Durability = Math.Max(0, a.Tanks[a.TankNo].Durability - 10);
@@ -229,7 +231,7 @@ namespace GameServer
 					{
 						{ "stat1", Stat("kill") }, { "stat2", 0 }, { "stat3", 0 }, { "stat4", 0 }, { "stat5", 0 }, { "dead", Stat("dead") }, { "cash", 0 }, { "fuel", 0 }, { "have_rob", a.Rob },
 						// Arrays of mixed number types (score's flag, gmoney's last bonus and the old-level pair's need as 0.0, ...), so that the client's JsonFx reads them as object[], as it reads them.
-						{ "score", new object[] { Stat("score"), 0, 0.0 } }, { "gmoney", new object[] { WinGMoney, 0, 0, 0.0 } },
+						{ "score", new object[] { Stat("score"), 0, 0.0 } }, { "gmoney", new object[] { gmoney, 0, 0, 0.0 } },
 						{ "exp_info", new object[] { exp, 0, a.Exp, a.Level, 0, new[] { new object[] { oldExp, oldLevel * 1000.0 } } } },
 					};
 				}

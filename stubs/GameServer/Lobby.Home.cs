@@ -226,14 +226,16 @@ namespace GameServer
 			c.Send("lobby_battle_open", new object[] { new List<string> { "0", "1", "2", "3", "4", "5" } });
 		}
 
+		// What an experience battle of a level (1 to 3) gives the account: its exp and its gmoney.
+		static (int Exp, int GMoney) ExpBattlePay(Account a, int level) => (level * a.Level * 100, level * 500);
+
 		// The experience battle's three levels: the exp and gmoney each gives, and the battles needed to open the next.
 		void ExpBattleInfo(Connection c, JArray args)
 		{
-			int level = c.Account.Level;
 			var info = new Dictionary<string, object>
 			{
-				{ "exp", new[] { 1, 2, 3 }.Select(l => (l * level * 100).ToString()).ToArray() },
-				{ "gmoney", new[] { 1, 2, 3 }.Select(l => (l * 500).ToString()).ToArray() },
+				{ "exp", new[] { 1, 2, 3 }.Select(l => ExpBattlePay(c.Account, l).Exp.ToString()).ToArray() },
+				{ "gmoney", new[] { 1, 2, 3 }.Select(l => ExpBattlePay(c.Account, l).GMoney.ToString()).ToArray() },
 				{ "cash_cost", "10" },
 				{ "reset_num", "3" },
 				{ "Ecard_num", new[] { 1, 2, 3 }.Select(l => c.Account.Items.GetValueOrDefault("3003").ToString()).ToArray() },
