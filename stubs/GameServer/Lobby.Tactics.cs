@@ -176,14 +176,19 @@ namespace GameServer
 			c.Send("weak_choice_enemy", enemies.Length > 0 ? new object[] { 1, enemies } : new object[] { 0, "No enemy troop to fight yet." });
 		}
 
-		// get_weak_rank [type, from, count]: [type, from, [rows], {rank, ...mine}].
+		// get_weak_rank [type, from, count]: [type, from, [rows], {rank, ...mine}]; the previous war (2) has none, as get_world_status.
 		void WeakRank(Connection c, JArray args)
 		{
+			int from = IntArg(args, 1), count = IntArg(args, 2) > 0 ? IntArg(args, 2) : 20;
+			if (IntArg(args, 0) == 2)
+			{
+				c.Send("get_weak_rank", new object[] { 2, from, new object[0], new Dictionary<string, object>() });
+				return;
+			}
+			TacticOf(c.Account);
 			var order = tactics.Where(p => accounts.ContainsKey(p.Key)).OrderByDescending(p => p.Value.Score).ToList();
 			Func<KeyValuePair<string, Tactic>, Dictionary<string, object>> row = p => new Dictionary<string, object>
 				{ { "userid", p.Key }, { "nick", accounts[p.Key].Nick }, { "legion_tag", LegionTag(accounts[p.Key]) }, { "flag", accounts[p.Key].Flag }, { "score", p.Value.Score }, { "fighting_ability", TroopPower(accounts[p.Key], p.Value, p.Value.BattleArray) } };
-			int from = IntArg(args, 1), count = IntArg(args, 2) > 0 ? IntArg(args, 2) : 20;
-			TacticOf(c.Account);
 			int mine = order.FindIndex(p => p.Key == c.Account.Id);
 			var me = row(order[mine]);
 			me["rank"] = mine + 1;
@@ -280,7 +285,8 @@ namespace GameServer
 			if (!strongholdScores.ContainsKey((string)point["Id"])) strongholdScores[(string)point["Id"]] = new int[2];
 			strongholdScores[(string)point["Id"]][me.Group - 1] += score;
 			int winner = win ? me.Group : enemy.Group;
-			warLog.Add(((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), winner, win ? 1 : 2, (string)point["Name"], (string)BestOf(winner, (string)point["Id"]).GetValueOrDefault("nick", "")));
+			// The winning side's best troop there; a side that held with no score there yet has the troop that held it.
+			warLog.Add(((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), winner, win ? 1 : 2, (string)point["Name"], (string)BestOf(winner, (string)point["Id"]).GetValueOrDefault("nick", owners[1].Item1.Nick)));
 			a.GMoney += coin;
 			a.Exp += exp;
 			while (a.Exp >= a.Level * 1000) a.Exp -= a.Level++ * 1000;

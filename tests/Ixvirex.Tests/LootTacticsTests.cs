@@ -146,7 +146,7 @@ namespace Ixvirex.Tests
 		[Fact]
 		public void TheWarRecordsRankingShowsThePlayersRow()
 		{
-			var account = EnterTactics(a => { });
+			var account = EnterTactics(a => a.LegionId = "0"); // out of a legion (a legion test before leaves one): the row shows the bare name
 			Game.Player("click TacticsCanvas/MainMenu/m_MenuFunctionPanel/m_BattleRecordButton");
 			Game.Frames(30);
 			Game.Player("click TacticsCanvas/BattleRecord/TeamRankingToggle");
