@@ -553,6 +553,9 @@ public static class UnityPlayer
 		{ "U_GamePauseUI.QuitCancelBtn", pause => Child<UnityEngine.UI.Button>(((U_GamePauseUI)pause).QuitPanel, "QuitCancelBtn") },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
 		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
+		// The pause screen's move mode (realistic, simple), one radio group as the options' pair.
+		{ "U_GamePauseUI.RealisticToggle", pause => GroupToggle(pause, "RealisticToggle", "MoveModeGroup") },
+		{ "U_GamePauseUI.SimpleToggle", pause => GroupToggle(pause, "SimpleToggle", "MoveModeGroup") },
 		// The HUD's battle messages: each its own panel (expressions, rewards, messages, the loudspeaker's broadcasts), not the HUD.
 		{ "U_BattleMsgManager.Expression_Container", manager => Child<UGUIContainer>(manager, "Expression_Container") },
 		{ "U_BattleMsgManager.Reward_Container", manager => Child<UGUIContainer>(manager, "Reward_Container") },
