@@ -619,7 +619,8 @@ public static class UnityPlayer
 	// Rank and level stars (a driver's rank, a sub-weapon's level, 1 to 5) in a star panel, which uGUITools.SetStar lights by their number.
 	static readonly string[] StarPanels = { "SelectDriver.m_StarPanel", "SelectDriverDetail.m_StarPanel", "GalleryItem.m_RankStarPanel", "DriverLevelUpUI.m_StarPanel",
 		"DriverPreviewItem.m_RankStarPanel", "DriverCombineDetail.m_StarPanel", "DriverCombineItem.m_StarPanel", "DriverManagerItem.m_StarPanel", "DriverGalleryDetailUI.m_StarPanel",
-		"DriverListItem.m_StarPanel", "DriverListLeftDetail.m_StarPanel", "ScoreUpgradeInfo.m_StarPanel", "SubWeaponItem.m_StarPanel", "Driver_View.StarList", "U_RecruitCardItem.StarPanel" };
+		"DriverListItem.m_StarPanel", "DriverListLeftDetail.m_StarPanel", "ScoreUpgradeInfo.m_StarPanel", "SubWeaponItem.m_StarPanel", "Driver_View.StarList", "U_RecruitCardItem.StarPanel",
+		"DriverListDetailUI.m_StarPanel" };
 
 	static object StarPanel(Component owner, string name)
 	{
