@@ -569,6 +569,17 @@ public static class UnityPlayer
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
 		{ "U_ResultComplete.MyPerformancePanel", screen => { var row = Child<U_MyPerformancePanel>(screen, "MyPerformancePanel"); row.NormalPanel = Child<UGUIContainer>(row, "NormalPanel");
 			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },
+		// Labels the prefabs held and the code never sets (it only moves, colours or shows them): battle preparation's battle button,
+		// the special-weapon selector's tag on a weapon not owned, the merge's tag on a card of the chosen driver's own kind (it raises
+		// the level cap), the special weapon's upgrade button, each experience level's Go and the cards it needs (the server's
+		// open_need_num_arr), the result's colon between the scores.
+		{ "BattlePrepare.BattleBtnText", prepare => LocalizedLabel(prepare, "BattleBtnText", "btn053") },
+		{ "SubWeaponItemUI.m_UnOwnLabel", item => LocalizedLabel(item, "m_UnOwnLabel", "wpn013") },
+		{ "DriverCombineItem.m_CombineTip", item => LocalizedLabel(item, "m_CombineTip", "drv105") },
+		{ "SubWeaponActionButton.m_UpgradeBtnTitle", button => LocalizedLabel(button, "m_UpgradeBtnTitle", "btn033") },
+		{ "ExperienceModeItem.m_BattleText", item => LocalizedLabel(item, "m_BattleText", "war022") },
+		{ "ExperienceModeItem.m_NeedCardNumText", item => PlainLabel(item, "m_NeedCardNumText", new[] { "0", "3", "6" }[item.name[item.name.Length - 1] - '1']) },
+		{ "U_ResultComplete.ColonText", screen => PlainLabel(screen, "ColonText", ":") },
 		// Battle preparation's crew seats and sub-weapon slots.
 		{ "BattlePrepare.DriverBtns", prepare => new System.Collections.Generic.List<GarageDriverBtn>(Children<GarageDriverBtn>(prepare, "DriverBtn", 3)) },
 		{ "BattlePrepare.SubWeaponBtns", prepare => { var slots = Children<GarageSubWeaponBtn>(prepare, "SubWeaponBtn", 3);
