@@ -957,12 +957,16 @@ public class NetworkFoo : MonoBehaviour
 		U_ScreenIconContainer.SetAccountPingTime(plist);
 		U_BattleInfoInGame.ReceiveData(plist);
 
-		// In Melee the other panel shows the rival from the ranked scoreboard: the leader, or the
-		// one right behind when the player leads.
+		// In Melee both panels show personal scores from the ranked scoreboard: the player's own in
+		// place of its side's team score, and the rival: the leader, or the one right behind when
+		// the player leads.
 		List<BattleData> ranks = U_BattleInfoBase.TotalList;
 		if (Client.Instance.InGameMode == GameMode.Melee && ranks.Count > 1)
 		{
 			BattleData rival = ranks[ranks[0].Account == Client.Instance.SessionInfo.Account ? 1 : 0];
+			BattleData own = ranks.Find(r => r.Account == Client.Instance.SessionInfo.Account);
+			if (own != null)
+				UGUISingleton<U_GameInfoUI>.Instance.MyGameInfo.SetScore(own.Score);
 			UGUISingleton<U_GameInfoUI>.Instance.SetBattleScoreUI(rival.Nickname, rival.Score, rival.Rank);
 		}
 	}

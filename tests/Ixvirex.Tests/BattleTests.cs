@@ -121,7 +121,7 @@ namespace Ixvirex.Tests
 		}
 
 		// The team match (the card beside the death match's): each player a side of its own, the Judge spawns the player's tank and
-		// the AI's on the map's melee spots, the HUD titles the player's score and names the rival, and the result shows the player's place.
+		// the AI's on the map's melee spots, the HUD titles the player's own score and names the rival (both the scoreboard's), and the result shows the player's place.
 		[Fact]
 		public void ATeamMatchWithTheJudgeEndsOnThePlayersPlace()
 		{
@@ -133,6 +133,7 @@ namespace Ixvirex.Tests
 			Assert.Equal("My score", UGUISingleton<U_GameInfoUI>.Instance.MyGameInfo.TitleText.text);
 			Play(() => U_ResultComplete.Instance != null && U_ResultComplete.Instance.ResultMsgImage.sprite != null, 240, "the result screen");
 			Assert.Matches("^resault_(1st|2nd).png$", U_ResultComplete.Instance.ResultMsgImage.sprite.name);
+			Assert.Equal(U_BattleInfoBase.TotalList.Find(r => r.Account == Client.Instance.SessionInfo.Account).Score.ToString(), UGUISingleton<U_GameInfoUI>.Instance.MyGameInfo.ScoreText.text);
 			Assert.Equal("AI", UGUISingleton<U_GameInfoUI>.Instance.OtherGameInfo.TitleText.text);
 		}
 
