@@ -527,6 +527,9 @@ public static class UnityPlayer
 		{ "Info.PettyGiftpackBtnVisible", info => RootGroup(info.transform.Find("PettyGiftpackBtn")) },
 		// The lobby tutorial's targets carry the tags it finds them by (TeachScript's steps).
 		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
+		// The home button's animator, on the button: its end trigger fades it out of the pointer's reach (the home page hides it), its start trigger back.
+		{ "Info.HomeBtnAnimator", info => { var home = ((Info)info).HomeBtn.gameObject; home.AddComponent<CanvasGroup>(); var animator = home.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { FadeClip("startTrigger", 1f), FadeClip("endTrigger", 0f) } }; return animator; } },
 		{ "Info.LevelRewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "LevelRewardBtn", "LevelReward_Btn") },
 		{ "NewbieLevelRewardUI.m_GetBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_GetBtn", "LevelReward_ReceiveBtn") },
 		{ "NewbieLevelRewardUI.m_CloseBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_CloseBtn", "LevelReward_CloseBtn") },
@@ -638,6 +641,15 @@ public static class UnityPlayer
 		var panel = Child<RectTransform>(owner, name);
 		Children<UnityEngine.UI.Image>(panel, "Star", 5);
 		return panel;
+	}
+
+	// A clip that fades its object's canvas group to alpha (and its raycasts with it) in 0.3 s.
+	static AnimationClip FadeClip(string name, float alpha)
+	{
+		var clip = new AnimationClip { name = name, length = 0.3f };
+		clip.SetCurve("", typeof(CanvasGroup), "alpha", new AnimationCurve(new Keyframe(0.3f, alpha)));
+		clip.SetCurve("", typeof(CanvasGroup), "blocksRaycasts", new AnimationCurve(new Keyframe(0.3f, alpha)));
+		return clip;
 	}
 
 	// A panel's canvas group on its own root.

@@ -1,5 +1,5 @@
-// Stand-in for Unity: Animator (parameters and the current state kept; no curves run: a trigger plays the controller's clip,
-// the one state a stand-in controller holds, whose events call their functions on the Animator's object at their times) and Animation.
+// Stand-in for Unity: Animator (parameters and the current state kept; a trigger plays the controller's clip named after it, else
+// its first, whose events call their functions on the Animator's object at their times and whose curves set their properties) and Animation.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,6 +23,10 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public AnimationEvent[] events { get { return clipEvents.ToArray(); } set { clipEvents.Clear(); clipEvents.AddRange(value); } }
 		public void AddEvent(AnimationEvent evt) { clipEvents.Add(evt); }
+
+		// A curve sets a property (a bool from a value other than 0) of a component at a path under the Animator's object.
+		internal readonly List<(string path, System.Type type, string property, AnimationCurve curve)> curves = new List<(string, System.Type, string, AnimationCurve)>();
+		public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve) { curves.Add((relativePath, type, propertyName, curve)); }
 	}
 
 	public struct AnimatorStateInfo
@@ -74,7 +78,7 @@ namespace UnityEngine
 		{
 			parameters[id] = true;
 			if (runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) return;
-			playing = runtimeAnimatorController.animationClips[0];
+			playing = System.Array.Find(runtimeAnimatorController.animationClips, clip => StringToHash(clip.name) == id) ?? runtimeAnimatorController.animationClips[0];
 			playedTime = 0f;
 			if (!players.Contains(this)) players.Add(this);
 		}
@@ -93,6 +97,15 @@ namespace UnityEngine
 				AnimationClip clip = animator.playing;
 				float from = animator.playedTime, to = animator.playedTime += deltaTime * animator.speed;
 				if (to >= clip.length) animator.playing = null;
+				foreach (var (path, type, property, curve) in clip.curves)
+				{
+					Transform target = string.IsNullOrEmpty(path) ? animator.transform : animator.transform.Find(path);
+					Component component = target != null ? target.GetComponent(type) : null;
+					var setter = type.GetProperty(property);
+					float value = curve.Evaluate(Mathf.Min(to, clip.length));
+					if (component != null && setter != null)
+						setter.SetValue(component, setter.PropertyType == typeof(bool) ? (object)(value != 0f) : value);
+				}
 				foreach (AnimationEvent evt in clip.events)
 					if (evt.time >= from && (evt.time < to || to >= clip.length))
 						animator.gameObject.SendMessage(evt.functionName, SendMessageOptions.DontRequireReceiver);
