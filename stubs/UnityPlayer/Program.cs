@@ -527,6 +527,9 @@ public static class UnityPlayer
 		{ "Info.PettyGiftpackBtnVisible", info => RootGroup(info.transform.Find("PettyGiftpackBtn")) },
 		// The lobby tutorial's targets carry the tags it finds them by (TeachScript's steps).
 		{ "Info.HomeBtn", info => Tagged<UnityEngine.UI.Button>(info, "HomeBtn", "HomeBtn") },
+		// The home button's animator, on the button: its end trigger fades it out of the pointer's reach (the home page hides it), its start trigger back.
+		{ "Info.HomeBtnAnimator", info => { var home = ((Info)info).HomeBtn.gameObject; home.AddComponent<CanvasGroup>(); var animator = home.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { FadeClip("startTrigger", 1f), FadeClip("endTrigger", 0f) } }; return animator; } },
 		{ "Info.LevelRewardBtn", info => Tagged<UnityEngine.UI.Button>(info, "LevelRewardBtn", "LevelReward_Btn") },
 		{ "NewbieLevelRewardUI.m_GetBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_GetBtn", "LevelReward_ReceiveBtn") },
 		{ "NewbieLevelRewardUI.m_CloseBtn", reward => Tagged<UnityEngine.UI.Button>(reward, "m_CloseBtn", "LevelReward_CloseBtn") },
@@ -553,6 +556,9 @@ public static class UnityPlayer
 		{ "U_GamePauseUI.QuitCancelBtn", pause => Child<UnityEngine.UI.Button>(((U_GamePauseUI)pause).QuitPanel, "QuitCancelBtn") },
 		{ "U_GamePauseUI.WaitingForQuit", pause => HiddenPanel(pause, "WaitingForQuit") },
 		{ "U_GamePauseUI.SettingPanel", pause => Child<UGUIContainer>(pause, "SettingPanel") },
+		// The pause screen's move mode (realistic, simple), one radio group as the options' pair.
+		{ "U_GamePauseUI.RealisticToggle", pause => GroupToggle(pause, "RealisticToggle", "MoveModeGroup") },
+		{ "U_GamePauseUI.SimpleToggle", pause => GroupToggle(pause, "SimpleToggle", "MoveModeGroup") },
 		// The HUD's battle messages: each its own panel (expressions, rewards, messages, the loudspeaker's broadcasts), not the HUD.
 		{ "U_BattleMsgManager.Expression_Container", manager => Child<UGUIContainer>(manager, "Expression_Container") },
 		{ "U_BattleMsgManager.Reward_Container", manager => Child<UGUIContainer>(manager, "Reward_Container") },
@@ -566,6 +572,17 @@ public static class UnityPlayer
 		// The result screen's own row, with its normal panel and the loot battle's zones as its own children.
 		{ "U_ResultComplete.MyPerformancePanel", screen => { var row = Child<U_MyPerformancePanel>(screen, "MyPerformancePanel"); row.NormalPanel = Child<UGUIContainer>(row, "NormalPanel");
 			row.LootGamePanel.CrystalZone = Child<UGUIContainer>(row, "CrystalZone"); row.LootGamePanel.PointZone = Child<UGUIContainer>(row, "PointZone"); return row; } },
+		// Labels the prefabs held and the code never sets (it only moves, colours or shows them): battle preparation's battle button,
+		// the special-weapon selector's tag on a weapon not owned, the merge's tag on a card of the chosen driver's own kind (it raises
+		// the level cap), the special weapon's upgrade button, each experience level's Go and the cards it needs (the server's
+		// open_need_num_arr), the result's colon between the scores.
+		{ "BattlePrepare.BattleBtnText", prepare => LocalizedLabel(prepare, "BattleBtnText", "btn053") },
+		{ "SubWeaponItemUI.m_UnOwnLabel", item => LocalizedLabel(item, "m_UnOwnLabel", "wpn013") },
+		{ "DriverCombineItem.m_CombineTip", item => LocalizedLabel(item, "m_CombineTip", "drv105") },
+		{ "SubWeaponActionButton.m_UpgradeBtnTitle", button => LocalizedLabel(button, "m_UpgradeBtnTitle", "btn033") },
+		{ "ExperienceModeItem.m_BattleText", item => LocalizedLabel(item, "m_BattleText", "war022") },
+		{ "ExperienceModeItem.m_NeedCardNumText", item => PlainLabel(item, "m_NeedCardNumText", new[] { "0", "3", "6" }[item.name[item.name.Length - 1] - '1']) },
+		{ "U_ResultComplete.ColonText", screen => PlainLabel(screen, "ColonText", ":") },
 		// Battle preparation's crew seats and sub-weapon slots.
 		{ "BattlePrepare.DriverBtns", prepare => new System.Collections.Generic.List<GarageDriverBtn>(Children<GarageDriverBtn>(prepare, "DriverBtn", 3)) },
 		{ "BattlePrepare.SubWeaponBtns", prepare => { var slots = Children<GarageSubWeaponBtn>(prepare, "SubWeaponBtn", 3);
@@ -616,13 +633,23 @@ public static class UnityPlayer
 	// Rank and level stars (a driver's rank, a sub-weapon's level, 1 to 5) in a star panel, which uGUITools.SetStar lights by their number.
 	static readonly string[] StarPanels = { "SelectDriver.m_StarPanel", "SelectDriverDetail.m_StarPanel", "GalleryItem.m_RankStarPanel", "DriverLevelUpUI.m_StarPanel",
 		"DriverPreviewItem.m_RankStarPanel", "DriverCombineDetail.m_StarPanel", "DriverCombineItem.m_StarPanel", "DriverManagerItem.m_StarPanel", "DriverGalleryDetailUI.m_StarPanel",
-		"DriverListItem.m_StarPanel", "DriverListLeftDetail.m_StarPanel", "ScoreUpgradeInfo.m_StarPanel", "SubWeaponItem.m_StarPanel", "Driver_View.StarList", "U_RecruitCardItem.StarPanel" };
+		"DriverListItem.m_StarPanel", "DriverListLeftDetail.m_StarPanel", "ScoreUpgradeInfo.m_StarPanel", "SubWeaponItem.m_StarPanel", "Driver_View.StarList", "U_RecruitCardItem.StarPanel",
+		"DriverListDetailUI.m_StarPanel" };
 
 	static object StarPanel(Component owner, string name)
 	{
 		var panel = Child<RectTransform>(owner, name);
 		Children<UnityEngine.UI.Image>(panel, "Star", 5);
 		return panel;
+	}
+
+	// A clip that fades its object's canvas group to alpha (and its raycasts with it) in 0.3 s.
+	static AnimationClip FadeClip(string name, float alpha)
+	{
+		var clip = new AnimationClip { name = name, length = 0.3f };
+		clip.SetCurve("", typeof(CanvasGroup), "alpha", new AnimationCurve(new Keyframe(0.3f, alpha)));
+		clip.SetCurve("", typeof(CanvasGroup), "blocksRaycasts", new AnimationCurve(new Keyframe(0.3f, alpha)));
+		return clip;
 	}
 
 	// A panel's canvas group on its own root.
