@@ -18,7 +18,7 @@ namespace Ixvirex.Tests
 		// process built with -p:Judge=true on its own port, which greets the client, spawns its tank and an AI opponent
 		// and keeps the game. The figures come from the Judge: a hit of the AI's gun (tank 9001's power) on the player's
 		// armour (then the player's drag turns the camera), the player's death (the Judge announces the first blood) and
-		// revival with full armour, after which its sub-weapon and its gun fire again and its shots kill the AI, and at the end
+		// revival with full armour (after each death the player picks its sub-weapon on the respawn screen), after which its sub-weapon and its gun fire again and its shots kill the AI, and at the end
 		// (a minute of the Judge's clock: Game sets the match length) the deaths, the kill and its score in the player's row of the result. It is a
 		// new account's first battle: the HUD opens the battle tutorial on its turret step, which the camera's turn ends for
 		// the move's.
@@ -46,11 +46,15 @@ namespace Ixvirex.Tests
 				global::Tank tank = MainGame.RefTank;
 				int deaths = 0;
 				bool dead = false;
-				// Counts the player's deaths while the game runs, and tells whether the condition holds.
+				// Counts the player's deaths while the game runs, revives the player, and tells whether the condition holds.
 				Func<bool, bool> watch = condition =>
 				{
 					if (!MainGame.GameEnded && tank.IsDeath != dead && (dead = tank.IsDeath))
 						deaths++;
+					// Dead, the player picks the first sub-weapon (the countdown's pick) on the respawn screen as it shows after the
+					// killer's card, and is back at once: the countdown's ten seconds a death would leave the aim too little of the minute.
+					if (tank.IsDeath && DfRespawnUI.Instance != null && DfRespawnUI.Instance.SelfPanel.IsVisible)
+						Game.Player("click TankUI(Clone)/m_SelfPanel/m_Slot0");
 					return condition;
 				};
 				Play(() => watch(tank.HP < tank.MaxHp), 60, "a hit from the AI");
@@ -101,7 +105,8 @@ namespace Ixvirex.Tests
 				};
 				Play(aimUntil(() => enemy.HP < enemy.MaxHp), 30, "the player's hit on the AI");
 				// More hits kill the AI: the kill is the player's score in its row; the crosshair showed on the AI while the player aimed.
-				Play(aimUntil(() => enemy.IsDeath), 30, "the player's kill of the AI");
+				// The wait allows for a revival on the way (the killer's card's four seconds).
+				Play(aimUntil(() => enemy.IsDeath), 35, "the player's kill of the AI");
 				Assert.True(sighted, "the crosshair on the AI");
 				Play(() => watch(stat), 240, "the result screen");
 				Game.Player("click " + Engine.PathOf(U_ResultComplete.Instance.ContinueBtn.gameObject));
