@@ -1123,6 +1123,12 @@ public static class UnityPlayer
 			SceneAssets.TryGetValue(type.Name + "." + field, out var path) ? Resources.Load(path, fieldType) : null;
 		foreach (var key in StarPanels)
 			SceneValues[key] = owner => StarPanel(owner, key.Substring(key.IndexOf('.') + 1));
+		// A special weapon's upgraded figures, each on its image (shown only where the upgrade changes the stat), which hides it with it.
+		foreach (var plus in new[] { "m_DamagePlus", "m_ReloadPlus", "m_AmountPlus" })
+		{
+			SceneValues["SubWeaponItem." + plus] = item => Child<UnityEngine.UI.Text>(Child<UnityEngine.UI.Image>(item, plus + "Image"), plus);
+			SceneValues["SubWeaponItem." + plus + "Image"] = item => item.transform.Find(plus + "Image").gameObject;
+		}
 		Engine.SceneValue = (component, field) => SceneValues.TryGetValue(component.GetType().Name + "." + field, out var make) ? make(component) : RootWidget(component, field);
 		Engine.PrefabComponents = path => Prefabs.TryGetValue(path, out var names)
 			? System.Array.ConvertAll(names, name => (name.Contains('/') ? name.Split('/')[0] : null, FindType(name.Substring(name.IndexOf('/') + 1)))) : null;
