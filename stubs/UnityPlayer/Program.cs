@@ -1257,7 +1257,7 @@ public static class UnityPlayer
 
 	static bool TakesPointer(GameObject go)
 	{
-		var collider = go.GetComponent<Collider>();
+		var collider = Own<Collider>(go.transform);
 		if (!go.activeInHierarchy || (collider != null && !collider.enabled)) return false;
 		// A DFGUI control is hit by DFGUI's own input, which no uGUI canvas group, canvas or raycaster reaches (the respawn screen
 		// takes its pick while the faded HUD around it waits for the tank).
