@@ -426,7 +426,7 @@ public static class AndroidFunction
 		string path = string.Empty;
 		
 		// Tries the external files dir first and falls back to the internal files dir if that call
-		// throws. The path is read in finally, so it runs after either branch.
+		// throws or returns null. The path is read in finally, so it runs after either branch.
 		try
 		{
 			filesDir = objActivity.Call<AndroidJavaObject>("getExternalFilesDir", string.Empty);
@@ -437,6 +437,10 @@ public static class AndroidFunction
 		}
 		finally
 		{
+			if (filesDir == null)
+			{
+				filesDir = objActivity.Call<AndroidJavaObject>("getFilesDir");
+			}
 			path = filesDir.Call<string>("toString");
 		}
 		
