@@ -31,6 +31,8 @@ public class AttributeItem : MonoBehaviour
     readonly Color RED = new Color( 0.95686275f, 0.1764706f, 0.1764706f );
 
     AttributeInfo mAttributeInfo;
+    string mEffectID = string.Empty;
+    bool mEffectClickBound;
 
     public void SetAttributeItemInfo( AttributeInfo info)
     {
@@ -75,9 +77,15 @@ public class AttributeItem : MonoBehaviour
             m_dfTotal.Color = RED;
             m_dfEffect.Color = RED;
         }
+        mEffectID = EffectID;
+        if ( mEffectClickBound )
+        {
+            return;
+        }
+        mEffectClickBound = true;
         m_dfEffect.Click += ( dfControl c , dfMouseEventArgs args ) => 
         {
-            OnEffectClick(EffectID );
+            OnEffectClick(mEffectID );
         };
     }
 
