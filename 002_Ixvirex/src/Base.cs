@@ -81,8 +81,9 @@ public class Base : RespawnPoint
 			Life -= damage;
 			if (Life <= 0)
 			{
-				// mSmoke is null until WaitLoadEffect finishes, so a hit before that throws here.
-				mSmoke.SetActive(false);
+				// mSmoke is null until WaitLoadEffect finishes, so it is only hidden once loaded.
+				if (mSmoke != null)
+					mSmoke.SetActive(false);
 				if (fireObj is Tank)
 				{
 					// Only a killing tank is credited and records the finish time.
@@ -93,7 +94,7 @@ public class Base : RespawnPoint
 
 			// Runs after a kill too, so a destroyed base shows smoke again. Under half life, e.g.
 			// 2499 of 5000, every hit restarts the particles.
-			if ((float)Life / MaxLife < 0.5f)
+			if ((float)Life / MaxLife < 0.5f && mSmoke != null)
 			{
 				mSmoke.SetActive(true);
 				var objs = mSmoke.GetComponentsInChildren<ParticleSystem>();
