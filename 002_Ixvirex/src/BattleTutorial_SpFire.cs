@@ -34,6 +34,8 @@ public class BattleTutorial_SpFire : MonoBehaviour, BattleTutorialPanel.IBattleT
 
     #endregion //SerializeField
 
+    private Coroutine m_WaitCoroutine;
+
     #region IBattleTutorialStep
 
     public BattleTutorialPanel.TutorialType tutorialType
@@ -79,13 +81,17 @@ public class BattleTutorial_SpFire : MonoBehaviour, BattleTutorialPanel.IBattleT
             m_MissionPanel.alpha = 1;
             // The wait and the completion chain only run in the first tutorial. Otherwise this
             // step never calls CompleteStep itself.
-            StartCoroutine(CoWaitComplete());
+            m_WaitCoroutine = StartCoroutine(CoWaitComplete());
         }
     }
 
     public void Hide()
     {
-        StopCoroutine(CoWaitComplete());
+        if (m_WaitCoroutine != null)
+        {
+            StopCoroutine(m_WaitCoroutine);
+            m_WaitCoroutine = null;
+        }
         m_SelfPanel.alpha = 0;
         m_ClickTween.Stop();
     }
