@@ -30,6 +30,8 @@ public class BattleTutorial_SwitchSp : MonoBehaviour, BattleTutorialPanel.IBattl
 
     #endregion //SerializeField
 
+    private Coroutine m_WaitCoroutine;
+
     #region IBattleTutorialStep
 
     public BattleTutorialPanel.TutorialType tutorialType
@@ -73,13 +75,17 @@ public class BattleTutorial_SwitchSp : MonoBehaviour, BattleTutorialPanel.IBattl
             m_MissionPanel.alpha = 1;
             // The coroutine starts only in the first tutorial, so only then does the tween chain
             // finish the step.
-            StartCoroutine(CoWaitComplete());
+            m_WaitCoroutine = StartCoroutine(CoWaitComplete());
         }
     }
 
     public void Hide()
     {
-        StopCoroutine(CoWaitComplete());
+        if (m_WaitCoroutine != null)
+        {
+            StopCoroutine(m_WaitCoroutine);
+            m_WaitCoroutine = null;
+        }
         m_SelfPanel.alpha = 0;
         m_ClickTween.Stop();
     }
