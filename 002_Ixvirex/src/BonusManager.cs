@@ -93,13 +93,13 @@ public class BonusManager
         ProbSlots.Sort(ProbSlot.CompareProbSlot);
         // Keys are running totals: probabilities 100, 300, 600 give keys 100, 400, 1000, so a draw
         // below 100 hits the first, 100..399 the second.
+        mProbTable.Clear();
         int offset = 0;
         for(int i = 0; i < ProbSlots.Count; i++){
             if(ProbSlots[i].Prob <= 0)
                 continue; // 機率是0的，不進入機率表
             offset += ProbSlots[i].Prob;
-            // A later slot with the same running total replaces the earlier id; this only happens
-            // when the table already held keys from a previous Refresh.
+            // Running totals strictly increase here, so each slot gets its own key.
             mProbTable[offset] = ProbSlots[i].Id;
         }
     }
