@@ -149,9 +149,11 @@ public class TrajectoryWays : TrajectoryBase {
 
     private void ArrivePoint() {
         if (mCallback != null) {
-            // Reads the point at mPathIndex; when ForceEnd fires because that slot is null, this
-            // dereference throws.
-            mCallback(mPathIndex, mDBList[mPathIndex].DetectPoint, IsEnd);
+            // Reads the point at mPathIndex; when that slot is null or destroyed, the bullet's own
+            // position is reported instead.
+            DamageBehaviour last = mDBList[mPathIndex];
+            Vector3 point = last != null ? last.DetectPoint : BulletRef.BulletTs.position;
+            mCallback(mPathIndex, point, IsEnd);
         }
 
         // The index is increased past the last target, so IsPursue turns false and movement stops.
