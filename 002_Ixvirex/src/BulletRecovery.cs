@@ -55,6 +55,10 @@ public class BulletRecovery : BulletBase
     public override void Enabled()
     {
         base.Enabled();
+        if (!IsOwnerExist)
+        {
+            return;
+        }
         StartBulletFollow();
         OpenRecoveryLaser();
         StartRecovery();
@@ -168,7 +172,10 @@ public class BulletRecovery : BulletBase
         while (true)
         {
             // Runs every frame until stopped, keeping the beam origin on the shooter's shot point.
-            BulletTs.position = mShotTs.position;
+            if (mShotTs != null)
+            {
+                BulletTs.position = mShotTs.position;
+            }
             yield return null;
         }
     }
