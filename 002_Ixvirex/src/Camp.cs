@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Object = UnityEngine.Object;
 using JsonFx.Json;
 using System.Text;
+using System.Globalization;
 
 public class Camp : RespawnPoint, ICamp
 {
@@ -80,7 +81,7 @@ public class Camp : RespawnPoint, ICamp
 
 	private void S2C_UpdateStatus()
 	{
-		GameFlowMgr.Instance.SendNetworkMessage(guid, "UpdateStatus", mTeamID + "," + mRatio);
+		GameFlowMgr.Instance.SendNetworkMessage(guid, "UpdateStatus", mTeamID + "," + mRatio.ToString(CultureInfo.InvariantCulture));
 	}
 
 	private void S2C_Occupied()
@@ -95,7 +96,7 @@ public class Camp : RespawnPoint, ICamp
 	private void UpdateStatus(string status)
 	{
 		mTeamID = Convert.ToInt32(status.Split(',')[0]);
-		mRatio = Convert.ToSingle(status.Split(',')[1]);
+		mRatio = Convert.ToSingle(status.Split(',')[1], CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
