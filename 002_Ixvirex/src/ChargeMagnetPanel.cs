@@ -98,6 +98,8 @@ public class ChargeMagnetPanel : PanelEx
         // the success text shows, and the loading panel hides after 3 seconds.
         if( mIsUpdateAfterCharge )
         {
+            mIsUpdateAfterCharge = false;
+
             if( mTimeoutCoroutine != null )
                 StopCoroutine( mTimeoutCoroutine );
 
