@@ -160,9 +160,9 @@ public class ClientTankInfo : StoreItem
 			PowerLv = info.PowerLv;
 			ReloadLv = info.ReloadLv;
 			SpeedLv = info.SpeedLv;
-			Skin = info.Skin;
+			Skin = info.Skin ?? DefaultSkin;
 	        Decals = info.Decals;
-			Paint = info.Paint;
+			Paint = info.Paint ?? DefaultPaint;
             Durability = info.Durability;
             RepairCost = info.RepairCost;
             RepairFlag = info.RepairFlag;
