@@ -88,8 +88,8 @@ public sealed class DebugIssue
         {
             final.Add("value", valueMessage);
         }
-        // "room_id" is added with Dictionary.Add here and again in the in-game branch. When both
-        // conditions hold, the second Add throws ArgumentException.
+        // "room_id" is added here and may be replaced by the in-game branch below. When both
+        // conditions hold, the in-game value is kept.
         if (null != GameFlowMgr.Instance && !string.IsNullOrEmpty(Judge.Instance.RoomId))
         {
             final.Add("room_id", Judge.Instance.RoomId);
@@ -98,7 +98,7 @@ public sealed class DebugIssue
         final.Add("account", Client.Instance.SessionInfo.Account);
         if(SceneMgr.InGame)
         {
-            final.Add("room_id", UGUISingleton<U_GameInfoUI>.Instance.BattleSession.text);
+            final["room_id"] = UGUISingleton<U_GameInfoUI>.Instance.BattleSession.text;
             final.Add("judge_ver", MainGame.JudgeVersion);
         }
         return JsonWriter.Serialize(final); // JSON object serialized
