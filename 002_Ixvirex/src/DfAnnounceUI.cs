@@ -159,7 +159,7 @@ public class DfAnnounceUI : MonoBehaviour, IPopBackClickHandler
 
     void PressContinue()
     {
-        if (mAnnounceData == null)
+        if (mAnnounceData == null || (MonoSingleton<Lobby2>.Instance == null && mAnnounceData.Type != AnnounceType.Link))
         {
             return;
         }
