@@ -105,6 +105,16 @@ public class DfRespawnUI : MonoSingleton<DfRespawnUI>
     /// </summary>
     public void InitRespawnItems()
     {
+        if (mItemList != null)
+        {
+            foreach (RespawmItem old in mItemList)
+            {
+                if (old != null)
+                {
+                    Destroy(old.gameObject);
+                }
+            }
+        }
         mItemList = new List<RespawmItem>();
         SubWeaponInfo2[] subs = Client.Instance.PlayerInfo.SubWeapons;
 
@@ -115,6 +125,7 @@ public class DfRespawnUI : MonoSingleton<DfRespawnUI>
         for (int i = 0; i < m_SlotList.Length; i++)
         {
             dfPanel slot = m_SlotList[i];
+            slot.Click -= OnSelectUseSub;
             slot.Click += OnSelectUseSub;
             ctrl = slot.AddPrefab(m_ItemPrefab);
             RespawmItem item = ctrl.GetComponent<RespawmItem>();
