@@ -281,7 +281,7 @@ public class Driver2 : MonoSingleton<Driver2>, IBackClickHandler
     {
       Selected.AddRange(selected);
     }
-    Open(Mode.Pick);
+    Open(Mode.Pick, forceUpdate);
     var closePickDriver = mCloseCallback;
     mCloseCallback = () =>
     {
