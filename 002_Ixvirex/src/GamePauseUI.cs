@@ -47,7 +47,8 @@ public class GamePauseUI : MonoSingleton<GamePauseUI>
         }
         // Relies on Instance being set while the prefab is added, since the callback is stored
         // right after.
-        MonoSingleton<GamePauseUI>.Instance.CloseCallback = closeCallback;
+        if (MonoSingleton<GamePauseUI>.Instance != null)
+            MonoSingleton<GamePauseUI>.Instance.CloseCallback = closeCallback;
     }
 
     void Start()
