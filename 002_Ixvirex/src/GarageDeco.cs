@@ -57,7 +57,7 @@ public class GarageDeco : MonoBehaviour
         var dest = MonoSingleton<GarageMgr>.Instance.SceneCamera.transform.localEulerAngles - new Vector3(0, 15f, 0);
         MonoSingleton<GarageMgr>.Instance.DragCamera.collider.enabled = false;
         TweenRotation.Begin(MonoSingleton<GarageMgr>.Instance.SceneCamera.gameObject, 0.5f, Quaternion.Euler(dest)).onFinished = (t) => {
-            MonoSingleton<GarageMgr>.Instance.DragCamera.collider.enabled = true;
+            MonoSingleton<GarageMgr>.Instance.DragCamera.collider.enabled = mCoustomizeType != TankEquipmentType.Decal;
         };
         // Reopens the last tab so the list and badges are refreshed.
         switch (mCoustomizeType)
