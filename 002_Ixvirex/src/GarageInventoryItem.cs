@@ -36,6 +36,14 @@ public class GarageInventoryItem : MonoBehaviour
 		UIEventListener.Get(gameObject).onClick = Click;
 	}
 
+	void OnDestroy()
+	{
+		if(MonoSingleton<GarageMgr>.Instance == null) return;
+
+		MonoSingleton<GarageMgr>.Instance.Inventroy.Detail.onStateChange 	-= onStateChange;
+		MonoSingleton<GarageMgr>.Instance.Inventroy.Thumbnail.onStateChange -= onStateChange;
+	}
+
 	public void InverntoryItemInfo(EquipmentData eqData)
 	{
 		// This reference is kept so that a click can open the item popup with the same data.
