@@ -34,8 +34,8 @@ public class GarageSpecGroup : GarageSocketMsg {
 	private int mNowDutyNum;
 	private TankInfo mTankInfo;
 	/// <summary>
-	/// Blocks repeat toggles while a set_designate_tank request is pending; only Success or Fail
-	/// set it back to true.
+	/// Blocks repeat toggles while a set_designate_tank request is pending; only Success, Fail or
+	/// UnDesignate set it back to true.
 	/// </summary>
 	private bool Activate = true;
 
@@ -75,6 +75,8 @@ public class GarageSpecGroup : GarageSocketMsg {
 	protected override void UnDesignate() {
 		base.UnDesignate();
 		mTankInfo.ReplaceDesignate(0);
+		DutyStat(mTankInfo.Designate);
+		Activate = true;
 	}
 
 	protected override void Fail() {
