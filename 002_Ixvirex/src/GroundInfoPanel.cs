@@ -141,6 +141,7 @@ public class GroundInfoPanel : MonoBehaviour
         if (!string.Equals(terrain, mLoadedTerrainName))
         {
             m_GroundIconImage.sprite = null;
+            mLoadedTerrainName = null;
             if (!string.IsNullOrEmpty(terrain) && unit != null)
             {
                 if (!unit.IsDone)
@@ -178,6 +179,7 @@ public class GroundInfoPanel : MonoBehaviour
         if (!string.Equals(icon, mLoadedIconName))
         {
             m_BonusIconRawImage.texture = null;
+            mLoadedIconName = null;
             if (!string.IsNullOrEmpty(icon) && unit != null)
             {
                 if (!unit.IsDone)
