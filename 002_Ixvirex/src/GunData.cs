@@ -112,7 +112,7 @@ public class GunData : EquipmentData
 
     /// <summary>
     /// Base fields are always copied; the gun fields are copied only when the source is a GunData.
-    /// mRange is not copied.
+    /// mRange is copied as well.
     /// </summary>
     public override void Equip(EquipmentData data)
     {
@@ -126,6 +126,7 @@ public class GunData : EquipmentData
         mBigPower = gd.MaxPower;
         mSmallHit = gd.MinHit;
         mBigHit = gd.mBigHit;
+        mRange = gd.Range;
         mAimTime = gd.AimTime;
     }
 
