@@ -34,9 +34,9 @@ public class ItemData
 
     public UsingType UseType
     {
-        // Reads the cached field, so UseType stays None until Element has been accessed at least
-        // once.
-        get { return mElement != null ? (UsingType)this.Element.UseType : UsingType.None; }
+        // Looks the element up if needed, so UseType is None only when the ItemId has no
+        // element.
+        get { return this.Element != null ? (UsingType)this.Element.UseType : UsingType.None; }
     }
 
     public bool isUsable
