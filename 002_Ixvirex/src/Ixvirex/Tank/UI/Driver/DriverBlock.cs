@@ -129,11 +129,13 @@ namespace Ixvirex.Tank.UI.Driver
         if (CanDrawCard())
         {
           Debug.Log("show recruit panel");
+          ExtendPanel.IsVisible = false;
           RecruitPanel.IsVisible = true;
         }
         else
         {
           Debug.Log("show buy space panel");
+          RecruitPanel.IsVisible = false;
           ExtendPanel.IsVisible = true;
           ExtendBtn.IsEnabled = true;
         }
