@@ -482,6 +482,13 @@ namespace Ixvirex.Tank.UI.Driver
 			// Releases the wait in Open_NewDriverDetail.
 			mNewDriverShowEnd = true;
 			HideAllPanel();
+
+			// Hides the lobby driver control again when OpenDetailView forced it visible.
+			if (mIsNoFormDriverPanel)
+			{
+				mIsNoFormDriverPanel = false;
+				MonoSingleton<Lobby2>.Instance.Driver.Control.IsVisible = false;
+			}
 		}
 
 		/// <summary>
