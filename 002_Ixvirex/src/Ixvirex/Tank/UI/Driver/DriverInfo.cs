@@ -126,18 +126,20 @@ namespace Ixvirex.Tank.UI.Driver {
 			GrowElement element;
 			if (growDriverExpData.TryGetValue(driverElement.GrowExp, out element)) {
 				int sum = 0;
+				bool found = false;
 				for (int i = 0; i < element.Values.Length; i++) {
 					max = (int)element.Values[i];
 					if (Exp < sum + max) {
 						current = Exp - sum;
 						ret = i - 1;
+						found = true;
 						break;
 					}
 					sum += max;
 				}
 				// Exp at or past the total of all costs leaves the bar full at the last level's
 				// cost.
-				if (ret == -1) {
+				if (!found) {
 					max = (int)element.Values[element.Values.Length - 1];
 					current = max;
 					ret = element.Values.Length - 1;
