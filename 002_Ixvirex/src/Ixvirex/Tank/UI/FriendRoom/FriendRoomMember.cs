@@ -125,11 +125,11 @@ namespace Ixvirex.Tank.UI.FriendRoom
 
 				// A tag of just "[]" becomes empty; any other tag text is kept as a prefix of the
 				// nickname.
-				string bracketTag = data.Tag.Replace("[]",string.Empty);
+				string bracketTag = (data.Tag == null) ? string.Empty : data.Tag.Replace("[]",string.Empty);
 
 				this.Nickname.Text = bracketTag + data.NickName;
 
-				FillSubWeapons(data.Gun2.ToArray());
+				FillSubWeapons((data.Gun2 == null) ? null : data.Gun2.ToArray());
 			}
 			else
 			{
