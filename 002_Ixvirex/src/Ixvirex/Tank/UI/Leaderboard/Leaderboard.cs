@@ -19,7 +19,7 @@ namespace Ixvirex.Tank.UI.Leaderboard
             OUT_OF_LEADERBOARD = "rak021";
 
         public const String RECENT_GROUP_ID = "RECENT_GROUP_ID";
-        Color32 COLOR = new Color32(127, 127, 127, 1);
+        Color32 COLOR = new Color32(127, 127, 127, 255);
         Color32 COLOR_SELECTED = Color.white;
         const string 
             PREFAB = "Prefab/Lobby/Leaderboard", 
