@@ -167,9 +167,10 @@ namespace Ixvirex.Tank.UI.V3
             CloseUI();
             if (mCancelCallback != null)
             {
-                mCancelCallback();
+                Action callback = mCancelCallback;
                 mCancelCallback = null;
                 mGotoCallback = null;
+                callback();
             }
         }
 
@@ -179,9 +180,10 @@ namespace Ixvirex.Tank.UI.V3
             CloseUI();
             if (mGotoCallback != null)
             {
-                mGotoCallback();
+                Action callback = mGotoCallback;
                 mGotoCallback = null;
                 mCancelCallback = null;
+                callback();
             }
         }
 
