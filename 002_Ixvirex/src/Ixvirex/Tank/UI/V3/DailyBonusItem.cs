@@ -39,7 +39,7 @@ namespace Ixvirex.Tank.UI.V3
             m_Day.text = day.ToString();
             uGUITools.UGuiLoadingIcon(m_RewardIcon, data.ItemIconID, rewardSize);
             //ItemTime:-1永久,0為消耗品,N為天數
-            if (data.ItemTime == -1)
+            if (data.ItemTime == -1 || data.ItemTime == 0)
             {
                 m_MessagePanel.anchoredPosition = new Vector2(0, 10f);
 
