@@ -218,6 +218,8 @@ namespace Ixvirex.Tank.UI.V3
         private void UpdateContent()
         {
             mSelectDriverList.Clear();
+            Initial();
+            m_Detail.UpdateExp(mDriverData.Exp, mDriverData.NowMaxLevel);
             List<Driver> driverList = GetFilterDriverList(DriverFilterBtn.GetDrivers(false));
             m_NoDriverTip.enabled = driverList.Count == 0;
             List<List<object>> filterList = new List<List<object>>();
