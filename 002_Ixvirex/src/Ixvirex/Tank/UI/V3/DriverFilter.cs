@@ -143,7 +143,7 @@ namespace Ixvirex.Tank.UI.V3
 
         private void GetSelectedEffects()
         {
-            SelectedEffects = mEffectCheckboxPool.FindAll(cb => cb.CheckBox.isOn).ConvertAll(cb => cb.EffectId);
+            SelectedEffects = mEffectCheckboxPool.FindAll(cb => cb.CheckBox.isOn && cb.CheckBox.gameObject.activeSelf).ConvertAll(cb => cb.EffectId);
         }
 
         /// <summary>
