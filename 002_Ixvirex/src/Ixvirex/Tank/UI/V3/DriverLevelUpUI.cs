@@ -455,7 +455,7 @@ namespace Ixvirex.Tank.UI.V3
 
             if (plusLevel > 0)
             {
-                for (int i = 0; i < plusLevel - 1; i++)
+                for (int i = 0; i < plusLevel; i++)
                 {
                     int currLevel = mOldDriver.Level + i + 1;
                     GrowElementExtension.TryGetGrowAt(growExp, mOldDriver.Element.GrowExp, currLevel + 1, out oldMaxExp);
