@@ -141,6 +141,10 @@ namespace Ixvirex.Tank.UI.V3
                 // LobbyData is updated by the server.
                 mDriverData = new Driver(driverData);
             }
+            else
+            {
+                mDriverData = null;
+            }
 
             if (mDriverData != null)
             {
