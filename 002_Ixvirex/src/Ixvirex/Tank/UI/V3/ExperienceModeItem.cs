@@ -101,6 +101,7 @@ namespace Ixvirex.Tank.UI.V3
             m_CardTip.SetActive( false );
             m_GoldTip.SetActive( false );
             Utility.SetActive( m_TipsText, false );
+            mCheckGold = false;
             m_BattleText.color = new Color32( 120, 120, 120, 255 );
 
             m_InfoText.text = Localization2.Localize( "mod020" ) + Environment.NewLine + string.Format( Localization2.Localize( "mod021" ), exp ) + " " + string.Format( Localization2.Localize( "mod022" ), gmoney );
