@@ -47,6 +47,7 @@ namespace Ixvirex.Tank.UI.V3
         private CountdownText m_Timer;
 
         private bool mHasMoney;
+        private bool mFinishPending;
         private string mTankOrSubId;
         public global::TankComponent TankComponent;
 
@@ -266,6 +267,7 @@ namespace Ixvirex.Tank.UI.V3
             SoundMgr.ClickSound();
             if ( mHasMoney )
             {
+                mFinishPending = true;
                 CloseUI();
                 Ixvirex.Networking.NetworkManager.Instance.WriteSocket( string.Format( "finish_strengthen_by_cash [\"{0}\",\"{1}\"]", mTankOrSubId, ( int )this.TankComponent ) );
             }
@@ -303,12 +305,13 @@ namespace Ixvirex.Tank.UI.V3
 
         private void Instance_OnFinishStrengthenByCash( bool success, string tankOrSubId, int tankComponent, int level, string errMsg, double cost )
         {
-            if ( !isOpen )
+            if ( !isOpen && !mFinishPending )
             {
                 return;
             }
             if ( tankOrSubId == mTankOrSubId )
             {
+                mFinishPending = false;
                 Utility.SetActive( m_FinishBtn, true );
                 if ( success )
                 {
