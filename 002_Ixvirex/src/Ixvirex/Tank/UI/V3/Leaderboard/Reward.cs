@@ -48,6 +48,7 @@ namespace Ixvirex.Tank.UI.V3.Leaderboard
 
         protected void FillRewardInfo(string giftId, int number, int days)
         {
+            mGiftId = giftId;
             var giftTexture = Information.GetGiftTextureId(giftId);
             m_RewardTexture.UGuiLoadingIcon(giftTexture, mTextureSize);
 
