@@ -95,9 +95,9 @@ namespace Ixvirex.Tank.UI.V3
 		/// </summary>
 		public static int SortForAttact(LootGameFriend lhs, LootGameFriend rhs)
 		{
-			int diff			= (int)(lhs.CoolDown - rhs.CoolDown).TotalSeconds;
-			if( Mathf.Abs( diff) > 3)
-				return diff;
+			long diff			= (long)(lhs.CoolDown - rhs.CoolDown).TotalSeconds;
+			if( Math.Abs( diff) > 3)
+				return diff < 0 ? -1 : 1;
 			return rhs.Score.CompareTo( lhs.Score);
 		}		
 		
