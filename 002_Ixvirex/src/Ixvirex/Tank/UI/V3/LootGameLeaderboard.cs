@@ -264,8 +264,16 @@ namespace Ixvirex.Tank.UI.V3
                     {
                         m_LateGetRewardTimeText.Countdown(mGetRewardTime, () =>
                             {
-                                // Redrawing after expiry recomputes from the stored seconds, which
-                                // are then stale unless the gift data was refreshed.
+                                // The stored seconds are cleared first so the redraw shows the
+                                // ended text.
+                                if (page == LootGameLeaderboard.PageType.RankReward)
+                                {
+                                    mRankRewardTime = 0;
+                                }
+                                else
+                                {
+                                    mPercentRewardTime = 0;
+                                }
                                 Refresh(page);
                             }, mLocalStr);
                     }
