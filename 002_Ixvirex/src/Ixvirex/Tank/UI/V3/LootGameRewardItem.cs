@@ -110,8 +110,16 @@ namespace Ixvirex.Tank.UI.V3
 
             m_ScoreText.text = data.GloryPoint.ToString();
 
-            // Adds one gift tile per gift id on every refresh; existing children of the content
-            // are not removed here.
+            // Removes the gift tiles of the previous tier, then adds one gift tile per gift id
+            // on every refresh.
+            for (int i = m_RewardContent.childCount - 1; i >= 0; i--)
+            {
+                Transform child = m_RewardContent.GetChild(i);
+                if (child.gameObject != m_RewardItemPrefab)
+                {
+                    Destroy(child.gameObject);
+                }
+            }
             for (int i = 0; i < data.GiftBoxIds.Count; i++)
             {
                 LootGameGiftItem itemView = uGUITools.AddPrefab(m_RewardContent, m_RewardItemPrefab).GetComponent<LootGameGiftItem>();
