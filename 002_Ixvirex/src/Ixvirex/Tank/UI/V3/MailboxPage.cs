@@ -35,6 +35,7 @@ namespace Ixvirex.Tank.UI.V3
         private MailboxData mSelectMail;
         private MailboxData mSelectMailOption;
         private List<MailContentData> mMailContentList;
+        private Queue<MailboxData> mPendingContentMails = new Queue<MailboxData>();
 
         public void Open()
         {
@@ -146,6 +147,7 @@ namespace Ixvirex.Tank.UI.V3
             }
             else
             {
+                mPendingContentMails.Enqueue(mailData);
                 Socket.WriteSocket(Socket.CombineString("mail_content", mailData.MailId));
             }
         }
@@ -202,31 +204,33 @@ namespace Ixvirex.Tank.UI.V3
         {
             ProcessUI.CloseUI();
 
-            // The reply is applied to the currently selected mail, not matched against an id from
-            // the reply.
-            if (mSelectMail == null)
+            // The reply is applied to the mail whose request went out first and is still pending,
+            // and it is shown only if that mail is still selected.
+            MailboxData requestMail = (mPendingContentMails.Count > 0) ? mPendingContentMails.Dequeue() : mSelectMail;
+            if (requestMail == null)
             {
                 DebugHelper.LogError("找不到選擇的信件");
                 return;
             }
             else if (dict == null)
             {
-                DebugHelper.FormatLogError("obj as Dictionary<string, object> error, mail id : {0}", mSelectMail.MailId);
+                DebugHelper.FormatLogError("obj as Dictionary<string, object> error, mail id : {0}", requestMail.MailId);
                 return;
             }
 
             if (success == 1)
             {
-                string id = mSelectMail.MailId;
-                string title = mSelectMail.MailTitle;
-                string sendId = mSelectMail.SenderId;
-                string sendName = mSelectMail.SenderName;
+                string id = requestMail.MailId;
+                string title = requestMail.MailTitle;
+                string sendId = requestMail.SenderId;
+                string sendName = requestMail.SenderName;
                 string content = Utility.GetStringValue<string, object>(dict, "content", string.Empty);
                 int sendTime = Utility.GetIntValue<string, object>(dict, "ctime", 0);
 
                 var data = new MailContentData(id, title, content, sendId, sendName, sendTime);
                 mMailContentList.Add(data);
-                m_MailContent.SetMailContent(data);
+                if (requestMail == mSelectMail)
+                    m_MailContent.SetMailContent(data);
             }
             else
             {
