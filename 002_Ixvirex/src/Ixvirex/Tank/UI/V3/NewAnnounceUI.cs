@@ -160,7 +160,7 @@ namespace Ixvirex.Tank.UI.V3
                 }
             }
 
-            if (m_Tab.Tabs.Count > 0)
+            if (list.Count > 0)
             {
                 m_Tab.Open(0);
                 UIPanelManager.Open(Instance);
