@@ -131,7 +131,7 @@ namespace Ixvirex.Tank.UI.V3
 
         /// <summary>
         /// The page is fetched once only to check it is reachable; on error nothing is shown and
-        /// the manager is not notified.
+        /// the manager is notified so its queue can move on.
         /// </summary>
         private IEnumerator CoCheckShow(string url)
         {
@@ -142,6 +142,10 @@ namespace Ixvirex.Tank.UI.V3
                 {
                     mUrl = url;
                     CheckBoxUI.OpenUI(string.Empty, Localization2.Localize("inf145"), OnCheckBoxCancel, OnCheckBoxCallback, Localization2.Localize("btn087"), Localization2.Localize("btn086"), TextAnchor.MiddleCenter);
+                }
+                else
+                {
+                    MonoSingleton<WaitingProcessManager>.Instance.OnCloseUI(WaitingProcessManager.ProcessType.Questionnaire);
                 }
             }
         }
