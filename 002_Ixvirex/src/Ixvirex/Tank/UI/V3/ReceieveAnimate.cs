@@ -134,9 +134,9 @@ namespace Ixvirex.Tank.UI.V3
 			int time = 0;
 
 		    var parameterList = obj as object[];
-			// For a gold box the argument must be an object array of type, name and time in that
-			// order; any other shape fails on the index.
-			if (this.IsGoldBox)
+			// For a daily gold box the argument must be an object array of type, name and time in
+			// that order; any other shape fails on the index.
+			if (this.IsGoldBox && m_ReceieveType == ReceieveType.DailyBonus)
 			{
 				itemType = (RewardItemType)Utility.ConvertToInt16(parameterList[0], 0);
 				itemName = Utility.ConvertToString(parameterList[1], string.Empty);
@@ -179,9 +179,9 @@ namespace Ixvirex.Tank.UI.V3
 			
 			this.m_RewardIcon.UGuiLoadingIcon(itemIcon, new Vector2(160f, 160f));
 
-		    // A time of -1 means the reward is shown as a count only, for example "X 5"; any other
-		    // value is placed into the localized expiry text through the {0} slot.
-		    if (time == -1)
+		    // A time of -1 (permanent) or 0 (consumable) means the reward is shown as a count only, for
+		    // example "X 5"; any other value is placed into the localized expiry text through the {0} slot.
+		    if (time == -1 || time == 0)
 		    {
 		        this.m_ItemMessage.text = "X " + itemName;
 		    }
