@@ -112,7 +112,7 @@ namespace Ixvirex.Tank.UI.V3
       OpenCanvas(false);
     }
 
-    public bool IsVisible { get { return m_Canvas.enabled; } }
+    public bool IsVisible { get { return m_UICanvas.enabled; } }
 
     void Awake()
     {
@@ -125,7 +125,7 @@ namespace Ixvirex.Tank.UI.V3
     }
 
     /// <summary>
-    /// Opens the view and yields each frame until m_Canvas is disabled, so a recruit flow coroutine
+    /// Opens the view and yields each frame until m_UICanvas is disabled, so a recruit flow coroutine
     /// can wait for the player to close it.
     /// </summary>
     public static IEnumerator WaitForHide(string id)
