@@ -199,6 +199,14 @@ namespace Ixvirex.Tank.UI.V3
 			{
 				m_Legion.InviteError.SetActive(true);
 				m_Legion.InviteHint.SetActive(true);
+				if (m_Normal.m_NormalInviteUI.activeInHierarchy)
+				{
+					m_Normal.WorldBtn.interactable = true;
+					if (m_Normal.LegionBtn.isActiveAndEnabled)
+					{
+						m_Normal.LegionBtn.interactable = true;
+					}
+				}
 				int result = 0;
 				if (int.TryParse(errMsg, out result))
 				{
@@ -318,8 +326,8 @@ namespace Ixvirex.Tank.UI.V3
 
 		private void WorldBtn_Click()
 		{
-			// The world and guild buttons are re-enabled only by the countdown after a success
-			// reply; on an error they stay disabled.
+			// The world and guild buttons are re-enabled by the countdown after a success
+			// reply, or at once on an error reply.
 			m_Normal.WorldBtn.interactable = false;
 			SoundMgr.ClickSound();
 			NetworkManager.Instance.WriteSocket(string.Format(
