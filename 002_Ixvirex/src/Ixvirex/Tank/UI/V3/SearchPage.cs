@@ -131,6 +131,8 @@ namespace Ixvirex.Tank.UI.V3
             m_BlacklistFullTip.enabled = CommunityData.isBlacklistFull;
             m_BlacklistBtn.interactable = (!CommunityData.isBlacklistFull);
 
+            m_Tip.enabled = (isFriend || isBlacklist);
+
             // The friend check comes first, so a player on both lists shows the friend tip.
             if (isFriend || isBlacklist)
             {
