@@ -309,6 +309,9 @@ namespace Ixvirex.Tank.UI.V3
 
         private void Instance_OnFinishStrengthenByCash(bool success, string tankOrSubId, int tankComponent, int level, string errMsg, double cost)
         {
+            if (!success)
+                return;
+
             StrengthenFinish(tankOrSubId);
         }
 
