@@ -109,8 +109,8 @@ namespace Ixvirex.Tank.UI.V3
             this.name = this.mId;
 
             this.mRecentGunList = recentGun;
-            // The subWeapon.Id lookup is done here whether or not subWeapon is null.
-            this.mIsEquip = this.mRecentGunList.Contains(subWeapon.Id) ? true : false;
+            // An empty slot is never treated as equipped.
+            this.mIsEquip = subWeapon != null && this.mRecentGunList.Contains(subWeapon.Id) ? true : false;
 
             SetTeachTag();
 
@@ -128,7 +128,7 @@ namespace Ixvirex.Tank.UI.V3
             this.m_MaskImage.SetActive(mRecentGunList.Count == 3 && !this.mIsEquip);
 
             Utility.SetActive(this.m_InfoBtn, false);
-            Utility.SetActive(this.m_LockSprite, !subWeapon.IsUnlock(Client.Instance.SessionInfo.Level, 1));
+            Utility.SetActive(this.m_LockSprite, subWeapon != null && !subWeapon.IsUnlock(Client.Instance.SessionInfo.Level, 1));
 
             this.m_AtkLabel.enabled = subWeapon == null ? false : true;
             this.m_MainTexture.enabled = string.IsNullOrEmpty(this.mId) ? false : true;
@@ -155,11 +155,11 @@ namespace Ixvirex.Tank.UI.V3
             {
                 this.State = SubweaponState.Equip;
             }
-            else if (!this.mIsEquip && subWeapon.Owned)
+            else if (subWeapon != null && !this.mIsEquip && subWeapon.Owned)
             {
                 this.State = SubweaponState.NoEquip;
             }
-            else if (!this.mIsEquip && !subWeapon.Owned)
+            else if (subWeapon != null && !this.mIsEquip && !subWeapon.Owned)
             {
                 // Store code 2 means not for sale, and this is checked before the unlock level.
                 if (subWeapon.Store == 2)
@@ -181,7 +181,7 @@ namespace Ixvirex.Tank.UI.V3
         private void SetTeachTag()
         {
             // The tutorial tags are set only while the guide is running.
-            if (!TeachManager.Guideing)
+            if (!TeachManager.Guideing || this.mSubWeapon == null)
                 return;
 
             if (this.mSubWeapon.Id == "40001")
