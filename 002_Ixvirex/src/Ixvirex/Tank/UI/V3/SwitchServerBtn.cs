@@ -20,6 +20,8 @@ namespace Ixvirex.Tank.UI.V3
 
         bool played = false;
 
+        Coroutine blinkCoroutine;
+
         readonly Color RED = new Color(244 / 255f, 45 / 255f, 45 / 255f);
         readonly Color GREEN = new Color(168 / 255f, 255 / 255f, 0);
         readonly Color GRAY = new Color(49 / 255f, 49 / 255f, 49 / 255f);
@@ -78,12 +80,16 @@ namespace Ixvirex.Tank.UI.V3
         {
             StopAllCoroutines();
             Utility.SetActive(Recommendation, false);
-            StartCoroutine(Blink());
+            blinkCoroutine = StartCoroutine(Blink());
         }
 
         public void StopBlinkAndShowSpeed(PingTester.DomainData data, bool recommendation)
         {
-            StopAllCoroutines();
+            if (blinkCoroutine != null)
+            {
+                StopCoroutine(blinkCoroutine);
+                blinkCoroutine = null;
+            }
             float time = data.Average;
             // The middle threshold, index 5 / 2 = 2 (200), decides the colour: below it green,
             // otherwise red.
