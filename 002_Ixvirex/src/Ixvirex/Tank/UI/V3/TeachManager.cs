@@ -251,7 +251,7 @@ namespace Ixvirex.Tank.UI.V3
 
         private void SetTutorialInputModule(bool enable)
         {
-            if (mTouchInputModule != null)
+            if (mTeachInputModule != null)
             {
                 mTeachInputModule.enabled = enable;
             }
