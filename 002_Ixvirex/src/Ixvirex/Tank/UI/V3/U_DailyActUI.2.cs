@@ -234,7 +234,7 @@ namespace Ixvirex.Tank.UI.V3
                     }
                 }
             }
-            return result - prevPoint;
+            return (result == 0 ? activity : result) - prevPoint;
         }
 
         /// <summary>
