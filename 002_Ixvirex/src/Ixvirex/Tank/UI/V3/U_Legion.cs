@@ -90,13 +90,13 @@ namespace Ixvirex.Tank.UI.V3
             {
                 // If the wanted tab is already open, opening it again would not raise
                 // OnTabChanged, so data is requested directly.
-                if (Tabstrip.NowOpenPage == 1)
+                if (Tabstrip.NowOpenPage == (int)PageType.Serach)
                 {
                     SearchUI.RequestRecommendLegion();
                 }
                 else
                 {
-                    Instance.Tabstrip.Open(1, true);
+                    Instance.Tabstrip.Open((int)PageType.Serach, true);
                 }
             }
             else
