@@ -112,6 +112,11 @@ namespace Ixvirex.Tank.UI.V3
                     if (null != leader)
                     {
                         leader.Position = LegionMemberData.LegionPosition.CoLeader;
+                        if (leader.Account == Client.Instance.SessionInfo.Account)
+                        {
+                            IsLeader = false;
+                            CurrentPosition.text = leader.GetPositionString();
+                        }
                     }
                 }
                 // 修改單一成員職位
