@@ -122,6 +122,10 @@ namespace Ixvirex.Tank.UI.V3
             Client.Instance.ActivityMission = null;
             Client.Instance.AchievementMission = null;
             Client.Instance.RandomMission = null;
+            if (TeachManager.Guideing)
+            {
+                TeachManager.Instance.OnTeachEnd -= Instance_OnTeachEnd;
+            }
         }
 
         void TabGroup_OnTabChanged(UGUITabButton btn)
