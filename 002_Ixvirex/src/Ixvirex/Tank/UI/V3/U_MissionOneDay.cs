@@ -72,13 +72,13 @@ namespace Ixvirex.Tank.UI.V3
         {
             int index = 0;
 
-            // Every box, new or reused, is appended to mItemBoxs again, so the list grows by
-            // obj.Count on each refresh.
+            // Only newly created boxes are appended to mItemBoxs, so the list grows only when
+            // obj has more entries than before.
             foreach (var info in obj)
             {
-                var itemBox = obj.Count > mItemBoxs.Count ?
+                var itemBox = index >= mItemBoxs.Count ?
                     uGUITools.AddPrefab(InfoItemPanel, InfoPrefab).GetComponent<U_DayItemBox>() : mItemBoxs[index];
-                mItemBoxs.Add(itemBox);
+                if (index >= mItemBoxs.Count) mItemBoxs.Add(itemBox);
                 itemBox.SetItemBox(info.ToString());
 
                 index++;
