@@ -111,9 +111,8 @@ namespace Ixvirex.Tank.UI.V3
         /// </summary>
         public static void OpenOtherInfo()
         {
-            // Requires an existing instance, and it passes 0 rather than PageType.OtherState, so
-            // OpenPopUI opens the own-state page unless the panel manager maps it.
-            UIPanelManager.OpenAfterRemoveAll(Instance, 0);
+            // Requires an existing instance.
+            UIPanelManager.OpenAfterRemoveAll(Instance, PageType.OtherState);
         }
 
         public void TabButtonVisble(bool isVisble)
