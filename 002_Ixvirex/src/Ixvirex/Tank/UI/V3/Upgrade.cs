@@ -362,6 +362,7 @@ namespace Ixvirex.Tank.UI.V3
 				t.Show(false);
 			});
 			mTankInfo = tankInfo;
+			mComponent = defaultComponent;
 			UpdateComponentLevel();
 			SetButtonBackground(defaultComponent);
 			Utility.SetActive(UpgradeByCoinBtn, false);
