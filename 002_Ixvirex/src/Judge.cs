@@ -581,8 +581,8 @@ public class Judge
     }
 
     /// <summary>
-    /// Acts only on human players. It takes the account out of its team and network states, tells
-    /// every peer through the PlayerDisconnected RPC, then raises OnPlayerLeft.
+    /// Acts only on human players. It takes the account out of the roster, its team and network
+    /// states, tells every peer through the PlayerDisconnected RPC, then raises OnPlayerLeft.
     /// </summary>
     private void RemovePlayer(string account)
     {
@@ -604,6 +604,8 @@ public class Judge
                 // id.
                 GameFlowMgr.Instance.NetworkFooBehaviour.networkView.RPC("PlayerDisconnected", RPCMode.All, state.ViewID);
             }
+
+            mPlayersInRoom.Remove(account);
 
             if (OnPlayerLeft != null)
                 OnPlayerLeft(info);
