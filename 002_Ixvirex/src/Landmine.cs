@@ -63,6 +63,11 @@ public class Landmine : SpAttackObject
 			
 			if (mTimer > mExplodeTime)
 			{
+				if (this.mOwnerBehaviour == null || ManagedObject.Get(this.mOwnerBehaviour.guid) == null)
+				{
+					ModelExplode();
+					return;
+				}
 				GetDamageBehavioursInRadius();
 				// With no connections an RPC has no peers, so the owner tank is messaged directly.
 				if (Network.connections.Length == 0)
