@@ -92,6 +92,7 @@ public class LevelLoader : MonoBehaviour
         if (GoBeReconnected == true) 
         {
 			loader.SetupUnityNetwork();
+			mIsLoading = false;
         }
         else
         {
