@@ -36,6 +36,10 @@ public class LevelUpWaitPanel : MonoBehaviour
         {
             StartTimer(timeoutCallback, timeOut);
         }
+        else
+        {
+            StopTimer();
+        }
     }
 
     public void CloseUI()
