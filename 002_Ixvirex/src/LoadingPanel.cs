@@ -157,11 +157,11 @@ public class LoadingPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Pressing Space in any build shows the panel with sample tips.
+    /// Pressing Space in the editor or a development build shows the panel with sample tips.
     /// </summary>
     private void Update()
     {
-        if(Input.GetKeyDown(KeyCode.Space))
+        if(Debug.isDebugBuild && Input.GetKeyDown(KeyCode.Space))
         {
             Show("Test");
             ShowTip(new string[] { "tip004", "tip005", "tip006", "tip007", "tip008" }, true);
