@@ -326,7 +326,7 @@ public class Lobby2 : MonoSingleton<Lobby2>, IBackClickHandler
         // Only a designation for the tank on display redraws the figure.
         if (retureCode == 1)
         {
-            if (tankId == mCurrentTank.Id)
+            if (mCurrentTank != null && tankId == mCurrentTank.Id)
             {
                 UpdateDriverFigure();
             }
