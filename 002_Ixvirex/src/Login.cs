@@ -263,7 +263,7 @@ public class Login : MonoSingleton<Login>
 						ShowMenu(LoginMenu.Ixvirex);
 						Dialog.ShowEnterPassword();
 					} else {
-						SaveIDPassword(mId, mPassword);
+						SaveIDPassword(mId, Option.IsSavePassword ? mPassword : string.Empty);
 
 						NetworkManager.Instance.WriteSocket(Socket.CombineString("login", mId, mPassword, Platform.getDeviceType()));
 					}
