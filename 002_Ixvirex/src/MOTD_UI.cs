@@ -166,8 +166,8 @@ public class MOTD_UI : MonoSingleton<MOTD_UI>
     }
     void OnEnable()
     {
-        // Escape behaves like the close button while this panel is enabled; Socket_LeaveRoom
-        // clears the hook again.
+        // Escape behaves like the close button while this panel is enabled; Socket_LeaveRoom and
+        // Socket_OnJoinGameInfoError clear the hook again.
         LobbyRoot.OnEscapeClick = () =>
         {
             OnCloseEvent(null);
@@ -292,6 +292,7 @@ public class MOTD_UI : MonoSingleton<MOTD_UI>
 
     void Socket_OnJoinGameInfoError()
     {
+        LobbyRoot.OnEscapeClick = null;
         // Outside the lobby scene the game first returns to the lobby before this panel is
         // removed.
         if (Application.loadedLevelName != "Lobby")
