@@ -115,6 +115,7 @@ public class MarqueeText : MonoBehaviour
     /// </summary>
     private void CheckMarquee()
     {
+        StopMarquee();
         Initial();
 
         // Example: with a 200-wide panel, text scrolls only when wider than 190; shorter text
