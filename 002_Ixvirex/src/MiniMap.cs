@@ -332,7 +332,9 @@ public partial class MiniMap : MonoSingleton<MiniMap>
 		}
 		else if (rp is Camp && mCampxDict.ContainsKey(rp as Camp))
 		{
+			dfControl mapIcon = mCampxDict[rp as Camp];
 			mCampxDict.Remove(rp as Camp);
+			Destroy(mapIcon.gameObject);
 		}
 	}
 
