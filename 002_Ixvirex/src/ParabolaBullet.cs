@@ -15,7 +15,7 @@ public class ParabolaBullet : BulletBase
         get
         {
             Tank attackTank = ManagedObject.Get(BulletInfo.OwnerGuid) as Tank;
-            return attackTank.GetComponentInChildren<BoxCollider>();
+            return attackTank != null ? attackTank.GetComponentInChildren<BoxCollider>() : null;
         }
     }
 
