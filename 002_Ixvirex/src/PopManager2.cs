@@ -92,9 +92,9 @@ public class PopManager2 : MonoSingleton<PopManager2>, IBackClickHandler
 			IPopBackClickHandler handler = mList[mList.Count - 1].Handler;
 			if (handler.OnBackClick())
 			{
-				if (mList.Count > 0 && mList[0].Handler is IPopBecameTop)
+				if (mList.Count > 0 && mList[mList.Count - 1].Handler is IPopBecameTop)
 				{
-					(mList[0].Handler as IPopBecameTop).OnBecameTop();
+					(mList[mList.Count - 1].Handler as IPopBecameTop).OnBecameTop();
 				}
 				if (mList.Count == 0)
 				{
