@@ -222,6 +222,7 @@ public class RecruitResultUI : MonoBehaviour
     public void Skip()
     {
         StopAllCoroutines();
+        m_ScrollPanel.Show();
         StartCoroutine(WaitForSkip());
     }
 
