@@ -32,8 +32,8 @@ public class RepairAlert : MonoSingleton<RepairAlert>
 
 	void Instance_OnGarageMessage (int result, string messages)
 	{
-		// Unsubscribe first so one server reply is handled once, even though RepairAll subscribes
-		// on every click.
+		// Unsubscribe first so one server reply is handled once; RepairAll drops an earlier
+		// subscription before it subscribes.
 		Client.Instance.OnGarageMesseage -= Instance_OnGarageMessage;
 		if(result == 1)
 		{
@@ -111,6 +111,7 @@ public class RepairAlert : MonoSingleton<RepairAlert>
 		repaitAll += "]";
 		Ixvirex.Networking.NetworkManager.Instance.WriteSocket(repaitAll);
 		// Subscribed after the write, so the reply is assumed to arrive on a later frame.
+		Client.Instance.OnGarageMesseage -= Instance_OnGarageMessage;
 		Client.Instance.OnGarageMesseage += Instance_OnGarageMessage;
 	}
 	
