@@ -230,9 +230,9 @@ public class RespawnUI : MonoBehaviour
             }
         }
 
-        // False only when the mode has a base and no spawn point is selected yet. It gates the OK
+        // False only when the mode has no base and no spawn point is selected yet. It gates the OK
         // button and forces a pick at timeout.
-        bool flag = !(MainGame.HasBase && RespawnIndex == -1);
+        bool flag = !(!MainGame.HasBase && RespawnIndex == -1);
         OKBtn.IsEnabled = flag;
 
         timer -= Time.deltaTime;
@@ -314,7 +314,7 @@ public class RespawnUI : MonoBehaviour
         if (!mTanks.ContainsKey(tank))
         {
             // The local player's own tank reuses the DeadMark marker instead of getting a new
-            // sprite, so RemoveTank on it destroys DeadMark.
+            // sprite, so RemoveTank on it hides DeadMark.
             if (tank.MoveNetworkView.isMine && tank.IsPlayer)
             {
                 mTanks.Add(tank, DeadMark);
@@ -341,7 +341,8 @@ public class RespawnUI : MonoBehaviour
         {
             if (mTanks[tank] != null && mTanks[tank].gameObject != null)
             {
-                Destroy(mTanks[tank].gameObject);
+                if (mTanks[tank] == DeadMark) DeadMark.gameObject.SetActive(false);
+                else Destroy(mTanks[tank].gameObject);
             }
             mTanks.Remove(tank);
         }
