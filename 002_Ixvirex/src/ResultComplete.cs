@@ -681,7 +681,8 @@ public class ResultComplete : MonoSingleton<ResultComplete>, IPopBackClickHandle
                         break;
                     }
                 }
-                ResultMsgSprite.SpriteName = RANKICON[mMyRankNum - 1];
+                if (mMyRankNum >= 1 && mMyRankNum <= RANKICON.Length)
+                    ResultMsgSprite.SpriteName = RANKICON[mMyRankNum - 1];
                 BeginnerTutorial.Win = (mMyRankNum == 1);
                 break;
         }
@@ -971,9 +972,13 @@ public class ResultComplete : MonoSingleton<ResultComplete>, IPopBackClickHandle
         int runtimeIntAdCount = PlayerPrefs.GetInt("interstitial_ad_count", 0);
         int now = Ixvirex.Utility.GetUnixTime(System.DateTime.Now);
         int runtimeIntAdTime = PlayerPrefs.GetInt("interstitial_ad_time", now);
+        if (!PlayerPrefs.HasKey("interstitial_ad_time"))
+        {
+            PlayerPrefs.SetInt("interstitial_ad_time", now);
+        }
         if (now > (runtimeIntAdTime + 24 * 60 * 60))
         {
-            PlayerPrefs.GetInt("interstitial_ad_time", now);
+            PlayerPrefs.SetInt("interstitial_ad_time", now);
             //並把計數歸零
             runtimeIntAdCount = 0;
         }                       
