@@ -45,11 +45,10 @@ public class ResultCompleteUI : MonoBehaviour
         int interstitial_ad_count = PlayerPrefs.GetInt("interstitial_ad_count", 0);
         int now_time = Ixvirex.Utility.GetUnixTime(System.DateTime.Now);
         int interstitial_ad_time = PlayerPrefs.GetInt("interstitial_ad_time", now_time);
-        // After 24 hours the daily count resets; the stored time is read again rather than set to
-        // now.
+        // After 24 hours the daily count resets; the stored time is set to now.
         if (now_time > interstitial_ad_time + 60 * 60 * 24) // after one day, reset interstitial_ad_count
         {
-            interstitial_ad_time = PlayerPrefs.GetInt("interstitial_ad_time", now_time);
+            interstitial_ad_time = now_time;
             interstitial_ad_count = 0;
         }
 
@@ -64,6 +63,7 @@ public class ResultCompleteUI : MonoBehaviour
                 adManager.GetComponent<AdManager>().ShowAd(MainGame.AdFullHandle, true);
             }
             PlayerPrefs.SetInt("interstitial_ad_count", interstitial_ad_count);
+            PlayerPrefs.SetInt("interstitial_ad_time", interstitial_ad_time);
         }
 
     }
