@@ -344,6 +344,10 @@ public class ScoreUpgradeUI : MonoBehaviour
 			SetButtonState(enable: true);
 			return;
 		}
+		if (UpgradeDriver == null)
+		{
+			return;
+		}
 		Driver driver = LobbyData.AllDrivers.Find((Driver d) => d.SerialId == UpgradeDriver.SerialId);
 		if (driver != null)
 		{
