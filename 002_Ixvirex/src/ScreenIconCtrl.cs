@@ -86,31 +86,32 @@ public class ScreenIconCtrl : MonoBehaviour {
 		float dis = 0f;
 		float refNumber = y;
 		float refAngle = 0f;
+		float cornerAngle = Mathf.Atan2(y, x) * Mathf.Rad2Deg;
 		//角度判断
 		float dPos = Vector3.Angle(Vector3.right, dirPos);
-		if(dPos < 45f)
+		if(dPos <= cornerAngle)
 		{
 			refNumber = x;
 			refAngle = dPos;
 		}
 		dPos = Vector3.Angle(-Vector3.right, dirPos);
-		if(dPos < 45f)
+		if(dPos <= cornerAngle)
 		{
 			refNumber = x;
 			refAngle = dPos;
 		}
 		dPos = Vector3.Angle(Vector3.up, dirPos);
-		if(dPos < 45f)
+		if(dPos < 90f - cornerAngle)
 		{
 			refAngle = dPos;
 		}
 		dPos = Vector3.Angle(-Vector3.up, dirPos);
-		if(dPos < 45f)
+		if(dPos < 90f - cornerAngle)
 		{
 			refAngle = dPos;
 		}
-		// Distance from centre to edge along dirPos, e.g. 1920x1080 at 30° from right: 960 /
-		// cos30° ≈ 1108.
+		// Distance from centre to edge along dirPos, e.g. 1920x1080 at 20° from right: 960 /
+		// cos20° ≈ 1022.
 		dis = refNumber / Mathf.Cos(refAngle * Mathf.Deg2Rad);
 		//计算最终的位置
 		pos = new Vector3 (x, y, pos.z) +  dirPos * dis;
