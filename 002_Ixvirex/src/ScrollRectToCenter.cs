@@ -53,6 +53,8 @@ public class ScrollRectToCenter : ScrollRect
             if (Mathf.Abs(velocity.x) < 1000)
             {
                 Transform t = null;
+                left = null;
+                right = null;
                 for (int i = 0; i < content.childCount; i++)
                 {
                     t = content.GetChild(i);
@@ -68,12 +70,12 @@ public class ScrollRectToCenter : ScrollRect
                 }
                 // An item is centred when content x equals minus its x, e.g. an item at 200 needs
                 // content at -200.
-                if (content.anchoredPosition.x > -left.anchoredPosition.x)
+                if (left != null && content.anchoredPosition.x > -left.anchoredPosition.x)
                 {
                     doMove = true;
                     targetPos = -left.anchoredPosition.x;
                 }
-                if (content.anchoredPosition.x < -right.anchoredPosition.x)
+                if (right != null && content.anchoredPosition.x < -right.anchoredPosition.x)
                 {
                     doMove = true;
                     targetPos = -right.anchoredPosition.x;
