@@ -92,25 +92,25 @@ public class ShopPopTank : MonoBehaviour
         string _fSerial = string.Empty;
 
 
-        // A missing part leaves its serial empty and keeps whatever the row showed before.
+        // A missing part leaves its serial empty and clears its row.
         _part = data.GetParts(TankEquipmentType.Gun);
+        vSetParam(m_TankShopParam.Gun, _part);
         if(_part != null)
         {
-            vSetParam(m_TankShopParam.Gun, _part);
             _gSerial = _part.ItemSerial;
         }
 
         _part = data.GetParts(TankEquipmentType.Turret);
+        vSetParam(m_TankShopParam.Turret, _part);
         if(_part != null)
         {
-            vSetParam(m_TankShopParam.Turret, _part);
             _tSerial = _part.ItemSerial;
         }
 
         _part = data.GetParts(TankEquipmentType.Body);
+        vSetParam(m_TankShopParam.Hull, _part);
         if(_part != null)
         {
-            vSetParam(m_TankShopParam.Hull, _part);
             // Only the body sets the tank type used for the icon; if there is no body, the icon is
             // drawn for TankType.Null.
             _type = _part.EquipInfo.TankType;
@@ -118,32 +118,29 @@ public class ShopPopTank : MonoBehaviour
         }
 
         _part = data.GetParts(TankEquipmentType.SubWeapon);
+        vSetParam(m_TankShopParam.SubGun, _part);
         if(_part != null)
         {
-            vSetParam(m_TankShopParam.SubGun, _part);
             _bSerial = _part.ItemSerial;
         }
 
         _part = data.GetParts(TankEquipmentType.Paint);
+        vSetParam(m_TankShopParam.Paint, _part);
         if(_part != null)
         {
-            vSetParam(m_TankShopParam.Paint, _part);
             _pSerial = _part.ItemSerial;
         }
 
         _part = data.GetParts(TankEquipmentType.Camouflage);
+        vSetParam(m_TankShopParam.Camouflag, _part);
         if(_part != null)
         {
-            vSetParam(m_TankShopParam.Camouflag, _part);
             _fSerial = _part.ItemSerial;
         }
 
         // Decals are listed, but their serial is never passed to the preview.
         _part = data.GetParts(TankEquipmentType.Decal);
-        if(_part != null)
-        {
-            vSetParam(m_TankShopParam.Decals, _part);
-        }
+        vSetParam(m_TankShopParam.Decals, _part);
 
         Refresh(data.GetParts(TankEquipmentType.Tank), data.GetStar(), _type);
 
@@ -176,6 +173,11 @@ public class ShopPopTank : MonoBehaviour
     {
         if (_data == null)
         {
+            _param.Title.text = string.Empty;
+            if (_param.Value != null)
+            {
+                _param.Value.text = string.Empty;
+            }
             return;
         }
 
@@ -260,9 +262,8 @@ public class ShopPopTank : MonoBehaviour
             m_DiscoutLabel.text = string.Empty;
             break;
         }
-        // The old price is shown whenever Discount is above 0, even when DiscountHint is not 3,
-        // and in that case the label keeps its previous text.
-        m_OldPriceIcon.enabled = m_OldPriceLabel.enabled = Utility.ConvertToFloat(data.Discount, 0) > 0;
+        // The old price is shown only when DiscountHint is 3 and Discount is above 0.
+        m_OldPriceIcon.enabled = m_OldPriceLabel.enabled = data.DiscountHint == 3 && Utility.ConvertToFloat(data.Discount, 0) > 0;
 
         m_PriceIcon.spriteName = mIsGold ? "icon_gold" : "icon_coin";
 
