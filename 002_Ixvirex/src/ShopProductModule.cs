@@ -83,9 +83,10 @@ public class ShopProductModule : MonoBehaviour
         CommonTools.AddIconTexture(m_IconTexture, mData.ItemSerial, new Vector3(100, 100, 1));
         m_IconTexture.name = data.ItemSerial;
 
-        // EquipInfo is dereferenced here without the null check used for the stars above.
-        m_TypeIcon.enabled = !(data.EquipInfo.TankType == TankType.Null);
-        m_TypeIcon.spriteName = CommonTools.GetTankIconName(data.EquipInfo.TankType);
+        // EquipInfo may be null here, as for the stars above; the type icon is then hidden.
+        m_TypeIcon.enabled = data.EquipInfo != null && !(data.EquipInfo.TankType == TankType.Null);
+        if (data.EquipInfo != null)
+            m_TypeIcon.spriteName = CommonTools.GetTankIconName(data.EquipInfo.TankType);
     }
 
     void OnClick()
