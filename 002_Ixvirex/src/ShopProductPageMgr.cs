@@ -15,7 +15,7 @@ public class ShopProductPageMgr : MonoBehaviour
     public UIGrid m_Grid = null;
 
     List<UISprite> mDotList;
-    IEnumerable<Transform> mProductList;
+    IEnumerable<Transform> mProductList = new List<Transform>();
 
 	void Awake ()
     {
