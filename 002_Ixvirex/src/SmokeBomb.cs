@@ -55,7 +55,8 @@ public class SmokeBomb : SpAttackObject
 			
 			// Compares a squared distance with a per-frame step, so the stop point depends on
 			// speed and frame time.
-			if ((mTargetPos - mTrans.position).sqrMagnitude < dis)
+			if ((mTargetPos - mTrans.position).sqrMagnitude < dis
+				|| Vector3.Dot(mTargetPos - mTrans.position, mTrans.forward) <= 0.0f)
 			{
 				changeState(State.Invoke);
 			}
