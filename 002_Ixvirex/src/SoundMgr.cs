@@ -114,6 +114,7 @@ public class SoundMgr : MonoBehaviour
 
     public static void PlayMusic(string id, bool loop = true)
     {
+        Instance.StopAllCoroutines();
         Instance.BgMusic.loop = loop;
         // Full volume here because an earlier fade can leave the volume at 0.
         Instance.BgMusic.volume = 1f;
