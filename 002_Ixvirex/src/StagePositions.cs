@@ -11,7 +11,7 @@ public class StagePositions : MonoBehaviour {
     private List<int> mShuffleList;
 
     public RespawnPosition[] GetAll() {
-      return mRespawnPositions.ToArray();
+      return mRespawnPositions == null ? new RespawnPosition[0] : mRespawnPositions.ToArray();
     }
 
     /// <summary>
