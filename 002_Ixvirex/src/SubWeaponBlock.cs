@@ -86,11 +86,14 @@ public class SubWeaponBlock : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The card is restored whether or not the cash finish succeeded.
+	/// The card is restored only when the cash finish succeeded.
 	/// </summary>
 	private void Instance_OnFinishStrengthenByCash(bool success, string tankOrSubId, int tankComponent, int level, string errMsg, double cost)
 	{
-		StrengthenFinish(tankOrSubId);
+		if (success)
+		{
+			StrengthenFinish(tankOrSubId);
+		}
 	}
 
 	private void StrengthenFinish(string subWeaponId)
