@@ -84,9 +84,9 @@ public class SubWeaponData : EquipmentData
             object val;
             mSmallPower = dic.TryGetValue("small_power", out val) ? Utility.ConvertToInt32(val, 0) : 0;
             mBigPower = dic.TryGetValue("big_power", out val) ? Utility.ConvertToInt32(val, 0) : 0;
-            // power_range is read as an integer, so a fractional value loses its fraction before
+            // power_range is read as a float, so a fractional value keeps its fraction when
             // it is stored in the float field.
-            mPowerRange = dic.TryGetValue("power_range", out val) ? Utility.ConvertToInt32(val, 0) : 0;
+            mPowerRange = dic.TryGetValue("power_range", out val) ? Utility.ConvertToFloat(val, (0f)) : (0f);
             mAmount = dic.TryGetValue("amount", out val) ? Utility.ConvertToInt32(val, 0) : 0;
             mType = dic.TryGetValue("w_type", out val) ? Utility.ConvertToInt32(val, 0) : 0;
             mReloadTime = dic.TryGetValue("reload_time", out val) ? Utility.ConvertToFloat(val, (0f)) : (0f);
