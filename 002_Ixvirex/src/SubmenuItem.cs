@@ -61,7 +61,7 @@ public class SubmenuItem : MonoBehaviour {
 	private void Darg(GameObject go, Vector2 delta) {
 		// Movements of 0.1 or less do not count as a drag, so a small wobble still allows the hold
 		// popup.
-		mIsDarg = delta.magnitude > 0.1;
+		if(delta.magnitude > 0.1) mIsDarg = true;
 		
 	}
 
