@@ -146,6 +146,7 @@ public class TacticDriverIntroHUDManager : MonoBehaviour
     {
         //依照排序後的順序安排動畫時間點，讓動畫出現先後順序
         float time = 0.5f;
+        mTimelineTweenIn.Remove(team);
         foreach (var driverHud in driverList)
         {
             // The timeline is created only for the first HUD, so with an empty list the lookup
@@ -154,8 +155,7 @@ public class TacticDriverIntroHUDManager : MonoBehaviour
             {
                 mTimelineTweenIn.Add(team, TweenTimeline.Obtain());
             }
-            // A team that plays again reuses its stored timeline, so new entries are added to the
-            // old ones.
+            // A team that plays again gets a fresh timeline, so only the current HUDs are added.
             mTimelineTweenIn[team].Add(time, new TweenBase[] { driverHud.GroupTweenIn });
             time += 0.2f; //HUD間隔時間
         }
@@ -171,6 +171,7 @@ public class TacticDriverIntroHUDManager : MonoBehaviour
     {
         //依照排序後的順序安排動畫時間點，讓動畫消失先後順序
         float time = 0f;
+        mTimelineTweenOut.Remove(team);
         foreach (var driverHud in driverList)
         {
             if (!mTimelineTweenOut.ContainsKey(team))
