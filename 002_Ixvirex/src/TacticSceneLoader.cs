@@ -137,14 +137,17 @@ public static class TacticSceneLoader
     private static IEnumerator LightmapLoad(string levelName)
     {
         List<AssetLoader.csBundleUnit> bundles = new List<AssetLoader.csBundleUnit>();
-        // The light probes bundle is loaded even when LightProbes is empty, although the progress
+        // The light probes bundle is loaded only when LightProbes is set, as the progress
         // total only counts it when it is set.
-        string fileName = GetNameWithoutExtension(mSceneInfo.LightProbes);
-        var lightProbesbundle = TacticMapAssetLoad(levelName, fileName);
-        bundles.Add(lightProbesbundle);
-        yield return InstanceLib.StartCoroutine(lightProbesbundle.WaitForLoading());
-        LightmapSettings.lightProbes = lightProbesbundle.Target.mainAsset as LightProbes;
-        IncreaseProgress();
+        if (!string.IsNullOrEmpty(mSceneInfo.LightProbes))
+        {
+            string fileName = GetNameWithoutExtension(mSceneInfo.LightProbes);
+            var lightProbesbundle = TacticMapAssetLoad(levelName, fileName);
+            bundles.Add(lightProbesbundle);
+            yield return InstanceLib.StartCoroutine(lightProbesbundle.WaitForLoading());
+            LightmapSettings.lightProbes = lightProbesbundle.Target.mainAsset as LightProbes;
+            IncreaseProgress();
+        }
         int count = mSceneInfo.LightmapArray.Length;
         // One entry per lightmap slot, so lightmap indices in the scene stay aligned; a slot with
         // neither map stays an empty LightmapData.
