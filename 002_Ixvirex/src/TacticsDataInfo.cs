@@ -261,7 +261,7 @@ public class TacticsDriverInfo
 		int compare = rhs.Rank.CompareTo( lhs.Rank );
 		if( compare != 0 ) return compare;
 		
-		compare = rhs.Id.CompareTo( lhs.Id );
+		compare = string.Compare( rhs.Id, lhs.Id );
 		if( compare != 0 ) return compare;
 
 		return rhs.Level.CompareTo( lhs.Level );
