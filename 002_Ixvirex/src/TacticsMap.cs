@@ -141,8 +141,10 @@ public class TacticsMap : MonoBehaviour
                 Sprite[] num_sprite = GetSpritesFromPointName(data.Name);
                 AttachPointStateObject(data, point);
 
-                // A new label is created on every map update and the earlier ones are not removed.
-                GameObject instance = GameObject.Instantiate(m_PointUIPrefab) as GameObject;
+                // The label is created on the first map update and reused on later ones.
+                Transform label = point.transform.FindChild("PointLabel");
+                GameObject instance = label ? label.gameObject : GameObject.Instantiate(m_PointUIPrefab) as GameObject;
+                instance.name = "PointLabel";
                 RectTransform rectTransform = instance.GetComponent<RectTransform>();
                 TacticsMapPointPanel tacticsMapPointPanel = instance.GetComponent<TacticsMapPointPanel>();
                 tacticsMapPointPanel.SetNumImages(num_sprite[0], num_sprite[1], num_sprite[2]);
