@@ -250,6 +250,8 @@ public class TankAI : AI
         curTeamScore = MonoSingleton<ScoreMgr>.Instance.GetScore(mRefTank.TeamID);
         // Team IDs are taken as 0 or 1, so the enemy is whichever of the two this tank is not.
         curEnemyScore = MonoSingleton<ScoreMgr>.Instance.GetScore((mRefTank.TeamID == 1) ? 0 : 1);
+        if (AIAct == null)
+            return;
         AIActID = AIAct.GetPattern_Clinet(mUseAIActElement, U_BattleInfoBase.TotalList, AI.TankList, this , curTeamScore , curEnemyScore);
 
         SetTankAILevel(AIActID);
@@ -702,9 +704,9 @@ public class TankAI : AI
         // requested.
         do
         {
-            Vector3 dir = RefTank.Trans.position - RefTank.Trans.forward;
+            Vector3 dir = -RefTank.Trans.forward;
             mRefTank.MoveBehaviour.MovePress(true);
-            mRefTank.MoveBehaviour.Move(new Vector2(dir.x, -dir.z).normalized);
+            mRefTank.MoveBehaviour.Move(new Vector2(dir.x, dir.z).normalized);
             time += Time.deltaTime;
             yield return null;
         } while (time < 1.5f);
