@@ -124,6 +124,7 @@ public class TankMove : MonoBehaviour
     private void Awake()
     {
         mLayerTerrain = Layers.TerrainMask;
+        SetupGroundSensorList();
     }
     void Start()
     {
