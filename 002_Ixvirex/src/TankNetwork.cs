@@ -139,7 +139,7 @@ public class TankNetwork : MonoBehaviour {
 			if (normDiff > 1.0f)
 			{
 				if (diff > MAX_EXTRAPOLATION_DURATION)
-					normDiff = MAX_EXTRAPOLATION_DURATION / duration;
+					normDiff = Mathf.Max(1.0f, MAX_EXTRAPOLATION_DURATION / duration);
 
 				mTransform.position = from.Position + normDiff * (to.Position - from.Position);
 				mTransform.rotation = Utility.Sexrp(from.Rotation, to.Rotation, normDiff);
