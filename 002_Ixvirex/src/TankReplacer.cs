@@ -333,6 +333,11 @@ public class TankReplacer
 
 		// 이전 데이터 삭제
 		mInGameMode = false;
+		mColor = TANK_DEFAULT_COLOR;
+		mSkinTexture = null;
+		mDecalTexture = null;
+		mTankPartAssets[0, 1] = null;
+		mTankPartAssets[0, 2] = null;
 		Transform tempTank = root.FindChild("TankTII");
 		if(tempTank != null)
 		{
@@ -357,7 +362,14 @@ public class TankReplacer
 		loading.SetTrigger(TANK_LOADING_END_TRIGGER_ID);
 		
 		// The delay lets the end trigger's animation play out before the effect is removed.
+		loadingObj.name = "TankLoading";
 		Object.Destroy(loadingObj, 4.0f);
+		
+		if(null == mTankPartAssets[0, 0])
+		{
+			--mPendingTasks;
+			yield break;
+		}
 		
 		GameObject tankObj = Object.Instantiate(mTankPartAssets[0, 0]) as GameObject;
 		tankObj.name = "TankTII";
