@@ -142,6 +142,8 @@ public class TeamPowerUI : MonoBehaviour
     public void SetBaseValue(int baseValue)
     {
         // Stops any count-up that is running, so it can't overwrite the new base value afterwards.
+        StopRunNumber();
+        StopLoopSfx();
         StopAllCoroutines();
         CurrentValue = baseValue;
         mFinalValue = CurrentValue;
