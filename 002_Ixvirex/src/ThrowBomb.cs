@@ -91,14 +91,14 @@ public class ThrowBomb : SpAttackObject
     }
 
     /// <summary>
-    /// Server only; clients explode when LandmineExplode arrives. isExplode stays false here, so
-    /// Update keeps calling this until Explode sets it.
+    /// Server only; clients explode when LandmineExplode arrives. isExplode is set here, so
+    /// Update calls this only once.
     /// </summary>
     protected void OnExplode()
     {
         if (!Network.isServer)
             return;
-        isExplode = false;
+        isExplode = true;
         Ex = this.transform.position;
 
         if (HaveDamage)
