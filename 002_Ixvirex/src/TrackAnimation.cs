@@ -77,9 +77,8 @@ public class TrackAnimation : MonoBehaviour
 
     private float PlayTrackAnimation()
     {
-        // The vector is normalized, so its magnitude is 1 whenever the tank moved and 0 when it
-        // stood still. Distance is lost, and any movement gives the same speed.
-        var dirVect = (mTankTs.position - mLastPosition).normalized;
+        // The vector's magnitude is the distance the tank moved since the last frame.
+        var dirVect = mTankTs.position - mLastPosition;
         float speed = dirVect.magnitude;
         speed = (speed / Time.smoothDeltaTime) * 3.6f;
         // Negative when moving against the facing direction, which plays the tracks backward.
