@@ -18,7 +18,7 @@ public class UGUIClipHelpper : ScrollRect
     /// 是否強制被性質影響
     /// true 以Y方向計算， false X
     /// </summary>
-    private bool mIsForceExpandHeight;
+    private bool mIsForceExpandHeight = true;
     /// <summary>
     /// 開啟停止控制
     /// </summary>
@@ -110,16 +110,18 @@ public class UGUIClipHelpper : ScrollRect
             if (layout != null)
             {
                 // Item size comes from LayoutElement min, then preferred, then the prefab's rect.
-                itemSize = new Vector2(layout.minWidth, layout.minHeight);
+                itemSize = new Vector2(layout.minWidth > 0 ? layout.minWidth : layout.preferredWidth, layout.minHeight > 0 ? layout.minHeight : layout.preferredHeight);
                 if (itemSize.x <= 0 && itemSize.y <= 0)
                 {
                     itemSize = new Vector2(layout.preferredWidth, layout.preferredHeight);
                 }
             }
 
-            if (itemSize.x <= 0 && itemSize.y <= 0)
+            if (itemSize.x <= 0 || itemSize.y <= 0)
             {
-                itemSize = AddPrefabItem.GetComponent<RectTransform>().rect.size;
+                var rectSize = AddPrefabItem.GetComponent<RectTransform>().rect.size;
+                if (itemSize.x <= 0) itemSize.x = rectSize.x;
+                if (itemSize.y <= 0) itemSize.y = rectSize.y;
             }
 
             if (itemSize.x <= 0 && itemSize.y <= 0)
