@@ -62,6 +62,9 @@ public class UIWaitingOpenManager : MonoSingleton<UIWaitingOpenManager>
 
     private void CheckUIOpen()
     {
+        // Nothing opens until SetStartCheck has been called.
+        if (!mStartCheck) return;
+
         // Only one screen is open at a time; others wait until OnCloseUI.
         if (mIsUIOpenning) return;
 
