@@ -28,9 +28,14 @@ public class U_AlertUI : UGUISingleton<U_AlertUI>
     private void OnClose()
     {
         SoundMgr.ClickSound();
-        // Runs the callback before hiding, since Hide may clear it.
-        SendCallback();
+        // Takes the callback before hiding, since Hide may clear it, and runs it after so it may open a new alert.
+        System.Action callback = mCallback;
+        ResstCallback();
         ObjectEnable = false;
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     public void AlertI18n(string contentKey, string closeBtnKey, System.Action callback = null)
