@@ -89,6 +89,14 @@ public class U_BattleInfoItem : UGUIContainer, IUGUIVirtualScrollingTile
 
         if (data != null)
         {
+            if (this.mBattleData != null)
+            {
+                System.Delegate previous = this.mBattleData.Callback;
+                if (previous != null && previous.Target == this)
+                {
+                    this.mBattleData.Callback = null;
+                }
+            }
             this.mBattleData = data;
             this.Refresh();
         }
@@ -142,6 +150,7 @@ public class U_BattleInfoItem : UGUIContainer, IUGUIVirtualScrollingTile
         this.Revenge.enabled = this.mBattleData.IsRevenge;
         // 是否需要提示為最佳
         this.HighLight.enabled = this.mBattleData.IsHighLight;
+        this.BestScore.enabled = false;
         // Each refresh hands the data this tile's PlayBestScore, so when a recycled tile is bound
         // to a new item the best-score callback follows the tile that now shows it.
         this.mBattleData.Callback = PlayBestScore;
@@ -221,7 +230,7 @@ public class U_BattleInfoItem : UGUIContainer, IUGUIVirtualScrollingTile
     /// </summary>
     private void PlayBestScore()
     {
-        // Once shown, the best-score mark stays on; nothing in this class turns it off again.
+        // Once shown, the best-score mark stays on until the tile is refreshed.
         this.BestScore.enabled = true;
     }
 }
