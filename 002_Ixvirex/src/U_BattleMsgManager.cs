@@ -346,6 +346,12 @@ public class U_BattleMsgManager : MonoSingleton<U_BattleMsgManager>
 
         mIsShowEnd = false;
         CloseAllUIMsgPanel();
+
+        if (!mClearIsStart)
+        {
+            mClearIsStart = true;
+            this.StartCoroutine(CheckAndPlay());
+        }
     }
 
     /// <summary>
