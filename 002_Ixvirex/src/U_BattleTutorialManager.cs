@@ -61,8 +61,8 @@ public class U_BattleTutorialManager : UGUISingleton<U_BattleTutorialManager>
             uGUITools.AddPrefab(UGUISingleton<U_TankUIManager>.Instance.OtherPanel, Resources.Load(PREFAB_PATH) as GameObject);
 
         UGUISingleton<U_BattleTutorialManager>.Instance.mLootGameTutorialItems = list;
-        // mIndex is not reset here, so a second StartTutorial resumes from the old index. An
-        // out-of-range index throws.
+        UGUISingleton<U_BattleTutorialManager>.Instance.mIndex = 0;
+        // mIndex is reset here, so each StartTutorial begins at the first item.
         SetLight(UGUISingleton<U_BattleTutorialManager>.Instance.mLootGameTutorialItems[UGUISingleton<U_BattleTutorialManager>.Instance.mIndex]);
     }
 
