@@ -25,6 +25,8 @@ public class U_ExpModeKillBonusIcon : MonoBehaviour
     float m_TweenR = -290;
     [SerializeField]
     float m_TweenSpace = 48;
+
+    bool m_BonusPending;
     // Use this for initialization
     void Awake()
     {
@@ -92,10 +94,11 @@ public class U_ExpModeKillBonusIcon : MonoBehaviour
             m_ScoreTweenRToLPos.EndValue = new Vector2(m_TweenR - m_TweenSpace * (bonusLevel - 1), 0);
             // A new bonus during a running animation credits the previous bonus score now, because
             // restarting the tweens means its completion never adds it.
-            if (m_ScoreTweenBToTPos.IsPlaying || m_ScoreTweenRToLPos.IsPlaying || m_ScoreTweenColor.IsPlaying)
+            if (m_BonusPending && (m_ScoreTweenBToTPos.IsPlaying || m_ScoreTweenRToLPos.IsPlaying || m_ScoreTweenColor.IsPlaying))
             {
                 U_ExpModeUIMgr.Instance.BonusScore();
             }
+            m_BonusPending = true;
 
             m_ScoreTweenBToTPos.Play();
             m_ScoreTweenColor.Play();
@@ -121,6 +124,7 @@ public class U_ExpModeKillBonusIcon : MonoBehaviour
         m_ScoreTweenBToTPos.StartValue = m_ScoreRectTrans.anchoredPosition;
         m_ScoreTweenBToTPos.StartValue = m_ScoreRectTrans.anchoredPosition;
         m_ScoreTweenBToTPos.EndValue = new Vector2(m_ScoreTweenRToLPos.EndValue.x, -35);
+        m_BonusPending = false;
         U_ExpModeUIMgr.Instance.BonusScore();
         m_ScoreTweenColor.Play();
         m_ScoreTweenBToTPos.Play();
