@@ -27,10 +27,10 @@ public class U_Image : Image
 
         int height = overrideSprite.texture.height;
         float temTexWH = (outer.w - outer.y) * height;
-        // Split height = height × pivot.y + height × SetHeight/100, e.g. height 100, pivot 0.5,
-        // SetHeight 10 gives 60.
-        float sheight = rectTransform.rect.height * rectTransform.pivot.y + rectTransform.rect.height * (SetHeight/100f);
-        float downheight = rectTransform.rect.height - sheight;
+        // Split height = bottom + height × pivot.y + height × SetHeight/100, e.g. height 100, pivot 0.5,
+        // SetHeight 10 gives 60 above the bottom (10 in local space).
+        float sheight = rectTransform.rect.y + rectTransform.rect.height * rectTransform.pivot.y + rectTransform.rect.height * (SetHeight/100f);
+        float downheight = rectTransform.rect.yMax - sheight;
         // (SetHeight/100f)/height*height cancels out, so the split's V is outer.y plus the UV
         // height times (pivot.y + SetHeight/100).
         float lerpUV = (temTexWH * rectTransform.pivot.y + temTexWH * (SetHeight/100f) /height*height)/height + outer.y;
