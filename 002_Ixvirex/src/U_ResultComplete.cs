@@ -140,14 +140,14 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
 
         UGUISingleton<U_BattleInfoInGame>.Instance.ClosePanel();
 
+        if (UGUISingleton<U_ResultComplete>.Instance == null)
+            return;
+
         if (UGUISingleton<U_ResultComplete>.Instance.ShowComplete)
         {
             Debug.LogError("顯示過兩次結算 正常是不應該這樣 如果看到這段 就要問SERVER了");
             return;
         }
-
-        if (UGUISingleton<U_ResultComplete>.Instance == null)
-            return;
 
         UGUISingleton<U_ResultComplete>.Instance.Show();
         UGUISingleton<U_ResultComplete>.Instance.ShowComplete = true;
@@ -367,8 +367,11 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
                         }
                     }
                     // Needs mMyRankNum in 1..6. Rank 1 picks "resault_1st".
-                    UGUISpriteTool.ChangerSprite(ResultMsgImage, RANKICON[mMyRankNum - 1]);
-                    ResultMsgImage.SetNativeSize();
+                    if (mMyRankNum >= 1 && mMyRankNum <= RANKICON.Length)
+                    {
+                        UGUISpriteTool.ChangerSprite(ResultMsgImage, RANKICON[mMyRankNum - 1]);
+                        ResultMsgImage.SetNativeSize();
+                    }
                     BeginnerTutorial.Win = mMyRankNum == 1;
                     break;
             }
@@ -441,6 +444,8 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>, IPopBackClickHa
         int Count = PlayerPrefs.GetInt("interstitial_ad_count", 0);
         int currentNameIndex = Ixvirex.Utility.GetUnixTime(DateTime.Now);
         int gameObjectCreatedTime = PlayerPrefs.GetInt("interstitial_ad_time", currentNameIndex);
+        if (!PlayerPrefs.HasKey("interstitial_ad_time"))
+            PlayerPrefs.SetInt("interstitial_ad_time", currentNameIndex);
 
         if (currentNameIndex > gameObjectCreatedTime + 1 * 24 * 60 * 60)
         {
