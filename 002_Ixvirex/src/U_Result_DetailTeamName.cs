@@ -31,7 +31,9 @@ public class U_Result_DetailTeamName : MonoBehaviour
 		m_TeamName.text = name;
 		m_TeamName.color = color;
 		m_Score.text = score.ToString ();
-		// When the name matches no tank, the previous player info stays on a reused row.
+		// When the name matches no tank, the row keeps no player info and no highlight.
+		mPlayerInfo = null;
+		m_HighLight.enabled = false;
 		if (GameFlowMgr.Instance != null) {
 			foreach (Tank item in GameFlowMgr.Instance.NetworkFooBehaviour.GetAllTanks()) {
 				if (item.PlayerName == name) {
