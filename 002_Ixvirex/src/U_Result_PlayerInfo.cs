@@ -49,6 +49,7 @@ public class U_Result_PlayerInfo : MonoBehaviour {
     public void Refresh(BattleData battleData) {
 
         mBattleData = battleData;
+        BestScore.SetActive(false);
         // Rebinding the callback each refresh means a reused row answers for its current player,
         // not the one it showed before.
         battleData.Callback = ShowBestScore;
@@ -117,7 +118,7 @@ public class U_Result_PlayerInfo : MonoBehaviour {
             MainGame.InviteFriends.Add(Client.Instance.TeamGameStat.CanInviteFriends[mBattleData.Account].ToString());
             LobbyAlertUI.AddMessage(Localization2.GetLang("F10026"));
             FriendIcon.enabled = false;
-            InviteBtn.enabled = false;
+            InviteBtn.interactable = false;
 
         } else {
             LobbyAlertUI.AddSocketError(Client.Instance.TeamGameStat.CantInviteMsg);
