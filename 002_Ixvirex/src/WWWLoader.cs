@@ -75,14 +75,26 @@ public class WWWLoader : EffectLoader
 			mWWW = new WWW(mAssetURL);
 		}
 
-		while(false == mWWW.isDone )
+		WWW www = mWWW;
+		while(false == www.isDone )
 		{
 			yield return null;
 		}
 
+		if( null == mAssetBundle && string.IsNullOrEmpty( www.error ) )
+		{
+			mAssetBundle = www.assetBundle;
+		}
+
 		if( null == mAssetBundle )
 		{
-			mAssetBundle = mWWW.assetBundle;
+			// Drop the failed download so a later request starts a new one.
+			if( mWWW == www )
+			{
+				mWWW = null;
+			}
+			processRef.IsDone = true;
+			yield break;
 		}
 
 		AssetBundleRequest asyncRequest = mAssetBundle.LoadAsync( processRef.AssetId, typeof(GameObject) );
