@@ -24,11 +24,13 @@ public class dfTextboxExtension : MonoBehaviour
             {
                 Textbox.TextColor = DefaultTextColor;
                 Textbox.Text = mDefaultText;
+                Textbox.IsPasswordField = false;    // for passwords only
             }
             else
             {
                 Textbox.TextColor = TextColor;
                 Textbox.Text = value;
+                Textbox.IsPasswordField = mIsPassword;  // for passwords only
             }
         }
     }
