@@ -141,7 +141,8 @@ public static class uGUITools
                 else
                 {
                     Texture m_ErrorTexture = Resources.Load<Texture>("Texture/loadingError");
-                    img.rectTransform.sizeDelta = m_ErrorTexture.texelSize;
+                    img.overrideSprite = Resources.Load<Sprite>("Texture/loadingError");
+                    img.rectTransform.sizeDelta = new Vector2(m_ErrorTexture.width, m_ErrorTexture.height);
                     img.transform.rotation = new Quaternion(0, 0, 0, 0);
                 }
             }
@@ -215,7 +216,7 @@ public static class uGUITools
             {
                 Texture m_ErrorTexture = Resources.Load<Texture>("Texture/loadingError");
                 img.texture = m_ErrorTexture;
-                img.rectTransform.sizeDelta = m_ErrorTexture.texelSize;
+                img.rectTransform.sizeDelta = new Vector2(m_ErrorTexture.width, m_ErrorTexture.height);
                 img.transform.rotation = new Quaternion(0, 0, 0, 0);
                 Debug.LogError("無法取得 該圖片 : " + id);
             }
@@ -308,7 +309,7 @@ public static class uGUITools
 
     public static void SetDriverFrame_StarBG(this Image image, int star)
     {
-        image.color = DriverStarBGColor[star - 1];
+        image.color = DriverStarBGColor[Mathf.Clamp(star, 1, 5) - 1];
     }
 
     /// <summary>
