@@ -46,6 +46,7 @@ namespace Ixvirex.Tank.UI.V3
         private AnnounceData mAnnounceData;
         private RawImage mCurrentShowImage;
         private Dictionary<string, Texture> mTexturePool;
+        private Coroutine mGetPicCoroutine;
 
         public bool isLoading;
 
@@ -87,22 +88,22 @@ namespace Ixvirex.Tank.UI.V3
 
         void ShowOnlyPicContent()
         {
-            // CoGetPic() builds a new enumerator, so this does not stop a download already
-            // running; a slow earlier request can still finish and write into mCurrentShowImage.
-            StopCoroutine(CoGetPic());
+            // Stops a download still running, so a slow earlier request cannot write into
+            // mCurrentShowImage.
+            if (mGetPicCoroutine != null) StopCoroutine(mGetPicCoroutine);
 
             mCurrentShowImage = m_BigPic;
-            StartCoroutine(CoGetPic());
+            mGetPicCoroutine = StartCoroutine(CoGetPic());
         }
 
         void ShowPicAndTextContent()
         {
-            StopCoroutine(CoGetPic());
+            if (mGetPicCoroutine != null) StopCoroutine(mGetPicCoroutine);
 
             m_Title.text = mAnnounceData.Title;
             m_Content.text = mAnnounceData.Message;
             mCurrentShowImage = m_SmallPic;
-            StartCoroutine(CoGetPic());
+            mGetPicCoroutine = StartCoroutine(CoGetPic());
         }
 
         void ContentPanelEnable(int type)
