@@ -81,6 +81,7 @@ namespace Ixvirex.Tank.UI.V3.Leaderboard
         LeaderboardData mHighScoreData;
         LeaderboardData mGroupData;
         LeaderboardData mGlobalData;
+        Coroutine mFadeInCoroutine;
 
         [NonSerialized]
         public bool ShowReward;
@@ -292,10 +293,9 @@ namespace Ixvirex.Tank.UI.V3.Leaderboard
                 ((RectTransform)(object)t.Target.Component).anchoredPosition = Vector2.right * 1e7f;
             });
 
-            // StopCoroutine is given a new enumerator here, so an earlier FadeInButtons run is not
-            // stopped by this call.
-            StopCoroutine(FadeInButtons());
-            StartCoroutine(FadeInButtons());
+            // An earlier FadeInButtons run is stopped before the buttons play again.
+            if (mFadeInCoroutine != null) StopCoroutine(mFadeInCoroutine);
+            mFadeInCoroutine = StartCoroutine(FadeInButtons());
 
             HighScoreLeaderboardBtn.WaitforRefresh();
             GroupLeaderboardBtn.WaitforRefresh();
