@@ -25,6 +25,8 @@ public class SingleMode : MonoSingleton<SingleMode>, IBackClickHandler
 
 	private bool mEnteredTactics = false;
 
+	private Coroutine mFadeInCoroutine;
+
 	void Start()
 	{
 		TacticLevelLabel.Text = string.Format(dfGuiTools.GetLang("mod007"), Client.Instance.SessionInfo.TacticLevelLimit);
@@ -74,8 +76,8 @@ public class SingleMode : MonoSingleton<SingleMode>, IBackClickHandler
 			((dfControl)(object)t.Target.Component).IsVisible = false;
 		});
 
-		this.StopCoroutine(FadeInButtons());
-		this.StartCoroutine(FadeInButtons());
+		if(mFadeInCoroutine != null) this.StopCoroutine(mFadeInCoroutine);
+		mFadeInCoroutine = this.StartCoroutine(FadeInButtons());
 		
 		NetworkManager.Instance.WriteSocket("get_random_day_mission");
 		
