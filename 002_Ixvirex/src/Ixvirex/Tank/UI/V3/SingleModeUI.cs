@@ -206,6 +206,8 @@ namespace Ixvirex.Tank.UI.V3
         /// </summary>
         private Text[] mMissionLabels;
 
+        private List<Coroutine> mRemainTimeCoroutines = new List<Coroutine>();
+
         /// <summary>
         /// 直接進入遊戲旗標
         /// </summary>
@@ -915,7 +917,8 @@ namespace Ixvirex.Tank.UI.V3
 
         private void RefreshMission()
         {
-            StopCoroutine(UpdateRemainTime(0, null, null));
+            mRemainTimeCoroutines.ForEach(c => StopCoroutine(c));
+            mRemainTimeCoroutines.Clear();
             var list = Client.Instance.RandomMission;
             for (var i = 0; i < mMissionLabels.Length; i++)
             {
@@ -949,7 +952,7 @@ namespace Ixvirex.Tank.UI.V3
                     break;
                 case MissionFlag.WaitNewMission:
                     LabelCountdown(index, label, mission);
-                    StartCoroutine(UpdateRemainTime(index, label, mission));
+                    mRemainTimeCoroutines.Add(StartCoroutine(UpdateRemainTime(index, label, mission)));
                     break;
             }
         }
