@@ -167,11 +167,15 @@ namespace Ixvirex.Tank.UI.V3
             }
 
             // The target is looked up again so the copy reflects the latest data; if it is gone,
-            // the previous copy is kept.
+            // the copy is dropped.
             Driver targetData = LobbyData.AllDrivers.Find(d => { return d.SerialId == serialId; });
             if (targetData != null)
             {
                 mDriverData = new Driver(targetData);
+            }
+            else
+            {
+                mDriverData = null;
             }
 
             if (mDriverData != null)
