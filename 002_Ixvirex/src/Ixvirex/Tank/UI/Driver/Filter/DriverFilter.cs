@@ -176,7 +176,7 @@ namespace Ixvirex.Tank.UI.Driver.Filter
 
         private void GetSelectedEffects()
         {
-            SelectedEffects = mEffectCheckboxPool.FindAll(cb => cb.CheckBox.IsChecked).ConvertAll(cb => cb.EffectId);
+            SelectedEffects = mEffectCheckboxPool.FindAll(cb => cb.CheckBox.IsChecked && cb.CheckBox.IsVisible).ConvertAll(cb => cb.EffectId);
         }
 
         /// <summary>
