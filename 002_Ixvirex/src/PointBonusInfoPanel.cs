@@ -111,6 +111,7 @@ public class PointBonusInfoPanel : MonoBehaviour
         if (!string.Equals(icon, mLoadedIconName))
         {
             m_BonusIconImage.texture = null;
+            mLoadedIconName = null;
             if (!string.IsNullOrEmpty(icon) && unit != null)
             {
                 if(!unit.IsDone)
