@@ -229,6 +229,19 @@ namespace Ixvirex.Tests
 			Assert.Equal(120, account.Drivers[serials[0]].Exp);
 		}
 
+		// A level gained, the level-up's bar fills the old level and ends on the exp into the new one: 120 is 20 of level 2's 200.
+		[Fact]
+		public void TheLevelUpsBarEndsOnTheExpIntoTheNewLevel()
+		{
+			Game.Relogin(a => { GiveDrivers(a, "8001"); a.DriverScore = 150; });
+			OpenDriverList();
+			Game.Player("click Lobby/UIRoot/DriverListUI(Clone)/m_Detail/m_DetailBtn");
+			Game.Player("click Lobby/UITop/DriverListDetailUI(Clone)/m_UpgradeBtn");
+			Game.Player("type Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_Slider 120");
+			Game.Player("click Lobby/UIRoot/DriverScoreUpgradeUI(Clone)/m_ConfirmBtn");
+			Game.RunUntil(() => Game.Text("Lobby/UITop/DriverLevelUpUI(Clone)/m_Exp") == "<color=#00ceff>20</color>/200", 10, "the exp into the new level");
+		}
+
 		// Two recruits in a row, each with a recruit point: each shows its new driver until the view's close button ends the recruit.
 		[Fact]
 		public void ARecruitWithARecruitPointAddsADriver()
