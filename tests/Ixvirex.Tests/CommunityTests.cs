@@ -1,3 +1,4 @@
+using System.Linq;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,6 +59,28 @@ namespace Ixvirex.Tests
 			var content = window.GetComponentInChildren<MailContent>();
 			Game.RunUntil(() => content.transform.Find("m_MailContent").GetComponent<Text>().text == "Meet at the bridge.", 5, "the mail's text");
 			Assert.StartsWith(System.DateTime.Now.ToString("yyyy / MM / dd"), content.transform.Find("m_SendTime").GetComponent<Text>().text);
+		}
+
+		// A second mail clicked before the first one's text arrives shows its own text, then and when clicked again.
+		[Fact]
+		public void TwoMailsClickedQuicklyEachKeepTheirOwnText()
+		{
+			var other = new OtherPlayer();
+			var window = OpenCommunity();
+			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"First\",\"The first text.\"]");
+			other.Ask("new_mail", "[\"" + Client.Instance.SessionInfo.Nickname + "\",\"Second\",\"The second text.\"]");
+			Game.Player("click " + Window + "m_Tab/Tab3");
+			string Row(string title) => window.GetComponentsInChildren<MailItem>().Where(m => m.MailData != null && m.MailData.MailTitle == title)
+				.Select(m => "click " + Engine.PathOf(m.transform.Find("m_MailBtn").gameObject)).FirstOrDefault();
+			Game.RunUntil(() => Row("First") != null && Row("Second") != null, 5, "the mail rows");
+			var text = window.GetComponentInChildren<MailContent>().transform.Find("m_MailContent").GetComponent<Text>();
+			UnityPlayer.Execute(Row("First"));
+			Game.Player(Row("Second"));
+			Game.RunUntil(() => text.text == "The second text.", 5, "the second mail's text");
+			Game.Player(Row("First"));
+			Game.RunUntil(() => text.text == "The first text.", 5, "the first mail's text");
+			Game.Player(Row("Second"));
+			Assert.Equal("The second text.", text.text);
 		}
 
 		// A mail row (this one's title left empty) opens its option menu on the first click with the mail's days left; its Delete
