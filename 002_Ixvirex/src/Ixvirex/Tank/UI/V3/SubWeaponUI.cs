@@ -75,6 +75,10 @@ namespace Ixvirex.Tank.UI.V3
             m_Tab.OnTabCallback -= OnTabClick;
 
             Client.Instance.OnGetGarageGun2Number -= Instance_OnGetGarageGun2Number;
+            if (TeachManager.Guideing)
+            {
+                TeachManager.Instance.OnTeachEnd -= Instance_OnTeachEnd;
+            }
         }
 
         private static void CreateInstance()
