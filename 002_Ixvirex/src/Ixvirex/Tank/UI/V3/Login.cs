@@ -490,7 +490,7 @@ namespace Ixvirex.Tank.UI.V3
 					}
 					else
 					{
-						SaveIDPassword(mId, mPassword);
+						SaveIDPassword(mId, Option.IsSavePassword ? mPassword : string.Empty);
 						NetworkManager.Instance.WriteSocket(Socket.CombineString("login", mId, mPassword, Platform.getDeviceType()));						
 					}
 					break;
