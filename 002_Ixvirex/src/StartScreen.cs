@@ -310,7 +310,7 @@ public class StartScreen : MonoBehaviour
 					else
 					{
 						PlayerPrefs.SetString(USER_ID, mUser_ID);
-						PlayerPrefs.SetString(USER_PASSWORD, mUser_Password);
+						PlayerPrefs.SetString(USER_PASSWORD, Option.IsSavePassword ? mUser_Password : string.Empty);
 
 						NetworkManager.Instance.WriteSocket(Socket.CombineString("login", mUser_ID, mUser_Password, Platform.getDeviceType()));
 					}
