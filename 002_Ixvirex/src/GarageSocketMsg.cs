@@ -38,8 +38,9 @@ public class GarageSocketMsg : MonoBehaviour
     {
         mOpenMsg = showSystemMsg;
         NetworkManager.Instance.WriteSocket(command);
-        // The handler is added for each write and removed on the first reply, so each command gets
-        // exactly one callback.
+        // An earlier subscription is dropped before the handler is added, and the first reply
+        // removes it, so one reply gets one callback.
+        Client.Instance.OnGarageMesseage -= Instance_OnGarageMessage;
         Client.Instance.OnGarageMesseage += Instance_OnGarageMessage;
     }
 
