@@ -322,5 +322,15 @@ namespace Ixvirex.Tests
 			BulletBase bullet = BulletFactory.CreateBullet(new BulletData { Guid = "model", BulletType = emBulletType.BulletTrail, ModelId = "b1000", LifeTime = 3f });
 			Game.RunUntil(() => bullet.BulletTs.Find("b1000(Clone)") != null, 5, "the bullet's model");
 		}
+
+		// A lobbed shell (Parabola) whose tank is no longer in the battle (it left after firing) still flies out its life and explodes.
+		[Fact]
+		public void AShellWhoseTankIsGoneExplodesAtTheEndOfItsLife()
+		{
+			Game.Load("S010");
+			Game.Frames(5);
+			BulletBase bullet = BulletFactory.CreateBullet(new BulletData { Guid = "shell", BulletType = emBulletType.Parabola, ModelId = "b1000", LifeTime = 1f, OwnerGuid = "gone" });
+			Game.RunUntil(() => !bullet.gameObject.activeSelf, 5, "the shell's explosion");
+		}
 	}
 }
