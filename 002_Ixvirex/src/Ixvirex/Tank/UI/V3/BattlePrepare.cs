@@ -251,9 +251,9 @@ namespace Ixvirex.Tank.UI.V3
 
         void Instance_OnSetDriverDesignate(int retureCode, string tankId, List<string> drivers, string errMsg)
         {
-            // CurrentTank is dereferenced here, so this handler assumes a tank has been chosen. A
-            // reply before that would throw.
-            if (retureCode == 1 &&
+            // CurrentTank is null before a tank is chosen or when the recent tank id is not in the
+            // tank list; a reply then is ignored.
+            if (retureCode == 1 && CurrentTank != null &&
                 tankId == CurrentTank.Id)
             {
                 UpdateDriverFigure();
