@@ -113,7 +113,10 @@ public class ShopPopTank : MonoBehaviour
         {
             // Only the body sets the tank type used for the icon; if there is no body, the icon is
             // drawn for TankType.Null.
-            _type = _part.EquipInfo.TankType;
+            if (_part.EquipInfo != null)
+            {
+                _type = _part.EquipInfo.TankType;
+            }
             _cSerial = _part.ItemSerial;
         }
 
@@ -183,7 +186,7 @@ public class ShopPopTank : MonoBehaviour
 
         // Title must be set; Value and Icon are optional, and the first one missing stops the rest
         // of the setup.
-        _param.Title.text = _data.EquipInfo.Name;
+        _param.Title.text = _data.EquipInfo != null ? _data.EquipInfo.Name : string.Empty;
 
         if (_param.Value == null)
         {
