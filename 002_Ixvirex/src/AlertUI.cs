@@ -31,9 +31,13 @@ public class AlertUI : CommonBaseUI
     private void OnClose(dfControl control, dfMouseEventArgs mouseEvent)
     {
         SoundMgr.ClickSound();
-        // Callback runs before Close because hiding clears mCallback.
-        SendCallback();
+        // Takes the callback before Close, since hiding clears mCallback, and runs it after so it may open a new alert.
+        System.Action callback = mCallback;
         Close();
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     public void AlertI18n(string contentKey, string closeBtnKey, System.Action callback = null)
