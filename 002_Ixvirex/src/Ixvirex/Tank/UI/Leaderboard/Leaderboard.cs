@@ -60,6 +60,7 @@ namespace Ixvirex.Tank.UI.Leaderboard
         public dfButton LeaderboardHintCloseBtn;
 
         LeaderboardData mHighScoreData, mGroupData, mGlobalData;
+        Coroutine mFadeInCoroutine;
 
         /// <summary>
         /// Opens the screen, loading the prefab only on first use, and returns Close so the caller
@@ -174,8 +175,8 @@ namespace Ixvirex.Tank.UI.Leaderboard
                 t.Reset();
                 t.Target.Component.IsVisible = false;
             });
-            StopCoroutine(FadeInButtons());
-            StartCoroutine(FadeInButtons());
+            if (mFadeInCoroutine != null) StopCoroutine(mFadeInCoroutine);
+            mFadeInCoroutine = StartCoroutine(FadeInButtons());
             // The group and global buttons wait for fresh data. Instance_OnRankButton refreshes
             // all three once rank_button answers.
             GroupLeaderboardBtn.WaitforRefresh();
