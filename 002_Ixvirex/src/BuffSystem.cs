@@ -163,7 +163,7 @@ public class BuffSystem : UnityEngine.MonoBehaviour
 				}
 				// An Interval of 0 or less pushes the next tick to double.MaxValue, so the buff
 				// acts only once.
-				this.mNextEffectTime = ((this.mElement.Interval > 0) ? (time + (double)this.mElement.Interval) : 1.7976931348623157E+308);
+				this.mNextEffectTime = ((this.mElement.Interval > 0) ? (time + (double)this.mElement.Interval) : double.MaxValue);
 				return 1;
 			}
 			return 0;
@@ -943,7 +943,7 @@ public class BuffSystem : UnityEngine.MonoBehaviour
 		this.ApplyBuffEffect(element.EffectID, element.Sound);
 		// For a buff with no end (EndTime of double.MaxValue), the icon's total duration comes
 		// from the element's EffectTime.
-		double num = (buff.EndTime == 1.7976931348623157E+308) ? element.EffectTime : buff.RemainTime;
+		double num = (buff.EndTime == double.MaxValue) ? element.EffectTime : buff.RemainTime;
 		this.ApplyBuffIcon(element.Id, buff.RemainTime, num);
 	}
 
