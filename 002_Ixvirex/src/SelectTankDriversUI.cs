@@ -165,7 +165,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
     private void Awake()
     {
         SelectTankDriversUI.Instance = this;
-        this.mDriversCalculator = new TankCalculator((ITankCsv)this, (IGrowCsv)this, (IDecalCsv)this, (IDriverCsv)this, (IGrowDriverCsv)this, (IDriverComboCsv)this, (IDriverEffectCsv)this, (IBuffCsv)this);
+        this.mDriversCalculator = new TankCalculator(this, this, this, this, this, this, this, this);
         this.m_ComboBuffLabel.Click += new MouseEventHandler(this.OnBuffClick);
         // Seeds the combo label so OnBuffClick finds an entry before any buff data is set.
         this.mActiveBuff[this.m_ComboBuffLabel] = string.Empty;
@@ -177,7 +177,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
 
     private void OnDestroy()
     {
-        SelectTankDriversUI.Instance = (SelectTankDriversUI)null;
+        SelectTankDriversUI.Instance = null;
         this.m_ComboBuffLabel.Click -= new MouseEventHandler(this.OnBuffClick);
         this.m_OverviewButton.Click -= new MouseEventHandler(this.OpenDriversOverviewUI);
         this.m_SelectDriverButton.Click -= new MouseEventHandler(this.BackSelectDriverUI);
@@ -186,13 +186,13 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
 
     private static void InstanceSelectUI()
     {
-        IDFControlHost control = (IDFControlHost)null;
-        if ((UnityEngine.Object)Lobby2.Instance.Driver.Control != (UnityEngine.Object)null)
+        IDFControlHost control = null;
+        if (Lobby2.Instance.Driver.Control != null)
             control = Lobby2.Instance.Driver.Control;
         if (control == null)
             return;
         GameObject original = UnityEngine.Resources.Load("Prefab/UI/SelectTankDrivers/SelectTankDriversUI", typeof(GameObject)) as GameObject;
-        if ((UnityEngine.Object)original == (UnityEngine.Object)null)
+        if (original == null)
             return;
         control.AddPrefab(original);
     }
@@ -204,15 +204,15 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
     public static Func<bool> Open()
     {
         if (Lobby2.Instance.CurrentTank == null)
-            return (Func<bool>)null;
-        if ((UnityEngine.Object)SelectTankDriversUI.Instance != (UnityEngine.Object)null)
+            return null;
+        if (SelectTankDriversUI.Instance != null)
         {
             SelectTankDriversUI.Instance.SetDriversData();
             SelectTankDriversUI.Instance.LobbyUITweensProcess(false);
             SelectTankDriversUI.Instance.Show(true);
             return new Func<bool>(SelectTankDriversUI.Close);
         }
-        return (Func<bool>)null;
+        return null;
     }
 
     /// <summary>
@@ -235,7 +235,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
     /// </summary>
     private bool Show(bool visible)
     {
-        if ((UnityEngine.Object)this.Container == (UnityEngine.Object)null)
+        if (this.Container == null)
             return false;
         if (this.mIsSelecting)
             return false;
@@ -261,7 +261,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
                 return false;
             }
             // Dropping the working list makes the next Open reload the crew from the tank.
-            this.DriversData = (List<Driver>)null;
+            this.DriversData = null;
             this.LobbyUITweensProcess(true);
         }
         this.SetDriver2Status(visible);
@@ -279,7 +279,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         Lobby2 lobby = Lobby2.Instance;
         if (visible)
         {
-            lobby.Tweens.ForEach((Action<Lobby2TweenPosition>)(t => t.Show(false)));
+            lobby.Tweens.ForEach(t => t.Show(false));
             if (!lobby.IsLobbyV2)
                 return;
             lobby.SysMenu2.SubMenuPanelTweenPos.Show(false);
@@ -289,7 +289,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         }
         else
         {
-            lobby.Tweens.ForEach((Action<Lobby2TweenPosition>)(t => t.Hide(false)));
+            lobby.Tweens.ForEach(t => t.Hide(false));
             if (!lobby.IsLobbyV2)
                 return;
             lobby.SysMenu2.SubMenuPanelTweenPos.Hide(false);
@@ -351,13 +351,13 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         {
             string Id = currentSerialId;
             if (!this.NewSerialIdList.Contains(Id))
-                LobbyData.AllDrivers.Find((Predicate<Driver>)(d => d.SerialId == Id)).Tanks.Remove(SelectTankDriversUI.mMyTank.Id);
+                LobbyData.AllDrivers.Find(d => d.SerialId == Id).Tanks.Remove(SelectTankDriversUI.mMyTank.Id);
         }
         foreach (string newSerialId in this.NewSerialIdList)
         {
             string Id = newSerialId;
             if (!this.CurrentSerialIdList.Contains(Id))
-                LobbyData.AllDrivers.Find((Predicate<Driver>)(d => d.SerialId == Id)).Tanks.Add(SelectTankDriversUI.mMyTank.Id);
+                LobbyData.AllDrivers.Find(d => d.SerialId == Id).Tanks.Add(SelectTankDriversUI.mMyTank.Id);
         }
     }
 
@@ -381,7 +381,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         if (this.DriversData == null)
         {
             SelectTankDriversUI.mMyTank = Lobby2.Instance.CurrentTank;
-            this.DriversData = new List<Driver>((IEnumerable<Driver>)SelectTankDriversUI.mMyTank.Drivers);
+            this.DriversData = new List<Driver>(SelectTankDriversUI.mMyTank.Drivers);
             this.CurrentSerialIdList.Clear();
             foreach (Driver driver in this.DriversData)
                 this.CurrentSerialIdList.Add(driver.SerialId);
@@ -436,10 +436,10 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         foreach (dfControl control in this.m_BuffScrollPanel.Controls)
         {
             dfLabel original = control as dfLabel;
-            if ((UnityEngine.Object)original != (UnityEngine.Object)null)
+            if (original != null)
             {
                 original.Click -= new MouseEventHandler(this.OnBuffClick);
-                UnityEngine.Object.Destroy((UnityEngine.Object)original);
+                UnityEngine.Object.Destroy(original);
             }
         }
         this.mActiveBuff.Clear();
@@ -452,7 +452,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         foreach (KeyValuePair<string, int> keyValuePair in dictionary)
         {
             dfLabel original = this.m_BuffScrollPanel.AddPrefab(this.m_ActiveBuffPrefab) as dfLabel;
-            if ((UnityEngine.Object)original != (UnityEngine.Object)null)
+            if (original != null)
             {
                 original.Text = dfGuiTools.GetLang(keyValuePair.Key);
                 original.Click += new MouseEventHandler(this.OnBuffClick);
@@ -513,7 +513,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         if (list.Count > 5 || this.IsEqual(this.DriversData, list))
             return;
         this.DriversData.Clear();
-        this.DriversData = new List<Driver>((IEnumerable<Driver>)list);
+        this.DriversData = new List<Driver>(list);
         // Marks the change so closing sends it to the server.
         SelectTankDriversUI.mIsDataCommit = true;
         this.SetDriversData();
@@ -577,7 +577,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         SelectTankDriversUI.mIsShowDetail = true;
         this.SetDriver2Status(true);
         this.SelfPanelVisible(true);
-        this.mDetailCallback = (Func<bool>)null;
+        this.mDetailCallback = null;
     }
 
     private void SelfPanelVisible(bool visible)
