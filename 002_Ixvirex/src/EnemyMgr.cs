@@ -330,7 +330,7 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
 
         ManagedObject camp = null;
         if ((camp = ManagedObject.Get(campGuid)) != null)
-            ((Component)tank).GetComponent<EnemyTankAI>().CampBehaviour = ((Component)camp).GetComponent<Camp>();
+            tank.GetComponent<EnemyTankAI>().CampBehaviour = camp.GetComponent<Camp>();
 
         ManagedObject.Add(guid, tank);
 
@@ -394,7 +394,7 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
     [RPC]
     private void RPC_AIRevival(NetworkViewID viewID, int tankType)
     {
-        ((Component)GameFlowMgr.Instance.NetworkFooBehaviour.GetTank(viewID)).GetComponent<EnemyTankAI>().Revival(5.0f);
+        GameFlowMgr.Instance.NetworkFooBehaviour.GetTank(viewID).GetComponent<EnemyTankAI>().Revival(5.0f);
     }
 
 
@@ -409,7 +409,7 @@ public class EnemyMgr : MonoSingleton<EnemyMgr>
         {
             if (tank.IsPlayer == false)
             {
-                ((Component)GameFlowMgr.Instance.NetworkFooBehaviour).networkView.RPC("PlayerDisconnected", RPCMode.All, tank.MoveNetworkView.viewID);
+                GameFlowMgr.Instance.NetworkFooBehaviour.networkView.RPC("PlayerDisconnected", RPCMode.All, tank.MoveNetworkView.viewID);
                 break;
             }
         }

@@ -31,7 +31,7 @@ public class TeamGameStat {
         // throws here, and a repeated key after conversion makes Add throw.
         if (dict.TryGetValue("team_score", out value)) {
             Dictionary<string, object> dictscore = value as Dictionary<string, object>;
-            foreach (KeyValuePair<string, object> kvp in (Dictionary<string, object>)dictscore) {
+            foreach (KeyValuePair<string, object> kvp in dictscore) {
                 TeamScore.Add(Utility.ConvertToInt32(kvp.Key), Utility.ConvertToInt32(kvp.Value));
             }
         }
@@ -39,7 +39,7 @@ public class TeamGameStat {
         Rank = new Dictionary<int, List<string>>();
         if (dict.TryGetValue("rank", out value)) {
             Dictionary<string, object> dictrank = value as Dictionary<string, object>;
-            foreach (KeyValuePair<string, object> kvp in (Dictionary<string, object>)dictrank) {
+            foreach (KeyValuePair<string, object> kvp in dictrank) {
                 List<string> rank = new List<string>();
                 // Each rank entry is an array of string arrays, and only the first element of each
                 // is kept; entries that are not string arrays are skipped.
@@ -61,7 +61,7 @@ public class TeamGameStat {
             Dictionary<string, object> dictdetail = value as Dictionary<string, object>;
             if (dictdetail != null) {
                 UserGameStat ugs = null;
-                foreach (KeyValuePair<string, object> kvp in (Dictionary<string, object>)dictdetail) {
+                foreach (KeyValuePair<string, object> kvp in dictdetail) {
                     // The mode comes from Client.Instance.InGameMode, not from the mode parameter.
                     ugs = new UserGameStat(kvp.Value, Client.Instance.InGameMode);
                     Details.Add(Utility.ConvertToString(kvp.Key), ugs);
@@ -83,7 +83,7 @@ public class TeamGameStat {
         Photo = new Dictionary<int, string>();
         if (dict.TryGetValue("photo", out value)) {
             Dictionary<string, object> obj = value as Dictionary<string, object>;
-            foreach (KeyValuePair<string, object> kvp in (Dictionary<string, object>)obj) {
+            foreach (KeyValuePair<string, object> kvp in obj) {
                 // Photo values default to null when they cannot be converted to a string.
                 Photo.Add(Utility.ConvertToInt32(kvp.Key), Utility.ConvertToString(kvp.Value, null));
             }
