@@ -862,8 +862,8 @@ public class BuffSystem : UnityEngine.MonoBehaviour
 		string stringValue = Utility.GetStringValue<string, object>(dict, "id", string.Empty);
 		// A missing time defaults to negative infinity, so the first Update returns -1 and the
 		// buff is not stored.
-		double num = time + Utility.GetDoubleValue<string, object>(dict, "next_time", double.NegativeInfinity);
-		double num2 = time + Utility.GetDoubleValue<string, object>(dict, "end_time", double.NegativeInfinity);
+		double nextTime = time + Utility.GetDoubleValue<string, object>(dict, "next_time", double.NegativeInfinity);
+		double endTime = time + Utility.GetDoubleValue<string, object>(dict, "end_time", double.NegativeInfinity);
 		// An id that is already active is ignored rather than refreshed, and an id missing from
 		// BuffData is ignored.
 		if (!this.mBuffs.TryGetValue(stringValue, out buff) && GameDataDownloader.BuffData.TryGetValue(stringValue, out buffElement))
@@ -876,7 +876,7 @@ public class BuffSystem : UnityEngine.MonoBehaviour
 				{
                     MonoSingleton<U_BattleMsgManager>.Instance.AddBuffMsg(stringValue);
 				}
-				buff = new Buff(this, buffElement, num, num2);
+				buff = new Buff(this, buffElement, nextTime, endTime);
 				this.ApplyEffect(buffElement, buff);
 				// New offers start enabled, so the first tick applies immediately.
 				buff.Effect();
@@ -943,8 +943,8 @@ public class BuffSystem : UnityEngine.MonoBehaviour
 		this.ApplyBuffEffect(element.EffectID, element.Sound);
 		// For a buff with no end (EndTime of double.MaxValue), the icon's total duration comes
 		// from the element's EffectTime.
-		double num = (buff.EndTime == double.MaxValue) ? element.EffectTime : buff.RemainTime;
-		this.ApplyBuffIcon(element.Id, buff.RemainTime, num);
+		double effectTime = (buff.EndTime == double.MaxValue) ? element.EffectTime : buff.RemainTime;
+		this.ApplyBuffIcon(element.Id, buff.RemainTime, effectTime);
 	}
 
     [System.Diagnostics.Conditional("SUPPORT_BUFF_EFFECT")]
