@@ -23,9 +23,9 @@ public class BeamConverter : JsonConverter
         var data = new Dictionary<string, object>();
         if (type == typeof(Beam))
         {
-            var vector3 = (Beam)objValue;
-            data.Add("id", vector3.BeamTank.guid);
-            data.Add("t", vector3.BeamTime);
+            var beam = (Beam)objValue;
+            data.Add("id", beam.BeamTank.guid);
+            data.Add("t", beam.BeamTime);
         }
 
         return data;
