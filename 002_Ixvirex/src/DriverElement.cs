@@ -100,10 +100,9 @@ public static class DriverElementExtension
             {
                 ';'
             });
-            string[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                string key = array2[i];
+                string key = array[i];
                 if (!dictionary.ContainsKey(key))
                 {
                     List<string> value = new List<string>();
