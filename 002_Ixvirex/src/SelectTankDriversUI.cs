@@ -365,7 +365,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
     {
         // All five rows are always built. SetDriversData hides rows at or beyond the tank's
         // DriverNum.
-        for (int index = 0; index < 5; ++index)
+        for (int index = 0; index < MAX_DRIVER_SLOT; ++index)
         {
             dfPanel panel = this.m_ScrollPanel.AddPrefab(this.m_DriverItem) as dfPanel;
             DriverItem component = panel.GetComponent<DriverItem>();
@@ -390,7 +390,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         // A crew larger than DriverNum leaves the rows, bars and buffs unchanged.
         if (this.DriversData.Count > this.mMaxDriversNumber)
             return;
-        for (int index = 0; index < 5; ++index)
+        for (int index = 0; index < MAX_DRIVER_SLOT; ++index)
         {
             if (index < this.DriversData.Count)
                 this.mDriverList[index].SetDriverInfo(this.DriversData[index]);
@@ -510,7 +510,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
         this.mIsSelecting = false;
         // Lists over five or with the same serial ids in the same order change nothing and leave
         // no pending commit.
-        if (list.Count > 5 || this.IsEqual(this.DriversData, list))
+        if (list.Count > MAX_DRIVER_SLOT || this.IsEqual(this.DriversData, list))
             return;
         this.DriversData.Clear();
         this.DriversData = new List<Driver>(list);
@@ -544,7 +544,7 @@ public class SelectTankDriversUI : MonoBehaviour, IDriverComboCsv, IDriverCsv, I
     private void OpenDriversOverviewUI(dfControl control, dfMouseEventArgs mouseEvent)
     {
         SoundMgr.ClickSound();
-        if (DriversOverviewUI.Open(this.DriversData, 5))
+        if (DriversOverviewUI.Open(this.DriversData, MAX_DRIVER_SLOT))
         {
             this.m_SelectTankDriversPanel.IsVisible = false;
             this.SetTabStatus(false);
