@@ -34,7 +34,7 @@ public class U_KillAlert : UGUIContainer
         uGUITools.UGuiLoadingIcon(TankIcon, killer.TankId, Vector2.one * 200);
         // While t >= 0 the loop waits one second per step, so 3 gives about four seconds before
         // hiding.
-        StartCoroutine(DeadTimer(3));
+        StartCoroutine(DeadTimer(DeadTime));
     }
 
     private IEnumerator DeadTimer(float t)
