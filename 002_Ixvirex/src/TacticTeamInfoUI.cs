@@ -149,7 +149,7 @@ public class TacticTeamInfoUI : MonoBehaviour
             var targetRTs = m_DriverRTs[team];
 
             var powerTween = Tween<float>.Obtain()
-                .SetStartValue(-50.0f)
+                .SetStartValue(-TEAM_DRIVER_MOVE_VALUE)
                 .SetEndValue(TEAM_DRIVER_MOVE_VALUE)
                 .SetDuration(0.1f)
                 .SetEasing(TweenEasingFunctions.EaseOutBack)
@@ -223,7 +223,7 @@ public class TacticTeamInfoUI : MonoBehaviour
 
             var powerTween = Tween<float>.Obtain()
                 .SetStartValue(TEAM_DRIVER_MOVE_VALUE)
-                .SetEndValue(-50.0f)
+                .SetEndValue(-TEAM_DRIVER_MOVE_VALUE)
                 .SetDuration(1.0f)
                 .SetEasing(TweenEasingFunctions.EaseInOutBack)
                 .OnExecute(n => TweenTools.SetAnchoredPosition(targetRTs, 1, n));
