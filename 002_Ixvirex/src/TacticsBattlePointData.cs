@@ -126,11 +126,11 @@ public class TacticsBattlePointData {
     public void RefreshByStrongHoldInfo(List<System.Object> list) {
         Dictionary<string, System.Object> dict;
         switch( Utility.GetIntValue(list, 0) ) {
-            case 1:
+            case STATUS_BATTLE:
                 // Status changes to 1 only when the score dictionary is present; the personal join
                 // and win counts update independently.
                 if ( (dict = Utility.GetDictionaryValue(list, 2)) != null ) {
-                    mStatus = 1;
+                    mStatus = STATUS_BATTLE;
                     mMyScore = Utility.GetIntValue(dict, "my_score");
                     mEastScore = Utility.GetIntValue(dict, "east_score");
                     mWestScore = Utility.GetIntValue(dict, "west_score");
@@ -147,9 +147,9 @@ public class TacticsBattlePointData {
                 }
                 
                 break;
-            case 3:
+            case STATUS_FINISHED:
                 if ( (dict = Utility.GetDictionaryValue(list, 2)) != null ) {
-                    mStatus = 3;
+                    mStatus = STATUS_FINISHED;
                     mEastBestPlayer.Refresh(Utility.GetDictionaryValue(dict, "east_best"));
                     mWestBestPlayer.Refresh(Utility.GetDictionaryValue(dict, "west_best"));
                 }
@@ -169,15 +169,15 @@ public class TacticsBattlePointData {
                     mWorstTroopName = Utility.GetStringValue(dict, "worst_array_no");
                 }
                 break;
-            case 2:
-                mStatus = 2;
+            case STATUS_OCCUPY:
+                mStatus = STATUS_OCCUPY;
                 // Case 2 sets the status even without a dictionary, unlike cases 1 and 3.
                 if ( (dict = Utility.GetDictionaryValue(list, 2)) != null ) {
                     mWinTeam = Utility.GetIntValue(dict, "win");
                 }
                 break;
-            case 4: mStatus = 4; break;
-            case 5: mStatus = 5; break;
+            case STATUS_REINFORCE: mStatus = STATUS_REINFORCE; break;
+            case STATUS_ENSURE: mStatus = STATUS_ENSURE; break;
         }
 
         // Marked cached after any update, including unknown status values that change nothing
