@@ -234,11 +234,11 @@ public class ScoreUpgradeUI : MonoBehaviour
 			GrowElementExtension.TryGetGrowAccumulate(GameDataDownloader.GrowDriverData, UpgradeDriver.Element.GrowArmor, UpgradeDriver.Level, out mDefaultAccumulateArmor);
 			// Displayed stat is the base value plus growth accumulated up to the current level;
 			// damage below works the same way.
-			int num = mDefaultAccumulateArmor + UpgradeDriver.Element.Armor;
+			int armor = mDefaultAccumulateArmor + UpgradeDriver.Element.Armor;
 			GrowElementExtension.TryGetGrowAccumulate(GameDataDownloader.GrowDriverData, UpgradeDriver.Element.GrowPower, UpgradeDriver.Level, out mDefaultAccumulateDamage);
-			int num2 = mDefaultAccumulateDamage + UpgradeDriver.Element.Power;
-			m_ArmorLabel.Text = num.ToString();
-			m_DamageLabel.Text = num2.ToString();
+			int damage = mDefaultAccumulateDamage + UpgradeDriver.Element.Power;
+			m_ArmorLabel.Text = armor.ToString();
+			m_DamageLabel.Text = damage.ToString();
 			// At the cap the exp thresholds are not looked up and spending is blocked.
 			if (UpgradeDriver.Level >= mDriverMaxLevel)
 			{
@@ -266,8 +266,8 @@ public class ScoreUpgradeUI : MonoBehaviour
 		// Spendable score is the smaller of the session score and the exp still missing to reach
 		// the cap. For example, accumulate 5000, Exp 3200 and score 4000 give 1800.
 		GrowElementExtension.TryGetGrowAccumulate(GameDataDownloader.GrowDriverExpData, UpgradeDriver.Element.GrowExp, mDriverMaxLevel + 1, out float accumulate);
-		int num = (int)accumulate - UpgradeDriver.Exp;
-		mMaxAvailableScore = ((num > mMaxAvailableScore) ? mMaxAvailableScore : num);
+		int missingExp = (int)accumulate - UpgradeDriver.Exp;
+		mMaxAvailableScore = ((missingExp > mMaxAvailableScore) ? mMaxAvailableScore : missingExp);
 		m_MaxScoreLabel.Text = mMaxAvailableScore.ToString();
 		// Nothing can be spent when the driver already has the exp needed for the cap.
 		if (mMaxAvailableScore <= 0)
@@ -278,8 +278,8 @@ public class ScoreUpgradeUI : MonoBehaviour
 
 	private void SetMiddleExp()
 	{
-		int num = UpgradeDriver.Level + 1;
-		if (num <= mDriverMaxLevel)
+		int nextLevel = UpgradeDriver.Level + 1;
+		if (nextLevel <= mDriverMaxLevel)
 		{
 			DriverInfo.GetExpSector(UpgradeDriver.Element, GameDataDownloader.GrowDriverExpData, UpgradeDriver.Exp, out int currentExp, out int maxExp);
 			m_MaxCurrentExpLabel.Text = "  /" + maxExp.ToString();
@@ -287,8 +287,8 @@ public class ScoreUpgradeUI : MonoBehaviour
 			// Keeps the max label right after the current value as its width changes.
 			m_MaxCurrentExpLabel.SetRelativePosition(m_CurrentExpLabel.RelativePosition.x + m_CurrentExpLabel.Width, m_MaxCurrentExpLabel.RelativePosition.y);
 			// For example, 300 of 1200 fills a quarter of the bar.
-			float num2 = (float)currentExp / (float)maxExp;
-			m_Middle.FillAmount = num2;
+			float fill = (float)currentExp / (float)maxExp;
+			m_Middle.FillAmount = fill;
 		}
 	}
 
@@ -369,8 +369,8 @@ public class ScoreUpgradeUI : MonoBehaviour
 			m_UpgradeButton.IsEnabled = (value > 0f);
 			// Slider value is treated as a percentage and the result truncated. For example, 25 of
 			// 1800 gives 450.
-			float num = value / 100f;
-			mUpgradeScore = (int)((float)mMaxAvailableScore * num);
+			float fraction = value / 100f;
+			mUpgradeScore = (int)((float)mMaxAvailableScore * fraction);
 			m_SliderScoreLabel.Text = mUpgradeScore.ToString();
 			ProcessAddExp(mUpgradeScore);
 		}
@@ -383,10 +383,10 @@ public class ScoreUpgradeUI : MonoBehaviour
 		int currentExp;
 		int maxExp;
 		// Returns the level reached with the previewed total exp.
-		int num = DriverInfo.GetExpSector(UpgradeDriver.Element, GameDataDownloader.GrowDriverExpData, UpgradeDriver.Exp + exp, out currentExp, out maxExp);
-		m_LevelLabel.Text = "LV. " + (num + 1);
+		int level = DriverInfo.GetExpSector(UpgradeDriver.Element, GameDataDownloader.GrowDriverExpData, UpgradeDriver.Exp + exp, out currentExp, out maxExp);
+		m_LevelLabel.Text = "LV. " + (level + 1);
 		// At the cap, both numbers show the cap threshold and the bar is full.
-		if (num == mDriverMaxLevel)
+		if (level == mDriverMaxLevel)
 		{
 			GrowElementExtension.TryGetGrowAt(GameDataDownloader.GrowDriverExpData, UpgradeDriver.Element.GrowExp, mDriverMaxLevel, out int value);
 			m_CurrentExpLabel.Text = value.ToString();
@@ -397,16 +397,16 @@ public class ScoreUpgradeUI : MonoBehaviour
 			m_CurrentExpLabel.Text = currentExp.ToString();
 			m_MaxCurrentExpLabel.Text = " /" + maxExp;
 		}
-		float num2 = (float)currentExp / (float)maxExp;
-		if (num == mDriverMaxLevel)
+		float fill = (float)currentExp / (float)maxExp;
+		if (level == mDriverMaxLevel)
 		{
 			m_Middle.FillAmount = 1f;
 		}
 		else
 		{
-			m_Middle.FillAmount = num2;
+			m_Middle.FillAmount = fill;
 		}
-		UpdateLevelUpValue(num);
+		UpdateLevelUpValue(level);
 	}
 
 	private void UpdateLevelUpValue(int level)
