@@ -57,14 +57,6 @@ public class AlertUI : CommonBaseUI
         Open();
     }
 
-    private void SendCallback()
-    {
-        if (mCallback != null)
-        {
-            mCallback();
-        }
-    }
-
     private void ResstCallback()
     {
         mCallback = null;

@@ -55,14 +55,6 @@ public class U_AlertUI : UGUISingleton<U_AlertUI>
         ObjectEnable = true;
     }
 
-    private void SendCallback()
-    {
-        if (mCallback != null)
-        {
-            mCallback();
-        }
-    }
-
     private void ResstCallback()
     {
         mCallback = null;
