@@ -19,7 +19,7 @@ public class DailyDayItemBig : DailyDayItem
 	/// <summary>
 	/// Claimed hides the box, double group and rate and shows the gift name; false reverses that.
 	/// </summary>
-	public override bool Claimed {
+	public new bool Claimed {
 		set {
 			m_BoxSprite.enabled = !value;
 			m_DoubleGroup.SetActive(!value);
