@@ -145,6 +145,21 @@ namespace Ixvirex.Tests
 			Game.Player("click " + Engine.PathOf(row.Btn.gameObject));
 		}
 
+		// A search that finds no legion, typed over the recommended list (recommend_legion), leaves none of that list's rows on screen.
+		[Fact]
+		public void ASearchFindingNoLegionLeavesNoRowsOnScreen()
+		{
+			string keyword = "None" + Guid.NewGuid().ToString("N").Substring(0, 6);
+			Game.Relogin(a => { a.Level = 10; a.LegionId = "0"; });
+			Game.Player("click Lobby/m_MainMenu/GuildBtn");
+			Game.RunUntil(() => U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>().Length > 0, 5, "the recommended legions");
+			Game.Player("type " + LegionWindow + "SearchUI/SearchTextbox " + keyword);
+			Game.Player("click " + LegionWindow + "SearchUI/SearchBtn");
+			Game.RunUntil(() => Game.Text(LegionWindow + "SearchUI/TipLabel") == string.Format(Localization2.GetLang("lgn034"), keyword, 0), 5, "the search's answer");
+			Game.Frames(5);
+			Assert.Empty(U_Legion.Instance.SearchUI.GetComponentsInChildren<U_LegionSearchItem>());
+		}
+
 		// A player who found a free legion and joined it (the search detail's join) and opens the legion tab sees the legion, not the search.
 		[Fact]
 		public void AJoinedFreeLegionOpensOnItsOwnTab()

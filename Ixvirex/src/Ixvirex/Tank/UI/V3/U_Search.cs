@@ -156,11 +156,8 @@ namespace Ixvirex.Tank.UI.V3
 						mLegionData.Add (new LegionData());
 					}
 					Utility.SetActive (this.ScrollPanel, true);
-					// With zero results Virtualize is skipped, so the previous rows are not
-					// rebuilt.
-					if(totalCount != 0) {
-						this.ScrollPanel.Virtualize (mLegionData, true);
-					}
+					// With zero results Virtualize clears the previous rows.
+					this.ScrollPanel.Virtualize (mLegionData, true);
 				} 
 				// 塞選數據
 				else {
