@@ -183,14 +183,14 @@ public class CheckBoxUI : MonoSingleton<CheckBoxUI> , IPopBackClickHandler
         ThisPanel.Hide();
         PopManager2.Remove(this);
 
+        // Both actions are dropped before the callback runs, so a later back key or click cannot
+        // run them a second time, and a callback that opens another popup keeps its new actions.
+        OnYesClick = null;
+        OnNoClick = null;
+
         // A null action just closes the popup.
         if (callback != null)
             callback();
-
-        // Both actions are dropped after closing, so a later back key or click cannot run them a
-        // second time.
-        OnYesClick = null;
-        OnNoClick = null;
 
     }
 }
