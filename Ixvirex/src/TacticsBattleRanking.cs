@@ -109,8 +109,9 @@ public class TacticsBattleRanking : PanelEx
 	}
 
 	/// <summary>
-	/// A result of zero or less only closes the loading spinner, so the previous rows stay on
-	/// screen.
+	/// A result of zero or less closes the loading spinner and offers the retry window, as a
+	/// timeout does, since the page buttons stay hidden and mCurrentPage already names the page
+	/// asked for.
 	/// </summary>
 	private void RefreshData(int result)
 	{
@@ -121,6 +122,7 @@ public class TacticsBattleRanking : PanelEx
 		else
 		{
 			m_LoadingPanel.Hide();
+			TimeoutHandler();
 		}
 	}
 
