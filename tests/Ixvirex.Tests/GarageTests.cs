@@ -315,6 +315,23 @@ namespace Ixvirex.Tests
 			Game.RunUntil(() => BattlePrepare.Instance != null && BattlePrepare.Instance.CurrentTank != null, 5, "battle preparation");
 		}
 
+		// Battle pressed and the panel left at once, before the driver check's answer: back on the panel, Battle takes the press
+		// again (the several-players mode's window opens).
+		[Fact]
+		public void BattlePressedBeforeLeavingThePanelTakesAPressOnReturn()
+		{
+			Game.Relogin(a => a.Level = 10);
+			Func<bool> open = () => { Game.Player("click SingleModeUI/Button_MutliMode"); Game.Frames(40); return BattlePrepare.Instance?.RootCanvasGroup.alpha == 1; };
+			Game.RunUntil(open, 20, "battle preparation");
+			UnityPlayer.Execute("click " + Prepare + "BattleBtn");
+			Game.Player("click Lobby/m_Info/HomeBtn");
+			Game.Frames(60);
+			Assert.Equal(0f, BattlePrepare.Instance.RootCanvasGroup.alpha);
+			Game.RunUntil(open, 20, "battle preparation again");
+			Game.Player("click " + Prepare + "BattleBtn");
+			Game.RunUntil(() => MultiModeUI.Instance != null && MultiModeUI.Instance.IsOpen, 5, "the multi mode window");
+		}
+
 		[Fact]
 		public void ADriverEquippedBeforeBattleMansTheTank()
 		{

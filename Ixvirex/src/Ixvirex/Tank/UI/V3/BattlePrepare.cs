@@ -289,16 +289,16 @@ namespace Ixvirex.Tank.UI.V3
 
         void Instance_OnCheckDriverNum(int result, string msg)
         {
+            // Re-enables the button that BattleBtn_Click disabled, whether the check passed or
+            // failed and whether the panel is still open, so a failed check can be retried.
+            BattleBtn.interactable = true;
+
             // blocksRaycasts is false while the panel is closed. A driver check reply arriving
-            // then neither re-enables the battle button nor starts a match.
+            // then does not start a match.
             if (!RootCanvasGroup.blocksRaycasts)
             {
                 return;
             }
-
-            // Re-enables the button that BattleBtn_Click disabled, whether the check passed or
-            // failed, so a failed check can be retried.
-            BattleBtn.interactable = true;
 
             if (result == 1)
             {
