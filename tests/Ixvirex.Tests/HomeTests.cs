@@ -238,6 +238,19 @@ namespace Ixvirex.Tests
 			Assert.EndsWith(message + "%0A" + Uri.EscapeDataString(Localization2.Localize("10051")), AndroidHost.Records.Last());
 		}
 
+		// With as many players as the session's most (the stand-in's 5) entered the player's code, the invite window's bar is full
+		// and its last reward step, the session's most, reached.
+		[Fact]
+		public void TheInviteWindowFillsItsBarAndLastStepAtTheSessionsMost()
+		{
+			Game.Relogin(a => a.Invited = 5);
+			Game.Player("click Lobby/m_Sidebar/InviteCodeBtn");
+			const string page = Invite + "InvitePage1/";
+			Assert.Equal("5", Game.Text(page + "m_InviteTimesLabel"));
+			Assert.Equal(5f, Engine.FindByPath(page + "m_Slider").GetComponent<Slider>().value);
+			Assert.True(Engine.FindByPath(page + "m_Step2/m_CheckSp").GetComponent<Image>().enabled);
+		}
+
 		const string Tutorial = "Lobby/UITutorial/LobbyTutorial(Clone)/m_TeachMsg/";
 
 		// A new player's lobby tutorial leads step by step from the server's step; skipping it ends it on the server for good.

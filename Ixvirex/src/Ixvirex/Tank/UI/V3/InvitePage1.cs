@@ -57,25 +57,25 @@ namespace Ixvirex.Tank.UI.V3
         }
 
         /// <summary>
-        /// Reward checks are set before the last step is replaced with the session maximum, so the
-        /// last check compares against 20 on this pass even when the maximum differs.
+        /// The last reward step and the slider's maximum are replaced with the session maximum
+        /// before the reward checks and the progress are set, so both use it.
         /// </summary>
         private void Init()
         {
             var info = Client.Instance.SessionInfo;
             SetInviteCode(info.InviteCode);
             SetInviteTimeText(info.InviteTimes);
-            SetInviteProgress(info.InviteTimes);
-            SetRewardCheckNum(info.InviteTimes);
             // Clamped to at least 1 so the slider always has a non-zero range, even when the
             // session reports zero or a negative maximum.
             mInviteTimeMax = Mathf.Max(1, info.InviteTimeMax);
             // The last reward step follows the session maximum; with a maximum of 15 the steps
             // become 3, 10, 15. The array is per instance, so this change is not shared.
             OBTAIN_REWARD_LEVEL[OBTAIN_REWARD_LEVEL.Length-1] = mInviteTimeMax;
-            // Set after SetInviteProgress, so a value above the previous slider maximum may be
-            // clamped before the new maximum applies.
+            // Set before SetInviteProgress, so the value is not clamped to the previous slider
+            // maximum.
             m_Slider.maxValue = mInviteTimeMax;
+            SetInviteProgress(info.InviteTimes);
+            SetRewardCheckNum(info.InviteTimes);
         }
 
         private void SetInviteCode(string inviteCode)
