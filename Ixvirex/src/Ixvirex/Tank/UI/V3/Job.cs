@@ -33,8 +33,8 @@ namespace Ixvirex.Tank.UI.V3
         bool mNewAnnounce = false;
 
         /// <summary>
-        /// Built in Start from PromptCsv; prompts whose type has no entry still get a button but
-        /// keep their previous icon and show the raw type name.
+        /// Built in Start from PromptCsv; prompts whose type has no entry still get a button, with
+        /// no icon sprite, and show the raw type name.
         /// </summary>
         Dictionary<PromptType, PromptEntry> Dict;
         public static List<Prompt> PromptData { get; set; }
@@ -297,6 +297,10 @@ namespace Ixvirex.Tank.UI.V3
                 if (this.Dict.ContainsKey(Job.PromptData[i].Type))
                 {
                     JobBtnPool[i].Refresh(Job.PromptData[i], this.Dict[Job.PromptData[i].Type].Icon);
+                }
+                else
+                {
+                    JobBtnPool[i].Refresh(Job.PromptData[i], string.Empty);
                 }
             }
             //hide
