@@ -70,9 +70,9 @@ namespace Ixvirex.Tank.UI.V3
 		public void OnScrollPanelItemVirtualize(object data)
 		{
 			// Only the first tile gets the guide tag during the tutorial; tiles are recycled, so
-			// the tag is reset to empty on every reuse or a stale tag would follow the reused
-			// object.
-			Button.tag = TeachManager.Guideing && VirtualScrollItemIndex == 0 ? "MissionItem" : string.Empty;
+			// the tag is reset to Unity's built-in "Untagged" on every reuse or a stale tag would
+			// follow the reused object.
+			Button.tag = TeachManager.Guideing && VirtualScrollItemIndex == 0 ? "MissionItem" : "Untagged";
 			Utility.SetActive(this, true);
 			mMissionData = data as MissionVO;
 			UIRefresh();
