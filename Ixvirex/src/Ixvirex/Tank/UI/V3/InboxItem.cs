@@ -83,7 +83,7 @@ namespace Ixvirex.Tank.UI.V3
 
             // During the tutorial, only the first virtual row's claim button gets the tag the
             // guide looks for.
-            m_RewardBtn.tag = TeachManager.Guideing && VirtualScrollItemIndex == 0 ? "GetGiftBtn" : string.Empty;
+            m_RewardBtn.tag = TeachManager.Guideing && VirtualScrollItemIndex == 0 ? "GetGiftBtn" : "Untagged";
 
             // Tiles are reused by the virtual scroller, so every field is rewritten from the new
             // backing item.
