@@ -16,6 +16,8 @@ public class NetworkFoo : MonoBehaviour
 	private const float DELAY_DURATION = 0.3f; // 每塊資料傳輸間隔時間
 	private const int COUNTDOWN_BEFORE_START = 10;
 	private const int MAX_WAIT_TIME = 10; // 最大等待時間
+	// The only methods DoNetworkMessage runs: those SendNetworkMessage's callers (Camp, DefenseTurret, DestroyableObject, Base) name
+	private static readonly string[] NETWORK_MESSAGES = { "UpdateStatus", "Occupied", "Score", "S2C_RefreshLife", "DestroyObjStateChange", "S2C_TakeDamage" };
 #endregion
 
 	public event Action OnGameEnd;
@@ -554,7 +556,7 @@ public class NetworkFoo : MonoBehaviour
 	private void DoNetworkMessage(string guid, string method, string param)
 	{
 		ManagedObject obj = null;
-		if (null != (obj = ManagedObject.Get(guid)))
+		if (Array.IndexOf(NETWORK_MESSAGES, method) >= 0 && null != (obj = ManagedObject.Get(guid)))
 		{
 			obj.SendMessage(method, param);
 		}
