@@ -469,9 +469,10 @@ public class NetworkFoo : MonoBehaviour
 	private void RequestCreatePlayerData_V3(NetworkViewID viewId, string account, string nickname, NetworkMessageInfo info)
 	{
 		PlayerInfo2 player_info;
-		if (Judge.Instance.GetPlayerInfo(account, out player_info))
+		// The account is the sender's when the view id is the sender's own and no other connection holds the account's state.
+		PlayerNetworkState state = Judge.Instance.GetPlayerNetworkState(account);
+		if (Judge.Instance.GetPlayerInfo(account, out player_info) && viewId.owner == info.sender && (null == state || state.ViewID.owner == info.sender))
 		{
-			PlayerNetworkState state = Judge.Instance.GetPlayerNetworkState(account);
 			if (null != state)
 			{
 				state.ViewID = viewId;
