@@ -67,17 +67,24 @@ public class Radar : MonoBehaviour {
     /// <param name="json">已序列化成string的當前雷達偵測到的坦克列表</param>
     public void UpdateTrackedBeams(string json)
     {
+        // A beam whose tank is no longer live reads back as null and is skipped.
+        Beam[] beams = Beam.Deserialize(json) ?? new Beam[0];
+        // 不在列表中的坦克已丟失, 移出追蹤列表
+        mTrackedBeams.RemoveAll(delegate(Beam b) {
+            return (b == null) || !System.Array.Exists(beams, n => (n != null) && (n.BeamTank == b.BeamTank));
+        });
         // 尚未被追蹤的坦克將被加入追蹤列表
-        foreach (Tank tank in GameFlowMgr.Instance.NetworkFooBehaviour.GetAllTanks())
+        foreach (Beam beam in beams)
         {
-            Tank t = tank;
+            if (beam == null) continue;
+            Tank t = beam.BeamTank;
             // The tank is copied to a local so the delegate compares against the current tank;
             // null entries in the list are skipped.
             if (!mTrackedBeams.Exists(delegate(Beam b) {
                 return (b != null) && (b.BeamTank == t);
             }))
             {
-                mTrackedBeams.Add(new Beam(tank));
+                mTrackedBeams.Add(beam);
                 mModified = true;
             }
         }
