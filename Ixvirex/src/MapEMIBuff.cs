@@ -78,10 +78,11 @@ public class MapEMIBuff : Buff
 	public override void OnDisable()
 	{
 		// The flag and overlay are reset only when the component is disabled, so an overlay that
-		// was never built is skipped.
+		// was never built is skipped; as ActiveBuff set it, only the main game's tank clears the flag.
 		base.OnDisable();
 		
-		MiniMap.Instance.EMIBuff = false;
+		if(TankBehaviour == MainGame.RefTank)
+			MiniMap.Instance.EMIBuff = false;
 		
 		//MAP EMI BBUF關閉時，小地圖貼圖一併關閉,以免影響顯示
 		if(mEMIPicture != null)
