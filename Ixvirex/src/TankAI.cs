@@ -126,9 +126,10 @@ public class TankAI : AI
         base.OnDestroy();
         RemoveListen();
 
-        // AIAct is static and shared by every TankAI. Destroying any one of them clears it for
-        // all, and CheckAccatkTarget then skips targeting while it is null.
-        AIAct = null;
+        // AIAct is static and shared by every TankAI, so only the last of them to go clears it
+        // (base.OnDestroy has taken this one out of AIList).
+        if (!AIList.Exists(ai => ai is TankAI))
+            AIAct = null;
     }
     #region Register / Remove
     private void RegisterListen()
