@@ -304,7 +304,9 @@ public class NetworkFoo : MonoBehaviour
 	private void C2S_RequestCreatePlayer(NetworkViewID id, string subId, int respawnIndex, string account)
 	{
 		PlayerInfo2 player_info;
-		if (Judge.Instance.GetPlayerInfo(account, out player_info))
+		// An account whose state RequestCreatePlayerData_V3 tied to a connection gets its tank only under that view id.
+		PlayerNetworkState state = Judge.Instance.GetPlayerNetworkState(account);
+		if (Judge.Instance.GetPlayerInfo(account, out player_info) && (null == state || state.ViewID == id))
 		{
 			string nickname = player_info.Nickname;
 			TankInfo3 tankinfo = player_info.TankInfo;
